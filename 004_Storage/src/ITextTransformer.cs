@@ -1,0 +1,11 @@
+namespace Storage
+{
+    /// <summary>
+    /// Takes one string and returns its normalized form.
+    /// </summary>
+    public interface ITextTransformer
+    {
+        string Normalize(string text);
+    }
+
+}

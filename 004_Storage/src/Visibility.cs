@@ -1,0 +1,7 @@
+namespace Storage
+{
+    /// <summary>
+    /// Starts at one, so a default value of zero is not a named level.
+    /// </summary>
+    public enum Visibility { Hidden = 1, Visible, Pinned }
+}

@@ -1,0 +1,105 @@
+using System;
+using System.Xml;
+
+using App;
+
+using nornedex.Android.Runtime;
+using nornedex.Android.UI;
+using nornedex.General.Forms;
+using nornedex.General.Forms.Drawing;
+using nornedex.General.BLL;
+using nornedex.General.Text;
+using nornedex.Android.Graphics;
+using Android.Graphics;
+namespace App
+{
+	/// <summary>
+	/// List field that shows the chosen entry through a selection dialog and reports the previous
+	/// index when the choice changes.
+	/// </summary>
+	public class ListSetting : PickerFieldBase, IIndexed, IAmountHolder
+	{
+		private SelectionDialog selectionDialog;
+
+		/// <summary>
+		/// -1 until a value is set or a change is reported.
+		/// </summary>
+		private int lastIndex = -1;
+
+		public ListSetting(ControlNode parent, XmlElement element)
+			: base(parent, element, ViewHelpers.CreateSecondaryLabel(parent, AlertLevel.Severe), false)
+		{
+			ViewHelpers.SetSize(this.MainView, this.ScaleWidth(App.Layout.ItemWidth), this.ScaleHeight(App.Layout.ItemHeight));
+			IDialogHost dialogHost = this.Activity as IDialogHost;
+			IDialogSettingsProvider settingsProvider = this.Activity as IDialogSettingsProvider;
+			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.GetIntValue, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
+			this.BindView(this.MainView);
+			ViewHelpers.ClearViewLayout(this.MainView);
+			this.Activity.Root.AttachSelector(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
+		}
+
+		public int Index
+		{
+			get
+			{
+				return this.selectionDialog.GetSelectedIndex();
+			}
+		}
+
+		public int ColumnCount
+		{
+			get
+			{
+				// Defaults to one column when the attribute is absent.
+				return this.GetIntAttribute(StringDecoder.DecodeString(134812), 1);
+			}
+		}
+
+		public override void SetValue(string value)
+		{
+			((IDocumentNode)this.selectionDialog).SetText(value);
+			// Taken after SetText so the next change reports the index that was loaded, not -1.
+			this.lastIndex = this.selectionDialog.GetSelectedIndex();
+			this.RefreshText();
+		}
+
+		private void RefreshText()
+		{
+			ViewHelpers.SetViewText(this.MainView, DateFormatter.Format(this.selectionDialog.GetSelectedIndex()));
+			this.RealignLabel(true);
+		}
+
+		public FormSection OnSelectionChanged(TabNode sender, int index)
+		{
+			this.selectionDialog.ApplySelection();
+			this.RefreshText();
+			SpinnerField spinnerField = sender as SpinnerField;
+			if (spinnerField != null)
+			{
+				// Reports the old index first, then records the new one for the next change.
+				this.OwnerForm.NotifyValueChanged(this, this.lastIndex);
+				this.lastIndex = this.Index;
+			}
+			return null;
+		}
+
+		public override string GetValue()
+		{
+			return ((IDocumentNode)this.selectionDialog).GetText();
+		}
+
+		public override void LayoutItem(int top, int width)
+		{
+			bool alignRight = this.GetBoolAttribute(StringDecoder.DecodeString(96537), false);
+			this.ArrangeRow(top, this.PrefixView, this.MainView, width, alignRight);
+		}
+
+		public decimal Amount
+		{
+			get
+			{
+				return DateFormatter.ToDecimal(this.Index);
+			}
+		}
+	}
+}

@@ -1,0 +1,71 @@
+using System.Xml;
+
+using Android.Widget;
+using Android.Views;
+using CalculationsMD.Expression;
+using CalculationsMD.Calculations;
+
+namespace App
+{
+	public class OptionPanel : PickerFieldBase
+	{
+		private ScoreCalculator calculator;
+		private bool useSingle = false;
+		private bool useDouble = false;
+
+		public OptionPanel (ControlNode parentNode, XmlElement element) : base (
+			parentNode, element,
+			ViewHelpers.CreateSecondaryLabel (parentNode, AlertLevel.Severe),
+			false)
+		{
+			ViewHelpers.SetViewText (MainView, "");
+			ViewHelpers.SetSize (MainView, ScaleWidth(Layout.PanelWidth), ScaleHeight(Layout.PanelHeight));
+
+			calculator = new ScoreCalculator ();
+			AttachView (MainView);
+
+            ((PageLayout)((FormSection)parentNode.Parent).Parent).AddScoreHandler(new ScoreUpdateHandler(OnOptionSelected));
+
+            useSingle = GetBoolAttribute("useSingle", false);
+			useDouble = GetBoolAttribute("useDouble", false);
+		}
+
+		/// <summary>
+		/// Called by the page whenever any question's score changes; previousScore is what that
+		/// question had before.
+		/// </summary>
+		public void OnOptionSelected(OptionGroup group, int previousScore)
+        {
+			// Accept every answer unless single/double is set; otherwise the answer's container or configuration must match this score
+			if ( (!useSingle && !useDouble) ||
+				  (group.Container == Container || 
+				   (useDouble && group.Configuration == Configuration))
+				   )
+				{
+                // The calculator receives the new score, the old score and the step so it can
+                // replace one contribution.
+                calculator.UpdateScore ((int)group.SelectedIndex, previousScore, (int)group.Step);
+
+				// The panel text is rebuilt from the calculator after each accepted update.
+				ViewHelpers.SetViewText(MainView, ((IDocumentNode)calculator).GetText());
+				
+				RealignLabel(true);
+			}
+        }
+
+		/// <summary>
+		/// The saved value is the displayed total text, and SetValue reloads it through the
+		/// calculator.
+		/// </summary>
+		public override string GetValue()
+		{
+			return ViewHelpers.GetViewText((TextView)MainView);
+		}
+		public override void SetValue (string value)
+		{
+			((IDocumentNode) calculator).LoadText (value);
+			((TextView)MainView).Text = ((IDocumentNode)calculator).GetText();
+		}
+
+	}
+}

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml;
+using nornedex.Android.UI;
+using nornedex.Android.UI.Grids;
+using nornedex.Android.UI.Reports.FieldLayout;
+using nornedex.General;
+using nornedex.General.Forms;
+using nornedex.General.UI.Grids;
+using nornedex.General.UI.Reports.FieldLayout;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+namespace App
+{
+	public class PageLinkItem : PickerFieldBase, IIndexed, IAmountHolder
+	{
+		private IDocumentNode node;
+		private String displayFormat;
+		private LinkLabel linkLabel;
+		private Boolean matchContainer;
+		private Boolean matchSection;
+		public PageLinkItem(ControlNode parent, XmlElement xml, Boolean option) : 
+				base(parent, xml, ViewHelpers.CreateSecondaryLabel(parent, AlertLevel.Severe), false)
+		{
+			ViewHelpers.SetViewText(MainView, "");
+			ViewHelpers.ResetView((ITextHost) MainView);
+			ViewHelpers.SetSize(MainView, ScaleWidth(Layout.FieldWidth), ScaleHeight(Layout.FieldHeight));
+			IDialogHost dialogHost = Activity as IDialogHost;
+			IDialogSettingsProvider settings = Activity as IDialogSettingsProvider;
+			IValidationProvider validationProvider = Activity as IValidationProvider;
+			ValidatorImpl validator = validationProvider != null ? validationProvider.Validator : null;
+			displayFormat = ReadAttribute(StringDecoder.DecodeString(137325), "");
+			if (!String.IsNullOrEmpty(displayFormat))
+			{
+				// The display format is expanded only when it contains the marker text and the
+				// activity supplies dialog settings.
+				if (displayFormat.IndexOf(StringDecoder.DecodeString(96932)) != -1 && settings != null)
+				{
+					displayFormat = settings.ExpandText(displayFormat);
+				}
+			}
+			node = DecimalParser.CreateNode(settings, xmlElement, dialogHost, FindSiblingIndex(), Configuration.Level, validator, option);
+			AttachView(MainView);
+			ViewHelpers.ClearViewLayout(MainView);
+			PageLayout pageLayout = (PageLayout) ((FormSection) parent.Parent).Parent;
+			// Link nodes get no score or dependency handler, so only non-link nodes are refreshed
+			// through ApplyLinkState.
+			if (!(node is LinkElement))
+			{
+				if (node is ScoreElement)
+				{
+					Activity.PageLayout.RegisterScore(new ScoreSelector(ApplyLinkState), (ScoreElement) node, this);
+				}
+				else
+				{
+					pageLayout.RegisterHandler(new ScoreSelector(ApplyLinkState), node.GetDependencies(), node, (TabNode) this);
+				}
+			}
+			// With the link option on, the field takes half the normal width and shares a row with
+			// the prefix and link label in 40/45/15 proportions.
+			if (GetBoolAttribute(StringDecoder.DecodeString(168974), false))
+			{
+				// Create label
+				ViewHelpers.SetSize(MainView, ScaleWidth(Layout.FieldWidth) / 2, ScaleHeight(Layout.FieldHeight));
+				String caption = ReadAttribute(StringDecoder.DecodeString(169011), StringDecoder.DecodeString(90041));
+				linkLabel = ViewHelpers.CreateLinkLabel(caption, OnLinkClicked, View, this);
+				LinearLayout row = CreateHorizontalStack(new View[]{PrefixView, MainView, linkLabel}, new []{40f, 45f, 15f});
+				((TextView) linkLabel).Gravity = GravityFlags.Right;
+			}
+			// The match flags are read only for choice and list nodes and stay false for all
+			// others.
+			if (node is ChoiceElement || node is ListElement)
+			{
+				matchContainer = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
+				matchSection = GetBoolAttribute(StringDecoder.DecodeString(106006), false);
+			}
+		}
+		
+		
+		public ConfigurableNode ApplyLinkState(TabNode source, Int32 row)
+		{
+			Boolean updated = false;
+			String previousText = null;
+			if (source == null)
+			{
+				// A null source re-evaluates the node with no list context, so row and index are
+				// both -1.
+				previousText = DecimalParser.GetDisplayText(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
+				DecimalParser.UpdateState(node, false, false, -1, -1);
+				updated = true;
+			}
+			else if ((!matchContainer && !matchSection) || (source.PreferenceManager == PreferenceManager || (matchSection && source.Configuration == Configuration)))
+			{
+				previousText = DecimalParser.GetDisplayText(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
+				Boolean isList = source is ListSetting;
+				// Sources that are not IIndexed pass -1 as the index.
+				int index = source is IIndexed indexed ? indexed.Index : -1;
+				DecimalParser.UpdateState(node, isList, source is IIndexed, index, row);
+				updated = true;
+			}
+			if (updated)
+			{
+				String text = DecimalParser.GetDisplayText(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
+				// The text is read before and after the update so the view and label are touched
+				// only when the shown text changes.
+				if (text != previousText)
+				{
+					ViewHelpers.SetViewText(MainView, text);
+					RealignLabel(true);
+				}
+			}
+			// This runs for every call, including sources that were filtered out and changed
+			// nothing.
+			Activity.PageLayout.AddTemplate(this);
+			// The returned node is always null.
+			return null;
+		}
+		
+		public void OnLinkClicked(Object sender, EventArgs e)
+		{
+			// This casts the node to LinkElement, so it assumes a link node.
+			Application.StartPageActivity(Activity, ((LinkElement) node).GetPageName(), nornedex.General.Forms.ConfiguredApplication.AppResources2.GetString2(2131427552), true, this, false);
+		}
+
+		/// <summary>
+		/// Selecting casts the node to LinkElement and then shows the node's own text, not the
+		/// formatted display text.
+		/// </summary>
+		public void SelectIndex(int index)
+		{
+			((LinkElement) node).Select((String) null, index);
+			ViewHelpers.SetViewText(MainView, node.GetText());
+		}
+
+		public Int32 Index
+		{
+			get
+			{
+				return DecimalParser.GetIndex(node);
+			}
+		} // Index
+		
+		public Decimal Amount
+		{
+			get
+			{
+				return DecimalParser.GetAmount(node, displayFormat);
+			}
+		} // Amount
+		
+		public override String GetValue()
+		{
+			return DecimalParser.GetValue(node, displayFormat, GetIntAttribute(StringDecoder.DecodeString(168953), 1));
+		} // GetValue
+		
+		public override void SetValue(String value)
+		{
+			DecimalParser.SetValue(node, value, displayFormat, GetIntAttribute(StringDecoder.DecodeString(168953), 1));
+			// The view shows the value read back through GetValue, so it reflects how the node
+			// stored the input.
+			ViewHelpers.SetViewText(MainView, GetValue());
+		} // SetValue
+		
+		public override void LayoutItem(Int32 top, Int32 width)
+		{
+			((HostView) MainView).SetMeasuredSize(-1, -1);
+			LayoutRow(top, PrefixView, MainView, width, false, true);
+			RealignLabel(false);
+			if (linkLabel != null)
+			{
+				// The link label is stretched over the width left to the right of the main view,
+				// minus the margin, and pinned to the right edge.
+				ViewHelpers.SetMinimumWidth(linkLabel, width - MainView.Right - Layout.Margin);
+				ViewHelpers.SetPosition((View) linkLabel, width - ((View) linkLabel).Width, top);
+			}
+		} // LayoutItem
+
+		public String PageTitle
+		{
+			get
+			{
+				if (node is LinkElement)
+				{
+					return ((LinkElement) node).GetPageName();
+				}
+				return null;
+			}
+		} // PageTitle
+
+		/// <summary>
+		/// Returns null when no node exists.
+		/// </summary>
+		internal Collection<String> GetChildKeys()
+		{
+			if (node != null)
+			{
+				return node.GetKeys();
+			}
+			return null;
+		}
+	}
+}

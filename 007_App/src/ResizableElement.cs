@@ -1,0 +1,58 @@
+namespace App
+{
+	using System;
+	using Android.Views;
+	using System.Xml;
+	public class ResizableElement : PickerFieldBase
+	{
+		private LayoutState _state;
+		private bool _sameContainerOnly;
+		public ResizableElement(ControlNode node, XmlElement element) : base(node, element, ViewHelpers.CreateSecondaryLabel(node, AlertLevel.Severe), false)
+		{
+			ViewHelpers.SetViewText(MainView, "");
+			ViewHelpers.SetSize(MainView, ScaleWidth(Layout.ResultWidth), ScaleHeight(Layout.ResultHeight));
+			_state = new LayoutState();
+			AttachView(MainView);
+			((PageLayout)((FormSection)node.Parent).Parent).AddScoreChangedHandler(new ScoreChangedHandler(OnItemChanged));
+			_sameContainerOnly = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
+		}
+
+		public void OnItemChanged(ChoiceNugget nugget, int selection, int total)
+		{
+			// With the flag off (the default), items from any container count; with it on, only
+			// items sharing this field's container do.
+			if (!_sameContainerOnly || nugget.Container == Container) 
+			{
+				this._state.UpdateScore(((RadioGroupPreference)nugget).Index, selection, nugget.Points, total);
+				ViewHelpers.SetViewText(MainView, ((IDocumentNode)_state).GetDisplayText());
+				this.RealignLabel((bool) true);
+				return;
+			}
+		}
+		
+		public override string GetValue()
+		{
+			// The value is the displayed text, not the stored index, points or total.
+			return ViewHelpers.GetViewText((View)(ITextHost)MainView);
+		}
+		
+		public override XmlElement BuildXml(XmlDocument document)
+		{
+			XmlElement h = base.BuildXml(document);
+			// All three state numbers are written so they can be restored alongside the form XML.
+			h.SetAttribute(StringDecoder.DecodeString(67932), _state.Index.ToString());
+			h.SetAttribute(StringDecoder.DecodeString(131333), _state.Points.ToString());
+			h.SetAttribute(StringDecoder.DecodeString(132569), _state.Total.ToString());
+			return h;
+		}
+		
+		public override void SetValue(string value)
+		{
+			((IDocumentNode)_state).Load(value);
+			ViewHelpers.SetViewText(MainView, ((IDocumentNode)_state).GetDisplayText());
+			// Unlike a live score change, restoring realigns the label with false.
+			this.RealignLabel((bool) false);
+		}
+	}
+
+}

@@ -1,0 +1,7 @@
+namespace App {
+    /// <summary>
+    /// Element with only the shared list.
+    /// </summary>
+    public class SimpleElement : ElementBase {
+    }
+}
