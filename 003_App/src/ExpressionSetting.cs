@@ -1,5 +1,4 @@
 using System.Collections.Specialized;
-using Utilities;
 using System.Collections.ObjectModel;
 
 namespace App

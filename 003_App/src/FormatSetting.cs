@@ -1,6 +1,5 @@
 using System.Collections.ObjectModel;
 using System;
-using Utilities;
 
 namespace App
 {

@@ -48,7 +48,7 @@ namespace App
         if (this.compareMode == ValueKind.Integer)
           this.result = Convert.ToInt32(text);
         else
-          this.result = NumberText.Parse(text);
+          this.result = NumberText.ParseNumber(text);
       }
     }
 
@@ -181,7 +181,7 @@ namespace App
       if (this.result != -1)
       {
         if (this.compareMode == ValueKind.Formatted)
-          return NumberText.Format(this.result);
+          return NumberText.FormatNumber(this.result);
         else
           return this.result.ToString();
       }

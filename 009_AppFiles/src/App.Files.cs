@@ -440,7 +440,7 @@ namespace App.Files
         {
             foreach (string file in Items)
             {
-                nornedex.General.Utilities.FileOperations.DeleteFile(file);
+                nornedex.General.Utilities.FileHelper.DeleteFile(file);
             }
         }
     }

@@ -227,7 +227,7 @@ namespace App.Configuration
 				string attrStr = element.GetAttribute( query );
 
 				if ( !string.IsNullOrEmpty( attrStr ) )
-					return Misc.ColorFromString( attrStr );
+					return Misc.ParseColor( attrStr );
 			}
 
 			return def;

@@ -145,7 +145,7 @@ public class Misc
 			}
 			else
 			{
-				FileOperations.DeleteFile(fileName);
+				FileHelper.DeleteFile(fileName);
 			}
 		}
 	}
@@ -187,7 +187,7 @@ public class Misc
 		}
 		foreach (String deleteMe in deleteThese)
 		{
-			FileOperations.DeleteFile(deleteMe);
+			FileHelper.DeleteFile(deleteMe);
 		}
 	}
 
@@ -291,7 +291,7 @@ public class Misc
 			if (!String.IsNullOrEmpty(checkFilename) &&
 				File.Exists(checkFilename))
 			{
-				return FileOperations.ReadAllBytesFromFile(checkFilename);
+				return FileHelper.ReadAllBytes(checkFilename);
 			}
 		}
 
@@ -340,7 +340,7 @@ public class Misc
 		// The whole path is lower-cased, which changes where it points on a case-sensitive file
 		// system.
 		sPath = sPath.ToLower();
-		FileOperations.EnsureDirectory(sPath);
+		FileHelper.EnsureDirectory(sPath);
 		return sPath;
 	}
 

@@ -1,0 +1,7 @@
+using Android.Runtime;
+
+namespace Device.Common {
+	[Register ("device/common/HijackingKeys", DoNotGenerateAcw=true)]
+	public class HijackingKeys : global::Java.Lang.Object {
+	}
+}
