@@ -451,7 +451,7 @@ namespace App.Configuration
 		{
 			// With prefix "p" and name "x" the query is "p:x", otherwise "x". The manager must map
 			// the prefix.
-			string fullName = ( !string.IsNullOrEmpty( nsPrefix ) ) ? nsPrefix + ":" + elementName : "";
+			string fullName = ( !string.IsNullOrEmpty( nsPrefix ) ) ? nsPrefix + ":" : "";
 
 			fullName += elementName;
 			

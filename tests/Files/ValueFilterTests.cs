@@ -1,3 +1,4 @@
+using System;
 using System.Xml;
 using App.Files;
 using Xunit;
@@ -6,6 +7,13 @@ namespace Tests.Files
 {
     public class ValueFilterTests
     {
+        static XmlElement Element(string xml)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.DocumentElement;
+        }
+
         [Fact]
         public void ExclusiveFilterPassesOnlyListedIds()
         {
@@ -15,6 +23,49 @@ namespace Tests.Files
 
             Assert.True(filter.Matches(7));
             Assert.False(filter.Matches(5));
+        }
+
+        [Fact]
+        public void OtherIncludeValuesBlockListedIdsBehindAnAnchoredExpression()
+        {
+            var filter = ValueFilter.FromXml(null, Element("<Filter include='all'><TileMapping id='3'/><TileMapping id='3'/></Filter>"));
+
+            Assert.False(filter.Matches(3));
+            Assert.True(filter.Matches(4));
+            Assert.Equal("^(?:3)", filter.BuildExpression());
+        }
+
+        [Fact]
+        public void FilterWithoutIdsHoldsMinusOne()
+        {
+            var filter = new ValueFilter(Element("<Filter include='exclusive'><TileMapping/></Filter>"));
+
+            Assert.Equal("(?:-1)", filter.BuildExpression());
+            Assert.True(filter.Matches(-1));
+        }
+
+        [Fact]
+        public void NonNumericIdThrows()
+        {
+            Assert.Throws<FormatException>(() => new ValueFilter(Element("<Filter include='exclusive'><TileMapping id='x'/></Filter>")));
+        }
+
+        [Fact]
+        public void WithoutIncludeTheEmptyTileIdIsTheOnlyIdPassed()
+        {
+            var filter = ValueFilter.FromXml(Element("<Cfg><EmptyTileId>4</EmptyTileId></Cfg>"), Element("<Filter/>"));
+
+            Assert.True(filter.Matches(4));
+            Assert.False(filter.Matches(3));
+            Assert.Null(ValueFilter.FromXml(Element("<Cfg/>"), null));
+        }
+
+        [Theory]
+        [InlineData("<Cfg><EmptyTileId><Attribute/>4</EmptyTileId></Cfg>")]
+        [InlineData("<Cfg><EmptyTileId>four</EmptyTileId></Cfg>")]
+        public void ReadIntValueGivesMinusOneForAnAttributeChildOrText(string xml)
+        {
+            Assert.Equal(-1, ValueFilter.ReadIntValue(Element(xml), "EmptyTileId"));
         }
     }
 }

@@ -1,0 +1,129 @@
+using System;
+using System.Drawing;
+using System.Globalization;
+using System.Xml;
+using App.Configuration;
+using Xunit;
+
+namespace Tests.Configuration
+{
+    public class XmlHelperAttributeTests
+    {
+        static XmlElement Element(string xml)
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml(xml);
+            return doc.DocumentElement;
+        }
+
+        [Fact]
+        public void TypedGettersReadTheirAttribute()
+        {
+            CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+            var e = Element("<n count='12' price='2.5' ratio='0.25' label='Total' colour='Red' wait='PT1H30M' id='0f8fad5b-d9cb-469f-a165-70867728950e'/>");
+
+            Assert.Equal(12, XmlHelper.GetIntAttribute(e, "count", -1));
+            Assert.Equal(2.5m, XmlHelper.GetDecimalAttribute(e, "price", -1m));
+            Assert.Equal(0.25f, XmlHelper.GetFloatAttribute(e, "ratio", -1f));
+            Assert.Equal("Total", XmlHelper.GetStringAttribute(e, "label"));
+            Assert.Equal(Color.Red.ToArgb(), XmlHelper.GetColorAttribute(e, "colour", Color.Empty).ToArgb());
+            Assert.Equal(TimeSpan.FromMinutes(90), XmlHelper.GetTimeSpanAttribute(e, "wait", "PT0S"));
+            Assert.Equal(new Guid("0f8fad5b-d9cb-469f-a165-70867728950e"), XmlHelper.GetGuidAttribute(e, "id"));
+        }
+
+        [Fact]
+        public void MissingEmptyOrUnparsableAttributesGiveTheDefault()
+        {
+            var e = Element("<n count='many' price='' label=''/>");
+
+            Assert.Equal(7, XmlHelper.GetIntAttribute(e, "count", 7));
+            Assert.Equal(7, XmlHelper.GetIntAttribute(null, "count", 7));
+            Assert.Equal(1.5m, XmlHelper.GetDecimalAttribute(e, "price", 1.5m));
+            Assert.Equal(3f, XmlHelper.GetFloatAttribute(e, "ratio", 3f));
+            Assert.Equal("none", XmlHelper.GetStringAttribute(e, "label", "none"));
+            Assert.Null(XmlHelper.GetStringAttribute(e, "absent"));
+            Assert.Equal(Color.Blue, XmlHelper.GetColorAttribute(e, "colour", Color.Blue));
+            Assert.Equal(Guid.Empty, XmlHelper.GetGuidAttribute(e, "id"));
+            Assert.Equal(TimeSpan.FromSeconds(5), XmlHelper.GetTimeSpanAttribute(e, "wait", "PT5S"));
+        }
+
+        [Fact]
+        public void FloatAndGuidGettersThrowOnBadText()
+        {
+            var e = Element("<n ratio='half' id='not-a-guid'/>");
+
+            Assert.Throws<FormatException>(() => XmlHelper.GetFloatAttribute(e, "ratio", 0f));
+            Assert.Throws<FormatException>(() => XmlHelper.GetGuidAttribute(e, "id"));
+        }
+
+        [Theory]
+        [InlineData("Yes", false, true)]
+        [InlineData("N", true, false)]
+        [InlineData("true", false, false)]
+        public void BoolGetterKnowsOnlyYesYTAndNoN(string text, bool def, bool expected)
+        {
+            var e = Element("<n flag='" + text + "'/>");
+
+            Assert.Equal(expected, XmlHelper.GetBoolAttribute(e, "flag", def));
+        }
+
+        [Theory]
+        [InlineData("<n label_de='Summe' label='Total'/>", "Summe")]
+        [InlineData("<n label='Total'/>", "Total")]
+        [InlineData("<n/>", "-")]
+        public void PrefixedGetterFallsBackFromSuffixedToPlainToDefault(string xml, string expected)
+        {
+            Assert.Equal(expected, XmlHelper.GetPrefixedAttribute(Element(xml), "label", "-", "_de"));
+        }
+
+        [Fact]
+        public void DocumentWideLookupsUseTheFirstAttributeInDocumentOrder()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<cfg><a unit='kg'/><b unit='lb' site='North'/></cfg>");
+            var target = doc.CreateElement("t");
+            var sb = new System.Text.StringBuilder();
+
+            XmlHelper.CopyAttributeFromDocument(target, "unit", doc);
+            XmlHelper.CopyAttributeFromDocument(target, "missing", doc);
+            XmlHelper.AppendNodeValue(sb, doc, "site", "[{0}]");
+            XmlHelper.AppendNodeValue(sb, doc, "unit", null);
+            XmlHelper.AppendNodeValue(sb, doc, "missing", "[{0}]");
+
+            Assert.Equal("kg", target.GetAttribute("unit"));
+            Assert.False(target.HasAttribute("missing"));
+            Assert.Equal("[North]kg", sb.ToString());
+        }
+
+        [Fact]
+        public void SelectTextGivesTheNodeTextOrEmpty()
+        {
+            var e = Element("<n><name>Pump</name></n>");
+
+            Assert.Equal("Pump", XmlHelper.SelectText(e, "name"));
+            Assert.Equal("", XmlHelper.SelectText((XmlNode)e, "size"));
+        }
+
+        [Theory]
+        [InlineData("Item_1", true)]
+        [InlineData("1Item", false)]
+        public void IsValidXmlNameRejectsWhatXmlRejects(string name, bool expected)
+        {
+            Assert.Equal(expected, XmlHelper.IsValidXmlName(name));
+        }
+
+        [Fact]
+        public void ChildValueTableListsEachChildOnceAndDefaultsPersonBaseRef()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<cfg><site/><site/><unit/></cfg>");
+
+            var table = XmlHelper.GetChildValueTable(doc, "ref0");
+
+            Assert.True(table.ContainsKey("site"));
+            Assert.True(table.ContainsKey("unit"));
+            Assert.Equal("ref0", table["personBaseRef"]);
+            Assert.Equal(3, table.Count);
+        }
+    }
+}
