@@ -258,6 +258,10 @@ public class ItemParser
 		{
 			return ((PercentageValue)item).GetValue();
 		}
+		if (item is MinuteDifferenceValue)
+		{
+			return ((MinuteDifferenceValue)item).GetMinutes();
+		}
 		return ((IntegerValue)item).GetNumber();
 	}
 
@@ -280,6 +284,11 @@ public class ItemParser
 		if (item is PercentageValue)
 		{
 			((PercentageValue)item).Calculate();
+			return;
+		}
+		if (item is MinuteDifferenceValue)
+		{
+			((MinuteDifferenceValue)item).Calculate();
 			return;
 		}
 		if (item is LocalizedDecimalValue)

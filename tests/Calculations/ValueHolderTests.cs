@@ -128,9 +128,9 @@ namespace Tests.Calculations
             var item = new MinuteDifferenceValue(null, (doc, name, row, column) => { read.Add(name); return times[name]; }, "from", "to", 0, 0);
             item.SetInputText("5");
 
-            item.Calculate();
+            ItemParser.ApplyRange(item, false, true, 0, 0);
 
-            Assert.Equal(expected, item.GetMinutes());
+            Assert.Equal(expected, ItemParser.GetIntValue(item));
             Assert.Equal(start == -1 ? new[] { "from" } : new[] { "from", "to" }, read);
         }
 
