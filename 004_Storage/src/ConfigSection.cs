@@ -130,7 +130,7 @@ namespace Storage
         // check here.
         if (!string.IsNullOrEmpty(text))
         {
-          return Utilities.Misc.c2fc3339e5d798e71764ce5f0548985dd(text);
+          return nornedex.General.Utilities.Misc.ParseDate(text);
         }
       }
       return defaultValue;

@@ -1,4 +1,3 @@
-using Android.Annotation;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,7 +7,7 @@ using System.Xml;
 using System.Xml.XPath;
 using System.Text;
 using UtilitiesMD;
-using Android.Database;
+using App.Configuration;
 using Android.Util;
 using Android.Net;
 
@@ -36,7 +35,7 @@ namespace Storage
                 if (guidResult != Guid.Empty)
                 {
                     XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(rowData.Index));
-                    string label = ValidationHelper.GetString(doc.DocumentElement, keyName, "");
+                    string label = XmlHelper.GetStringAttribute(doc.DocumentElement, keyName, "");
                     if (!string.IsNullOrEmpty(label))
                     {
                         // The first record to claim a label wins; later records with the same
@@ -46,7 +45,7 @@ namespace Storage
                             guidsByKey.Add(label, guidResult);
                         }
                     }
-                    if(ValidationHelper.GetBool(doc.DocumentElement,StringTable.ReadString(94),false))
+                    if(XmlHelper.GetBoolAttribute(doc.DocumentElement,StringTable.ReadString(94),false))
                     {
                         if (!guidsByKey.Contains(StringTable.ReadString(94)))
                         {
@@ -54,7 +53,7 @@ namespace Storage
                         }
 
                     }
-                    if (ValidationHelper.GetBool(doc.DocumentElement, StringTable.ReadString(109), false))
+                    if (XmlHelper.GetBoolAttribute(doc.DocumentElement, StringTable.ReadString(109), false))
                     {
                         if (!guidsByKey.Contains(StringTable.ReadString(109)))
                         {
@@ -156,7 +155,7 @@ namespace Storage
             {
                 if (!keysByType.ContainsKey(typeId))
                 {
-                    string key = ValidationHelper.GetString(ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(typeId)).DocumentElement, keyName, "");
+                    string key = XmlHelper.GetStringAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(typeId)).DocumentElement, keyName, "");
                     // An empty label is cached too, so a type without a label is read only once
                     // and later resolves to the primary guid.
                     keysByType.Add(typeId, key);
@@ -228,7 +227,7 @@ namespace Storage
         /// </summary>
         public static string ExtractSecondSegment(XmlElement element)
         {
-            string label = ValidationHelper.GetString(element, StringTable.ReadString(216), "");
+            string label = XmlHelper.GetStringAttribute(element, StringTable.ReadString(216), "");
             if (!string.IsNullOrEmpty(label))
             {
                 if (!string.IsNullOrEmpty(label))

@@ -11,7 +11,7 @@ namespace Storage
 		{
 			System.Guid newGuid = Guid.NewGuid ();
 			
-			using (SqliteCommand insertCommand = this.CreateInsertRecordCommand (recordGuid, name, data, type, text, parentGuid, isNew, isDeleted, position, newGuid))
+			using (SqliteCommand insertCommand = this.CreateInsertFileCommand (recordGuid, name, data, type, text, parentGuid, isNew, isDeleted, position, newGuid))
 			{
 				if (insertCommand != null)
 				{
@@ -32,7 +32,7 @@ namespace Storage
 		
 		public int DeleteRecord(Guid recordGuid)
 		{
-			using (SqliteCommand command = this.CreateVisibilityCommand (recordGuid, Visibility.Hidden, Visibility.Visible))
+			using (SqliteCommand command = this.CreateUpdateVisibilityCommand (recordGuid, Visibility.Hidden, Visibility.Visible))
 				if (command != null)
 					return command.ExecuteNonQuery ();
 			
@@ -412,7 +412,7 @@ namespace Storage
 		public bool UpdateDocument(Guid documentGuid, XmlDocument document, XmlDocument previousDocument)
 		{
 			int affected = 0;
-			SqliteCommand command = this.CreateUpdateDocumentCommand (documentGuid, document, previousDocument);
+			SqliteCommand command = this.CreateInsertIndexCommand (documentGuid, document, previousDocument);
 			try
 			{
 				if (command != null)
@@ -435,7 +435,7 @@ namespace Storage
 		{
 			int affected = 0;
 
-			using (SqliteCommand command = this.CreateRemoveDocumentCommand (documentGuid))
+			using (SqliteCommand command = this.CreateDeleteIndexCommand (documentGuid))
 			{
 				if (command != null)
 				{
@@ -447,7 +447,7 @@ namespace Storage
 		
 		public void DropDocument(Guid documentGuid)
 		{
-			SqliteCommand command = this.CreateDropDocumentCommand (documentGuid);
+			SqliteCommand command = this.CreateDeleteByIdCommand (documentGuid);
 			try
 			{
 				if (command != null)
@@ -466,7 +466,7 @@ namespace Storage
 		
 		public Guid CloneDocument(Guid sourceGuid, string title, string owner)
 		{
-			SqliteCommand command = this.CreateSelectDocumentCommand (sourceGuid);
+			SqliteCommand command = this.CreateSelectIndexCommand (sourceGuid);
 			
 			if (command != null)
 			{
@@ -476,7 +476,7 @@ namespace Storage
 				
 				if (reader.Read ())
 				{
-					int type = reader[System.Convert.ToString ("Type")] == DBNull.Value ? -1 : this.ToInt32 (reader[System.Convert.ToString ("Type")]);
+					int type = reader[System.Convert.ToString ("Type")] == DBNull.Value ? -1 : ToInt32 (reader[System.Convert.ToString ("Type")]);
 					string name = reader[System.Convert.ToString ("Name")] == DBNull.Value ? null : (string)reader[System.Convert.ToString ("Name")];
 					
 					// The document is built before the reader closes, because BuildItemXml reads
@@ -511,6 +511,68 @@ namespace Storage
 		public int SaveDocument(Guid documentGuid, bool isMain, bool overwrite, bool keepHistory, bool notify)
 		{
 			return this.SaveItem (documentGuid, (isMain ? Ordinal.Fourth : Ordinal.Fifth), overwrite, -1, keepHistory, notify);
+		}
+		
+		/// <summary>
+		/// The columns of the reader's current row become attributes of the item, then the given
+		/// values are set over them.
+		/// </summary>
+		private XmlDocument BuildItemXml(SqliteDataReader reader, string title, int type, int version, Ordinal state, string owner, Guid sourceGuid, string name)
+		{
+			XmlDocument document = new XmlDocument ();
+			XmlElement item = document.CreateElement ("Item");
+			document.AppendChild (item);
+			for (int i = 0; i < reader.FieldCount; i++)
+			{
+				if (!reader.IsDBNull (i))
+				{
+					item.SetAttribute (XmlConvert.EncodeLocalName (reader.GetName (i)), reader[i].ToString ());
+				}
+			}
+			item.SetAttribute ("Title", title);
+			item.SetAttribute ("Type", type.ToString ());
+			item.SetAttribute ("Version", version.ToString ());
+			item.SetAttribute ("State", ((int)state).ToString ());
+			item.SetAttribute ("Owner", owner);
+			item.SetAttribute ("SourceId", sourceGuid.ToString ());
+			item.SetAttribute ("Name", name);
+			return document;
+		}
+		
+		private SqliteCommand CreateInsertDocumentCommand(Guid documentGuid, XmlDocument document, bool isNew)
+		{
+			SqliteCommand command = this.CreateCommand ("INSERT INTO Documents (Id, Xml, IsNew) VALUES (@Id, @Xml, @IsNew)");
+			this.AddGuidParameter (command, "@Id", documentGuid);
+			this.AddTextParameter (command, "@Xml", document.OuterXml);
+			this.AddBooleanParameter (command, "@IsNew", isNew);
+			command.Prepare ();
+			return command;
+		}
+		
+		/// <summary>
+		/// Stores the document's state and save options; a version of -1 is stored as NULL. Returns
+		/// the number of rows changed.
+		/// </summary>
+		private int SaveItem(Guid documentGuid, Ordinal state, bool overwrite, int version, bool keepHistory, bool notify)
+		{
+			using (SqliteCommand command = this.CreateCommand ("UPDATE Documents SET State = @State, Overwrite = @Overwrite, Version = @Version, KeepHistory = @KeepHistory, Notify = @Notify WHERE Id = @Id"))
+			{
+				this.AddInt32Parameter (command, "@State", (int)state);
+				this.AddBooleanParameter (command, "@Overwrite", overwrite);
+				if (version != -1)
+				{
+					this.AddInt32Parameter (command, "@Version", version);
+				}
+				else
+				{
+					this.AddNullInt32Parameter (command, "@Version");
+				}
+				this.AddBooleanParameter (command, "@KeepHistory", keepHistory);
+				this.AddBooleanParameter (command, "@Notify", notify);
+				this.AddGuidParameter (command, "@Id", documentGuid);
+				command.Prepare ();
+				return command.ExecuteNonQuery ();
+			}
 		}
 	}
 }

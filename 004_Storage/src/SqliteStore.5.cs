@@ -5,6 +5,7 @@ using System.Data;
 using System.Xml;
 using Mono.Data.Sqlite;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace Storage
 {
@@ -26,7 +27,7 @@ namespace Storage
                 doc.LoadXml(value);
                 // When attributeName fails the name check, the stored document comes back
                 // re-serialized but unchanged. No exception is raised.
-                if (ValidationHelper.IsValidName(attributeName))
+                if (XmlHelper.IsValidXmlName(attributeName))
                 {
                     // The path is a fixed prefix joined to the attribute name. It only matches an
                     // attribute that already exists.
@@ -213,7 +214,7 @@ namespace Storage
 
             if (item is string)
             {
-                return Misc.ParseDateTime(item.ToString());
+                return Misc.ParseDate(item.ToString());
             }
 
             return DateTime.MinValue;

@@ -9,8 +9,6 @@ namespace Storage
 {
 	public partial class SqliteStore : IDisposable, IQueryCache
 	{
-		private SqliteConnection connection;
-
 		/// <summary>
 		/// Uses the typed root form only when both typeName and typeValue are non-empty; otherwise
 		/// only the root name is used.
@@ -295,7 +293,7 @@ namespace Storage
 						DictionaryEntry dictionaryEntry = (DictionaryEntry)dictionaryEnumerator.Current;
 						Guid key2 = (Guid)dictionaryEntry.Key;
 						string text3 = (string)dictionaryEntry.Value;
-						using (SqliteCommand sqliteCommand2 = CreateUpdateXmlCommand(tableName, key2, text3))
+						using (SqliteCommand sqliteCommand2 = CreateUpdateDocumentCommand(tableName, key2, text3))
 						{
 							sqliteCommand2.ExecuteNonQuery();
 						}
@@ -450,7 +448,7 @@ namespace Storage
 										DictionaryEntry dictionaryEntry2 = (DictionaryEntry)dictionaryEnumerator2.Current;
 										Guid key = (Guid)dictionaryEntry2.Key;
 										string text2 = (string)dictionaryEntry2.Value;
-										using (SqliteCommand sqliteCommand2 = CreateUpdateXmlCommand(StringTable.ReadString(46436), key, text2))
+										using (SqliteCommand sqliteCommand2 = CreateUpdateDocumentCommand(StringTable.ReadString(46436), key, text2))
 										{
 											sqliteCommand2.ExecuteNonQuery();
 										}
@@ -550,7 +548,7 @@ namespace Storage
 				}
 				catch (Exception ex)
 				{
-					nornedex.General.Utilities.Misc.WriteLog(StringTable.ReadString(47716), StringTable.ReadString(47729) + ex.ToString());
+					nornedex.General.Utilities.Misc.WriteLogEntry(StringTable.ReadString(47716), StringTable.ReadString(47729) + ex.ToString());
 				}
 				finally
 				{

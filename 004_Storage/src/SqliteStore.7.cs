@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.ObjectModel;
 using System.Xml;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace Storage
 {
@@ -50,6 +51,14 @@ namespace Storage
             }
 
             return page;
+        }
+
+        private Mono.Data.Sqlite.SqliteCommand CreatePageQueryCommand(int pageId)
+        {
+            var command = CreateCommand("SELECT * FROM SharedFiles WHERE id=@id;");
+            AddInt32Parameter(command, "@id", pageId);
+            command.Prepare();
+            return command;
         }
 
         public Mono.Data.Sqlite.SqliteCommand CreateRootCommand()
@@ -229,7 +238,7 @@ FROM Compilations
 
                         if (columnName == "VirtualSet")
                         {
-                            var compilationId = ValidationHelper.GetAttributeValue(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
+                            var compilationId = XmlHelper.GetStringAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
                             if (!string.IsNullOrEmpty(compilationId) && nameCode.Contains(compilationId))
                             {
                                 continue;
@@ -296,7 +305,7 @@ ORDER BY RANDOM() LIMIT 1, 10
 
                             if (name == "VirtualSet")
                             {
-                                var compilationId = ValidationHelper.GetAttributeValue(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
+                                var compilationId = XmlHelper.GetStringAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
                                 if (!string.IsNullOrEmpty(compilationId) && nameCode.Contains(compilationId))
                                 {
                                     continue;

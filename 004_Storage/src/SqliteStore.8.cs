@@ -134,7 +134,7 @@ namespace Storage
             if (!string.IsNullOrEmpty(filename))
             {
                 // Delete the associated file.
-                FileUtils.DeleteFile(pDirectoryPath + Path.DirectorySeparatorChar + filename);
+                FileHelper.DeleteFile(pDirectoryPath + Path.DirectorySeparatorChar + filename);
             }
         }
 
@@ -244,6 +244,27 @@ namespace Storage
             {
                 command.ExecuteNonQuery();
             }
+        }
+
+        /// <summary>
+        /// Creates the command that adds a setting, or changes the value of an existing one.
+        /// </summary>
+        /// <returns>The command.</returns>
+        /// <param name="pIsNew">If set to <c>true</c> the setting is added.</param>
+        /// <param name="pName">Name.</param>
+        /// <param name="pValue">Value.</param>
+        private SqliteCommand CreateSettingCommand(bool pIsNew, string pName, string pValue)
+        {
+            var command = CreateCommand(pIsNew ? "INSERT INTO Settings (Name, Value) VALUES (@Name, @Value)" : "UPDATE Settings SET Value = @Value WHERE Name = @Name");
+            AddStringParameter(command, "@Name", pName);
+            AddTextParameter(command, "@Value", pValue);
+            command.Prepare();
+            return command;
+        }
+
+        private SqliteCommand CreateSettingCommand(bool pIsNew, string pName, int pValue)
+        {
+            return CreateSettingCommand(pIsNew, pName, pValue.ToString());
         }
 
         public void SaveSettingInt(string pName, int pValue)

@@ -48,6 +48,15 @@ namespace Storage
 		internal static extern int DbMutex(System.IntPtr pDb);
 
 		/// <summary>
+		/// Off the device, the Xamarin build of SQLite named above is the machine's own libsqlite3.
+		/// </summary>
+		static SqliteStore()
+		{
+			System.Runtime.InteropServices.NativeLibrary.SetDllImportResolver(typeof(SqliteStore).Assembly, (pName, pAssembly, pPath) =>
+				pName == "libsqlite3_xamarin.so" ? System.Runtime.InteropServices.NativeLibrary.Load("libsqlite3.so.0") : System.IntPtr.Zero);
+		}
+
+		/// <summary>
 		/// Create the connection to a file database
 		/// </summary>
 		/// <param name="pDataSource">Path to the file</param>
@@ -646,9 +655,41 @@ namespace Storage
 			return vList;
 		}
 
+		/// <summary>
+		/// Return a command that selects the records below a parent
+		/// </summary>
+		/// <param name="pParentId">Parent identifier</param>
+		/// <returns>the command</returns>
+		private Mono.Data.Sqlite.SqliteCommand CreateChildIdsCommand(Guid pParentId)
+		{
+			Mono.Data.Sqlite.SqliteCommand vSQL = CreateCommand("SELECT Id FROM Records WHERE ParentId = @ParentId");
+
+			AddGuidParameter(vSQL, "@ParentId", pParentId);
+
+			vSQL.Prepare();
+
+			return vSQL;
+		}
+
+		/// <summary>
+		/// Return a command that selects the records related to a record
+		/// </summary>
+		/// <param name="pRelatedId">Identifier of the related record</param>
+		/// <returns>the command</returns>
+		private Mono.Data.Sqlite.SqliteCommand CreateRelatedIdsCommand(Guid pRelatedId)
+		{
+			Mono.Data.Sqlite.SqliteCommand vSQL = CreateCommand("SELECT Id FROM Records WHERE RelatedId = @RelatedId");
+
+			AddGuidParameter(vSQL, "@RelatedId", pRelatedId);
+
+			vSQL.Prepare();
+
+			return vSQL;
+		}
+
 		public Guid InsertRecord(int pId, int pUser, int pVerb)
 		{
-			Mono.Data.Sqlite.SqliteCommand vSQL = CreateSourceCommand(pId);
+			Mono.Data.Sqlite.SqliteCommand vSQL = CreateIdCommand(pId);
 			if (vSQL != null)
 			{
 				Mono.Data.Sqlite.SqliteDataReader vReader = vSQL.ExecuteReader();
@@ -690,7 +731,7 @@ namespace Storage
 				}
 			}
 
-			// Guid.Empty is returned when CreateSourceCommand gives null or finds no row for pId.
+			// Guid.Empty is returned when CreateIdCommand gives null or finds no row for pId.
 			return Guid.Empty;
 		}
 

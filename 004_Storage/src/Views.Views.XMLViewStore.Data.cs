@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Mono.Data.Sqlite;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace Storage
 {
@@ -108,7 +109,7 @@ namespace Storage
 
         public bool UpdateEntry(long iId, Visibility iVisibility)
         {
-            using (SqliteCommand cmd = CreateUpdateEntryCommand(iId, iVisibility))
+            using (SqliteCommand cmd = CreateUpdateVisibilityByNumberCommand(iId, iVisibility))
             {
                 if (cmd != null)
                     return cmd.ExecuteNonQuery() == 1;
@@ -195,11 +196,11 @@ namespace Storage
         {
             RunNonQuery(string.Format(StringTable.ReadString(40720), iId));
 
-            string sTempFile = Misc.GetSubFolder(backupDirectory, iId.ToString());
+            string sTempFile = Misc.BuildFilePath(backupDirectory, iId.ToString());
             // An empty folder path is skipped, so a missing cache folder never causes a delete on
             // the backup directory itself.
             if (!string.IsNullOrEmpty(sTempFile))
-                FileUtils.DeleteObjectFromFileSystem(sTempFile);
+                FileHelper.DeleteObjectFromFileSystem(sTempFile);
         }
 
         /// <summary>
@@ -349,7 +350,7 @@ namespace Storage
                 doc.LoadXml(sDataString);
                 // sXPath must pass the XML-name check before it is joined into the query. A full
                 // path expression is therefore refused, and the result is null.
-                if (ValidationHelper.IsValidXmlName(sXPath))
+                if (XmlHelper.IsValidXmlName(sXPath))
                 {
                     XmlNode nod = doc.SelectSingleNode(StringTable.ReadString(42184) + sXPath);
                     if (nod != null)
@@ -369,7 +370,7 @@ namespace Storage
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(sDataString);
 
-                if (ValidationHelper.IsValidXmlName(sAttributeName))
+                if (XmlHelper.IsValidXmlName(sAttributeName))
                 {
                     XmlNode nod = doc.SelectSingleNode(StringTable.ReadString(42184) + sAttributeName);
                     if (nod != null)
@@ -431,7 +432,7 @@ namespace Storage
             if (!string.IsNullOrEmpty(sDataString))
             {
                 doc.LoadXml(sDataString);
-                if (ValidationHelper.IsValidXmlName(sXPath))
+                if (XmlHelper.IsValidXmlName(sXPath))
                 {
                     XmlNode nod = doc.SelectSingleNode(StringTable.ReadString(42184) + sXPath);
                     if (nod != null)
@@ -454,7 +455,7 @@ namespace Storage
             {
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(sDataString);
-                if (ValidationHelper.IsValidXmlName(sXPath))
+                if (XmlHelper.IsValidXmlName(sXPath))
                 {
                     XmlNode nod = doc.SelectSingleNode(StringTable.ReadString(42191) + sXPath);
                     if (nod != null)
@@ -480,7 +481,7 @@ namespace Storage
             {
                 doc.LoadXml(sDataString);
 
-                if (ValidationHelper.IsValidXmlName(sAttrName))
+                if (XmlHelper.IsValidXmlName(sAttrName))
                 {
                     XmlNode nod = doc.SelectSingleNode(StringTable.ReadString(42184) + sAttrName);
                     // An existing node matched by the lookup is overwritten in place. Otherwise

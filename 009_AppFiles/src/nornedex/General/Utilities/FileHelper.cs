@@ -16,6 +16,21 @@ namespace nornedex.General.Utilities
             }
         }
 
+        /// <summary>
+        /// Deletes a folder with all it holds, or a file.
+        /// </summary>
+        public static void DeleteObjectFromFileSystem(string path)
+        {
+            if (Directory.Exists(path))
+            {
+                Directory.Delete(path, true);
+            }
+            else
+            {
+                DeleteFile(path);
+            }
+        }
+
         public static byte[] ReadAllBytes(string path)
         {
             return File.ReadAllBytes(path);

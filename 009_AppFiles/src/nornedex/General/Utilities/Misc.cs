@@ -191,6 +191,11 @@ public class Misc
 		}
 	}
 
+	public static string AppendSuffix(string text, string suffix)
+	{
+		return text + suffix;
+	}
+
 	public static String GetExceptionDetails(Exception e)
 	{
 		String retVal = "";
