@@ -1,0 +1,44 @@
+using System;
+using System.Collections;
+using System.Linq;
+using Storage;
+using Xunit;
+
+namespace Tests.Storage
+{
+    public class ConfigSectionTests
+    {
+        [Fact]
+        public void ValuesAreReadByType()
+        {
+            var section = new ConfigSection("depot");
+            section.Values = new Hashtable { { "count", "12" }, { "name", "North" }, { "since", "2024-03-05 07:30" } };
+
+            Assert.Equal(12, section.GetInt("count", -1));
+            Assert.Equal("North", section.GetString("name", ""));
+            Assert.Equal(new DateTime(2024, 3, 5, 7, 30, 0), section.GetDateTime("since", DateTime.MinValue));
+        }
+
+        [Fact]
+        public void MissingEmptyOrUnreadableValuesGiveTheDefault()
+        {
+            var section = new ConfigSection("depot");
+            Assert.Equal(5, section.GetInt("count", 5));
+
+            section.Values = new Hashtable { { "a", "12a" }, { "b", "99999999999" }, { "c", "" } };
+            Assert.Equal(5, section.GetInt("a", 5));
+            Assert.Equal(5, section.GetInt("b", 5));
+            Assert.Equal("x", section.GetString("c", "x"));
+            Assert.Equal("x", section.GetString("d", "x"));
+            Assert.Equal(DateTime.MaxValue, section.GetDateTime("c", DateTime.MaxValue));
+        }
+
+        [Fact]
+        public void SettingsTextSplitsIntoLines()
+        {
+            Assert.Equal(new[] { "a=1", "b=2" }, ConfigXmlBuilder.SplitToCollection("a=1\r\n\r\nb=2\r\n", "\r", "", '\n', true).Cast<string>());
+            Assert.Equal(new[] { "a=1", "", "b=2", "" }, ConfigXmlBuilder.SplitToCollection("a=1\r\n\r\nb=2\r\n", "\r", "", '\n', false).Cast<string>());
+            Assert.Empty(ConfigXmlBuilder.SplitToCollection(null, "\r", "", '\n', true).Cast<string>());
+        }
+    }
+}
