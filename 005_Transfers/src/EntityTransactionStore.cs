@@ -9,7 +9,7 @@ namespace Transfers
 	/// </summary>
 	public class EntityTransactionStore : IDisposable
 	{
-		public EntityTransactionStore(SyncMessage factory, TransferWorker worker) {
+		public EntityTransactionStore(Storage.SqliteStore factory, TransferWorker worker) {
             this.factory = factory;
             this.worker = worker;
         } // constructor
@@ -105,7 +105,7 @@ namespace Transfers
             }
         } // Save
 
-        public SyncMessage Factory {
+        public Storage.SqliteStore Factory {
             get {
                 return factory;
             }
@@ -130,7 +130,7 @@ namespace Transfers
         private SqliteCommand selectCommand;
         private SqliteCommand insertCommand;
         private SqliteCommand updateCommand;
-        private SyncMessage factory;
+        private Storage.SqliteStore factory;
         private TransferWorker worker;
     } // EntityTransactionStore
 }

@@ -25,15 +25,15 @@ namespace Transfers
             {
                 if (InsertCmd == null)
                 {
-                    InsertCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(11634));
+                    InsertCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(11634));
                     // A key parameter comes first here, in place of the shared integer one. It is
                     // followed by text, integer, text and two integer parameters.
-                    SqliteHelpers.CommandBuilder.AddKeyParameter(InsertCmd, StringTable.ReadString(4392));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(862));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(9053));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(12112));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(12141));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(12160));
+                    Sqlite2.CommandFactory.AddKeyParameter(InsertCmd, StringTable.ReadString(4392));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(862));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(9053));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(12112));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(12141));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(12160));
                     InsertCmd.Prepare();
                 }
                 return InsertCmd;
@@ -46,14 +46,14 @@ namespace Transfers
             {
                 if (UpdateCmd == null)
                 {
-                    UpdateCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(12191));
+                    UpdateCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(12191));
                     // The same six names and types as the insert list, in the same order.
-                    SqliteHelpers.CommandBuilder.AddKeyParameter(UpdateCmd, StringTable.ReadString(4392));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(862));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(9053));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(12112));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(12141));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(12160));
+                    Sqlite2.CommandFactory.AddKeyParameter(UpdateCmd, StringTable.ReadString(4392));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(862));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(9053));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(12112));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(12141));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(12160));
                     UpdateCmd.Prepare();
                 }
                 return UpdateCmd;
@@ -66,10 +66,10 @@ namespace Transfers
             {
                 if (DeleteCmd == null)
                 {
-                    DeleteCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(13059));
+                    DeleteCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(13059));
                     // The delete takes the same key parameter that opens the insert and update
                     // lists.
-                    SqliteHelpers.CommandBuilder.AddKeyParameter(DeleteCmd, StringTable.ReadString(4392));
+                    Sqlite2.CommandFactory.AddKeyParameter(DeleteCmd, StringTable.ReadString(4392));
                     DeleteCmd.Prepare();
                 }
                 return DeleteCmd;

@@ -24,6 +24,6 @@ namespace Transfers
 		/// </summary>
 		/// <param name="message">The message to handle.</param>
 		void
-		HandleEvent(SyncMessage message);
+		HandleEvent(Storage.SqliteStore message);
 	}
 }

@@ -3,8 +3,7 @@ using System.Text;
 
 using Mono.Data.Sqlite;
 
-using DataMD;
-using nornedex.UtilitiesMD;
+using Storage;
 
 
 namespace Transfers

@@ -26,13 +26,13 @@ namespace Transfers
                 // run once per instance.
                 if (InsertCmd == null)
                 {
-                    InsertCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(8737));
+                    InsertCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(8737));
                     // Same five names and types as the update list below, in the same order.
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(1640));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(862));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(9053));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(9072));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(1647));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(1640));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(862));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(9053));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(9072));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(1647));
                     InsertCmd.Prepare();
                 }
                 return InsertCmd;
@@ -45,13 +45,13 @@ namespace Transfers
             {
                 if (UpdateCmd == null)
                 {
-                    UpdateCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(9087));
+                    UpdateCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(9087));
                     // Mirrors the insert list, parameter for parameter.
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(1640));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(862));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(9053));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(9072));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(1647));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(1640));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(862));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(9053));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(9072));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(1647));
                     UpdateCmd.Prepare();
                 }
                 return UpdateCmd;
@@ -64,9 +64,9 @@ namespace Transfers
             {
                 if (DeleteCmd == null)
                 {
-                    DeleteCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(9657));
+                    DeleteCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(9657));
                     // Takes only the integer parameter that opens the insert and update lists.
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(DeleteCmd, StringTable.ReadString(1640));
+                    Sqlite2.CommandFactory.AddIntegerParameter(DeleteCmd, StringTable.ReadString(1640));
                     DeleteCmd.Prepare();
                 }
                 return DeleteCmd;

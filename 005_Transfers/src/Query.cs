@@ -8,8 +8,6 @@ using IDataReader = Mono.Data.Sqlite.SqliteDataReader;
 using IParameter = Mono.Data.Sqlite.SqliteParameter;
 
 using Android.Content;
-using Android.Database;
-using Android.Database.Sqlite;
 using nornedex.General.DataTransfer;
 
 namespace Transfers

@@ -24,14 +24,14 @@ namespace Transfers
             {
                 if (InsertCmd == null)
                 {
-                    InsertCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(9767));
+                    InsertCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(9767));
                     // This list has four integer parameters and ends with one text parameter. The
                     // update below declares the same list in the same order.
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(1640));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(10135));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(10160));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(10185));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(10204));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(1640));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(10135));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(10160));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(10185));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(10204));
                     InsertCmd.Prepare();
                 }
                 return InsertCmd;
@@ -44,14 +44,14 @@ namespace Transfers
             {
                 if (UpdateCmd == null)
                 {
-                    UpdateCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(10231));
+                    UpdateCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(10231));
                     // Matches the insert list exactly. A change to one list has no effect on the
                     // other.
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(1640));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(10135));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(10160));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(10185));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(10204));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(1640));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(10135));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(10160));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(10185));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(10204));
                     UpdateCmd.Prepare();
                 }
                 return UpdateCmd;
@@ -66,8 +66,8 @@ namespace Transfers
                 {
                     // Only the integer parameter that the other sets also use is declared. The
                     // other four insert fields play no part here.
-                    DeleteCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(10853));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(DeleteCmd, StringTable.ReadString(1640));
+                    DeleteCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(10853));
+                    Sqlite2.CommandFactory.AddIntegerParameter(DeleteCmd, StringTable.ReadString(1640));
                     DeleteCmd.Prepare();
                 }
                 return DeleteCmd;

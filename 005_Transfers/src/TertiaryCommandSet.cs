@@ -25,14 +25,14 @@ namespace Transfers
                 // is returned without being rebuilt.
                 if (InsertCmd == null)
                 {
-                    InsertCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(10983));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(1647));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(1640));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(InsertCmd, StringTable.ReadString(862));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(InsertCmd, StringTable.ReadString(9053));
+                    InsertCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(10983));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(1647));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(1640));
+                    Sqlite2.CommandFactory.AddTextParameter(InsertCmd, StringTable.ReadString(862));
+                    Sqlite2.CommandFactory.AddIntegerParameter(InsertCmd, StringTable.ReadString(9053));
                     // The only date-typed parameter in these sets. It is added last, after the
                     // integer and text fields.
-                    SqliteHelpers.CommandBuilder.AddDateParameter(InsertCmd, StringTable.ReadString(11251));
+                    Sqlite2.CommandFactory.AddDateParameter(InsertCmd, StringTable.ReadString(11251));
                     InsertCmd.Prepare();
                 }
                 return InsertCmd;
@@ -45,14 +45,14 @@ namespace Transfers
             {
                 if (UpdateCmd == null)
                 {
-                    UpdateCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(11266));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(1647));
+                    UpdateCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(11266));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(1647));
                     // Same types and order as the insert list, including the trailing date
                     // parameter.
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(1640));
-                    SqliteHelpers.CommandBuilder.AddTextParameter(UpdateCmd, StringTable.ReadString(862));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(UpdateCmd, StringTable.ReadString(9053));
-                    SqliteHelpers.CommandBuilder.AddDateParameter(UpdateCmd, StringTable.ReadString(11251));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(1640));
+                    Sqlite2.CommandFactory.AddTextParameter(UpdateCmd, StringTable.ReadString(862));
+                    Sqlite2.CommandFactory.AddIntegerParameter(UpdateCmd, StringTable.ReadString(9053));
+                    Sqlite2.CommandFactory.AddDateParameter(UpdateCmd, StringTable.ReadString(11251));
                     UpdateCmd.Prepare();
                 }
                 return UpdateCmd;
@@ -67,8 +67,8 @@ namespace Transfers
                 {
                     // Deletes take only the shared integer parameter, the same as in the other
                     // sets.
-                    DeleteCmd = SqliteHelpers.CommandBuilder.CreateCommand(StringTable.ReadString(11532));
-                    SqliteHelpers.CommandBuilder.AddIntegerParameter(DeleteCmd, StringTable.ReadString(1640));
+                    DeleteCmd = Sqlite2.CommandFactory.CreateCommand(StringTable.ReadString(11532));
+                    Sqlite2.CommandFactory.AddIntegerParameter(DeleteCmd, StringTable.ReadString(1640));
                     DeleteCmd.Prepare();
                 }
                 return DeleteCmd;

@@ -63,7 +63,7 @@ namespace Transfers
 
 		public void SetLastTransactionDate(string transactionDate)
 		{
-			DateTime lastTranasctionDate = Misc.c2fc3339e5d798e71764ce5f0548985dd(transactionDate);
+			DateTime lastTranasctionDate = Misc.ParseDate(transactionDate);
 			// Only a changed date resets the resume key, so a repeated date keeps the current
 			// position.
 			if(!lastTranasctionDate.Equals(TransferParameters.LastTransactionDate))
@@ -81,7 +81,7 @@ namespace Transfers
 		/// </summary>
 		public void SetLastTransaction(string transactionDate, string rowKey, bool setBase)
 		{
-			DateTime lastTranasctionDate = Misc.c2fc3339e5d798e71764ce5f0548985dd(transactionDate);
+			DateTime lastTranasctionDate = Misc.ParseDate(transactionDate);
 			TransferParameters.LastTransactionDate = lastTranasctionDate;
 			if(setBase){TransferParameters.BaseTransactionDate = lastTranasctionDate;}
 			int rowId = -1;
@@ -305,7 +305,7 @@ namespace Transfers
 				if(Tracker != null)
 				{
 					Tracker.HandleEvent(Sink.Factory);
-					Tracker.ApplyParameters(command == InsertCommand, 
+					Tracker.ApplyParameters(command == UpdateCommand, 
 						TransferParameters.EntityName, command.Parameters);
 				}
 			}

@@ -19,11 +19,11 @@ namespace Transfers
 		
 		Thread workerThread;
 		
-		SyncMessage request;
+		Storage.SqliteStore request;
 		SyncUpdateHandler completedHandler;
 		Activity activity;
 		
-		public TransferController (String primaryEndpoint, String secondaryEndpoint, SyncMessage requestMessage, SyncMessage replyMessage, Boolean flag, ArrayList tables, ISyncTarget target, Mutex firstMutex, Mutex secondMutex, XmlElement settings, AutoResetEvent signal, TransferEventHandler transferHandler, SyncProgressHandler progressHandler, String userName, String password, String deviceId, String version, Resources resources, String dataPath, String logPath, XmlElement firstElement, XmlElement secondElement, Int32 limit)
+		public TransferController (String primaryEndpoint, String secondaryEndpoint, Storage.SqliteStore requestMessage, Storage.SqliteStore replyMessage, Boolean flag, ArrayList tables, ISyncTarget target, Mutex firstMutex, Mutex secondMutex, XmlElement settings, AutoResetEvent signal, TransferEventHandler transferHandler, SyncProgressHandler progressHandler, String userName, String password, String deviceId, String version, Resources resources, String dataPath, String logPath, XmlElement firstElement, XmlElement secondElement, Int32 limit)
         {
 request = requestMessage;
 worker = new TransferWorker (primaryEndpoint, secondaryEndpoint, requestMessage, replyMessage, flag, tables, target, firstMutex, secondMutex, settings, signal, transferHandler, progressHandler, userName, password, deviceId, version, resources, dataPath, logPath, firstElement, secondElement, limit);
@@ -33,7 +33,7 @@ workerThread = new Thread(new ThreadStart(worker.Run));
 			workerThread.Start();
 		}
 		
-		public SyncMessage Request { 
+		public Storage.SqliteStore Request { 
 			get
 			{
 				return request;
@@ -97,8 +97,7 @@ if (worker == null) return null;
 		}
 		
 		/// <summary>
-		/// Stops the worker first so it can end cleanly, then aborts the thread in case Run is
-		/// still blocked.
+		/// Stops the worker first so it can end cleanly, then waits for its thread to leave Run.
 		/// </summary>
 		public void Stop()
         {
@@ -106,7 +105,7 @@ if (worker != null)
  worker.Stop();
 
 if (workerThread != null)
- workerThread.Abort();
+ workerThread.Join();
 		}
 		/// <summary>
 		/// Clears the request and releases the worker, but does not stop the thread; call Stop for

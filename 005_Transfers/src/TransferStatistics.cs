@@ -42,9 +42,9 @@ namespace Transfers
 			if (outcome == StringTable.ReadString(624))
 				added ++;
 			else if (outcome == StringTable.ReadString(627))
-				deleted ++;
-			else if (outcome == StringTable.ReadString(630))
 				updated ++;
+			else if (outcome == StringTable.ReadString(630))
+				deleted ++;
 		}
 		public void RecordPause()
         {
@@ -85,8 +85,8 @@ namespace Transfers
 			// With null resources the labels can't be looked up, so the report is empty.
 			if (resources != null)
 			{
-report.Append(resources.GetString(StartTimeLabel) + Utilities.Misc.FormatDateTime(started) + StringTable.ReadString(633));
-			report.Append(resources.GetString(EndTimeLabel) + Utilities.Misc.FormatDateTime(ended) + StringTable.ReadString(633));
+report.Append(resources.GetString(StartTimeLabel) + nornedex.General.Utilities.Misc.FormatDateTime(started) + StringTable.ReadString(633));
+			report.Append(resources.GetString(EndTimeLabel) + nornedex.General.Utilities.Misc.FormatDateTime(ended) + StringTable.ReadString(633));
 			report.Append(resources.GetString(AddedLabel) + added.ToString() + StringTable.ReadString(633));
 			report.Append(resources.GetString(DeletedLabel) + deleted.ToString() + StringTable.ReadString(633));
 			report.Append(resources.GetString(UpdatedLabel) + updated.ToString() + StringTable.ReadString(633));

@@ -6,7 +6,7 @@ namespace Transfers
 {
 	public class XmlParameterBinder : ISyncTarget
 	{
-		SyncMessage currentMessage;
+		Storage.SqliteStore currentMessage;
 		XmlElement settings;
 		XmlElement parameterSettings;
 		XmlElement currentValueSettings;
@@ -19,7 +19,7 @@ namespace Transfers
 				currentValueSettings = this.settings.SelectSingleNode (StringTable.ReadString (113)) as XmlElement;
 			}
 		}
-		public void HandleEvent (SyncMessage message)
+		public void HandleEvent (Storage.SqliteStore message)
 		{
 			currentMessage = message;
 		}
@@ -28,7 +28,7 @@ namespace Transfers
 			if (parameterSettings != null) {
 				// Outside updates, a section binds only if its flag allows, which defaults to
 				// true.
-				if (isUpdate || XmlHelpers.GetBool (parameterSettings, StringTable.ReadString (1), true)) {
+				if (isUpdate || App.Configuration.XmlHelper.GetBoolAttribute (parameterSettings, StringTable.ReadString (1), true)) {
 					SqliteParameter existing = null;
 					if (parameters.Contains (StringTable.ReadString (18))) {
 						existing = parameters [StringTable.ReadString (18)];
@@ -37,8 +37,8 @@ namespace Transfers
 				}
 			}
 			if (currentValueSettings != null) {
-				if (isUpdate || XmlHelpers.GetBool (currentValueSettings, StringTable.ReadString (1), true)) {
-					string target = string.Format (StringTable.ReadString (77), XmlHelpers.GetString (currentValueSettings, StringTable.ReadString (86), StringTable.ReadString (113)));
+				if (isUpdate || App.Configuration.XmlHelper.GetBoolAttribute (currentValueSettings, StringTable.ReadString (1), true)) {
+					string target = string.Format (StringTable.ReadString (77), App.Configuration.XmlHelper.GetStringAttribute (currentValueSettings, StringTable.ReadString (86), StringTable.ReadString (113)));
 					BindParameter (parameters, (currentValueSettings.SelectSingleNode (nodeName)) as XmlElement, StringTable.ReadString (134), target, null, isUpdate);
 				}
 			}
@@ -66,10 +66,10 @@ namespace Transfers
 					// The separator goes only between items, so the first item gets none and empty
 					// results stay empty.
 					if (!string.IsNullOrEmpty (result)) {
-						result += XmlHelpers.GetString (element, StringTable.ReadString (143), StringTable.ReadString (154));
+						result += App.Configuration.XmlHelper.GetStringAttribute (element, StringTable.ReadString (143), StringTable.ReadString (154));
 					}
 					if (text == StringTable.ReadString (157)) {
-						result += Misc.ToDateString (SyncMessage.ToDateTime (parameters [StringTable.ReadString (184)].Value).Date);
+						result += Misc.ToDateString (Storage.SqliteStore.ToDateTime (parameters [StringTable.ReadString (184)].Value).Date);
 					} else if (text.StartsWith (StringTable.ReadString (213))) {
 						// Message-dependent items add nothing until HandleEvent has supplied a
 						// message.
@@ -77,7 +77,7 @@ namespace Transfers
 							// Skips a fixed seven-character prefix; the remainder is the field
 							// name passed to the message.
 							string fieldName = text.Substring (7);
-							result += currentMessage.GetFieldText ((int)parameters [StringTable.ReadString (228)].Value, fieldName);
+							result += currentMessage.GetPageField ((int)parameters [StringTable.ReadString (228)].Value, fieldName);
 						}
 					} else if (parameters.IndexOf (text) != -1) {
 						result += parameters [text].Value.ToString ();
@@ -134,7 +134,7 @@ namespace Transfers
 			for (int index = 0; index < document.SelectNodes (string.Format (StringTable.ReadString (591) + path, new object[] { })).Count; index++) {
 				XmlElement row = (document.SelectNodes (string.Format (StringTable.ReadString (591) + path, new object[] { }))) [index] as XmlElement;
 				if (row != null) {
-					if (XmlHelpers.GetInt (row, StringTable.ReadString (596), -1) < 100) {
+					if (App.Configuration.XmlHelper.GetIntAttribute (row, StringTable.ReadString (596), -1) < 100) {
 						row.ParentNode.RemoveChild (row);
 						// Stepping back keeps the row that moved into the removed row's index from
 						// being skipped.

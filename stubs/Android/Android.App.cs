@@ -8,5 +8,11 @@ namespace Android.App
         public virtual void StartActivityForResult(Intent intent, int requestCode)
         {
         }
+
+        /// <summary>There is no UI thread here: the action runs at once on the calling thread.</summary>
+        public void RunOnUiThread(System.Action action)
+        {
+            action();
+        }
     }
 }

@@ -129,6 +129,22 @@ namespace Android.Content.Res
     public class AssetManager : Java.Lang.Object
     {
     }
+
+    public class Resources : Java.Lang.Object
+    {
+        /// <summary>The stand-in holds no string resources: every id is missing, as on Android.</summary>
+        public virtual string GetString(int id)
+        {
+            throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
+        }
+
+        public class NotFoundException : Exception
+        {
+            public NotFoundException(string message) : base(message)
+            {
+            }
+        }
+    }
 }
 
 namespace Android.Content.PM

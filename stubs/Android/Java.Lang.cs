@@ -36,6 +36,12 @@ namespace Android.Runtime
         public bool DoNotGenerateAcw { get; set; }
     }
 
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+    }
+
     public static class JNIEnv
     {
         static int nextClass;

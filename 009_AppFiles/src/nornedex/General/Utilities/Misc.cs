@@ -39,11 +39,11 @@ public class Misc
 		return date.ToString(StringTable.GetString(63));
 	}
 
-	public static string FormatDateOnly(DateTime date)
+	public static string ToDateString(DateTime date)
 	{
 		// Takes the first ten characters of the formatted date and throws if the formatted text is
 		// shorter than ten characters.
-		string dte = FormatDateDefault(date).Substring(0, 10);
+		string dte = FormatDateTime(date).Substring(0, 10);
 		return dte;
 	}
 
@@ -67,7 +67,7 @@ public class Misc
 		return ToShortDateCompact(date) + StringTable.GetString(92) + date.ToShortTimeString();
 	}
 
-	public static string FormatDateDefault(DateTime date)
+	public static string FormatDateTime(DateTime date)
 	{
 		return FormatDateWithPattern(date);
 	}

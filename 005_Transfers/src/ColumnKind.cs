@@ -1,0 +1,24 @@
+namespace Transfers
+{
+	/// <summary>
+	/// The status of one transfer job (UiCallbackDispatcher.Status): Start before it is queued,
+	/// Created while it waits, Loaded once TransferWorker takes it up, Updated while rows are
+	/// applied, Exited when it has ended, Deleted when it was removed or the worker stopped, or the
+	/// error it ended with.
+	/// </summary>
+	public enum ColumnKind
+	{
+		Start = 0,
+		Created,
+		Updated,
+		Deleted,
+		Loaded,
+		Exited,
+		ConnectionError,
+		GeneralError,
+		ServerNotRespondingError,
+		ProtocolError,
+		UnknownServerError,
+		AccessDeniedError,
+	}
+}
