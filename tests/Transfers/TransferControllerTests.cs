@@ -170,6 +170,17 @@ namespace Tests.Transfers
         }
 
         [Fact]
+        public void StartStatusNeverReachesTheScreens()
+        {
+            UiCallbackDispatcher job = new UiCallbackDispatcher(TransferKind.Kind1, screen, Record, -1, false, null, "Orders", -1, 0);
+
+            job.Dispatch("queued", ColumnKind.Start, true);
+            job.Dispatch("done", ColumnKind.Exited, true);
+
+            Assert.Single(seen);
+        }
+
+        [Fact]
         public void StopEndsTheWorkerAndLeavesLaterJobsUnrun()
         {
             Start(server.Endpoint, null);
