@@ -9,6 +9,10 @@ namespace Android.OS
     {
     }
 
+    public class Bundle : Java.Lang.Object
+    {
+    }
+
     public enum BuildVersionCodes
     {
         Lollipop = 21,

@@ -10,3 +10,55 @@ namespace Android.Support.V4.Content
         }
     }
 }
+
+namespace Android.Support.V4.App
+{
+    public class Fragment : Java.Lang.Object
+    {
+    }
+
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        readonly FragmentManager manager;
+        readonly System.Collections.Generic.Dictionary<string, Fragment> added = new System.Collections.Generic.Dictionary<string, Fragment>();
+
+        internal FragmentTransaction(FragmentManager manager)
+        {
+            this.manager = manager;
+        }
+
+        public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
+        {
+            added[tag] = fragment;
+            return this;
+        }
+
+        public int Commit()
+        {
+            foreach (var pair in added)
+            {
+                manager.Fragments[pair.Key] = pair.Value;
+            }
+            return 0;
+        }
+    }
+
+    public class FragmentManager : Java.Lang.Object
+    {
+        internal readonly System.Collections.Generic.Dictionary<string, Fragment> Fragments = new System.Collections.Generic.Dictionary<string, Fragment>();
+
+        public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
+    }
+
+    public class FragmentActivity : Android.App.Activity
+    {
+        public FragmentManager SupportFragmentManager { get; } = new FragmentManager();
+    }
+}
+
+namespace Android.Support.V7.App
+{
+    public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
+    {
+    }
+}

@@ -11,6 +11,10 @@ namespace Android.Util
 
         public static int Info(string tag, string msg) => Write("I", tag, msg);
 
+        public static int Debug(string tag, string msg) => Write("D", tag, msg);
+
+        public static int Error(string tag, Java.Lang.Throwable tr, string msg) => Write("E", tag, msg + "\n" + tr);
+
         static int Write(string level, string tag, string msg)
         {
             string line = level + "/" + tag + ": " + msg;
@@ -19,6 +23,33 @@ namespace Android.Util
                 Lines.Add(line);
             }
             return line.Length;
+        }
+    }
+
+    public interface IAttributeSet : Android.Runtime.IJavaObject
+    {
+    }
+
+    /// <summary>The display of the device the stand-in runs as; the fields can be set, as on Android.</summary>
+    public class DisplayMetrics : Java.Lang.Object
+    {
+        public float Density = 2f;
+        public int WidthPixels = 720;
+        public int HeightPixels = 1280;
+    }
+
+    public enum ComplexUnitType
+    {
+        Px = 0,
+        Dip = 1,
+    }
+
+    public class TypedValue : Java.Lang.Object
+    {
+        /// <summary>A dimension in pixels: dips are scaled by the display's density.</summary>
+        public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
+        {
+            return unit == ComplexUnitType.Dip ? value * metrics.Density : value;
         }
     }
 }

@@ -16,6 +16,12 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public sealed class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name)
@@ -57,5 +63,23 @@ namespace Java.Lang
         public virtual void Dispose()
         {
         }
+
+        public static implicit operator Object(int value) => new Integer(value);
+    }
+
+    public sealed class Integer : Object
+    {
+        readonly int value;
+
+        public Integer(int value)
+        {
+            this.value = value;
+        }
+
+        public override string ToString() => value.ToString();
+    }
+
+    public class Throwable : Exception
+    {
     }
 }

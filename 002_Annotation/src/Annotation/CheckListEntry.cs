@@ -2,15 +2,11 @@ using System;
 
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using magic.exchange;
-using magic.data;
-using nornedex.Android.WindowFramework;
 
 namespace Annotation {
   /// <summary>

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -11,15 +10,13 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using magic.exchange;
-using magic.data;
 
 namespace Annotation {
   /// <summary>
   /// Count is Items plus one: position 0 is an empty row and position n shows Items[n - 1].
   /// </summary>
   public class ComboBoxAdapter : BaseAdapter {
-    private DisplayType displayType;
+    private DrawFlags displayType;
 
     private nornedex.Android.UI.ComboBox comboBox;
 
@@ -27,7 +24,7 @@ namespace Annotation {
 
     private ValueLookup lookup;
 
-    public ComboBoxAdapter(nornedex.Android.UI.ComboBox comboBox, DisplayType displayType, Collection<string> searchColumns, ValueLookup lookup) {
+    public ComboBoxAdapter(nornedex.Android.UI.ComboBox comboBox, DrawFlags displayType, Collection<string> searchColumns, ValueLookup lookup) {
       this.comboBox = comboBox;
       this.displayType = displayType;
       this.searchColumns = searchColumns;
@@ -94,7 +91,7 @@ namespace Annotation {
       }
       if (itemView == null) {
         int layoutId = 0;
-        layoutId =  displayType == DisplayType.Expanded ? 2131361878 : 2131361874;
+        layoutId =  displayType == DrawFlags.Expanded ? 2131361878 : 2131361874;
         itemView = LayoutInflater.From(parent.Context).Inflate(layoutId, parent, false) as TextView; 
       }
 

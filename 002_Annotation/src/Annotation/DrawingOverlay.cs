@@ -47,7 +47,7 @@ namespace Annotation
         /// Mode 0 toggles scribbling, 1 only marks the layer dirty, 2 reinitialises and clears all
         /// strokes, and 3 undoes the latest stroke. Only mode 1 returns true.
         /// </summary>
-        public Boolean HandleCommand(int touchMode)
+        public Boolean HandleNudge(int touchMode)
         {
             int pi = Android.Util.Log.Info(Constr.LOGTAG, "touchMode= " + touchMode.ToString());
             if (touchMode == 0)
@@ -63,8 +63,8 @@ namespace Annotation
             else if (touchMode == 2)
             {
                 // Reinitialising first and replacing the list afterwards means the layer starts
-                // mode 2 with no strokes, whatever RenderPage set up.
-                this.RenderPage(this.HostView, false, this.SettingsElement);
+                // mode 2 with no strokes, whatever AttachToView set up.
+                this.AttachToView(this.HostView, false, this.SettingsElement);
                 this.HasPattern = false;
                 _Strokes = new Collection<MeasurePath>();
                 this._ShowFixState = true;
@@ -111,18 +111,18 @@ namespace Annotation
             return false;
         }
 
-        public string GetRootElementName()
+        public string GetOverlayElementName()
         {
             return "Signatures";
         }
-        public void RenderPage(TouchableImageView aImageImage, Boolean visible, XmlElement settingsXml)
+        public void AttachToView(TouchableImageView aImageImage, Boolean visible, XmlElement settingsXml)
         {
             int p = Android.Util.Log.Info(Constr.LOGTAG, "ShowAnnotations");
             this.Initialize(aImageImage, visible, 2131099827, this._ValorQuestionGUID, settingsXml, "Annotation");
             this.SetScribbleMode(true);
         }
 
-        public void Draw4(Android.Graphics.Canvas c, Android.Graphics.Matrix matrix)
+        public void DrawPins(Android.Graphics.Canvas c, Android.Graphics.Matrix matrix)
         {
             if (_Strokes != null)
             {
@@ -199,7 +199,7 @@ namespace Annotation
             return "Value-Signature.xml";
         }
 
-        public Boolean UpdateLatestStrokes(int penMode)
+        public Boolean ApplyPinAction(int penMode)
         {
             Boolean ret = this.SelectButton(penMode);
             if (_Strokes != null)
@@ -257,7 +257,7 @@ namespace Annotation
 
         public void WriteStrokes(XmlElement settingsXml, int ASettingsItemIndex)
         {
-            XmlElement strokeList = this.AppendPinElement(settingsXml, this.GetRootElementName(), ASettingsItemIndex);
+            XmlElement strokeList = this.AppendPinElement(settingsXml, this.GetOverlayElementName(), ASettingsItemIndex);
             if (_Strokes != null)
             {
                 foreach (MeasurePath stroke in _Strokes)
@@ -278,7 +278,7 @@ namespace Annotation
         /// Loaded strokes are appended to any strokes already held. Missing attributes fall back to
         /// the current pen settings.
         /// </summary>
-        public void ReadStrokes(XmlElement xS)
+        public void ReadXml(XmlElement xS)
         {
             this.LoadSettings(xS);
             _TempOldAnnotationsets = new Collection<XmlDocument>();
@@ -316,7 +316,7 @@ namespace Annotation
 
             return false;
         }
-        public void AddDocument(XmlDocument xXmlDoc)
+        public void SaveToDocument(XmlDocument xXmlDoc)
         {
             this._TempOldAnnotationsets.Add(xXmlDoc);
         }
@@ -360,7 +360,7 @@ namespace Annotation
                     return this._Strokes[this._Strokes.Count - 1];
                 }
             }
-            // A new stroke records the view's current scale, which Draw4 later uses to scale its
+            // A new stroke records the view's current scale, which DrawPins later uses to scale its
             // width.
             MeasurePath newStroke = new MeasurePath(this.PinSize, this.PinColor, this.HostView.ScaleQuickFix());
             this._Strokes.Add(newStroke);

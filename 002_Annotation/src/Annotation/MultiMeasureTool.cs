@@ -38,7 +38,7 @@ namespace Annotation
 		/// a further undo clear the start point. Page documents are not removed along with their
 		/// corners.
 		/// </summary>
-		public bool HandleCommand(int command)
+		public bool HandleNudge(int command)
 		{
 			if (command == 0)
 			{
@@ -76,7 +76,7 @@ namespace Annotation
 			return false;
 		}
 
-		public string GetToolName()
+		public string GetOverlayElementName()
 		{
 			return "mark_corner";
 		}
@@ -90,7 +90,7 @@ namespace Annotation
 		/// Labels pair with corners by index. Corners beyond the number of page documents are drawn
 		/// without a label.
 		/// </summary>
-		public void Draw3(Android.Graphics.Canvas canvas, Android.Graphics.Matrix matrix)
+		public void DrawPins(Android.Graphics.Canvas canvas, Android.Graphics.Matrix matrix)
 		{
 			if (HasPattern)
 			{
@@ -160,7 +160,7 @@ namespace Annotation
 			return "MapDistanceClickBox";
 		}
 
-		public bool ProcessCommand(int command)
+		public bool ApplyPinAction(int command)
 		{
 			return SelectButton(command);
 		}
@@ -171,7 +171,7 @@ namespace Annotation
 		/// </summary>
 		public void WriteXml(XmlElement parent, int pageNumber)
 		{
-			XmlElement xmlElement = AppendPinElement(parent, GetToolName(), pageNumber);
+			XmlElement xmlElement = AppendPinElement(parent, GetOverlayElementName(), pageNumber);
 			int i = 0;
 			foreach (FloatPoint current in points)
 			{
@@ -246,9 +246,9 @@ namespace Annotation
 		}
 
 		/// <summary>
-		/// SetPageDocument appends, so each document must arrive in the same order as its corner.
+		/// SaveToDocument appends, so each document must arrive in the same order as its corner.
 		/// </summary>
-		public void SetPageDocument(XmlDocument document)
+		public void SaveToDocument(XmlDocument document)
 		{
 			pageDocuments.Add(document);
 		}

@@ -197,7 +197,7 @@ namespace Annotation
 				}
 				else
 				{
-					LoadConfiguration(HostView, false, SettingsElement);
+					AttachToView(HostView, false, SettingsElement);
 					activeItem = null;
 					// After reloading the configuration, all placed pins are discarded.
 					pins = new Collection<Marker>();
@@ -618,7 +618,7 @@ namespace Annotation
 		/// text is fitted to an element box whose ratio defaults to 0.5 x 0.4 when the attributes
 		/// are missing or unparsable.
 		/// </summary>
-		public void LoadConfiguration(TouchableImageView imageView, bool isNew, XmlElement configNode)
+		public void AttachToView(TouchableImageView imageView, bool isNew, XmlElement configNode)
 		{
 			int iconId = !viewOnly ? 2131099818 : -1;
 			string hint = !viewOnly ? hintText : "";

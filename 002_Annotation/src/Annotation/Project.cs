@@ -1,7 +1,6 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -9,8 +8,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using magic.exchange;
-using magic.data;
 
 namespace Annotation {
   /// <summary>

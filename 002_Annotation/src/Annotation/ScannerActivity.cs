@@ -8,6 +8,7 @@ using Android.OS;
 using Android.Views;
 using Android.Util;
 using Android.Support.V4.App;
+using nornedex.android.ui.NuggetHost;
 
 namespace Annotation
 {

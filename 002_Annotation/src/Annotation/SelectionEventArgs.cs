@@ -1,13 +1,11 @@
 using System;
 
 using Android.Content;
-using Android.Database;
 using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using magic.data;
 using nornedex.Android.UI;
 
 namespace Annotation {

@@ -39,7 +39,7 @@ namespace Annotation
 		/// Command 0 toggles scribble mode, 1 only reports true, 2 re-attaches and clears both
 		/// points, and 3 (undo) drops only the end point while keeping the centre.
 		/// </summary>
-		public bool HandleCommand(int command)
+		public bool HandleNudge(int command)
 		{
 			switch (command)
 			{
@@ -66,7 +66,7 @@ namespace Annotation
 			return false;
 		}
 
-		public string GetToolName()
+		public string GetOverlayElementName()
 		{
 			return "circle_center";
 		}
@@ -80,7 +80,7 @@ namespace Annotation
 		/// The line is drawn in image coordinates mapped through the view matrix. The label is
 		/// drawn only when the page document holds a non-empty radius_msg.
 		/// </summary>
-		public void Draw2(Android.Graphics.Canvas canvas, Android.Graphics.Matrix matrix)
+		public void DrawPins(Android.Graphics.Canvas canvas, Android.Graphics.Matrix matrix)
 		{
 			if (HasPattern)
 			{
@@ -149,7 +149,7 @@ namespace Annotation
 		/// </summary>
 		public void WriteXml(XmlElement parent, int pageNumber)
 		{
-			XmlElement xmlElement = ShapeXml.AppendPointElement(AppendPinElement(parent, GetToolName(), pageNumber), "circle_center", endPoint, pageNumber);
+			XmlElement xmlElement = ShapeXml.AppendPointElement(AppendPinElement(parent, GetOverlayElementName(), pageNumber), "circle_center", endPoint, pageNumber);
 			XmlElement xmlElement2 = xmlElement.OwnerDocument.CreateElement("radius_msg");
 			if (pageDocument != null)
 			{
@@ -160,7 +160,7 @@ namespace Annotation
 
 		/// <summary>
 		/// ReadXml sets only the end point. The centre (Pattern) is not restored here. Any
-		/// radius_msg is reloaded as its own document so that Draw2 can find it at the root.
+		/// radius_msg is reloaded as its own document so that DrawPins can find it at the root.
 		/// </summary>
 		public void ReadXml(XmlElement element)
 		{
@@ -211,12 +211,12 @@ namespace Annotation
 			return false;
 		}
 
-		public bool ProcessCommand(int command)
+		public bool ApplyPinAction(int command)
 		{
 			return SelectButton(command);
 		}
 
-		public void SetPageDocument(XmlDocument document)
+		public void SaveToDocument(XmlDocument document)
 		{
 			pageDocument = document;
 		}

@@ -22,13 +22,13 @@ namespace Annotation {
 
         bool RatingEnabled() => ReadBool(Strings.Get(4166), Strings.Get(2930));
 
-        public bool ProcessCommand(int command) {
+        public bool HandleNudge(int command) {
             if (command == 0) {
                 SetScribbleMode(!IsRunning);
             } else if (command == 1) {
                 return true;
             } else if (command == 2) {
-                InitializeView(HostView, false, SettingsElement);
+                AttachToView(HostView, false, SettingsElement);
                 HasPattern = false;
                 _hasPoints = false;
                 // Clearing replaces the point list but leaves _ratings as it is, so ratings added
@@ -53,13 +53,13 @@ namespace Annotation {
             return false;
         }
 
-        public string GetItemTagName() => Strings.Get(3512);
+        public string GetOverlayElementName() => Strings.Get(3512);
 
-        public void InitializeView(TouchableImageView view, bool readOnly, XmlElement settings) {
+        public void AttachToView(TouchableImageView view, bool readOnly, XmlElement settings) {
             Initialize(view, readOnly, 2131099816, _nodeStyle, settings, Strings.Get(5512));
         }
 
-        public void DrawTrack(Canvas canvas, Matrix zoomPanMatrix) {
+        public void DrawPins(Canvas canvas, Matrix zoomPanMatrix) {
             if (HasPattern) {
                 if (_hasPoints) {
 
@@ -141,12 +141,12 @@ namespace Annotation {
 
         public string GetLayerName() => Strings.Get(3114);
 
-        public bool IsCommandAvailable(int command) {
+        public bool ApplyPinAction(int command) {
             return SelectButton(command);
         }
 
         public void SaveToXml(XmlElement parent, int count) {
-            XmlElement trip = AppendPinElement(parent, GetItemTagName(), count);
+            XmlElement trip = AppendPinElement(parent, GetOverlayElementName(), count);
 
             int i = 0;
             if (_ratings != null) {
@@ -168,7 +168,7 @@ namespace Annotation {
             }
         }
 
-        public void LoadFromXml(
+        public void ReadXml(
             XmlElement el) {
 
             LoadSettings(el);
@@ -222,7 +222,7 @@ namespace Annotation {
             return false;
         }
 
-        public void AddLabel(XmlDocument rating) {
+        public void SaveToDocument(XmlDocument rating) {
             // Ratings are appended in the order they arrive and are never checked against the
             // number of legs.
             _ratings.Add(rating);

@@ -1,14 +1,10 @@
 using Android.Content;
-using Android.Database;
 using Android.Net;
 using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using magic.exchange;
-using magic.data;
-using nornedex.Android.WindowFramework;
 
 namespace nornedex.Android.UI {
   /// <summary>

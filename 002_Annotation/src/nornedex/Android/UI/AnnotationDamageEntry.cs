@@ -1,16 +1,13 @@
 using System;
 
 using Android.Content;
-using Android.Database;
 using Android.Net;
 using Android.OS;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using nornedex.android.ui.NuggetHost;
 
-using magic.exchange;
-using magic.data;
-using nornedex.Android.WindowFramework;
 
 namespace nornedex.Android.UI {
   /// <summary>

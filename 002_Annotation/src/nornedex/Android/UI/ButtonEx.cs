@@ -5,14 +5,13 @@ using Android.Runtime;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using nornedex.Android.WindowFramework;
 using Annotation;
 namespace nornedex.Android.UI {
   /// <summary>
   /// Button with white text that can be looked up by name; only the code-created variant also gets
   /// the fixed background.
   /// </summary>
-  public class ButtonEx : Button, INamedControl {
+  public class ButtonEx : Button, ControlItem {
     private string m_name;
     public ButtonEx(Context context) : base(context) {
       this.SetBackgroundResource(2130968633);

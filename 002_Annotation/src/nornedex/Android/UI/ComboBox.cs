@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 
 using Android.App;
 using Android.Content;
-using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
@@ -11,8 +10,6 @@ using Android.Util;
 using Android.Views;
 using Android.Widget;
 
-using magic.exchange;
-using magic.data;
 using Annotation;
 
 namespace nornedex.Android.UI {
@@ -86,7 +83,7 @@ namespace nornedex.Android.UI {
     /// "name;sort=city;sort=" yields just "city". With none found the list stays null and no extra
     /// lines are shown.
     /// </summary>
-    public void SetAdapter (DisplayType displayType, string searchDef, ValueLookup lookup) {
+    public void SetAdapter (DrawFlags displayType, string searchDef, ValueLookup lookup) {
       Collection<string> searchColumns = null;
       if (!string.IsNullOrEmpty (searchDef)) {
         foreach (string columns in searchDef.Split (';')) {

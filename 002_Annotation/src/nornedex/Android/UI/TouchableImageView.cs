@@ -1005,10 +1005,10 @@ namespace nornedex.Android.UI {
 							TurnOnBaseScroll();
 						}
 					} else if (e.Action == MotionEventActions.Up) {
-						ScribbleOnMouseUp(new MousePoint((int) e.GetX(), (int) e.GetY()));
+						ScribbleOnMouseUp(new IntPoint((int) e.GetX(), (int) e.GetY()));
 						TurnOnBaseScroll();
 					} else if (e.Action == MotionEventActions.Move) {
-						ScribbleOnMouseMove(new MousePoint((int) e.GetX(), (int) e.GetY()));
+						ScribbleOnMouseMove(new IntPoint((int) e.GetX(), (int) e.GetY()));
 					}
 					return base.OnTouchEvent(e);
 				}
@@ -1181,16 +1181,16 @@ namespace nornedex.Android.UI {
 					bool focused = RequestFocus();
 				}
 				if (e.Action == MotionEventActions.Down) {
-					ScribbleOnMouseDown(new MousePoint((int) e.GetX(), (int) e.GetY()));
+					ScribbleOnMouseDown(new IntPoint((int) e.GetX(), (int) e.GetY()));
 					if (!FocusableInTouchMode) {
 						FocusableInTouchMode = true;
 					}
 					bool focused = RequestFocus();
 				} else if (e.Action == MotionEventActions.Up) {
-					ScribbleOnMouseUp(new MousePoint((int) e.GetX(), (int) e.GetY()));
+					ScribbleOnMouseUp(new IntPoint((int) e.GetX(), (int) e.GetY()));
 				} else if (e.Action == MotionEventActions.Move) {
 					InfoLog("Scribble move");
-					ScribbleOnMouseMove(new MousePoint((int) e.GetX(), (int) e.GetY()));
+					ScribbleOnMouseMove(new IntPoint((int) e.GetX(), (int) e.GetY()));
 				}
 				return base.OnTouchEvent(e);
 			}
@@ -1206,7 +1206,7 @@ namespace nornedex.Android.UI {
 				int y = (int) e.RawY - location[1];
 				if (e.Action == MotionEventActions.Down) {
 					InfoLog("Touch down for the touch responder " + e?.ToString());
-					OnMouseDown(new MousePoint(x, y));
+					OnMouseDown(new IntPoint(x, y));
 				}
 				return base.OnTouchEvent(e);
 			}
@@ -1254,7 +1254,7 @@ namespace nornedex.Android.UI {
 			InfoLog("DownMouse - continuing");
 			if (!optionProcessed) {
 				InfoLog("DownMouse - starting a scribble");
-				ScribbleOnMouseDown(new MousePoint((int) e.GetX(), (int) e.GetY()));
+				ScribbleOnMouseDown(new IntPoint((int) e.GetX(), (int) e.GetY()));
 			}
 			TurnOffBaseScroll();
 			if (optionProcessed) {
@@ -1554,15 +1554,15 @@ namespace nornedex.Android.UI {
 			return new IntPoint(absoluteClickedXI, absoluteClickedYI);
 		}
 
-		protected void OnMouseDown(MousePoint e) {
+		protected void OnMouseDown(IntPoint e) {
 			GeneralMouse(e, "up");
 		}
 
-		protected void OnMouseUp(MousePoint e) {
+		protected void OnMouseUp(IntPoint e) {
 			GeneralMouse(e, "up");
 		}
 
-		protected void OnMouseMove(MousePoint e) {
+		protected void OnMouseMove(IntPoint e) {
 			GeneralMouse(e, "move");
 		}
 
@@ -1571,7 +1571,7 @@ namespace nornedex.Android.UI {
 		/// the point is off the overlay or there is none. The return value says whether the image
 		/// was switched.
 		/// </summary>
-		private void GeneralMouse(MousePoint e, string op) {
+		private void GeneralMouse(IntPoint e, string op) {
 			if (m_baseImage == null && m_baseImageTiledSubstitute != null) {
 				return;
 			}
@@ -1785,7 +1785,7 @@ namespace nornedex.Android.UI {
 			return null;
 		}
 
-		protected void ScribbleOnMouseDown(MousePoint e) {
+		protected void ScribbleOnMouseDown(IntPoint e) {
 			InfoLog("In ScribbleOnMouseDown m_collectPoints=" + m_collectPoints.ToString() + " m_inScribbleMode=" + m_inScribbleMode.ToString());
 			if (!m_collectPoints) {
 				m_collectPoints = true;
@@ -1823,7 +1823,7 @@ namespace nornedex.Android.UI {
 		/// For the default pen, the collected points become one stored line. A free pen ends its
 		/// stroke in the tool instead.
 		/// </summary>
-		protected void ScribbleOnMouseUp(MousePoint e) {
+		protected void ScribbleOnMouseUp(IntPoint e) {
 			InfoLog("In ScribbleOnMouseUp m_collectPoints=" + m_collectPoints.ToString() + " m_inScribbleMode=" + m_inScribbleMode.ToString());
 
 			if (!UsingFreePenInsteadOfDefault()) {
@@ -1857,7 +1857,7 @@ namespace nornedex.Android.UI {
 		/// The pen is created lazily, so the settings that set its colour and width are read on the
 		/// first stroke.
 		/// </summary>
-		protected void ScribbleOnMouseMove(MousePoint e) {
+		protected void ScribbleOnMouseMove(IntPoint e) {
 			InfoLog("In ScribbleOnMouseMove m_collectPoints=" + m_collectPoints.ToString() + " m_inScribbleMode=" + m_inScribbleMode.ToString());
 			IntPoint clickedPoint = GetAbsolutePoint(new FloatPoint(e.X, e.Y));
 			if (m_collectPoints) {

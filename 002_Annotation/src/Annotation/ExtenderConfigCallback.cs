@@ -1,0 +1,5 @@
+namespace Annotation
+{
+    /// <summary>Configures a tool once it is attached to the image view.</summary>
+    public delegate void ExtenderConfigCallback(IMapTool extender);
+}

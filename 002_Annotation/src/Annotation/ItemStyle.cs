@@ -1,0 +1,7 @@
+namespace Annotation
+{
+    public enum ItemStyle
+    {
+        Default,
+    }
+}

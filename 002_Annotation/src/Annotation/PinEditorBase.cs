@@ -1,0 +1,284 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Xml;
+using Android.Graphics;
+using Android.Widget;
+using nornedex.Android.UI;
+
+namespace Annotation
+{
+    /// <summary>
+    /// Base of the map tools: the host view and its settings, the start point (Pattern), the pen, the toolbar
+    /// bitmaps and image buttons, and the state the view routes touches by. HasError is set once the hint has been
+    /// shown, and taps then reach the tool; IsRunning is scribble mode, switched by the tool's first button, and
+    /// IsPaused is set while the view's pen draws for the tool.
+    /// </summary>
+    public abstract class PinEditorBase
+    {
+        private bool m_editable;
+        private bool m_isVisible = true;
+        private Collection<Bitmap> m_anchorBitmaps = new Collection<Bitmap>();
+        protected string valueAddintToolGuid;
+
+        protected TouchableImageView HostView { get; private set; }
+        protected XmlElement SettingsElement { get; private set; }
+        protected bool HasPattern { get; set; }
+        protected FloatPoint Pattern { get; set; }
+        protected bool IsRunning { get; private set; }
+        protected bool IsPaused { get; private set; }
+        protected bool HasError { get; private set; }
+        protected bool HasExtender { get; private set; }
+
+        /// <summary>The pen, black and 5 wide like the view's own until the settings say otherwise.</summary>
+        protected Color PinColor { get; set; } = Color.Black;
+        protected int PinSize { get; set; } = 5;
+
+        protected Collection<Bitmap> StateBitmaps { get; } = new Collection<Bitmap>();
+        protected Collection<ImageItem> Buttons { get; } = new Collection<ImageItem>();
+        protected Collection<ImageItem> HiddenButtons { get; } = new Collection<ImageItem>();
+        protected ImageItem SelectedButton { get; private set; }
+
+        /// <summary>The buttons that are active, in order: the ones the view shows and the index of a press counts in.</summary>
+        protected Collection<ImageItem> EnabledButtons
+        {
+            get { return new Collection<ImageItem>(Buttons.Where(b => b.IsActive).ToList()); }
+        }
+
+        /// <summary>
+        /// Attaches the tool to the view with its settings and starts it afresh: no start point, no hint shown, not
+        /// in scribble mode. The icon, when there is one, is the tool's anchor button on the view and its first
+        /// state button. The view's configuration callback then gets the tool.
+        /// </summary>
+        protected void Initialize(TouchableImageView view, bool editable, int iconResourceId, string hint, XmlElement settings, string name)
+        {
+            HostView = view;
+            SettingsElement = settings;
+            m_editable = editable;
+            HasPattern = false;
+            HasError = false;
+            IsRunning = false;
+            IsPaused = false;
+            LoadSettings(settings);
+            m_anchorBitmaps.Clear();
+            StateBitmaps.Clear();
+            Bitmap icon = iconResourceId != -1 ? view.DecodeResource(view.Resources, iconResourceId) : null;
+            if (icon != null)
+            {
+                m_anchorBitmaps.Add(icon);
+                StateBitmaps.Add(icon);
+            }
+            view.ComplexExtenderConfig(this as IMapTool);
+        }
+
+        /// <summary>
+        /// Takes the pen from the element's DefaultPenColour and DefaultPenWidth, the settings the view's own pen
+        /// is read from; a missing attribute keeps the current value.
+        /// </summary>
+        protected void LoadSettings(XmlElement element)
+        {
+            PinColor = ShapeXml.GetColorAttributeOrDefault(element, "DefaultPenColour", "#" + PinColor.ToArgb().ToString("X8"));
+            PinSize = ShapeXml.GetIntAttribute(element, "DefaultPenWidth", PinSize.ToString());
+        }
+
+        protected bool ReadBool(string name, string defaultVal)
+        {
+            return ShapeXml.GetBoolAttribute(SettingsElement, name, defaultVal);
+        }
+
+        public void SetScribbleMode(bool on)
+        {
+            IsRunning = on;
+            IsPaused = on;
+            HostView.SuperInvalidate();
+        }
+
+        /// <summary>Lets the view's pen draw for the tool again.</summary>
+        public void Resume()
+        {
+            IsPaused = true;
+        }
+
+        /// <summary>Shows the text and marks the hint as shown, so the following taps reach the tool.</summary>
+        protected void ShowError(string message)
+        {
+            Toast.MakeText(HostView.Context, message, ToastLength.Short).Show();
+            HasError = true;
+        }
+
+        /// <summary>
+        /// Keeps whether an extender is active and, while the view nudges a pin, shows the two nudge icons that
+        /// leaving the nudger removes.
+        /// </summary>
+        public void UpdateButtons(bool hasExtender)
+        {
+            HasExtender = hasExtender;
+            if (HostView.InNudgerMode)
+            {
+                foreach (int iconId in new[] { 2131099744, 2131099829 })
+                {
+                    Bitmap icon = HostView.DecodeResource(HostView.Resources, iconId);
+                    if (icon != null && !StateBitmaps.Contains(icon))
+                    {
+                        StateBitmaps.Add(icon);
+                    }
+                }
+            }
+            HostView.SuperInvalidate();
+        }
+
+        /// <summary>
+        /// Selects the active button at the index; a colour button (one without a bitmap) becomes the pen colour.
+        /// The tool stays current, so this returns false.
+        /// </summary>
+        protected bool SelectButton(int index)
+        {
+            Collection<ImageItem> enabled = EnabledButtons;
+            if (index >= 0 && index < enabled.Count)
+            {
+                SelectedButton = enabled[index];
+                if (SelectedButton.Bitmap == null)
+                {
+                    PinColor = SelectedButton.Tint;
+                }
+                HostView.SuperInvalidate();
+            }
+            return false;
+        }
+
+        /// <summary>
+        /// Appends the tool's saved element to parent: an Option element whose Class is the tool's type name, the
+        /// form in which the scribble element keeps its tools.
+        /// </summary>
+        protected XmlElement AppendPinElement(XmlElement parent, string name, int pageNumber)
+        {
+            XmlElement element = parent.OwnerDocument.CreateElement("Option");
+            element.SetAttribute("Class", name);
+            parent.AppendChild(element);
+            return element;
+        }
+
+        protected Paint CreateStrokePaint()
+        {
+            return CreateStrokePaint(PinColor, PinSize);
+        }
+
+        protected Paint CreateStrokePaint(Color color, float width)
+        {
+            Paint paint = new Paint();
+            paint.Color = color;
+            paint.StrokeWidth = width;
+            paint.AntiAlias = true;
+            paint.SetStyle(Paint.Style.Stroke);
+            return paint;
+        }
+
+        /// <summary>Draws the text on a white box at the middle of the line between the two screen points.</summary>
+        protected void DrawLabelBox(Canvas canvas, IntPoint from, IntPoint to, string text, Paint paint)
+        {
+            Rect bounds = new Rect();
+            paint.GetTextBounds(text, 0, text.Length, bounds);
+            float x = (from.X + to.X) / 2f - bounds.Width() / 2f;
+            float y = (from.Y + to.Y) / 2f;
+            DrawPinBackground(canvas, x - 4, y - bounds.Height() - 4, bounds.Width() + 8, bounds.Height() + 8);
+            Paint textPaint = new Paint();
+            textPaint.Color = paint.Color;
+            canvas.DrawText(text, x, y, textPaint);
+        }
+
+        public static void DrawPinBackground(Canvas canvas, float left, float top, float width, float height)
+        {
+            Paint paint = new Paint();
+            paint.Color = Color.White;
+            paint.SetStyle(Paint.Style.Fill);
+            canvas.DrawRect(left, top, left + width, top + height, paint);
+        }
+
+        /// <summary>Draws the text with its baseline at (x, y), sized by the item's weight.</summary>
+        public static void DrawLabel(Canvas canvas, string text, ItemInfo itemInfo, ColorScope color, float x, float y)
+        {
+            canvas.DrawText(text, x, y, LabelPaint(itemInfo, color));
+        }
+
+        /// <summary>Draws each line of the text centred within width, the first baseline at y.</summary>
+        public static void DrawCenteredText(Canvas canvas, string text, ItemInfo itemInfo, ColorScope color, float x, float y, int width)
+        {
+            Paint paint = LabelPaint(itemInfo, color);
+            foreach (string line in text.Split(new[] { Environment.NewLine }, StringSplitOptions.None))
+            {
+                canvas.DrawText(line, x + (width - paint.MeasureText(line)) / 2, y, paint);
+                y += itemInfo.Weight;
+            }
+        }
+
+        private static Paint LabelPaint(ItemInfo itemInfo, ColorScope color)
+        {
+            Paint paint = new Paint();
+            paint.Color = color.Color;
+            paint.TextSize = itemInfo.Weight;
+            paint.AntiAlias = true;
+            return paint;
+        }
+
+        public virtual FloatPoint GetPattern()
+        {
+            return Pattern;
+        }
+
+        public virtual bool CanEdit()
+        {
+            return m_editable;
+        }
+
+        public Collection<Bitmap> GetAnchorBitmaps()
+        {
+            return m_anchorBitmaps;
+        }
+
+        public Collection<Bitmap> GetStateBitmaps()
+        {
+            return StateBitmaps;
+        }
+
+        public Collection<ImageItem> GetButtons()
+        {
+            return Buttons;
+        }
+
+        public Collection<ImageItem> GetEnabledButtons()
+        {
+            return EnabledButtons;
+        }
+
+        public bool IsButtonSelected(ImageItem item)
+        {
+            return item == SelectedButton;
+        }
+
+        /// <summary>Whether the tool's buttons are shown; the view's expander button toggles it.</summary>
+        public bool GetIsVisible()
+        {
+            return m_isVisible;
+        }
+
+        public void ToggleVisible()
+        {
+            m_isVisible = !m_isVisible;
+        }
+
+        public bool GetHasError()
+        {
+            return HasError;
+        }
+
+        public bool GetIsPaused()
+        {
+            return IsPaused;
+        }
+
+        public bool GetIsRunning()
+        {
+            return IsRunning;
+        }
+    }
+}

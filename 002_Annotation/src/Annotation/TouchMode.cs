@@ -1,0 +1,10 @@
+namespace Annotation
+{
+    /// <summary>What a finger on the image view is doing.</summary>
+    public enum TouchMode
+    {
+        None,
+        Drag,
+        ZOOM,
+    }
+}
