@@ -64,7 +64,7 @@ namespace Android.Views
         IViewParent Parent { get; }
     }
 
-    /// <summary>A view's state and its place in the tree; it lies at (0, 0) with no size until laid out.</summary>
+    /// <summary>A view's state and its place in the tree. No layout pass runs here: views lie at (0, 0) with no size.</summary>
     public class View : Java.Lang.Object
     {
         int minimumWidth;
@@ -102,20 +102,6 @@ namespace Android.Views
         public bool Enabled { get; set; } = true;
         public ViewStates Visibility { get; set; }
         public TextAlignment TextAlignment { get; set; }
-
-        /// <summary>Places the view in its parent, as the layout pass does.</summary>
-        public void Layout(int l, int t, int r, int b)
-        {
-            int oldWidth = Width, oldHeight = Height;
-            Left = l;
-            Top = t;
-            Right = r;
-            Bottom = b;
-            if (Width != oldWidth || Height != oldHeight)
-            {
-                OnSizeChanged(Width, Height, oldWidth, oldHeight);
-            }
-        }
 
         /// <summary>The view's top-left corner on the screen: the sum of its and its parents' positions.</summary>
         public void GetLocationOnScreen(int[] location)
