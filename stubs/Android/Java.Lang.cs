@@ -16,6 +16,12 @@ namespace Android.Runtime
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
+    public sealed class PreserveAttribute : Attribute
+    {
+        public bool AllMembers { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
     public sealed class RegisterAttribute : Attribute
     {
         public RegisterAttribute(string name)
@@ -34,12 +40,6 @@ namespace Android.Runtime
         public string Signature { get; }
         public string Connector { get; }
         public bool DoNotGenerateAcw { get; set; }
-    }
-
-    [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
-    public sealed class PreserveAttribute : Attribute
-    {
-        public bool AllMembers { get; set; }
     }
 
     public static class JNIEnv
@@ -63,5 +63,23 @@ namespace Java.Lang
         public virtual void Dispose()
         {
         }
+
+        public static implicit operator Object(int value) => new Integer(value);
+    }
+
+    public sealed class Integer : Object
+    {
+        readonly int value;
+
+        public Integer(int value)
+        {
+            this.value = value;
+        }
+
+        public override string ToString() => value.ToString();
+    }
+
+    public class Throwable : Exception
+    {
     }
 }
