@@ -57,7 +57,7 @@ namespace App {
 
 			string jobNumber = ReadAttribute(StringDecoder.DecodeString(132797), "");
 
-			string jobNumberText = Activity.Extract(jobNumber);
+			string jobNumberText = Activity.ReadString(jobNumber);
 
 			if (!string.IsNullOrEmpty(jobNumberText)) {
 				// Text that is not a number is treated as a layout element name, and the integer
@@ -88,7 +88,7 @@ namespace App {
                 // A job with an empty value for this field is stopped here, before any records are
                 // copied or a screen is started.
                 if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.Store.LookupJobField(performCount, StringDecoder.DecodeString(120157)))){
-                    Activity.ShowMessage(StringDecoder.DecodeString(132891));
+                    Activity.ShowDialog(StringDecoder.DecodeString(132891));
                     return;
 				}
 
@@ -106,7 +106,7 @@ namespace App {
 				return;
 			}
 
-			Activity.ShowMessage(StringDecoder.DecodeString(133093));
+			Activity.ShowDialog(StringDecoder.DecodeString(133093));
 		}
 
 		protected void OnSecondaryClick(object sender, System.EventArgs e) {

@@ -84,7 +84,7 @@ namespace App
             // mode, so focus can land on the bar instead of opening the keyboard.
             searchView.Focusable = false;
             searchBar.FocusableInTouchMode = true;
-            Activity.RegisterSearchView(searchView);
+            Activity.SetSearchView(searchView);
             ViewHelpers.ApplyBackgroundKeepPadding(searchView, 2131099745);
             countLabel = ViewHelpers.CreateSecondaryLabel(this, AlertLevel.Severe);
             ViewHelpers.ConfigureTab((View)countLabel, (View)searchBar);

@@ -507,7 +507,7 @@ namespace App
 											}
 											else
 											{
-												ReferenceId = ConfiguredApplication.Instance.CreateDocument(int.Parse(item.Tag.ToString()), TemplateId);
+												ReferenceId = ConfiguredApplication.Instance.GetNewGuid(int.Parse(item.Tag.ToString()), TemplateId);
 											}
 											item.ReferenceId = ReferenceId;
 											SaveSubForm(ReferenceId, item);
@@ -532,7 +532,7 @@ namespace App
 										StartButton.Click += (clickSender, clickArgs) =>
 										{
 											int DocumentId = int.Parse(item.Tag.ToString());
-											Guid FormId = ConfiguredApplication.Instance.CreateDocument(DocumentId, StartTemplateId);
+											Guid FormId = ConfiguredApplication.Instance.GetNewGuid(DocumentId, StartTemplateId);
 											item.LoadItems(StartTemplateId, (WorkOrderActivity)_form.Activity, (CheckedListElement)_form, DocumentId);
 											SaveSubForm(FormId, item);
 											ConfiguredApplication.Instance.Store.ImportDocument(FormId, ImportSource.Form, true, -1);
@@ -787,7 +787,7 @@ namespace App
 				ConfiguredApplication.BuildDialog(StringDecoder.DecodeString(207920), StringDecoder.DecodeString(207991), StringDecoder.DecodeString(4936), null);
 				return;
 			}
-			Guid FormId = ConfiguredApplication.Instance.CreateDocument(DocumentId, TemplateId);
+			Guid FormId = ConfiguredApplication.Instance.GetNewGuid(DocumentId, TemplateId);
 			SaveSubForm(FormId, item);
 			ConfiguredApplication.Instance.Store.ImportDocument(FormId, ImportSource.Form, false, -1, true);
 			Navigator.Update(ConfiguredApplication.Instance.AppState);

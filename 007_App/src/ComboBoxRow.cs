@@ -304,7 +304,7 @@ namespace App
         /// Order matters: the combo index event fires and the activity is notified before the
         /// caption is reloaded, and the owner form hears of the change last.
         /// </summary>
-        private void OnEditorValueChanged(object sender, EventArgs e) { host.GetComboBoxEx().ForceIndexChangedEventForSomeReason(); node.Activity.NotifyValueChanged(this, null); ReloadSelection(); node.OwnerForm.OnNodeChanged(node); }
+        private void OnEditorValueChanged(object sender, EventArgs e) { host.GetComboBoxEx().ForceIndexChangedEventForSomeReason(); node.Activity.OnViewClicked(this, null); ReloadSelection(); node.OwnerForm.OnNodeChanged(node); }
 
         private void OnComboItemSelected(object sender, AdapterView.ItemSelectedEventArgs e) => ReloadSelection();
 

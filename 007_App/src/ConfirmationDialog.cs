@@ -80,7 +80,7 @@ namespace App
                 return;
             }
 
-            Preferences.Stage = ScoringStage.Stage0;
+            Preferences.Kind = ScoringStage.Stage0;
 
             fieldRow.ResetBackground();
 
@@ -92,8 +92,8 @@ namespace App
         {
             DialogHandle dialog = ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(118764),
                 Caption,
-                DialogButtons.YesNo,
-                DialogFlags.Question,
+                DialogTheme.YesNo,
+                DialogKind.Question,
                 DialogOptions.Button2,
                 new EventHandler<Android.Content.DialogClickEventArgs>(OnNotifyDialogClick));
         }

@@ -285,7 +285,7 @@ namespace App
                     {
                         if (e is UploadFieldBase)
                         {
-                            if (HostActivity.Extract(e.Name, 0, -1) == label)
+                            if (HostActivity.ReadString(e.Name, 0, -1) == label)
                             {
                                 marker = 0;
                                 lineOffset = initialPosition;
@@ -306,7 +306,7 @@ namespace App
                             // order until a field with index 0 carries this ordinal. That field
                             // resets the marker to zero and stops the scan, so fields after it are
                             // never counted.
-                            int index = HostActivity.FindIndex(e.Name, 0, -1);
+                            int index = HostActivity.ReadInt(e.Name, 0, -1);
                             if (index == 0)
                             {
                                 if (e.GetIntAttribute(StringDecoder.DecodeString(164836), -1) == ordinal)

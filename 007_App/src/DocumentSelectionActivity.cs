@@ -274,7 +274,7 @@ namespace App
         {
             if (filterTable != null)
             {
-                XmlNode documentNodeCopy = (XmlNode)filterTable["cdb43b6a9aed5d23e7f299e6adac2bc00"];
+                XmlNode documentNodeCopy = (XmlNode)filterTable[StringDecoder.DecodeString(127768)];
                 // The document filter is replaced only when the node carries an id attribute;
                 // otherwise any filter set by the constructor stays.
                 if (documentNodeCopy != null)
@@ -286,13 +286,13 @@ namespace App
                 }
                 // These unboxing casts throw if a key is missing or holds another type, so the
                 // caller must supply every one of them.
-                this.templateId = (System.Int32)filterTable["c01ae2f7462224d792d4119cc82b980db"];
-                this.primaryId = (System.Int32)filterTable["cd40ed5003580afdba201522cdecd2fbd"];
-                this.secondaryId = (System.Int32)filterTable["c99201007f420be093514f0c4fc600a62"];
-                this.filterElement = (System.Xml.XmlElement)filterTable["c422e553ea0c6d07b3e9de193efa565bb"];
-                this.selectCaption = (System.String)filterTable["cd3b61c5be005858e949a5e475a1691c6"];
-                this.multiplicityFlag = (System.Boolean)filterTable["c1504ca80212d08cc9b3887a5453c047d"];
-                this.locationMode = (System.Boolean)filterTable["cc3bb2cb0cf2831f190a8b244931e5880"];
+                this.templateId = (System.Int32)filterTable[StringDecoder.DecodeString(127797)];
+                this.primaryId = (System.Int32)filterTable[StringDecoder.DecodeString(91101)];
+                this.secondaryId = (System.Int32)filterTable[StringDecoder.DecodeString(63562)];
+                this.filterElement = (System.Xml.XmlElement)filterTable[StringDecoder.DecodeString(127884)];
+                this.selectCaption = (System.String)filterTable[StringDecoder.DecodeString(92520)];
+                this.multiplicityFlag = (System.Boolean)filterTable[StringDecoder.DecodeString(127921)];
+                this.locationMode = (System.Boolean)filterTable[StringDecoder.DecodeString(127938)];
                 ViewHelpers.LogInfo
                 (
                     "c779ae44a301a902a6ae5f83004c72230" + this.locationMode.ToString()
@@ -453,7 +453,7 @@ namespace App
             }
             // The returned guid becomes the document that OpenDocument publishes to the
             // multiplicity handler, so it must be assigned before that call.
-            this.workGuid = ConfiguredApplication.theApp.CreateDocument
+            this.workGuid = ConfiguredApplication.theApp.GetNewGuid
             (
                 this,
                 primary,

@@ -762,7 +762,7 @@ namespace App
             if (removePosition > 0)
             {
                 ConfiguredApplication.ShowMessage(XmlHelper.ReadAttribute(buttonGrid.OwnerControl.Element, StringDecoder.DecodeString(160899), StringDecoder.DecodeString(160970)),
-                    Activity.DialogCaption, (DialogTheme)AlertDialog.ThemeDeviceDefaultDark, DialogKind.YesNo, DialogOptions.Scrollable,
+                    Activity.Caption, (DialogTheme)AlertDialog.ThemeDeviceDefaultDark, DialogKind.YesNo, DialogOptions.Scrollable,
                     new System.EventHandler<Android.Content.DialogClickEventArgs>(OnRemoveConfirmed));
             }
         }

@@ -79,7 +79,7 @@ if (recordId == System.Guid.Empty)
 {
 	ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(179042));
 	 System.DateTime day = new System.DateTime(timestamp.Year, timestamp.Month, timestamp.Day);
-	 recordId = nornedex.General.Forms.ConfiguredApplication.Instance.CreateRecord(activity, sourceId, pageId, secondaryId, day, primaryKey, secondaryKey, contextId);
+	 recordId = nornedex.General.Forms.ConfiguredApplication.Instance.GetNewGuid(activity, sourceId, pageId, secondaryId, day, primaryKey, secondaryKey, contextId);
 }
 	 record = new FormXmlProcessor(recordId);
 	 sectionName = element.GetAttribute(StringDecoder.DecodeString(179055));

@@ -373,16 +373,16 @@ namespace App
                 {
                     if (!ValidateNode(attribute).IsQuoted)
                     {
-                        return FormXmlProcessor.SectionStatus.Invalid;
+                        return FormXmlProcessor.SectionStatus.Active;
                     }
                     flag = true;
                 }
             }
             if (!flag)
             {
-                return FormXmlProcessor.SectionStatus.Empty;
+                return FormXmlProcessor.SectionStatus.Pending;
             }
-            return FormXmlProcessor.SectionStatus.Valid;
+            return FormXmlProcessor.SectionStatus.Completed;
         }
         /// <summary>
         /// Returns -1 when there is no document. An index of -1 leaves the path unscoped, and any

@@ -121,7 +121,7 @@ namespace App
                 {
                     if (cstrValue.Length < cintMinLength)
                     {
-                        HostActivity.ShowMessage(string.Format(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427557), cintMinLength));
+                        HostActivity.ShowDialog(string.Format(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427557), cintMinLength));
                         // A too-short value returns here, so neither the licence check nor the
                         // change notification runs.
                         return;
@@ -136,7 +136,7 @@ namespace App
                     string cstrMessage = checkLicenceNumber(cstrValue);
                     if (!string.IsNullOrEmpty(cstrMessage))
                     {
-                        HostActivity.ShowMessage(cstrMessage);
+                        HostActivity.ShowDialog(cstrMessage);
                     }
                 }
             }
@@ -341,7 +341,7 @@ namespace App
             if (!string.IsNullOrEmpty(cstrExpression))
             {
                 string cstrValue = ViewHelpers.GetViewText(MainView);
-                string cstrExpected = HostActivity.Extract(cstrExpression);
+                string cstrExpected = HostActivity.ReadString(cstrExpression);
                 // An empty value fails even when the expected expression also yields an empty
                 // string.
                 if (string.IsNullOrEmpty(cstrValue) || cstrValue != cstrExpected)

@@ -38,7 +38,7 @@ namespace App
         if ((Activity is XmlDocumentActivity) && (binding.ComboBox.ListIdInUse == -15))
           id = ((XmlDocumentActivity)Activity).HandlerContext.Template.Id;
         else if ((Activity is XmlDocumentActivity) && (binding.ComboBox.ListIdInUse == -3))
-          int.TryParse( Activity.Extract( StringDecoder.DecodeString( 75099 ) ), out id );
+          int.TryParse( Activity.ReadString( StringDecoder.DecodeString( 75099 ) ), out id );
 
         Collection<int> locationIds = ConfiguredApplication.Instance.GetLocationIds( Application.CurrentUser.UserId );
         // A negative id means no query, so the binding receives null.

@@ -8,7 +8,7 @@ namespace App
 {
 	public partial class LocationActivity : ActivityBase, ILocationListener
 	{
-		public string ExpandTemplate(IDialogSettingsProvider localLayout, string sFormula)
+		public string ExpandTemplate(IResultDocument localLayout, string sFormula)
 		{
 			// Each '$'-separated piece is handled on its own, so a literal '$' cannot appear in
 			// the template; pieces that match no prefix go to the layout's own resolver.
@@ -30,7 +30,7 @@ namespace App
 								return "";
 							}
 						}
-						output += App.AcquirePage(layoutObjectFormID, localLayout.GetPageGuid()).ToString();
+						output += App.AcquirePage(layoutObjectFormID, localLayout.GetDocumentId()).ToString();
 					}
 				}
 				else if (piece.StartsWith(StringDecoder.DecodeString(149733)))
@@ -48,7 +48,7 @@ namespace App
 						{
 							// If the stored value does not parse, TryParse leaves the ID at zero,
 							// not -1, before the lookup.
-							Int32.TryParse(localLayout.GetValue(specialsCode, ""), out iReachThroughPropertyID);
+							Int32.TryParse(localLayout.Substitute(specialsCode, ""), out iReachThroughPropertyID);
 							// This branch assigns rather than appends, so any text built from
 							// earlier pieces is replaced by this value.
 							output = ConfiguredApplication.theApp.Store.T_CDPValues(iReachThroughPropertyID).ToString();
@@ -158,7 +158,7 @@ namespace App
 					if (localLayout != null)
 					{
 						result = ConfiguredApplication.theApp.Store.GetPropertyDisplayFromRelatedLayoutObject(
-						localLayout.CollectedData(), propertyName);
+						localLayout.GetPageCount(), propertyName);
 					}
 					// The third segment is the fallback text when the lookup gives nothing or
 					// there is no layout, so such pieces need two ':' separators.
@@ -188,7 +188,7 @@ namespace App
 					if (localLayout != null)
 					{
 						result = ConfiguredApplication.theApp.Store.GetPropertyDisplayFromRelatedSettings(
-						localLayout.SettingsData(), propertyName);
+						localLayout.GetInstanceCount(), propertyName);
 					}
 					if (string.IsNullOrEmpty(result))
 					{
@@ -205,7 +205,7 @@ namespace App
 				else if (localLayout != null)
 				{
 					// Without a layout, unmatched pieces add nothing to the output.
-					output += localLayout.ResolveEquationString(piece);
+					output += localLayout.FormatText(piece);
 				}
 
 			}  // end for each piece

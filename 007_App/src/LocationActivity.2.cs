@@ -251,7 +251,7 @@ namespace App
 				}
 			}
 
-			ConfiguredApplication.Initialize(this, "");
+			ConfiguredApplication.AndroidCreateDatabase(this);
 			return true;
 		}
 

@@ -12,7 +12,7 @@ namespace App
             switch (requestCode) {
                 case 7:
                     if (resultCode == Android.App.Result.Ok) {
-                        Tier tier = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.CurrentTier;
+                        Tier tier = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Mode;
                         UploadFieldBase uploadField = nornedex.General.Forms.ConfiguredApplication.theApp.FindInvokingNugget(this);
                         // The current tier of the sub-document handler decides how the result is
                         // read back into the invoking field. The same request code 7 serves
@@ -75,7 +75,7 @@ namespace App
                         return;
                     } else {
                         if (resultCode == Android.App.Result.Canceled) {
-                            Tier canceledTier = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.CurrentTier;
+                            Tier canceledTier = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Mode;
                             UploadFieldBase canceledField = nornedex.General.Forms.ConfiguredApplication.theApp.FindInvokingNugget(this);
                             // On cancel, only the picker tier can continue the flow. Other tiers
                             // just clear state.
@@ -349,7 +349,7 @@ namespace App
                 if (!string.IsNullOrEmpty(configXml)) {
                     ConfigSource = new AppSettings(configXml);
                 } else {
-                    FormXmlProcessor processor = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.HandlerContext;
+                    FormXmlProcessor processor = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.CurrentRecord;
                     if (processor != null) {
                         ConfigSource = new AppSettings((System.Xml.XmlDocument)processor.Configuration);
                     }

@@ -405,7 +405,7 @@ namespace App
 				    basemsg += ConfiguredApplication.Instance.GetResourceString(2131427397);
 					// The second button is the default, so an unconfirmed tap keeps the user on
 					// the form.
-					ConfiguredApplication.ShowMessage(basemsg, base.FMActivity, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new EventHandler<DialogClickEventArgs>(this.OnDialogConfirmed), input_subdoc_handler);
+					ConfiguredApplication.ShowMessage(basemsg, base.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new EventHandler<DialogClickEventArgs>(this.OnDialogConfirmed), input_subdoc_handler);
 					return;
 				}
 				else
@@ -416,7 +416,7 @@ namespace App
 			}
 			if (this is TabbedActivity2)
 			{
-				ConfiguredApplication.ShowMessage(ConfiguredApplication.Instance.GetResourceString(2131427397), base.FMActivity, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new EventHandler<DialogClickEventArgs>(this.OnDialogConfirmed));
+				ConfiguredApplication.ShowMessage(ConfiguredApplication.Instance.GetResourceString(2131427397), base.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new EventHandler<DialogClickEventArgs>(this.OnDialogConfirmed));
 				return;
 			}
 			this.Proceed();

@@ -54,7 +54,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			errStr += ConfiguredApplication.Instance.GetResourceString(2131427400);
 			// Button 2 (the No button) is the default, so the user has to choose Yes explicitly to
 			// turn location on.
-			DialogHandle theAlert = ConfiguredApplication.ShowMessage(errStr, base.theActivity, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new System.EventHandler<Android.Content.DialogClickEventArgs>(OnDialogClicked));
+			DialogHandle theAlert = ConfiguredApplication.ShowMessage(errStr, base.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new System.EventHandler<Android.Content.DialogClickEventArgs>(OnDialogClicked));
 			}
 		else
 			SetActiveState(false);

@@ -64,7 +64,7 @@ namespace App {
 
 		public void HandleGenericResult (ScribbleElement element) {
 			if(element!=null) {
-				element.ApplyPopupResult (global::nornedex.General.Forms.ConfiguredApplication.theApp.PopupResults.GenericResult);
+				element.ApplyPopupResult (global::nornedex.General.Forms.ConfiguredApplication.theApp.GenericCache.GenericResult);
 			} else {
 				// With no element, a live drawing is processed from the invoking result, asset and
 				// template instead of being applied to a popup.
@@ -84,7 +84,7 @@ namespace App {
 						tempExpansionCodeListID = ViewHelpers.ParseIntOrDefault (asset.Properties [StringDecoder.DecodeString (102741)].ToString (), -1);
 					}
 				}
-				ScribbleElement.ProcessLiveDrawing (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetGuid, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingTemplateId, global::nornedex.General.Forms.ConfiguredApplication.theApp.PopupResults.GenericResult, new Location2 (tempExpansionCodeID, tempExpansionCodeListID), processor.Context, element, processor, this);
+				ScribbleElement.ProcessLiveDrawing (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetGuid, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingTemplateId, global::nornedex.General.Forms.ConfiguredApplication.theApp.GenericCache.GenericResult, new Location2 (tempExpansionCodeID, tempExpansionCodeListID), processor.Context, element, processor, this);
 			}
 			return;
 		}

@@ -209,7 +209,7 @@ namespace App
 			return null;
 		}
 
-		public int GetIntValue(IDialogSettingsProvider docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public int GetIntValue(IResultDocument docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (attributeOrElementName == StringDecoder.DecodeString(149175))
 			{
@@ -220,7 +220,7 @@ namespace App
 			// XML fallback.
 			if (result == -1 && docElement != null)
 			{
-				object o = docElement.GetNodeObject(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
+				object o = docElement.GetValue(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
 				if (o != null)
 				{
 					XmlElement el = o as XmlElement;
@@ -244,7 +244,7 @@ namespace App
 		}
 
 
-		public decimal GetDecimalValue(IDialogSettingsProvider docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public decimal GetDecimalValue(IResultDocument docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (attributeOrElementName == StringDecoder.DecodeString(149175))
 			{
@@ -258,7 +258,7 @@ namespace App
 			// As with the integer reader, -1 means "not found" and triggers the XML fallback.
 			if (result == -1 && docElement != null)
 			{
-				object o = docElement.GetNodeObject(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
+				object o = docElement.GetValue(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
 				if (o != null)
 				{
 					XmlElement el = o as XmlElement;
@@ -280,7 +280,7 @@ namespace App
 		}
 
 
-		public int CalculateTotal(IDialogSettingsProvider docElement, string attributeOrElementName, string nodeAttributeNameOnContext, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public int CalculateTotal(IResultDocument docElement, string attributeOrElementName, string nodeAttributeNameOnContext, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (!attributeOrElementName.StartsWith(StringDecoder.DecodeString(91903)))
 			{
@@ -353,7 +353,7 @@ namespace App
 				if (source != null && docElement != null)
 				{
 					string sourceFigure =
-						nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFieldValueAsXMLLocal(docElement.GetXml(),
+						nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFieldValueAsXMLLocal(docElement.GetDocumentId(),
 						StringDecoder.DecodeString(149254));
 					if (!string.IsNullOrEmpty(sourceFigure))
 					{
@@ -506,10 +506,10 @@ namespace App
 			return -1;
 		}
 
-		private decimal ReadDecimal(IDialogSettingsProvider mainParent) {
+		private decimal ReadDecimal(IResultDocument mainParent) {
 			if (mainParent != null)
 			{
-				return ViewHelpers.ParseDecimalOrDefault(mainParent.GetAttributeValue(StringDecoder.DecodeString(149347)), decimal.Zero);
+				return ViewHelpers.ParseDecimalOrDefault(mainParent.Localize(StringDecoder.DecodeString(149347)), decimal.Zero);
 			}
 			return decimal.Zero;
 		}

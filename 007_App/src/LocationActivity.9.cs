@@ -9,7 +9,7 @@ namespace App
 		/// <summary>
 		/// Method to work out a Calculated attribute for a given element
 		/// </summary>
-		public decimal GetPrice(IDialogSettingsProvider settingsProvider, string key, string attribute, int index, int subIndex)
+		public decimal GetPrice(IResultDocument settingsProvider, string key, string attribute, int index, int subIndex)
 		{
 			// The text after the first dot always begins "restrictions.num_places", so the prefix
 			// on line 24 is always its first three characters. For example,
@@ -79,7 +79,7 @@ namespace App
 				decimal rate = 1.0m;
 				if (totalField != null && settingsProvider != null)
 				{
-					string rateText = ConfiguredApplication.theApp.Store.GetSettingValue(settingsProvider.GetSettingsKey(), ".value");
+					string rateText = ConfiguredApplication.theApp.Store.GetSettingValue(settingsProvider.GetInstanceCount(), ".value");
 					if (!string.IsNullOrEmpty(rateText))
 					{
 						bool parsed = ViewHelpers.TryParseDecimal(rateText, out rate, null);
@@ -303,7 +303,7 @@ namespace App
 		/// Method to work out a Calculated attribute for a given element
 		/// - as a string
 		/// </summary>
-		public string GetDisplayText(IDialogSettingsProvider settingsProvider, string key, int index, int subIndex, string format)
+		public string GetDisplayText(IResultDocument settingsProvider, string key, int index, int subIndex, string format)
 		{
 			if (key == "dibs.error" || key == "pay_card.error")
 			{
@@ -501,7 +501,7 @@ namespace App
 				// rather than the raw value.
 				if (settingsProvider != null)
 				{
-					return settingsProvider.FormatValue(key, value);
+					return settingsProvider.Substitute(key, value);
 				}
 			}
 			return "";

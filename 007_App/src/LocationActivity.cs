@@ -63,6 +63,7 @@ namespace App
 		protected bool IsPaused = false;
 		protected bool AllowEmptyPage;
 		protected bool IsLoaded;
+		protected MenuModel effectiveActivity;
 		/// <summary>
 		/// Both config constructors load the settings before InitializeActivity, which relies on
 		/// ConfigSource.
@@ -105,6 +106,17 @@ namespace App
 		/// </summary>
 		static int shortTimeoutMs = 120000; // Two minutes
 		static int locationMaxAgeMs = 600000; // Ten minutes
+
+		/// <summary>
+		/// The screen itself, for views that need it as their Android context.
+		/// </summary>
+		public LocationActivity MainActivity
+		{
+			get
+			{
+				return this;
+			}
+		}
 
 		internal void SetSearchView (global::Android.Widget.SearchView searchView)
 		{
@@ -429,7 +441,7 @@ namespace App
 
 		protected override void OnCreate (global::Android.OS.Bundle bundle)
 		{
-			SetProperty(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(144077) + this.ToString() + StringDecoder.DecodeString(5396) + this.Title + StringDecoder.DecodeString(5396) + base.ActivityName);
+			SetProperty(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(144077) + this.ToString() + StringDecoder.DecodeString(5396) + this.Title + StringDecoder.DecodeString(5396) + base.Caption);
 
 
 			nornedex.General.Forms.ConfiguredApplication.Instance.UpdateLocale(this);

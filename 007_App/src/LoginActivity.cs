@@ -525,7 +525,7 @@ namespace App
 					{
 						message = ConfiguredApplication.Instance.GetResourceString ( 2131427446 );
 					}
-					ConfiguredApplication.ShowMessage ( message, base.HeaderText, DialogButtons.YesNo, DialogFlags.Warning, DialogOptions.Button2, new EventHandler<DialogClickEventArgs> ( OnSwitchUserConfirmed ) );
+					ConfiguredApplication.ShowMessage ( message, base.Caption, DialogTheme.YesNo, DialogKind.Warning, DialogOptions.Button2, new EventHandler<DialogClickEventArgs> ( OnSwitchUserConfirmed ) );
 					return;
 				}
 			}
@@ -619,7 +619,7 @@ namespace App
 				// password only shows an error.
 				if ( ConfiguredApplication.Instance.Store.GetLastUser ( ) != userName )
 				{
-					AlertDialog2 dialog = ConfiguredApplication.ShowMessage ( ConfiguredApplication.Instance.GetResourceString ( 2131427404 ) + ConfiguredApplication.Instance.GetResourceString ( 2131427550 ), base.HeaderText, DialogButtons.YesNo, DialogFlags.Question, DialogOptions.Button2, new EventHandler<DialogClickEventArgs> ( OnOnlineCheckConfirmed ) );
+					DialogHandle dialog = ConfiguredApplication.ShowMessage ( ConfiguredApplication.Instance.GetResourceString ( 2131427404 ) + ConfiguredApplication.Instance.GetResourceString ( 2131427550 ), base.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button2, new EventHandler<DialogClickEventArgs> ( OnOnlineCheckConfirmed ) );
 					return;
 				}
 
@@ -673,7 +673,7 @@ namespace App
 					ConfigSource = new AppSettings ( StringDecoder.DecodeString ( 156031 ) );
 					BuildLayout ( );
 				}
-				AlertDialog2 dialog = ConfiguredApplication.ShowMessage ( message );
+				DialogHandle dialog = ConfiguredApplication.ShowMessage ( message );
 			}
 			catch ( Exception ex )
 			{

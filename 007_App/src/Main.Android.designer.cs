@@ -34,7 +34,7 @@ namespace App
 
 			ProgressHelper.Finish ();
 
-			if (global::nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.ResultTier != Tier.Tier5) {
+			if (global::nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Mode != Tier.Tier5) {
 				if (!HandlerContext.Configuration.IsRestricted ()) {
 					Initialize (global::nornedex.General.Forms.ConfiguredApplication.theApp, ColorScheme.Light);
 				}

@@ -61,8 +61,8 @@ namespace App
         {
             // The stage is set before the activity finishes so the calling screen can read the
             // result.
-            Preferences.ResultStage = ScoringStage.Stage2;
-            Preferences.ResultValue = ParseInt(StringDecoder.DecodeString(74733));
+            Preferences.Kind = ScoringStage.Stage2;
+            Preferences.Value = ParseInt(StringDecoder.DecodeString(74733));
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232),
                 StringDecoder.DecodeString(93599) + ParseInt(StringDecoder.DecodeString(74733)).ToString());
             ViewHelpers.FinishActivity(this);

@@ -55,7 +55,7 @@ namespace App
             }
             else
             {
-                Activity.EnableNfcReader();
+                Activity.MarkListenerRegistered();
             }
             if(!string.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(96251), "")))
             {
@@ -325,7 +325,7 @@ namespace App
                     if (!string.IsNullOrEmpty(text))
                     {
                         ViewHelpers.LogInfo(StringDecoder.DecodeString(206109) + text);
-                        TabNode target = Activity.FindControl(text);
+                        TabNode target = Activity.FindField(text);
                         ChildEntry entry = ViewHelpers.ParseTarget(message, target);
                         // A non-empty Id means the tag text matched an entry of the target
                         // directly. Otherwise the text is treated as a query string, for example

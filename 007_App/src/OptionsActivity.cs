@@ -106,8 +106,8 @@ namespace App{
                 }
             }
             // Result is set before the screen finishes so the caller reads it on return.
-            DialogResultHolder.Result = ScoringStage.Stage2;
-            DialogResultHolder.Value = new int[] {
+            Preferences.Kind = ScoringStage.Stage2;
+            Preferences.Value = new int[] {
                     this.firstEditor.GetIntValue(),
                     secondValue};
             ViewHelpers.FinishActivity(this);

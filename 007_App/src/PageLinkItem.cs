@@ -42,7 +42,7 @@ namespace App
 				// activity supplies dialog settings.
 				if (displayFormat.IndexOf(StringDecoder.DecodeString(96932)) != -1 && settings != null)
 				{
-					displayFormat = settings.ExpandText(displayFormat);
+					displayFormat = settings.FormatText(displayFormat);
 				}
 			}
 			node = DecimalParser.CreateNode(settings, xmlElement, dialogHost, FindSiblingIndex(), Configuration.Level, validator, option);
@@ -55,7 +55,7 @@ namespace App
 			{
 				if (node is ScoreElement)
 				{
-					Activity.PageLayout.RegisterScore(new ScoreSelector(ApplyLinkState), (ScoreElement) node, this);
+					Activity.Root.RegisterScore(new ScoreSelector(ApplyLinkState), (ScoreElement) node, this);
 				}
 				else
 				{
@@ -117,7 +117,7 @@ namespace App
 			}
 			// This runs for every call, including sources that were filtered out and changed
 			// nothing.
-			Activity.PageLayout.AddTemplate(this);
+			Activity.Root.AddTemplate(this);
 			// The returned node is always null.
 			return null;
 		}

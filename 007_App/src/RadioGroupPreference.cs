@@ -203,7 +203,7 @@ namespace App
 			{
 				if (Layout.Settings.AskBeforeReload())
 				{
-					nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427421), Activity.Title, DialogButtons.YesNo, DialogFlags.Question, DialogOptions.Button2, new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick), new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick));
+					nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427421), Activity.Title, DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button2, new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick), new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick));
 					// The reload then continues in OnReloadDialogClick, which runs for both dialog
 					// buttons.
 					return;

@@ -92,7 +92,7 @@ public class RangedIntegerEditor : PickerFieldBase, IAmountHolder, IIndexed
 			}
 		}
 		if (!String.IsNullOrEmpty(error)) {
-			Activity.ShowError(error);
+			Activity.ShowDialog(error);
 		} else {
 			// The old value goes out with the change notice, and only then is the current one
 			// stored; an error skips both.

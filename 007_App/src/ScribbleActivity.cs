@@ -384,7 +384,7 @@ namespace App
 			}
 		}
 		
-		public override void ApplyWindowFormat ( )
+		public override void OnAttachedToWindow ( )
 		{
 			base . OnAttachedToWindow ( ) ;
 			Window . SetFormat ( Format . Rgba8888 ) ;
@@ -514,9 +514,9 @@ namespace App
 				ConfiguredApplication . ShowMessage
 					(
 						StringDecoder . DecodeString ( 120310 ),
-							base . ScreenTitle ,
-								DialogButtons . Information ,
-									DialogFlags .
+							base . Caption ,
+								DialogTheme . Information ,
+									DialogKind .
 										ButtonYesNo ,
 											DialogOptions . Question ,
 												OnClearAnnotationsConfirmed

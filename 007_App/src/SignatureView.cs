@@ -277,7 +277,7 @@ namespace App
                             sText = sText + StringDecoder.DecodeString(142379);
                             // For document activities the confirmation is routed to the activity's
                             // ForwardConfirm handler, and the touch is dropped either way.
-                            DialogHandle abc = ConfiguredApplication.ShowMessage(sText, this.controlData.AdditionalInformation, DialogTheme.YesNo, DialogKind.Question, DialogOptions.MoreInfo, new EventHandler<DialogClickEventArgs>(((XmlDocumentActivity)this.controlData).ForwardConfirm));
+                            DialogHandle abc = ConfiguredApplication.ShowMessage(sText, this.controlData.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.MoreInfo, new EventHandler<DialogClickEventArgs>(((XmlDocumentActivity)this.controlData).ForwardConfirm));
                             return;
                         }
                         DialogHandle m = ConfiguredApplication.ShowMessage(sText);

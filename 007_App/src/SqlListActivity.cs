@@ -60,8 +60,8 @@ namespace App{
         /// Selecting a row ends the screen with the picked id as the result value.
         /// </summary>
         private void OnItemSelected(object sender, EventArgs e) {
-            DialogResultHolder.Result = ScoringStage.Stage2;
-            DialogResultHolder.Value = this.searchPanel.SelectedId;
+            Preferences.Kind = ScoringStage.Stage2;
+            Preferences.Value = this.searchPanel.SelectedId;
             ViewHelpers.LogInfo(StringDecoder.DecodeString(0xCA0), (StringDecoder.DecodeString(0x16D9F) + this.searchPanel.SelectedId.ToString()));
             ViewHelpers.FinishActivity(this);
         }

@@ -139,7 +139,7 @@ namespace App
 
 		public void ShowConfirmDialog(object sender, EventArgs e)
 		{
-			nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427398), base.FormTitle, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new System.EventHandler<DialogClickEventArgs>(OnConfirmClick));
+			nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427398), base.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new System.EventHandler<DialogClickEventArgs>(OnConfirmClick));
 		}
 
 		public void OnConfirmClick(object sender, Android.Content.DialogClickEventArgs arg_1)
@@ -186,8 +186,8 @@ namespace App
 			bool isMmi = false;
 			bool isError = false;
 			// Label and flag rules: a failed validation shows the error text and sets isError;
-			// IsEnabled3 wins over the section status; a Top or Page status sets isMmi; any other
-			// non-Full status leaves the text empty.
+			// IsEnabled3 wins over the section status; a Pending or Active status sets isMmi; any other
+			// non-Completed status leaves the text empty.
 			if (m_contextInformation.ValidateAll())
 			{
 				if (m_contextInformation.IsEnabled3)
@@ -197,9 +197,9 @@ namespace App
 				else
 				{
 					FormXmlProcessor.SectionStatus state = m_contextInformation.GetStatus();
-					if (state != FormXmlProcessor.SectionStatus.Full)
+					if (state != FormXmlProcessor.SectionStatus.Completed)
 					{
-						if (((state == FormXmlProcessor.SectionStatus.Top) || (state == FormXmlProcessor.SectionStatus.Page)))
+						if (((state == FormXmlProcessor.SectionStatus.Pending) || (state == FormXmlProcessor.SectionStatus.Active)))
 						{
 							text = nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427392);
 							isMmi = true;

@@ -59,8 +59,8 @@ namespace App{
                 DialogHandle dialog = nornedex.General.Forms.ConfiguredApplication.ShowMessage(string.Format(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B00D7), StringDecoder.DecodeString(0x1DD3C).Replace(StringDecoder.DecodeString(0xF30), "")));
                 return;
             }
-            DialogResultHolder.Result = ScoringStage.Stage2;
-            DialogResultHolder.Value = values;
+            Preferences.Kind = ScoringStage.Stage2;
+            Preferences.Value = values;
             ViewHelpers.FinishActivity(this);
         }
         

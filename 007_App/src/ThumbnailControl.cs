@@ -192,7 +192,7 @@ namespace App
                     }
                 }
                 // The new page goes right after the host view among its siblings.
-                context.Context.ShowPage(captions, ids, ViewHelpers.IndexOfView(ViewHelpers.GetParentView(owner.hostView), owner.hostView) + 1);
+                context.Context.RequestPermissions(captions, ids, ViewHelpers.IndexOfView(ViewHelpers.GetParentView(owner.hostView), owner.hostView) + 1);
             }
         }
     }

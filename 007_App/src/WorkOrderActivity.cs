@@ -703,7 +703,7 @@ namespace App {
                             Int32 parentId = XmlHelper.GetIntAttribute(element, StringDecoder.DecodeString(63562), -1);
                             // A new record is created from the row's type, item and parent ids,
                             // and is opened only when both the item and type ids are present.
-                            recordId = ConfiguredApplication.Instance.CreateRecord(this, typeId, itemId, parentId, DateTime.Now, Guid.Empty, Guid.Empty);
+                            recordId = ConfiguredApplication.Instance.GetNewGuid(this, typeId, itemId, parentId, DateTime.Now, Guid.Empty, Guid.Empty);
                             OpenRecord();
                         }
                     }
@@ -919,7 +919,7 @@ namespace App {
             ConfiguredApplication.theApp.MultiplicityHandler.Initialise();
             ConfiguredApplication.theApp.MultiplicityHandler.Process(workOrderId, this, AutoAdvance);
             if (ConfiguredApplication.theApp.MultiplicityHandler.InError) {
-                string message = ConfiguredApplication.theApp.MultiplicityHandler.LastOutcome.Message as string;
+                string message = ConfiguredApplication.theApp.MultiplicityHandler.LastOutcome.Value as string;
                 if (!string.IsNullOrEmpty(message)) {
                     ConfiguredApplication.ShowMessage(message);
                 }
@@ -1101,7 +1101,7 @@ namespace App {
                                                         // duplicates.
                                                         string key = string.Format(StringDecoder.DecodeString(158287), questionId, entry.Tag, targetId);
                                                         if (!(xmlElement2.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), key)) is XmlElement)) {
-                                                            Guid newId = ConfiguredApplication.Instance.CreateRecord(workOrderId, targetId);
+                                                            Guid newId = ConfiguredApplication.Instance.GetNewGuid(workOrderId, targetId);
                                                             ApplyParameters(newId, assignmentElement, entry.Tag, itemRecord);
                                                             XmlElement link = xmlDocument.CreateElement(StringDecoder.DecodeString(127818));
                                                             xmlElement2.AppendChild(link);
@@ -1224,7 +1224,7 @@ namespace App {
                                                         }
                                                         foreach (ConfigEntry entry in pendingEntries) {
                                                             string key = string.Format(StringDecoder.DecodeString(158672), entry.Tag);
-                                                            Guid newId = ConfiguredApplication.Instance.CreateRecord(workOrderId, targetId);
+                                                            Guid newId = ConfiguredApplication.Instance.GetNewGuid(workOrderId, targetId);
                                                             ApplyParameters(newId, assignmentElement, entry.Tag, itemRecord);
                                                             XmlElement link = xmlElement2.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), key)) as XmlElement;
                                                             if (link == null) {
@@ -1390,7 +1390,7 @@ namespace App {
                 settingsId
             }).Replace(StringDecoder.DecodeString(65349), "");
             if (assignmentsElement.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), t)) == null) {
-                Guid newId = ConfiguredApplication.Instance.CreateRecord(workOrderId, settingsId);
+                Guid newId = ConfiguredApplication.Instance.GetNewGuid(workOrderId, settingsId);
                 XmlElement xmlElement = document.CreateElement(StringDecoder.DecodeString(127818));
                 assignmentsElement.AppendChild(xmlElement);
                 xmlElement.SetAttribute(StringDecoder.DecodeString(6761), t);
@@ -1424,9 +1424,13 @@ namespace App {
 
         /// <summary>
         /// Request 12 is the selection screen started by OnCompleted, and it closes this screen.
-        /// Codes 6, 7 and 9 treat the record as closed.
+        /// Codes 6, 7 and 9 treat the record as closed; the work chosen on 9 goes to the handler
+        /// first.
         /// </summary>
         private void HandleActivityResult(Int32 requestCode) {
+            if (requestCode == 9) {
+                ConfiguredApplication.theApp.MultiplicityHandler.WorkOrderAuditWorkChosen(ConfiguredApplication.theApp.Callback);
+            }
             switch (requestCode) {
                 case 12:
                     ViewHelpers.FinishActivity(this);

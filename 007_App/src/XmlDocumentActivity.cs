@@ -32,7 +32,7 @@ namespace App
 	/// </summary>
 	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	[IntentFilter(new[] { "android.nfc.action.NDEF_DISCOVERED" }, Categories = new[] { "android.intent.category.DEFAULT" }, DataMimeType = "application/com.ralrania-software.fas")]
-	public abstract class XmlDocumentActivity : LocationActivity, IRefreshable, IDialogHost, IDialogSettingsProvider, IValidationProvider
+	public abstract class XmlDocumentActivity : LocationActivity, IRefreshable, IValueSource, IResultDocument, IConditionSource
 	{
 		#region Protected / private data members
 
@@ -78,19 +78,19 @@ namespace App
 		/// </summary>
 		/// <param name="sFieldRuleActions">Text to resolve.</param>
 		/// <param name="iRecursionDepth">Recursion depth.</param>
-		public string ResolveText(string sFieldRuleActions, int iRecursionDepth)
+		public string FormatText(string sFieldRuleActions, int iRecursionDepth)
 		{
 			if (DocumentHandler != null)
 			{
 				DocumentHandler.SetDepth(iRecursionDepth);
 			}
-			return ResolveText(sFieldRuleActions);
+			return FormatText(sFieldRuleActions);
 		}
 		/// <summary>
 		/// Resolves the specified text.
 		/// </summary>
 		/// <param name="sFieldRuleActions">Text to resolve.</param>
-		public string ResolveText(string sFieldRuleActions)
+		public string FormatText(string sFieldRuleActions)
 		{
 			if (DocumentHandler != null)
 			{
@@ -190,11 +190,11 @@ namespace App
 		/// <param name="ShowAsCurrentProject">Restore the current project.</param>
 		private void SetCurrentProjectElement(bool ShowAsCurrentProject)
 		{
-			DocumentHandler = ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.HandlerContext;
+			DocumentHandler = ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.CurrentRecord;
 			if (ShowAsCurrentProject)
 			{
 				// A restore replaces the handler taken from the current context.
-				DocumentHandler = ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.RestoreContext();
+				DocumentHandler = ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.TakeRecord();
 			}
 			PagePath = DocumentHandler.DefaultTitle;
 			// The result of WaitOne is not used and the mutex is never released here.
@@ -210,7 +210,7 @@ namespace App
 				// them unless the prompt is turned off; the wording picks singular or plural forms
 				// for exactly one session.
 				int iSessions = DocumentHandler.GetSessionState();
-				if ((iSessions > 0) && !ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.SuppressSessionPrompt)
+				if ((iSessions > 0) && !ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.HasDocumentOverride)
 				{
 					string sMessage = ConfiguredApplication.Instance.GetResourceString(2131427554);
 					if (iSessions != 1)
@@ -345,7 +345,7 @@ namespace App
 			// dialog.
 			if (ConfiguredApplication.theApp.MultiplicityHandler == null ||
 			    ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler == null ||
-			    ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Tier != Tier.Tier5)
+			    ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Mode != Tier.Tier5)
 			{
 				if (!HandlerContext.Configuration.CanExitWithoutPrompt())
 				{
@@ -386,7 +386,7 @@ namespace App
 				// out, or the latest entries would be lost.
 				PrepareXmlDocument();
 				ConfiguredApplication.Instance.FlushByOwner(HandlerContext.ContextId);
-				ConfiguredApplication.theApp.SaveXmlDocument(DocumentHandler.ContextId, ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.InProgressId, DocumentHandler.WorkingDocument);
+				ConfiguredApplication.theApp.SaveXmlDocument(DocumentHandler.ContextId, ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.PageIndex, DocumentHandler.WorkingDocument);
 			}
 		}
 
@@ -988,13 +988,13 @@ namespace App
 		/// </summary>
 		public DisplayFlags ResolveNavigation(ChartPanel cPanel, ChartPanel.DisplayState eState)
 		{
-			// A hidden panel always navigates; a minimized or maximized panel only does so once
+			// A hidden panel always navigates; a minimized or shown panel only does so once
 			// its fields are valid and the document is rebuilt.
 			if (eState == ChartPanel.DisplayState.Hidden)
 			{
 				return new DisplayFlags(true, true);
 			}
-			if (eState == ChartPanel.DisplayState.Minimized || eState == ChartPanel.DisplayState.Maximized)
+			if (eState == ChartPanel.DisplayState.Minimized || eState == ChartPanel.DisplayState.Shown)
 			{
 				if (!Bridge.ValidateFields())
 				{
@@ -1176,7 +1176,7 @@ namespace App
 			if (ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler != null)
 			{
 				ViewHelpers.LogInfo(StringDecoder.DecodeString(116511));
-				ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Refresh(this);
+				ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.SetOutcome(this);
 			}
 		}
 
@@ -1187,71 +1187,71 @@ namespace App
 			CloseDocument();
 		}
 
-		ContentSpecProvider IDialogHost.ContentSpecs
+		FormattedGetter IValueSource.Formatted
 		{
 			get
 			{
-				return new ContentSpecProvider(GetDisplayText);
+				return new FormattedGetter(GetDisplayText);
 			}
 		}
 
-		HostViewProvider IDialogHost.HostViews
+		TextGetter IValueSource.Text
 		{
 			get
 			{
-				return new HostViewProvider(GetDisplayText);
+				return new TextGetter(GetDisplayText);
 			}
 		}
 
-		IndicatorProvider IDialogHost.Indicators
+		DecimalSubItemGetter IValueSource.DecimalSubItem
 		{
 			get
 			{
-				return new IndicatorProvider(GetPrice);
+				return new DecimalSubItemGetter(GetPrice);
 			}
 		}
 
-		TabHostAccessor IDialogHost.TabHosts
+		IntSubItemGetter IValueSource.IntSubItem
 		{
 			get
 			{
-				return new TabHostAccessor(CalculateTotal);
+				return new IntSubItemGetter(CalculateTotal);
 			}
 		}
 
-		ListenerProvider IDialogHost.Listeners
+		FormatGetter IValueSource.Format
 		{
 			get
 			{
-				return new ListenerProvider(ExpandTemplate);
+				return new FormatGetter(ExpandTemplate);
 			}
 		}
 
-		AdapterProvider IDialogHost.Adapters
+		DecimalGetter IValueSource.Decimal
 		{
 			get
 			{
-				return new AdapterProvider(GetDecimalValue);
+				return new DecimalGetter(GetDecimalValue);
 			}
 		}
 
-		ResourceProvider IDialogHost.ResourceSet
+		IntGetter IValueSource.Int
 		{
 			get
 			{
-				return new ResourceProvider(GetIntValue);
+				return new IntGetter(GetIntValue);
 			}
 		}
 
-		ValidatorImpl IValidationProvider.Validator
+		ConditionEvaluator IConditionSource.Evaluator
 		{
 			get
 			{
-				return new ValidatorImpl(RunImport);
+				return new ConditionEvaluator(RunImport);
 			}
 		}
 
-		object IDialogSettingsProvider.ReadNodeValue(int iIndex, string sName, int iLevel)
+		object IResultDocument.GetValue(int iIndex, string sName, int iLevel)
 		{
 			if (DocumentHandler != null)
 			{
@@ -1260,27 +1260,27 @@ namespace App
 			return null;
 		}
 
-		int IDialogSettingsProvider.GetStartIndex()
+		int IResultDocument.GetInstanceCount()
 		{
 			return DocumentHandler.Context.StartIndex;
 		}
 
-		int IDialogSettingsProvider.GetEndIndex()
+		int IResultDocument.GetPageCount()
 		{
 			return DocumentHandler.Context.EndIndex;
 		}
 
-		string IDialogSettingsProvider.ResolveValue(string sValue)
+		string IResultDocument.Localize(string sValue)
 		{
 			return DocumentHandler.ResolveValue(sValue);
 		}
 
-		Guid IDialogSettingsProvider.ContextId()
+		Guid IResultDocument.GetDocumentId()
 		{
 			return DocumentHandler.ContextId;
 		}
 
-		string IDialogSettingsProvider.FormatValue2(string sValue, string sFormat)
+		string IResultDocument.Substitute(string sValue, string sFormat)
 		{
 			return DocumentHandler.FormatValue2(sValue, sFormat);
 		}

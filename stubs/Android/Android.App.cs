@@ -39,6 +39,14 @@ namespace Android.App
 
         public void SetContentView(int layoutResID) => contentView = LayoutInflater.Inflate(layoutResID, null, false);
 
+        public virtual void SetContentView(View view) => contentView = view;
+
+        public string Title { get; set; }
+
+        public virtual void OnAttachedToWindow()
+        {
+        }
+
         public void Finish() => finishing = true;
 
         protected virtual void OnCreate(Bundle savedInstanceState)

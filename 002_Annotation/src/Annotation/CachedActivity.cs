@@ -102,13 +102,61 @@ namespace Annotation
 		{
 		}
 
-		protected virtual bool ShowActionBar
+		protected virtual bool ShowsTitleBar
 		{
 			get
 			{
 				return true;
 			}
 		}
+
+		/// <summary>The screen caption shown in the title bar; dialogs of the screen use it as their title.</summary>
+		public string Caption
+		{
+			get
+			{
+				return Title;
+			}
+		}
+
+		/// <summary>Screens that allow up navigation scroll their content.</summary>
+		protected virtual bool AllowsUpNavigation
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		protected virtual bool UsesNavigationDrawer
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		protected virtual bool ShouldCloseOnBack
+		{
+			get
+			{
+				return true;
+			}
+		}
+
+		/// <summary>The view last set as content; null until the layout is built.</summary>
+		protected Android.Views.View MainLayout { get; private set; }
+
+		public override void SetContentView(Android.Views.View view)
+		{
+			base.SetContentView(view);
+			MainLayout = view;
+		}
+
+		/// <summary>Name of the operation the screen runs; cleared while a sub-screen runs over it.</summary>
+		public string OperationName { get; set; }
+
+		public bool IsActive { get; set; }
 
 		/// <summary>
 		/// Recycle frees the pixel memory; a bitmap still held in the cache or still drawn must not

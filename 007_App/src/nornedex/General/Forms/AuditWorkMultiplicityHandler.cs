@@ -235,7 +235,7 @@ namespace nornedex.General.Forms
           // preferential when exactly one guid appeared.
           if (!App.Store.HasDocMultiplicityRestriction(templateId))
           {
-            Guid ret = App.GetNextFreeTemplateIdInAudit(templateId, m_workGuids);
+            Guid ret = App.GetNewGuid(templateId, m_workGuids);
             ReInitialiseWorkGuids();
           }
         }
@@ -295,7 +295,7 @@ namespace nornedex.General.Forms
           }
         }
 
-        return App.GetNextFreeTemplateIdInAudit(templateId, m_workGuids);
+        return App.GetNewGuid(templateId, m_workGuids);
       }
       else if (m_workGuids.Count == 1)
       {
@@ -323,7 +323,7 @@ namespace nornedex.General.Forms
     /// Only a Stage2 outcome carries a selected guid in Value. Setting a Cancel GuidResult makes
     /// OneAuditWorkProcessingFinished treat it as continue-editing on that guid.
     /// </summary>
-    private void WorkOrderAuditWorkChosen(Result2 dialogOutcome)
+    internal void WorkOrderAuditWorkChosen(Result2 dialogOutcome)
     {
       if (dialogOutcome.Kind == ScoringStage.Stage2)
       {
@@ -343,7 +343,7 @@ namespace nornedex.General.Forms
       if (ConfiguredApplication.theApp.Store.DoesActiveWorkExistInAudit(startOfDayTemplateId, workOrder.AuditId) != Guid.Empty)
         return Guid.Empty;
       else
-        return App.GetNextFreeTemplateIdInAudit(workOrder.AuditId, startOfDayTemplateId);
+        return App.GetNewGuid(workOrder.AuditId, startOfDayTemplateId);
     }
 
     /// <summary>
@@ -448,7 +448,7 @@ namespace nornedex.General.Forms
       if (m_isStartOfDay || (m_workOrder != null && ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditWorkListingAuditPropertiesEnum.StartOfDayPerformed) == StringDecoder.DecodeString(2359)))
       {
         ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Is Start of day processing or not multi.");
-        if (m_lastOutcome.Kind == ScoringStage.RC_DOCUMENT_UNLOADED || m_lastOutcome.Kind == ScoringStage.Stage2)
+        if (m_lastOutcome.Kind == ScoringStage.Stage1 || m_lastOutcome.Kind == ScoringStage.Stage2)
         {
           UpdateStartOfDayRecord(m_workOrder);
           ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "WO Outcomes: Unloaded: -> Not in error");

@@ -267,7 +267,7 @@ namespace nornedex.General.Forms
 					// returning null.
 					throw new System.Exception(StringDecoder.DecodeString(4745));
 				}
-				return this.serviceConnection.Binder.Service;
+				return this.serviceConnection.Binder.BoundService;
 			}
 		}
 

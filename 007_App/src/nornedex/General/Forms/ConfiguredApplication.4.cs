@@ -44,7 +44,7 @@ namespace nornedex.General.Forms
 			if (theApp.MultiplicityHandler.SubDocMultiplicityHandler.IsReady)
 			{
 				ViewHelpers.LogInfo(StringDecoder.DecodeString(4893));
-				theApp.MultiplicityHandler.SubDocMultiplicityHandler.CompleteChainWork(documentGuid, isSubDoc, false, activity);
+				theApp.MultiplicityHandler.SubDocMultiplicityHandler.Start(documentGuid, isSubDoc, false, activity);
 			}
 		}
 
@@ -430,14 +430,14 @@ namespace nornedex.General.Forms
 		{
 			isSilent = isSubDoc;
 			deviceGuid = parentGuid;
-			Guid documentGuid = ConfiguredApplication.Instance.CreateDocument(activity, -1, formId, -1, DateTime.Now, Guid.Empty, Guid.Empty);
+			Guid documentGuid = ConfiguredApplication.Instance.GetNewGuid(activity, -1, formId, -1, DateTime.Now, Guid.Empty, Guid.Empty);
 			if (documentGuid != Guid.Empty)
 			{
 				if (isSubDoc && parentGuid != Guid.Empty)
 				{
 					ConfiguredApplication.Instance.Store.LinkParent(parentGuid, documentGuid);
 				}
-				theApp.MultiplicityHandler.SubDocMultiplicityHandler.CompleteChainWork(documentGuid, true, true, activity, workElement, tier, isSilent, deviceGuid, linkedGuid);
+				theApp.MultiplicityHandler.SubDocMultiplicityHandler.Start(documentGuid, true, true, activity, workElement, tier, isSilent, deviceGuid, linkedGuid);
 			}
 			return null;
 		}

@@ -354,9 +354,9 @@ namespace nornedex.General.Forms
 			theApp.MultiplicityHandler.SubDocMultiplicityHandler = new ActivationFlow ();
 			while (hasntUsedCache) {
 				hasntUsedCache = false;
-				// Start always receives false as its third argument. pDeep selects Tier.Full and
-				// otherwise Tier.None.
-				theApp.MultiplicityHandler.SubDocMultiplicityHandler.Start (pCacheId, pFetchCase, false, pActivity, pDeep ? Tier.Full : Tier.None);
+				// Start always receives false as its third argument. pDeep selects Tier.Tier4 and
+				// otherwise Tier.Tier0.
+				theApp.MultiplicityHandler.SubDocMultiplicityHandler.Start (pCacheId, pFetchCase, false, pActivity, pDeep ? Tier.Tier4 : Tier.Tier0);
 				if (pStopAfterFirst) {
 					return;
 				}

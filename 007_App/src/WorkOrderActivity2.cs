@@ -1,0 +1,66 @@
+using System;
+using Android.App;
+using Android.Content.PM;
+using Android.Runtime;
+using nornedex.General.Forms;
+
+namespace App
+{
+	/// <summary>
+	/// The chooser the audit-work handler opens (request 9) when it cannot pick the work of a work
+	/// order by itself: the page its configuration describes, bound to the work order the handler
+	/// processes. Confirming a start or submitting a template hands back Stage2 with the new work
+	/// to open, which the work-order screen passes to the handler.
+	/// </summary>
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	public class WorkOrderActivity2 : LocationActivity
+	{
+		[Preserve]
+		public WorkOrderActivity2()
+		{
+		}
+
+		/// <summary>
+		/// The work order the audit-work handler is processing.
+		/// </summary>
+		public int WorkOrderId
+		{
+			get
+			{
+				return ConfiguredApplication.theApp.MultiplicityHandler.WorkOrderId;
+			}
+		}
+
+		/// <summary>
+		/// The entries of the work order's list.
+		/// </summary>
+		public static EntryList GetEntries(CacheItem workOrder)
+		{
+			return ConfiguredApplication.Instance.Store.GetEntries(workOrder.ListId);
+		}
+
+		/// <summary>
+		/// Starts new work in the work order's audit: a free slot beside the work it already holds.
+		/// </summary>
+		public void ConfirmStart()
+		{
+			AuditWorkMultiplicityHandler handler = ConfiguredApplication.theApp.MultiplicityHandler;
+			CacheItem workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(WorkOrderId);
+			Preferences.Kind = ScoringStage.Stage2;
+			Preferences.Value = ConfiguredApplication.theApp.GetNewGuid(workOrder.AuditId, handler.WorkGuids);
+			ViewHelpers.FinishActivity(this);
+		}
+
+		/// <summary>
+		/// Starts new work of the chosen template in the work order's audit. The date limits are
+		/// not used here.
+		/// </summary>
+		public void SubmitResult(int templateId, string dateBegin, string dateEnd)
+		{
+			CacheItem workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(WorkOrderId);
+			Preferences.Kind = ScoringStage.Stage2;
+			Preferences.Value = ConfiguredApplication.theApp.GetNewGuid(workOrder.AuditId, templateId);
+			ViewHelpers.FinishActivity(this);
+		}
+	}
+}
