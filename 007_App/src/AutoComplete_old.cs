@@ -299,7 +299,7 @@ namespace App
         public int LoadItems(string filterText)
         {
             XmlNodeList columnNodes = xmlElement.SelectNodes(StringDecoder.DecodeString(138023));
-            Application.XmlStore.FillItems(listView.Items, command, columnNodes, sourceHandler, filterText, null, (XmlElement)xmlElement.SelectSingleNode(AppendSuffix(StringDecoder.DecodeString(176345))), (XmlElement)xmlElement.SelectSingleNode(StringDecoder.DecodeString(176370)), listView.Columns, null, filterHandler);
+            Application.Store.FillItems(listView.Items, command, columnNodes, sourceHandler, filterText, null, (XmlElement)xmlElement.SelectSingleNode(AppendSuffix(StringDecoder.DecodeString(176345))), (XmlElement)xmlElement.SelectSingleNode(StringDecoder.DecodeString(176370)), listView.Columns, null, filterHandler);
             // Visibility is recomputed after filling, since the number of groups decides whether
             // the search bar shows.
             UpdateSearchVisibility();

@@ -142,7 +142,7 @@ namespace App
                         listId = int.Parse(listIdText);
                         // The id -14 is always treated as a radio group, whatever the store
                         // reports.
-                        isRadioGroup = ApplicationConfig.XmlStore.IsRadioGroup(listId) || listId == -14;
+                        isRadioGroup = ApplicationConfig.Store.IsRadioGroup(listId) || listId == -14;
                     }
                     ToggleMode mode = ToggleMode.On;
                     if (xmlElement.GetAttribute(StringDecoder.DecodeString(124904), "") == StringDecoder.DecodeString(2359))

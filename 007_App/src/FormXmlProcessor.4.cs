@@ -40,7 +40,7 @@ namespace App
 									{
 										Hashtable attrs=new Hashtable();
 										attrs.Add(StringDecoder.DecodeString(178686),item_tag.ToString());
-										Guid item_guid=ConfiguredApplication.Instance.CreateEntryKey(poControlParent,Context.SourceId,doc_tag,Context.SecondaryId,now,Context.PrimaryKey,Context.SecondaryKey,ContextId2);
+										Guid item_guid=ConfiguredApplication.Instance.GetNewGuid(poControlParent,Context.SourceId,doc_tag,Context.SecondaryId,now,Context.PrimaryKey,Context.SecondaryKey,ContextId2);
 										ConfiguredApplication.theApp.Store.CreateProcessor(item_guid,poDone,this,display_value,false,attrs,poControlParent);
 									}
 								}
@@ -69,7 +69,7 @@ namespace App
 								{
 									Hashtable attrs=new Hashtable();
 									attrs.Add(StringDecoder.DecodeString(178686),item_tag);
-									Guid item_guid=ConfiguredApplication.Instance.CreateEntryKey(poControlParent,Context.SourceId,doc_tag,Context.SecondaryId,now,Context.PrimaryKey,Context.SecondaryKey,ContextId2);
+									Guid item_guid=ConfiguredApplication.Instance.GetNewGuid(poControlParent,Context.SourceId,doc_tag,Context.SecondaryId,now,Context.PrimaryKey,Context.SecondaryKey,ContextId2);
 									ConfiguredApplication.theApp.Store.CreateProcessor(item_guid,poDone,this,display_value,false,attrs,poControlParent);
 								}
 							}
@@ -271,7 +271,7 @@ namespace App
 			Guid claim_off_guid;
 			if (tag_format!=-1)
 			{
-				claim_off_guid=ConfiguredApplication.Instance.CreateEntryKey(tag_format,piClaimTag);
+				claim_off_guid=ConfiguredApplication.Instance.GetNewGuid(tag_format,piClaimTag);
 				if (pbStatic)
 				{
 					XmlDocument this_disp_tag_misc_xml=MergeDocument(BaseDocument, poDone, claim_off_guid);
@@ -280,7 +280,7 @@ namespace App
 			}
 			else
 			{
-				claim_off_guid=ConfiguredApplication.Instance.CreateEntryKey(null,Context.SourceId, piClaimTag ,Context.SecondaryId,DateTime.Now,Context.PrimaryKey,Context.SecondaryKey);
+				claim_off_guid=ConfiguredApplication.Instance.GetNewGuid(null,Context.SourceId, piClaimTag ,Context.SecondaryId,DateTime.Now,Context.PrimaryKey,Context.SecondaryKey);
 				if (pbStatic)
 				{
 					XmlDocument claim_off_list=MergeDocument(cachedDocument, poDone, claim_off_guid);

@@ -130,7 +130,7 @@ namespace App
 											v_forAttrVal = field.GetValue();
 											if (!string.IsNullOrEmpty(v_forAttrVal))
 											{
-												v_item_price = ViewHelpers.ParseDecimalInCulture(ApplicationConfig.XmlStore.GetValueText(v_forAttrVal), 0, null);
+												v_item_price = ViewHelpers.ParseDecimalInCulture(ApplicationConfig.Store.GetValueText(v_forAttrVal), 0, null);
 											}
 										}
 										else if (field.Name == ReadAttribute(StringDecoder.DecodeString(137142), ""))
@@ -522,7 +522,7 @@ namespace App
 				{
 					if (value != StringDecoder.DecodeString(2701))
 					{
-						string text = ApplicationConfig.XmlStore.GetValueText(value);
+						string text = ApplicationConfig.Store.GetValueText(value);
 						if (!string.IsNullOrEmpty(text))
 						{
 							num += ViewHelpers.ParseDecimalInCulture(text, 0, null);
@@ -573,7 +573,7 @@ namespace App
 								}
 								else
 								{
-									ViewHelpers.SetViewText(row.Cells[j], ApplicationConfig.XmlStore.GetValueText(attribute));
+									ViewHelpers.SetViewText(row.Cells[j], ApplicationConfig.Store.GetValueText(attribute));
 									SetCellTag(row.Cells[j], attribute);
 								}
 							}

@@ -260,7 +260,7 @@ namespace App
                             {
                                 int labelIndex = ViewHelpers.IndexOfView(View, placeholderLabel);
                                 EventHandler handler = OnOverflowClicked;
-                                Android.Graphics.Bitmap bitmap = Context.LoadBitmap(
+                                Android.Graphics.Bitmap bitmap = Context.GetBitmap(
                                     Context.Resources,
                                     2131099855);
                                 overflowButton = ImageViewFactory.CreateImageViewFromBitmap(
@@ -339,7 +339,7 @@ namespace App
                                 {
                                     int labelIndex = ViewHelpers.IndexOfView(View, placeholderLabel);
                                     EventHandler handler = OnLinkedOverflowClicked;
-                                    Android.Graphics.Bitmap bitmap = Context.LoadBitmap(
+                                    Android.Graphics.Bitmap bitmap = Context.GetBitmap(
                                         Context.Resources,
                                         2131099855);
                                     overflowButton = ImageViewFactory.CreateImageViewFromBitmap(

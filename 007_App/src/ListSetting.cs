@@ -30,8 +30,8 @@ namespace App
 			: base(parent, element, ViewHelpers.CreateSecondaryLabel(parent, AlertLevel.Severe), false)
 		{
 			ViewHelpers.SetSize(this.MainView, this.ScaleWidth(App.Layout.ItemWidth), this.ScaleHeight(App.Layout.ItemHeight));
-			IDialogHost dialogHost = this.Activity as IDialogHost;
-			IDialogSettingsProvider settingsProvider = this.Activity as IDialogSettingsProvider;
+			IValueSource dialogHost = this.Activity as IValueSource;
+			IResultDocument settingsProvider = this.Activity as IResultDocument;
 			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
 			this.BindView(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);

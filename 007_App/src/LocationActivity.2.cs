@@ -460,9 +460,9 @@ namespace App
 						}
 					}
 				}
-				if (this.ResourceBitmaps != null)
+				if (this.bitmapCache != null)
 				{
-					foreach (KeyValuePair<int, Bitmap> a in this.ResourceBitmaps)
+					foreach (KeyValuePair<int, Bitmap> a in this.bitmapCache)
 					{
 						ActivityBase.RecycleBitmap(a.Value);
 					}

@@ -197,7 +197,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 					if (dataObj is int)
 						{
 						int keyToFind = (int)dataObj;
-						idToFetch = ConfiguredApplication.Instance.findAnyMatchingKey(keyToFind, desiredCaption);
+						idToFetch = ConfiguredApplication.Instance.NewFormView(keyToFind, desiredCaption);
 						}
 					break;
 				case -101:
@@ -210,12 +210,12 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 					if (dataObj is int)
 						{
 						int keyValue = (int)dataObj;
-						idToFetch = ConfiguredApplication.Instance.findMatchingEntry(keyValue, desiredCaption, otherCaption, lsTable, (Hashtable)null);
+						idToFetch = ConfiguredApplication.Instance.SaveNuggetVersion(keyValue, desiredCaption, otherCaption, lsTable, (Hashtable)null);
 						}
 					else if (dataObj is Guid)
 						{
 						Guid guidID = (Guid)dataObj;
-						idToFetch = ConfiguredApplication.Instance.findMatchingEntry(guidID, desiredCaption, otherCaption, lsTable, (Hashtable)null);
+						idToFetch = ConfiguredApplication.Instance.SaveNuggetVersion(guidID, desiredCaption, otherCaption, lsTable, (Hashtable)null);
 						}
 					break;
 				case -103:
@@ -245,7 +245,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 		string desiredCaption = arrDesired[0];
 		// The lookup is routed only for -200. Every other id is ignored.
 		if (nRefID == -200)
-			ConfiguredApplication.Instance.destinationOfFormRequest(idInComboBox, childID, desiredCaption);
+			ConfiguredApplication.Instance.NotifyNewGuidSysVarTopic(idInComboBox, childID, desiredCaption);
 		}
 
 	public void ApplyPickedResult(TabNode tab, nornedex.General.Forms.ComboBoxEx cb)

@@ -31,10 +31,10 @@ namespace App
 			ViewHelpers.SetViewText(MainView, "");
 			ViewHelpers.ResetView((ITextHost) MainView);
 			ViewHelpers.SetSize(MainView, ScaleWidth(Layout.FieldWidth), ScaleHeight(Layout.FieldHeight));
-			IDialogHost dialogHost = Activity as IDialogHost;
-			IDialogSettingsProvider settings = Activity as IDialogSettingsProvider;
-			IValidationProvider validationProvider = Activity as IValidationProvider;
-			ValidatorImpl validator = validationProvider != null ? validationProvider.Validator : null;
+			IValueSource dialogHost = Activity as IValueSource;
+			IResultDocument settings = Activity as IResultDocument;
+			IConditionSource validationProvider = Activity as IConditionSource;
+			ConditionEvaluator validator = validationProvider != null ? validationProvider.Evaluator : null;
 			displayFormat = ReadAttribute(StringDecoder.DecodeString(137325), "");
 			if (!String.IsNullOrEmpty(displayFormat))
 			{
@@ -125,7 +125,7 @@ namespace App
 		public void OnLinkClicked(Object sender, EventArgs e)
 		{
 			// This casts the node to LinkElement, so it assumes a link node.
-			Application.StartPageActivity(Activity, ((LinkElement) node).GetPageName(), nornedex.General.Forms.ConfiguredApplication.AppResources2.GetString2(2131427552), true, this, false);
+			Application.StartPageActivity(Activity, ((LinkElement) node).GetPageName(), nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427552), true, this, false);
 		}
 
 		/// <summary>

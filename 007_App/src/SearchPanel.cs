@@ -117,7 +117,7 @@ namespace App
             this.command.CommandText = string.Format(this.commandTemplate, this.searchBox.Text.Replace("'", "''"));
             this.command.Prepare();
             ViewHelpers.LogInfo(StringDecoder.DecodeString(138052) + this.command.CommandText);
-            ApplicationConfig.XmlStore.LoadItems(
+            ApplicationConfig.Store.LoadItems(
             resultGrid.Items,
             this.command,
             columnNodes,

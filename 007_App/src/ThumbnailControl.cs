@@ -51,7 +51,7 @@ namespace App
                 Navigator.Navigate(ConfiguredApplication.Instance.AppState, (Android.App.Activity)Activity, new LocationSubscriber(ApplyAction), captions, ids, 0);
             };
             // The icon is scaled to 64 by 64 pixels to match the button size passed below.
-            Bitmap icon = context.Context.DecodeResource(context.Context.Resources, 2131099744);
+            Bitmap icon = context.Context.GetBitmap(context.Context.Resources, 2131099744);
             actionButton = ImageViewFactory.CreateImageViewFromBitmap(View, Android.Graphics.Bitmap.CreateScaledBitmap(icon, 64, 64, false), showDetails, 64, 64);
 
             // The parent must be read before the content is detached, or it would be lost.

@@ -92,7 +92,7 @@ namespace App
 			else if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(108841), false))
 			{
 				this.actionButton = ImageViewFactory.CreateImageView(Activity, View, StringDecoder.DecodeString(108824), new EventHandler(OnConfirmStartClick), true);
-				((ImageView)this.actionButton).SetImageBitmap(Activity.LoadBitmap(Activity.Resources, 2131099862));
+				((ImageView)this.actionButton).SetImageBitmap(Activity.GetBitmap(Activity.Resources, 2131099862));
 			}
 			// The expandable layout returns early so the non-expandable stack below is never
 			// added.
@@ -228,7 +228,7 @@ namespace App
 			}
 			// The two ids select the expanded and collapsed icon resources.
 			int imageId = this.expanded ? 2131099747 : 2131099749;
-			this.expanderImage.SetImageBitmap(Activity.LoadBitmap(Activity.Resources, imageId));
+			this.expanderImage.SetImageBitmap(Activity.GetBitmap(Activity.Resources, imageId));
 			DensityHelper.SetClickableBackground(this.expanderImage, true, true, 1f);
 			int index = Container.Children.IndexOf(this);
 			// A summary is added only when this row is in the container and has a following

@@ -77,11 +77,11 @@ namespace App
          }
       public override void Persist()
          {
-         this.Identifier2 = nornedex.General.Forms.ConfiguredApplication.Instance.CreateNuggetFromIndex( index, Key, Attributes, Options );
+         this.Identifier2 = nornedex.General.Forms.ConfiguredApplication.Instance.NewFormView( index, Key, Attributes, Options );
          }
       public override void Restore( int storedIndex, Guid id )
          {
-         nornedex.General.Forms.ConfiguredApplication.Instance.RestoreNuggetFromIndex( storedIndex, id, Key, Attributes, Options );
+         nornedex.General.Forms.ConfiguredApplication.Instance.NotifyNewGuidSysVarTopic( storedIndex, id, Key, Attributes, Options );
          }
       }
    public class LinkedItem :ItemBase
@@ -146,9 +146,9 @@ namespace App
          // A number other than -1 takes precedence. Only when the number is still unset is the
          // conditional created from Identifier.
          if( number != -1 )
-            this.Identifier2 = nornedex.General.Forms.ConfiguredApplication.Instance.CreateConditionalNugget( number, Key, Label, Owner, Attributes );
+            this.Identifier2 = nornedex.General.Forms.ConfiguredApplication.Instance.SaveNuggetVersion( number, Key, Label, Owner, Attributes );
          else
-            this.Identifier2 = nornedex.General.Forms.ConfiguredApplication.Instance.CreateConditionalNugget( identifier, Key, Label, Owner, Attributes );
+            this.Identifier2 = nornedex.General.Forms.ConfiguredApplication.Instance.SaveNuggetVersion( identifier, Key, Label, Owner, Attributes );
          }
       public override void Restore( int index, Guid id )
          {

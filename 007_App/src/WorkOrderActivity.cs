@@ -182,14 +182,14 @@ namespace App {
 
                 if (mode == Direction.None) {
                     if (!XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Xml.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156466), false)) {
-                        Adapter.AddMenuAction(StringDecoder.DecodeString(122746), new EventHandler(OnRemoveClick));
+                        Adapter.AddMenuItem(StringDecoder.DecodeString(122746), new EventHandler(OnRemoveClick));
                     }
                     if (!XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Xml.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156503), false)) {
-                        Adapter.AddMenuAction(StringDecoder.DecodeString(122783), new EventHandler(OnCancelClick));
+                        Adapter.AddMenuItem(StringDecoder.DecodeString(122783), new EventHandler(OnCancelClick));
                     }
                 }
                 if (XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Xml.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156536), false)) {
-                    Adapter.AddMenuAction(StringDecoder.DecodeString(156585), new EventHandler(OnInfoClick));
+                    Adapter.AddMenuItem(StringDecoder.DecodeString(156585), new EventHandler(OnInfoClick));
                 }
 
             } else {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.IO;
+using System.Runtime.InteropServices;
 using Android.App;
 using Android.Content;
 using App;
@@ -9,6 +10,16 @@ namespace nornedex.General.Forms
 {
 	public partial class ConfiguredApplication
 	{
+		/// <summary>
+		/// Off the device, the Xamarin build of SQLite the imports name is the machine's own
+		/// libsqlite3.
+		/// </summary>
+		static ConfiguredApplication()
+		{
+			NativeLibrary.SetDllImportResolver(typeof(ConfiguredApplication).Assembly, (name, assembly, path) =>
+				name == "libsqlite3_xamarin.so" ? NativeLibrary.Load("libsqlite3.so.0") : IntPtr.Zero);
+		}
+
 		/// <summary>
 		/// Opens the sync session with the signed-in user's credentials when none is open.
 		/// </summary>
