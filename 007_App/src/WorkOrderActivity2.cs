@@ -3,6 +3,7 @@ using Android.App;
 using Android.Content.PM;
 using Android.Runtime;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
