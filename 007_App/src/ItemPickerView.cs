@@ -378,7 +378,7 @@ namespace App
                     // Newlines are stripped from the filter. It is matched case-sensitively
                     // against the file name, unlike the send filter.
                     string filterText = ReadAttribute(StringDecoder.DecodeString(135289), "").Replace(
-                        Environment.NewLine,
+                        System.Environment.NewLine,
                         "");
                     // -1 means no cap. A cap of 0 leaves the list empty, so nothing is shown.
                     int maxCount = GetIntAttribute(StringDecoder.DecodeString(135306), -1);

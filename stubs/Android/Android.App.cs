@@ -1,5 +1,6 @@
 // Stand-in for the Android platform (Mono.Android): only the types and members the project calls, state kept in fields.
 using System;
+using System.Collections.Generic;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -13,35 +14,154 @@ namespace Android.App
         public string Label { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
         public string Theme { get; set; }
+        public bool MainLauncher { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+        public SoftInput WindowSoftInputMode { get; set; }
     }
 
-    public class Activity : ContextWrapper
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class ServiceAttribute : Attribute
     {
-        readonly Window window = new Window();
-        View contentView;
-        bool finishing;
+        public bool Exported { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions)
+        {
+            Actions = actions;
+        }
+
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public string DataMimeType { get; set; }
+        public int Priority { get; set; }
+    }
+
+    public enum Result
+    {
+        Canceled = 0,
+        Ok = -1,
+        FirstUser = 1,
+    }
+
+    /// <summary>
+    /// A screen. Its state lies in fields: the intent that started it, the result it sets, whether it is finishing,
+    /// its content view and managed dialogs. No host runs the lifecycle yet: the On... methods are there to be called.
+    /// </summary>
+    public class Activity : ContextThemeWrapper
+    {
+        readonly Window window;
+        readonly Dictionary<int, Dialog> dialogs = new Dictionary<int, Dialog>();
+
+        public Activity()
+        {
+            window = new Window(this);
+        }
 
         public LayoutInflater LayoutInflater => LayoutInflater.From(this);
         public IWindowManager WindowManager => new Android.Views.WindowManager(Resources.DisplayMetrics);
         public Window Window => window;
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
+        public Intent Intent { get; set; } = new Intent();
+        public string Title { get; set; }
+        public bool IsFinishing { get; private set; }
+        public View CurrentFocus => window.CurrentFocus;
 
-        public virtual void StartActivityForResult(Intent intent, int requestCode)
+        // The result that Finish hands back to the activity that started this one, and the intents this one has
+        // started with their request codes (-1 for StartActivity), in order.
+        Result resultCode = Result.Canceled;
+        Intent resultData;
+        readonly List<(Intent intent, int requestCode)> started = new List<(Intent, int)>();
+        readonly HashSet<View> contextMenuViews = new HashSet<View>();
+        bool visible = true;
+
+        public override void StartActivity(Intent intent) => started.Add((intent, -1));
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => started.Add((intent, requestCode));
+
+        public void SetResult(Result resultCode) => SetResult(resultCode, null);
+
+        public void SetResult(Result resultCode, Intent data)
         {
+            this.resultCode = resultCode;
+            resultData = data;
         }
+
+        public void SetVisible(bool visible) => this.visible = visible;
+
+        public void RegisterForContextMenu(View view) => contextMenuViews.Add(view);
 
         /// <summary>There is no UI thread here: the action runs at once on the calling thread.</summary>
         public void RunOnUiThread(System.Action action)
         {
             action();
         }
+
         public bool RequestWindowFeature(WindowFeatures featureId) => true;
 
-        public void SetContentView(int layoutResID) => contentView = LayoutInflater.Inflate(layoutResID, null, false);
+        public void SetContentView(int layoutResID) => window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
 
-        public void Finish() => finishing = true;
+        public void SetContentView(View view) => window.SetContentView(view);
+
+        public virtual void Finish() => IsFinishing = true;
+
+        public void OverridePendingTransition(int enterAnim, int exitAnim)
+        {
+        }
+
+        /// <summary>The stand-in device grants what the manifest asks for, so the answer comes at once.</summary>
+        public void RequestPermissions(string[] permissions, int requestCode)
+        {
+            Permission[] results = new Permission[permissions.Length];
+            Array.Fill(results, Permission.Granted);
+            OnRequestPermissionsResult(requestCode, permissions, results);
+        }
+
+        /// <summary>A managed dialog: created once per id by OnCreateDialog, prepared by OnPrepareDialog each time, then shown.</summary>
+        public void ShowDialog(int id)
+        {
+            if (!dialogs.TryGetValue(id, out Dialog dialog))
+            {
+                dialog = OnCreateDialog(id);
+                if (dialog == null)
+                {
+                    throw new ArgumentException("Activity#onCreateDialog did not create a dialog for id " + id);
+                }
+                dialogs[id] = dialog;
+            }
+            OnPrepareDialog(id, dialog);
+            dialog.Show();
+        }
+
+        protected virtual Dialog OnCreateDialog(int id) => null;
+
+        protected virtual void OnPrepareDialog(int id, Dialog dialog)
+        {
+        }
 
         protected virtual void OnCreate(Bundle savedInstanceState)
+        {
+        }
+
+        protected virtual void OnStart()
+        {
+        }
+
+        protected virtual void OnRestart()
+        {
+        }
+
+        protected virtual void OnResume()
+        {
+        }
+
+        protected virtual void OnPause()
+        {
+        }
+
+        protected virtual void OnStop()
         {
         }
 
@@ -49,33 +169,101 @@ namespace Android.App
         {
         }
 
+        protected virtual void OnSaveInstanceState(Bundle outState)
+        {
+        }
+
+        protected virtual void OnNewIntent(Intent intent)
+        {
+        }
+
+        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        {
+        }
+
+        public virtual void OnLowMemory()
+        {
+        }
+
+        public virtual void OnBackPressed() => Finish();
+
+        public virtual void OnAttachedToWindow()
+        {
+        }
+
         public virtual void OnConfigurationChanged(Android.Content.Res.Configuration newConfig)
         {
         }
 
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults)
+        {
+        }
+
+        public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo)
+        {
+        }
+
+        public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
+
+        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
+
+        public virtual bool OnTouchEvent(MotionEvent e) => false;
+
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
+    }
+
+    public abstract class Service : ContextWrapper
+    {
+        public virtual void OnCreate()
+        {
+        }
+
+        public virtual StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId) => StartCommandResult.Sticky;
+
+        public abstract IBinder OnBind(Intent intent);
+
+        public virtual void OnDestroy()
+        {
+        }
+    }
+
+    public enum StartCommandResult
+    {
+        NotSticky = 2,
+        Sticky = 1,
+    }
+
+    [Flags]
+    public enum StartCommandFlags
+    {
+        Redelivery = 1,
+        Retry = 2,
     }
 
     public class Dialog : Java.Lang.Object
     {
-        View contentView;
-        bool showing;
-
         public Dialog(Context context)
         {
+            Context = context;
+            Window = new Window(context);
         }
 
-        public Window Window { get; } = new Window();
+        public Context Context { get; }
+        public Window Window { get; }
+        public bool IsShowing { get; private set; }
 
-        public void SetContentView(View view) => contentView = view;
+        public void SetContentView(View view) => Window.SetContentView(view);
 
-        public void Show() => showing = true;
+        public void Show() => IsShowing = true;
 
-        public void Dismiss() => showing = false;
+        public void Dismiss() => IsShowing = false;
     }
 
+    /// <summary>A dialog's title, message and buttons (positive -1, negative -2, neutral -3, as Android numbers them).</summary>
     public class AlertDialog : Dialog
     {
+        public const int ThemeDeviceDefaultDark = 4;
+
         AlertDialog(Context context) : base(context)
         {
         }
@@ -91,13 +279,19 @@ namespace Android.App
 
             public Builder SetTitle(string title)
             {
-                dialog.title = title;
+                dialog.SetTitle(title);
                 return this;
             }
 
             public Builder SetMessage(string message)
             {
-                dialog.message = message;
+                dialog.SetMessage(message);
+                return this;
+            }
+
+            public Builder SetCancelable(bool cancelable)
+            {
+                dialog.cancelable = cancelable;
                 return this;
             }
 
@@ -109,9 +303,11 @@ namespace Android.App
 
             Builder SetButton(int which, string text, EventHandler<DialogClickEventArgs> handler)
             {
-                dialog.handlers[-which - 1] = handler;
+                dialog.SetButton(which, text, handler);
                 return this;
             }
+
+            public AlertDialog Create() => dialog;
 
             public AlertDialog Show()
             {
@@ -122,6 +318,88 @@ namespace Android.App
 
         string title;
         string message;
+        bool cancelable = true;
+        readonly string[] texts = new string[3];
         readonly EventHandler<DialogClickEventArgs>[] handlers = new EventHandler<DialogClickEventArgs>[3];
+
+        public void SetTitle(string title) => this.title = title;
+
+        public void SetMessage(string message) => this.message = message;
+
+        /// <summary>Sets the positive button.</summary>
+        public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(-1, text, handler);
+
+        void SetButton(int which, string text, EventHandler<DialogClickEventArgs> handler)
+        {
+            texts[-which - 1] = text;
+            handlers[-which - 1] = handler;
+        }
+    }
+
+    [Flags]
+    public enum NotificationDefaults
+    {
+        All = -1,
+    }
+
+    [Flags]
+    public enum NotificationFlags
+    {
+        AutoCancel = 0x10,
+    }
+
+    public class Notification : Java.Lang.Object
+    {
+        public Notification(int icon, string tickerText)
+        {
+            Icon = icon;
+            TickerText = tickerText;
+        }
+
+        public int Icon { get; }
+        public string TickerText { get; }
+        public NotificationDefaults Defaults { get; set; }
+        public NotificationFlags Flags { get; set; }
+        public PendingIntent ContentIntent { get; set; }
+        public string ContentTitle { get; private set; }
+        public string ContentText { get; private set; }
+
+        public void SetLatestEventInfo(Context context, string contentTitle, string contentText, PendingIntent contentIntent)
+        {
+            ContentTitle = contentTitle;
+            ContentText = contentText;
+            ContentIntent = contentIntent;
+        }
+    }
+
+    /// <summary>The notifications posted, by id; a newer one replaces the one of the same id.</summary>
+    public class NotificationManager : Java.Lang.Object
+    {
+        public Dictionary<int, Notification> Posted { get; } = new Dictionary<int, Notification>();
+
+        public void Notify(int id, Notification notification) => Posted[id] = notification;
+    }
+
+    [Flags]
+    public enum PendingIntentFlags
+    {
+        NoCreate = 0x20000000,
+        Immutable = 0x4000000,
+    }
+
+    public sealed class PendingIntent : Java.Lang.Object
+    {
+        PendingIntent(Intent intent)
+        {
+            Intent = intent;
+        }
+
+        public Intent Intent { get; }
+
+        /// <summary>NoCreate asks only for one that exists already; the stand-in keeps none, so that gives null, as on Android.</summary>
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            return (flags & PendingIntentFlags.NoCreate) != 0 ? null : new PendingIntent(intent);
+        }
     }
 }

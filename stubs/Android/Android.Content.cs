@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Android.OS;
 using Android.Util;
 
 namespace Android.Content
@@ -33,7 +34,8 @@ namespace Android.Content
     {
         public const string ActionView = "android.intent.action.VIEW";
 
-        readonly Dictionary<string, object> extras = new Dictionary<string, object>();
+        readonly Bundle extras = new Bundle();
+        readonly List<string> categories = new List<string>();
 
         public Intent()
         {
@@ -50,11 +52,25 @@ namespace Android.Content
             Data = uri;
         }
 
+        /// <summary>An explicit intent for the activity or service class.</summary>
+        public Intent(Context packageContext, Type type)
+        {
+            Component = new ComponentName(packageContext.PackageName, type.FullName);
+        }
+
+        public Intent(Context packageContext, Java.Lang.Class cls) : this(packageContext, cls.Type)
+        {
+        }
+
         public string Action { get; set; }
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
         public string Package { get; private set; }
         public ActivityFlags Flags { get; private set; }
+        public ComponentName Component { get; set; }
+        public ClipData ClipData { get; set; }
+        public Bundle Extras => extras;
+        public ICollection<string> Categories => categories;
 
         public Intent SetFlags(ActivityFlags flags)
         {
@@ -65,6 +81,12 @@ namespace Android.Content
         public Intent AddFlags(ActivityFlags flags)
         {
             Flags |= flags;
+            return this;
+        }
+
+        public Intent AddCategory(string category)
+        {
+            categories.Add(category);
             return this;
         }
 
@@ -81,6 +103,14 @@ namespace Android.Content
             return this;
         }
 
+        /// <summary>As on Android, setting the type clears the data.</summary>
+        public Intent SetType(string type)
+        {
+            Type = type;
+            Data = null;
+            return this;
+        }
+
         public Intent SetDataAndType(Android.Net.Uri data, string type)
         {
             Data = data;
@@ -90,14 +120,35 @@ namespace Android.Content
 
         public Intent PutExtra(string name, string value)
         {
-            extras[name] = value;
+            extras.Put(name, value);
             return this;
         }
 
-        public string GetStringExtra(string name)
+        public Intent PutExtra(string name, bool value)
         {
-            return extras.TryGetValue(name, out object value) ? value as string : null;
+            extras.Put(name, value);
+            return this;
         }
+
+        public Intent PutExtra(string name, Android.OS.IParcelable value)
+        {
+            extras.Put(name, value);
+            return this;
+        }
+
+        public Intent PutExtras(Bundle bundle)
+        {
+            extras.PutAll(bundle);
+            return this;
+        }
+
+        public Intent PutParcelableArrayListExtra(string name, IList<Android.OS.IParcelable> value)
+        {
+            extras.Put(name, value);
+            return this;
+        }
+
+        public string GetStringExtra(string name) => extras.GetString(name);
 
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm)
         {
@@ -106,10 +157,48 @@ namespace Android.Content
         }
     }
 
+    /// <summary>Several items (here: content URIs) handed over together, e.g. the pictures picked in a gallery.</summary>
+    public class ClipData : Java.Lang.Object
+    {
+        public class Item : Java.Lang.Object
+        {
+            public Item(Android.Net.Uri uri)
+            {
+                Uri = uri;
+            }
+
+            public Android.Net.Uri Uri { get; }
+        }
+
+        readonly List<Item> items = new List<Item>();
+
+        public int ItemCount => items.Count;
+
+        public Item GetItemAt(int index) => items[index];
+    }
+
+    public enum DialogButtonType
+    {
+        Positive = -1,
+        Negative = -2,
+        Neutral = -3,
+    }
+
     public abstract class Context : Java.Lang.Object
     {
-        readonly Android.Content.PM.PackageManager packageManager = new Android.Content.PM.PackageManager();
+        public const string InputMethodService = "input_method";
+        public const string LocationService = "location";
+        public const string NotificationService = "notification";
+
+        readonly Android.Content.PM.PackageManager packageManager;
         readonly Android.Content.Res.Resources resources = new Android.Content.Res.Resources();
+        readonly ContentResolver contentResolver = new ContentResolver();
+        readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
+
+        protected Context()
+        {
+            packageManager = new Android.Content.PM.PackageManager(this);
+        }
 
         public virtual Android.Content.Res.Resources Resources => resources;
 
@@ -117,8 +206,45 @@ namespace Android.Content
 
         public virtual Android.Content.PM.PackageManager PackageManager => packageManager;
 
+        public virtual ContentResolver ContentResolver => contentResolver;
+
+        public Android.Content.Res.AssetManager Assets { get; } = new Android.Content.Res.AssetManager();
+
+        public virtual Context ApplicationContext => this;
+
+        /// <summary>The app's own folder of that type on the external storage.</summary>
+        public Java.IO.File GetExternalFilesDir(string type)
+        {
+            Java.IO.File dir = new Java.IO.File(new Java.IO.File(Android.OS.Environment.ExternalStorageDirectory, "Android/data/" + PackageName + "/files"), type ?? "");
+            dir.Mkdirs();
+            return dir;
+        }
+
         public virtual void StartActivity(Intent intent)
         {
+        }
+
+        /// <summary>No host runs services yet: the service named by the intent is not created, and its component is answered, as on Android.</summary>
+        public virtual ComponentName StartService(Intent intent) => intent.Component;
+
+        /// <summary>The system's service of that name, one per context; null for a name the device has not.</summary>
+        public virtual Java.Lang.Object GetSystemService(string name)
+        {
+            lock (services)
+            {
+                if (!services.TryGetValue(name, out Java.Lang.Object service))
+                {
+                    service = name switch
+                    {
+                        InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
+                        LocationService => new Android.Locations.LocationManager(),
+                        NotificationService => new Android.App.NotificationManager(),
+                        _ => null,
+                    };
+                    services[name] = service;
+                }
+                return service;
+            }
         }
 
         public virtual void GrantUriPermission(string toPackage, Android.Net.Uri uri, ActivityFlags modeFlags)
@@ -139,16 +265,99 @@ namespace Android.Content
 
         public int Which { get; }
     }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
+    public sealed class BroadcastReceiverAttribute : Attribute
+    {
+        public bool Exported { get; set; }
+    }
+
+    public abstract class BroadcastReceiver : Java.Lang.Object
+    {
+        public abstract void OnReceive(Context context, Intent intent);
+    }
+
+    /// <summary>Column values for a content provider's row.</summary>
+    public sealed class ContentValues : Java.Lang.Object
+    {
+        readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+        public void Put(string key, string value) => values[key] = value;
+    }
+
+    /// <summary>
+    /// Reaches the content providers: the stand-in device has none, so queries and inserts find nothing (null, as on
+    /// Android for an unknown provider); file: URIs open the file itself.
+    /// </summary>
+    public class ContentResolver : Java.Lang.Object
+    {
+        static string FilePath(Android.Net.Uri uri)
+        {
+            if (uri == null || uri.Scheme != "file")
+            {
+                throw new FileNotFoundException("No content provider: " + uri);
+            }
+            return uri.Path;
+        }
+
+        public Android.Database.ICursor Query(Android.Net.Uri uri, string[] projection, string selection, string[] selectionArgs, string sortOrder) => null;
+
+        public Android.Net.Uri Insert(Android.Net.Uri url, ContentValues values) => null;
+
+        public Stream OpenInputStream(Android.Net.Uri uri) => File.OpenRead(FilePath(uri));
+
+        public Stream OpenOutputStream(Android.Net.Uri uri) => File.Create(FilePath(uri));
+
+        public Android.OS.ParcelFileDescriptor OpenFileDescriptor(Android.Net.Uri uri, string mode)
+        {
+            return new Android.OS.ParcelFileDescriptor(new Java.IO.FileDescriptor(FilePath(uri)));
+        }
+    }
 }
 
 namespace Android.Content.Res
 {
+    /// <summary>The app's assets: as the Android build packs them, files embedded as "Assets/name" in the app's assemblies.</summary>
     public class AssetManager : Java.Lang.Object
     {
+        const string Prefix = "Assets/";
+
+        static IEnumerable<(Assembly assembly, string resource, string name)> Files()
+        {
+            foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic))
+            {
+                foreach (string resource in assembly.GetManifestResourceNames())
+                {
+                    string name = resource.Replace('\\', '/');
+                    if (name.StartsWith(Prefix))
+                    {
+                        yield return (assembly, resource, name.Substring(Prefix.Length));
+                    }
+                }
+            }
+        }
+
+        /// <summary>The names in the asset folder ("" for the top).</summary>
+        public string[] List(string path)
+        {
+            string folder = string.IsNullOrEmpty(path) ? "" : path.TrimEnd('/') + "/";
+            return Files().Where(f => f.name.StartsWith(folder)).Select(f => f.name.Substring(folder.Length).Split('/')[0]).Distinct().ToArray();
+        }
+
+        public Stream Open(string fileName)
+        {
+            var file = Files().FirstOrDefault(f => f.name == fileName);
+            if (file.assembly == null)
+            {
+                throw new FileNotFoundException(fileName);
+            }
+            return file.assembly.GetManifestResourceStream(file.resource);
+        }
     }
 
     public class Configuration : Java.Lang.Object
     {
+        public Java.Util.Locale Locale { get; set; }
     }
 
     /// <summary>
@@ -172,6 +381,27 @@ namespace Android.Content.Res
         }
 
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
+
+        public Configuration Configuration { get; private set; } = new Configuration();
+
+        public void UpdateConfiguration(Configuration config, DisplayMetrics metrics) => Configuration = config;
+
+        /// <summary>The stand-in holds no colour values yet: every id is missing, as on Android for an unknown id.</summary>
+        public virtual Android.Graphics.Color GetColor(int id)
+        {
+            throw new NotFoundException("Color resource ID #0x" + id.ToString("x"));
+        }
+
+        /// <summary>The image of a drawable resource; an id with no file throws, as on Android.</summary>
+        public virtual Android.Graphics.Drawables.Drawable GetDrawable(int id)
+        {
+            Android.Graphics.Bitmap bitmap = Android.Graphics.BitmapFactory.DecodeResource(this, id);
+            if (bitmap == null)
+            {
+                throw new NotFoundException("Drawable resource ID #0x" + id.ToString("x"));
+            }
+            return new Android.Graphics.Drawables.BitmapDrawable(this, bitmap);
+        }
 
         static IEnumerable<(Assembly assembly, string type, string name, int id)> Entries()
         {
@@ -238,7 +468,14 @@ namespace Android.Content.PM
     public enum ScreenOrientation
     {
         Unspecified = -1,
+        Landscape = 0,
         Nosensor = 5,
+    }
+
+    public enum Permission
+    {
+        Granted = 0,
+        Denied = -1,
     }
 
     public class PermissionInfo : Java.Lang.Object
@@ -252,6 +489,14 @@ namespace Android.Content.PM
         public string Name { get; set; }
     }
 
+    /// <summary>An installed package's version; the stand-in's app is at version 1 ("1.0").</summary>
+    public class PackageInfo : Java.Lang.Object
+    {
+        public string PackageName { get; set; }
+        public int VersionCode { get; set; } = 1;
+        public string VersionName { get; set; } = "1.0";
+    }
+
     public class ResolveInfo : Java.Lang.Object
     {
         public ActivityInfo ActivityInfo { get; set; }
@@ -263,11 +508,31 @@ namespace Android.Content.PM
 
     public class PackageManager : Java.Lang.Object
     {
+        readonly Android.Content.Context owner;
+
+        internal PackageManager(Android.Content.Context owner)
+        {
+            this.owner = owner;
+        }
+
         /// <summary>The activities of other apps installed beside this one: none on the stand-in.</summary>
         public virtual IList<ResolveInfo> QueryIntentActivities(Android.Content.Intent intent, PackageInfoFlags flags)
         {
             return new List<ResolveInfo>();
         }
+
+        /// <summary>Only the app itself is installed on the stand-in device.</summary>
+        public virtual PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            if (packageName != owner.PackageName)
+            {
+                throw new NameNotFoundException(packageName);
+            }
+            return new PackageInfo { PackageName = packageName };
+        }
+
+        /// <summary>The intent that launches another app: none is installed beside this one, so null, as on Android.</summary>
+        public virtual Android.Content.Intent GetLaunchIntentForPackage(string packageName) => null;
 
         /// <summary>The platform defines the "android.permission." permissions; the app defines none here.</summary>
         public virtual PermissionInfo GetPermissionInfo(string name, PackageInfoFlags flags)

@@ -3,9 +3,21 @@ namespace Android.Graphics.Drawables
 {
     public abstract class Drawable : Java.Lang.Object
     {
+        /// <summary>Told when the drawable wants to be drawn again: the view showing it.</summary>
+        public interface ICallback : Android.Runtime.IJavaObject
+        {
+        }
+
+        ICallback callback;
+
         public virtual int Alpha { get; set; } = 255;
         public virtual int IntrinsicWidth => -1;
         public virtual int IntrinsicHeight => -1;
+        public Rect Bounds { get; } = new Rect();
+
+        public void SetBounds(int left, int top, int right, int bottom) => Bounds.Set(left, top, right, bottom);
+
+        public void SetCallback(ICallback cb) => callback = cb;
 
         public virtual void Draw(Canvas canvas)
         {
@@ -26,5 +38,16 @@ namespace Android.Graphics.Drawables
         public Bitmap Bitmap { get; }
         public override int IntrinsicWidth => Bitmap == null ? -1 : Bitmap.Width;
         public override int IntrinsicHeight => Bitmap == null ? -1 : Bitmap.Height;
+    }
+
+    /// <summary>A plain colour, as a view's background holds it.</summary>
+    public class ColorDrawable : Drawable
+    {
+        public ColorDrawable(Color color)
+        {
+            Color = color;
+        }
+
+        public Color Color { get; }
     }
 }

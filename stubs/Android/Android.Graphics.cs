@@ -25,12 +25,50 @@ namespace Android.Graphics
         public byte B => (byte)argb;
 
         public static Color Black => new Color(unchecked((int)0xFF000000));
+        public static Color Firebrick => new Color(unchecked((int)0xFFB22222));
+        public static Color LightGray => new Color(unchecked((int)0xFFD3D3D3));
+        public static Color Orange => new Color(unchecked((int)0xFFFFA500));
+        public static Color Yellow => new Color(unchecked((int)0xFFFFFF00));
         public static Color Green => new Color(unchecked((int)0xFF008000));
         public static Color Red => new Color(unchecked((int)0xFFFF0000));
         public static Color Transparent => new Color(0x00FFFFFF);
         public static Color White => new Color(unchecked((int)0xFFFFFFFF));
 
         public int ToArgb() => argb;
+
+        public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
+
+        public static int GetRedComponent(int color) => (color >> 16) & 0xff;
+        public static int GetGreenComponent(int color) => (color >> 8) & 0xff;
+        public static int GetBlueComponent(int color) => color & 0xff;
+
+        /// <summary>The hue in degrees (0-360) of the hue, saturation and lightness model.</summary>
+        public float GetHue()
+        {
+            float r = R / 255f, g = G / 255f, b = B / 255f;
+            float max = System.Math.Max(r, System.Math.Max(g, b)), min = System.Math.Min(r, System.Math.Min(g, b));
+            if (max == min)
+            {
+                return 0;
+            }
+            float delta = max - min;
+            float hue = max == r ? (g - b) / delta : max == g ? 2 + (b - r) / delta : 4 + (r - g) / delta;
+            hue *= 60;
+            return hue < 0 ? hue + 360 : hue;
+        }
+
+        /// <summary>The saturation (0-1) of the hue, saturation and lightness model.</summary>
+        public float GetSaturation()
+        {
+            float r = R / 255f, g = G / 255f, b = B / 255f;
+            float max = System.Math.Max(r, System.Math.Max(g, b)), min = System.Math.Min(r, System.Math.Min(g, b));
+            if (max == min)
+            {
+                return 0;
+            }
+            float lightness = (max + min) / 2;
+            return lightness <= 0.5f ? (max - min) / (max + min) : (max - min) / (2 - max - min);
+        }
 
         public static implicit operator int(Color color) => color.argb;
         public static bool operator ==(Color a, Color b) => a.argb == b.argb;
@@ -97,6 +135,15 @@ namespace Android.Graphics
         public bool PostScale(float sx, float sy, float px, float py)
         {
             PostConcat(new float[] { sx, 0, px - sx * px, 0, sy, py - sy * py, 0, 0, 1 });
+            return true;
+        }
+
+        /// <summary>Rotates by degrees (clockwise on screen) about the origin after the current transform.</summary>
+        public bool PostRotate(float degrees)
+        {
+            double radians = degrees * System.Math.PI / 180;
+            float cos = (float)System.Math.Cos(radians), sin = (float)System.Math.Sin(radians);
+            PostConcat(new float[] { cos, -sin, 0, sin, cos, 0, 0, 0, 1 });
             return true;
         }
 
@@ -266,9 +313,20 @@ namespace Android.Graphics
             pixels = new int[width * height];
         }
 
+        public enum CompressFormat
+        {
+            Jpeg = 0,
+            Png = 1,
+        }
+
         public int Width { get; }
         public int Height { get; }
         public bool IsRecycled { get; private set; }
+
+        /// <summary>The bytes of its pixels: 1 a pixel for Alpha8, 2 for Rgb565, 4 for Argb8888.</summary>
+        public int ByteCount => Width * Height * (config == Config.Alpha8 ? 1 : config == Config.Rgb565 ? 2 : 4);
+
+        public Config GetConfig() => config;
 
         public static Bitmap CreateBitmap(int width, int height, Config config)
         {
@@ -278,6 +336,75 @@ namespace Android.Graphics
             }
             return new Bitmap(width, height, config);
         }
+
+        /// <summary>The bitmap of src's (x, y, width, height) mapped by the matrix: each new pixel takes the source pixel it maps back to.</summary>
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter)
+        {
+            RectF bounds = new RectF();
+            Matrix matrix = m ?? new Matrix();
+            matrix.MapRect(bounds, new RectF(0, 0, width, height));
+            Bitmap result = CreateBitmap((int)System.Math.Round(bounds.Width()), (int)System.Math.Round(bounds.Height()), source.config);
+            Matrix inverse = new Matrix();
+            if (matrix.Invert(inverse))
+            {
+                float[] point = new float[2];
+                for (int row = 0; row < result.Height; row++)
+                {
+                    for (int col = 0; col < result.Width; col++)
+                    {
+                        point[0] = col + 0.5f + bounds.Left;
+                        point[1] = row + 0.5f + bounds.Top;
+                        inverse.MapPoints(point, point);
+                        int sx = (int)System.Math.Floor(point[0]), sy = (int)System.Math.Floor(point[1]);
+                        if (sx >= 0 && sx < width && sy >= 0 && sy < height)
+                        {
+                            result.pixels[row * result.Width + col] = source.GetPixel(x + sx, y + sy);
+                        }
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>The bitmap resized to the width and height, each new pixel taking the nearest source pixel.</summary>
+        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter)
+        {
+            Bitmap result = CreateBitmap(dstWidth, dstHeight, src.config);
+            for (int row = 0; row < dstHeight; row++)
+            {
+                for (int col = 0; col < dstWidth; col++)
+                {
+                    result.pixels[row * dstWidth + col] = src.GetPixel(col * src.Width / dstWidth, row * src.Height / dstHeight);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>Copies the (x, y, width, height) pixels into pixels from offset, rows stride apart.</summary>
+        public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
+        {
+            for (int row = 0; row < height; row++)
+            {
+                for (int col = 0; col < width; col++)
+                {
+                    pixels[offset + row * stride + col] = GetPixel(x + col, y + row);
+                }
+            }
+        }
+
+        public void SetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
+        {
+            for (int row = 0; row < height; row++)
+            {
+                for (int col = 0; col < width; col++)
+                {
+                    SetPixel(x + col, y + row, pixels[offset + row * stride + col]);
+                }
+            }
+        }
+
+        /// <summary>The stand-in has no image encoder: nothing is written, and false answers, as Android does when it cannot compress.</summary>
+        public bool Compress(CompressFormat format, int quality, System.IO.Stream stream) => false;
 
         int Index(int x, int y)
         {
@@ -309,40 +436,144 @@ namespace Android.Graphics
         public void Recycle() => IsRecycled = true;
     }
 
+    /// <summary>
+    /// Reads the size from a PNG or JPEG image's header; there is no decoder here, so the pixels are left blank. An
+    /// image it cannot read gives null, as on Android.
+    /// </summary>
     public static class BitmapFactory
     {
-        /// <summary>
-        /// The image of a drawable resource, at the size its PNG file gives (its pixels are left blank); null when
-        /// the id names no image, as on Android.
-        /// </summary>
+        public class Options : Java.Lang.Object
+        {
+            public bool InJustDecodeBounds { get; set; }
+            public int InSampleSize { get; set; }
+            public bool InPurgeable { get; set; }
+            public bool InScaled { get; set; } = true;
+            public Bitmap.Config InPreferredConfig { get; set; } = Bitmap.Config.Argb8888;
+            public int OutWidth { get; set; }
+            public int OutHeight { get; set; }
+        }
+
         public static Bitmap DecodeResource(Android.Content.Res.Resources res, int id)
         {
             using (System.IO.Stream stream = Android.Content.Res.Resources.Open(id))
             {
-                byte[] header = new byte[24];
-                if (stream == null || stream.Read(header, 0, 24) != 24 || header[1] != 'P' || header[2] != 'N' || header[3] != 'G')
+                return stream == null ? null : DecodeStream(stream);
+            }
+        }
+
+        public static Bitmap DecodeFile(string pathName) => DecodeFile(pathName, null);
+
+        public static Bitmap DecodeFile(string pathName, Options opts)
+        {
+            try
+            {
+                using (System.IO.Stream stream = System.IO.File.OpenRead(pathName))
+                {
+                    return DecodeStream(stream, null, opts);
+                }
+            }
+            catch (System.IO.IOException)
+            {
+                return null;
+            }
+            catch (System.UnauthorizedAccessException)
+            {
+                return null;
+            }
+        }
+
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => DecodeByteArray(data, offset, length, null);
+
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts)
+        {
+            return DecodeStream(new System.IO.MemoryStream(data, offset, length), null, opts);
+        }
+
+        public static Bitmap DecodeStream(System.IO.Stream stream) => DecodeStream(stream, null, null);
+
+        /// <summary>With InJustDecodeBounds only OutWidth and OutHeight are set; InSampleSize divides both sides.</summary>
+        public static Bitmap DecodeStream(System.IO.Stream stream, Rect outPadding, Options opts)
+        {
+            byte[] data;
+            using (System.IO.MemoryStream copy = new System.IO.MemoryStream())
+            {
+                stream.CopyTo(copy);
+                data = copy.ToArray();
+            }
+            if (!ReadSize(data, out int width, out int height))
+            {
+                if (opts != null)
+                {
+                    opts.OutWidth = opts.OutHeight = -1;
+                }
+                return null;
+            }
+            int sample = opts == null || opts.InSampleSize < 1 ? 1 : opts.InSampleSize;
+            width = System.Math.Max(1, width / sample);
+            height = System.Math.Max(1, height / sample);
+            if (opts != null)
+            {
+                opts.OutWidth = width;
+                opts.OutHeight = height;
+                if (opts.InJustDecodeBounds)
                 {
                     return null;
                 }
-                int width = header[16] << 24 | header[17] << 16 | header[18] << 8 | header[19];
-                int height = header[20] << 24 | header[21] << 16 | header[22] << 8 | header[23];
-                return Bitmap.CreateBitmap(width, height, Bitmap.Config.Argb8888);
             }
+            return Bitmap.CreateBitmap(width, height, opts?.InPreferredConfig ?? Bitmap.Config.Argb8888);
+        }
+
+        static bool ReadSize(byte[] d, out int width, out int height)
+        {
+            width = height = 0;
+            if (d.Length >= 24 && d[1] == 'P' && d[2] == 'N' && d[3] == 'G')
+            {
+                width = d[16] << 24 | d[17] << 16 | d[18] << 8 | d[19];
+                height = d[20] << 24 | d[21] << 16 | d[22] << 8 | d[23];
+                return width > 0 && height > 0;
+            }
+            // JPEG: walk the segments to a start-of-frame marker, which holds the height and then the width.
+            for (int i = 2; d.Length > 3 && d[0] == 0xFF && d[1] == 0xD8 && i + 9 < d.Length && d[i] == 0xFF; i += 2 + (d[i + 2] << 8 | d[i + 3]))
+            {
+                byte marker = d[i + 1];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    height = d[i + 5] << 8 | d[i + 6];
+                    width = d[i + 7] << 8 | d[i + 8];
+                    return width > 0 && height > 0;
+                }
+            }
+            return false;
         }
     }
 
     /// <summary>Takes the drawing calls and draws nothing.</summary>
     public class Canvas : Java.Lang.Object
     {
+        readonly Bitmap bitmap;
+
         public Canvas()
         {
         }
 
         public Canvas(Bitmap bitmap)
         {
+            this.bitmap = bitmap;
+        }
+
+        /// <summary>The size of the bitmap it draws into, 0 without one.</summary>
+        public int Width => bitmap?.Width ?? 0;
+        public int Height => bitmap?.Height ?? 0;
+
+        public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint)
+        {
         }
 
         public void DrawBitmap(Bitmap bitmap, Matrix matrix, Paint paint)
+        {
+        }
+
+        public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint)
         {
         }
 
@@ -383,6 +614,39 @@ namespace Android.Graphics
         public void Rotate(float degrees, float px, float py)
         {
         }
+    }
+
+    public enum TypefaceStyle
+    {
+        Normal = 0,
+        Bold = 1,
+        Italic = 2,
+        BoldItalic = 3,
+    }
+
+    /// <summary>A font family and style; there are no fonts here, only the names.</summary>
+    public class Typeface : Java.Lang.Object
+    {
+        Typeface(string family, TypefaceStyle style)
+        {
+            Family = family;
+            Style = style;
+        }
+
+        public string Family { get; }
+        public TypefaceStyle Style { get; }
+
+        public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
+        public static Typeface Monospace { get; } = new Typeface("monospace", TypefaceStyle.Normal);
+        public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
+        public static Typeface Serif { get; } = new Typeface("serif", TypefaceStyle.Normal);
+
+        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
+    }
+
+    public enum Format
+    {
+        Rgba8888 = 1,
     }
 
     [System.Flags]

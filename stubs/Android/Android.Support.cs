@@ -11,8 +11,54 @@ namespace Android.Support.V4.Content
     }
 }
 
+namespace Android.Support.V4.Content
+{
+    public static class ContextCompat
+    {
+        /// <summary>The stand-in device grants every permission the app asks for.</summary>
+        public static Android.Content.PM.Permission CheckSelfPermission(Android.Content.Context context, string permission)
+        {
+            if (permission == null)
+            {
+                throw new System.ArgumentException("permission is null");
+            }
+            return Android.Content.PM.Permission.Granted;
+        }
+    }
+}
+
+namespace Android.Support.V4.View
+{
+    public static class MenuItemCompat
+    {
+        public static void SetShowAsAction(Android.Views.IMenuItem item, int actionEnum)
+        {
+        }
+
+        public static Android.Views.IMenuItem SetActionView(Android.Views.IMenuItem item, Android.Views.View view) => item;
+    }
+}
+
+namespace Android.Support.V4.Widget
+{
+    public static class TextViewCompat
+    {
+        public const int AutoSizeTextTypeUniform = 1;
+
+        public static void SetAutoSizeTextTypeWithDefaults(Android.Widget.TextView textView, int autoSizeTextType)
+        {
+        }
+    }
+}
+
 namespace Android.Support.V4.App
 {
+    public static class ActivityCompat
+    {
+        /// <summary>Only after the user has refused a permission does Android ask for a rationale: the stand-in device refuses none.</summary>
+        public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
+    }
+
     public class Fragment : Java.Lang.Object
     {
     }
@@ -60,5 +106,6 @@ namespace Android.Support.V7.App
 {
     public class AppCompatActivity : Android.Support.V4.App.FragmentActivity
     {
+        public bool SupportRequestWindowFeature(int featureId) => true;
     }
 }

@@ -36,20 +36,23 @@ namespace Android.Util
         public float Density = 2f;
         public int WidthPixels = 720;
         public int HeightPixels = 1280;
+        public float Xdpi = 320f;
+        public float Ydpi = 320f;
     }
 
     public enum ComplexUnitType
     {
         Px = 0,
         Dip = 1,
+        Sp = 2,
     }
 
     public class TypedValue : Java.Lang.Object
     {
-        /// <summary>A dimension in pixels: dips are scaled by the display's density.</summary>
+        /// <summary>A dimension in pixels: dips (and scaled points, the font scale being 1 here) are scaled by the display's density.</summary>
         public static float ApplyDimension(ComplexUnitType unit, float value, DisplayMetrics metrics)
         {
-            return unit == ComplexUnitType.Dip ? value * metrics.Density : value;
+            return unit == ComplexUnitType.Dip || unit == ComplexUnitType.Sp ? value * metrics.Density : value;
         }
     }
 }

@@ -7,6 +7,12 @@ namespace Android.Views.InputMethods
         NoExtractUi = 0x10000000,
     }
 
+    [System.Flags]
+    public enum HideSoftInputFlags
+    {
+        None = 0,
+    }
+
     public class EditorInfo : Java.Lang.Object
     {
         public ImeFlags ImeOptions;
@@ -14,5 +20,11 @@ namespace Android.Views.InputMethods
 
     public interface IInputConnection : Android.Runtime.IJavaObject
     {
+    }
+
+    /// <summary>The soft keyboard: the stand-in device shows none, so hiding it finds nothing to hide.</summary>
+    public class InputMethodManager : Java.Lang.Object
+    {
+        public bool HideSoftInputFromWindow(Android.OS.IBinder windowToken, HideSoftInputFlags flags) => false;
     }
 }

@@ -38,8 +38,65 @@ namespace Android.Views
     [Flags]
     public enum GravityFlags
     {
-        Center = 17,
+        CenterHorizontal = 1,
+        Left = 3,
         Right = 5,
+        HorizontalGravityMask = 7,
+        CenterVertical = 16,
+        Center = 17,
+        Top = 48,
+        VerticalGravityMask = 112,
+    }
+
+    public enum DescendantFocusability
+    {
+        BeforeDescendants = 0x20000,
+        AfterDescendants = 0x40000,
+        BlockDescendants = 0x60000,
+    }
+
+    public enum ShowAsAction
+    {
+        Never = 0,
+        IfRoom = 1,
+        Always = 2,
+    }
+
+    [Flags]
+    public enum SoftInput
+    {
+        StateHidden = 2,
+    }
+
+    /// <summary>A context with a theme: the base of an activity.</summary>
+    public class ContextThemeWrapper : ContextWrapper
+    {
+    }
+
+    public interface IMenuItem : Android.Runtime.IJavaObject
+    {
+        int ItemId { get; }
+        IMenuItem SetIcon(int iconRes);
+    }
+
+    public interface IMenu : Android.Runtime.IJavaObject
+    {
+        IMenuItem Add(int groupId, int itemId, int order, Java.Lang.ICharSequence title);
+        ISubMenu AddSubMenu(int groupId, int itemId, int order, string title);
+    }
+
+    public interface ISubMenu : IMenu
+    {
+        IMenuItem Item { get; }
+        ISubMenu SetIcon(int iconRes);
+    }
+
+    public interface IContextMenu : IMenu
+    {
+    }
+
+    public interface IContextMenuContextMenuInfo : Android.Runtime.IJavaObject
+    {
     }
 
     public enum TextAlignment
@@ -62,13 +119,40 @@ namespace Android.Views
     public interface IViewParent : Android.Runtime.IJavaObject
     {
         IViewParent Parent { get; }
+        void RequestLayout();
+    }
+
+    public enum MeasureSpecMode
+    {
+        Unspecified = 0,
+        Exactly = 0x40000000,
+        AtMost = unchecked((int)0x80000000),
     }
 
     /// <summary>A view's state and its place in the tree. No layout pass runs here: views lie at (0, 0) with no size.</summary>
     public class View : Java.Lang.Object
     {
+        /// <summary>A size and a mode in one int: the mode in the top two bits, as Android packs them.</summary>
+        public static class MeasureSpec
+        {
+            public static int GetSize(int measureSpec) => measureSpec & 0x3FFFFFFF;
+
+            public static MeasureSpecMode GetMode(int measureSpec) => (MeasureSpecMode)(measureSpec & unchecked((int)0xC0000000));
+        }
+
+        public class FocusChangeEventArgs : EventArgs
+        {
+            public FocusChangeEventArgs(bool hasFocus)
+            {
+                HasFocus = hasFocus;
+            }
+
+            public bool HasFocus { get; }
+        }
+
         int minimumWidth;
         int minimumHeight;
+        bool focused;
 
         public View(Context context)
         {
@@ -84,6 +168,7 @@ namespace Android.Views
         }
 
         public event EventHandler Click;
+        public event EventHandler<FocusChangeEventArgs> FocusChange;
 
         public Context Context { get; }
         public Android.Content.Res.Resources Resources => Context.Resources;
@@ -97,11 +182,38 @@ namespace Android.Views
         public int Width => Right - Left;
         public int Height => Bottom - Top;
         public bool Clickable { get; set; }
+        public bool Selected { get; set; }
         public bool Focusable { get; set; }
         public bool FocusableInTouchMode { get; set; }
         public bool Enabled { get; set; } = true;
         public ViewStates Visibility { get; set; }
         public TextAlignment TextAlignment { get; set; }
+        public Java.Lang.Object Tag { get; set; }
+        public int PaddingLeft { get; private set; }
+        public int PaddingTop { get; private set; }
+        public int PaddingRight { get; private set; }
+        public int PaddingBottom { get; private set; }
+        public Drawable Background { get; private set; }
+        public int MeasuredWidth { get; private set; }
+        public int MeasuredHeight { get; private set; }
+        public bool IsFocused => focused;
+        public virtual bool HasFocus => focused;
+
+        /// <summary>The token of the window the view is attached to: the root of its tree stands for it here.</summary>
+        public Android.OS.IBinder WindowToken
+        {
+            get
+            {
+                View root = this;
+                while (root.Parent is View parent)
+                {
+                    root = parent;
+                }
+                return root.windowToken;
+            }
+        }
+
+        readonly Android.OS.Binder windowToken = new Android.OS.Binder();
 
         /// <summary>The view's top-left corner on the screen: the sum of its and its parents' positions.</summary>
         public void GetLocationOnScreen(int[] location)
@@ -119,7 +231,35 @@ namespace Android.Views
 
         public virtual View FindViewById(int id) => Id == id ? this : null;
 
-        public bool RequestFocus() => Focusable;
+        public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
+
+        /// <summary>A focusable view takes the focus and raises FocusChange.</summary>
+        public bool RequestFocus()
+        {
+            if (!Focusable)
+            {
+                return false;
+            }
+            if (!focused)
+            {
+                focused = true;
+                FocusChange?.Invoke(this, new FocusChangeEventArgs(true));
+            }
+            return true;
+        }
+
+        public void ClearFocus()
+        {
+            if (focused)
+            {
+                focused = false;
+                FocusChange?.Invoke(this, new FocusChangeEventArgs(false));
+            }
+        }
+
+        public void StartAnimation(Android.Views.Animations.Animation animation)
+        {
+        }
 
         public void Invalidate()
         {
@@ -137,9 +277,11 @@ namespace Android.Views
         {
         }
 
-        public void SetBackgroundResource(int resid)
-        {
-        }
+        public void SetBackgroundResource(int resid) => Background = Resources.GetDrawable(resid);
+
+        public void SetBackgroundColor(Color color) => Background = new ColorDrawable(color);
+
+        public void SetBackgroundDrawable(Drawable background) => Background = background;
 
         public void SetLayerType(LayerType layerType, Paint paint)
         {
@@ -151,6 +293,10 @@ namespace Android.Views
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
+            PaddingLeft = left;
+            PaddingTop = top;
+            PaddingRight = right;
+            PaddingBottom = bottom;
         }
 
         public void SetForegroundGravity(GravityFlags gravity)
@@ -168,7 +314,23 @@ namespace Android.Views
         {
         }
 
+        /// <summary>As Android: the spec's size unless the spec leaves it open, then the minimum size.</summary>
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(DefaultSize(minimumWidth, widthMeasureSpec), DefaultSize(minimumHeight, heightMeasureSpec));
+        }
+
+        static int DefaultSize(int size, int measureSpec) => MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? size : MeasureSpec.GetSize(measureSpec);
+
+        protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
+        {
+            MeasuredWidth = measuredWidth;
+            MeasuredHeight = measuredHeight;
+        }
+
+        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
+
+        protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
         {
         }
 
@@ -244,7 +406,7 @@ namespace Android.Views
         }
 
         /// <summary>Index -1 adds at the end. A view that already has a parent is refused, as on Android.</summary>
-        public void AddView(View child, int index)
+        public virtual void AddView(View child, int index)
         {
             if (child.Parent != null)
             {
@@ -263,6 +425,36 @@ namespace Android.Views
         }
 
         public void RemoveViewAt(int index) => RemoveView(children[index]);
+
+        public void RemoveAllViews()
+        {
+            while (children.Count > 0)
+            {
+                RemoveView(children[children.Count - 1]);
+            }
+        }
+
+        public DescendantFocusability DescendantFocusability { get; set; } = DescendantFocusability.BeforeDescendants;
+
+        public override bool HasFocus => base.HasFocus || children.Any(c => c.HasFocus);
+
+        internal View FindFocus() => IsFocused ? this : children.Select(c => c is ViewGroup g ? g.FindFocus() : (c.IsFocused ? c : null)).FirstOrDefault(v => v != null);
+
+        protected virtual void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            foreach (View child in children.Where(c => c.Visibility != ViewStates.Gone))
+            {
+                MeasureChild(child, widthMeasureSpec, heightMeasureSpec);
+            }
+        }
+
+        /// <summary>The child gets the parent's specs less the parent's padding; there is no layout parameter arithmetic here.</summary>
+        protected virtual void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec)
+        {
+            child.Measure(Less(parentWidthMeasureSpec, PaddingLeft + PaddingRight), Less(parentHeightMeasureSpec, PaddingTop + PaddingBottom));
+        }
+
+        static int Less(int measureSpec, int padding) => (measureSpec & unchecked((int)0xC0000000)) | Math.Max(0, MeasureSpec.GetSize(measureSpec) - padding);
 
         public override View FindViewById(int id)
         {
@@ -416,6 +608,15 @@ namespace Android.Views
 
         public int Width => metrics.WidthPixels;
         public int Height => metrics.HeightPixels;
+
+        public void GetMetrics(DisplayMetrics outMetrics)
+        {
+            outMetrics.Density = metrics.Density;
+            outMetrics.WidthPixels = metrics.WidthPixels;
+            outMetrics.HeightPixels = metrics.HeightPixels;
+            outMetrics.Xdpi = metrics.Xdpi;
+            outMetrics.Ydpi = metrics.Ydpi;
+        }
     }
 
     public interface IWindowManager : Android.Runtime.IJavaObject
@@ -447,17 +648,37 @@ namespace Android.Views
         }
     }
 
+    /// <summary>The window of an activity or dialog: its decor view holds the content view.</summary>
     public class Window : Java.Lang.Object
     {
         WindowManagerFlags flags;
+        Format format;
+        int backgroundResource;
+
+        public Window(Context context)
+        {
+            DecorView = new Android.Widget.FrameLayout(context);
+        }
 
         public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
 
+        public View DecorView { get; }
+
+        public View CurrentFocus => ((ViewGroup)DecorView).FindFocus();
+
+        public void SetContentView(View view)
+        {
+            ((ViewGroup)DecorView).RemoveAllViews();
+            ((ViewGroup)DecorView).AddView(view);
+        }
+
+        public View FindViewById(int id) => DecorView.FindViewById(id);
+
         public void AddFlags(WindowManagerFlags flags) => this.flags |= flags;
 
-        public void SetBackgroundDrawableResource(int resId)
-        {
-        }
+        public void SetFormat(Format format) => this.format = format;
+
+        public void SetBackgroundDrawableResource(int resId) => backgroundResource = resId;
     }
 
     /// <summary>Builds views from the app's layout files: each element becomes the view class it names, with its android:id.</summary>

@@ -1,5 +1,7 @@
 // Stand-in for the Android platform (Mono.Android): only the types and members the project calls, state kept in fields.
+using System;
 using System.Collections.Generic;
+using Android.Content;
 
 namespace Android.Webkit
 {
@@ -18,5 +20,57 @@ namespace Android.Webkit
         {
             return extension != null && types.TryGetValue(extension, out string type) ? type : null;
         }
+    }
+
+    /// <summary>Marks a method that a web page's script may call.</summary>
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
+    public sealed class JavascriptInterfaceAttribute : Attribute
+    {
+    }
+
+    public class WebSettings : Java.Lang.Object
+    {
+        bool supportZoom = true;
+
+        public bool JavaScriptEnabled { get; set; }
+        public bool BuiltInZoomControls { get; set; }
+        public bool DisplayZoomControls { get; set; } = true;
+
+        public void SetSupportZoom(bool support) => supportZoom = support;
+    }
+
+    public class WebViewClient : Java.Lang.Object
+    {
+    }
+
+    /// <summary>A web page's view: it keeps what it was asked to show and the objects handed to the page's script; nothing is rendered.</summary>
+    public class WebView : Android.Widget.FrameLayout
+    {
+        readonly Dictionary<string, Java.Lang.Object> interfaces = new Dictionary<string, Java.Lang.Object>();
+        WebViewClient client;
+
+        public WebView(Context context) : base(context)
+        {
+        }
+
+        public WebSettings Settings { get; } = new WebSettings();
+        public string Url { get; private set; }
+        public string Data { get; private set; }
+
+        public void SetWebViewClient(WebViewClient client) => this.client = client;
+
+        public void LoadUrl(string url)
+        {
+            Url = url;
+            Data = null;
+        }
+
+        public void LoadData(string data, string mimeType, string encoding)
+        {
+            Url = null;
+            Data = data;
+        }
+
+        public void AddJavascriptInterface(Java.Lang.Object @object, string name) => interfaces[name] = @object;
     }
 }

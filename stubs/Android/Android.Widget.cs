@@ -22,15 +22,47 @@ namespace Android.Widget
 
     public class Toast : Java.Lang.Object
     {
-        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast();
+        /// <summary>The texts of the toasts shown, in order.</summary>
+        public static readonly System.Collections.Generic.List<string> Shown = new System.Collections.Generic.List<string>();
+
+        readonly string text;
+
+        Toast(string text)
+        {
+            this.text = text;
+        }
+
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
         public void Show()
         {
+            lock (Shown)
+            {
+                Shown.Add(text);
+            }
         }
     }
 
+    /// <summary>
+    /// Text shown in a view. Setting the text runs it through the input filters, as Android does, and raises
+    /// TextChanged.
+    /// </summary>
     public class TextView : View
     {
+        public enum BufferType
+        {
+            Normal = 0,
+            Spannable = 1,
+            Editable = 2,
+        }
+
+        Java.Lang.ICharSequence text = new Java.Lang.String("");
+        Android.Text.IInputFilter[] filters = new Android.Text.IInputFilter[0];
+        Color textColor = Color.Black;
+        int width;
+        int height;
+        bool selectAllOnFocus;
+
         public TextView(Context context) : base(context)
         {
         }
@@ -43,12 +75,56 @@ namespace Android.Widget
         {
         }
 
-        public string Text { get; set; } = "";
+        public event EventHandler<Android.Text.TextChangedEventArgs> TextChanged;
+
+        public string Text
+        {
+            get => text.ToString();
+            set => SetText(new Java.Lang.String(value), BufferType.Normal);
+        }
+
+        public Java.Lang.ICharSequence TextFormatted
+        {
+            get => text;
+            set => SetText(value, BufferType.Normal);
+        }
+
+        public string Hint { get; set; }
+        public Android.Text.InputTypes InputType { get; set; }
+        public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
+        public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Left;
+        public Typeface Typeface { get; private set; }
+        public float TextSize { get; private set; } = 14;
         public Android.Text.TextPaint Paint { get; } = new Android.Text.TextPaint();
 
-        public void SetTextColor(Color color)
+        public void SetText(Java.Lang.ICharSequence text, BufferType type)
         {
+            Java.Lang.ICharSequence filtered = text ?? new Java.Lang.String("");
+            Android.Text.SpannableString none = new Android.Text.SpannableString("");
+            foreach (Android.Text.IInputFilter filter in filters)
+            {
+                filtered = filter.FilterFormatted(filtered, 0, filtered.Length(), none, 0, 0) ?? filtered;
+            }
+            int before = this.text.Length();
+            this.text = filtered;
+            TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(filtered, 0, before, filtered.Length()));
         }
+
+        public Android.Text.IInputFilter[] GetFilters() => filters;
+
+        public void SetFilters(Android.Text.IInputFilter[] filters) => this.filters = filters;
+
+        public void SetTextColor(Color color) => textColor = color;
+
+        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+
+        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
+
+        public void SetWidth(int pixels) => width = pixels;
+
+        public void SetHeight(int pixels) => height = pixels;
+
+        public void SetSelectAllOnFocus(bool selectAllOnFocus) => this.selectAllOnFocus = selectAllOnFocus;
 
         public void SetSingleLine(bool singleLine)
         {
@@ -167,7 +243,53 @@ namespace Android.Widget
 
         public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
 
+        /// <summary>The drawable resource's image, as its file gives it.</summary>
+        public void SetImageResource(int resId) => Drawable = Resources.GetDrawable(resId);
+
         public void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context) : base(context)
+        {
+        }
+    }
+
+    public class RadioButton : CompoundButton
+    {
+        public RadioButton(Context context) : base(context)
+        {
+        }
+    }
+
+    /// <summary>Radio buttons of which one at most is checked: checking one unchecks the others.</summary>
+    public class RadioGroup : LinearLayout
+    {
+        public RadioGroup(Context context) : base(context)
+        {
+        }
+
+        public override void AddView(View child, int index)
+        {
+            base.AddView(child, index);
+            if (child is RadioButton button)
+            {
+                button.CheckedChange += (sender, e) =>
+                {
+                    if (e.IsChecked)
+                    {
+                        for (int i = 0; i < ChildCount; i++)
+                        {
+                            if (GetChildAt(i) is RadioButton other && other != sender)
+                            {
+                                other.Checked = false;
+                            }
+                        }
+                    }
+                };
+            }
+        }
     }
 
     public class LinearLayout : ViewGroup
@@ -186,7 +308,7 @@ namespace Android.Widget
             public float Weight { get; set; }
         }
 
-        GravityFlags horizontalGravity;
+        GravityFlags gravity = GravityFlags.Top | GravityFlags.Left;
 
         public LinearLayout(Context context) : base(context)
         {
@@ -199,7 +321,22 @@ namespace Android.Widget
         public Orientation Orientation { get; set; }
         public float WeightSum { get; set; }
 
-        public void SetHorizontalGravity(GravityFlags gravity) => horizontalGravity = gravity;
+        public void SetGravity(GravityFlags gravity) => this.gravity = gravity;
+
+        public void SetHorizontalGravity(GravityFlags gravity) => this.gravity = (this.gravity & ~GravityFlags.HorizontalGravityMask) | (gravity & GravityFlags.HorizontalGravityMask);
+
+        public void SetVerticalGravity(GravityFlags gravity) => this.gravity = (this.gravity & ~GravityFlags.VerticalGravityMask) | (gravity & GravityFlags.VerticalGravityMask);
+    }
+
+    public class RelativeLayout : ViewGroup
+    {
+        GravityFlags gravity;
+
+        public RelativeLayout(Context context) : base(context)
+        {
+        }
+
+        public void SetVerticalGravity(GravityFlags gravity) => this.gravity = (this.gravity & ~GravityFlags.VerticalGravityMask) | (gravity & GravityFlags.VerticalGravityMask);
     }
 
     public class FrameLayout : ViewGroup
@@ -224,6 +361,20 @@ namespace Android.Widget
         }
     }
 
+    /// <summary>The row of tab indicators.</summary>
+    public class TabWidget : LinearLayout
+    {
+        public TabWidget(Context context) : base(context)
+        {
+        }
+
+        public View GetChildTabViewAt(int index) => GetChildAt(index);
+    }
+
+    /// <summary>
+    /// Tabs, each an indicator in the TabWidget and content made by its factory when the tab is first shown. The
+    /// first tab added becomes current; changing the current tab raises TabChanged with its tag, as on Android.
+    /// </summary>
     public class TabHost : FrameLayout
     {
         public interface ITabContentFactory : Android.Runtime.IJavaObject
@@ -233,31 +384,122 @@ namespace Android.Widget
 
         public class TabSpec : Java.Lang.Object
         {
+            internal TabSpec(string tag)
+            {
+                Tag = tag;
+            }
+
+            public string Tag { get; }
+            internal string Label { get; private set; }
+            internal ITabContentFactory Factory { get; private set; }
+            internal View Content { get; set; }
+
+            public TabSpec SetIndicator(string label)
+            {
+                Label = label;
+                return this;
+            }
+
+            public TabSpec SetContent(ITabContentFactory contentFactory)
+            {
+                Factory = contentFactory;
+                return this;
+            }
         }
+
+        public class TabChangeEventArgs : EventArgs
+        {
+            public TabChangeEventArgs(string tabId)
+            {
+                TabId = tabId;
+            }
+
+            public string TabId { get; }
+        }
+
+        readonly System.Collections.Generic.List<TabSpec> tabs = new System.Collections.Generic.List<TabSpec>();
+        readonly FrameLayout tabContent;
+        int currentTab = -1;
 
         public TabHost(Context context) : base(context)
         {
+            TabWidget = new TabWidget(context);
+            tabContent = new FrameLayout(context);
+            AddView(TabWidget);
+            AddView(tabContent);
         }
 
-        public TabHost(Context context, IAttributeSet attrs) : base(context, attrs)
+        public TabHost(Context context, IAttributeSet attrs) : this(context)
         {
+        }
+
+        public event EventHandler<TabChangeEventArgs> TabChanged;
+
+        public TabWidget TabWidget { get; }
+
+        public int CurrentTab
+        {
+            get => currentTab;
+            set
+            {
+                if (value < 0 || value >= tabs.Count || value == currentTab)
+                {
+                    return;
+                }
+                currentTab = value;
+                TabSpec spec = tabs[value];
+                if (spec.Content == null && spec.Factory != null)
+                {
+                    spec.Content = spec.Factory.CreateTabContent(spec.Tag);
+                    tabContent.AddView(spec.Content);
+                }
+                for (int i = 0; i < tabs.Count; i++)
+                {
+                    if (tabs[i].Content != null)
+                    {
+                        tabs[i].Content.Visibility = i == value ? ViewStates.Visible : ViewStates.Gone;
+                    }
+                }
+                TabChanged?.Invoke(this, new TabChangeEventArgs(spec.Tag));
+            }
         }
 
         public void Setup()
         {
         }
+
+        public TabSpec NewTabSpec(string tag) => new TabSpec(tag);
+
+        public void AddTab(TabSpec tabSpec)
+        {
+            RelativeLayout indicator = new RelativeLayout(Context) { LayoutParameters = new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1) };
+            TabWidget.AddView(indicator);
+            tabs.Add(tabSpec);
+            if (currentTab == -1)
+            {
+                CurrentTab = 0;
+            }
+        }
     }
 
-    public interface ISpinnerAdapter : Android.Runtime.IJavaObject
+    public interface IAdapter : Android.Runtime.IJavaObject
     {
         int Count { get; }
         Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
+    }
+
+    public interface IListAdapter : IAdapter
+    {
+    }
+
+    public interface ISpinnerAdapter : IAdapter
+    {
         View GetDropDownView(int position, View convertView, ViewGroup parent);
     }
 
-    public abstract class BaseAdapter : Java.Lang.Object, ISpinnerAdapter
+    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
     {
         public abstract int Count { get; }
         public abstract Java.Lang.Object GetItem(int position);
@@ -269,10 +511,198 @@ namespace Android.Widget
         public void NotifyDataSetChanged()
         {
         }
+
+        public void NotifyDataSetInvalidated()
+        {
+        }
+    }
+
+    /// <summary>An adapter over a list of items: rows are made by the subclass, ids are positions.</summary>
+    public abstract class ArrayAdapter : BaseAdapter
+    {
+        protected readonly System.Collections.ArrayList Items = new System.Collections.ArrayList();
+
+        protected ArrayAdapter(Context context)
+        {
+            Context = context;
+        }
+
+        public Context Context { get; }
+
+        public override int Count => Items.Count;
+
+        public override Java.Lang.Object GetItem(int position) => Items[position] as Java.Lang.Object;
+
+        public override long GetItemId(int position) => position;
+
+        public void Clear() => Items.Clear();
+    }
+
+    public abstract class ArrayAdapter<T> : ArrayAdapter
+    {
+        protected ArrayAdapter(Context context, int textViewResourceId, System.Collections.Generic.IList<T> objects) : base(context)
+        {
+            foreach (T item in objects ?? new T[0])
+            {
+                Items.Add(item);
+            }
+        }
+
+        public new T GetItem(int position) => (T)Items[position];
+
+        public void Add(T item) => Items.Add(item);
+    }
+
+    /// <summary>A view whose children come from an adapter; it raises ItemClick and ItemSelected.</summary>
+    public abstract class AdapterView : ViewGroup
+    {
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; }
+            public View View { get; }
+            public int Position { get; }
+            public long Id { get; }
+        }
+
+        public class ItemSelectedEventArgs : EventArgs
+        {
+            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+
+            public AdapterView Parent { get; }
+            public View View { get; }
+            public int Position { get; }
+            public long Id { get; }
+        }
+
+        protected AdapterView(Context context) : base(context)
+        {
+        }
+
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+        public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
+        protected abstract IAdapter RawAdapter { get; }
+
+        public int SelectedItemPosition { get; private set; } = -1;
+
+        /// <summary>Selects the row; a change raises ItemSelected.</summary>
+        public virtual void SetSelection(int position)
+        {
+            if (position != SelectedItemPosition)
+            {
+                SelectedItemPosition = position;
+                if (position >= 0 && RawAdapter != null && position < RawAdapter.Count)
+                {
+                    ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, RawAdapter.GetItemId(position)));
+                }
+            }
+        }
+
+        protected void ResetSelection(int position) => SelectedItemPosition = position;
+    }
+
+    public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+    {
+        protected AdapterView(Context context) : base(context)
+        {
+        }
+
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public abstract T Adapter { get; set; }
+
+        protected override IAdapter RawAdapter => Adapter;
+    }
+
+    public abstract class AbsListView : AdapterView<IListAdapter>
+    {
+        public new class LayoutParams : ViewGroup.LayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height)
+            {
+            }
+        }
+
+        IListAdapter adapter;
+
+        protected AbsListView(Context context) : base(context)
+        {
+        }
+
+        public override IListAdapter Adapter
+        {
+            get => adapter;
+            set
+            {
+                adapter = value;
+                ResetSelection(-1);
+            }
+        }
+
+        public void InvalidateViews()
+        {
+        }
+    }
+
+    public enum StretchMode
+    {
+        NoStretch = 0,
+        StretchSpacing = 1,
+        StretchColumnWidth = 2,
+        SpacingWidthUniform = 3,
+    }
+
+    public class GridView : AbsListView
+    {
+        public GridView(Context context) : base(context)
+        {
+        }
+
+        public int NumColumns { get; set; } = 1;
+        public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
+        public int VerticalSpacing { get; private set; }
+        public int HorizontalSpacing { get; private set; }
+
+        public GravityFlags Gravity { get; private set; } = GravityFlags.Left;
+
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+
+        public void SetNumColumns(int numColumns) => NumColumns = numColumns;
+
+        public void SetVerticalSpacing(int verticalSpacing) => VerticalSpacing = verticalSpacing;
+
+        public void SetHorizontalSpacing(int horizontalSpacing) => HorizontalSpacing = horizontalSpacing;
+    }
+
+    public class ListView : AbsListView
+    {
+        public ListView(Context context) : base(context)
+        {
+        }
     }
 
     /// <summary>A drop-down list: setting an adapter selects its first row, or none when it is empty, as on Android.</summary>
-    public class Spinner : ViewGroup
+    public class Spinner : AdapterView<ISpinnerAdapter>
     {
         ISpinnerAdapter adapter;
 
@@ -285,19 +715,146 @@ namespace Android.Widget
         }
 
         public string Prompt { get; set; }
-        public int SelectedItemPosition { get; private set; } = -1;
 
-        public ISpinnerAdapter Adapter
+        public override ISpinnerAdapter Adapter
         {
             get => adapter;
             set
             {
                 adapter = value;
-                SelectedItemPosition = value != null && value.Count > 0 ? 0 : -1;
+                ResetSelection(value != null && value.Count > 0 ? 0 : -1);
             }
         }
+    }
 
-        public void SetSelection(int position) => SelectedItemPosition = position;
+    /// <summary>A query box; what is typed into it raises QueryTextChange, and its submit QueryTextSubmit.</summary>
+    public class SearchView : LinearLayout
+    {
+        public class QueryTextChangeEventArgs : EventArgs
+        {
+            public QueryTextChangeEventArgs(bool handled, string newText)
+            {
+                Handled = handled;
+                NewText = newText;
+            }
+
+            public bool Handled { get; set; }
+            public string NewText { get; }
+        }
+
+        public class QueryTextSubmitEventArgs : EventArgs
+        {
+            public QueryTextSubmitEventArgs(bool handled, string query)
+            {
+                Handled = handled;
+                Query = query;
+            }
+
+            public bool Handled { get; set; }
+            public string Query { get; }
+        }
+
+        string queryHint;
+        bool iconifiedByDefault = true;
+
+        public SearchView(Context context) : base(context)
+        {
+        }
+
+        public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
+        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
+
+        public string Query { get; private set; } = "";
+        public bool Iconified { get; set; } = true;
+        public bool SubmitButtonEnabled { get; set; }
+
+        public void SetIconifiedByDefault(bool iconified) => iconifiedByDefault = iconified;
+
+        public void SetQueryHint(string hint) => queryHint = hint;
+    }
+
+    public class ProgressBar : View
+    {
+        int progress;
+
+        public ProgressBar(Context context) : base(context)
+        {
+        }
+
+        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public bool Indeterminate { get; set; }
+        public int Max { get; set; } = 100;
+        public int SecondaryProgress { get; set; }
+
+        /// <summary>Kept within 0 and Max, as on Android.</summary>
+        public virtual int Progress
+        {
+            get => progress;
+            set => progress = Math.Max(0, Math.Min(Max, value));
+        }
+    }
+
+    /// <summary>A slider: a change of its progress raises ProgressChanged.</summary>
+    public class SeekBar : ProgressBar
+    {
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
+            {
+                SeekBar = seekBar;
+                Progress = progress;
+                FromUser = fromUser;
+            }
+
+            public SeekBar SeekBar { get; }
+            public int Progress { get; }
+            public bool FromUser { get; }
+        }
+
+        public SeekBar(Context context) : base(context)
+        {
+        }
+
+        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+        }
+
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+
+        public override int Progress
+        {
+            get => base.Progress;
+            set
+            {
+                int before = base.Progress;
+                base.Progress = value;
+                if (base.Progress != before)
+                {
+                    ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, base.Progress, false));
+                }
+            }
+        }
+    }
+
+    /// <summary>Counts up from Base (an ElapsedRealtime) while started.</summary>
+    public class Chronometer : TextView
+    {
+        bool started;
+
+        public Chronometer(Context context) : base(context)
+        {
+            Base = Android.OS.SystemClock.ElapsedRealtime();
+        }
+
+        public long Base { get; set; }
+        public string Format { get; set; }
+
+        public void Start() => started = true;
+
+        public void Stop() => started = false;
     }
 
     /// <summary>Holds the picked date (months 0-11), today at first.</summary>

@@ -6,6 +6,12 @@ namespace Java.Interop
     public interface IJavaPeerable
     {
     }
+
+    /// <summary>Marks a method that Java code calls by name.</summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor, AllowMultiple = false)]
+    public sealed class ExportAttribute : Attribute
+    {
+    }
 }
 
 namespace Android.Runtime
@@ -19,6 +25,11 @@ namespace Android.Runtime
     public sealed class PreserveAttribute : Attribute
     {
         public bool AllMembers { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Parameter | AttributeTargets.ReturnValue, AllowMultiple = false)]
+    public sealed class GeneratedEnumAttribute : Attribute
+    {
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
@@ -40,6 +51,31 @@ namespace Android.Runtime
         public string Signature { get; }
         public string Connector { get; }
         public bool DoNotGenerateAcw { get; set; }
+    }
+
+    public class RaiseThrowableEventArgs : EventArgs
+    {
+        public RaiseThrowableEventArgs(Exception exception)
+        {
+            Exception = exception;
+        }
+
+        public Exception Exception { get; }
+        public bool Handled { get; set; }
+    }
+
+    public static class AndroidEnvironment
+    {
+        /// <summary>Raised with an exception that nothing caught on the UI thread, before the app would end.</summary>
+        public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
+
+        /// <summary>Hands the exception to the handlers; true when one of them handled it.</summary>
+        public static bool RaiseThrowable(Exception exception)
+        {
+            RaiseThrowableEventArgs e = new RaiseThrowableEventArgs(exception);
+            UnhandledExceptionRaiser?.Invoke(null, e);
+            return e.Handled;
+        }
     }
 
     public static class JNIEnv
@@ -65,21 +101,82 @@ namespace Java.Lang
         }
 
         public static implicit operator Object(int value) => new Integer(value);
+
+        public static implicit operator Object(string value) => value == null ? null : new String(value);
+
+        /// <summary>The int an Integer holds; any other object throws, as a Java cast would.</summary>
+        public static explicit operator int(Object value) => ((Integer)value).Value;
+
+        public static explicit operator string(Object value) => value?.ToString();
     }
 
     public sealed class Integer : Object
     {
-        readonly int value;
-
         public Integer(int value)
         {
-            this.value = value;
+            Value = value;
         }
 
-        public override string ToString() => value.ToString();
+        internal int Value { get; }
+
+        public override string ToString() => Value.ToString();
+    }
+
+    public interface ICharSequence : Android.Runtime.IJavaObject
+    {
+        char CharAt(int index);
+        int Length();
+        string ToString();
+    }
+
+    public sealed class String : Object, ICharSequence
+    {
+        readonly string value;
+
+        public String(string value)
+        {
+            this.value = value ?? "";
+        }
+
+        public char CharAt(int index) => value[index];
+
+        public int Length() => value.Length;
+
+        public override string ToString() => value;
+    }
+
+    public static class Character
+    {
+        public static bool IsUpperCase(char ch) => char.IsUpper(ch);
+    }
+
+    /// <summary>The Java class of a managed type.</summary>
+    public sealed class Class : Object
+    {
+        Class(Type type)
+        {
+            Type = type;
+        }
+
+        public Type Type { get; }
+
+        public static Class FromType(Type type) => new Class(type);
     }
 
     public class Throwable : Exception
     {
+    }
+}
+
+namespace Java.Util
+{
+    public class Locale : Java.Lang.Object
+    {
+        public Locale(string language)
+        {
+            Language = language;
+        }
+
+        public string Language { get; }
     }
 }

@@ -314,7 +314,7 @@ namespace nornedex.General.Forms
       ViewHelpers.DoNothingFirst();
 
       string path = StringDecoder.DecodeString(109811);
-      Android.Content.Intent intent = ViewHelpers.CreateAboutIntent(m_owningForm, path);
+      global::Android.Content.Intent intent = ViewHelpers.CreateAboutIntent(m_owningForm, path);
       m_owningForm.StartActivityForResult(intent, 9);
       return new Result2();
     }

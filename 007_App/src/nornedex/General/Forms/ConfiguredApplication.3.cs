@@ -22,7 +22,7 @@ namespace nornedex.General.Forms
 			set { pendingIds = value; }
 		}
 
-		public Android.Content.Res.Resources AppResources
+		public global::Android.Content.Res.Resources AppResources
 		{
 			get 
             {
@@ -161,7 +161,7 @@ namespace nornedex.General.Forms
 			else return null;
 		}
 
-		public void StartWithLogin(string configFile, string databaseName, string databasePassword, string appName, LoginOptions notificationIcon, int tabsId, int contentId, Android.App.Activity startActivity)
+		public void StartWithLogin(string configFile, string databaseName, string databasePassword, string appName, LoginOptions notificationIcon, int tabsId, int contentId, global::Android.App.Activity startActivity)
 		{
 			try
 			{
@@ -271,7 +271,7 @@ namespace nornedex.General.Forms
 			}
 		}
 
-		private void HandleRaiseThrowable(object sender, Android.Runtime.RaiseThrowableEventArgs e)
+		private void HandleRaiseThrowable(object sender, global::Android.Runtime.RaiseThrowableEventArgs e)
 		{
 			Misc.LogToFile(Instance.DataDirectory, e.Exception.ToString());
 		}

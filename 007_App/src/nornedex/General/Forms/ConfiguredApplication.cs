@@ -587,7 +587,7 @@ namespace nornedex.General.Forms
 
         private void LogInfo(string message)
         {
-            Android.Util.Log.Info(StringDecoder.DecodeString(3775), message);
+            global::Android.Util.Log.Info(StringDecoder.DecodeString(3775), message);
         }
 
         public void SaveXmlDocument(Guid documentId, int version, XmlDocument document)

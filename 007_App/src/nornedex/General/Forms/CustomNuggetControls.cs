@@ -5,11 +5,11 @@ namespace nornedex.General.Forms
 {
     public class PrimaryNuggetLabel : HostView
     {
-        public PrimaryNuggetLabel(Android.Content.Context context, Android.Util.IAttributeSet atts) : base(context, atts)
+        public PrimaryNuggetLabel(global::Android.Content.Context context, global::Android.Util.IAttributeSet atts) : base(context, atts)
         {
         }
         
-        public PrimaryNuggetLabel(Android.Content.Context context, string originalText, Android.Util.IAttributeSet atts, int defStyle) : base(context, atts, defStyle)
+        public PrimaryNuggetLabel(global::Android.Content.Context context, string originalText, global::Android.Util.IAttributeSet atts, int defStyle) : base(context, atts, defStyle)
         {
             InitText(originalText);
         }
@@ -18,7 +18,7 @@ namespace nornedex.General.Forms
         /// The AlertLevel, cast to int, chooses HostView's style preset. The chained constructor
         /// already calls InitText, so this call sets the same text a second time.
         /// </summary>
-        public PrimaryNuggetLabel(Android.Content.Context context, string originalText, AlertLevel labelDisplayType) : this(context, originalText, (Android.Util.IAttributeSet) null, (int) labelDisplayType)
+        public PrimaryNuggetLabel(global::Android.Content.Context context, string originalText, AlertLevel labelDisplayType) : this(context, originalText, (global::Android.Util.IAttributeSet) null, (int) labelDisplayType)
         {
             InitText(originalText);
         }
@@ -96,25 +96,25 @@ namespace nornedex.General.Forms
     /// </summary>
     public class GradientPrimaryNuggetLabel : PrimaryNuggetLabel
     {
-        public GradientPrimaryNuggetLabel(Android.Content.Context context, Android.Util.IAttributeSet atts) : base(context, atts)
+        public GradientPrimaryNuggetLabel(global::Android.Content.Context context, global::Android.Util.IAttributeSet atts) : base(context, atts)
         {
         }
         
-        public GradientPrimaryNuggetLabel(Android.Content.Context context, string originalText, App.AlertLevel displayType) : base(context, originalText, displayType)
+        public GradientPrimaryNuggetLabel(global::Android.Content.Context context, string originalText, App.AlertLevel displayType) : base(context, originalText, displayType)
         {
         }
     }
 	
     public class SecondaryNuggetLabel : HostView
     {
-        public SecondaryNuggetLabel(Android.Content.Context context, Android.Util.IAttributeSet atts) : base(context, atts)
+        public SecondaryNuggetLabel(global::Android.Content.Context context, global::Android.Util.IAttributeSet atts) : base(context, atts)
         {
         }
         
         /// <summary>
         /// OriginalText stays null until it is assigned through the property.
         /// </summary>
-        public SecondaryNuggetLabel(Android.Content.Context context, AlertLevel labelDisplayType) : base(context, (Android.Util.IAttributeSet) null, (int) labelDisplayType)
+        public SecondaryNuggetLabel(global::Android.Content.Context context, AlertLevel labelDisplayType) : base(context, (global::Android.Util.IAttributeSet) null, (int) labelDisplayType)
         {
         }
         

@@ -9,7 +9,7 @@ namespace nornedex.General.Forms
   /// An in-memory cache for a datastore, so that multiple forms may use the same datastore and not require the data
   /// to be refreshed.
   /// </summary>
-  [Android.Runtime.Preserve(AllMembers = true)]
+  [global::Android.Runtime.Preserve(AllMembers = true)]
 public class LayeredAnnotationCache
   {
     #region Private_Data
