@@ -448,6 +448,7 @@ namespace Android.Graphics
             public int InSampleSize { get; set; }
             public bool InPurgeable { get; set; }
             public bool InScaled { get; set; } = true;
+            public bool InDither { get; set; }
             public Bitmap.Config InPreferredConfig { get; set; } = Bitmap.Config.Argb8888;
             public int OutWidth { get; set; }
             public int OutHeight { get; set; }
@@ -598,6 +599,10 @@ namespace Android.Graphics
         }
 
         public void DrawRect(float left, float top, float right, float bottom, Paint paint)
+        {
+        }
+
+        public void DrawRect(Rect r, Paint paint)
         {
         }
 

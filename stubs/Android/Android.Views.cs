@@ -372,6 +372,12 @@ namespace Android.Views
 
             readonly int[] margins = new int[4];
 
+            public int BottomMargin
+            {
+                get => margins[3];
+                set => margins[3] = value;
+            }
+
             public void SetMargins(int left, int top, int right, int bottom)
             {
                 margins[0] = left;
@@ -397,7 +403,7 @@ namespace Android.Views
 
         public int IndexOfChild(View child) => children.IndexOf(child);
 
-        public void AddView(View child) => AddView(child, -1);
+        public virtual void AddView(View child) => AddView(child, -1);
 
         public void AddView(View child, LayoutParams layoutParams)
         {
@@ -694,6 +700,9 @@ namespace Android.Views
         }
 
         public static LayoutInflater From(Context context) => new LayoutInflater(context);
+
+        /// <summary>With a root, the view is added to it and the root answered.</summary>
+        public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
         public View Inflate(int resource, ViewGroup root, bool attachToRoot)
         {

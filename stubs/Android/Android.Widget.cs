@@ -212,6 +212,8 @@ namespace Android.Widget
         public sealed class ScaleType : Java.Lang.Object
         {
             public static readonly ScaleType Matrix = new ScaleType();
+            public static readonly ScaleType FitStart = new ScaleType();
+            public static readonly ScaleType FitXy = new ScaleType();
         }
 
         readonly Matrix imageMatrix = new Matrix();
