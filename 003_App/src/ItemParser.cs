@@ -14,10 +14,10 @@ public class ItemParser
 	public static PercentageCalculatorBase CreateItem(IResultDocument document, XmlElement element, IValueSource valueSource, int index, int subIndex, ConditionEvaluator evaluator, bool detectExpressions)
 	{
 		PercentageCalculatorBase result = null;
-		string formula = XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(8));
-		string caption = XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(31));
+		string formula = XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(8));
+		string caption = XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(31));
 		// When the type attribute is absent, the second argument is used as its default.
-		string valueType = XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(60), ResourceStrings.ReadString(81));
+		string valueType = XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(60), ResourceStrings.ReadString(81));
 		// The caption goes through document.FormatText only when it holds the marker string and a
 		// document is present.
 		if (!string.IsNullOrEmpty(caption) && caption.IndexOf(ResourceStrings.ReadString(84)) != -1 && document != null)
@@ -69,13 +69,13 @@ public class ItemParser
 		else if (formula.StartsWith(ResourceStrings.ReadString(137)))
 		{
 			// Both time attributes are read with defaults and passed in a fixed order.
-			result = new MinuteDifferenceValue(document, valueSource.Int, XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(160), ResourceStrings.ReadString(162)), XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(199), ResourceStrings.ReadString(201)), index, subIndex);
+			result = new MinuteDifferenceValue(document, valueSource.Int, XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(160), ResourceStrings.ReadString(162)), XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(199), ResourceStrings.ReadString(201)), index, subIndex);
 		}
 		else
 		{
-			string secondFormula = XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(240), ResourceStrings.ReadString(242));
-			string firstCondition = XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(271), ResourceStrings.ReadString(273));
-			string secondCondition = XmlHelper.GetStringAttribute(element, ResourceStrings.ReadString(300), ResourceStrings.ReadString(302));
+			string secondFormula = XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(240), ResourceStrings.ReadString(242));
+			string firstCondition = XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(271), ResourceStrings.ReadString(273));
+			string secondCondition = XmlHelper.ReadAttribute(element, ResourceStrings.ReadString(300), ResourceStrings.ReadString(302));
 			StringCollection conditions = new StringCollection();
 			conditions.Add(firstCondition);
 			conditions.Add(secondCondition);

@@ -35,7 +35,7 @@ namespace Storage
                 if (guidResult != Guid.Empty)
                 {
                     XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(rowData.Index));
-                    string label = XmlHelper.GetStringAttribute(doc.DocumentElement, keyName, "");
+                    string label = XmlHelper.ReadAttribute(doc.DocumentElement, keyName, "");
                     if (!string.IsNullOrEmpty(label))
                     {
                         // The first record to claim a label wins; later records with the same
@@ -155,7 +155,7 @@ namespace Storage
             {
                 if (!keysByType.ContainsKey(typeId))
                 {
-                    string key = XmlHelper.GetStringAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(typeId)).DocumentElement, keyName, "");
+                    string key = XmlHelper.ReadAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(typeId)).DocumentElement, keyName, "");
                     // An empty label is cached too, so a type without a label is read only once
                     // and later resolves to the primary guid.
                     keysByType.Add(typeId, key);
@@ -227,7 +227,7 @@ namespace Storage
         /// </summary>
         public static string ExtractSecondSegment(XmlElement element)
         {
-            string label = XmlHelper.GetStringAttribute(element, StringTable.ReadString(216), "");
+            string label = XmlHelper.ReadAttribute(element, StringTable.ReadString(216), "");
             if (!string.IsNullOrEmpty(label))
             {
                 if (!string.IsNullOrEmpty(label))

@@ -238,7 +238,7 @@ FROM Compilations
 
                         if (columnName == "VirtualSet")
                         {
-                            var compilationId = XmlHelper.GetStringAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
+                            var compilationId = XmlHelper.ReadAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
                             if (!string.IsNullOrEmpty(compilationId) && nameCode.Contains(compilationId))
                             {
                                 continue;
@@ -305,7 +305,7 @@ ORDER BY RANDOM() LIMIT 1, 10
 
                             if (name == "VirtualSet")
                             {
-                                var compilationId = XmlHelper.GetStringAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
+                                var compilationId = XmlHelper.ReadAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
                                 if (!string.IsNullOrEmpty(compilationId) && nameCode.Contains(compilationId))
                                 {
                                     continue;

@@ -148,7 +148,7 @@ namespace Storage
             // Value and Limit are read from the element itself, not from the header.
             value = element.XmlAttributeValue("c37406584f758dee59a95ba824138ca76");
             // Limit is -1 when the attribute is absent.
-            limit = element.XmlAttributeInt32Value("ccc81feee8ab535c8e53198e3f4af5d4b", -1);
+            limit = element.IntegerAttribute("ccc81feee8ab535c8e53198e3f4af5d4b", -1);
         }
         private string path;
         public string Path { get => path; set => path = value; }

@@ -38,7 +38,7 @@ namespace Transfers
 			}
 			if (currentValueSettings != null) {
 				if (isUpdate || App.Configuration.XmlHelper.GetBoolAttribute (currentValueSettings, StringTable.ReadString (1), true)) {
-					string target = string.Format (StringTable.ReadString (77), App.Configuration.XmlHelper.GetStringAttribute (currentValueSettings, StringTable.ReadString (86), StringTable.ReadString (113)));
+					string target = string.Format (StringTable.ReadString (77), App.Configuration.XmlHelper.ReadAttribute (currentValueSettings, StringTable.ReadString (86), StringTable.ReadString (113)));
 					BindParameter (parameters, (currentValueSettings.SelectSingleNode (nodeName)) as XmlElement, StringTable.ReadString (134), target, null, isUpdate);
 				}
 			}
@@ -66,7 +66,7 @@ namespace Transfers
 					// The separator goes only between items, so the first item gets none and empty
 					// results stay empty.
 					if (!string.IsNullOrEmpty (result)) {
-						result += App.Configuration.XmlHelper.GetStringAttribute (element, StringTable.ReadString (143), StringTable.ReadString (154));
+						result += App.Configuration.XmlHelper.ReadAttribute (element, StringTable.ReadString (143), StringTable.ReadString (154));
 					}
 					if (text == StringTable.ReadString (157)) {
 						result += Misc.ToDateString (Storage.SqliteStore.ToDateTime (parameters [StringTable.ReadString (184)].Value).Date);

@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Widget;
 
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {
@@ -95,7 +96,7 @@ namespace App
         {
             renderer = viewRenderer;
 
-            string iconName = XmlHelper.GetAttribute(element, StringDecoder.DecodeString(92509), "");
+            string iconName = XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(92509), "");
             button = ImageViewFactory.CreateImageView(renderer.Host, this, iconName, null, true);
 
             label = ViewHelpers.CreateSecondaryLabel(viewRenderer, AlertLevel.Severe);
@@ -106,7 +107,7 @@ namespace App
             float labelWeight;
             float buttonWeight;
 
-            if (!string.IsNullOrEmpty(XmlHelper.GetAttribute(element, StringDecoder.DecodeString(92520), "")))
+            if (!string.IsNullOrEmpty(XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(92520), "")))
             {
                 // The choice of icon for the first action depends on whether a fourth action
                 // exists.

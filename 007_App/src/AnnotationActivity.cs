@@ -11,6 +11,7 @@ using Android.Views;
 using Android.Widget;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 {

@@ -1,6 +1,7 @@
 using System.Xml;
 using nornedex.General;
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {
@@ -22,8 +23,8 @@ namespace App
         public AnnotationDefinition(int annotationId, XmlElement element)
         {
             // Defaults: -1 for a missing item id, 0 for a missing factor.
-            itemId = XmlHelper.GetInt(element, StringDecoder.DecodeString(6761), -1);
-            factor = XmlHelper.GetInt(element, StringDecoder.DecodeString(119669), 0);
+            itemId = XmlHelper.GetIntAttribute(element, StringDecoder.DecodeString(6761), -1);
+            factor = XmlHelper.GetIntAttribute(element, StringDecoder.DecodeString(119669), 0);
             mode = ParseMode(element);
             // Must run after itemId is set, since the lookup is keyed on it.
             LoadDefinition(annotationId);
@@ -171,12 +172,12 @@ namespace App
         private void LoadDefinition(int annotationId)
         {
             XmlElement xmlElement = ConfiguredApplication.theApp.LayeredResults.GetAnnotationItemDefinition(annotationId, itemId);
-            baseValue = XmlHelper.GetInt(xmlElement, StringDecoder.DecodeString(94580), -1);
-            label = XmlHelper.GetString(xmlElement, StringDecoder.DecodeString(73249), "");
-            kindCode = XmlHelper.GetInt(xmlElement, StringDecoder.DecodeString(94734), -1);
-            parentId = XmlHelper.GetInt(xmlElement, StringDecoder.DecodeString(94713), -1);
-            suffix = XmlHelper.GetString(xmlElement, StringDecoder.DecodeString(94755), "");
-            isVisible = XmlHelper.GetBool(xmlElement, StringDecoder.DecodeString(94656), false);
+            baseValue = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(94580), -1);
+            label = XmlHelper.ReadAttribute(xmlElement, StringDecoder.DecodeString(73249), "");
+            kindCode = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(94734), -1);
+            parentId = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(94713), -1);
+            suffix = XmlHelper.ReadAttribute(xmlElement, StringDecoder.DecodeString(94755), "");
+            isVisible = XmlHelper.GetBoolAttribute(xmlElement, StringDecoder.DecodeString(94656), false);
         }
         /// <summary>
         /// Elements with neither special name are treated as items.

@@ -12,6 +12,7 @@ using System.Xml;
 using Mono.Data.Sqlite;
 
 using nornedex.Android.UI;
+using App.Configuration;
 
 namespace App
 {

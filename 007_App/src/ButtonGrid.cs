@@ -8,6 +8,7 @@ using Android.Graphics.Drawables;
 
 using nornedex.Android.UI;
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {

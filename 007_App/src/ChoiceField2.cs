@@ -9,6 +9,7 @@ using System.Xml.Xsl;
 using Android.Text;
 using nornedex.General;
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {

@@ -11,6 +11,7 @@ using Android.App;
 using nornedex.Android.UI;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 {

@@ -5,6 +5,7 @@ using System.Xml;
 using Android.Views;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
+using App.Configuration;
 
 namespace App
 {

@@ -8,7 +8,7 @@ using nornedex.Data.SQLite;
 using nornedex.Utilities.Forms;
 using nornedex.Utilities;
 using nornedex.Calculations.Forms;
-using nornedex.XmlMD.Forms;
+using App.Configuration;
 using nornedex.Android;
 using nornedex.Android.UI;
 

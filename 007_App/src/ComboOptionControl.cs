@@ -5,6 +5,7 @@ using System.Collections.ObjectModel;
 using System.Collections.Generic;
 using System.Globalization;
 using Android.Views;
+using App.Configuration;
 
 namespace App
 {

@@ -3,6 +3,7 @@ using System;
 using System.Xml;
 
 using nornedex.General.Forms;
+using App.Configuration;
 
 
 namespace App

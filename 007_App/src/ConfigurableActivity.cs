@@ -69,7 +69,7 @@ namespace App
             // The six toggles are created only when this configuration node exists. Otherwise
             // entries stays null and every later SetEntryState call does nothing, so progress
             // appears only in the text field.
-            if (ConfigSource.SelectNode(StringDecoder.DecodeString(121107)) != null)
+            if (ConfigSource.SelectElement(StringDecoder.DecodeString(121107)) != null)
             {
                 entries = new System.Collections.ObjectModel.Collection<ViewRenderer>();
                 string licenseText = null;

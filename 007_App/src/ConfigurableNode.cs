@@ -6,6 +6,7 @@ using System.Xml;
 using Android.Widget;
 using Android.Views;
 using NCalc;
+using App.Configuration;
 
 namespace App
 {

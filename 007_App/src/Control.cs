@@ -4,6 +4,7 @@ using System.Xml;
 using static Android.Widget.AdapterView;
 
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {

@@ -7,6 +7,7 @@ using Android.Graphics;
 using Android.Text;
 using Android.Util;
 using Android.Widget;
+using App.Configuration;
 
 namespace App
 {

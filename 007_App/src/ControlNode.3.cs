@@ -3,6 +3,7 @@ using System.Collections;
 using System.Xml;
 using Android.Views;
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {

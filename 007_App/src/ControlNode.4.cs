@@ -4,6 +4,7 @@ using Android.Text;
 using Android.Views;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml;
 using Android.Views;
+using App.Configuration;
 
 namespace App
 {

@@ -9,7 +9,7 @@ using System.Timers;
 using NCalc;
 using Mono.Data.Sqlite;
 using System.Collections.Generic;
-using nornedex.XmlMD;
+using App.Configuration;
 using nornedex.XmlMD.Xslt;
 using nornedex.DataMD;
 using nornedex.DataTransferMD;

@@ -8,6 +8,7 @@ using Android.Widget;
 using Mono.Data.Sqlite;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
+using App.Configuration;
 
 namespace App
 {

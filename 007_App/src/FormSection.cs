@@ -34,6 +34,7 @@ using nam = nornedex.General.Forms.ConfiguredApplication;
 using nornedex.General.NetMobile;
 using Android.Graphics.Pdf;
 using Calculations;
+using App.Configuration;
 
 namespace App
 {

@@ -3,6 +3,7 @@ using System.Xml;
 using System.Collections;
 using System.Text;
 using SUtil = nornedex.General.Utilities.Misc;
+using App.Configuration;
 
 namespace App
 {

@@ -5,6 +5,7 @@ using nornedex;
 using nornedex.Calculations.Business.Logic;
 using nornedex.General;
 using nornedex.Services.Auxiliary_Class;
+using App.Configuration;
 
 namespace App
 {

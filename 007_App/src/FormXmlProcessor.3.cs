@@ -1,4 +1,5 @@
 using System.Xml;
+using App.Configuration;
 
 namespace App
 {
@@ -229,7 +230,7 @@ namespace App
 
 
 
-						var flowchartWindowTitleToBeExecuted = XmlHelper.GetStringAttribute(element, StringDecoder.DecodeString(178558), "");
+						var flowchartWindowTitleToBeExecuted = XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(178558), "");
 						if(!string.IsNullOrEmpty(flowchartWindowTitleToBeExecuted) )
 						{
 							// The setting is a comma-separated list of title IDs; empty items from
@@ -263,7 +264,7 @@ namespace App
 										foreach(System.Xml.XmlElement textElement in titleExecutionElement.SelectNodes("RecordableProcessorWindowTitleExecutionText") )
 										{
 
-											XmlHelper.ImportChild(targetElement,textElement,true);
+											XmlHelper.ImportAndAppendElement(targetElement,textElement,true);
 
 										}
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Xml;
 using nornedex.General.Forms;
+using App.Configuration;
 namespace App
 {
 	public partial class FormXmlProcessor : IPageProvider
@@ -57,7 +58,7 @@ namespace App
 								string item_tag;
 								if (node_value is XmlElement)
 								{
-									item_tag=XmlHelper.GetAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),StringDecoder.DecodeString(2701));
+									item_tag=XmlHelper.ReadAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),StringDecoder.DecodeString(2701));
 								}
 								else
 								{
@@ -86,7 +87,7 @@ namespace App
 							object node_value=ReadNodeValue(-1,source_path,0);
 							if (node_value is XmlElement)
 							{
-								item_value=XmlHelper.GetAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),null);
+								item_value=XmlHelper.ReadAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),null);
 							}
 							else if (node_value!=null)
 							{
@@ -98,7 +99,7 @@ namespace App
 							CacheItem cache_item=ConfiguredApplication.Instance.Store.GetCacheItem(ContextId2);
 							if (cache_item!=null)
 							{
-								string section_ref=XmlHelper.GetAttribute(FindSectionDeep(source_path),StringDecoder.DecodeString(105747),"");
+								string section_ref=XmlHelper.ReadAttribute(FindSectionDeep(source_path),StringDecoder.DecodeString(105747),"");
 								if (!string.IsNullOrEmpty(section_ref))
 								{
 									string[] ref_parts=section_ref.Split('$');
@@ -107,7 +108,7 @@ namespace App
 										string ref_key=ref_parts[1];
 										if (!string.IsNullOrEmpty(ref_key))
 										{
-											item_value=XmlHelper.GetAttribute(cache_item.Document.SelectSingleNode(string.Format(StringDecoder.DecodeString(178581),ref_key)) as XmlElement,StringDecoder.DecodeString(74677),"");
+											item_value=XmlHelper.ReadAttribute(cache_item.Document.SelectSingleNode(string.Format(StringDecoder.DecodeString(178581),ref_key)) as XmlElement,StringDecoder.DecodeString(74677),"");
 										}
 									}
 								}

@@ -11,6 +11,7 @@ using System.Text;
 using Calculations;
 using System.Data.Common;
 using Mono.Data.Sqlite;
+using App.Configuration;
 
 namespace App
 {

@@ -15,6 +15,7 @@ using Android.Widget;
 using Android.OS;
 using Android.Support.V7.App;
 using Android.Graphics;
+using App.Configuration;
 
 
 namespace App
@@ -199,7 +200,7 @@ namespace App
 			}
 			else if (tagName == StringDecoder.DecodeString(104328))
 			{
-				string template = XmlHelper.GetAttribute(el, StringDecoder.DecodeString(101664), StringDecoder.DecodeString(180115));
+				string template = XmlHelper.ReadAttribute(el, StringDecoder.DecodeString(101664), StringDecoder.DecodeString(180115));
 				string expanded = ExpandTemplate(template, null, maa, null);
 				// The template must expand to a non-empty value that differs from the sentinel and
 				// parses as an integer before an entry is created; otherwise nothing happens and
@@ -278,7 +279,7 @@ namespace App
 				root.SetAttribute(StringDecoder.DecodeString(180296), version.ToString());
 			}
 
-			string title = ExpandTemplate(XmlHelper.GetAttribute(el, StringDecoder.DecodeString(180319), ""), null, maa, null);
+			string title = ExpandTemplate(XmlHelper.ReadAttribute(el, StringDecoder.DecodeString(180319), ""), null, maa, null);
 			if (!string.IsNullOrEmpty(title) && title != StringDecoder.DecodeString(2701))
 			{
 				root.SetAttribute(StringDecoder.DecodeString(180348), title);

@@ -8,6 +8,7 @@ using Android.Support.V4.Content;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using Path = System.IO.Path;
+using App.Configuration;
 
 namespace App
 {
@@ -19,7 +20,7 @@ namespace App
             // success.
             if (ContextId2 > 0)
             {
-                string key = XmlHelper.GetString(
+                string key = XmlHelper.ReadAttribute(
                     element, StringDecoder.DecodeString(157647), "");
                 if (!string.IsNullOrEmpty(key))
                 {
@@ -37,7 +38,7 @@ namespace App
         {
             if (ContextId2 > 0)
             {
-                string key = XmlHelper.GetString(
+                string key = XmlHelper.ReadAttribute(
                     element, StringDecoder.DecodeString(157647), "");
                 if (!string.IsNullOrEmpty(key))
                 {
@@ -79,7 +80,7 @@ namespace App
                 value = ConfiguredApplication.Instance.Store.GetPageIndex(functionalRowId);
                 ItemBase item = EvaluateScript(element, activity, -101, value);
                 // The flag triggers a second lookup keyed by the first result's identifier.
-                if (XmlHelper.GetBool(element, StringDecoder.DecodeString(180408), false))
+                if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(180408), false))
                 {
                     ItemBase linkedItem = 
                         EvaluateScript(element, activity, -102, item.Identifier2);
@@ -126,7 +127,7 @@ namespace App
             // start fresh.
             exportRunning = false;
             exportInitialized = true;
-            isActive = XmlHelper.GetBool(element, StringDecoder.DecodeString(180445), false);
+            isActive = XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(180445), false);
             return true;
         }
 
@@ -135,7 +136,7 @@ namespace App
             if (ContextId2 > 0)
             {
                 // -1 means no position was given, and nothing is removed.
-                int value = XmlHelper.GetInt(element, StringDecoder.DecodeString(113560), -1);
+                int value = XmlHelper.GetIntAttribute(element, StringDecoder.DecodeString(113560), -1);
                 if (value != -1)
                 {
                     ConfiguredApplication.Instance.Store.RemoveFileAt(ContextId2, value);

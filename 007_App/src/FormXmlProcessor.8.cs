@@ -16,6 +16,7 @@ using Android.Widget;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 {
@@ -132,7 +133,7 @@ namespace App
 					string strItemName = "";
 					string strItemFirst = "";
 					string strItemSecond = "";
-					string strItemNote = XmlHelper.GetElementText(itemElement, StringDecoder.DecodeString(137258));
+					string strItemNote = XmlHelper.GetNodeText(itemElement, StringDecoder.DecodeString(137258));
 					if (!string.IsNullOrEmpty(strItemId)) {
 						// A non-numeric item id throws FormatException here. Unlike the signature
 						// section, this is not caught, so the whole report fails.
@@ -142,7 +143,7 @@ namespace App
 						strItemSecond = ConfiguredApplication.theApp.Store.GetRecordValue(nItemId, StringDecoder.DecodeString(182945));
 					}
 					// A missing quantity counts as 0 and does not change the total.
-					int nQuantity = XmlHelper.GetElementInt(itemElement, StringDecoder.DecodeString(119669), 0);
+					int nQuantity = XmlHelper.GetIntAttribute(itemElement, StringDecoder.DecodeString(119669), 0);
 					if (bArithField) {
 						strReport += string.Format(StringDecoder.DecodeString(182966), new object[] { strItemFirst, strItemSecond, strItemName, nQuantity, strItemNote });
 					}
@@ -160,13 +161,13 @@ namespace App
 				if (bArithField) {
 					strReport += StringDecoder.DecodeString(3888);
 					strReport += string.Format(StringDecoder.DecodeString(183140), StringDecoder.DecodeString(183165),
-						XmlHelper.GetElementText(itemsElement, StringDecoder.DecodeString(137403)));
+						XmlHelper.GetNodeText(itemsElement, StringDecoder.DecodeString(137403)));
 					strReport += StringDecoder.DecodeString(3888);
 					strReport += string.Format(StringDecoder.DecodeString(183140), StringDecoder.DecodeString(133655),
-						XmlHelper.GetElementText(itemsElement, StringDecoder.DecodeString(63479)));
+						XmlHelper.GetNodeText(itemsElement, StringDecoder.DecodeString(63479)));
 					strReport += StringDecoder.DecodeString(3888);
 					strReport += string.Format(StringDecoder.DecodeString(183140), StringDecoder.DecodeString(133662),
-						XmlHelper.GetElementText(itemsElement, StringDecoder.DecodeString(137424)));
+						XmlHelper.GetNodeText(itemsElement, StringDecoder.DecodeString(137424)));
 				}
 				strReport += StringDecoder.DecodeString(3888);
 				strReport += StringDecoder.DecodeString(3888);

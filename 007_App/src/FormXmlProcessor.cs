@@ -12,6 +12,7 @@ namespace App {
     using Android.Widget;
     using Android.App;
     using Java.Lang;
+    using App.Configuration;
     
     
     public partial class FormXmlProcessor : IPageProvider {
@@ -333,7 +334,7 @@ namespace App {
             try {
                 while (myEnum.MoveNext()) {
                     XmlElement myElem = ((XmlElement)(myEnum.Current));
-                    retVal.Add(XmlHelper.GetAttribute(myElem, StringDecoder.DecodeString(68316)));
+                    retVal.Add(XmlHelper.ReadAttribute(myElem, StringDecoder.DecodeString(68316)));
                 }
             }
             finally {
@@ -394,7 +395,7 @@ namespace App {
                     else {
                         // An element without a record number is checked once, against its resolved
                         // attribute value. Index -1 marks that it is not tied to a config entry.
-                        DelimitedList tempRetVal = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, XmlHelper.GetResolvedAttribute(myElem, StringDecoder.DecodeString(73249), "", nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), -1);
+                        DelimitedList tempRetVal = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, XmlHelper.GetAttributeText(myElem, StringDecoder.DecodeString(73249), "", nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), -1);
                         if ((tempRetVal.IsQuoted == false)) {
                             retVal.IsQuoted = false;
                             if ((collectAll == true)) {

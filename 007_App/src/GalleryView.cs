@@ -8,6 +8,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml;
+using App.Configuration;
 
 namespace App
 {
@@ -236,7 +237,7 @@ namespace App
                   }
                 }
 
-                string badgeImage = XmlHelper.GetChildText(item, StringDecoder.DecodeString(173121));
+                string badgeImage = XmlHelper.GetNodeText(item, StringDecoder.DecodeString(173121));
                 bool forceBadge = false;
                 // This badge image always shows a badge, even when its count is zero.
                 if (badgeImage == StringDecoder.DecodeString(173140))
@@ -1150,7 +1151,7 @@ namespace App
         XmlElement templateExtras = template.SelectSingleNode(StringDecoder.DecodeString(176272)) as XmlElement;
         if (templateExtras != null)
         {
-          XmlHelper.AppendCopy(tableNode, templateExtras);
+          XmlHelper.CloneElementAppend(tableNode, templateExtras);
         }
         xmlElement.InsertAfter(tableNode, template);
         if (isPrimary)

@@ -3,6 +3,7 @@ using System.Xml;
 using Android.Text;
 using Android.Views;
 using Android.Widget;
+using App.Configuration;
 
 #pragma warning disable CS0618 // Type or member is obsolete
 namespace App
@@ -270,7 +271,7 @@ namespace App
             {
                 // In rich-text mode, a non-empty variable named after this field's alias overrides
                 // the text passed in.
-                if (XmlHelper.returnBoolean(cDataField, StringDecoder.DecodeString(146976), false))
+                if (XmlHelper.GetBoolAttribute(cDataField, StringDecoder.DecodeString(146976), false))
                 {
                     if (BindingContext.Variables != null)
                     {
@@ -299,7 +300,7 @@ namespace App
         {
             // This returns an empty string when rich text is off or the view holds no spannable
             // text.
-            if (XmlHelper.returnBoolean(cDataField, StringDecoder.DecodeString(146976), false))
+            if (XmlHelper.GetBoolAttribute(cDataField, StringDecoder.DecodeString(146976), false))
             {
                 Java.Lang.ICharSequence cText = ViewHelpers.GetFormattedText(MainView);
                 if (cText is SpannableStringBuilder)
@@ -351,11 +352,11 @@ namespace App
                 }
             }
 
-            if (XmlHelper.returnBoolean(cDataField, StringDecoder.DecodeString(146976), false))
+            if (XmlHelper.GetBoolAttribute(cDataField, StringDecoder.DecodeString(146976), false))
             {
-                if (!string.IsNullOrEmpty(XmlHelper.returnString(cDataField, StringDecoder.DecodeString(172619), "")))
+                if (!string.IsNullOrEmpty(XmlHelper.ReadAttribute(cDataField, StringDecoder.DecodeString(172619), "")))
                 {
-                    string[] strAllowed = XmlHelper.returnString(cDataField, StringDecoder.DecodeString(172619), "").Split(';');
+                    string[] strAllowed = XmlHelper.ReadAttribute(cDataField, StringDecoder.DecodeString(172619), "").Split(';');
                     Java.Lang.ICharSequence cText = ViewHelpers.GetFormattedText(MainView);
                     if (cText is SpannableStringBuilder)
                     {

@@ -5,6 +5,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Content;
 using System.Data;
+using App.Configuration;
 
 namespace App 
 {

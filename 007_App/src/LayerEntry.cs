@@ -1,6 +1,7 @@
 using System.Xml;
 using nornedex;
 using nornedex.General.Forms;
+using App.Configuration;
 namespace App
 {
 	/// <summary>
@@ -18,9 +19,9 @@ namespace App
 		public LayerEntry(XmlElement source)
 		{
 			layerId = XmlHelper.GetIntAttribute(source, StringDecoder.DecodeString(6761), -1);
-			title = XmlHelper.GetStringAttribute(source, StringDecoder.DecodeString(105560), StringDecoder.DecodeString(120146));
+			title = XmlHelper.ReadAttribute(source, StringDecoder.DecodeString(105560), StringDecoder.DecodeString(120146));
 			definitionIndex = XmlHelper.GetIntAttribute(source, StringDecoder.DecodeString(119374), -1);
-			label = XmlHelper.GetStringAttribute(source, StringDecoder.DecodeString(73249), "");
+			label = XmlHelper.ReadAttribute(source, StringDecoder.DecodeString(73249), "");
 			element = source;
 		}
 		public string Title

@@ -17,6 +17,7 @@ namespace App
 	using Android.Support.V4.Content;
 	using Android.Graphics;
 	using Plugin.NFC;
+	using App.Configuration;
 
 	public partial class LocationActivity : ActivityBase, ILocationListener
 	{

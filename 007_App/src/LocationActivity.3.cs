@@ -1,3 +1,4 @@
+using App.Configuration;
 namespace App
 {
 
@@ -244,7 +245,7 @@ namespace App
             // ContextTarget and IsInputFocused are stored on the instance because
             // AddContextMenuItems reads them, so they must be set before the calls below.
             ContextTarget = FindNodeForView(v);
-            IsInputFocused = ContextTarget != null && XmlHelper.GetBool(ContextTarget.Node, StringDecoder.DecodeString(146976), false);
+            IsInputFocused = ContextTarget != null && XmlHelper.GetBoolAttribute(ContextTarget.Node, StringDecoder.DecodeString(146976), false);
             if (ContextTarget != null) {
                 ActiveTextBox = v as nornedex.Android.UI.TextBox;
                 if (ActiveTextBox != null) {
@@ -265,7 +266,7 @@ namespace App
             int order = startOrder;
             // A missing attribute gives -1 as the list id. The entry and child lookups both use
             // this same id.
-            EntryList entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(XmlHelper.GetInt(ContextTarget.Node, attributeName, -1));
+            EntryList entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1));
             if (entries != null) {
                 foreach (ConfigEntry entry in entries) {
                     // Entries with empty text are skipped and do not use up an order slot.
@@ -283,7 +284,7 @@ namespace App
                 }
             }
 
-            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetChildEntries(XmlHelper.GetInt(ContextTarget.Node, attributeName, -1), null);
+            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetChildEntries(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1), null);
             if (childEntries != null) {
                 foreach (ChildEntry childEntry in childEntries) {
                     if (!string.IsNullOrEmpty(childEntry.Text)) {
@@ -347,11 +348,11 @@ namespace App
                 // configuration come from the sub-document handler context, and if that is null
                 // ConfigSource is left unchanged.
                 if (!string.IsNullOrEmpty(configXml)) {
-                    ConfigSource = new AppSettings(configXml);
+                    ConfigSource = new XmlSettings(configXml);
                 } else {
                     FormXmlProcessor processor = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.HandlerContext;
                     if (processor != null) {
-                        ConfigSource = new AppSettings((System.Xml.XmlDocument)processor.Configuration);
+                        ConfigSource = new XmlSettings((System.Xml.XmlDocument)processor.Configuration);
                     }
                 }
 

@@ -183,7 +183,7 @@ namespace App
 			ConfiguredApplication.Instance.ItemStates = null;
 			Bridge = new PageLayout(this, ConfigSource.Document.DocumentElement);
 			// A non-empty BaseUrl takes priority over the configured title.
-			ViewHelpers.SetActivityTitle((Android.App.Activity)this, !string.IsNullOrEmpty(BaseUrl) ? BaseUrl : ConfigSource.GetValue(StringDecoder.DecodeString(147770), ConfiguredApplication.Instance.AppSettingValue));
+			ViewHelpers.SetActivityTitle((Android.App.Activity)this, !string.IsNullOrEmpty(BaseUrl) ? BaseUrl : ConfigSource.GetValueOrDefault(StringDecoder.DecodeString(147770), ConfiguredApplication.Instance.AppSettingValue));
 			string applicationBackground = GetString2(StringDecoder.DecodeString(147793));
 			if (!string.IsNullOrEmpty(applicationBackground))
 			{
@@ -300,7 +300,7 @@ namespace App
 
 		public System.Xml.XmlElement GetConfigElement(string name)
 		{
-			return ConfigSource.GetConfigElement(name);
+			return ConfigSource.SelectElement(name);
 		}
 
 		public ConfiguredApplication App

@@ -293,12 +293,12 @@ namespace App
 
 		public string GetString2(string simpleurl) 
 		{
-			return this.ConfigSource.ResolveSimpleURL(simpleurl);
+			return this.ConfigSource.GetInnerXml(simpleurl);
 		}
 		
       public XmlNodeList GetNodes(string simpleurl) 
       {
-         return this.ConfigSource.EvaluateXpath(simpleurl);
+         return this.ConfigSource.GetNodes(simpleurl);
       }
       
 		public void SubscribeEvent(string name, EventHandler eventhandler)

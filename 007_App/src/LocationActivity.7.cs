@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Resources;
 using System.Xml;
+using App.Configuration;
 
 namespace App {
 	public partial class LocationActivity : global::App.ActivityBase, global::Android.Locations.ILocationListener {
@@ -120,7 +121,7 @@ namespace App {
 			bool result = false;
 			// Returns true only when the date row sees that neither the profile date nor the
 			// register date is today; every other row leaves the result false.
-			if (this.ConfigSource.GetNode (StringDecoder.DecodeString (148330))!=null) {
+			if (this.ConfigSource.SelectElement (StringDecoder.DecodeString (148330))!=null) {
 				if (node != null) {
 					bool created = false;
 					// The first call creates the rows in order; later calls relabel the existing

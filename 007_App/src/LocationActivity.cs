@@ -6,13 +6,14 @@ using System.Xml;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
+using App.Configuration;
 
 namespace App
 {
 	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
 	public partial class LocationActivity : ActivityBase, global::Android.Locations.ILocationListener
 	{
-		protected AppSettings ConfigSource;
+		protected XmlSettings ConfigSource;
 		public HomeScreen Adapter;
 		protected BannerLayout Drawer;
 		protected global::Android.Widget.SearchView SearchBox;
@@ -69,7 +70,7 @@ namespace App
 		/// </summary>
 		public LocationActivity (System.Xml.XmlDocument document)
 		{
-			ConfigSource = new AppSettings(document);
+			ConfigSource = new XmlSettings(document);
 			InitializeActivity();
 		}
 
@@ -85,7 +86,7 @@ namespace App
 		}
 		public LocationActivity (string configXml, string baseUrl)
 		{
-			ConfigSource = new AppSettings(configXml);
+			ConfigSource = new XmlSettings(configXml);
 			BaseUrl = baseUrl;
 			InitializeActivity();
 		}
@@ -410,7 +411,7 @@ namespace App
 		}
 		public string SelectValue (string xpath)
 		{
-			return ConfigSource.GetValue(xpath);
+			return ConfigSource.GetSetting(xpath);
 		}
 
 

@@ -13,6 +13,7 @@ using Android.Views;
 using Android.Widget;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 {
@@ -60,7 +61,7 @@ namespace App
 			ControlNode header = section.AddChild ( MenuItem2.Format );
 			Drawer = header.AddTextItem ( ConfigSource.SelectElement ( StringDecoder.DecodeString ( 142760 ) ) );
 
-			XmlElement frameTemplate = ConfigSource.FindElement ( StringDecoder.DecodeString ( 154084 ) );
+			XmlElement frameTemplate = ConfigSource.SelectElement ( StringDecoder.DecodeString ( 154084 ) );
 			frameTemplate.SetAttribute ( StringDecoder.DecodeString ( 138010 ), Drawer.ScaleHeight ( Layout.HeaderHeight ).ToString ( ) );
 			frameTemplate.SetAttribute ( StringDecoder.DecodeString ( 105560 ), ViewHelpers.GetAccentColorFromHost ( this ).ToString ( ) );
 			OffsetValueItem headerFrame = header.AddFrameElement ( frameTemplate );
@@ -670,7 +671,7 @@ namespace App
 					File.Create ( Path.Combine ( Misc.GetCurrentDirectory ( ), StringDecoder.DecodeString ( 156000 ) ) ).Dispose ( );
 					needsActivation = false;
 					ConfiguredApplication.Instance.ResetDatabase ( );
-					ConfigSource = new AppSettings ( StringDecoder.DecodeString ( 156031 ) );
+					ConfigSource = new XmlSettings ( StringDecoder.DecodeString ( 156031 ) );
 					BuildLayout ( );
 				}
 				AlertDialog2 dialog = ConfiguredApplication.ShowMessage ( message );

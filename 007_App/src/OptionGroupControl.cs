@@ -12,6 +12,7 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Xml;
 using View = Android.Views.View;
+using App.Configuration;
 
 
 namespace App

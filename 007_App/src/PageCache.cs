@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using App.Configuration;
 
 namespace App {
     public class PageImageLoader {
@@ -28,7 +29,7 @@ namespace App {
                 return Resolve(-1, fileName, (new Guid()));
             }
             else {
-                string file = XmlHelper.GetAttributeValue(element, StringDecoder.DecodeString(63837), null);
+                string file = XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(63837), null);
                 if (!string.IsNullOrEmpty(file)) {
                     // The attribute value is appended to the images directory without checking
                     // that the file exists.

@@ -6,6 +6,7 @@ using System.Xml;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using Android.Widget;
+using App.Configuration;
 
 namespace App
 {

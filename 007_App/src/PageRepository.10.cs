@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Mono.Data.Sqlite;
+using App.Configuration;
 
 namespace App
 {
@@ -71,7 +72,7 @@ namespace App
             {
                 try
                 {
-                    string searchPattern = XmlHelper.GetAttribute(settings, StringDecoder.DecodeString(85862), StringDecoder.DecodeString(85893));
+                    string searchPattern = XmlHelper.ReadAttribute(settings, StringDecoder.DecodeString(85862), StringDecoder.DecodeString(85893));
                     bool importFlag = XmlHelper.GetBoolAttribute(settings, StringDecoder.DecodeString(85916), false);
                     bool clearExisting = XmlHelper.GetBoolAttribute(settings, StringDecoder.DecodeString(85951), false);
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(85974) + storagePath);

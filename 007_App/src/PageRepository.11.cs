@@ -23,6 +23,7 @@ using nornedex.General.Forms;
 using nornedex.General.Forms.XmlSetting.Actions.Controls.ActionControlInputs;
 using nornedex.General.Network;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 
 namespace App
@@ -83,15 +84,15 @@ namespace App
         {
             if (date.Date == DateTime.Today.Date)
             {
-                return XmlHelper.GetText(element, StringDecoder.DecodeString(89549), StringDecoder.DecodeString(68253), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
+                return XmlHelper.GetAttributeText(element, StringDecoder.DecodeString(89549), StringDecoder.DecodeString(68253), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
             }
             else if (date.Date == DateTime.Today.Date.AddDays(1))
             {
-                return XmlHelper.GetText(element, StringDecoder.DecodeString(89560), StringDecoder.DecodeString(68276), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
+                return XmlHelper.GetAttributeText(element, StringDecoder.DecodeString(89560), StringDecoder.DecodeString(68276), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
             }
             else if (date.Date == DateTime.Today.Date.AddDays(-1))
             {
-                return XmlHelper.GetText(element, StringDecoder.DecodeString(89577), StringDecoder.DecodeString(89596), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
+                return XmlHelper.GetAttributeText(element, StringDecoder.DecodeString(89577), StringDecoder.DecodeString(89596), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
             }
             return nornedex.General.Utilities.Misc.FormatDate(date);
         }

@@ -6,6 +6,7 @@ using System.Xml;
 using nornedex.General.Utilities;
 using nornedex.General.Forms;
 using Mono.Data.Sqlite;
+using App.Configuration;
 
 namespace App
 {
@@ -384,7 +385,7 @@ namespace App
 
                                                 if (!String.IsNullOrEmpty(part))
                                                 {
-                                                    if (XmlHelper.GetBaseXmlAttribute(groupingElement, StringDecoder.DecodeString(73877), false))
+                                                    if (XmlHelper.GetBoolAttribute(groupingElement, StringDecoder.DecodeString(73877), false))
                                                         part = part.Split('T')[0];
                                                 }
 
@@ -393,12 +394,12 @@ namespace App
                                         }
 
                                         String subtitle = title;
-                                        int subtitleIndex = XmlHelper.GetBaseXmlIntAttribute(groupingElement, StringDecoder.DecodeString(73920), -1);
+                                        int subtitleIndex = XmlHelper.GetIntAttribute(groupingElement, StringDecoder.DecodeString(73920), -1);
 
                                         if (subtitleIndex != -1 && subtitleIndex < parts.Length)
                                         {
                                             subtitle = parts[subtitleIndex];
-                                            int secondIndex = XmlHelper.GetBaseXmlIntAttribute(groupingElement, StringDecoder.DecodeString(73961), -1);
+                                            int secondIndex = XmlHelper.GetIntAttribute(groupingElement, StringDecoder.DecodeString(73961), -1);
 
                                             if (secondIndex != -1 && secondIndex < parts.Length)
                                                 subtitle += StringDecoder.DecodeString(5396) + parts[secondIndex];
@@ -424,7 +425,7 @@ namespace App
                                 if (lastNotice.Date == DateTime.MinValue || !IsOlderThanLimitDays(lastNotice.Date, groupingElement))
                                 {
                                     currentGroup = new SortableItem();
-                                    currentGroup.AddText(XmlHelper.GetLocalizedText(groupingElement, StringDecoder.DecodeString(74004), StringDecoder.DecodeString(74043), ConfiguredApplication.Instance.AppSettingValue));
+                                    currentGroup.AddText(XmlHelper.GetAttributeText(groupingElement, StringDecoder.DecodeString(74004), StringDecoder.DecodeString(74043), ConfiguredApplication.Instance.AppSettingValue));
                                     containerCollection.Add(currentGroup);
                                     lastNotice = notice;
                                     noOfGroups++;
@@ -435,7 +436,7 @@ namespace App
                                 if (lastNotice.Date == DateTime.MinValue || !IsNewerThanMaxDays(lastNotice.Date, groupingElement))
                                 {
                                     currentGroup = new SortableItem();
-                                    currentGroup.AddText(XmlHelper.GetLocalizedText(groupingElement, StringDecoder.DecodeString(74054), StringDecoder.DecodeString(74097), ConfiguredApplication.Instance.AppSettingValue));
+                                    currentGroup.AddText(XmlHelper.GetAttributeText(groupingElement, StringDecoder.DecodeString(74054), StringDecoder.DecodeString(74097), ConfiguredApplication.Instance.AppSettingValue));
                                     containerCollection.Add(currentGroup);
                                     lastNotice = notice;
                                     noOfGroups++;
@@ -481,7 +482,7 @@ namespace App
                         {
                             // When this flag is configured, every group touched by a row is
                             // reversed. It overrides the per-date decisions made above.
-                            if (XmlHelper.GetBaseXmlAttribute(groupingElement, StringDecoder.DecodeString(74110), false))
+                            if (XmlHelper.GetBoolAttribute(groupingElement, StringDecoder.DecodeString(74110), false))
                                 currentGroup.Reversed = true;
                         }
                     }
@@ -653,7 +654,7 @@ namespace App
             // placeholder row, and headers that were dropped as duplicates are all removed from
             // the result. This works with a null groupingElement only if the attribute reader
             // allows null.
-            if (XmlHelper.GetBaseXmlAttribute(groupingElement, StringDecoder.DecodeString(74239), false))
+            if (XmlHelper.GetBoolAttribute(groupingElement, StringDecoder.DecodeString(74239), false))
             {
                 List<SortableItem> list = new List<SortableItem>();
 

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Xml;
 using Mono.Data.Sqlite;
+using App.Configuration;
 
 namespace App
 {
@@ -243,7 +244,7 @@ namespace App
                 document.LoadXml(additionalXml);
 
                 string key = StringDecoder.DecodeString(73230)
-                    + XmlHelper.GetNodeValue(document, StringDecoder.DecodeString(74615));
+                    + XmlHelper.GetNodeText(document, StringDecoder.DecodeString(74615));
 
                 if (IndexOfAttributeNamed(selectList, key) != -1)
                 {   //then a match has been found for the parent

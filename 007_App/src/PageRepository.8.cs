@@ -7,6 +7,7 @@ using nornedex.General.Utilities;
 using System.Web.Services;
 using System.Collections;
 using System.IO;
+using App.Configuration;
 
 namespace App
 {
@@ -147,11 +148,11 @@ namespace App
 
             // When SourceId is -1 the value -1 is written as it is, so readers of this document
             // must handle -1 as a pillar_id.
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "pillar_id", xmlDocument.SourceId);
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "guid", xmlDocument.PrimaryKey.ToString());
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "pillar_id", xmlDocument.SourceId);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "guid", xmlDocument.PrimaryKey.ToString());
             // The creation_unixtimestamp node carries the creator guid.
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "creation_unixtimestamp", creatorGuid);
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "creation_unixtimestamp", creatorGuid);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
             // The mirror document is saved under the current application user, not under the
             // item's SourceId.
             Guid guidTesting = ConfiguredApplication.Instance.Store.SaveDocument(oXmlDocument, ConfiguredApplication.Instance.UserId);
@@ -183,11 +184,11 @@ namespace App
             XmlNode oXmlNode = oXmlDocument.AppendChild(oXmlElement);
 
             // pillarId may be -1 here, and it is stored unchanged.
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "pillar_id", pillarId);
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "part_guid", partGuid.ToString());
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "pillar_id", pillarId);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "part_guid", partGuid.ToString());
             // As in SavePageXml, this node holds the creator guid.
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "creation_unixtimestamp", creatorGuid);
-            XmlHelper.AddSimpleNode(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "creation_unixtimestamp", creatorGuid);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
             Guid guidTesting = ConfiguredApplication.Instance.Store.SaveDocument(oXmlDocument, ConfiguredApplication.Instance.UserId);
         }
 
@@ -232,7 +233,7 @@ namespace App
                             oTemplateRecord.PartPrefix = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/PartPrefix");
                             // The part definition is looked up in the schema by the row's own
                             // guid.
-                            oTemplateRecord.PartDefinition = XmlHelper.GetTextFromPath(oSchemaDocument, guid);
+                            oTemplateRecord.PartDefinition = XmlHelper.GetNodeText(oSchemaDocument, guid);
                         }
                     }
                 }
@@ -266,7 +267,7 @@ namespace App
                             oTemplateRecord.SchemaNamespace = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaNamespace");
                             oTemplateRecord.SchemaName = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaName");
                             oTemplateRecord.PartPrefix = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/PartPrefix");
-                            oTemplateRecord.PartDefinition = XmlHelper.GetTextFromPath(oSchemaDocument, guid);
+                            oTemplateRecord.PartDefinition = XmlHelper.GetNodeText(oSchemaDocument, guid);
                         }
                     }
                 }

@@ -8,6 +8,7 @@ namespace App
     using nornedex.General.Utilities;
     using System.IO;
     using System.Xml;
+    using App.Configuration;
 
     public partial class PageRepository : IDocumentStore, IDocumentCache
     {
@@ -97,7 +98,7 @@ namespace App
                                 record.Document = document;
                             }
                         }
-                        record.Properties = XmlHelper.ReadProperties(document, text1);
+                        record.Properties = XmlHelper.GetChildValueTable(document, text1);
                         if (readId)
                         {
                             record.RecordId = DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
@@ -129,7 +130,7 @@ namespace App
                                 record.Document = document;
                             }
                         }
-                        record.Properties = XmlHelper.ReadProperties(document, text1);
+                        record.Properties = XmlHelper.GetChildValueTable(document, text1);
                         if (readId)
                         {
                             record.RecordId = DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);

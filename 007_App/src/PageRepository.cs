@@ -6,6 +6,7 @@ namespace App
     using System.Xml;
     using Mono.Data.Sqlite;
     using nornedex.General.Forms;
+    using App.Configuration;
 
     public partial class PageRepository
     {
@@ -123,7 +124,7 @@ namespace App
                     string key = field.Split(':', StringSplitOptions.None)[1];
                     if (!string.IsNullOrEmpty(key))
                     {
-                        return MenuItemList.FromText(XmlHelper.GetAttribute(
+                        return MenuItemList.FromText(XmlHelper.ReadAttribute(
                             pageXml.SelectSingleNode(StringDecoder.DecodeString(3107) + key) as XmlElement,
                             StringDecoder.DecodeString(68316),
                             ""));

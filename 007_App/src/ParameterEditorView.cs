@@ -12,6 +12,7 @@ using Android.Widget;
 
 using nornedex.Android.UI;
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {

@@ -13,6 +13,7 @@ using Android.Support.V4.Content;
 using Android.Views;
 
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {

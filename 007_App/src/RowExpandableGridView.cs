@@ -13,6 +13,7 @@ using Color = Android.Graphics.Color;
 using ConfGUI = nornedex.General.Forms.ConfiguredApplication;
 using nornedex.Android;
 using nornedex.Android.UI;
+using App.Configuration;
 
 namespace App {
     public class CheckableGridView : GridView {
@@ -331,7 +332,7 @@ namespace App {
 
         public void LoadColumns(XmlNodeList nodes) {
             foreach (XmlElement element in nodes) {
-                AddColumn(XmlHelper.GetAttributeOrDefault(element, "type", "", ConfGUI.Instance.AppSettingValue), element.GetAttribute("cells"), element.GetAttribute("measure"));
+                AddColumn(XmlHelper.GetAttributeText(element, "type", "", ConfGUI.Instance.AppSettingValue), element.GetAttribute("cells"), element.GetAttribute("measure"));
             }
             // Scaling starts from the current ItemHeight, and the cast truncates. For example, 30
             // with a factor of 1.5 gives 45.

@@ -16,6 +16,7 @@ using nornedex.General.Forms ;
 using nornedex.General.Utilities ;
 using nornedex.XCD.DataTransfer ;
 using nornedex.Android.UI ;
+using App.Configuration;
 
 namespace App
 {

@@ -11,6 +11,7 @@ using Android.Widget;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.Android.UI;
+using App.Configuration;
 
 namespace App
 {

@@ -8,6 +8,7 @@ using System.Xml;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.General.DataTransfer;
+using App.Configuration;
 
 
 namespace App

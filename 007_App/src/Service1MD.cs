@@ -11,6 +11,7 @@ using Android.OS;
 using Android.Locations;
 using Android.Nfc;
 using Android.Provider;
+using App.Configuration;
 
 namespace App
 {

@@ -5,6 +5,7 @@ using Android.Graphics;
 using Android.Views;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 { 
@@ -86,13 +87,13 @@ namespace App
                 this.useFillImage = true;
                 sFillImagePath = Misc.GetImagesDirectory() + System.IO.Path.DirectorySeparatorChar + element.GetAttribute("Link.Image");
             }
-            this.penWidth = XmlHelper.GetXmlIntegerAttribute(element, "PenWidth", 5);
+            this.penWidth = XmlHelper.GetIntAttribute(element, "PenWidth", 5);
             this._drawProperties = new LineStyle(Color.Black, penWidth);
-            this.maxWidth = XmlHelper.GetXmlIntegerAttribute(element, "MaxWidth", 0);
-            this.minWidth = XmlHelper.GetXmlIntegerAttribute(element, "MinWidth", 0);
+            this.maxWidth = XmlHelper.GetIntAttribute(element, "MaxWidth", 0);
+            this.minWidth = XmlHelper.GetIntAttribute(element, "MinWidth", 0);
             if (maxWidth > 0)
             {
-                if ((XmlHelper.GetXmlBooleanAttribute(element, "InferImageHeightFromWidth", false)))
+                if ((XmlHelper.GetBoolAttribute(element, "InferImageHeightFromWidth", false)))
                 {
                     // Only MaxWidth is scaled here. This dereferences controlData, so the
                     // one-argument constructor, which passes null, fails when MaxWidth > 0 and the
@@ -100,8 +101,8 @@ namespace App
                     maxWidth = (int)(maxWidth * controlData.DisplayScale);
                 }
             }
-            this.minHeight = XmlHelper.GetXmlIntegerAttribute(element, "MinHeight", 0);
-            this.promptText = XmlHelper.GetXmlAttribute(element, "BackColour", ConfiguredApplication.Instance.GetResourceString(Resource.String.ControlBackColour));
+            this.minHeight = XmlHelper.GetIntAttribute(element, "MinHeight", 0);
+            this.promptText = XmlHelper.ReadAttribute(element, "BackColour", ConfiguredApplication.Instance.GetResourceString(Resource.String.ControlBackColour));
             this.Clickable = true;
             this.Focusable = true;
             this.FocusableInTouchMode = true;

@@ -5,6 +5,7 @@ using System.Xml;
 using Android.Content;
 using Android.Views;
 using Android.Widget;
+using App.Configuration;
 
 namespace App
 {
@@ -50,7 +51,7 @@ namespace App
 			ControlNode headerNode = section.AddChild(MenuItem2.Settings);
 			string subDocID = "";
 			string idAttribute = StringDecoder.DecodeString(159290);
-			System.Xml.XmlElement control2 = ((System.Xml.XmlNode)ConfigSource.ConfigDocument).SelectSingleNode("/array/control") as System.Xml.XmlElement;
+			System.Xml.XmlElement control2 = ((System.Xml.XmlNode)ConfigSource.Document).SelectSingleNode("/array/control") as System.Xml.XmlElement;
 			// When ContextId2 is positive, the attribute name with an "Id" suffix is tried first;
 			// an empty or absent value falls back to the plain attribute name.
 			if (m_contextInformation.ContextId2 > 0)
@@ -89,7 +90,7 @@ namespace App
 			buttonElement.SetAttribute("fromAttribute", "#");
 			m_pageButton = formatNode.AddInputElement(buttonElement);
 			m_menuNode = section.AddChild(MenuItem2.Settings);
-			m_LC = formatNode.AddMenuElement(ConfigSource.GetElement(StringDecoder.DecodeString(122635)), m_contextInformation, new System.EventHandler<AdapterView.ItemClickEventArgs>(OnItemClick), new ItemChangedHandler(OnSelectionChanged));
+			m_LC = formatNode.AddMenuElement(ConfigSource.SelectElement(StringDecoder.DecodeString(122635)), m_contextInformation, new System.EventHandler<AdapterView.ItemClickEventArgs>(OnItemClick), new ItemChangedHandler(OnSelectionChanged));
 			// Passing true makes the first call also run Initialize with the application and the
 			// blue color scheme; later refreshes through the parameterless overload skip it.
 			SetPageButtonImageAndText(true);

@@ -5,6 +5,7 @@ using nornedex.General.Forms;
 using Android.Views;
 using Android.Widget;
 using nornedex.Android.UI;
+using App.Configuration;
 
 namespace App
 {

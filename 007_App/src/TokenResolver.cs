@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 namespace App
 {

@@ -1,3 +1,4 @@
+using App.Configuration;
 #pragma warning disable 1591
 
 namespace App

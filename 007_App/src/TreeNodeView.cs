@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Widget;
 
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {

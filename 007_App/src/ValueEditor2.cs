@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Android.Views;
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App
 {
@@ -328,7 +329,7 @@ namespace App
                     views = new Dictionary<string, View>();
                     foreach (XmlElement rel in doc.SelectNodes(StringDecoder.DecodeString(114488)))
                     {
-                        string sAttrName = XmlHelper.GetString(rel, StringDecoder.DecodeString(63451));
+                        string sAttrName = XmlHelper.ReadAttribute(rel, StringDecoder.DecodeString(63451));
                         // Entries with a name that lacks the required prefix are skipped. Entries
                         // with no name are kept and stored under an empty or null key.
                         if (!string.IsNullOrEmpty(sAttrName))
@@ -350,7 +351,7 @@ namespace App
                             thisView = ViewHelpers.CreateComboBoxWithFlag(MyForm.Screen.Activity, true);
                             // A missing list id falls back to -1, which is passed to FillComboBox
                             // as is.
-                            int iComboListID = XmlHelper.GetInt(rel, StringDecoder.DecodeString(96558), -1);
+                            int iComboListID = XmlHelper.GetIntAttribute(rel, StringDecoder.DecodeString(96558), -1);
                             ConfiguredApplication.theApp.Store.FillComboBox((nornedex.Android.UI.ComboBox)thisView, iComboListID, null, null, false, -1, false, null, null);
                             ((ComboBoxEx)thisView).ListIdInUse = iComboListID;
                         }

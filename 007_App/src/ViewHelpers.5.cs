@@ -1,3 +1,4 @@
+using App.Configuration;
 namespace App {
     using global::Android.Views;
     using global::nornedex.Android.UI;

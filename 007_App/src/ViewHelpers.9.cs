@@ -10,6 +10,7 @@ using nornedex.General.Forms;
 using System.Xml;
 using nornedex.Singletons;
 using MagicSingleton;
+using App.Configuration;
 
 namespace App
 {

@@ -17,6 +17,7 @@ using Android.Views;
 using Android.Widget;
 using Mono.Data.Sqlite;
 using nornedex.General.Forms;
+using App.Configuration;
 
 namespace App {
     [Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
@@ -69,7 +70,7 @@ namespace App {
 
             controls = section.AddChild(MenuItem2.Format);
             LoadItems(controls, 99, OnToggleClick, OnReverseClick, OnForwardClick, GetDeleteHandler(), GetBindings());
-            Drawer = controls.AddTextItem(ConfigSource.GetElement(StringDecoder.DecodeString(142760)));
+            Drawer = controls.AddTextItem(ConfigSource.SelectElement(StringDecoder.DecodeString(142760)));
 
             // Called before filter bindings exist, so it does nothing until GetBindings has run.
             // The LoadItems call above runs it first.
@@ -133,7 +134,7 @@ namespace App {
                 controls.CreateHorizontalStack(buttons.ToArray());
             }
 
-            XmlElement listXml = ConfigSource.GetElement(StringDecoder.DecodeString(122635));
+            XmlElement listXml = ConfigSource.SelectElement(StringDecoder.DecodeString(122635));
             String valuePrefix = "";
             String labelPrefix = "";
             Int32 offset = 0;
@@ -181,14 +182,14 @@ namespace App {
                 Initialize(ConfiguredApplication.theApp, ColorScheme.Blue);
 
                 if (mode == Direction.None) {
-                    if (!XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Xml.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156466), false)) {
+                    if (!XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Document.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156466), false)) {
                         Adapter.AddMenuAction(StringDecoder.DecodeString(122746), new EventHandler(OnRemoveClick));
                     }
-                    if (!XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Xml.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156503), false)) {
+                    if (!XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Document.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156503), false)) {
                         Adapter.AddMenuAction(StringDecoder.DecodeString(122783), new EventHandler(OnCancelClick));
                     }
                 }
-                if (XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Xml.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156536), false)) {
+                if (XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Document.SelectSingleNode(StringDecoder.DecodeString(156449)), StringDecoder.DecodeString(156536), false)) {
                     Adapter.AddMenuAction(StringDecoder.DecodeString(156585), new EventHandler(OnInfoClick));
                 }
 
@@ -201,7 +202,7 @@ namespace App {
         }
 
         private EventHandler GetDeleteHandler() {
-            if (XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Xml.SelectSingleNode(StringDecoder.DecodeString(156626)), StringDecoder.DecodeString(156655), false)) {
+            if (XmlHelper.GetBoolAttribute((XmlElement)ConfigSource.Document.SelectSingleNode(StringDecoder.DecodeString(156626)), StringDecoder.DecodeString(156655), false)) {
                 return new EventHandler(OnDeleteAllClick);
             }
             return null;
@@ -210,7 +211,7 @@ namespace App {
         private Collection<ElementBinding> GetBindings() {
             if (bindings == null) {
                 bindings = new Collection<ElementBinding>();
-                foreach (XmlElement element in ConfigSource.Xml.SelectNodes(StringDecoder.DecodeString(156674))) {
+                foreach (XmlElement element in ConfigSource.Document.SelectNodes(StringDecoder.DecodeString(156674))) {
                     String kind = XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(7172), "");
                     if (kind == StringDecoder.DecodeString(156703)) {
                         // Only bindings with a positive settings id are kept; the first one drives
@@ -464,7 +465,7 @@ namespace App {
                     Int32 index = (single ? 0 : ViewHelpers.ParseIntOrDefault(Regex.Split(value.Name, valuePrefix)[1], -1)) + offset;
                     if (index == rows.Count) {
                         if (!String.IsNullOrEmpty(value.Value)) {
-                            XmlHelper.AppendElement(parent.OwnerDocument, parent, StringDecoder.DecodeString(114737), StringDecoder.DecodeString(156862), StringDecoder.DecodeString(9280));
+                            XmlHelper.AppendElementWithAttribute(parent.OwnerDocument, parent, StringDecoder.DecodeString(114737), StringDecoder.DecodeString(156862), StringDecoder.DecodeString(9280));
                             rows = parent.SelectNodes(StringDecoder.DecodeString(114737));
                         }
                     }
@@ -842,7 +843,7 @@ namespace App {
                 }
                 grid.LastPosition = position;
                 grid.InvalidateViews();
-                Int32 pageId = XmlHelper.GetIntAttribute(ConfigSource.GetElement(StringDecoder.DecodeString(157458)), StringDecoder.DecodeString(6850), -1);
+                Int32 pageId = XmlHelper.GetIntAttribute(ConfigSource.SelectElement(StringDecoder.DecodeString(157458)), StringDecoder.DecodeString(6850), -1);
                 if (pageId > 0) {
                     if (ConfiguredApplication.Instance.GetPageCount(pageId) <= 0) {
                         ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(157495));
@@ -851,7 +852,7 @@ namespace App {
                 }
                 // When a search key is configured, another active item with a source blocks
                 // opening this one and shows what is active.
-                String searchKey = XmlHelper.ReadAttribute(ConfigSource.GetElement(StringDecoder.DecodeString(157622)), StringDecoder.DecodeString(157647), "");
+                String searchKey = XmlHelper.ReadAttribute(ConfigSource.SelectElement(StringDecoder.DecodeString(157622)), StringDecoder.DecodeString(157647), "");
                 if (!String.IsNullOrEmpty(searchKey)) {
                     Int32 id = (Int32)item.Tag;
                     Int32 activeId = ConfiguredApplication.Instance.Store.GetSettingInt(ConfiguredApplication.Instance.KeySearch + searchKey);
@@ -1400,7 +1401,7 @@ namespace App {
                 // value.
                 xmlDocument.LoadXml(StringDecoder.DecodeString(159129));
                 foreach (XmlAttribute xmlAttribute2 in sourceElement.Attributes) {
-                    XmlHelper.AppendElement(xmlDocument, xmlDocument.DocumentElement, xmlAttribute2.Name, StringDecoder.DecodeString(68316), xmlAttribute2.Value);
+                    XmlHelper.AppendElementWithAttribute(xmlDocument, xmlDocument.DocumentElement, xmlAttribute2.Name, StringDecoder.DecodeString(68316), xmlAttribute2.Value);
                 }
                 ConfiguredApplication.Instance.StoreDeviceSetting(newId, xmlDocument.OuterXml);
                 return newId;
@@ -1411,7 +1412,7 @@ namespace App {
         private bool AutoAdvance {
             get {
                 if (mode == Direction.Ascending) {
-                    return XmlHelper.GetBoolAttribute(ConfigSource.GetElement(StringDecoder.DecodeString(159162)), StringDecoder.DecodeString(159197), false);
+                    return XmlHelper.GetBoolAttribute(ConfigSource.SelectElement(StringDecoder.DecodeString(159162)), StringDecoder.DecodeString(159197), false);
                 }
                 return false;
             }

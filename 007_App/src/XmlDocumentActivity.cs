@@ -21,6 +21,7 @@ using Plugin.NFC;
 
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
 
 #endregion
 
@@ -629,7 +630,7 @@ namespace App
 							// back when a new element was appended.
 							if (xList.SelectSingleNode(StringDecoder.DecodeString(115679) + sValue + StringDecoder.DecodeString(2861)) == null)
 							{
-								XmlHelper.AppendElement(xDocument, xList, StringDecoder.DecodeString(3934), StringDecoder.DecodeString(103872), sValue);
+								XmlHelper.AppendElementWithAttribute(xDocument, xList, StringDecoder.DecodeString(3934), StringDecoder.DecodeString(103872), sValue);
 								ConfiguredApplication.Instance.Store.SaveDocument(DocumentHandler.ContextId2, xDocument.OuterXml);
 							}
 						}
@@ -968,7 +969,7 @@ namespace App
 		{
 			get
 			{
-				return ConfigSource.GetElement(StringDecoder.DecodeString(116260)).GetAttribute(StringDecoder.DecodeString(116291)) != StringDecoder.DecodeString(2359);
+				return ConfigSource.SelectElement(StringDecoder.DecodeString(116260)).GetAttribute(StringDecoder.DecodeString(116291)) != StringDecoder.DecodeString(2359);
 			}
 		}
 
@@ -979,7 +980,7 @@ namespace App
 		{
 			get
 			{
-				return ConfigSource.GetElement(StringDecoder.DecodeString(116260)).GetAttribute(StringDecoder.DecodeString(116334)) != StringDecoder.DecodeString(2359);
+				return ConfigSource.SelectElement(StringDecoder.DecodeString(116260)).GetAttribute(StringDecoder.DecodeString(116334)) != StringDecoder.DecodeString(2359);
 			}
 		}
 
@@ -1307,7 +1308,7 @@ namespace App
 		{
 			// This needs a backup document to exist already.
 			XmlDocument xBackup = DocumentHandler.BackupDocument;
-			XmlElement xEntry = XmlHelper.AppendElement(xBackup, xBackup.DocumentElement, StringDecoder.DecodeString(6257), StringDecoder.DecodeString(116663), cField.Name);
+			XmlElement xEntry = XmlHelper.AppendElementWithAttribute(xBackup, xBackup.DocumentElement, StringDecoder.DecodeString(6257), StringDecoder.DecodeString(116663), cField.Name);
 			xEntry.SetAttribute(StringDecoder.DecodeString(116668), cField.Section.Level.ToString());
 			xEntry.SetAttribute("rw", cField.GetIndex().ToString());
 		}

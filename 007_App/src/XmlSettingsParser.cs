@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using NCalc;
 using static App.StringDecoder;
+using App.Configuration;
 namespace App
 {
     /// <summary>
@@ -91,12 +92,12 @@ namespace App
                 if (processor.Configuration != null)
                     foreach (XmlElement taskNode in processor.Configuration.SelectNodes(DecodeString(109504)))
                     {
-                        string paramName = XmlHelper.GetAttribute(taskNode, DecodeString(63451), "");
+                        string paramName = XmlHelper.ReadAttribute(taskNode, DecodeString(63451), "");
                         if (!string.IsNullOrEmpty(paramName))
                         {
                             foreach (XmlElement propNode in taskNode.SelectNodes(DecodeString(109557)))
                             {
-                                string propName = XmlHelper.GetAttribute(propNode, DecodeString(63451), "");
+                                string propName = XmlHelper.ReadAttribute(propNode, DecodeString(63451), "");
                                 if (!string.IsNullOrEmpty(propName))
                                     paramsByProperty.Add(propName, paramName);
                             }

@@ -9,6 +9,7 @@ namespace App
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Xml;
+    using App.Configuration;
 
     public partial class ControlNode : DefaultLimits
     {

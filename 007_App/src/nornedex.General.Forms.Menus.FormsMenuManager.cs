@@ -8,6 +8,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Threading;
 using System.Xml;
+using App.Configuration;
 
 namespace App
 {

@@ -20,27 +20,27 @@ namespace UtilitiesMD
 
 		public static string XmlAttributeValue( this XmlElement element, string name )
 		{
-			return XmlHelper.GetStringAttribute( element, name );
+			return XmlHelper.ReadAttribute( element, name );
 		}
 
 		public static string XmlAttributeValue( this XmlElement element, string name, string def )
 		{
-			return XmlHelper.GetStringAttribute( element, name, def );
+			return XmlHelper.ReadAttribute( element, name, def );
 		}
 
 		public static string XmlAttributeText( this XmlElement element, string name )
 		{
-			return XmlHelper.GetStringAttribute( element, name, "" );
+			return XmlHelper.ReadAttribute( element, name, "" );
 		}
 
-		public static int XmlAttributeInt32Value( this XmlElement element, string name, int def )
+		public static int IntegerAttribute( this XmlElement element, string name, int def )
 		{
 			return XmlHelper.GetIntAttribute( element, name, def );
 		}
 
 		public static XmlElement AddElement( this XmlDocument document, XmlElement parent, string name, string value, string ns, string prefix )
 		{
-			XmlElement element = XmlHelper.AddElement( document, parent, name, value, ns );
+			XmlElement element = XmlHelper.AppendElement( document, parent, name, value, ns );
 			if ( !string.IsNullOrEmpty( prefix ) )
 				element.Prefix = prefix;
 			return element;
@@ -48,7 +48,7 @@ namespace UtilitiesMD
 
 		public static XmlElement AddChildElement( this XmlDocument document, XmlElement parent, string name, string ns, string value )
 		{
-			return XmlHelper.AddElement( document, parent, name, value, ns );
+			return XmlHelper.AppendElement( document, parent, name, value, ns );
 		}
 
 		public static string ToTimeString( this DateTime time )

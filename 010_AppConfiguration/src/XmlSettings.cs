@@ -42,7 +42,7 @@ public class XmlSettings
     }
 
 
-    public string GetValue(string xpath)
+    public string GetSetting(string xpath)
     {
         if (_header==null)
             return "";
@@ -70,14 +70,14 @@ public class XmlSettings
         if (element==null)
             return "";
 
-		string value = XmlHelper.GetPrefixedAttribute(element
+		string value = XmlHelper.GetAttributeText(element
 		                                                  ,StringTable.ReadString(116)
 		                                                 , ((XmlNode)element).InnerText,prefix);
 
 
         // Runs only when the first lookup gives null or empty.
         if (String.IsNullOrEmpty(value))
-	        value = XmlHelper.GetPrefixedAttribute(element,
+	        value = XmlHelper.GetAttributeText(element,
 	                                                                                              StringTable.ReadString(28)
 	                                                                                             , "",prefix);
 
@@ -100,7 +100,7 @@ public class XmlSettings
             return "";
     }
 
-    public XmlNodeList SelectNodes2(string xpath)
+    public XmlNodeList GetNodes(string xpath)
     {
 
         return _document.SelectNodes(xpath);
@@ -123,6 +123,11 @@ public class XmlSettings
     public XmlDocument Document
     {
         get { return _document; }
+    }
+
+    public XmlElement Root
+    {
+        get { return _document.DocumentElement; }
     }
 
 

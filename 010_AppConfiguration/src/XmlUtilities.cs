@@ -56,7 +56,7 @@ namespace App.Configuration
 
 		#region xml find nodes
 
-		public static string SelectText( XmlElement element, string query )
+		public static string GetNodeText( XmlElement element, string query )
 		{
 			XmlNode node = element.SelectSingleNode( query );
 
@@ -66,7 +66,7 @@ namespace App.Configuration
 			return "";
 		}
 
-		public static string SelectText( XmlNode element, string query )
+		public static string GetNodeText( XmlNode element, string query )
 		{
 			XmlNode node = element.SelectSingleNode( query );
 
@@ -74,6 +74,19 @@ namespace App.Configuration
 				return node.InnerText;
 
 			return "";
+		}
+
+		/// <summary>
+		/// The text of the child that the query selects, or def when there is none.
+		/// </summary>
+		public static string GetBaseXmlChildElementText( XmlElement element, string query, string def )
+		{
+			XmlNode node = element.SelectSingleNode( query );
+
+			if ( node != null )
+				return node.InnerText;
+
+			return def;
 		}
 
 		public static string GetFormattedValue( XmlDocument config, string _AttrName )
@@ -252,12 +265,12 @@ namespace App.Configuration
 
 		#region string auto-convert
 
-		public static string GetStringAttribute( XmlElement element, string query )
+		public static string ReadAttribute( XmlElement element, string query )
 		{
-			return GetStringAttribute( element, query, (string)null );
+			return ReadAttribute( element, query, (string)null );
 		}
 
-		public static string GetStringAttribute( XmlElement element, string query, string def )
+		public static string ReadAttribute( XmlElement element, string query, string def )
 		{
 			if ( element != null )
 			{
@@ -270,18 +283,18 @@ namespace App.Configuration
 			return def;
 		}
 
-		public static string GetPrefixedAttribute( XmlElement element, string key, string def, string valq )
+		public static string GetAttributeText( XmlElement element, string key, string def, string valq )
 		{
 
 			string query = !string.IsNullOrEmpty(valq) ? key + valq : key;
 
 			// With key "label" and valq "_de", this reads "label_de", then "label", then def.
-			return GetStringAttribute( element, query, GetStringAttribute( element, key, def ) );
+			return ReadAttribute( element, query, ReadAttribute( element, key, def ) );
 		}
 
 		public static TimeSpan GetTimeSpanAttribute( XmlElement element, string key, string def )
 		{
-			return TimeHelper.durStringToTimespan( GetStringAttribute( element, key, def ) );
+			return TimeHelper.durStringToTimespan( ReadAttribute( element, key, def ) );
 		}
 
 		#endregion
@@ -290,17 +303,17 @@ namespace App.Configuration
 
 		#region xml node manipulation
 
-		public static XmlElement AddElement( XmlDocument config, XmlElement node, string name, int val)
+		public static XmlElement AppendElement( XmlDocument config, XmlElement node, string name, int val)
 		{
-			return AddElement( config, node, name, val.ToString() );
+			return AppendElement( config, node, name, val.ToString() );
 		}
 
-		public static XmlElement AddElement( XmlDocument config, XmlElement node, string name)
+		public static XmlElement AppendElement( XmlDocument config, XmlElement node, string name)
 		{
-			return AddElement( config, node, name, (string)null );
+			return AppendElement( config, node, name, (string)null );
 		}
 
-		public static XmlElement AddElement( XmlDocument config, XmlElement node, string name, string val)
+		public static XmlElement AppendElement( XmlDocument config, XmlElement node, string name, string val)
 		{
 			XmlElement n = config.CreateElement(name);
 
@@ -312,7 +325,7 @@ namespace App.Configuration
 			return n;
 		}
 
-		public static XmlElement AddElement( XmlDocument config, XmlElement node, string name, string val, string ns)
+		public static XmlElement AppendElement( XmlDocument config, XmlElement node, string name, string val, string ns)
 		{
 			XmlElement n = config.CreateElement(name, ns);
 			// Unlike the overload without a namespace, this sets InnerText even when val is empty.
@@ -467,7 +480,7 @@ namespace App.Configuration
 			return node;
 		}
 
-		public static XmlElement AddElementWithAttribute( XmlDocument doc, XmlElement parent, string elementName, string name, string value )
+		public static XmlElement AppendElementWithAttribute( XmlDocument doc, XmlElement parent, string elementName, string name, string value )
 		{
 			XmlElement newElement = doc.CreateElement(elementName);
 
@@ -510,7 +523,7 @@ namespace App.Configuration
 					// replaced by '_' because a colon in an attribute name would be read as a
 					// namespace prefix. A backup is written only when the attribute already
 					// exists.
-					element.SetAttribute(key + "_WAS_" + TimeHelper.formatDateTimeExacterCanon( DateTime.Now ).Replace( ':', '_' ), GetStringAttribute(element, key));
+					element.SetAttribute(key + "_WAS_" + TimeHelper.formatDateTimeExacterCanon( DateTime.Now ).Replace( ':', '_' ), ReadAttribute(element, key));
 				}
 
 				element.SetAttribute(key, updatedAttr);

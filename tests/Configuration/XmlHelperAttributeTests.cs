@@ -25,7 +25,7 @@ namespace Tests.Configuration
             Assert.Equal(12, XmlHelper.GetIntAttribute(e, "count", -1));
             Assert.Equal(2.5m, XmlHelper.GetDecimalAttribute(e, "price", -1m));
             Assert.Equal(0.25f, XmlHelper.GetFloatAttribute(e, "ratio", -1f));
-            Assert.Equal("Total", XmlHelper.GetStringAttribute(e, "label"));
+            Assert.Equal("Total", XmlHelper.ReadAttribute(e, "label"));
             Assert.Equal(Color.Red.ToArgb(), XmlHelper.GetColorAttribute(e, "colour", Color.Empty).ToArgb());
             Assert.Equal(TimeSpan.FromMinutes(90), XmlHelper.GetTimeSpanAttribute(e, "wait", "PT0S"));
             Assert.Equal(new Guid("0f8fad5b-d9cb-469f-a165-70867728950e"), XmlHelper.GetGuidAttribute(e, "id"));
@@ -40,8 +40,8 @@ namespace Tests.Configuration
             Assert.Equal(7, XmlHelper.GetIntAttribute(null, "count", 7));
             Assert.Equal(1.5m, XmlHelper.GetDecimalAttribute(e, "price", 1.5m));
             Assert.Equal(3f, XmlHelper.GetFloatAttribute(e, "ratio", 3f));
-            Assert.Equal("none", XmlHelper.GetStringAttribute(e, "label", "none"));
-            Assert.Null(XmlHelper.GetStringAttribute(e, "absent"));
+            Assert.Equal("none", XmlHelper.ReadAttribute(e, "label", "none"));
+            Assert.Null(XmlHelper.ReadAttribute(e, "absent"));
             Assert.Equal(Color.Blue, XmlHelper.GetColorAttribute(e, "colour", Color.Blue));
             Assert.Equal(Guid.Empty, XmlHelper.GetGuidAttribute(e, "id"));
             Assert.Equal(TimeSpan.FromSeconds(5), XmlHelper.GetTimeSpanAttribute(e, "wait", "PT5S"));
@@ -73,7 +73,7 @@ namespace Tests.Configuration
         [InlineData("<n/>", "-")]
         public void PrefixedGetterFallsBackFromSuffixedToPlainToDefault(string xml, string expected)
         {
-            Assert.Equal(expected, XmlHelper.GetPrefixedAttribute(Element(xml), "label", "-", "_de"));
+            Assert.Equal(expected, XmlHelper.GetAttributeText(Element(xml), "label", "-", "_de"));
         }
 
         [Fact]
@@ -100,8 +100,8 @@ namespace Tests.Configuration
         {
             var e = Element("<n><name>Pump</name></n>");
 
-            Assert.Equal("Pump", XmlHelper.SelectText(e, "name"));
-            Assert.Equal("", XmlHelper.SelectText((XmlNode)e, "size"));
+            Assert.Equal("Pump", XmlHelper.GetNodeText(e, "name"));
+            Assert.Equal("", XmlHelper.GetNodeText((XmlNode)e, "size"));
         }
 
         [Theory]

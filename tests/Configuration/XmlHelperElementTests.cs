@@ -19,10 +19,10 @@ namespace Tests.Configuration
             var doc = Doc("<r/>");
             var root = doc.DocumentElement;
 
-            XmlHelper.AddElement(doc, root, "count", 5);
-            XmlHelper.AddElement(doc, root, "empty");
-            XmlHelper.AddElement(doc, root, "n", "", "urn:x");
-            XmlHelper.AddElementWithAttribute(doc, root, "item", "id", "7");
+            XmlHelper.AppendElement(doc, root, "count", 5);
+            XmlHelper.AppendElement(doc, root, "empty");
+            XmlHelper.AppendElement(doc, root, "n", "", "urn:x");
+            XmlHelper.AppendElementWithAttribute(doc, root, "item", "id", "7");
 
             Assert.Equal("<count>5</count><empty /><n xmlns=\"urn:x\"></n><item id=\"7\" />", root.InnerXml);
         }

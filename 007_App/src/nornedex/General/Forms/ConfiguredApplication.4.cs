@@ -27,6 +27,7 @@ using nornedex.Document;
 using nornedex.Database;
 using nornedex.General.MQTT;
 using App;
+using App.Configuration;
 
 namespace nornedex.General.Forms
 {
@@ -337,14 +338,14 @@ namespace nornedex.General.Forms
 
 		public string GetString(string sNameAttrib)
 		{
-			return this.ConfigDocument.GetString(sNameAttrib);
+			return this.ConfigDocument.GetSetting(sNameAttrib);
 		}
 
 		public string LocalizedTitle
 		{
 			get
 			{
-                return this.ConfigDocument.GetString(StringDecoder.DecodeString(5158));
+                return this.ConfigDocument.GetSetting(StringDecoder.DecodeString(5158));
 			}
 		}
 
@@ -360,7 +361,7 @@ namespace nornedex.General.Forms
 		/// Reads at most five numbered settings (1 to 5) and skips empty values, so the list can
 		/// hold 0 to 5 entries. A null setting is not equal to "" and would be added.
 		/// </summary>
-		private ArrayList LoadRecentDocuments(AppSettings rootFolders)
+		private ArrayList LoadRecentDocuments(XmlSettings rootFolders)
 		{
 			ArrayList arrayList = new ArrayList();
 			for (int i = 0; i < 5; i++)
@@ -390,7 +391,7 @@ namespace nornedex.General.Forms
 				}
 				else
 				{
-					XmlElement endpointElement = this.ConfigDocument.GetSettingElement(StringDecoder.DecodeString(5262));
+					XmlElement endpointElement = this.ConfigDocument.SelectElement(StringDecoder.DecodeString(5262));
 					if (endpointElement != null)
 					{
 						result = new XmlProfile(endpointElement);

@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using App;
+using App.Configuration;
 
 namespace nornedex.General.Forms
 {
@@ -102,7 +103,7 @@ namespace nornedex.General.Forms
         /// </summary>
         public string GetConfigString(string xPathQuery, string attName, string defaultValue)
         {
-            return XmlHelper.GetStringAttribute(this.SelectConfigElement(xPathQuery), attName, defaultValue);
+            return XmlHelper.ReadAttribute(this.SelectConfigElement(xPathQuery), attName, defaultValue);
         }
         public bool GetConfigBool(string xPathQuery, string attName, bool defaultValue)
         {

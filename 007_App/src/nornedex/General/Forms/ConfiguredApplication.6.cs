@@ -11,6 +11,7 @@ using Android.App;
 using Android.Content;
 using Mono.Data.Sqlite;
 using App;
+using App.Configuration;
 
 namespace nornedex.General.Forms
 {
@@ -366,7 +367,7 @@ namespace nornedex.General.Forms
 		public string DisplayName
 		{
 			get {
-				return XmlHelper.GetStringValue (ConfigDocument.Document.SelectSingleNode (StringDecoder.DecodeString (6815)) as XmlElement, StringDecoder.DecodeString (60241), Instance.GetResourceString (2131427513), Instance.AppSettingValue);
+				return XmlHelper.GetAttributeText (ConfigDocument.Document.SelectSingleNode (StringDecoder.DecodeString (6815)) as XmlElement, StringDecoder.DecodeString (60241), Instance.GetResourceString (2131427513), Instance.AppSettingValue);
 			}
 		}
 

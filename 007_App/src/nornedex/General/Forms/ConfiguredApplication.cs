@@ -23,12 +23,13 @@ using nornedex.General.Renderers.UIColorMapper;
 using nornedex.General.Services.Interfaces;
 using nornedex.General.Utilities;
 using nornedex.General.Services.Threading;
+using App.Configuration;
 
 namespace nornedex.General.Forms
 {
     public partial class ConfiguredApplication
     {
-        private AppSettings database;
+        private XmlSettings database;
 
         private string cachedConfigValue;
 
@@ -375,7 +376,7 @@ namespace nornedex.General.Forms
                     XmlElement appSettingsNode_CN = ConfigDocument.Document.SelectSingleNode(StringDecoder.DecodeString(3120)) as XmlElement;
                     // An empty string is cached when the attribute is missing, so a missing
                     // attribute is not looked up again.
-                    cachedConfigValue = XmlHelper.GetAttribute(appSettingsNode_CN, StringDecoder.DecodeString(3147), "");
+                    cachedConfigValue = XmlHelper.ReadAttribute(appSettingsNode_CN, StringDecoder.DecodeString(3147), "");
                 }
                 return cachedConfigValue;
             }
@@ -557,7 +558,7 @@ namespace nornedex.General.Forms
             }
         }
 
-        public AppSettings ConfigDocument
+        public XmlSettings ConfigDocument
         {
             get
             {
@@ -570,7 +571,7 @@ namespace nornedex.General.Forms
                 }
                 if (database == null)
                 {
-                    database = new AppSettings(databaseFileName);
+                    database = new XmlSettings(databaseFileName);
                 }
                 return database;
             }

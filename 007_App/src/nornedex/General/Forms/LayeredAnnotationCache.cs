@@ -1,7 +1,8 @@
 using System;
 using System.Xml;
-using com.privitix;
+using UtilitiesMD;
 using App;
+using App.Configuration;
 
 namespace nornedex.General.Forms
 {
@@ -144,15 +145,15 @@ public class LayeredAnnotationCache
       // The amount is read as a decimal number of pounds and changed to whole pence. The cast
       // drops any fraction of a penny, so "12.50" becomes 1250. A missing attribute gives the
       // default -1, which becomes -100.
-      m_annotationExcessAmountPence = (Int32)(excessAmount.DecimalAttribute(XmlConstants.TAG_VALUE, -1) * 100);
-      m_annotationWindscreenExcessAmountPence = (Int32)(windscreenExcess.DecimalAttribute(XmlConstants.TAG_VALUE, -1) * 100);
-      m_annotationValetCappedAmountPence = (Int32)(valetCappedAmount.DecimalAttribute(XmlConstants.TAG_VALUE, -1) * 100);
-      m_annotationMinimumFuelCap = (Int32)(minimumFuelCap.DecimalAttribute(XmlConstants.TAG_VALUE, -1) * 100);
+      m_annotationExcessAmountPence = (Int32)(XmlHelper.GetDecimalAttribute(excessAmount, XmlConstants.TAG_VALUE, -1) * 100);
+      m_annotationWindscreenExcessAmountPence = (Int32)(XmlHelper.GetDecimalAttribute(windscreenExcess, XmlConstants.TAG_VALUE, -1) * 100);
+      m_annotationValetCappedAmountPence = (Int32)(XmlHelper.GetDecimalAttribute(valetCappedAmount, XmlConstants.TAG_VALUE, -1) * 100);
+      m_annotationMinimumFuelCap = (Int32)(XmlHelper.GetDecimalAttribute(minimumFuelCap, XmlConstants.TAG_VALUE, -1) * 100);
       m_standardVATRateListEntryId = standardVATRate.IntegerAttribute(XmlConstants.TAG_LIST_ENTRY_ID, -1);
       m_checklistImagesListId = checklistImagesListId;
 
       // A missing attribute means damage charges are not suppressed.
-      m_suppressDamageCharges = suppressDamageCharges.BooleanAttribute(XmlConstants.TAG_VALUE, false);
+      m_suppressDamageCharges = XmlHelper.GetBoolAttribute(suppressDamageCharges, XmlConstants.TAG_VALUE, false);
 
       m_layeredAnnotationResult = new XmlDocument();
       String demoResOverride = null;
@@ -372,7 +373,7 @@ public class LayeredAnnotationCache
             XmlElement newLayerItem = currentChecklistResults.SelectSingleNode("Layer/Item[@annotationId='" + annotationId.ToString() + "']") as XmlElement;
             if (newLayerItem == null)
             {
-              currentChecklistResults.InsertNodeDeep(oldLayerItem);
+              XmlHelper.ImportAndAppendElement(currentChecklistResults, oldLayerItem, true);
             }
           }
         }
@@ -403,7 +404,7 @@ public class LayeredAnnotationCache
           {
             if (deliveryLayer != null)
             {
-              XmlElement copyNode = AnnotationElement().InsertNodeDeep(deliveryLayer);
+              XmlElement copyNode = XmlHelper.ImportAndAppendElement(AnnotationElement(), deliveryLayer, true);
             }
             else
             {
@@ -760,8 +761,8 @@ public class LayeredAnnotationCache
           Int32 itemId = oneItem.IntegerAttribute(XmlConstants.TAG_CLASS_TYPE_ID, -1);
           // A missing subtotal gives -1, and that value is passed on as the item cost.
           Int32 itemCost = oneItem.IntegerAttribute(XmlConstants.TAG_SUB_TOTAL, -1);
-          String description = oneItem.StringAttribute(XmlConstants.TAG_DESCRIPTION, XmlConstants.EMPTY);
-          if( oneItem.BooleanAttribute( XmlConstants.TAG_ATTR_NO_EXCESS, false) ) {
+          String description = oneItem.XmlAttributeValue(XmlConstants.TAG_DESCRIPTION, XmlConstants.EMPTY);
+          if( XmlHelper.GetBoolAttribute(oneItem, XmlConstants.TAG_ATTR_NO_EXCESS, false) ) {
             hadNoExcess = true;
           };
 
@@ -774,7 +775,7 @@ public class LayeredAnnotationCache
           {
             // attrVat will be equal to VAT_ID_NONE, VAT_ID_REDUCED or VAT_ID_STANDARD.
             // Convert this VAT ID into a rate.  If we cannot convert, zero rate is applied
-            String att_vat_value = oneItem.StringAttribute(XmlConstants.TAG_BACK_SLASH_VAT, XmlConstants.EMPTY);
+            String att_vat_value = oneItem.XmlAttributeValue(XmlConstants.TAG_BACK_SLASH_VAT, XmlConstants.EMPTY);
             Int32 vatConst = -1;
             // Only the VAT_ID_NONE value changes the id, to charges.Limit. Every other value keeps
             // -1, which VATRateFromListEntryId turns into a zero rate.
