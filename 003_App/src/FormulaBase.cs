@@ -200,7 +200,7 @@ namespace App
       }
       catch (Exception exception)
       {
-        nornedex.General.Utilities.Misc.WriteLogEntry(ResourceStrings.ReadString(574),
+        nornedex.General.Utilities.Misc.WriteLog(ResourceStrings.ReadString(574),
           ResourceStrings.ReadString(587) +
           exception.ToString() + ResourceStrings.ReadString(378) + this.expressionText);
 

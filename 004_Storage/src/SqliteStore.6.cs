@@ -548,7 +548,7 @@ namespace Storage
 				}
 				catch (Exception ex)
 				{
-					nornedex.General.Utilities.Misc.WriteLogEntry(StringTable.ReadString(47716), StringTable.ReadString(47729) + ex.ToString());
+					nornedex.General.Utilities.Misc.WriteLog(StringTable.ReadString(47716), StringTable.ReadString(47729) + ex.ToString());
 				}
 				finally
 				{

@@ -219,7 +219,7 @@ namespace Transfers
                     }
                 }
             } catch (Exception ex) {
-                nornedex.General.Utilities.Misc.WriteLogEntry(StringTable.ReadString(737), StringTable.ReadString(750) + ex.ToString());
+                nornedex.General.Utilities.Misc.WriteLog(StringTable.ReadString(737), StringTable.ReadString(750) + ex.ToString());
             }
         } // Dispatch
 

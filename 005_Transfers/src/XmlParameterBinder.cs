@@ -69,7 +69,7 @@ namespace Transfers
 						result += App.Configuration.XmlHelper.ReadAttribute (element, StringTable.ReadString (143), StringTable.ReadString (154));
 					}
 					if (text == StringTable.ReadString (157)) {
-						result += Misc.ToDateString (Storage.SqliteStore.ToDateTime (parameters [StringTable.ReadString (184)].Value).Date);
+						result += Misc.FormatDate (Storage.SqliteStore.ToDateTime (parameters [StringTable.ReadString (184)].Value).Date);
 					} else if (text.StartsWith (StringTable.ReadString (213))) {
 						// Message-dependent items add nothing until HandleEvent has supplied a
 						// message.

@@ -856,7 +856,7 @@ namespace App
             {
                 if (resultCode == Android.App.Result.Ok)
                 {
-                    string filePath = string.Concat(ViewHelpers.GetExternalFilesPath(ConfiguredApplication.Instance.DataDirectory), Path.DirectorySeparatorChar.ToString(), Misc.CreateImageFileName());
+                    string filePath = string.Concat(ViewHelpers.GetExternalFilesPath(ConfiguredApplication.Instance.DataDirectory), Path.DirectorySeparatorChar.ToString(), Misc.NewTempFileName());
                     string shortFileName = ConfiguredApplication.theApp.GetInvokingShortFileName();
                     // The localized title is passed only when the config flag is false. Otherwise
                     // a null title is sent.

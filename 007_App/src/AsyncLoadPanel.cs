@@ -67,7 +67,7 @@ namespace App
         {
             ViewHelpers.ConfigureTab(ViewHelpers.CreatePrimaryLabel(this.Activity, string.Format(StringDecoder.DecodeString(106317), option.Title), AlertLevel.Warning), this.MainView);
             nornedex.General.Forms.SecondaryNuggetLabel label = ViewHelpers.CreateSecondaryLabel(this, AlertLevel.Notice);
-            ViewHelpers.SetViewText(label, nornedex.General.Utilities.Misc.ToDisplayString(option.Description));
+            ViewHelpers.SetViewText(label, nornedex.General.Utilities.Misc.ToDisplayText(option.Description));
             ViewHelpers.ConfigureTab(label, this.MainView);
             System.Collections.Generic.IEnumerator<CategoryField> fields = option.Fields.GetEnumerator();
             try

@@ -209,7 +209,7 @@ namespace App {
             SetValue(text);
             string time = value.GetAttribute(StringDecoder.DecodeString(169271));
             if (!String.IsNullOrEmpty(time)) {
-                signedTime = Misc.ParseDateTime(time);
+                signedTime = Misc.ParseDate(time);
             }
         }
 

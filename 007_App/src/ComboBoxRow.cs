@@ -172,7 +172,7 @@ namespace App
                             else if (val.StartsWith(StringDecoder.DecodeString(113841)))
                             {
                                 if (!string.IsNullOrEmpty(cValue))
-                                    sb.Append(Misc.QuoteValue(cValue));
+                                    sb.Append(Misc.WrapInQuotes(cValue));
                             }
                             else if (cValue != StringDecoder.DecodeString(2701))
                             {
@@ -219,7 +219,7 @@ namespace App
                 else if (val == StringDecoder.DecodeString(114062))
                     value = sDateNow.Substring(0, sDateNow.IndexOf(StringDecoder.DecodeString(114288)));
                 else if (val == StringDecoder.DecodeString(113920))
-                    value = Misc.FormatDate(Misc.ParseDateTime(sDateNow));
+                    value = Misc.FormatDate(Misc.ParseDate(sDateNow));
                 else if (val == StringDecoder.DecodeString(114044))
                     value = sDateNow.Substring(0, 4);
                 else if (val == StringDecoder.DecodeString(114146))

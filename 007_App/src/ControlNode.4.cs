@@ -205,7 +205,7 @@ namespace App
                                         string s = XmlHelper.ReadAttribute(lookForLatestDate, StringDecoder.DecodeString(138346), "");
                                         if (!string.IsNullOrEmpty(s))
                                         {
-                                            DateTime d = Misc.GetDateFromString(s);
+                                            DateTime d = Misc.ParseDate(s);
                                             if (d > latestDate)
                                             {
                                                 latestDate = d;

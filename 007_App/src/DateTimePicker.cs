@@ -129,7 +129,7 @@ namespace App
         /// </summary>
         public override string GetValue()
         {
-            return Misc.ToDateString(GetDateValue());
+            return Misc.FormatDate(GetDateValue());
         }
 
         public DateTime GetDateValue()
@@ -146,7 +146,7 @@ namespace App
             if (!string.IsNullOrEmpty(value))
             {
                 DateTimePicker CheckBox1 = (DateTimePicker)MainView;
-                if (value == Misc.ToDateString(DateTime.MinValue))
+                if (value == Misc.FormatDate(DateTime.MinValue))
                 {
                     ShowEmpty(CheckBox1);
                 }
@@ -189,13 +189,13 @@ namespace App
             DateTimePicker CheckBox1 = (DateTimePicker)MainView;
             DateTime toCheckTime = GetDateValue();
             TextPair validationResult = new TextPair();
-            string valueText = Misc.ToDisplayDate(toCheckTime);
+            string valueText = Misc.ToShortDateCompact(toCheckTime);
             if (toCheckTime > CheckBox1.MaxDate)
             {
                 validationResult.Name =
                     ConfiguredApplication.Instance.GetResourceString(2131427480)
                     + StringDecoder.DecodeString(5396)
-                    + Misc.ToDisplayDate(CheckBox1.MaxDate)
+                    + Misc.ToShortDateCompact(CheckBox1.MaxDate)
                     + StringDecoder.DecodeString(166190)
                     + valueText
                     + StringDecoder.DecodeString(166213);
@@ -205,7 +205,7 @@ namespace App
                 validationResult.Name =
                     ConfiguredApplication.Instance.GetResourceString(2131427481)
                     + StringDecoder.DecodeString(5396)
-                    + Misc.ToDisplayDate(CheckBox1.MinDate)
+                    + Misc.ToShortDateCompact(CheckBox1.MinDate)
                     + StringDecoder.DecodeString(166190)
                     + valueText
                     + StringDecoder.DecodeString(166213);

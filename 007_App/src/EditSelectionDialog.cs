@@ -28,7 +28,7 @@ namespace App
       // fixed subfolder name.
       boundSource = new FileLocation( (string)null, "",
                                       ConfiguredApplication.Instance.GetResourceString( 2131427526 ),
-                                      string.Concat( Misc.NormalizeDirectory( ConfiguredApplication.Instance.DataDirectory ),
+                                      string.Concat( Misc.GetStoragePath( ConfiguredApplication.Instance.DataDirectory ),
                                                      Path.DirectorySeparatorChar.ToString(),
                                                      StringDecoder.DecodeString( 130820 ) ) );
       AddItem( StringDecoder.DecodeString( 130843 ), boundSource, new EventHandler( ItemSelectedHandler ) );

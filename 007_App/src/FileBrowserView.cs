@@ -152,7 +152,7 @@ namespace App
 				{
 					
 					long fileSize = ((System.IO.FileInfo)info).Length;
-					holder.BindWithDetails(info.Name, 2131099762, nornedex.General.Utilities.Misc.FormatFileSize(fileSize), DateFormatter.FormatDateTime(info.LastWriteTime));
+					holder.BindWithDetails(info.Name, 2131099762, nornedex.General.Utilities.Misc.FormatMegabytes(fileSize), DateFormatter.FormatDateTime(info.LastWriteTime));
 				}
 				ViewHelpers.ConfigureTab(rowView, this);
 				rowView.Click += (sender, e) =>
@@ -172,14 +172,14 @@ namespace App
 								// refused.
 								if (length > maxFileSizeMb * 1024 * 1024)
 								{
-									toggleItem.Activity.ShowDialog(String.Format(StringDecoder.DecodeString(92116), maxFileSizeMb, nornedex.General.Utilities.Misc.FormatFileSize(length)));
+									toggleItem.Activity.ShowDialog(String.Format(StringDecoder.DecodeString(92116), maxFileSizeMb, nornedex.General.Utilities.Misc.FormatMegabytes(length)));
 									return;
 								}
 								// 7,340,032 bytes is a fixed 7 MB ceiling that applies even when
 								// the configured limit is higher.
 								if (length > 7340032)
 								{
-									toggleItem.Activity.ShowDialog(String.Format(StringDecoder.DecodeString(92280), maxFileSizeMb, nornedex.General.Utilities.Misc.FormatFileSize(length)));
+									toggleItem.Activity.ShowDialog(String.Format(StringDecoder.DecodeString(92280), maxFileSizeMb, nornedex.General.Utilities.Misc.FormatMegabytes(length)));
 									return;
 								}
 								bool uploaded = toggleItem.Upload(selected.FullName, false, false, StringDecoder.DecodeString(74224) + selected.Name, null, false);

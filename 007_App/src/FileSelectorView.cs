@@ -89,7 +89,7 @@ namespace App
 
                 holder.BindWithDetails(fsi.Name,
                                     2131099762,
-                                    Misc.FormatLongAsFileSize(fileSize),
+                                    Misc.FormatMegabytes(fileSize),
                                     DateFormatter.FriendlyFormat(fsi.LastWriteTime));
             }
             return view;

@@ -676,7 +676,7 @@ namespace App
                 string initialValues = XmlHelper.ReadAttribute(previous.Element, StringDecoder.DecodeString(160852), "");
                 if (!string.IsNullOrEmpty(initialValues))
                 {
-                    var parameters = nornedex.General.Utilities.Misc.SplitParameters(initialValues);
+                    var parameters = nornedex.General.Utilities.Misc.SplitLines(initialValues);
                     if (parameters != null)
                     {
                         char valueSeparator = ';';

@@ -752,7 +752,7 @@ namespace App
                     }
                     else if (token == StringDecoder.DecodeString(113920))
                     {
-                        value = SUtil.FormatDisplayDate(SUtil.ParseTimestamp(referenceStamp));
+                        value = SUtil.ToShortDateCompact(SUtil.ParseDate(referenceStamp));
                     }
                     else if (token == StringDecoder.DecodeString(113945))
                     {

@@ -88,7 +88,7 @@ namespace App
 							{
 								if (valueType == "TEXT")
 								{
-									xmlValue = Misc.MarkStringAsLiteral(Misc.RemoveDoubleQuotes(xmlValue));
+									xmlValue = Misc.WrapInQuotes(Misc.RemoveDoubleQuotes(xmlValue));
 								}
 								else if (valueType == "INT")
 								{
@@ -183,7 +183,7 @@ namespace App
 							{
 								if (valueType == "TEXT")
 								{
-									xmlValue = Misc.MarkStringAsLiteral(Misc.RemoveDoubleQuotes(xmlValue));
+									xmlValue = Misc.WrapInQuotes(Misc.RemoveDoubleQuotes(xmlValue));
 								}
 								else if (valueType == "INT")
 								{

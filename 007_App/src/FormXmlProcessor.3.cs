@@ -67,7 +67,7 @@ namespace App
 			private bool ProcessFileElement(System.Xml.XmlElement element,LocationActivity activity)
 			{
 				bool useShared=true;
-				string folderPath=nornedex.General.Utilities.Misc.GetDataFolder(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory,useShared)+ System.IO.Path.DirectorySeparatorChar+
+				string folderPath=nornedex.General.Utilities.Misc.GetAppDataDirectoryChecked(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory,useShared)+ System.IO.Path.DirectorySeparatorChar+
 					nornedex.General.Utilities.Misc.ToFileName( rootNode.Description);
 
 				

@@ -192,9 +192,9 @@ namespace App
                 case "now":
                     // Both of these pass local DateTime.Now, so any UTC conversion happens inside
                     // the Misc formatters.
-                    return Misc.FormatLocalDateTime (DateTime.Now);
+                    return Misc.FormatDateTime (DateTime.Now);
                 case "utcnow":
-                    return Misc.FormatUtcNow (DateTime.Now);
+                    return Misc.FormatUtcDateTime (DateTime.Now);
                 case "utcupdated":
                     return Misc.FormatUtcDateTime (Timestamp);
                 case "utcloading":

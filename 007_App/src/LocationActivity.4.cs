@@ -62,7 +62,7 @@ namespace App
 				message.IsBodyHtml = false;
 				// Files are sorted by name and read from the end, so the newest names come first
 				// if names sort by time. At most 100 files are attached.
-				string[] filesInDir = System.IO.Directory.GetFiles(Misc.GetDirectory(ConfiguredApplication.Instance.DataDirectory, true) + System.IO.Path.DirectorySeparatorChar);
+				string[] filesInDir = System.IO.Directory.GetFiles(Misc.GetAppDataDirectoryChecked(ConfiguredApplication.Instance.DataDirectory, true) + System.IO.Path.DirectorySeparatorChar);
 				Array.Sort(filesInDir);
 				string fileContents = "";
 				// Attachments stay in this message and are released when the using block disposes

@@ -285,7 +285,7 @@ namespace App
 			}
 			catch (Exception ex)
 			{
-				Misc.HandleExceptionAndGetTraceLog(ConfiguredApplication.Instance.DataDirectory, ex);
+				Misc.LogException(ConfiguredApplication.Instance.DataDirectory, ex);
 				this.Preferences = new Result2(ex);
 			}
 		   return this.Preferences;

@@ -291,7 +291,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			XmlElement newOne = xmlRoot.CreateElement(keyName);
 
 			newOne.InnerXml = callerArgs.WorkingDocument.OuterXml;
-			newOne.SetAttribute(StringDecoder.DecodeString(6951), nornedex.General.Utilities.Misc.ToTimestampString(DateTime.Now));
+			newOne.SetAttribute(StringDecoder.DecodeString(6951), nornedex.General.Utilities.Misc.FormatTimestamp(DateTime.Now));
 
 			group.SetStoredValue(nRow, nIndex, newOne);
 

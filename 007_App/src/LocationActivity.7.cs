@@ -245,12 +245,12 @@ namespace App {
 			string outsyncMessage = null;
 			if (string.IsNullOrEmpty (dateValue)==false) {
 				isValid = true;
-				date = string.Format (StringDecoder.DecodeString (148591), (object)nornedex.General.Utilities.Misc.FormatDisplayDate (dateValue));
+				date = string.Format (StringDecoder.DecodeString (148591), (object)nornedex.General.Utilities.Misc.ToShortDateCompactFromString (dateValue));
 				if ((string.IsNullOrEmpty (changeValue)==false)) {
 					DateTime geoDate = nornedex.General.Utilities.Misc.ParseDate (dateValue);
 					if (nornedex.General.Utilities.Misc.ParseDate (changeValue) > geoDate) {
 						isOutOfSync=true;
-						outsyncMessage = string.Format (StringDecoder.DecodeString (148618), (object)nornedex.General.Utilities.Misc.FormatDisplayDate (changeValue));
+						outsyncMessage = string.Format (StringDecoder.DecodeString (148618), (object)nornedex.General.Utilities.Misc.ToShortDateCompactFromString (changeValue));
 					}
 				}
 

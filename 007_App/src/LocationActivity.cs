@@ -243,7 +243,7 @@ namespace App
 			}
 			catch (Exception e)
 			{
-				nornedex.General.Utilities.Misc.WriteErrorLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
+				nornedex.General.Utilities.Misc.WriteLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
 			}
 		}
 		public void ShowStatusToast (string message, SettingValue status)
@@ -263,7 +263,7 @@ namespace App
 			}
 			catch (Exception e)
 			{
-				nornedex.General.Utilities.Misc.WriteErrorLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
+				nornedex.General.Utilities.Misc.WriteLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
 			}
 		}
 

@@ -5,7 +5,7 @@ using Android.Widget;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
 using ComboBox=nornedex.Android.UI.ComboBox;
-using nornedex.General.Misc;
+using nornedex.General.Utilities;
 
 namespace App
 {

@@ -790,7 +790,7 @@ namespace App
 		protected void ApplyColumnWidth(int columnIndex, int percent, int availableWidth)
 		{
 			// Rounded, so 33 percent of 580 gives 191 (191.4 rounded).
-			int width = nornedex.General.Utilities.Misc.DivideRounded(percent * availableWidth, 100);
+			int width = nornedex.General.Utilities.Misc.DivideAndRound(percent * availableWidth, 100);
 			SetViewWidth(headerLabels[columnIndex], width);
 
 			foreach (FieldRowPanel row in rows)

@@ -298,7 +298,7 @@ namespace App
 						}
 						if (namedDateTime)
 						{
-							ViewHelpers.SetViewText(this.MainView, Misc.FormatNamedDateTime((DateTime)this.currentValue));
+							ViewHelpers.SetViewText(this.MainView, Misc.FormatLongDate((DateTime)this.currentValue));
 						}
 						else
 						{
@@ -401,7 +401,7 @@ namespace App
 						}
 						if (namedDateTime)
 						{
-							ViewHelpers.SetViewText(this.MainView, Misc.FormatNamedDateTime((DateTime)this.currentValue));
+							ViewHelpers.SetViewText(this.MainView, Misc.FormatLongDate((DateTime)this.currentValue));
 						}
 						else
 						{
@@ -471,7 +471,7 @@ namespace App
 			// parsed again.
 			if (this.currentValue is DateTime)
 			{
-				return Misc.FormatStorageDateTime((DateTime)this.currentValue);
+				return Misc.FormatTimestamp((DateTime)this.currentValue);
 			}
 			else if (this.MainView is CaptionView)
 			{
@@ -564,7 +564,7 @@ namespace App
 			string text = "";
 			if (value is DateTime)
 			{
-				text = Misc.FormatStorageDateTime((DateTime)value);
+				text = Misc.FormatTimestamp((DateTime)value);
 			}
 			else
 			{

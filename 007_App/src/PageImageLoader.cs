@@ -146,7 +146,7 @@ namespace App {
                             // combined with the row's numeric id, not with fileName.
                             while (reader.Read()) {
                                 long recordId = DataAccess.ToInt64(reader[StringDecoder.DecodeString(3934)]);
-                                string imagePath = nornedex.General.Utilities.Misc.CombineFileName(nornedex.General.Utilities.Misc.GetStoreDirectory(nornedex.General.Forms.ConfiguredApplication.theApp.DataDirectory), recordId.ToString());
+                                string imagePath = nornedex.General.Utilities.Misc.BuildFilePath(nornedex.General.Utilities.Misc.GetStoragePath(nornedex.General.Forms.ConfiguredApplication.theApp.DataDirectory), recordId.ToString());
                                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(64321) + imagePath);
                                 return new PageImage(imagePath, fileName);
                             }

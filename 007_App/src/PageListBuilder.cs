@@ -68,7 +68,7 @@ namespace App
 							{
 								// A DBNull image column would make this cast fail, so non-caption
 								// rows need stored image bytes.
-								imageData = global::nornedex.General.Utilities.Misc.CacheImage((byte[])reader[App.StringDecoder.DecodeString(79088)], pageId.ToString(), global::nornedex.General.Utilities.Misc.GetCacheDirectory(global::nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory));
+								imageData = global::nornedex.General.Utilities.Misc.ResolveBinaryContent((byte[])reader[App.StringDecoder.DecodeString(79088)], pageId.ToString(), global::nornedex.General.Utilities.Misc.GetCacheDirectory(global::nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory));
 							}
 							// Rows without image data get no button and are not registered, so
 							// they may appear on a later load.

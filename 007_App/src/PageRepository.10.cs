@@ -128,7 +128,7 @@ namespace App
             this.Database.Connection.Close();
             string databasePath = Path.Combine(nornedex.General.Utilities.Misc.GetCurrentDirectory(), StringDecoder.DecodeString(3908));
             string sourcePath = databasePath;
-            System.IO.File.Copy(sourcePath, nornedex.General.Utilities.Misc.GetBackupPath(sourcePath));
+            System.IO.File.Copy(sourcePath, nornedex.General.Utilities.Misc.BuildTimestampedPath(sourcePath));
             nornedex.General.Utilities.FileHelper.DeleteFile(databasePath);
         }
 

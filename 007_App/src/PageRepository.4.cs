@@ -154,7 +154,7 @@ namespace App
                                 // moves to the next column with continue, so the composite
                                 // handling below runs only when a separator is present.
                                 notice = new DateNotice(DataAccess.ToDateTime(reader[columnName]));
-                                String dateText = Misc.GetHTMLDate(notice.Date);
+                                String dateText = Misc.FormatDate(notice.Date);
 
                                 if (type == StringDecoder.DecodeString(73396) || type == StringDecoder.DecodeString(73462))
                                     dateText = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + dateText;
@@ -164,7 +164,7 @@ namespace App
                             }
 
                             notice = new DateNotice(DataAccess.ToDateTime(reader[columnName.Substring(0, index)]));
-                            String id0 = Misc.GetHTMLDate(notice.Date);
+                            String id0 = Misc.FormatDate(notice.Date);
 
                             if (type == StringDecoder.DecodeString(73396) || type == StringDecoder.DecodeString(73462))
                                 id0 = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + id0;
@@ -183,7 +183,7 @@ namespace App
                                     // non-empty result from the field resolver must therefore be
                                     // parseable, or the whole population fails.
                                     DateTime fieldDate = DateTime.Parse(fieldText);
-                                    id0 += StringDecoder.DecodeString(73651) + Misc.GetHTMLDate(fieldDate);
+                                    id0 += StringDecoder.DecodeString(73651) + Misc.FormatDate(fieldDate);
                                 }
                             }
 
@@ -194,7 +194,7 @@ namespace App
                             if (index == -1)
                             {
                                 notice = new DateNotice(DataAccess.ToDateTime(reader[columnName]));
-                                String dateTimeText = Misc.GetHTMLDateTime(notice.Date);
+                                String dateTimeText = Misc.FormatDateTime(notice.Date);
 
                                 if (type == StringDecoder.DecodeString(73503) || type == StringDecoder.DecodeString(73544))
                                     dateTimeText = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + dateTimeText;
@@ -204,7 +204,7 @@ namespace App
                             }
 
                             notice = new DateNotice(DataAccess.ToDateTime(reader[columnName.Substring(0, index)]));
-                            String id1 = Misc.GetHTMLDateTime(notice.Date);
+                            String id1 = Misc.FormatDateTime(notice.Date);
 
                             if (type == StringDecoder.DecodeString(73503) || type == StringDecoder.DecodeString(73544))
                                 id1 = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + id1;
@@ -220,7 +220,7 @@ namespace App
                                 if (!String.IsNullOrEmpty(fieldText))
                                 {
                                     DateTime fieldDate = DateTime.Parse(fieldText);
-                                    id1 += StringDecoder.DecodeString(73651) + Misc.GetHTMLDate(fieldDate);
+                                    id1 += StringDecoder.DecodeString(73651) + Misc.FormatDate(fieldDate);
                                 }
                                 else
                                 {

@@ -398,13 +398,13 @@ namespace App
             // over.
             string sRootFolder = ViewHelpers.GetExternalFilesPath(ConfiguredApplication.Instance.DataDirectory);
             using (System.IO.FileStream stream = System.IO.File.Create(sRootFolder + System.IO.Path.DirectorySeparatorChar.ToString() 
-                    + nornedex.General.Utilities.Misc.GetTempPhotoFileName())) {
+                    + nornedex.General.Utilities.Misc.NewTempFileName())) {
                 stream.Close();
             }
             nornedex.General.Utilities.FileHelper.DeleteFile(sRootFolder + System.IO.Path.DirectorySeparatorChar.ToString() 
-                + nornedex.General.Utilities.Misc.GetTempPhotoFileName());
+                + nornedex.General.Utilities.Misc.NewTempFileName());
 
-            Java.IO.File tempDir = new Java.IO.File(sRootFolder, nornedex.General.Utilities.Misc.GetTempPhotoFileName());
+            Java.IO.File tempDir = new Java.IO.File(sRootFolder, nornedex.General.Utilities.Misc.NewTempFileName());
             string mPackageName = hostContext.PackageName + StringDecoder.DecodeString(3698);
             
             // The photo path is shared through a FileProvider whose authority is the package name

@@ -20,7 +20,7 @@ namespace App
 		public Result2(Exception exception)
 		{
 			Kind = ScoringStage.Stage7;
-			Value = Misc.ExceptionDetails(exception);
+			Value = Misc.GetExceptionDetails(exception);
 		}
 
 		public bool IsFaulted

@@ -1037,7 +1037,7 @@ namespace App
 					var fileName =
 						ViewHelpers . GetExternalFilesPath ( ConfiguredApplication . Instance . DataDirectory  ) +
 							System . IO . Path . DirectorySeparatorChar +
-								Misc . CreateUniqueName ( ) ;
+								Misc . NewTempFileName ( ) ;
 	
 					var shortFileName =
 						ConfiguredApplication . theApp . GetInvokingShortFileName ( ) ;

@@ -65,7 +65,7 @@ namespace App{
         }
         
         private string[] SplitText() {
-            return nornedex.General.Utilities.Misc.Split(this.textBox.GetValue(), StringDecoder.DecodeString(0x1DD3C));
+            return nornedex.General.Utilities.Misc.SplitString(this.textBox.GetValue(), StringDecoder.DecodeString(0x1DD3C));
         }
     }
 }

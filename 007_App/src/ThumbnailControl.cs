@@ -153,7 +153,7 @@ namespace App
             {
                 // Any failure, including a missing image, is shown as an error rather than thrown
                 // back to the caller.
-                DisplayError(ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + ex.ToString());
+                WriteLog(ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + ex.ToString());
             }
         }
 

@@ -433,7 +433,7 @@ namespace App
 			}
 			catch(Exception e)
 			{
-				LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(126781) + path + StringDecoder.DecodeString(5396) + nornedex.General.Utilities.Misc.c8c69ebcbb1000702154c11ea3c1f7277(e));
+				LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(126781) + path + StringDecoder.DecodeString(5396) + nornedex.General.Utilities.Misc.GetExceptionDetails(e));
 			}
 
 			return bitmap;

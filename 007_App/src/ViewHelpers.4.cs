@@ -286,7 +286,7 @@ namespace App
             }
             catch (System.Exception ex)
             {
-                nornedex.General.Utilities.Misc.WriteErrorLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(127612) + steps.ToString() + StringDecoder.DecodeString(127687) + ex.ToString());
+                nornedex.General.Utilities.Misc.WriteLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(127612) + steps.ToString() + StringDecoder.DecodeString(127687) + ex.ToString());
                 LogInfo(StringDecoder.DecodeString(127234) + ex.ToString());
                 return null;
             }

@@ -57,7 +57,7 @@ namespace App
 			 // Convert.ToInt32 throws if a value reaching this branch is not numeric text.
 			 value = ConfiguredApplication.Instance.Store.GetText(Convert.ToInt32(value));
 		 } else if (elementName == StringDecoder.DecodeString(231)) {
-			 value = Misc.QuoteString(Misc.AttributeToXmlString(value));
+			 value = Misc.WrapInQuotes(Misc.AttributeToXmlString(value));
 		 }
 	 }
 

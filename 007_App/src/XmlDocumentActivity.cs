@@ -838,7 +838,7 @@ namespace App
 													// overwrite each other.
 													string[] asUriToks = sResult.Split('/');
 													string sSiteFilename = asUriToks[asUriToks.Length - 1];
-													string LogFileName = Misc.GetDirectoryPath(ConfiguredApplication.Instance.DataDirectory) + System.IO.Path.DirectorySeparatorChar.ToString() + sSiteFilename;
+													string LogFileName = Misc.GetStoragePath(ConfiguredApplication.Instance.DataDirectory) + System.IO.Path.DirectorySeparatorChar.ToString() + sSiteFilename;
 
 													// An old copy is deleted first so the stream writes
 													// a new file.

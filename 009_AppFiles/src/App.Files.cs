@@ -131,7 +131,7 @@ namespace App.Files
             }
             catch (Exception ex)
             {
-                nornedex.General.Utilities.Misc.WriteLogEntry("UTILITIES ERROR", "DroidUtilities.OnMenuItemClicked: " + path + " Error: " + ex.ToString());
+                nornedex.General.Utilities.Misc.WriteLog("UTILITIES ERROR", "DroidUtilities.OnMenuItemClicked: " + path + " Error: " + ex.ToString());
                 var errorLog = Android.Util.Log.Info("AppSettings", "Error: " + ex.ToString());
             }
             return false;

@@ -400,7 +400,7 @@ namespace nornedex.General.Forms
         xmlel = (XmlElement)xmldoc.SelectSingleNode("SODStamp");
       }
 
-      xmlel.SetAttribute("DateTime", nornedex.General.Utilities.Misc.GetGeneralDateTime(DateTime.Now));
+      xmlel.SetAttribute("DateTime", nornedex.General.Utilities.Misc.FormatTimestamp(DateTime.Now));
 
       ConfiguredApplication.Instance.Store.StoreAuditWorkListing(workOrder.AuditId, xmldoc.OuterXml);
     }

@@ -398,7 +398,7 @@ namespace nornedex.General.Forms {
             // One key is shared by every file in this run, so all of its uploads carry the same
             // prefix.
             String managerUniqueKey = Guid.NewGuid().ToString();
-            String[] fileNames = Directory.GetFiles(Misc.ResolvePath(Instance.DataDirectory, true) + System.IO.Path.DirectorySeparatorChar.ToString());
+            String[] fileNames = Directory.GetFiles(Misc.GetAppDataDirectoryChecked(Instance.DataDirectory, true) + System.IO.Path.DirectorySeparatorChar.ToString());
             Array.Sort(fileNames);
             string fileName = "";
             try {
@@ -428,7 +428,7 @@ namespace nornedex.General.Forms {
                     // database file above. Per-file results are ignored, and any failure before
                     // the loop throws to the caller.
                     while (findUploadableFilesCommandReader.Read()) {
-                        String filename = Misc.Embed(Misc.Env(theApp.DataDirectory), findUploadableFilesCommandReader[StringDecoder.DecodeString(3934)].ToString());
+                        String filename = Misc.BuildFilePath(Misc.GetStoragePath(theApp.DataDirectory), findUploadableFilesCommandReader[StringDecoder.DecodeString(3934)].ToString());
                         String result = SendFileEmail(server, userName, password, filename, true, managerUniqueKey, "", "", 0, "");
                     }
                 }

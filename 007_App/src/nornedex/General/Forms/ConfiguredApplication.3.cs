@@ -273,7 +273,7 @@ namespace nornedex.General.Forms
 
 		private void HandleRaiseThrowable(object sender, Android.Runtime.RaiseThrowableEventArgs e)
 		{
-			Misc.LogToFile(Instance.DataDirectory, e.Exception.ToString());
+			Misc.WriteLog(Instance.DataDirectory, e.Exception.ToString());
 		}
 
 		private void InitializeLogging(string dbName, string dbPassword, bool reconfigure)
@@ -288,7 +288,7 @@ namespace nornedex.General.Forms
                         this.CloseSession();
                 }
 
-                dataStore = new PageRepository(dbName, dbPassword, DataDirectory, Misc.GetStoragePath(DataDirectory), Misc.GetImagesPath(DataDirectory));
+                dataStore = new PageRepository(dbName, dbPassword, DataDirectory, Misc.GetStoragePath(DataDirectory), Misc.GetImagesDirectory());
                 if (reconfigure)
                 {
                     EnsureSession();

@@ -159,7 +159,7 @@ namespace nornedex.General.Forms
 			}
 			catch (Exception ex)
 			{
-				string logText = Misc.GetExceptionText(ex);
+				string logText = Misc.GetExceptionDetails(ex);
 				if (previousForm != null)
 				{
 					logText = logText + StringDecoder.DecodeString(4941) + previousForm.OperationName;
@@ -168,7 +168,7 @@ namespace nornedex.General.Forms
 				{
 					logText = logText + StringDecoder.DecodeString(4964) + activity.OperationName;
 				}
-				Misc.WriteErrorLog(ConfiguredApplication.Instance.DataDirectory, logText);
+				Misc.WriteLog(ConfiguredApplication.Instance.DataDirectory, logText);
 				result = new Result2(ex);
 			}
 			if (previousForm != null)

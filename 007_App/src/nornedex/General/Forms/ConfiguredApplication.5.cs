@@ -165,7 +165,7 @@ namespace nornedex.General.Forms
             // The processor's whole document is nested inside a throwaway element named by
             // keyName, so the stored entry carries its own access stamp alongside the content.
             ae.InnerXml = processor.WorkingDocument.OuterXml;
-            ae.SetAttribute("lastAccessTime", nornedex.General.Utilities.Misc.ConvertDateTimeStringToISO8601(DateTime.Now));
+            ae.SetAttribute("lastAccessTime", nornedex.General.Utilities.Misc.FormatTimestamp(DateTime.Now));
             ReplaceEntry(hash, key, ae);
         }
         public void ReplaceEntry(System.Collections.Hashtable hash, object key, object val)

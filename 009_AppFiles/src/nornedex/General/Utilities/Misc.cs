@@ -4,6 +4,11 @@ using System.Drawing;
 using System.IO;
 using System.Collections.ObjectModel;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO.Compression;
+using System.Net;
+using System.Security;
+using System.Text.RegularExpressions;
 using nornedex.General.Utilities;
 
 namespace nornedex.General.Utilities
@@ -39,7 +44,7 @@ public class Misc
 		return date.ToString(StringTable.GetString(63));
 	}
 
-	public static string ToDateString(DateTime date)
+	public static string FormatDate(DateTime date)
 	{
 		// Takes the first ten characters of the formatted date and throws if the formatted text is
 		// shorter than ten characters.
@@ -88,8 +93,18 @@ public class Misc
 	{
 		return date.ToLongDateString();
 	}
+
+	public static string FormatUtcDateTime(DateTime date)
+	{
+		return FormatDateTime(date.ToUniversalTime());
+	}
+
+	public static string FormatPadL(int value, int width, string pad)
+	{
+		return value.ToString(CultureInfo.InvariantCulture).PadLeft(width, pad[0]);
+	}
 	
-	public static string FormatTimeStamp(DateTime date)
+	public static string FormatTimestamp(DateTime date)
 	{
 		return date.ToString(StringTable.GetString(2236));
 	}
@@ -107,16 +122,16 @@ public class Misc
 	public static string BuildTimestampedPath(string text)
 	{
 		string stamp = StringTable.GetString(2253) + DateTime.Now.ToString(StringTable.GetString(2256), null);
-		return InsertBeforeExtension(text, stamp);
+		return BuildFileName(text, stamp);
 	}
 
 	public static string BuildTimestampedPathVariant(string text)
 	{
 		string stamp = StringTable.GetString(2253) + DateTime.Now.ToString(StringTable.GetString(2287), null);
-		return InsertBeforeExtension(text, stamp);
+		return BuildFileName(text, stamp);
 	}
 
-	public static string InsertBeforeExtension(string text, string insert)
+	public static string BuildFileName(string text, string insert)
 	{
 		// Inserts before the last match, so a name with several dots gets the text before its
 		// final extension only.
@@ -196,6 +211,88 @@ public class Misc
 		return text + suffix;
 	}
 
+	public static string AddTrailingSeparator(string path)
+	{
+		return path.EndsWith(Path.DirectorySeparatorChar.ToString()) ? path : path + Path.DirectorySeparatorChar;
+	}
+
+	/// <summary>
+	/// Replaces each character that a file name may not hold with an underscore.
+	/// </summary>
+	public static string ToFileName(string text)
+	{
+		foreach (char c in Path.GetInvalidFileNameChars())
+		{
+			text = text.Replace(c, '_');
+		}
+		return text;
+	}
+
+	/// <summary>
+	/// Escapes the characters that XML markup reserves; FromStoredText turns them back.
+	/// </summary>
+	public static string AttributeToXmlString(string text)
+	{
+		return SecurityElement.Escape(text);
+	}
+
+	public static string FromStoredText(string text)
+	{
+		return WebUtility.HtmlDecode(text);
+	}
+
+	/// <summary>
+	/// The plain text of rich text: its markup tags are dropped and its entities decoded.
+	/// </summary>
+	public static string ConvertRichText(string text)
+	{
+		return FromStoredText(Regex.Replace(text, "<[^>]*>", ""));
+	}
+
+	public static string ToDisplayText(object value)
+	{
+		return Convert.ToString(value, CultureInfo.CurrentCulture);
+	}
+
+	public static string RemoveDoubleQuotes(string text)
+	{
+		return text.Replace("\"", "");
+	}
+
+	/// <summary>
+	/// True for "true" in any case and for "1"; every other text is false.
+	/// </summary>
+	public static bool ToBool(string text)
+	{
+		return string.Equals(text, bool.TrueString, StringComparison.OrdinalIgnoreCase) || text == "1";
+	}
+
+	public static string ToBitString(bool value)
+	{
+		return value ? "1" : "0";
+	}
+
+	public static string ToIntegerString(int value)
+	{
+		return value.ToString(CultureInfo.InvariantCulture);
+	}
+
+	/// <summary>
+	/// Unpacks a stored blob. The blobs are gzip streams; the extension and key that callers pass
+	/// along name the stored file and are not needed to inflate it.
+	/// </summary>
+	public static byte[] Decompress(byte[] data, string extension, string key)
+	{
+		using (MemoryStream output = new MemoryStream())
+		{
+			using (GZipStream input = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
+			{
+				input.CopyTo(output);
+			}
+			return output.ToArray();
+		}
+	}
+
 	public static String GetExceptionDetails(Exception e)
 	{
 		String retVal = "";
@@ -217,7 +314,7 @@ public class Misc
 		return retVal;
 	}
 
-	public static void WriteLogEntry(String aDir, String aLogData)
+	public static void WriteLog(String aDir, String aLogData)
 	{
 		AppendLogText(aDir, BuildTimestampedPath(StringTable.GetString(2316)), aLogData);
 	}
@@ -249,7 +346,7 @@ public class Misc
 	// Overload for exception objects
 	public static void LogException(String aDir, Exception e)
 	{
-		WriteLogEntry(aDir, GetExceptionDetails(e));
+		WriteLog(aDir, GetExceptionDetails(e));
 	}
 
 	public static String GetLogDirectory(String dir)
@@ -274,14 +371,14 @@ public class Misc
 		return mem.ToString(StringTable.GetString(2372)) + StringTable.GetString(2381);
 	}
 
-	public static String ThrowUnavailable(String aFileName)
+	public static String GetBalance(String aFileName)
 	{
 		String currentDirString = GetCurrentDirectory();
 		// Always throws, so this method never returns a value.
 		throw new Exception(StringTable.GetString(2386));
 	}
 
-	public static String GetDefaultValue()
+	public static String NewTempFileName()
 	{
 		return StringTable.GetString(2485);
 	}
@@ -319,12 +416,12 @@ public class Misc
 		return Color.FromName(colorString);
 	}
 
-	public static String CombineLowerPath(String aDir, String aFileName)
+	public static String CombinePath(String aDir, String aFileName)
 	{
-		return (GetAppDataDirectory(aDir) + Path.DirectorySeparatorChar + aFileName).ToLower();
+		return (GetStoragePath(aDir) + Path.DirectorySeparatorChar + aFileName).ToLower();
 	}
 
-	public static String GetAppDataDirectory(String dir)
+	public static String GetStoragePath(String dir)
 	{
 		return GetAppDataDirectoryChecked(dir, true);
 	}
