@@ -12,6 +12,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.Android.UI;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {
@@ -421,7 +422,7 @@ namespace App
                             string sContent = activity.HandlerContext.ParseExportSpec(StringDecoder.DecodeString(129933) + GetIntAttribute(StringDecoder.DecodeString(95869), -1).ToString() + StringDecoder.DecodeString(129948), Activity);
                             string sFilePath = Path.Combine(Misc.GetStoragePath(ConfiguredApplication.Instance.DataDirectory), "initmain.html");
                             FileHelper.DeleteFile(sFilePath);
-                            FileHelper.CreateAndSaveFile(sFilePath, sContent);
+                            FileHelper.WriteAllText(sFilePath, sContent);
                             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(129976) + sFilePath);
                             bModified = Activity.EnsureLocationPermission(sFilePath);
                             newNode.SetAttribute(StringDecoder.DecodeString(130011), item.GetName());
@@ -577,7 +578,7 @@ namespace App
 
                                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(130633) + sTarget);
                                 if (!string.IsNullOrEmpty(sTarget))
-                                    PermissionChecker.OpenTarget((Android.Content.Context)Activity, sTarget);
+                                    FileActions.ShareFile((Android.Content.Context)Activity, sTarget);
                             }
                             break;
                         }

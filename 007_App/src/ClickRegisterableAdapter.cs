@@ -12,6 +12,7 @@ using nornedex.Android.UI;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {

@@ -6,6 +6,7 @@ using nornedex.Calculations.Business.Logic;
 using nornedex.General;
 using nornedex.Services.Auxiliary_Class;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {

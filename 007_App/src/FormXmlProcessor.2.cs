@@ -240,7 +240,7 @@ namespace App
 			if (!skipStore){
 	            nornedex.General.Utilities.Misc.WriteLog(ConfiguredApplication.Instance.DataDirectory,StringDecoder.DecodeString(177482));
 				
-				Byte[] imageBytes = nornedex.General.Utilities.FileHelper.ReadByteArrayFromFile(filePath);
+				Byte[] imageBytes = nornedex.General.Utilities.FileHelper.ReadAllBytes(filePath);
 				ExifWriter xmpmetadata = null;
 
 

@@ -9,6 +9,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using Path = System.IO.Path;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {
@@ -311,7 +312,7 @@ namespace App
                         while (enumerator.MoveNext())
                         {
                             FileEntry current = enumerator.Current;
-                            string name = Misc.BuildFileName(current.Name, StringDecoder.DecodeString(3782) + current.FileType.ToString());
+                            string name = Misc.BuildFileName(current.FileName, StringDecoder.DecodeString(3782) + current.Id.ToString());
                             string text4 = Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, name);
                             string text5 = Misc.GetStoragePath(ConfiguredApplication.Instance.DataDirectory);
                             try
@@ -344,7 +345,7 @@ namespace App
             {
                 foreach (FileEntry current in entries)
                 {
-                    string name = Misc.BuildFileName(current.Name, StringDecoder.DecodeString(3782) + current.FileType.ToString());
+                    string name = Misc.BuildFileName(current.FileName, StringDecoder.DecodeString(3782) + current.Id.ToString());
                     byte[] buffer = nornedex.General.Utilities.FileHelper.ReadAllBytes(Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, name));
                     // ASCII decoding turns any byte above 127 into '?', so templates must be plain
                     // ASCII.

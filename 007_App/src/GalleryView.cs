@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {

@@ -14,6 +14,7 @@ using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.General.Calculations;
+using App.Files;
 
 namespace App
 {
@@ -309,7 +310,7 @@ namespace App
             }
             // The stored value is the entry's value combined with the data directory into a full
             // path.
-            mAttributes.Add(lName, Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, nEntry.Value));
+            mAttributes.Add(lName, Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, nEntry.FileName));
         }
 
         public bool HasMatch

@@ -16,6 +16,7 @@ using nornedex.General.Forms;
 using nornedex.General.Text;
 using nornedex.General.Utilities;
 using nornedex.General.Xml;
+using App.Files;
 
 
 namespace App
@@ -205,7 +206,7 @@ namespace App
                         "",
                         item.SourceId,
                         item.RecordId,
-                        ((FileEntry)item).FileId.ToString());
+                        ((FileEntry)item).Id.ToString());
             return "";
         }
         private void RemoveImageViews(View keep)
@@ -449,10 +450,10 @@ namespace App
                             if (fileKey == StringDecoder.DecodeString(63949))
                                 displayName = Misc.BuildFileName(displayName,
                                                                  StringDecoder.DecodeString(3782) +
-                                                                 entry.FileId);
+                                                                 entry.Id);
                             button.Name = displayName;
                             Items.Add(button);
-                            fileIds.Add(entry.FileId.ToString());
+                            fileIds.Add(entry.Id.ToString());
                             if (pair.Value)
                                 placedView = (View)button.Parent;
                             else
@@ -464,7 +465,7 @@ namespace App
                             if (fileKey == StringDecoder.DecodeString(63949))
                                 fileName = Misc.BuildFileName(fileName,
                                                               StringDecoder.DecodeString(3782) +
-                                                              entry.FileId);
+                                                              entry.Id);
                             string path =
                                 Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, fileName);
                             // Thumbnails are twice the default width, scaled for the display.
@@ -488,7 +489,7 @@ namespace App
                             }
                             else
                             {
-                                Android.Graphics.Bitmap bitmap = FileHelper.ReadBitmap(path);
+                                Android.Graphics.Bitmap bitmap = Android.Graphics.BitmapFactory.DecodeFile(path);
                                 imageButton = ImageViewFactory.CreateImageViewFromBitmap(View,
                                                                                                         bitmap,
                                                                                                         DeleteLinkedFile,

@@ -4,6 +4,7 @@ using System.Xml;
 using nornedex.Android.UI;
 using Android.Graphics;
 using Android.Webkit;
+using App.Files;
 
 namespace App
 {
@@ -42,7 +43,7 @@ namespace App
                 // An empty or absent program setting makes the click do nothing.
                 if (!String.IsNullOrEmpty(program))
                 {
-                    bool launched = PermissionChecker.TryLaunch(Activity, program);
+                    bool launched = FileActions.ShareFile(Activity, program);
                 }
             }
         }

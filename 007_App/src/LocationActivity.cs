@@ -7,6 +7,7 @@ using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {

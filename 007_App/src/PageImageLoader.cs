@@ -1,6 +1,7 @@
 using System;
 using System.Xml;
 using App.Configuration;
+using App.Files;
 
 namespace App {
     public class PageImageLoader {

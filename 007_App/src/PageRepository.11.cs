@@ -24,6 +24,7 @@ using nornedex.General.Forms.XmlSetting.Actions.Controls.ActionControlInputs;
 using nornedex.General.Network;
 using nornedex.General.Utilities;
 using App.Configuration;
+using App.Files;
 
 
 namespace App

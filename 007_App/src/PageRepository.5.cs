@@ -5,6 +5,7 @@ using System.IO;
 using System.Xml;
 using Mono.Data.Sqlite;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {

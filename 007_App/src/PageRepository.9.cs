@@ -9,6 +9,7 @@ namespace App
     using System.IO;
     using System.Xml;
     using App.Configuration;
+    using App.Files;
 
     public partial class PageRepository : IDocumentStore, IDocumentCache
     {
@@ -226,7 +227,7 @@ namespace App
                     int value = int.Parse(text4);
                     // The file on disk is deleted only when SaveBlob reports success, so a failed
                     // save leaves it in place to be imported again.
-                    if (SaveBlob(new Guid(text6), text3, FileHelper.ReadFileBytes(text1), value, text5, string.IsNullOrEmpty(text7) ? Guid.Empty : new Guid(text7), true))
+                    if (SaveBlob(new Guid(text6), text3, FileHelper.ReadAllBytes(text1), value, text5, string.IsNullOrEmpty(text7) ? Guid.Empty : new Guid(text7), true))
                     {
                         FileHelper.DeleteFile(text1);
                     }

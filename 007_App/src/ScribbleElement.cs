@@ -12,6 +12,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.Android.UI;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {

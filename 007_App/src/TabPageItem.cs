@@ -11,6 +11,7 @@ using Android.Views.InputMethods;
 using Android.Widget;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Files;
 
 namespace App
 {
@@ -154,7 +155,7 @@ namespace App
 					// considered.
 					if (enabled == entry.Kind.ToLower().StartsWith(StringDecoder.DecodeString(92795)))
 					{
-						string fileName = Misc.BuildFileName(entry.Name, StringDecoder.DecodeString(3782) + entry.Id.ToString());
+						string fileName = Misc.BuildFileName(entry.FileName, StringDecoder.DecodeString(3782) + entry.Id.ToString());
 						string filePath = Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, fileName);
 						if (System.IO.File.Exists(filePath))
 						{

@@ -12,6 +12,7 @@ using Android.Widget;
 using System.Linq;
 using nornedex.Forms.Normal;
 using Android.Graphics;
+using App.Files;
 
 namespace App
 {

@@ -412,7 +412,7 @@ namespace App
 					{
 						// Anything that (try to) immediately reads from a file after saving it can fail, I assume
 						// because the file isn't yet closed, so load the file into a byte[] array and use a MemoryStream instead.
-						bitmap = Android.Graphics.BitmapFactory.DecodeStream(new System.IO.MemoryStream(nornedex.General.Utilities.FileHelper.cd97de630d5c45369a9fb1c836cdc48d8(path)));
+						bitmap = Android.Graphics.BitmapFactory.DecodeStream(new System.IO.MemoryStream(nornedex.General.Utilities.FileHelper.ReadAllBytes(path)));
 					}
 				}
 				else

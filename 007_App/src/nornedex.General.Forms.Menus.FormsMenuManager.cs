@@ -9,6 +9,7 @@ using System.IO;
 using System.Threading;
 using System.Xml;
 using App.Configuration;
+using App.Files;
 
 namespace App
 {

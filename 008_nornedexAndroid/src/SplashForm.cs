@@ -184,8 +184,8 @@ namespace nornedex.Android
                             }
                             using (Stream f = this.Assets.Open(file))
                             {
-                                byte[] buffer = General.Utilities.IO.ReadFully(f);
-                                General.Utilities.IO.WriteByteArrayToFile(dstFile, buffer, buffer.Length);
+                                byte[] buffer = ReadFully(f);
+                                General.Utilities.FileHelper.WriteByteArrayToFile(dstFile, buffer);
                                 numCopied++;
                             }                            
                         }

@@ -31,14 +31,14 @@ namespace App.Files
             string installPath = "";
             // Goes on only when the registry lookup returns 0. For any other result the entry is
             // not launched.
-            if (NativeRegistry.GetStringValue(NativeRegistry.HKeyLocalMachine, StringTable.GetString(721) + entry.Name, StringTable.GetString(750), ref installPath) == 0)
+            if (NativeRegistry.GetStringValue(NativeRegistry.HKeyLocalMachine, StringTable.GetString(721) + entry.FileName, StringTable.GetString(750), ref installPath) == 0)
             {
                 if (!string.IsNullOrEmpty(entry.Path))
                 {
                     string executable = "";
                     // For this name, the entry path alone is the command, without the install
                     // path.
-                    if (entry.Name == "Utilities.exe")
+                    if (entry.FileName == "Utilities.exe")
                     {
                         executable = entry.Path;
                     }
@@ -260,8 +260,15 @@ namespace App.Files
             this.name = name;
             this.path = path;
         }
-        public string Name { get { return name; } }
+        public string FileName { get { return name; } }
         public string Path { get { return path; } }
+        public Guid Id { get; set; }
+        public string Description { get; set; }
+        public string Caption { get; set; }
+        public string Category { get; set; }
+        public string Kind { get; set; }
+        public string FieldName { get; set; }
+        public int SortOrder { get; set; }
     }
     public class ValueFilter
     {

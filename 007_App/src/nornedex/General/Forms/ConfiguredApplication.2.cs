@@ -446,7 +446,7 @@ namespace nornedex.General.Forms {
             }
             try {
                 Console.WriteLine(StringDecoder.DecodeString(3939) + sourceFile);
-                byte[] sourceBytes = FileHelper.ReadFileToByteArray(sourceFile);
+                byte[] sourceBytes = FileHelper.ReadAllBytes(sourceFile);
                 String tableName = managerUniqueKey;
                 // With stripExtension the remote name drops the extension and name is replaced by
                 // a fixed value. Without it, a caller-supplied name is used as given. Only when

@@ -24,6 +24,7 @@ using nornedex.General.Services.Interfaces;
 using nornedex.General.Utilities;
 using nornedex.General.Services.Threading;
 using App.Configuration;
+using App.Files;
 
 namespace nornedex.General.Forms
 {
@@ -417,7 +418,7 @@ namespace nornedex.General.Forms
                         // file entry is removed right after, so a second call finds nothing to
                         // install.
                         System.IO.File.Copy(fileContainer, runtimeFile, true);
-                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.EntryId);
+                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.Id);
                         detected = true;
                     }
                 }
@@ -459,7 +460,7 @@ namespace nornedex.General.Forms
                 {
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(3659) + GetApkPath());
                     //try to force a resolution of how to open the given media...
-                    PermissionChecker.OpenFile(viewOwner.Context, GetApkPath(),
+                    FileActions.ViewFile(viewOwner.Context, GetApkPath(),
                         theApp.Context.PackageName + StringDecoder.DecodeString(3698));
                     return;
                 }
@@ -470,7 +471,7 @@ namespace nornedex.General.Forms
                         AlertDialog alertDialog = sender as AlertDialog;
                         if (alertDialog != null)
                         {
-                            PermissionChecker.OpenFile(alertDialog.Context, GetApkPath(),
+                            FileActions.ViewFile(alertDialog.Context, GetApkPath(),
                                 theApp.Context.PackageName + StringDecoder.DecodeString(3698));
                         }
                     }

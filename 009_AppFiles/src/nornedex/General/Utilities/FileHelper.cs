@@ -40,5 +40,27 @@ namespace nornedex.General.Utilities
         {
             Directory.CreateDirectory(path);
         }
+
+        public static void WriteAllText(string path, string text)
+        {
+            File.WriteAllText(path, text);
+        }
+
+        /// <summary>
+        /// Writes the bytes to the file, replacing it, and creates its folder when it is missing.
+        /// </summary>
+        public static void WriteByteArrayToFile(string path, byte[] data)
+        {
+            EnsureDirectory(Path.GetDirectoryName(path));
+            File.WriteAllBytes(path, data);
+        }
+
+        public static void CopyToFile(Stream source, string path)
+        {
+            using (FileStream target = File.Create(path))
+            {
+                source.CopyTo(target);
+            }
+        }
     }
 }
