@@ -13,7 +13,7 @@ using Android.Net;
 
 namespace Storage
 {
-    public class LookupResolver
+    public class AnnotationImages
     {
         public static string PrimaryTag = StringTable.ReadString(135);
         public static string SecondaryTag = StringTable.ReadString(146);
@@ -21,20 +21,20 @@ namespace Storage
 				///<summary>
         /// Traverses the doc children, return a hashtable of their guids
         ///</summary>
-        public static  OrderedSection BuildResolution(IndexedEntryCollection  entries,string keyName,IIdentitySource identitySource)
+        public static  OrderedSection BuildResolution(EntryList  entries,string keyName,IDocumentCache identitySource)
         {
             // Keys are record labels plus the two flag names, each mapped to a guid; insertion
             // order is kept.
             OrderedDictionary guidsByKey = new OrderedDictionary();
             Guid defaultGuid = Guid.Empty;
-            foreach (IndexedEntry rowData in entries)
+            foreach (ConfigEntry rowData in entries)
             {
-                Guid guidResult = identitySource.GetGuid(rowData.Index);
+                Guid guidResult = identitySource.GetGuid(rowData.Id);
                 // Records whose guid is Guid.Empty are skipped entirely and never become the
                 // default.
                 if (guidResult != Guid.Empty)
                 {
-                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(rowData.Index));
+                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(rowData.Id));
                     string label = XmlHelper.ReadAttribute(doc.DocumentElement, keyName, "");
                     if (!string.IsNullOrEmpty(label))
                     {
@@ -82,9 +82,9 @@ namespace Storage
 
         /// <summary>Return a guid for Address Type in the <see cref="OrderedDictionary"/> or
         /// if not found, default to type 1 then default to billing</summary>
-        public static Guid ResolveCachedGuid(ConfigSection section, int addressType,
+        public static Guid ResolveCachedGuid(ItemRecord2 section, int addressType,
             Guid addressGuid, int targetType, Guid targetGuid, OrderedDictionary guidsByKey,string typeKey,
-            Dictionary<int, string> keysByType,string keyName,IIdentitySource identitySource)
+            Dictionary<int, string> keysByType,string keyName,IDocumentCache identitySource)
         {
             // If address type passed, try to find key, then just guid
 
@@ -116,9 +116,9 @@ namespace Storage
                 // When the configured key is absent, the last section key whose lowercase form
                 // ends with the suffix replaces it; if none match, the original key is kept and
                 // GetInt returns -1.
-                if (!section.Values.ContainsKey(typeKey))
+                if (!section.Properties.ContainsKey(typeKey))
                 {
-                    foreach (DictionaryEntry entry in section.Values)
+                    foreach (DictionaryEntry entry in section.Properties)
                     {
                         if ((entry.Key.ToString().ToLower().EndsWith(StringTable.ReadString(124))))
                         {
@@ -148,7 +148,7 @@ namespace Storage
         /// label up among the resolved guids.
         /// </summary>
         public static Guid ResolveByIndex(OrderedDictionary guidsByKey,
-            Dictionary<int, string> keysByType,string keyName,IIdentitySource identitySource, int typeId)
+            Dictionary<int, string> keysByType,string keyName,IDocumentCache identitySource, int typeId)
         {
             // Ids of zero or below skip the lookup and go straight to the primary fallback.
             if (typeId > 0)
@@ -359,14 +359,14 @@ namespace Storage
     }
     #region Login Stuff
 
-	public class RequestContext
+	public class ContextInfo
     {
         private string firstValue;
         private string secondValue;
         private string thirdValue;
         private string fourthValue;
         private Hashtable entries;
-        public RequestContext(string firstValue, string secondValue,
+        public ContextInfo(string firstValue, string secondValue,
             string thirdValue, string fourthValue)
         {
             this.firstValue = firstValue;
@@ -378,12 +378,12 @@ namespace Storage
         /// <summary>
         /// The other values and Entries stay null until set.
         /// </summary>
-        public RequestContext(string firstValue)
+        public ContextInfo(string firstValue)
         {
             this.firstValue = firstValue;
         }
 
-        public RequestContext()
+        public ContextInfo()
         {
         }
         #region Property Definitions

@@ -134,6 +134,18 @@ namespace Storage
         }
 
         /// <summary>
+        /// The text of a column value; null and DBNull give an empty string.
+        /// </summary>
+        public static string ConvertValue(object item)
+        {
+            if (item == null || item == DBNull.Value)
+            {
+                return "";
+            }
+            return item.ToString();
+        }
+
+        /// <summary>
         /// Returns null for DBNull, null, empty text or malformed XML. Callers must check for null
         /// before using the result.
         /// </summary>
@@ -356,7 +368,7 @@ namespace Storage
             return id;
         }
 
-        private SqliteCommand CreateAttachmentCommand(Guid id, string name, int typeId, string attributeValue, RequestContext context, Hashtable attributes)
+        private SqliteCommand CreateAttachmentCommand(Guid id, string name, int typeId, string attributeValue, ContextInfo context, Hashtable attributes)
         {
             SqliteCommand command = CreateCommand(StringTable.ReadString(43278));
             AddGuidParameter(command, StringTable.ReadString(25798), id);
@@ -370,7 +382,7 @@ namespace Storage
             return command;
         }
 
-        private void AddAttachmentContent(SqliteCommand command, RequestContext context, string parameter)
+        private void AddAttachmentContent(SqliteCommand command, ContextInfo context, string parameter)
         {
             // An absent or empty first value writes nulls to both content parameters, so the later
             // Prepare always sees the same parameter set.

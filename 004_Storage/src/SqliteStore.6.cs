@@ -78,7 +78,7 @@ namespace Storage
 			return sqliteCommand;
 		}
 
-		private SqliteCommand CreateUpsertCommand(Guid id, int recordId, Guid parentId, string title, string content, RequestContext context, Hashtable attributes)
+		private SqliteCommand CreateUpsertCommand(Guid id, int recordId, Guid parentId, string title, string content, ContextInfo context, Hashtable attributes)
 		{
 			string cmdText = "";
 			// A recordId of -1 selects the insert form keyed by parentId; any other value updates
@@ -111,7 +111,7 @@ namespace Storage
 			return sqliteCommand;
 		}
 
-		public Guid AddPage(string title, int ownerId, string content, RequestContext context, Hashtable attributes)
+		public Guid AddPage(string title, int ownerId, string content, ContextInfo context, Hashtable attributes)
 		{
 			// The Guid is created here and returned even when no command is built and nothing is
 			// written.

@@ -18,7 +18,7 @@ namespace Storage
             return command;
         }
 
-        public Guid InsertObject(int parentId, Guid ownerId, string name, string value, RequestContext context, Hashtable attributes)
+        public Guid InsertObject(int parentId, Guid ownerId, string name, string value, ContextInfo context, Hashtable attributes)
         {
             var id = Guid.NewGuid();
             using (var command = CreateUpsertCommand(id, parentId, ownerId, name, value, context, attributes))
@@ -32,9 +32,9 @@ namespace Storage
             return id;
         }
 
-        public PageXmlBuilder GetPageRecord(int pageId)
+        public CacheItem GetPageRecord(int pageId)
         {
-            var page = new PageXmlBuilder(pageId);
+            var page = new CacheItem(pageId);
             using (var command = CreatePageQueryCommand(pageId))
             using (var reader = command.ExecuteReader())
             {

@@ -54,7 +54,7 @@ namespace Storage
         /// <returns>The guid of the new entry.</returns>
         /// <param name="pSegmentID">Segment ID.</param>
         /// <param name="pImageData">Entry data.</param>
-        public Guid InsertEntry(int pSegmentID, RequestContext pImageData)
+        public Guid InsertEntry(int pSegmentID, ContextInfo pImageData)
         {
             // Create the guid and command.
             var guid = Guid.NewGuid();
@@ -80,7 +80,7 @@ namespace Storage
         /// <param name="pImageData">Entry data.</param>
         private SqliteCommand BuildInsertCommand(
           Guid pImageGuid, int pSegmentID,
-          RequestContext pImageData)
+          ContextInfo pImageData)
         {
             // Create the SQL command.
             var command = CreateCommand(StringTable.ReadString(53356));

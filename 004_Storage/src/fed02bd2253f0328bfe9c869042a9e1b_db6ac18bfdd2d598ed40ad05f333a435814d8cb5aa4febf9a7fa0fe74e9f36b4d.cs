@@ -65,7 +65,7 @@ namespace Storage
         }
     }
 
-    public class PageXmlBuilder
+    public class CacheItem
     {
         private int firstPage;
         private int lastPage;
@@ -79,7 +79,7 @@ namespace Storage
         private int index = -1;
 
         private int parentIndex = -1;
-        public PageXmlBuilder(int index)
+        public CacheItem(int index)
         {
             this.index = index;
         }
@@ -91,6 +91,31 @@ namespace Storage
         public System.Xml.XmlDocument Document { get => document; set => document = value; }
         public int Version { get => version; set => version = value; }
         public int Revision { get => revision; set => revision = value; }
+        public int AccountId { get; set; }
+        public int AuditId { get; set; }
+        public int AuditWorkListingId { get; set; }
+        public int CategoryId { get; set; }
+        public string Code { get; set; }
+        public int ConditionListId { get; set; }
+        public string Description { get; set; }
+        public System.Xml.XmlElement Element { get; set; }
+        public int FormId { get; set; }
+        public int ItemId { get; set; }
+        public int Key { get; set; }
+        public int ListId { get; set; }
+        public string Name { get; set; }
+        public int OwnerId { get; set; }
+        public int PageId { get; set; }
+        public int PageXmlId { get; set; }
+        public System.Guid PrimaryKey { get; set; }
+        public int SecondaryId { get; set; }
+        public System.Guid SecondaryKey { get; set; }
+        public int Sequence { get; set; }
+        public int SourceId { get; set; }
+        public int StatusId { get; set; }
+        public int Tag { get; set; }
+        public int TemplateId { get; set; }
+        public System.Guid TertiaryKey { get; set; }
         /// <summary>
         /// Retrieves the stored version from the document, if defined; otherwise -1.
         /// </summary>

@@ -10,6 +10,7 @@ using Mono.Data.Sqlite;
 using nornedex;
 using nornedex.General;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App {
     public partial class PageRepository: IDocumentStore, IDocumentCache {
@@ -20,7 +21,7 @@ namespace App {
 			if (command != null) {
 				SqliteDataReader reader = command.ExecuteReader();
 				while (reader.Read()) {
-					ConfigEntry entry = new ConfigEntry(DataAccess.ToInt32(reader[StringDecoder.DecodeString(3934)]), reader[StringDecoder.DecodeString(70074)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(70074)].ToString());
+					ConfigEntry entry = new ConfigEntry(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]), reader[StringDecoder.DecodeString(70074)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(70074)].ToString());
 					Guid pageGuid = ConfiguredApplication.Instance.Store.GetGuidById(entry.Id);
 					if ((pageGuid == Guid.Empty) || (Database.GetPageState(pageGuid) != 2)) {
 						if (String.IsNullOrEmpty(value) == false) {
@@ -73,7 +74,7 @@ namespace App {
 							}
 						}
 						object stateValue = reader[1];
-						Int32 state = DataAccess.ToInt32(stateValue);
+						Int32 state = SqliteStore.ToInt32(stateValue);
 						if (state != 2) {
 							Int32 number = ViewHelpers.ParseIntOrDefault(new string(name.Where(character => Char.IsNumber(character)).ToArray<char>()), highest);
 							if (number > highest) {
@@ -155,7 +156,7 @@ namespace App {
 			if (command != null) {
 				SqliteDataReader reader = command.ExecuteReader();
 				while (reader.Read()) {
-					ConfigEntry entry = new ConfigEntry(DataAccess.ToInt32(reader[StringDecoder.DecodeString(3934)]), reader[StringDecoder.DecodeString(77038)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(77038)].ToString());
+					ConfigEntry entry = new ConfigEntry(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]), reader[StringDecoder.DecodeString(77038)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(77038)].ToString());
 					result.Add(entry);
 				}
 				reader.Close();
@@ -173,7 +174,7 @@ namespace App {
 			using (SqliteCommand command = database.CreateCommand(string.Format("SELECT `VALUE_ID`,`VALUE_TEXT` FROM `CONTROL_TYPE_VALUES` WHERE `CONTROL_TYPE_NR` = {0};", pageId))) {
 				using (SqliteDataReader reader = command.ExecuteReader()) {
 					while (reader.Read()) {
-						ConfigEntry entry = new ConfigEntry(DataAccess.ToInt32(reader[StringDecoder.DecodeString(77929)]), reader[StringDecoder.DecodeString(77952)].ToString());
+						ConfigEntry entry = new ConfigEntry(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(77929)]), reader[StringDecoder.DecodeString(77952)].ToString());
 						result.Add(entry);
 					}
 				}
@@ -231,7 +232,7 @@ namespace App {
 						ArrayList recordIds	= new ArrayList();
 						while (reader.Read()) {
 							object value = reader[ordinal];
-							Int32 recordId = DataAccess.ToInt32(value);
+							Int32 recordId = SqliteStore.ToInt32(value);
 							recordIds.Add(recordId);
 						}
 						foreach (int recordId in recordIds) {

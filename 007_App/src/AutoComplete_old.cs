@@ -13,6 +13,7 @@ using Mono.Data.Sqlite;
 
 using nornedex.Android.UI;
 using App.Configuration;
+using Storage;
 
 namespace App
 {

@@ -13,6 +13,7 @@ using nornedex.General.Utilities;
 using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {

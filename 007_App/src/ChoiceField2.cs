@@ -10,6 +10,7 @@ using Android.Text;
 using nornedex.General;
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -814,12 +815,12 @@ namespace App
 
 				if (usePageItems)
 				{
-					_theButton = new TabPageItem(owner, entry.Text, entry.Id, new EventHandler(OnOptionClicked), owner.GetBoolAttribute(StringDecoder.DecodeString(163853), false), false);
+					_theButton = new TabPageItem(owner, entry.Name, entry.Id, new EventHandler(OnOptionClicked), owner.GetBoolAttribute(StringDecoder.DecodeString(163853), false), false);
 				}
 				else
 				{
 					theRB = ViewHelpers.CreateRadioButton(owner);
-					ViewHelpers.SetViewText(theRB, entry.Text);
+					ViewHelpers.SetViewText(theRB, entry.Name);
 					owner.SetViewTag(theRB, entry.Id);
 					ViewHelpers.ConfigureTab(theRB, owner.MainView);
 					_theButton = theRB;

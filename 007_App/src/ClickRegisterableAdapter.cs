@@ -13,6 +13,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {
@@ -31,7 +32,7 @@ namespace App
 		ItemGroup _PendingDelete;
 		bool _AnnotationsLoaded;
 		EntryList _AnnotationSource;
-		AnnotationIndex _AnnotationIndex;
+		OrderedSection _AnnotationIndex;
 		OrderedDictionary _AnnotationMap;
 		Dictionary<int, string> _AnnotationCache;
 		object _PendingActionTag;
@@ -614,14 +615,14 @@ namespace App
 									}
 									else if (CellType == StringDecoder.DecodeString(141061))
 									{
-										string AnnotationKey = AnnotationImages.DefaultKey;
+										string AnnotationKey = AnnotationImages.PrimaryTag;
 										LoadAnnotations(AnnotationKey);
 										if (_AnnotationSource != null)
 										{
-											string ImageKey = AnnotationImages.ImageKey;
+											string ImageKey = AnnotationImages.SecondaryTag;
 											int DocumentId = (item.Tag is int) ? (int)item.Tag : -1;
 											Guid DocumentGuid = (item.Tag is Guid) ? (Guid)item.Tag : Guid.Empty;
-											Guid ImageId = AnnotationImages.FindImageId((DocumentId > 0) ? ConfiguredApplication.Instance.Store.GetDocumentName(DocumentId) : ConfiguredApplication.Instance.Store.GetDocumentName(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
+											Guid ImageId = AnnotationImages.ResolveCachedGuid((DocumentId > 0) ? ConfiguredApplication.Instance.Store.GetDocumentName(DocumentId) : ConfiguredApplication.Instance.Store.GetDocumentName(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
 											string ImagePath = FindImagePath(_AnnotationSource, ImageId);
 											if (!string.IsNullOrEmpty(ImagePath))
 											{
@@ -1009,7 +1010,7 @@ namespace App
 				_AnnotationSource = (_form is XmlListControl) ? ((XmlListControl)_form).ItemSource : null;
 				if (_AnnotationSource != null)
 				{
-					_AnnotationIndex = AnnotationImages.BuildIndex(_AnnotationSource, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
+					_AnnotationIndex = AnnotationImages.BuildResolution(_AnnotationSource, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
 					_AnnotationMap = _AnnotationIndex.Entries;
 					_AnnotationCache = new Dictionary<int, string>();
 				}
@@ -1021,7 +1022,7 @@ namespace App
 		{
 			foreach (ConfigEntry entry in source)
 			{
-				Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Tag);
+				Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Id);
 				if (Files != null)
 				{
 					foreach (FileEntry file in Files)

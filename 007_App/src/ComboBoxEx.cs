@@ -6,6 +6,7 @@ using Android.Views;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -90,7 +91,7 @@ namespace App
 			
 			var vb_rf = new ContextInfo()
 			{
-				Description = description
+				ThirdValue = description
 			};
 			
 			Bind((PickerFieldBase)page, false, vb_rf);
@@ -123,18 +124,18 @@ namespace App
 				// the top slot instead.
 				if (this.comboBox == null)
 				{
-					if (!string.IsNullOrEmpty(info.Title))
+					if (!string.IsNullOrEmpty(info.FirstValue))
 					{
 						this.titleView = ViewHelpers.CreateSecondaryLabel(this.pickerField!, AlertLevel.Severe);
 						ViewHelpers.ConfigureTab(this.titleView, this);
-						((global::Android.Widget.TextView)this.titleView).Text = info.Title;
+						((global::Android.Widget.TextView)this.titleView).Text = info.FirstValue;
 						this.pickerField!.StyleNode.ApplyStyles(
 							this.titleView, this.ListaParDb, "", this.colView
 						);
 					}
 				}
 				
-				this.linkLabel = ViewHelpers.CreateLinkLabel(info.LinkText, this.OnLinkClick, this, this.pickerField);
+				this.linkLabel = ViewHelpers.CreateLinkLabel(info.SecondValue, this.OnLinkClick, this, this.pickerField);
 				
 				// An attribute set to true suppresses both the action text and its click handler
 				// for the open action; a missing attribute counts as false, so the action is
@@ -149,19 +150,19 @@ namespace App
 				// The description and details prompts get the same action texts and handlers; a
 				// prompt with empty text is not created and its field stays null.
 				this.descriptionField = this.AddActionPrompt(
-					info.Description,
+					info.ThirdValue,
 					zEvOpen,
 					new string[] {zzimg, zzDesc},
 					new System.EventHandler[] {zEvOpen, zEvShowHelp}
 				);
 				this.detailsField = this.AddActionPrompt(
-					info.Details,
+					info.FourthValue,
 					zEvOpen,
 					new string[] {zzimg, zzDesc},
 					new System.EventHandler[] {zEvOpen, zEvShowHelp}
 				);
 				
-				this.UpdateSummary(info.Values, null);
+				this.UpdateSummary(info.Entries, null);
 			}
 		}
 		

@@ -7,6 +7,7 @@ using Android.Views;
 using Android.Widget;
 using nornedex.General.Utilities;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
@@ -59,7 +60,7 @@ namespace App
 
         public void SetCaption(string caption) { ViewHelpers.LogInfo(StringDecoder.DecodeString(113681)); if (editor != null) if (editor.ValueTextBox != null) { ViewHelpers.LogInfo(StringDecoder.DecodeString(113716)); ViewHelpers.SetViewText((View)editor.ValueTextBox, caption); } }
 
-        public void SetCaption(ChildEntry entry) { ViewHelpers.LogInfo(StringDecoder.DecodeString(113681)); if (editor != null) if (editor.ValueTextBox != null) { ViewHelpers.LogInfo(StringDecoder.DecodeString(113716)); editor.SetPendingGuid(entry.Id); ViewHelpers.SetViewText((View)editor.ValueTextBox, entry.Caption); } }
+        public void SetCaption(ChildEntry entry) { ViewHelpers.LogInfo(StringDecoder.DecodeString(113681)); if (editor != null) if (editor.ValueTextBox != null) { ViewHelpers.LogInfo(StringDecoder.DecodeString(113716)); editor.SetPendingGuid(entry.Id); ViewHelpers.SetViewText((View)editor.ValueTextBox, entry.Name); } }
 
         public string NestedText { get { if (editor != null) return editor.Text; return ""; } }
 
@@ -267,7 +268,7 @@ namespace App
             // may be built, so rebinding never stacks labels.
             CaptionLabel = (HostView)RemoveIfAttached(CaptionLabel);
 
-            if (!(item == null)) ShowCaption(item.Values, item.Document);
+            if (!(item == null)) ShowCaption(item.Properties, item.Document);
 
             if (!(editor == null))
             {

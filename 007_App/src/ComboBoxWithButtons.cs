@@ -4,6 +4,7 @@ using System.Xml;
 using nornedex.General.Forms;
 using static App.StringDecoder;
 using static nornedex.General.Forms.ConfiguredApplication;
+using Storage;
 
 namespace App
 {
@@ -168,7 +169,7 @@ namespace App
         {
             int result = -1;
             if (deSelectOtherComboBox)
-                result = ConfigEntry.FindExactIndex(
+                result = ConfigEntry.FindIndex(
                     ViewHelpers.GetItems(comboBoxEx), formName);
             else
                 result = ConfigEntry.FindIndex(

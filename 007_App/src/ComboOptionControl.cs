@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using Android.Views;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -398,7 +399,7 @@ namespace App
                                     // An item matches only when every filter value is equal to its
                                     // database column. A null result from the filter never equals
                                     // a string column value, so that item is rejected.
-                                    if ((nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(item.Value, pair.Key) != pair.Value))
+                                    if ((nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(item.Name, pair.Key) != pair.Value))
                                     {
                                         matches = false;
                                         break;
@@ -412,8 +413,8 @@ namespace App
                                 // The first matching item wins. The change notification is raised
                                 // only when the selection actually differs from the previous
                                 // value.
-                                SetValue(item.Value.ToString());
-                                if ((item.Value.ToString() != previous))
+                                SetValue(item.Name.ToString());
+                                if ((item.Name.ToString() != previous))
                                 {
                                     OwnerForm.NotifyValueChanged(this, 0);
                                 }
@@ -626,11 +627,11 @@ namespace App
             int index = -1;
             if (byText)
             {
-                index = ConfigEntry.FindByText(ViewHelpers.GetItems(Inner.ComboEditor), text);
+                index = ConfigEntry.IndexOfNameIgnoreCase(ViewHelpers.GetItems(Inner.ComboEditor), text);
             }
             else
             {
-                index = ConfigEntry.FindByKey(ViewHelpers.GetItems(Inner.ComboEditor), text);
+                index = ConfigEntry.FindIndex(ViewHelpers.GetItems(Inner.ComboEditor), text);
             }
 
             // A failed lookup sets the index to -1, which clears any earlier selection.
@@ -649,10 +650,10 @@ namespace App
                 {
                     // When several items match the search key, the last one wins. With no match
                     // the caption is cleared.
-                    if (nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(((ConfigEntry)item).Value, StringDecoder.DecodeString(97146)) == searchKey)
+                    if (nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(((ConfigEntry)item).Name, StringDecoder.DecodeString(97146)) == searchKey)
                     {
                         index = ViewHelpers.GetItems(Inner.ComboEditor).IndexOf(item);
-                        caption = ((ConfigEntry)item).Caption;
+                        caption = ((ConfigEntry)item).Name;
                     }
                 }
 
@@ -665,14 +666,14 @@ namespace App
 
         internal bool SelectByIndex(int id)
         {
-            int index = ConfigEntry.FindById(ViewHelpers.GetItems(Inner.ComboEditor), id);
+            int index = ConfigEntry.FindIndexById(ViewHelpers.GetItems(Inner.ComboEditor), id);
             // The caption is updated only when an item is found, so a miss keeps the old caption
             // while the selection is cleared.
             object item = index >= 0 ? Inner.ComboEditor.Items[index] as ConfigEntry : null;
             Inner.ComboEditor.SelectedIndex = index;
             if ( !object.ReferenceEquals(item, null))
             {
-                Inner.SetCaption(((ConfigEntry)item).Caption);
+                Inner.SetCaption(((ConfigEntry)item).Name);
             }
 
             return ! (index == -1);

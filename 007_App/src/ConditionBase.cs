@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Xml;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using Storage;
 
 namespace App
 {

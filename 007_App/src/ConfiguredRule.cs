@@ -1,4 +1,5 @@
 using System;
+using Storage;
 
 namespace App
 {
@@ -27,7 +28,7 @@ namespace App
                 // Text is resolved from the cached page of item, so item must not be null on this
                 // branch.
                 Subject = PageCache.ResolveText(
-                    key, item.Document, item.PageIndex);
+                    key, item.Document, item.Index);
             }
             else
             {

@@ -8,6 +8,7 @@ using Android.Text;
 using Android.Util;
 using Android.Widget;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -179,13 +180,13 @@ namespace App
                                     int width = (int)mode == 0 ? 140 : metrics.WidthPixels / 2;
                                     float cornerSize = 24f;
                                     string imagePath = nornedex.General.Utilities.Misc.CombinePath(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(92795) + entry.Id.ToString() + StringDecoder.DecodeString(92786));
-                                    using (Bitmap selectedBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Caption, View, new Color(2130968633), width, scaledSize, true, new Color(2130968632), textSize, cornerSize))
+                                    using (Bitmap selectedBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Name, View, new Color(2130968633), width, scaledSize, true, new Color(2130968632), textSize, cornerSize))
                                     {
                                         nornedex.General.Utilities.FileHelper.DeleteFile(imagePath);
                                         ViewHelpers.SaveBitmap(selectedBitmap, imagePath);
                                     }
                                     imagePath = nornedex.General.Utilities.Misc.CombinePath(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(155398) + entry.Id.ToString() + StringDecoder.DecodeString(92786));
-                                    using (Bitmap plainBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Caption, View, new Color(2130968633), width, scaledSize, true, Color.White, textSize, cornerSize))
+                                    using (Bitmap plainBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Name, View, new Color(2130968633), width, scaledSize, true, Color.White, textSize, cornerSize))
                                     {
                                         nornedex.General.Utilities.FileHelper.DeleteFile(imagePath);
                                         ViewHelpers.SaveBitmap(plainBitmap, imagePath);
@@ -388,9 +389,9 @@ namespace App
                         {
                             WorkOrderActivity2 workOrder = (WorkOrderActivity2)(object)Activity;
                             CacheItem cacheItem = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(workOrder.WorkOrderId);
-                            if (cacheItem.Xml != null)
+                            if (cacheItem.Document != null)
                             {
-                                pageElement = (XmlElement)cacheItem.Xml.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
+                                pageElement = (XmlElement)cacheItem.Document.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
                             }
                         }
                         else if (Activity is WorkOrderActivity)
@@ -398,9 +399,9 @@ namespace App
                             if (nornedex.General.Forms.ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem != null)
                             {
                                 CacheItem cacheItem = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem((int)nornedex.General.Forms.ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Id);
-                                if (cacheItem.Xml != null)
+                                if (cacheItem.Document != null)
                                 {
-                                    pageElement = (XmlElement)cacheItem.Xml.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
+                                    pageElement = (XmlElement)cacheItem.Document.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
                                 }
                             }
                         }

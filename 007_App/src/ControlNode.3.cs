@@ -4,6 +4,7 @@ using System.Xml;
 using Android.Views;
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -422,7 +423,7 @@ namespace App
                                                     }
                                                     else
                                                     {
-                                                        ((UploadFieldBase)e).SetValue(entry.Value);
+                                                        ((UploadFieldBase)e).SetValue(entry.Name);
                                                     }
                                                 }
                                             }

@@ -5,6 +5,7 @@ using Android.Views;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -23,7 +24,7 @@ namespace App
             // record holds no data or the node has no binding name.
             CacheItem targetItem = ConfiguredApplication.Instance.Store.GetCacheItem(pDataRepeaterIndex);
 
-            if (targetItem.Data != null)
+            if (targetItem.Document != null)
             {
                 string fieldName = pNode.Element.GetAttribute(StringDecoder.DecodeString(105747));
 
@@ -39,7 +40,7 @@ namespace App
                     // exact special name is handled, and it writes the record's sequence number.
                     if (!field.StartsWith(StringDecoder.DecodeString(91903)))
                     {
-                        XmlElement foundTableRow = (XmlElement)targetItem.Data.SelectSingleNode(StringDecoder.DecodeString(164082) + field);
+                        XmlElement foundTableRow = (XmlElement)targetItem.Document.SelectSingleNode(StringDecoder.DecodeString(164082) + field);
                         if (foundTableRow != null)
                         {
                             // Clearing the row's attributes first means ApplyElementText reads
@@ -169,7 +170,7 @@ namespace App
                 }
                 if (targetDataModel != null)
                 {
-                    target = targetDataModel.Data;
+                    target = targetDataModel.Document;
                 }
             }
 
@@ -377,7 +378,7 @@ namespace App
                     // remaining conditions are skipped.
                     foreach (XmlNode conditionNode in conditionNodes)
                     {
-                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Value);
+                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Name);
                         if (!condition.Evaluate())
                         {
                             removeItems.Add(item);

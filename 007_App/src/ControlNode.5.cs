@@ -15,6 +15,7 @@ using Android.Views;
 using Android.Widget;
 using System.Collections.ObjectModel;
 using Android.Graphics;
+using Storage;
 
 
 namespace App

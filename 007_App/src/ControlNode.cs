@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Xml;
 using Android.Views;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -302,7 +303,7 @@ namespace App
 					// Entries supply the text only for levels they cover; beyond their count the
 					// text falls back to source plus a level suffix.
 					if (entries != null && level < entries.Count) {
-						text = entries[level].Value;
+						text = entries[level].Name;
 					} else {
 						string suffix = "";
 						if (level != 0)

@@ -21,6 +21,7 @@ using Android.Graphics;
 using nornedex.DataTransfer;
 using nornedex.UI.Forms;
 using ActivityF = nornedex.Android.Forms.ActivityForm;
+using Storage;
 
 namespace App
 {

@@ -9,6 +9,7 @@ using Mono.Data.Sqlite;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -1372,7 +1373,7 @@ namespace App
                         int value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(entry.Id);
                         if (value == 0)
                         {
-                            return ViewHelpers.ParseDecimalOrDefault(entry.Text, decimal.Zero);
+                            return ViewHelpers.ParseDecimalOrDefault(entry.Name, decimal.Zero);
                         }
 
                         return value;

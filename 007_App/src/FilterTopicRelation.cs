@@ -7,7 +7,7 @@ using System.Linq;
 using System.Xml;
 using nornedex.Android.UI;
 using nornedex.Android;
-using nornedex.Data.SQLite;
+using Storage;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.Utilities;
@@ -56,11 +56,11 @@ namespace App
                         ChildEntry lb = _cb.Choices[nIndex];
                         if (nIndex == 0)
                         {
-                            result = lb.Text;
+                            result = lb.Name;
                         }
                         else
                         {
-                            result += StringDecoder.DecodeString(4050) + lb.Text;
+                            result += StringDecoder.DecodeString(4050) + lb.Name;
                         }
                         nIndex++;
                     }

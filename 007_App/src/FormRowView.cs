@@ -6,6 +6,7 @@ using Android.Views;
 using Android.Widget;
 
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {

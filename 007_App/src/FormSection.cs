@@ -35,6 +35,7 @@ using nornedex.General.NetMobile;
 using Android.Graphics.Pdf;
 using Calculations;
 using App.Configuration;
+using Storage;
 
 namespace App
 {

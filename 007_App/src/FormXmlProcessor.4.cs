@@ -3,6 +3,7 @@ using System.Collections;
 using System.Xml;
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 namespace App
 {
 	public partial class FormXmlProcessor : IPageProvider
@@ -134,7 +135,7 @@ namespace App
 											{
 												Hashtable attrs=new Hashtable();
 												attrs.Add(StringDecoder.DecodeString(178686),entry_tag.ToString());
-												attrs.Add(StringDecoder.DecodeString(178703),entry.Text);
+												attrs.Add(StringDecoder.DecodeString(178703),entry.Name);
 												// Each entry gets a key from ResolveKey with the
 												// static flag set, which also saves a snapshot
 												// document for that entry.
@@ -213,7 +214,7 @@ namespace App
 				CacheItem cache_item=ConfiguredApplication.Instance.Store.ConfigStore.GetCacheItem(ContextId2);
 				if (cache_item!=null)
 				{
-					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Data,StringDecoder.DecodeString(109279),-1);
+					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Document,StringDecoder.DecodeString(109279),-1);
 				}
 				ConfiguredApplication.Instance.WriteCache(key_name,entry_value,expiry,pbPersist,false);
 				string backup_key=BuildBackupKey();
@@ -299,7 +300,7 @@ namespace App
 			,int piSessionNo
 			)
 		{
-			string s=CacheItem.BuildXml(piSessionNo,pdoClaimOffStatic,piDisplayTag,pnPrimaryKey,psTagName);
+			string s=CacheItem.BuildPageXml(piSessionNo,pdoClaimOffStatic,piDisplayTag,pnPrimaryKey,psTagName);
 			ConfiguredApplication.Instance.Store.SaveSession(piSessionNo,s);
 		}
 

@@ -13,6 +13,7 @@ namespace App {
     using Android.App;
     using Java.Lang;
     using App.Configuration;
+    using Storage;
     
     
     public partial class FormXmlProcessor : IPageProvider {
@@ -378,7 +379,7 @@ namespace App {
                         // entry. Each check gets that entry's value and index, so a single element
                         // can yield several results.
                         foreach (ConfigEntry ac in nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetConfigEntries(recNum)) {
-                            DelimitedList tempRetVal2 = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, ac.Value, ac.Index);
+                            DelimitedList tempRetVal2 = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, ac.Name, ac.Id);
                             if ((tempRetVal2.IsQuoted == false)) {
                                 retVal.IsQuoted = false;
                                 if ((collectAll == true)) {

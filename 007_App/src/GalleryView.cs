@@ -10,6 +10,7 @@ using System.Collections.ObjectModel;
 using System.Xml;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {
@@ -165,9 +166,9 @@ namespace App
                         if (queryNode != null)
                         {
                           string sql = XmlParser.GetSql((XmlElement)queryNode);
-                          DataAccess dataAccess = ConfiguredApplication.Instance.Store.ConfigStore;
+                          SqliteStore dataAccess = ConfiguredApplication.Instance.Store.ConfigStore;
                           customCommand = dataAccess.CreateCommand(sql);
-                          dataAccess.AddParameter(customCommand, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
+                          dataAccess.AddInt32Parameter(customCommand, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
                           foreach (XmlNode parameterNode in queryNode.SelectNodes(StringDecoder.DecodeString(150488)))
                           {
                             XmlElement parameterElement = (XmlElement)parameterNode;
@@ -176,7 +177,7 @@ namespace App
                             string parameterValue = parameterElement.GetAttribute(StringDecoder.DecodeString(7190));
                             if (parameterType == StringDecoder.DecodeString(150501))
                             {
-                              dataAccess.AddParameter(customCommand, parameterName, Convert.ToInt32(parameterValue));
+                              dataAccess.AddInt32Parameter(customCommand, parameterName, Convert.ToInt32(parameterValue));
                             }
                           }
                           customCommand.Prepare();
@@ -289,7 +290,7 @@ namespace App
     {
       if (idFilter != null)
       {
-        int rowId = DataAccess.ToInt(reader[StringDecoder.DecodeString(66353)]);
+        int rowId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
         return idFilter.Matches(rowId);
       }
       return true;
@@ -324,7 +325,7 @@ namespace App
           // Tables without a priority setting get 100000.
           priorities.Add(tableId, ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(tableId, StringDecoder.DecodeString(173639), 100000));
         }
-        PriorityComparer priorityComparer = new PriorityComparer(tableIds, priorities);
+        LookupComparer priorityComparer = new LookupComparer(tableIds, priorities);
         // Sorted by priority and then reversed. Each new table node is inserted right after the
         // template, so this reversal decides the final on-screen order.
         tableIds.Sort(priorityComparer);
@@ -807,10 +808,10 @@ namespace App
         {
           while (reader.Read())
           {
-            int rowId = DataAccess.ToInt(reader[StringDecoder.DecodeString(66353)]);
+            int rowId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
             if (filter == null || filter.Matches(rowId))
             {
-              ids.Add(DataAccess.ToInt(reader[StringDecoder.DecodeString(3934)]));
+              ids.Add(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]));
             }
           }
         }

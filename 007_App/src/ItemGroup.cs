@@ -15,6 +15,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.General.Calculations;
 using App.Files;
+using Storage;
 
 namespace App
 {

@@ -17,6 +17,7 @@ using nornedex.General.Text;
 using nornedex.General.Utilities;
 using nornedex.General.Xml;
 using App.Files;
+using Storage;
 
 
 namespace App

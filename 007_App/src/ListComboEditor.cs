@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using Storage;
 #pragma warning disable
 namespace App {
     

@@ -12,6 +12,7 @@ using System.Xml;
 
 using nornedex.General.Forms;
 using System;
+using Storage;
 
 namespace App
 {
@@ -153,7 +154,7 @@ namespace App
                 // template can show.
                 if (!this.GetBoolAttribute(StringDecoder.DecodeString(135356), false))
                 {
-                    val = entry.Description;  
+                    val = entry.Name;  
                 }
 
                 string template = 
@@ -177,7 +178,7 @@ namespace App
 
                         string expanded =
                             ComboBoxRow.ExpandTemplate(template,
-                              record.Values, record.Document);
+                              record.Properties, record.Document);
                         if (!string.IsNullOrEmpty(expanded))
                         {
                             // The separator is added only when both the description and the

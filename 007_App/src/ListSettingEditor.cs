@@ -5,6 +5,7 @@ using System.Xml;
 using Mono.Data.Sqlite;
 
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Android.Locations;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
@@ -120,7 +121,7 @@ namespace App
 							int propertyID = -1;
 							// The property ID comes from the third segment's entry in the linked
 							// record's map; with fewer segments it falls back to -1.
-							Int32.TryParse(((specialsPieces.Length > 2 && specialsPieces[2] != null) ? linkedCollectedData.CollectedDataPropertyIDs[specialsPieces[2]] : (object)(-1)).ToString(), out propertyID);
+							Int32.TryParse(((specialsPieces.Length > 2 && specialsPieces[2] != null) ? linkedCollectedData.Properties[specialsPieces[2]] : (object)(-1)).ToString(), out propertyID);
 
 							// Three segments yield one property ID; four or more expand it into
 							// one form-property index per entry in that property list.
@@ -137,7 +138,7 @@ namespace App
 							{
 								foreach (ConfigEntry CDProperty in ConfiguredApplication.theApp.Store.GetCollectedDataPropertiesByPropertyListID(propertyID))
 								{
-									int iIndex = ConfiguredApplication.theApp.Store.GetFormPropertyIndex(CDProperty.PropertyItemID, specialsPieces[3], -1);
+									int iIndex = ConfiguredApplication.theApp.Store.GetFormPropertyIndex(CDProperty.Id, specialsPieces[3], -1);
 									if (values.IndexOf(iIndex) == -1)
 									{
 										values.Add(iIndex);

@@ -1,4 +1,5 @@
 using App.Configuration;
+using Storage;
 namespace App
 {
 
@@ -270,13 +271,13 @@ namespace App
             if (entries != null) {
                 foreach (ConfigEntry entry in entries) {
                     // Entries with empty text are skipped and do not use up an order slot.
-                    if (!string.IsNullOrEmpty(entry.Text)) {
+                    if (!string.IsNullOrEmpty(entry.Name)) {
                         if (IsInputFocused) {
                             // When the target is flagged, entry text is rendered as markup.
                             // Otherwise it is shown as plain text.
-                            menu.Add(0, entry.Id, order, ViewHelpers.FromMarkup(entry.Text));
+                            menu.Add(0, entry.Id, order, ViewHelpers.FromMarkup(entry.Name));
                         } else {
-                            menu.Add(0, entry.Id, order, new Java.Lang.String(entry.Text));
+                            menu.Add(0, entry.Id, order, new Java.Lang.String(entry.Name));
                         }
 
                         order++;
@@ -287,7 +288,7 @@ namespace App
             System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetChildEntries(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1), null);
             if (childEntries != null) {
                 foreach (ChildEntry childEntry in childEntries) {
-                    if (!string.IsNullOrEmpty(childEntry.Text)) {
+                    if (!string.IsNullOrEmpty(childEntry.Name)) {
                         if (CommandIds == null) {
                             CommandIds = new System.Collections.Generic.Dictionary<int, System.Guid>();
                         }
@@ -297,11 +298,11 @@ namespace App
                         // -10003. The map is not cleared here, so ids keep decreasing across
                         // menus, and each id maps back to its child Guid.
                         int commandId = -1 * (CommandIds.Count + 10000);
-                        CommandIds.Add(commandId, childEntry.EntryGuid);
+                        CommandIds.Add(commandId, childEntry.Id);
                         if (IsInputFocused) {
-                            menu.Add(0, commandId, order, ViewHelpers.FromMarkup(childEntry.Text));
+                            menu.Add(0, commandId, order, ViewHelpers.FromMarkup(childEntry.Name));
                         } else {
-                            menu.Add(0, commandId, order, new Java.Lang.String(childEntry.Text));
+                            menu.Add(0, commandId, order, new Java.Lang.String(childEntry.Name));
                         }
 
                         order++;

@@ -7,6 +7,7 @@ using Android.Locations;
 using Android.Util;
 
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
@@ -186,9 +187,9 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			if (!string.IsNullOrEmpty(listSource))
 				{
 				lsTable = new ContextInfo(listSource);
-				lsTable.sValueField = arrDesired.Length > 3 ? arrDesired[3] : "";
-				lsTable.sWhereCondition = arrDesired.Length > 4 ? arrDesired[4] : "";
-				lsTable.sOrderBy = arrDesired.Length > 5 ? arrDesired[5] : "";
+				lsTable.SecondValue = arrDesired.Length > 3 ? arrDesired[3] : "";
+				lsTable.ThirdValue = arrDesired.Length > 4 ? arrDesired[4] : "";
+				lsTable.FourthValue = arrDesired.Length > 5 ? arrDesired[5] : "";
 				}
 			Guid idToFetch = Guid.Empty;
 			switch (nRefID)

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Resources;
 using System.Xml;
 using App.Configuration;
+using Storage;
 
 namespace App {
 	public partial class LocationActivity : global::App.ActivityBase, global::Android.Locations.ILocationListener {

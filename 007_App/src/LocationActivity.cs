@@ -8,6 +8,7 @@ using Android.Views;
 using Android.Widget;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {

@@ -3,6 +3,7 @@ using System.Xml;
 using Android.Content;
 using Android.Views;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
@@ -78,7 +79,7 @@ namespace App
 				string format = ReadAttribute (StringDecoder.DecodeString (106388), "");
 				// The caption stays empty without a format, a record or a form layout.
 				if (!string.IsNullOrEmpty (format) && item != null && Layout != null) {
-					caption = Layout.FormatCaption (format, item.Fields, Activity, item.Document);
+					caption = Layout.FormatCaption (format, item.Properties, Activity, item.Document);
 				}
 				LabeledView.LabelText = caption;
 				return;

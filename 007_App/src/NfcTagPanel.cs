@@ -24,6 +24,7 @@ using Android.App;
 using Android.Views.InputMethods;
 using Java.IO;
 using Plugin.NFC;
+using Storage;
 namespace App
 {
     #pragma warning disable
@@ -332,21 +333,21 @@ namespace App
                         // "a=1&b=2", and only if it contains the marker checked below.
                         if (entry.Id != Guid.Empty)
                         {
-                            ViewHelpers.LogInfo(StringDecoder.DecodeString(206180) + entry.Value);
+                            ViewHelpers.LogInfo(StringDecoder.DecodeString(206180) + entry.Name);
                             if (target != null)
                             {
-                                ViewHelpers.LogInfo(StringDecoder.DecodeString(206247) + entry.Value);
+                                ViewHelpers.LogInfo(StringDecoder.DecodeString(206247) + entry.Name);
                                 ComboOptionControl combo = (object)target as ComboOptionControl;
                                 if (combo != null)
                                 {
-                                    ViewHelpers.LogInfo(StringDecoder.DecodeString(206324) + entry.Value);
+                                    ViewHelpers.LogInfo(StringDecoder.DecodeString(206324) + entry.Name);
                                     combo.SetHandler(entry);
                                 }
                             }
                         }
-                        else if (entry.Value.Contains(StringDecoder.DecodeString(206476)))
+                        else if (entry.Name.Contains(StringDecoder.DecodeString(206476)))
                         {
-                            NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(entry.Value);
+                            NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(entry.Name);
                             string itemValue = nameValueCollection.Get(StringDecoder.DecodeString(6761));
                             string listIdText = nameValueCollection.Get(StringDecoder.DecodeString(206537));
                             string typeText = nameValueCollection.Get(StringDecoder.DecodeString(3100));
@@ -356,10 +357,10 @@ namespace App
                             string firstValue = nameValueCollection.Get(nameValueCollection.GetKey(0));
                             if (target != null)
                             {
-                                ViewHelpers.LogInfo(StringDecoder.DecodeString(206247) + entry.Value);
+                                ViewHelpers.LogInfo(StringDecoder.DecodeString(206247) + entry.Name);
                                 if ((object)target is ComboOptionControl)
                                 {
-                                    ViewHelpers.LogInfo(StringDecoder.DecodeString(206324) + entry.Value);
+                                    ViewHelpers.LogInfo(StringDecoder.DecodeString(206324) + entry.Name);
                                     ComboOptionControl combo = (ComboOptionControl)(object)target;
                                     // With this flag set, the list named by the tag is loaded into
                                     // the combo first, and the item is then looked up in that

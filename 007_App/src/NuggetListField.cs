@@ -4,6 +4,7 @@ using Android.Content;
 using System;
 using nornedex.General.Utilities;
 using nornedex.Android.UI;
+using Storage;
 namespace App
 {
     /// <summary>

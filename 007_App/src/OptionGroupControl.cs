@@ -13,6 +13,7 @@ using System.Threading;
 using System.Xml;
 using View = Android.Views.View;
 using App.Configuration;
+using Storage;
 
 
 namespace App
@@ -518,7 +519,7 @@ namespace App
 						// second tap cannot start a selection while one is in progress.
 						optionsLayout.Enabled = false;
 
-						int index = ConfigEntry.IndexOfText(ViewHelpers.GetItems(((ComboBoxWithButtons)Rows[0].Cells[0]).ComboBox), state.selectedValue);
+						int index = ConfigEntry.IndexOfNameIgnoreCase(ViewHelpers.GetItems(((ComboBoxWithButtons)Rows[0].Cells[0]).ComboBox), state.selectedValue);
 
 						if (index == -1)
 						{
@@ -657,7 +658,7 @@ namespace App
 
 		private void AddOptionRow(ConfigEntry entry)
 		{
-			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetText(entry.Id), ConfiguredApplication.theApp.Store.GetEntryAttribute(entry.Id, StringDecoder.DecodeString(106344)), entry.Description, null, OnOptionChecked), optionsLayout);
+			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetText(entry.Id), ConfiguredApplication.theApp.Store.GetEntryAttribute(entry.Id, StringDecoder.DecodeString(106344)), entry.Name, null, OnOptionChecked), optionsLayout);
 		}
 
 
@@ -1592,7 +1593,7 @@ namespace App
 
 							int itemValue = XmlHelper.GetIntAttribute(rowElement, hAttributeName + StringDecoder.DecodeString(115655), -1);
 
-							int indexOfRefBackup = ConfigEntry.IndexOfId(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
+							int indexOfRefBackup = ConfigEntry.FindIndexById(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
 
 							if (indexOfRefBackup != -1)
 							{
@@ -1605,7 +1606,7 @@ namespace App
 
 							int itemValue = XmlHelper.GetIntAttribute(rowElement, hAttributeName + StringDecoder.DecodeString(115655), -1);
 
-							int indexOfRefBackup = ConfigEntry.IndexOfId(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
+							int indexOfRefBackup = ConfigEntry.FindIndexById(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
 
 							if (indexOfRefBackup != -1)
 							{
@@ -2354,7 +2355,7 @@ namespace App
 			{
 				Owner.ApplyDefaults(true);
 				ComboBoxEx comboBox = ((ComboBoxWithButtons)Owner.Rows[0].Cells[0]).ComboBox;
-				selectedIndex = ConfigEntry.IndexOfText(ViewHelpers.GetItems(comboBox), selectedValue);
+				selectedIndex = ConfigEntry.IndexOfNameIgnoreCase(ViewHelpers.GetItems(comboBox), selectedValue);
 				ViewHelpers.RemoveFromParent(container);
 				Owner.defaultApplied = true;
 				Owner.AssignOption(checkBox, selectedIndex);

@@ -3,6 +3,7 @@ using System.Xml;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -378,7 +379,7 @@ namespace App
 					string fieldName = reference.Substring(dotIndex + 1);
 					if (reference != "=/")
 					{
-						this.currentValue = ResolveValue(reference, item.Document, item.Id);
+						this.currentValue = ResolveValue(reference, item.Document, item.Index);
 					}
 					else
 					{

@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App {
     public class PageImageLoader {
@@ -146,7 +147,7 @@ namespace App {
                             // Only the first row is used. The image path is the store directory
                             // combined with the row's numeric id, not with fileName.
                             while (reader.Read()) {
-                                long recordId = DataAccess.ToInt64(reader[StringDecoder.DecodeString(3934)]);
+                                long recordId = SqliteStore.ToInt64(reader[StringDecoder.DecodeString(3934)]);
                                 string imagePath = nornedex.General.Utilities.Misc.BuildFilePath(nornedex.General.Utilities.Misc.GetStoragePath(nornedex.General.Forms.ConfiguredApplication.theApp.DataDirectory), recordId.ToString());
                                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(64321) + imagePath);
                                 return new PageImage(imagePath, fileName);

@@ -24,7 +24,7 @@ namespace App
 			{
 				if (0 <= reader.GetOrdinal(App.StringDecoder.DecodeString(3934)))
 				{
-					int pageId = App.DataAccess.ToInt(reader[App.StringDecoder.DecodeString(3934)]);
+					int pageId = Storage.SqliteStore.ToInt32(reader[App.StringDecoder.DecodeString(3934)]);
 					resolver = new App.TokenResolver(ruleText, pageId);
 				}
 			}
@@ -34,7 +34,7 @@ namespace App
 			}
 			if (resolver == null)
 			{
-				global::System.Guid referenceId = App.DataAccess.ToGuid(reader[App.StringDecoder.DecodeString(7309)]);
+				global::System.Guid referenceId = Storage.SqliteStore.ToGuid(reader[App.StringDecoder.DecodeString(7309)]);
 				if (referenceId != global::System.Guid.Empty)
 				{
 					resolver = new App.TokenResolver(ruleText, referenceId);

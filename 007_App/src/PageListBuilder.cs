@@ -31,7 +31,7 @@ namespace App
 				{
 					while (reader.Read())
 					{
-						pageId = App.DataAccess.ToLong(reader[App.StringDecoder.DecodeString(3934)]);
+						pageId = Storage.SqliteStore.ToInt64(reader[App.StringDecoder.DecodeString(3934)]);
 						string caption = reader[App.StringDecoder.DecodeString(109328)] == global::System.DBNull.Value ? "" : (string)reader[App.StringDecoder.DecodeString(109328)];
 						// knownIds is read from the registry after Clear, so it only gains ids as
 						// pages are added in this loop.

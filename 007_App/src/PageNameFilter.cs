@@ -24,7 +24,7 @@ namespace App
 			{
 				if (0 <= reader.GetOrdinal(App.StringDecoder.DecodeString(3934)))
 				{
-					int pageId = App.DataAccess.ToInt(reader[App.StringDecoder.DecodeString(3934)]);
+					int pageId = Storage.SqliteStore.ToInt32(reader[App.StringDecoder.DecodeString(3934)]);
 					limitedRule = new App.LimitedRule(ruleText, pageId);
 				}
 			}

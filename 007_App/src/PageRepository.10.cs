@@ -6,6 +6,7 @@ using System.Text;
 using System.Xml;
 using Mono.Data.Sqlite;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -141,7 +142,7 @@ namespace App
                 {
                     while (reader.Read())
                     {
-                        values.Add(DataAccess.ToInt(reader[0]));
+                        values.Add(SqliteStore.ToInt32(reader[0]));
                     }
                 }
             }
@@ -315,7 +316,7 @@ namespace App
                             document.AppendChild(root);
                         }
                         XmlElement element = XmlHelper.AppendElement(document, document.DocumentElement, StringDecoder.DecodeString(88913));
-                        element.SetAttribute(StringDecoder.DecodeString(6761), DataAccess.ToInt(reader[0]).ToString());
+                        element.SetAttribute(StringDecoder.DecodeString(6761), SqliteStore.ToInt32(reader[0]).ToString());
                         element.SetAttribute(StringDecoder.DecodeString(88932), reader[1].ToString());
                     }
                 }

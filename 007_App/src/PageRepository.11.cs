@@ -14,7 +14,7 @@ using nornedex.General.DynamicalEntities;
 using nornedex.General.DataTransfer.XmlSetting;
 using nornedex.General.DataTransfer.MessageBox;
 using nornedex.General.Entities;
-using nornedex.General.DataBaseAccess.SqlServer;
+using Storage;
 using nornedex.General.XmlReport.Entities;
 using nornedex.General.Images;
 using nornedex.General.Forms.UserControls;

@@ -5,6 +5,7 @@ using System.Xml;
 
 using nornedex.UtilitiesMD;
 using nornedex.XMLMD;
+using Storage;
 
 namespace App
 {
@@ -17,19 +18,19 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	{SqliteDataReader reader=command.ExecuteReader();
 	if(reader.Read())
 	{record=new ListItemRecord();
-	record.SourceId=DataAccess.ToInt(reader[StringDecoder.DecodeString(69216)]);
-	record.SecondaryId=DataAccess.ToInt(reader[StringDecoder.DecodeString(69237)]);
-	record.Timestamp=DataAccess.ToDateTime(reader[StringDecoder.DecodeString(69258)]);
+	record.SourceId=SqliteStore.ToInt32(reader[StringDecoder.DecodeString(69216)]);
+	record.SecondaryId=SqliteStore.ToInt32(reader[StringDecoder.DecodeString(69237)]);
+	record.Timestamp=SqliteStore.ToDateTime(reader[StringDecoder.DecodeString(69258)]);
 	if(reader[StringDecoder.DecodeString(69281)]!=DBNull.Value)
-	{record.PrimaryKey=DataAccess.ToGuid(reader[StringDecoder.DecodeString(69281)]);
+	{record.PrimaryKey=SqliteStore.ToGuid(reader[StringDecoder.DecodeString(69281)]);
 	}
 	if(reader[StringDecoder.DecodeString(69316)]!=DBNull.Value)
-	{record.SecondaryKey=DataAccess.ToGuid(reader[StringDecoder.DecodeString(69316)]);
+	{record.SecondaryKey=SqliteStore.ToGuid(reader[StringDecoder.DecodeString(69316)]);
 	}
 	if(reader[StringDecoder.DecodeString(69351)]!=DBNull.Value)
-	{record.IsActive=DataAccess.ToBool(reader[StringDecoder.DecodeString(69351)]);
+	{record.IsActive=SqliteStore.ToBoolean(reader[StringDecoder.DecodeString(69351)]);
 	}
-	record.Ordinal=DataAccess.ToInt(reader[StringDecoder.DecodeString(64598)]);
+	record.Ordinal=SqliteStore.ToInt32(reader[StringDecoder.DecodeString(64598)]);
 	}
 	reader.Close();
 	command.Dispose();
@@ -86,7 +87,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	{item=GetItem(int.Parse(pageReference));
 	}
 	if(item!=null)
-	{return item.Name;
+	{return item.FirstValue;
 	}
 	return "";
 	}

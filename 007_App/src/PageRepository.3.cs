@@ -4,6 +4,7 @@ using nornedex.General.Forms;
 using Mono.Data.Sqlite;
 using System;
 using System.Data.Common;
+using Storage;
 
 public partial class PageRepository : IDocumentStore, IDocumentCache
 {
@@ -28,35 +29,35 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 					if (sqliteDataReader.Read())
 					{
 						record = new ListItemRecord();
-						record.SourceId = DataAccess.ToInt32(sqliteDataReader[StringDecoder.DecodeString(69216)]);
-						record.SecondaryId = DataAccess.ToInt32(sqliteDataReader[StringDecoder.DecodeString(69237)]);
-						record.Timestamp = DataAccess.ToDateTime(sqliteDataReader[StringDecoder.DecodeString(69258)]);
+						record.SourceId = SqliteStore.ToInt32(sqliteDataReader[StringDecoder.DecodeString(69216)]);
+						record.SecondaryId = SqliteStore.ToInt32(sqliteDataReader[StringDecoder.DecodeString(69237)]);
+						record.Timestamp = SqliteStore.ToDateTime(sqliteDataReader[StringDecoder.DecodeString(69258)]);
 						// Nullable columns are checked against DBNull so that the record keeps its
 						// default values.
 						if (sqliteDataReader[StringDecoder.DecodeString(69281)] != DBNull.Value)
 						{
-							record.PrimaryKey = DataAccess.ToKey(sqliteDataReader[StringDecoder.DecodeString(69281)]);
+							record.PrimaryKey = SqliteStore.ToGuid(sqliteDataReader[StringDecoder.DecodeString(69281)]);
 						}
 						if (sqliteDataReader[StringDecoder.DecodeString(69316)] != DBNull.Value)
 						{
-							record.SecondaryKey = DataAccess.ToKey(sqliteDataReader[StringDecoder.DecodeString(69316)]);
+							record.SecondaryKey = SqliteStore.ToGuid(sqliteDataReader[StringDecoder.DecodeString(69316)]);
 						}
 						if (sqliteDataReader[StringDecoder.DecodeString(69351)] != DBNull.Value)
 						{
-							record.IsActive = DataAccess.ToBoolean(sqliteDataReader[StringDecoder.DecodeString(69351)]);
+							record.IsActive = SqliteStore.ToBoolean(sqliteDataReader[StringDecoder.DecodeString(69351)]);
 						}
-						record.Ordinal = DataAccess.ToInt32(sqliteDataReader[StringDecoder.DecodeString(64598)]);
+						record.Ordinal = SqliteStore.ToInt32(sqliteDataReader[StringDecoder.DecodeString(64598)]);
 						if (sqliteDataReader[StringDecoder.DecodeString(7322)] != null)
 						{
 							text = sqliteDataReader[StringDecoder.DecodeString(7322)].ToString();
 						}
 						if (sqliteDataReader[StringDecoder.DecodeString(72963)] != null)
 						{
-							sequence = DataAccess.ToInt32(sqliteDataReader[StringDecoder.DecodeString(72963)]);
+							sequence = SqliteStore.ToInt32(sqliteDataReader[StringDecoder.DecodeString(72963)]);
 						}
 						if (sqliteDataReader[StringDecoder.DecodeString(72978)] != null)
 						{
-							dateTime = DataAccess.ToDateTime(sqliteDataReader[StringDecoder.DecodeString(72978)]);
+							dateTime = SqliteStore.ToDateTime(sqliteDataReader[StringDecoder.DecodeString(72978)]);
 						}
 					}
 					sqliteDataReader.Close();

@@ -7,6 +7,7 @@ using nornedex.General.Utilities;
 using nornedex.General.Forms;
 using Mono.Data.Sqlite;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -153,7 +154,7 @@ namespace App
                                 // Handles a plain date column. The text is added and the loop
                                 // moves to the next column with continue, so the composite
                                 // handling below runs only when a separator is present.
-                                notice = new DateNotice(DataAccess.ToDateTime(reader[columnName]));
+                                notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName]));
                                 String dateText = Misc.FormatDate(notice.Date);
 
                                 if (type == StringDecoder.DecodeString(73396) || type == StringDecoder.DecodeString(73462))
@@ -163,7 +164,7 @@ namespace App
                                 continue;
                             }
 
-                            notice = new DateNotice(DataAccess.ToDateTime(reader[columnName.Substring(0, index)]));
+                            notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName.Substring(0, index)]));
                             String id0 = Misc.FormatDate(notice.Date);
 
                             if (type == StringDecoder.DecodeString(73396) || type == StringDecoder.DecodeString(73462))
@@ -193,7 +194,7 @@ namespace App
                         {
                             if (index == -1)
                             {
-                                notice = new DateNotice(DataAccess.ToDateTime(reader[columnName]));
+                                notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName]));
                                 String dateTimeText = Misc.FormatDateTime(notice.Date);
 
                                 if (type == StringDecoder.DecodeString(73503) || type == StringDecoder.DecodeString(73544))
@@ -203,7 +204,7 @@ namespace App
                                 continue;
                             }
 
-                            notice = new DateNotice(DataAccess.ToDateTime(reader[columnName.Substring(0, index)]));
+                            notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName.Substring(0, index)]));
                             String id1 = Misc.FormatDateTime(notice.Date);
 
                             if (type == StringDecoder.DecodeString(73503) || type == StringDecoder.DecodeString(73544))
@@ -247,14 +248,14 @@ namespace App
                         else if (switchType == StringDecoder.DecodeString(73602))
                         {
                             String statusText = "";
-                            int entryCount = DataAccess.ToInt32(reader[StringDecoder.DecodeString(66353)]);
+                            int entryCount = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
 
                             // The status text is shown only when the column config has a node
                             // matching this row's entry count, and the flag field is null or
                             // false.
                             if (keepColumn.SelectNodes(String.Format(StringDecoder.DecodeString(73658), entryCount)).Count > 0)
                             {
-                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !DataAccess.IsTrue(reader[StringDecoder.DecodeString(69351)]))
+                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !SqliteStore.ToBoolean(reader[StringDecoder.DecodeString(69351)]))
                                     statusText = StringDecoder.DecodeString(73701);
                             }
 
@@ -270,7 +271,7 @@ namespace App
 
                             if (columnName == StringDecoder.DecodeString(73701))
                             {
-                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !DataAccess.IsTrue(reader[StringDecoder.DecodeString(69351)]))
+                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !SqliteStore.ToBoolean(reader[StringDecoder.DecodeString(69351)]))
                                     textOut = StringDecoder.DecodeString(73701);
                             }
                             else if (columnName == StringDecoder.DecodeString(73714))
@@ -346,7 +347,7 @@ namespace App
                             {
                                 if (groupColumn == StringDecoder.DecodeString(69258))
                                 {
-                                    notice = new DateNotice(DataAccess.ToDateTime(reader[groupColumn]));
+                                    notice = new DateNotice(SqliteStore.ToDateTime(reader[groupColumn]));
                                 }
                                 else
                                 {

@@ -6,6 +6,7 @@ using System.Xml;
 using Mono.Data.Sqlite;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {
@@ -43,7 +44,7 @@ namespace App
                             if (XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74262), true))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntries(StringDecoder.DecodeString(74293), record.ParentId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntries(StringDecoder.DecodeString(74293), record.ParentIndex);
                                 if (entries != null)
                                 {
                                     foreach (FileEntry entry in entries)
@@ -519,7 +520,7 @@ namespace App
                             else if (indexMask == StringDecoder.DecodeString(74293))
                             {
                                 CacheItem displayRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordNode(cIndex);
-                                strSubstitution = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetDisplayName(displayRecord.ParentId, splits[1]);
+                                strSubstitution = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetDisplayName(displayRecord.ParentIndex, splits[1]);
                             }
                         }
                     }
@@ -594,16 +595,16 @@ namespace App
                         {
                             if (string.IsNullOrEmpty(subValue))
                             {
-                                strSubstitution = csi.Title;
-                                if (!string.IsNullOrEmpty(csi.Subtitle))
+                                strSubstitution = csi.FirstValue;
+                                if (!string.IsNullOrEmpty(csi.SecondValue))
                                 {
                                     // Subtitle and details are appended only when non-empty, each
                                     // after one separator.
-                                    strSubstitution = strSubstitution + StringDecoder.DecodeString(59) + csi.Subtitle;
+                                    strSubstitution = strSubstitution + StringDecoder.DecodeString(59) + csi.SecondValue;
                                 }
-                                if (!string.IsNullOrEmpty(csi.Details))
+                                if (!string.IsNullOrEmpty(csi.FourthValue))
                                 {
-                                    strSubstitution = strSubstitution + StringDecoder.DecodeString(59) + csi.Details;
+                                    strSubstitution = strSubstitution + StringDecoder.DecodeString(59) + csi.FourthValue;
                                 }
                             }
                             else

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Web.Services;
 using System.Xml;
 using Mono.Data.Sqlite;
+using Storage;
 
 namespace App
 {
@@ -282,7 +283,7 @@ namespace App
                                     // and a null text column becomes an empty string.
                                     if (listType != -10 && listType != -12)
                                     {
-                                        id = DataAccess.ToInt(reader[StringDecoder.DecodeString(3934)]);
+                                        id = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]);
 
                                         text = (reader[StringDecoder.DecodeString(70074)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(70074)].ToString());
                                     }
@@ -296,7 +297,7 @@ namespace App
                                 }
                                 else
                                 {
-                                    id = DataAccess.ToInt(reader[StringDecoder.DecodeString(3934)]);
+                                    id = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]);
 
                                     if (!(reader[StringDecoder.DecodeString(64615)] == DBNull.Value))
                                     {
@@ -506,7 +507,7 @@ namespace App
                     }
 
                     ViewHelpers.AddItem(comboBox,
-                        new ChildEntry(DataAccess.ToId(reader[StringDecoder.DecodeString(7309)]), (string)(reader[StringDecoder.DecodeString(70074)])));
+                        new ChildEntry(SqliteStore.ToGuid(reader[StringDecoder.DecodeString(7309)]), (string)(reader[StringDecoder.DecodeString(70074)])));
                 }
 
                 ViewHelpers.ConfigureComboBox(comboBox);

@@ -8,6 +8,7 @@ using System.Web.Services;
 using System.Collections;
 using System.IO;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -228,12 +229,12 @@ namespace App
                             // LoadXml throws on malformed schema text, and the exception
                             // propagates to the caller.
                             oSchemaDocument.LoadXml(schema);
-                            oTemplateRecord.SchemaNamespace = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaNamespace");
-                            oTemplateRecord.SchemaName = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaName");
-                            oTemplateRecord.PartPrefix = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/PartPrefix");
+                            oTemplateRecord.FirstValue = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaNamespace");
+                            oTemplateRecord.SecondValue = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaName");
+                            oTemplateRecord.ThirdValue = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/PartPrefix");
                             // The part definition is looked up in the schema by the row's own
                             // guid.
-                            oTemplateRecord.PartDefinition = XmlHelper.GetNodeText(oSchemaDocument, guid);
+                            oTemplateRecord.FourthValue = XmlHelper.GetNodeText(oSchemaDocument, guid);
                         }
                     }
                 }
@@ -264,10 +265,10 @@ namespace App
                         {
                             XmlDocument oSchemaDocument = new XmlDocument();
                             oSchemaDocument.LoadXml(schema);
-                            oTemplateRecord.SchemaNamespace = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaNamespace");
-                            oTemplateRecord.SchemaName = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaName");
-                            oTemplateRecord.PartPrefix = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/PartPrefix");
-                            oTemplateRecord.PartDefinition = XmlHelper.GetNodeText(oSchemaDocument, guid);
+                            oTemplateRecord.FirstValue = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaNamespace");
+                            oTemplateRecord.SecondValue = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/SchemaName");
+                            oTemplateRecord.ThirdValue = XmlHelper.GetNodeText(oSchemaDocument, "./Identification/PartPrefix");
+                            oTemplateRecord.FourthValue = XmlHelper.GetNodeText(oSchemaDocument, guid);
                         }
                     }
                 }

@@ -10,6 +10,7 @@ namespace App
     using System.Xml;
     using App.Configuration;
     using App.Files;
+    using Storage;
 
     public partial class PageRepository : IDocumentStore, IDocumentCache
     {
@@ -102,7 +103,7 @@ namespace App
                         record.Properties = XmlHelper.GetChildValueTable(document, text1);
                         if (readId)
                         {
-                            record.RecordId = DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
+                            record.RecordId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
                         }
                         return record;
                     }
@@ -134,7 +135,7 @@ namespace App
                         record.Properties = XmlHelper.GetChildValueTable(document, text1);
                         if (readId)
                         {
-                            record.RecordId = DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
+                            record.RecordId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
                         }
                         return record;
                     }
@@ -153,7 +154,7 @@ namespace App
                 {
                     if (reader.Read())
                     {
-                        return DataAccess.ToBoolean(reader[StringDecoder.DecodeString(0x10ee7)]);
+                        return SqliteStore.ToBoolean(reader[StringDecoder.DecodeString(0x10ee7)]);
                     }
                 }
             }
@@ -372,7 +373,7 @@ namespace App
                     {
                         // The name column is cast directly, so a NULL name throws an
                         // InvalidCastException.
-                        Category newCategory = new Category(DataAccess.ToInt32(reader[StringDecoder.DecodeString(0xf5e)]), (string)reader[StringDecoder.DecodeString(0x111ba)], DataAccess.ConvertValue(reader[StringDecoder.DecodeString(0x14c7c)]));
+                        Category newCategory = new Category(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0xf5e)]), (string)reader[StringDecoder.DecodeString(0x111ba)], SqliteStore.ConvertValue(reader[StringDecoder.DecodeString(0x14c7c)]));
                         categories.Add(newCategory);
                     }
                 }
@@ -388,7 +389,7 @@ namespace App
                     {
                         while (reader.Read())
                         {
-                            CategoryField field = new CategoryField(DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x13069)]), DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x13080)]), (string)reader[StringDecoder.DecodeString(0x14d51)]);
+                            CategoryField field = new CategoryField(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x13069)]), SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x13080)]), (string)reader[StringDecoder.DecodeString(0x14d51)]);
                             category.Fields.Add(field);
                         }
                     }

@@ -7,6 +7,7 @@ namespace App
     using Mono.Data.Sqlite;
     using nornedex.General.Forms;
     using App.Configuration;
+    using Storage;
 
     public partial class PageRepository
     {
@@ -20,11 +21,11 @@ namespace App
             CacheItem record = Database.GetRecordNode(recordId);
             if (field == StringDecoder.DecodeString(67943))
             {
-                return MenuItemList.FromText(DescribeDate(record.Date, null));
+                return MenuItemList.FromText(DescribeDate(record.Modified, null));
             }
             if (field == StringDecoder.DecodeString(67954))
             {
-                return MenuItemList.FromText(record.Date.Year.ToString());
+                return MenuItemList.FromText(record.Modified.Year.ToString());
             }
             if (field == StringDecoder.DecodeString(67965))
             {
@@ -42,9 +43,9 @@ namespace App
             }
             if (field == StringDecoder.DecodeString(68045))
             {
-                return MenuItemList.FromText(DateFormatter.FormatDate(record.Date)
+                return MenuItemList.FromText(DateFormatter.FormatDate(record.Modified)
                     + StringDecoder.DecodeString(3782)
-                    + DescribeDate(record.Date, null)
+                    + DescribeDate(record.Modified, null)
                     + StringDecoder.DecodeString(5396)
                     + GetAccountName(record.AccountId)
                     + StringDecoder.DecodeString(68040)
@@ -59,14 +60,14 @@ namespace App
                 {
                     // A time of exactly 00:00 marks a record saved without a time of day, so it
                     // gets no date notice at all.
-                    bool atMidnight = record.Date.Hour == 0 && record.Date.Minute == 0;
+                    bool atMidnight = record.Modified.Hour == 0 && record.Modified.Minute == 0;
                     if (!atMidnight)
                     {
                         // This covers records dated on an earlier calendar day but no more than 30
                         // days back. For example, with now as the 10th at 09:00, a record on the
                         // 9th at 14:00 gets the 110 link item.
-                        if (DateFormatter.StartOfDay(record.Date) < DateFormatter.StartOfDay(DateTime.Now)
-                            && record.Date >= DateTime.Now.AddDays(-30d))
+                        if (DateFormatter.StartOfDay(record.Modified) < DateFormatter.StartOfDay(DateTime.Now)
+                            && record.Modified >= DateTime.Now.AddDays(-30d))
                         {
                             items.Add(CreateMenuItem(
                                 110,
@@ -76,8 +77,8 @@ namespace App
                                 StringDecoder.DecodeString(68148),
                                 ""));
                         }
-                        else if (DateTime.Now.AddDays(14d) > record.Date
-                            && DateFormatter.StartOfDay(record.Date) >= DateFormatter.StartOfDay(DateTime.Now))
+                        else if (DateTime.Now.AddDays(14d) > record.Modified
+                            && DateFormatter.StartOfDay(record.Modified) >= DateFormatter.StartOfDay(DateTime.Now))
                         {
                             items.Add(CreateDefaultItem());
                         }
@@ -136,7 +137,7 @@ namespace App
             }
             // Any other field name is used directly as an XPath over the record XML. Only the
             // first match is read.
-            XmlNode node = ((XmlNode)record.Xml).SelectSingleNode(field);
+            XmlNode node = ((XmlNode)record.Document).SelectSingleNode(field);
             if (node != null)
             {
                 return MenuItemList.FromText(node.Value);

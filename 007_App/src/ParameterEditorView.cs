@@ -13,6 +13,7 @@ using Android.Widget;
 using nornedex.Android.UI;
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -280,20 +281,20 @@ namespace App
         if (selectedItem is ConfigEntry)
         {
           var helper = (ConfigEntry)selectedItem;
-          val = helper.Text;
-          record = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordById(helper.RecordId);
+          val = helper.Name;
+          record = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordById(helper.Id);
         }
         else if (selectedItem is ChildEntry)
         {
           var helper = (ChildEntry)selectedItem;
-          val = helper.Text;
-          record = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordByGuid(helper.RecordGuid);
+          val = helper.Name;
+          record = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordByGuid(helper.Id);
         }
 
         // Puts the selected text, the record's XML (or empty) and the template id into the store
         // before InvokeEdit, which is expected to read them from there.
         nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointBase, val);
-        nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointVersion, null != record && null != record.Content ? record.Content.OuterXml : "");
+        nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointVersion, null != record && null != record.Document ? record.Document.OuterXml : "");
         if (null != this.node.Template)
         {
           nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointPath, this.node.Template.Id);
@@ -426,7 +427,7 @@ namespace App
           object selectedItem = comboBoxEx.SelectedItem;
           if (selectedItem is ChildEntry)
           {
-            string id = ((ChildEntry)selectedItem).Text;
+            string id = ((ChildEntry)selectedItem).Name;
             this.ApplyText(id);
           }
         }
@@ -512,7 +513,7 @@ namespace App
           object selectedItem = comboBoxEx.SelectedItem;
           if (selectedItem is ChildEntry)
           {
-            string id = ((ChildEntry)selectedItem).Text;
+            string id = ((ChildEntry)selectedItem).Name;
             this.ApplyText(id);
           }
         }
@@ -594,7 +595,7 @@ namespace App
       }
       else if (exactMatch)
       {
-        res = ConfigEntry.FindIndexExact(ViewHelpers.GetItems(comboBox), text);
+        res = ConfigEntry.FindIndex(ViewHelpers.GetItems(comboBox), text);
       }
       else
       {
@@ -768,14 +769,14 @@ namespace App
     private bool ProcessResult(string s, bool newSearch)
     {
       ChildEntry selectedItem = ViewHelpers.ParseTarget(s, null);
-      this.SetPendingGuid(selectedItem.RecordGuid);
+      this.SetPendingGuid(selectedItem.Id);
 
       if (null != this.trackedNode)
       {
         if (this.trackedColumn > -1 && this.trackedNode is OptionGroupControl)
         {
           foreach (var item in this.choices)
-            if (item.Text == s)
+            if (item.Name == s)
               return false;
 
           List<FieldRowPanel> submissions = this.FindMatchingViews(s);
@@ -784,11 +785,11 @@ namespace App
             return false;
           }
 
-          if (false == string.IsNullOrEmpty(selectedItem.Text))
+          if (false == string.IsNullOrEmpty(selectedItem.Name))
           {
             bool found = false;
             foreach (var item in this.Choices)
-              if (item.Text == selectedItem.Text)
+              if (item.Name == selectedItem.Name)
               {
                 found = true;
                 break;
@@ -954,8 +955,8 @@ namespace App
         {
           if (preferredSelection != Guid.Empty)
           {
-            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).RecordId, StringDecoder.DecodeString(95756)) == preferredSelection
-              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).RecordId, StringDecoder.DecodeString(95769)) == preferredSelection)
+            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).Id, StringDecoder.DecodeString(95756)) == preferredSelection
+              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).Id, StringDecoder.DecodeString(95769)) == preferredSelection)
             {
               return comboBoxExItems.IndexOf(item);
             }
@@ -963,14 +964,14 @@ namespace App
 
           if (search != Guid.Empty)
           {
-            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).RecordId, StringDecoder.DecodeString(95756)) == search
-              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).RecordId, StringDecoder.DecodeString(95769)) == search)
+            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).Id, StringDecoder.DecodeString(95756)) == search
+              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ConfigEntry)item).Id, StringDecoder.DecodeString(95769)) == search)
             {
               return comboBoxExItems.IndexOf(item);
             }
           }
 
-          if ((((ConfigEntry)item).Text.ToLower() == searchValue) && firstMatch == -1)
+          if ((((ConfigEntry)item).Name.ToLower() == searchValue) && firstMatch == -1)
           {
             firstMatch = comboBoxExItems.IndexOf(item);
           }
@@ -980,8 +981,8 @@ namespace App
         {
           if (preferredSelection != Guid.Empty)
           {
-            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).RecordGuid, StringDecoder.DecodeString(95756)) == preferredSelection
-              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).RecordGuid, StringDecoder.DecodeString(95769)) == preferredSelection)
+            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).Id, StringDecoder.DecodeString(95756)) == preferredSelection
+              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).Id, StringDecoder.DecodeString(95769)) == preferredSelection)
             {
               return comboBoxExItems.IndexOf(item);
             }
@@ -989,14 +990,14 @@ namespace App
 
           if (search != Guid.Empty)
           {
-            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).RecordGuid, StringDecoder.DecodeString(95756)) == search
-              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).RecordGuid, StringDecoder.DecodeString(95769)) == search)
+            if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).Id, StringDecoder.DecodeString(95756)) == search
+              || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetGuid(((ChildEntry)item).Id, StringDecoder.DecodeString(95769)) == search)
             {
               return comboBoxExItems.IndexOf(item);
             }
           }
 
-          if ((((ChildEntry)item).Text.ToLower() == searchValue) && firstMatch == -1)
+          if ((((ChildEntry)item).Name.ToLower() == searchValue) && firstMatch == -1)
           {
             firstMatch = comboBoxExItems.IndexOf(item);
           }

@@ -14,6 +14,7 @@ using Android.Views;
 
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 
 namespace App
 {

@@ -13,6 +13,7 @@ using nornedex.General.Utilities;
 using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {
@@ -987,23 +988,23 @@ namespace App
 			// A record is skipped only when a numeric key is set, this entry is for another
 			// attribute, and includeAll is false. Every caller shown passes includeAll as true.
 			if(keyAttributeId > 0)
-			if(entry.AttributeId != keyAttributeId)
+			if(entry.Id != keyAttributeId)
 			if(!includeAll)
 			{
-				this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + entry.AttributeId.ToString());
+				this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + entry.Id.ToString());
 				continue;
 			}
 		
 			
 			ItemRecord2 record = 
-				ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId);
+				ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id);
 				
 			// Without a linked scale, a record must belong to this page's site. The site id falls
 			// back to a match between the record's entity guid and the page entity guid.
 			if(noLinkedScale == true)
 			{
 				
-				int recordSiteId = record.GetIntAttribute("SiteId", -1);
+				int recordSiteId = record.GetInt("SiteId", -1);
 				
 				if(recordSiteId <= 0)
 				{
@@ -1020,7 +1021,7 @@ namespace App
 				if(recordSiteId <= 0
 				|| recordSiteId   != this.pageImage.Index)
 				{
-					this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + entry.AttributeId.ToString()
+					this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + entry.Id.ToString()
 					 + " but Site is " + recordSiteId.ToString());
 					continue;
 				}
@@ -1034,7 +1035,7 @@ namespace App
 				XmlElement aItem = aDoc.CreateElement("Option");
 				aDoc.DocumentElement.AppendChild(aItem);
 
-				string caption = record.Caption;
+				string caption = record.Name;
 				if(!string.IsNullOrEmpty(captionAttribute))
 				{
 					caption = record.ReadAttribute(captionAttribute, caption);
@@ -1049,18 +1050,18 @@ namespace App
 				);
 				
 				aItem.SetAttribute(
-					"Number", (entry.AttributeId).ToString()
+					"Number", (entry.Id).ToString()
 				);
 				
 				if(linkedCodes.Contains(
-					(entry.AttributeId).ToString()))
+					(entry.Id).ToString()))
 				{
 					aItem.SetAttribute("JazzCode", "89F8F4B0-447B-3851-A95B-2236107040CD");
 				}
 				
 				Guid callbackGuid = ScribbleLinks.RegisterCallback(
 					record,
-					entry.AttributeId,
+					entry.Id,
 					Guid.Empty,
 					keyAttributeId,
 					keyGuid,
@@ -1088,19 +1089,19 @@ namespace App
 		foreach(ChildEntry choice in dependentChoices)
 		{
 			if(keyAttributeId > 0)
-			if(choice.EntryGuid != keyGuid)
+			if(choice.Id != keyGuid)
 			if(!includeAll)
 			{
-				this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + choice.EntryGuid.ToString());
+				this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + choice.Id.ToString());
 				continue;
 			}
 		
 			ItemRecord2 record = 
-				ConfiguredApplication.Instance.Store.GetItemRecord(choice.EntryGuid);
+				ConfiguredApplication.Instance.Store.GetItemRecord(choice.Id);
 			
 			if(noLinkedScale == true)
 			{
-				int recordSiteId = record.GetIntAttribute("SiteId", -1);
+				int recordSiteId = record.GetInt("SiteId", -1);
 				if(recordSiteId <= 0)
 				{
 					string guidEntityCode = record.ReadAttribute("GuidEntityCode", "");
@@ -1116,7 +1117,7 @@ namespace App
 				if(recordSiteId <= 0
 				|| recordSiteId   != this.pageImage.Index)
 				{
-					this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + choice.EntryGuid.ToString()
+					this.Log("Skipping AttrbuteValue because it is not relevant: AttributeId = " + choice.Id.ToString()
 					 + " but Site is " + recordSiteId.ToString());
 					continue;
 				}
@@ -1125,7 +1126,7 @@ namespace App
 				XmlElement aItem = aDoc.CreateElement("Option");
 				aDoc.DocumentElement.AppendChild(aItem);
 				
-				string caption = record.Caption;
+				string caption = record.Name;
 				if(!string.IsNullOrEmpty(captionAttribute))
 				{
 					caption = this.ReadAttribute(captionAttribute, caption);
@@ -1138,11 +1139,11 @@ namespace App
 				);
 				
 				aItem.SetAttribute(
-					"Number", choice.EntryGuid.ToString()
+					"Number", choice.Id.ToString()
 				);
 				
 				if(linkedCodes.Contains(
-					choice.EntryGuid.ToString()))
+					choice.Id.ToString()))
 				{
 					aItem.SetAttribute("JazzCode", "89F8F4B0-447B-3851-A95B-2236107040CD");
 				}
@@ -1150,7 +1151,7 @@ namespace App
 				Guid callbackGuid = ScribbleLinks.RegisterCallback(
 					record,
 					-1,
-					choice.EntryGuid,
+					choice.Id,
 					keyAttributeId,
 					keyGuid,
 					linkOptions,
@@ -1428,11 +1429,11 @@ namespace App
 					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntryList(cacheId))
 					{
 						// Only cache entries without a link guid value build the picker.
-						if(XmlHelper.ReadAttribute(XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId)).DocumentElement,
+						if(XmlHelper.ReadAttribute(XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id)).DocumentElement,
 							"LinkGuidValue", "") == "")
 						{
 							string defaultValue = ConfiguredApplication.Instance.Store.GetAttributeText(
-								entry.AttributeId, "AttributeScaleDefaultValue");
+								entry.Id, "AttributeScaleDefaultValue");
 								
 							
 							Collection<object> items = new Collection<object>();
@@ -2170,7 +2171,7 @@ FormXmlProcessor processor, LocationActivity activity)
 					{
 						foreach(ConfigEntry entry in templateEntries)
 						{
-							string photoLinkGroupCode = ConfiguredApplication.Instance.Store.GetAttributeText(entry.AttributeId,  "MobilePhotoLinkGroupAttributeCode");
+							string photoLinkGroupCode = ConfiguredApplication.Instance.Store.GetAttributeText(entry.Id,  "MobilePhotoLinkGroupAttributeCode");
 							
 						if(!string.IsNullOrEmpty(photoLinkGroupCode))
 						{
@@ -2198,7 +2199,7 @@ FormXmlProcessor processor, LocationActivity activity)
 					
 					foreach(ConfigEntry entry in cacheEntries)
 					{
-						Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFileEntries(StringDecoder.DecodeString(63949), entry.AttributeId);
+						Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFileEntries(StringDecoder.DecodeString(63949), entry.Id);
 						if(files != null)
 						{
 							foreach(FileEntry file in files)
@@ -2216,11 +2217,11 @@ FormXmlProcessor processor, LocationActivity activity)
 										// extender. Otherwise both stay false.
 										if(notSelected)
 										{
-											XmlDocument recordDocument = XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId));
+											XmlDocument recordDocument = XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id));
 											firstFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, StringDecoder.DecodeString(105573), false);
 											fcAimFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, "FCAim", false);
 										}
-										extender.AddImage(image, file.Id, entry.Caption, !notSelected, firstFlag, fcAimFlag);
+										extender.AddImage(image, file.Id, entry.Name, !notSelected, firstFlag, fcAimFlag);
 									}
 								}
 							}

@@ -9,6 +9,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.General.DataTransfer;
 using App.Configuration;
+using Storage;
 
 
 namespace App
@@ -202,7 +203,7 @@ namespace App
                     // Every item's Tag must be a Guid, or this cast throws.
                     sortedGuids.Add ((Guid)item.Tag);
                 }
-                var comparer = new GuidOrderComparer (new ResourceResolver (startGuid));
+                var comparer = new GuidStringComparer (new ResourceResolver (startGuid));
                 sortedGuids.Sort (comparer);
                 // Items are rebuilt by matching each sorted GUID back to its first item with that
                 // Tag. If two items share a GUID, the first match is added twice and the second is

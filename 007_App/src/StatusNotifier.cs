@@ -14,6 +14,7 @@ using nornedex.General.Utilities;
 using nornedex.General.Forms;
 using System.Collections;
 using System.Collections.Generic;
+using Storage;
 
 namespace App {
   /// <summary>
@@ -229,7 +230,7 @@ namespace App {
             if (!resolved) {
               switch (field) {
                 case 1:
-                fieldText=Misc.ToDisplayText(item.Created);
+                fieldText=Misc.ToDisplayText(item.Modified);
                 break;
                 case 2:
                 fieldText=ConfiguredApplication.Instance.Store.GetCategoryName(item.CategoryId);

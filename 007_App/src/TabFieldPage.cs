@@ -7,6 +7,7 @@ using Android.Widget;
 using nornedex.General.Forms;
 using TextBox = nornedex.Android.UI.TextBox;
 using App.Configuration;
+using Storage;
 namespace App
 {
     
@@ -141,7 +142,7 @@ namespace App
                                 messages.Name = missing.ToString();
                                 return null;
                             }
-                            property.Value = selected.Value.ToString();
+                            property.Value = selected.Name.ToString();
                             if (!string.IsNullOrEmpty(entry.errorMessage))
                             {
                                 property.Label = entry.errorMessage;

@@ -7,6 +7,7 @@ using Android.Widget;
 using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {

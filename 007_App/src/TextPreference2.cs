@@ -1,6 +1,7 @@
 using System.Xml;
 
 using nornedex.General.Forms;
+using Storage;
 
 
 namespace App

@@ -13,6 +13,7 @@ using System.Linq;
 using nornedex.Forms.Normal;
 using Android.Graphics;
 using App.Files;
+using Storage;
 
 namespace App
 {

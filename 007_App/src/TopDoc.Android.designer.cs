@@ -1,4 +1,5 @@
 using App.Configuration;
+using Storage;
 #pragma warning disable 1591
 
 namespace App
@@ -116,7 +117,7 @@ namespace App
 				EntryList entries = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries (index);
 				bool first = true;
 				foreach (ConfigEntry entry in entries) {
-					retval = AddTab (elem, entry.Name, entry.Source, !first && hasLinkage, hasDecisionTree);
+					retval = AddTab (elem, entry.Name, entry.Id, !first && hasLinkage, hasDecisionTree);
 					first = false;
 				}
 			}

@@ -9,6 +9,7 @@ using Android.Widget;
 
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -77,7 +78,7 @@ namespace App
 					EntryList entries = ConfiguredApplication.Instance.Store.GetEntryList(entryListId);
 					if (entries != null && entries.Count > 0)
 					{
-						this.checkItem = new TabPageItem(Activity, View, (View)null, StringDecoder.DecodeString(108708), entries[0].Caption, new EventHandler(OnCheckItemClick));
+						this.checkItem = new TabPageItem(Activity, View, (View)null, StringDecoder.DecodeString(108708), entries[0].Name, new EventHandler(OnCheckItemClick));
 						this.actionButton = this.checkItem.Handle;
 					}
 				}

@@ -3,6 +3,7 @@ namespace App
 	using System;
 	using System.Collections.ObjectModel;
 	using Mono.Data.Sqlite;
+	using Storage;
 
 	public class UserAccessFilter
 	{
@@ -27,7 +28,7 @@ namespace App
 				App.CacheItem cacheItem = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Find(processor.ContextId2);
 				if (cacheItem != null)
 				{
-					level = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetInt(cacheItem.Id, App.StringDecoder.DecodeString(109279), -1);
+					level = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetInt(cacheItem.Index, App.StringDecoder.DecodeString(109279), -1);
 				}
 				string cachedValue = global::nornedex.General.Forms.ConfiguredApplication.Instance.ReadCache(keyName, level);
 				foreach (string part in global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(App.StringDecoder.DecodeString(60289) + keyName).Split(new string[] { App.StringDecoder.DecodeString(3888) }, global::System.StringSplitOptions.RemoveEmptyEntries))
@@ -58,7 +59,7 @@ namespace App
 		/// </summary>
 		public bool Matches(global::Mono.Data.Sqlite.SqliteDataReader reader)
 		{
-			int rowId = App.DataAccess.ToInt(reader[App.StringDecoder.DecodeString(3934)]);
+			int rowId = Storage.SqliteStore.ToInt32(reader[App.StringDecoder.DecodeString(3934)]);
 			if (0 < targetId)
 			{
 				return rowId == targetId;

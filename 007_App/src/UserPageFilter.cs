@@ -51,7 +51,7 @@ namespace App
 		/// </summary>
 		public bool Matches(global::Mono.Data.Sqlite.SqliteDataReader reader)
 		{
-			int rowId = App.DataAccess.ToInt(reader[App.StringDecoder.DecodeString(3934)]);
+			int rowId = Storage.SqliteStore.ToInt32(reader[App.StringDecoder.DecodeString(3934)]);
 			if (0 < targetId)
 			{
 				return rowId == targetId;

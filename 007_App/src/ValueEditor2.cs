@@ -4,6 +4,7 @@ using System.Xml;
 using Android.Views;
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -31,7 +32,7 @@ namespace App
             cb.Text = "";
             ViewHelpers.SetMinimumWidth(cb, Layout.CheckBoxWidth);
             layout = ViewHelpers.CreateSecondaryLabel(MyForm, AlertLevel.Info);
-            ViewHelpers.SetTextViewText(layout, entry.Caption);
+            ViewHelpers.SetTextViewText(layout, entry.Name);
             cb.Click += new System.EventHandler(cb_Change);
             layout.Click += new System.EventHandler(layout_Click);
         }
@@ -148,7 +149,7 @@ namespace App
                 }
                 // The id is matched against the selector items by its string form.
                 ratioBar.SelectedIndex
-                    = ConfigEntry.FindPosition(ViewHelpers.GetItems(ratioBar),
+                    = ConfigEntry.FindIndexIgnoreCase(ViewHelpers.GetItems(ratioBar),
                         value.ToString());
             }
         }
@@ -180,7 +181,7 @@ namespace App
                     }
                     else if (tC is ComboBoxEx)
                     {
-                        ((ComboBoxEx)tC).SelectedIndex = ConfigEntry.FindPosition(ViewHelpers.GetItems((ComboBoxEx)tC), A.Value);
+                        ((ComboBoxEx)tC).SelectedIndex = ConfigEntry.FindIndexIgnoreCase(ViewHelpers.GetItems((ComboBoxEx)tC), A.Value);
                     }
                 }
             }

@@ -12,6 +12,7 @@ using Android.Runtime;
 using nornedex.Android.UI;
 using Android.Text;
 using static Android.Views.View;
+using Storage;
 
 namespace App
 {
@@ -63,7 +64,7 @@ namespace App
 			// text.
 			if (view is IFormHost) {
 				ComboBoxEx h = ((IFormHost)view).GetComboBoxEx();
-				h.SelectedIndex = ComboItem.FindIndex(GetItems(h), text);
+				h.SelectedIndex = ConfigEntry.FindIndex(GetItems(h), text);
 				return;
 			}
 			if (view is TimeSpanEditor) {
@@ -304,8 +305,8 @@ namespace App
 				if (imageSetId != -1) {
 					ViewHelpers.SetViewVisible(w, false);
 					AnnotationImageSet d = ConfiguredApplication.Instance.Store.GetAnnotationImageSet(imageSetId);
-					var yesItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119913), ComboItem.IndexOfName(d, StringDecoder.DecodeString(119913)), modeChanged);
-					var noItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119920), ComboItem.IndexOfName(d, StringDecoder.DecodeString(119920)), modeChanged);
+					var yesItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119913), ConfigEntry.IndexOfNameIgnoreCase(d, StringDecoder.DecodeString(119913)), modeChanged);
+					var noItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119920), ConfigEntry.IndexOfNameIgnoreCase(d, StringDecoder.DecodeString(119920)), modeChanged);
 					e.ImageModeYes = yesItem;
 					e.ImageModeNo = noItem;
 					// The widths are 0 and the weights are 0.7 + 0.15 + 0.15 = 1, matching

@@ -1,3 +1,4 @@
+using Storage;
 namespace App
 {
     public partial class ViewHelpers

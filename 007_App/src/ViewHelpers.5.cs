@@ -1,4 +1,5 @@
 using App.Configuration;
+using Storage;
 namespace App {
     using global::Android.Views;
     using global::nornedex.Android.UI;
@@ -65,7 +66,7 @@ namespace App {
                 string[] fieldNames = fieldName.Split(':', System.StringSplitOptions.None);
                 // With no colon the whole field name goes to FormatPhrase unchanged.
                 if (fieldNames.Length < 2) {
-                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatPhrase(entry.Original, fieldName);
+                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatPhrase(entry.Name, fieldName);
 
                 }
 
@@ -76,19 +77,19 @@ namespace App {
                 string fldName = fieldNames[0];
 
                 if (string.IsNullOrEmpty(fieldTag) || fieldTag == StringDecoder.DecodeString(127706)) {
-                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatPhrase(entry.Original, fldName);
+                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatPhrase(entry.Name, fldName);
 
                 }
                 if (fieldTag == StringDecoder.DecodeString(127725)) {
-                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatSingular(entry.Original, fldName);
+                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatSingular(entry.Name, fldName);
                 }
 
                 if (fieldTag == StringDecoder.DecodeString(127740)) {
-                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatPlural(entry.Original, fldName);
+                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatPlural(entry.Name, fldName);
                 }
 
                 if (fieldTag == StringDecoder.DecodeString(127753)) {
-                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatDefinite(entry.Original, fldName);
+                    return nornedex.General.Forms.ConfiguredApplication.theApp.Store.FormatDefinite(entry.Name, fldName);
                 }
             }
 

@@ -6,6 +6,7 @@ namespace App
     using Android.Views;
     using Android.Widget;
     using nornedex.Android.UI;
+    using Storage;
 
     public partial class ViewHelpers
     {
@@ -271,27 +272,27 @@ namespace App
                     var intRes = -1;
                     // A text match wins over an id match for the same item; items are checked in
                     // list order and the first hit returns.
-                    if (((ConfigEntry)item).Text == value)
+                    if (((ConfigEntry)item).Name == value)
                     {
-                        return ((ConfigEntry)item).Text;
+                        return ((ConfigEntry)item).Name;
                     }
                     else if (int.TryParse(value, out intRes) && ((ConfigEntry)item).Id == intRes)
                     {
-                        return ((ConfigEntry)item).Text;
+                        return ((ConfigEntry)item).Name;
                     }
                 }
                 else if (item is ChildEntry)
                 {
                     var guidRes = System.Guid.Empty;
-                    if (((ChildEntry)item).Text == value)
+                    if (((ChildEntry)item).Name == value)
                     {
-                        return ((ChildEntry)item).Text;
+                        return ((ChildEntry)item).Name;
                     }
                     else if (Guid.TryParse(value, out guidRes))
                     {
                         if (((ChildEntry)item).Id == guidRes)
                         {
-                            return ((ChildEntry)item).Text;
+                            return ((ChildEntry)item).Name;
                         }
                     }
                 }

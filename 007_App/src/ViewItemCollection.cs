@@ -1,5 +1,6 @@
 namespace App {
 	using System;
+	using Storage;
 
 	public abstract class ViewItemCollection : System.Collections.ObjectModel.Collection<ValueEditor2> {
 		private System.EventHandler changedHandler;

@@ -18,6 +18,7 @@ using Android.Widget;
 using Mono.Data.Sqlite;
 using nornedex.General.Forms;
 using App.Configuration;
+using Storage;
 
 namespace App {
     [Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
@@ -765,18 +766,18 @@ namespace App {
                 return true;
             }
 
-            int id = DataAccess.ToInt32(reader[StringDecoder.DecodeString(3934)]);
+            int id = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]);
             return (ConfiguredApplication.Instance.Store.GetOptionGrid(id, filterKey).IndexOfButton(filterValue) != -1);
         }
 
         public static bool IsRowActive(SqliteDataReader reader) {
-            FormXmlProcessor processor = new FormXmlProcessor(DataAccess.ToGuid(reader[StringDecoder.DecodeString(7309)]));
+            FormXmlProcessor processor = new FormXmlProcessor(SqliteStore.ToGuid(reader[StringDecoder.DecodeString(7309)]));
             return processor.ValidateAllPaths();
         }
 
         private bool MatchesFilter(SqliteDataReader reader) {
             if (idFilter != null) {
-                Int32 id = DataAccess.ToInt32(reader[StringDecoder.DecodeString(66353)]);
+                Int32 id = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
                 return idFilter.Contains(id);
             }
             return true;
@@ -938,7 +939,7 @@ namespace App {
             string parameterNames = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157952));
             string assignmentXml = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157999));
             if (!string.IsNullOrEmpty(parameterNames) || !string.IsNullOrEmpty(assignmentXml)) {
-                if (cacheItem.Xml != null) {
+                if (cacheItem.Document != null) {
                     XmlDocument xmlDocument = ConfiguredApplication.Instance.Store.GetRecordXml(workOrderId);
                     XmlElement xmlElement;
                     if (xmlDocument == null) {
@@ -984,7 +985,7 @@ namespace App {
                                             // created record stops further elements for this name,
                                             // but an element whose key already exists returns
                                             // Guid.Empty and the search moves on.
-                                            foreach (XmlElement xmlElement5 in cacheItem.Xml.SelectNodes(StringDecoder.DecodeString(3107) + value + StringDecoder.DecodeString(158084))) {
+                                            foreach (XmlElement xmlElement5 in cacheItem.Document.SelectNodes(StringDecoder.DecodeString(3107) + value + StringDecoder.DecodeString(158084))) {
                                                 foreach (XmlAttribute xmlAttribute in xmlElement5.Attributes) {
                                                     // Any non-empty attribute other than the excluded
                                                     // value makes the element count as filled. An
@@ -1008,7 +1009,7 @@ namespace App {
                                 }
                             }
                         } else {
-                            foreach (XmlElement xmlElement6 in cacheItem.Xml.SelectNodes(StringDecoder.DecodeString(158093))) {
+                            foreach (XmlElement xmlElement6 in cacheItem.Document.SelectNodes(StringDecoder.DecodeString(158093))) {
                                 string attribute = xmlElement6.GetAttribute(parameterNames + StringDecoder.DecodeString(115655));
                                 if (!string.IsNullOrEmpty(attribute)) {
                                     int num2 = -1;
@@ -1020,8 +1021,8 @@ namespace App {
                                         // gets a record if that default is set and positive.
                                         bool flag2 = false;
                                         if (itemRecord != null) {
-                                            if (itemRecord.Attributes != null) {
-                                                foreach (DictionaryEntry dictionaryEntry in itemRecord.Attributes) {
+                                            if (itemRecord.Properties != null) {
+                                                foreach (DictionaryEntry dictionaryEntry in itemRecord.Properties) {
                                                     // Every attribute of the item record that starts
                                                     // with the prefix and holds a valid id other than -1
                                                     // produces its own assignment record. One element
@@ -1082,7 +1083,7 @@ namespace App {
                                     // The question id may be a template expanded against the
                                     // secondary item record. A result that does not parse gives
                                     // -1, and the whole question assignment is then skipped.
-                                    int questionId = ViewHelpers.ParseIntOrDefault(ComboBoxRow.ExpandTemplate(XmlHelper.ReadAttribute(questionAssignment, StringDecoder.DecodeString(158156), ""), itemRecord.Attributes, itemRecord.Xml), -1);
+                                    int questionId = ViewHelpers.ParseIntOrDefault(ComboBoxRow.ExpandTemplate(XmlHelper.ReadAttribute(questionAssignment, StringDecoder.DecodeString(158156), ""), itemRecord.Properties, itemRecord.Document), -1);
                                     if (questionId > 0) {
                                         foreach (XmlElement assignmentElement in questionAssignment.SelectNodes(StringDecoder.DecodeString(109557))) {
                                             if (assignmentElement.Name == StringDecoder.DecodeString(158196)) {
@@ -1091,7 +1092,7 @@ namespace App {
                                                     EntryList entries = ControlNode.CreateItemList(questionId, assignmentElement, StringDecoder.DecodeString(63596));
                                                     foreach (ConfigEntry entry in entries) {
                                                         if (storedDocument != null) {
-                                                            if (storedDocument.SelectSingleNode(StringDecoder.DecodeString(158244) + entry.Tag.ToString() + StringDecoder.DecodeString(2861)) != null) {
+                                                            if (storedDocument.SelectSingleNode(StringDecoder.DecodeString(158244) + entry.Id.ToString() + StringDecoder.DecodeString(2861)) != null) {
                                                                 continue;
                                                             }
                                                         }
@@ -1100,10 +1101,10 @@ namespace App {
                                                         // element means the record was already created,
                                                         // which keeps repeated syncs from creating
                                                         // duplicates.
-                                                        string key = string.Format(StringDecoder.DecodeString(158287), questionId, entry.Tag, targetId);
+                                                        string key = string.Format(StringDecoder.DecodeString(158287), questionId, entry.Id, targetId);
                                                         if (!(xmlElement2.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), key)) is XmlElement)) {
                                                             Guid newId = ConfiguredApplication.Instance.CreateRecord(workOrderId, targetId);
-                                                            ApplyParameters(newId, assignmentElement, entry.Tag, itemRecord);
+                                                            ApplyParameters(newId, assignmentElement, entry.Id, itemRecord);
                                                             XmlElement link = xmlDocument.CreateElement(StringDecoder.DecodeString(127818));
                                                             xmlElement2.AppendChild(link);
                                                             link.SetAttribute(StringDecoder.DecodeString(6761), key);
@@ -1119,8 +1120,8 @@ namespace App {
                                                             // Only excluded items that are not in the current
                                                             // entry list are considered. An item present in both
                                                             // is kept.
-                                                            if (ConfigEntry.IndexOf(entries, excluded.Tag) == -1) {
-                                                                string excludedKey = string.Format(StringDecoder.DecodeString(158287), questionId, excluded.Tag, targetId);
+                                                            if (ConfigEntry.FindIndexById(entries, excluded.Id) == -1) {
+                                                                string excludedKey = string.Format(StringDecoder.DecodeString(158287), questionId, excluded.Id, targetId);
                                                                 XmlElement link = xmlElement2.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), excludedKey)) as XmlElement;
                                                                 if (link != null) {
                                                                     Guid linkedId = XmlHelper.GetGuidAttribute(link, StringDecoder.DecodeString(103872));
@@ -1132,7 +1133,7 @@ namespace App {
                                                                                 // attribute whose expression evaluates false for the
                                                                                 // excluded item. The record itself is deleted
                                                                                 // afterwards either way, once ownership matches.
-                                                                                if (!new TokenResolver(XmlHelper.ReadAttribute(assignmentElement, StringDecoder.DecodeString(63596) + suffix), excluded.Tag).Evaluate()) {
+                                                                                if (!new TokenResolver(XmlHelper.ReadAttribute(assignmentElement, StringDecoder.DecodeString(63596) + suffix), excluded.Id).Evaluate()) {
                                                                                     XmlElement removals = xmlElement.SelectSingleNode(StringDecoder.DecodeString(158482)) as XmlElement;
                                                                                     if (removals == null) {
                                                                                         removals = xmlDocument.CreateElement(StringDecoder.DecodeString(158482));
@@ -1140,11 +1141,11 @@ namespace App {
                                                                                     }
                                                                                     XmlElement removal = xmlDocument.CreateElement(StringDecoder.DecodeString(150654));
                                                                                     removals.AppendChild(removal);
-                                                                                    removal.SetAttribute(StringDecoder.DecodeString(6761), excluded.Tag.ToString());
+                                                                                    removal.SetAttribute(StringDecoder.DecodeString(6761), excluded.Id.ToString());
                                                                                     removal.SetAttribute(StringDecoder.DecodeString(103872), linkedId.ToString());
                                                                                     removal.SetAttribute(StringDecoder.DecodeString(7172), StringDecoder.DecodeString(158503));
                                                                                     string recordName = ConfiguredApplication.Instance.Store.GetRecordName(targetId);
-                                                                                    removal.SetAttribute(StringDecoder.DecodeString(68316), string.Format(StringDecoder.DecodeString(158520), new object[] { recordName, excluded.Caption, conditionAttribute.Value, nornedex.General.Utilities.Misc.FormatTimestamp(DateTime.Now) }));
+                                                                                    removal.SetAttribute(StringDecoder.DecodeString(68316), string.Format(StringDecoder.DecodeString(158520), new object[] { recordName, excluded.Name, conditionAttribute.Value, nornedex.General.Utilities.Misc.FormatTimestamp(DateTime.Now) }));
                                                                                 }
                                                                             }
                                                                         }
@@ -1171,7 +1172,7 @@ namespace App {
                                                         Collection<Guid> replacedGuids = new Collection<Guid>();
                                                         foreach (ConfigEntry entry in entries) {
                                                             if (storedDocument != null) {
-                                                                if (storedDocument.SelectSingleNode(StringDecoder.DecodeString(158244) + entry.Tag.ToString() + StringDecoder.DecodeString(2861)) != null) {
+                                                                if (storedDocument.SelectSingleNode(StringDecoder.DecodeString(158244) + entry.Id.ToString() + StringDecoder.DecodeString(2861)) != null) {
                                                                     continue;
                                                                 }
                                                             }
@@ -1179,7 +1180,7 @@ namespace App {
                                                             // unlike the three-part key above. That lets one
                                                             // item's link be re-pointed at a new record when its
                                                             // target changes.
-                                                            string key = string.Format(StringDecoder.DecodeString(158672), entry.Tag);
+                                                            string key = string.Format(StringDecoder.DecodeString(158672), entry.Id);
                                                             XmlElement link = xmlElement2.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), key)) as XmlElement;
                                                             if (link == null) {
                                                                 pendingEntries.Add(entry);
@@ -1196,7 +1197,7 @@ namespace App {
                                                                         pendingEntries.Add(entry);
                                                                     }
                                                                 } else {
-                                                                    ItemRecord2 entryRecord = ConfiguredApplication.Instance.Store.GetItemRecordById(entry.Tag);
+                                                                    ItemRecord2 entryRecord = ConfiguredApplication.Instance.Store.GetItemRecordById(entry.Id);
                                                                     string primaryId = entryRecord.ReadAttribute(StringDecoder.DecodeString(158687), "");
                                                                     string secondaryId = entryRecord.ReadAttribute(StringDecoder.DecodeString(158704), "");
                                                                     if (!string.IsNullOrEmpty(primaryId)) {
@@ -1224,9 +1225,9 @@ namespace App {
                                                             ConfiguredApplication.Instance.Store.DeleteRecord(replacedGuid);
                                                         }
                                                         foreach (ConfigEntry entry in pendingEntries) {
-                                                            string key = string.Format(StringDecoder.DecodeString(158672), entry.Tag);
+                                                            string key = string.Format(StringDecoder.DecodeString(158672), entry.Id);
                                                             Guid newId = ConfiguredApplication.Instance.CreateRecord(workOrderId, targetId);
-                                                            ApplyParameters(newId, assignmentElement, entry.Tag, itemRecord);
+                                                            ApplyParameters(newId, assignmentElement, entry.Id, itemRecord);
                                                             XmlElement link = xmlElement2.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), key)) as XmlElement;
                                                             if (link == null) {
                                                                 XmlElement newLink = xmlDocument.CreateElement(StringDecoder.DecodeString(127818));
@@ -1313,7 +1314,7 @@ namespace App {
                     string text = xmlAttribute.Name.Substring(StringDecoder.DecodeString(158229).Length);
                     string attribute = assignmentElement.GetAttribute(StringDecoder.DecodeString(158848) + text, "");
                     ItemRecord2 itemRecord = ConfiguredApplication.Instance.Store.GetItemRecordById(itemId);
-                    string text2 = ComboBoxRow.ExpandTemplate(attribute, itemRecord.Attributes, sourceRecord.Xml);
+                    string text2 = ComboBoxRow.ExpandTemplate(attribute, itemRecord.Properties, sourceRecord.Document);
                     ConfiguredApplication.Instance.Store.SetRecordValue(recordGuid, xmlAttribute.Value, text2);
                 }
             }

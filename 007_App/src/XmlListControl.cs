@@ -5,6 +5,7 @@ using Android.Views;
 using Android.Widget;
 using Mono.Data.Sqlite;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
@@ -70,12 +71,12 @@ namespace App
 				}
 				// Config entries are looked up by Tag and all other entries by Key; any other
 				// NamedItem type throws on the cast.
-				ItemRecord2 record = named is ConfigEntry ? ConfiguredApplication.Instance.Store.GetItem (((ConfigEntry)named).Tag) : ConfiguredApplication.Instance.Store.GetItem (((ChildEntry)named).Key);
+				ItemRecord2 record = named is ConfigEntry ? ConfiguredApplication.Instance.Store.GetItem (((ConfigEntry)named).Id) : ConfiguredApplication.Instance.Store.GetItem (((ChildEntry)named).Id);
 				foreach (XmlAttribute attribute in doc.SelectNodes (StringDecoder.DecodeString (106431))) {
 					// Only attribute values containing the placeholder marker are expanded, so
 					// static attributes are left as written.
 					if (attribute.Value.IndexOf (StringDecoder.DecodeString (96932)) != -1) {
-						attribute.Value = ComboBoxRow.ExpandTemplate (attribute.Value, record.Fields, record.Document);
+						attribute.Value = ComboBoxRow.ExpandTemplate (attribute.Value, record.Properties, record.Document);
 					}
 				}
 				group.AddXml (doc);

@@ -4,6 +4,7 @@ using System.Xml;
 using NCalc;
 using static App.StringDecoder;
 using App.Configuration;
+using Storage;
 namespace App
 {
     /// <summary>
@@ -42,36 +43,36 @@ namespace App
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo(value);
-                        else if (string.IsNullOrEmpty(item.Owner.Name))
+                        else if (string.IsNullOrEmpty(item.Owner.FirstValue))
                             item.Owner.
-                                Name = value;
+                                FirstValue = value;
                     }
                     else if (childName == DecodeString(109396))
                     {
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo();
-                        if (string.IsNullOrEmpty(item.Owner.Value))
+                        if (string.IsNullOrEmpty(item.Owner.SecondValue))
                             item.Owner.
-                                Value = value;
+                                SecondValue = value;
                     }
                     else if (childName == DecodeString(109421))
                     {
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo();
-                        if (string.IsNullOrEmpty(item.Owner.Category))
+                        if (string.IsNullOrEmpty(item.Owner.ThirdValue))
                             item.Owner.
-                                Category = value;
+                                ThirdValue = value;
                     }
                     else if (childName == DecodeString(109446))
                     {
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo();
-                        if (string.IsNullOrEmpty(item.Owner.Description))
+                        if (string.IsNullOrEmpty(item.Owner.FourthValue))
                             item.Owner.
-                                Description = value;
+                                FourthValue = value;
                     }
                     else
                     {

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Xml;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace App
 {
@@ -323,7 +324,7 @@ namespace App
             AutoResetEvent loadedSignal = new AutoResetEvent(false);
             System.String storagePath = nornedex.General.Utilities.Misc.GetStoragePath(ConfiguredApplication.Instance.DataDirectory);
             Collection<FileEntry> images = ConfiguredApplication.Instance.Store.ConfigStore.GetPendingFiles(ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6351), false), ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6412), false));
-            DataAccess.UserSession session = new DataAccess.UserSession(ConfiguredApplication.Instance.ConfigDocument.Document.SelectSingleNode(StringDecoder.DecodeString(6303)) as XmlElement, ConfiguredApplication.Instance.CurrentUser.UserId);
+            SqliteStore.EntryCriteria session = new SqliteStore.EntryCriteria(ConfiguredApplication.Instance.ConfigDocument.Document.SelectSingleNode(StringDecoder.DecodeString(6303)) as XmlElement, ConfiguredApplication.Instance.CurrentUser.UserId);
             Collection<FileEntry> icons = ConfiguredApplication.Instance.Store.ConfigStore.GetUserFiles(session);
             if (images != null)
             {

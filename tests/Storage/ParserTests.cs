@@ -47,7 +47,7 @@ namespace Tests.Storage
             doc.LoadXml("<page/>");
             var process = Guid.NewGuid();
 
-            var xml = PageXmlBuilder.BuildPageXml(4, doc, 17, process, "3");
+            var xml = CacheItem.BuildPageXml(4, doc, 17, process, "3");
 
             var result = new XmlDocument();
             result.LoadXml(xml);

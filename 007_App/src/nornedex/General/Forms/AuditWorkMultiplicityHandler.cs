@@ -1,5 +1,5 @@
 using CalculationsMD;
-using DataMD;
+using Storage;
 using pelnero.General.Xml;
 using nornedex.General;
 using nornedex.General.Assemblies;

@@ -10,6 +10,7 @@ using System.Xml;
 using System.Collections;
 using nornedex.Android.UI;
 using App;
+using Storage;
 
 namespace nornedex.General.Forms
 {
@@ -100,7 +101,7 @@ namespace nornedex.General.Forms
             }
             else if (item is ChildEntry)
             {
-                object res = ((ChildEntry)item).TheObject;
+                object res = ((ChildEntry)item).Id;
                 return res;
             }
             return null;
@@ -129,7 +130,7 @@ namespace nornedex.General.Forms
             ChildEntry d = SelectedItem as ChildEntry;
             if (d != null)
             {
-                return d.TheObject;
+                return d.Id;
             }
             return Guid.Empty;
         }
@@ -543,7 +544,7 @@ namespace nornedex.General.Forms
 
             if (item is ChildEntry)
             {
-                Guid guid = ((ChildEntry)item).TheObject;
+                Guid guid = ((ChildEntry)item).Id;
                 return guid.ToString(StringDecoder.DecodeString(104855));
             }
 
@@ -635,13 +636,13 @@ namespace nornedex.General.Forms
                 if (stringListId.StartsWith(StringDecoder.DecodeString(69831)))
                 {
                     Guid dataListId = new Guid(stringListId);
-                    SelectedIndex = ChildEntry.IndexOf((IList)ViewHelpers.GetItems(this), dataListId);
+                    SelectedIndex = ChildEntry.IndexOfId((IList)ViewHelpers.GetItems(this), dataListId);
 
                 }
                 else
                 {
                     score = Convert.ToInt32(stringListId);
-                    SelectedIndex = ConfigEntry.IndexOf((IList)ViewHelpers.GetItems(this), stringListId);
+                    SelectedIndex = ConfigEntry.FindIndex((IList)ViewHelpers.GetItems(this), stringListId);
                 }
 
 
@@ -675,7 +676,7 @@ namespace nornedex.General.Forms
                 {
 
                     m_score = oldScore;
-                    SelectedIndex = ConfigEntry.IndexOfValue((IList)ViewHelpers.GetItems(this), stringId);
+                    SelectedIndex = ConfigEntry.FindIndex((IList)ViewHelpers.GetItems(this), stringId);
                 }
 
             }

@@ -9,6 +9,7 @@ using Android.Views;
 using App;
 using nornedex.General.Utilities;
 using Intent = Android.Content.Intent;
+using Storage;
 
 namespace nornedex.General.Forms
 {
@@ -409,7 +410,7 @@ namespace nornedex.General.Forms
 				// Guid.Empty is returned then.
 				foreach (Guid existingGuid in existingGuids)
 				{
-					if (Store.GetIdByGuid(existingGuid) == pageItem.Id)
+					if (Store.GetIdByGuid(existingGuid) == pageItem.Index)
 					{
 						createPage = false;
 						break;

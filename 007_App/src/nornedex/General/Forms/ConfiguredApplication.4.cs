@@ -24,7 +24,7 @@ using nornedex.General.Dashboard;
 using nornedex.MobileAppMD;
 using nornedex.General.Calculations;
 using nornedex.Document;
-using nornedex.Database;
+using Storage;
 using nornedex.General.MQTT;
 using App;
 using App.Configuration;

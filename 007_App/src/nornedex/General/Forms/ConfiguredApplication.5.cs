@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using App;
 using App.Configuration;
+using Storage;
 
 namespace nornedex.General.Forms
 {

@@ -25,6 +25,7 @@ using nornedex.General.Utilities;
 using nornedex.General.Services.Threading;
 using App.Configuration;
 using App.Files;
+using Storage;
 
 namespace nornedex.General.Forms
 {

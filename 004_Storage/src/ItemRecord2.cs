@@ -10,14 +10,14 @@ namespace Storage
   /// A named settings section whose values are string-keyed strings; each typed getter falls back
   /// to the default when values are absent.
   /// </summary>
-  public class ConfigSection
+  public class ItemRecord2
   {
     private string name;
     private Hashtable values;
     private int version;
     private XmlDocument document;
 
-    public ConfigSection(string name)
+    public ItemRecord2(string name)
     {
       this.name = name;
     }
@@ -34,7 +34,7 @@ namespace Storage
       }
     }
 
-    public Hashtable Values
+    public Hashtable Properties
     {
       get
       {
@@ -70,6 +70,10 @@ namespace Storage
       }
     }
 
+    public int RecordId { get; set; }
+
+    public string FilePath { get; set; }
+
     public int GetInt(string key, int defaultValue)
     {
       if (this.values != null)
@@ -89,7 +93,7 @@ namespace Storage
       return defaultValue;
     }
 
-    public string GetString(string key, string defaultValue)
+    public string ReadAttribute(string key, string defaultValue)
     {
       if (this.values != null)
       {

@@ -5,19 +5,19 @@ namespace Storage
   /// <summary>
   /// Builds entries from names alone, each with index -1 meaning no index assigned.
   /// </summary>
-  public class IndexedEntryCollection : Collection<IndexedEntry>
+  public class EntryList : Collection<ConfigEntry>
   {
-    public IndexedEntryCollection(string[] names)
+    public EntryList(string[] names)
     {
       string[] array = names;
       for (int i = 0; i < array.Length; i++)
       {
         string name = array[i];
-        base.Add(new IndexedEntry(-1, name));
+        base.Add(new ConfigEntry(-1, name));
       }
     }
 
-    public IndexedEntryCollection()
+    public EntryList()
     {
     }
   }

@@ -5,5 +5,5 @@ namespace Storage
     /// <summary>
     /// Gets the reader at its current row; returning true keeps that row.
     /// </summary>
-    public delegate bool RowFilter(SqliteDataReader reader);
+    public delegate bool ComboChangeHandler(SqliteDataReader reader);
 }

@@ -4,18 +4,18 @@ using System.Collections;
 
 namespace Storage
 {
-  public class IndexedEntry : IComparable, IRecord
+  public class ConfigEntry : IComparable, IRecord
   {
     private int index;
     private string name;
 
-    public IndexedEntry(int index, string name)
+    public ConfigEntry(int index, string name)
     {
       this.index = index;
       this.name = name;
     }
 
-    public int Index
+    public int Id
     {
       get
       {
@@ -37,7 +37,7 @@ namespace Storage
     }
 
     /// <summary>
-    /// Orders by name; a null sorts first, and any object that is not an IndexedEntry compares as
+    /// Orders by name; a null sorts first, and any object that is not an ConfigEntry compares as
     /// equal.
     /// </summary>
     int IComparable.CompareTo(object other)
@@ -46,7 +46,7 @@ namespace Storage
       {
         return 1;
       }
-      IndexedEntry entry = other as IndexedEntry;
+      ConfigEntry entry = other as ConfigEntry;
       if (entry != null)
       {
         return string.Compare(this.Name, entry.Name);
@@ -56,12 +56,12 @@ namespace Storage
 
     public static int FindIndex(IList list, string value)
     {
-      return Storage.IndexedEntry.FindIndexMatching(list, value, false);
+      return Storage.ConfigEntry.FindIndexMatching(list, value, false);
     }
 
     public static int FindIndexIgnoreCase(IList list, string value)
     {
-      return Storage.IndexedEntry.FindIndexMatching(list, value, true);
+      return Storage.ConfigEntry.FindIndexMatching(list, value, true);
     }
 
     /// <summary>
@@ -76,28 +76,28 @@ namespace Storage
       string lowerValue = (!string.IsNullOrEmpty(value)) ? value.ToLower() : value;
       foreach (object item in list)
       {
-        if (item is Storage.IndexedEntry)
+        if (item is Storage.ConfigEntry)
         {
-          int entryIndex = ((Storage.IndexedEntry)item).Index;
+          int entryIndex = ((Storage.ConfigEntry)item).Id;
           // Index -1 can be matched by the value "-1", so unassigned entries are reachable this
           // way.
           if (entryIndex.ToString() == value)
           {
             return list.IndexOf(item);
           }
-          if (matchName && ((Storage.IndexedEntry)item).Name.ToLower() == lowerValue && result == -1)
+          if (matchName && ((Storage.ConfigEntry)item).Name.ToLower() == lowerValue && result == -1)
           {
             result = list.IndexOf(item);
           }
         }
-        else if (item is Storage.GuidEntry)
+        else if (item is Storage.ChildEntry)
         {
-          Guid id = ((Storage.GuidEntry)item).Id;
+          Guid id = ((Storage.ChildEntry)item).Id;
           if (id.ToString(StringTable.ReadString(64)) == value)
           {
             return list.IndexOf(item);
           }
-          if (matchName && ((Storage.GuidEntry)item).Name.ToLower() == lowerValue && result == -1)
+          if (matchName && ((Storage.ChildEntry)item).Name.ToLower() == lowerValue && result == -1)
           {
             result = list.IndexOf(item);
           }
@@ -114,14 +114,14 @@ namespace Storage
       string lowerName = name.ToLower();
       foreach (object item in list)
       {
-        if (item is Storage.IndexedEntry)
+        if (item is Storage.ConfigEntry)
         {
-          if (((Storage.IndexedEntry)item).Name.ToLower() == lowerName)
+          if (((Storage.ConfigEntry)item).Name.ToLower() == lowerName)
           {
             return list.IndexOf(item);
           }
         }
-        else if (item is Storage.GuidEntry && ((Storage.GuidEntry)item).Name.ToLower() == lowerName)
+        else if (item is Storage.ChildEntry && ((Storage.ChildEntry)item).Name.ToLower() == lowerName)
         {
           return list.IndexOf(item);
         }
@@ -138,14 +138,14 @@ namespace Storage
       CompareInfo compareInfo = CultureInfo.InvariantCulture.CompareInfo;
       foreach (object item in list)
       {
-        if (item is Storage.IndexedEntry)
+        if (item is Storage.ConfigEntry)
         {
-          if (compareInfo.Compare(((Storage.IndexedEntry)item).Name, name, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) == 0)
+          if (compareInfo.Compare(((Storage.ConfigEntry)item).Name, name, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) == 0)
           {
             return list.IndexOf(item);
           }
         }
-        else if (item is Storage.GuidEntry && compareInfo.Compare(((Storage.GuidEntry)item).Name, name, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) == 0)
+        else if (item is Storage.ChildEntry && compareInfo.Compare(((Storage.ChildEntry)item).Name, name, CompareOptions.IgnoreCase | CompareOptions.IgnoreNonSpace) == 0)
         {
           return list.IndexOf(item);
         }
@@ -154,15 +154,15 @@ namespace Storage
     }
 
     /// <summary>
-    /// GuidEntry items are never matched here, even when they appear in the same list.
+    /// ChildEntry items are never matched here, even when they appear in the same list.
     /// </summary>
     public static int FindIndexById(IList list, int id)
     {
       foreach (object item in list)
       {
-        if (item is Storage.IndexedEntry)
+        if (item is Storage.ConfigEntry)
         {
-          if (((Storage.IndexedEntry)item).Index == id)
+          if (((Storage.ConfigEntry)item).Id == id)
           {
             return list.IndexOf(item);
           }
@@ -172,26 +172,26 @@ namespace Storage
     }
 
     /// <summary>
-    /// Returns the entry's own Index rather than its list position; -1 when the name is missing or
-    /// the match is a GuidEntry.
+    /// Returns the entry's own Id rather than its list position; -1 when the name is missing or
+    /// the match is a ChildEntry.
     /// </summary>
     public static int GetIndexByName(IList list, string name)
     {
-      int num = Storage.IndexedEntry.IndexOfNameIgnoreCase(list, name);
-      if (num != -1 && list[num] is Storage.IndexedEntry)
+      int num = Storage.ConfigEntry.IndexOfNameIgnoreCase(list, name);
+      if (num != -1 && list[num] is Storage.ConfigEntry)
       {
-        return ((Storage.IndexedEntry)list[num]).Index;
+        return ((Storage.ConfigEntry)list[num]).Id;
       }
       return -1;
     }
 
-    public static void ValidateCollection(IndexedEntryCollection list)
+    public static void ValidateCollection(EntryList list)
     {
     }
 
     public object GetValue()
     {
-      return this.Index;
+      return this.Id;
     }
 
     public string GetName()

@@ -6,12 +6,12 @@ namespace Storage
   /// <summary>
   /// A record pairing a GUID id with a display name.
   /// </summary>
-  public class GuidEntry : IRecord
+  public class ChildEntry : IRecord
   {
     private Guid id;
     private string name;
 
-    public GuidEntry(Guid id, string name)
+    public ChildEntry(Guid id, string name)
     {
       this.id = id;
       this.name = name;
@@ -46,7 +46,7 @@ namespace Storage
     {
       foreach (object item in list)
       {
-        if (item is Storage.GuidEntry && ((Storage.GuidEntry)item).Id == id)
+        if (item is Storage.ChildEntry && ((Storage.ChildEntry)item).Id == id)
         {
           return list.IndexOf(item);
         }
