@@ -12,6 +12,8 @@ using System.Xml;
 using Mono.Data.Sqlite;
 
 using nornedex.Android.UI;
+using App.Configuration;
+using Storage;
 
 namespace App
 {

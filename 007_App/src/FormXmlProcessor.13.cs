@@ -5,6 +5,8 @@ using nornedex;
 using nornedex.Calculations.Business.Logic;
 using nornedex.General;
 using nornedex.Services.Auxiliary_Class;
+using App.Configuration;
+using App.Files;
 
 namespace App
 {

@@ -12,6 +12,8 @@ namespace App {
     using Android.Widget;
     using Android.App;
     using Java.Lang;
+    using App.Configuration;
+    using Storage;
     
     
     public partial class FormXmlProcessor : IPageProvider {
@@ -333,7 +335,7 @@ namespace App {
             try {
                 while (myEnum.MoveNext()) {
                     XmlElement myElem = ((XmlElement)(myEnum.Current));
-                    retVal.Add(XmlHelper.GetAttribute(myElem, StringDecoder.DecodeString(68316)));
+                    retVal.Add(XmlHelper.ReadAttribute(myElem, StringDecoder.DecodeString(68316)));
                 }
             }
             finally {
@@ -377,7 +379,7 @@ namespace App {
                         // entry. Each check gets that entry's value and index, so a single element
                         // can yield several results.
                         foreach (ConfigEntry ac in nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetConfigEntries(recNum)) {
-                            DelimitedList tempRetVal2 = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, ac.Value, ac.Index);
+                            DelimitedList tempRetVal2 = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, ac.Name, ac.Id);
                             if ((tempRetVal2.IsQuoted == false)) {
                                 retVal.IsQuoted = false;
                                 if ((collectAll == true)) {
@@ -394,7 +396,7 @@ namespace App {
                     else {
                         // An element without a record number is checked once, against its resolved
                         // attribute value. Index -1 marks that it is not tied to a config entry.
-                        DelimitedList tempRetVal = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, XmlHelper.GetResolvedAttribute(myElem, StringDecoder.DecodeString(73249), "", nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), -1);
+                        DelimitedList tempRetVal = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, XmlHelper.GetAttributeText(myElem, StringDecoder.DecodeString(73249), "", nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), -1);
                         if ((tempRetVal.IsQuoted == false)) {
                             retVal.IsQuoted = false;
                             if ((collectAll == true)) {

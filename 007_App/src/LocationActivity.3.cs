@@ -1,3 +1,5 @@
+using App.Configuration;
+using Storage;
 namespace App
 {
 
@@ -244,7 +246,7 @@ namespace App
             // ContextTarget and IsInputFocused are stored on the instance because
             // AddContextMenuItems reads them, so they must be set before the calls below.
             ContextTarget = FindNodeForView(v);
-            IsInputFocused = ContextTarget != null && XmlHelper.GetBool(ContextTarget.Node, StringDecoder.DecodeString(146976), false);
+            IsInputFocused = ContextTarget != null && XmlHelper.GetBoolAttribute(ContextTarget.Node, StringDecoder.DecodeString(146976), false);
             if (ContextTarget != null) {
                 ActiveTextBox = v as nornedex.Android.UI.TextBox;
                 if (ActiveTextBox != null) {
@@ -265,17 +267,17 @@ namespace App
             int order = startOrder;
             // A missing attribute gives -1 as the list id. The entry and child lookups both use
             // this same id.
-            EntryList entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(XmlHelper.GetInt(ContextTarget.Node, attributeName, -1));
+            EntryList entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1));
             if (entries != null) {
                 foreach (ConfigEntry entry in entries) {
                     // Entries with empty text are skipped and do not use up an order slot.
-                    if (!string.IsNullOrEmpty(entry.Text)) {
+                    if (!string.IsNullOrEmpty(entry.Name)) {
                         if (IsInputFocused) {
                             // When the target is flagged, entry text is rendered as markup.
                             // Otherwise it is shown as plain text.
-                            menu.Add(0, entry.Id, order, ViewHelpers.FromMarkup(entry.Text));
+                            menu.Add(0, entry.Id, order, ViewHelpers.FromMarkup(entry.Name));
                         } else {
-                            menu.Add(0, entry.Id, order, new Java.Lang.String(entry.Text));
+                            menu.Add(0, entry.Id, order, new Java.Lang.String(entry.Name));
                         }
 
                         order++;
@@ -283,10 +285,10 @@ namespace App
                 }
             }
 
-            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetChildEntries(XmlHelper.GetInt(ContextTarget.Node, attributeName, -1), null);
+            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetChildEntries(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1), null);
             if (childEntries != null) {
                 foreach (ChildEntry childEntry in childEntries) {
-                    if (!string.IsNullOrEmpty(childEntry.Text)) {
+                    if (!string.IsNullOrEmpty(childEntry.Name)) {
                         if (CommandIds == null) {
                             CommandIds = new System.Collections.Generic.Dictionary<int, System.Guid>();
                         }
@@ -296,11 +298,11 @@ namespace App
                         // -10003. The map is not cleared here, so ids keep decreasing across
                         // menus, and each id maps back to its child Guid.
                         int commandId = -1 * (CommandIds.Count + 10000);
-                        CommandIds.Add(commandId, childEntry.EntryGuid);
+                        CommandIds.Add(commandId, childEntry.Id);
                         if (IsInputFocused) {
-                            menu.Add(0, commandId, order, ViewHelpers.FromMarkup(childEntry.Text));
+                            menu.Add(0, commandId, order, ViewHelpers.FromMarkup(childEntry.Name));
                         } else {
-                            menu.Add(0, commandId, order, new Java.Lang.String(childEntry.Text));
+                            menu.Add(0, commandId, order, new Java.Lang.String(childEntry.Name));
                         }
 
                         order++;
@@ -347,11 +349,11 @@ namespace App
                 // configuration come from the sub-document handler context, and if that is null
                 // ConfigSource is left unchanged.
                 if (!string.IsNullOrEmpty(configXml)) {
-                    ConfigSource = new AppSettings(configXml);
+                    ConfigSource = new XmlSettings(configXml);
                 } else {
                     FormXmlProcessor processor = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.HandlerContext;
                     if (processor != null) {
-                        ConfigSource = new AppSettings((System.Xml.XmlDocument)processor.Configuration);
+                        ConfigSource = new XmlSettings((System.Xml.XmlDocument)processor.Configuration);
                     }
                 }
 

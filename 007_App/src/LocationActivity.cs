@@ -6,13 +6,16 @@ using System.Xml;
 using Android.Graphics;
 using Android.Views;
 using Android.Widget;
+using App.Configuration;
+using App.Files;
+using Storage;
 
 namespace App
 {
 	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
 	public partial class LocationActivity : ActivityBase, global::Android.Locations.ILocationListener
 	{
-		protected AppSettings ConfigSource;
+		protected XmlSettings ConfigSource;
 		public HomeScreen Adapter;
 		protected BannerLayout Drawer;
 		protected global::Android.Widget.SearchView SearchBox;
@@ -69,7 +72,7 @@ namespace App
 		/// </summary>
 		public LocationActivity (System.Xml.XmlDocument document)
 		{
-			ConfigSource = new AppSettings(document);
+			ConfigSource = new XmlSettings(document);
 			InitializeActivity();
 		}
 
@@ -85,7 +88,7 @@ namespace App
 		}
 		public LocationActivity (string configXml, string baseUrl)
 		{
-			ConfigSource = new AppSettings(configXml);
+			ConfigSource = new XmlSettings(configXml);
 			BaseUrl = baseUrl;
 			InitializeActivity();
 		}
@@ -242,7 +245,7 @@ namespace App
 			}
 			catch (Exception e)
 			{
-				nornedex.General.Utilities.Misc.WriteErrorLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
+				nornedex.General.Utilities.Misc.WriteLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
 			}
 		}
 		public void ShowStatusToast (string message, SettingValue status)
@@ -262,7 +265,7 @@ namespace App
 			}
 			catch (Exception e)
 			{
-				nornedex.General.Utilities.Misc.WriteErrorLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
+				nornedex.General.Utilities.Misc.WriteLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
 			}
 		}
 
@@ -410,7 +413,7 @@ namespace App
 		}
 		public string SelectValue (string xpath)
 		{
-			return ConfigSource.GetValue(xpath);
+			return ConfigSource.GetSetting(xpath);
 		}
 
 

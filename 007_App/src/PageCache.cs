@@ -2,6 +2,8 @@ using System;
 using System.Xml;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -297,7 +299,7 @@ namespace App
 						}
 						if (namedDateTime)
 						{
-							ViewHelpers.SetViewText(this.MainView, Misc.FormatNamedDateTime((DateTime)this.currentValue));
+							ViewHelpers.SetViewText(this.MainView, Misc.FormatLongDate((DateTime)this.currentValue));
 						}
 						else
 						{
@@ -377,7 +379,7 @@ namespace App
 					string fieldName = reference.Substring(dotIndex + 1);
 					if (reference != "=/")
 					{
-						this.currentValue = ResolveValue(reference, item.Document, item.Id);
+						this.currentValue = ResolveValue(reference, item.Document, item.Index);
 					}
 					else
 					{
@@ -400,7 +402,7 @@ namespace App
 						}
 						if (namedDateTime)
 						{
-							ViewHelpers.SetViewText(this.MainView, Misc.FormatNamedDateTime((DateTime)this.currentValue));
+							ViewHelpers.SetViewText(this.MainView, Misc.FormatLongDate((DateTime)this.currentValue));
 						}
 						else
 						{
@@ -470,7 +472,7 @@ namespace App
 			// parsed again.
 			if (this.currentValue is DateTime)
 			{
-				return Misc.FormatStorageDateTime((DateTime)this.currentValue);
+				return Misc.FormatTimestamp((DateTime)this.currentValue);
 			}
 			else if (this.MainView is CaptionView)
 			{
@@ -563,7 +565,7 @@ namespace App
 			string text = "";
 			if (value is DateTime)
 			{
-				text = Misc.FormatStorageDateTime((DateTime)value);
+				text = Misc.FormatTimestamp((DateTime)value);
 			}
 			else
 			{

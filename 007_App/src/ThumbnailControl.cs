@@ -12,6 +12,8 @@ using Android.Widget;
 using System.Linq;
 using nornedex.Forms.Normal;
 using Android.Graphics;
+using App.Files;
+using Storage;
 
 namespace App
 {
@@ -153,7 +155,7 @@ namespace App
             {
                 // Any failure, including a missing image, is shown as an error rather than thrown
                 // back to the caller.
-                DisplayError(ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + ex.ToString());
+                WriteLog(ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + ex.ToString());
             }
         }
 

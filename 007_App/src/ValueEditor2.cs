@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Xml;
 using Android.Views;
 using nornedex.General.Forms;
+using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -30,7 +32,7 @@ namespace App
             cb.Text = "";
             ViewHelpers.SetMinimumWidth(cb, Layout.CheckBoxWidth);
             layout = ViewHelpers.CreateSecondaryLabel(MyForm, AlertLevel.Info);
-            ViewHelpers.SetTextViewText(layout, entry.Caption);
+            ViewHelpers.SetTextViewText(layout, entry.Name);
             cb.Click += new System.EventHandler(cb_Change);
             layout.Click += new System.EventHandler(layout_Click);
         }
@@ -147,7 +149,7 @@ namespace App
                 }
                 // The id is matched against the selector items by its string form.
                 ratioBar.SelectedIndex
-                    = ConfigEntry.FindPosition(ViewHelpers.GetItems(ratioBar),
+                    = ConfigEntry.FindIndexIgnoreCase(ViewHelpers.GetItems(ratioBar),
                         value.ToString());
             }
         }
@@ -179,7 +181,7 @@ namespace App
                     }
                     else if (tC is ComboBoxEx)
                     {
-                        ((ComboBoxEx)tC).SelectedIndex = ConfigEntry.FindPosition(ViewHelpers.GetItems((ComboBoxEx)tC), A.Value);
+                        ((ComboBoxEx)tC).SelectedIndex = ConfigEntry.FindIndexIgnoreCase(ViewHelpers.GetItems((ComboBoxEx)tC), A.Value);
                     }
                 }
             }
@@ -328,7 +330,7 @@ namespace App
                     views = new Dictionary<string, View>();
                     foreach (XmlElement rel in doc.SelectNodes(StringDecoder.DecodeString(114488)))
                     {
-                        string sAttrName = XmlHelper.GetString(rel, StringDecoder.DecodeString(63451));
+                        string sAttrName = XmlHelper.ReadAttribute(rel, StringDecoder.DecodeString(63451));
                         // Entries with a name that lacks the required prefix are skipped. Entries
                         // with no name are kept and stored under an empty or null key.
                         if (!string.IsNullOrEmpty(sAttrName))
@@ -350,7 +352,7 @@ namespace App
                             thisView = ViewHelpers.CreateComboBoxWithFlag(MyForm.Screen.Activity, true);
                             // A missing list id falls back to -1, which is passed to FillComboBox
                             // as is.
-                            int iComboListID = XmlHelper.GetInt(rel, StringDecoder.DecodeString(96558), -1);
+                            int iComboListID = XmlHelper.GetIntAttribute(rel, StringDecoder.DecodeString(96558), -1);
                             ConfiguredApplication.theApp.Store.FillComboBox((nornedex.Android.UI.ComboBox)thisView, iComboListID, null, null, false, -1, false, null, null);
                             ((ComboBoxEx)thisView).ListIdInUse = iComboListID;
                         }

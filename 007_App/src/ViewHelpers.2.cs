@@ -412,7 +412,7 @@ namespace App
 					{
 						// Anything that (try to) immediately reads from a file after saving it can fail, I assume
 						// because the file isn't yet closed, so load the file into a byte[] array and use a MemoryStream instead.
-						bitmap = Android.Graphics.BitmapFactory.DecodeStream(new System.IO.MemoryStream(nornedex.General.Utilities.FileHelper.cd97de630d5c45369a9fb1c836cdc48d8(path)));
+						bitmap = Android.Graphics.BitmapFactory.DecodeStream(new System.IO.MemoryStream(nornedex.General.Utilities.FileHelper.ReadAllBytes(path)));
 					}
 				}
 				else
@@ -433,7 +433,7 @@ namespace App
 			}
 			catch(Exception e)
 			{
-				LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(126781) + path + StringDecoder.DecodeString(5396) + nornedex.General.Utilities.Misc.c8c69ebcbb1000702154c11ea3c1f7277(e));
+				LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(126781) + path + StringDecoder.DecodeString(5396) + nornedex.General.Utilities.Misc.GetExceptionDetails(e));
 			}
 
 			return bitmap;

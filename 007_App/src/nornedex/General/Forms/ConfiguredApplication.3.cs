@@ -9,6 +9,7 @@ using Android.Views;
 using App;
 using nornedex.General.Utilities;
 using Intent = Android.Content.Intent;
+using Storage;
 
 namespace nornedex.General.Forms
 {
@@ -273,7 +274,7 @@ namespace nornedex.General.Forms
 
 		private void HandleRaiseThrowable(object sender, global::Android.Runtime.RaiseThrowableEventArgs e)
 		{
-			Misc.LogToFile(Instance.DataDirectory, e.Exception.ToString());
+			Misc.WriteLog(Instance.DataDirectory, e.Exception.ToString());
 		}
 
 		private void InitializeLogging(string dbName, string dbPassword, bool reconfigure)
@@ -288,7 +289,7 @@ namespace nornedex.General.Forms
                         this.CloseSession();
                 }
 
-                dataStore = new PageRepository(dbName, dbPassword, DataDirectory, Misc.GetStoragePath(DataDirectory), Misc.GetImagesPath(DataDirectory));
+                dataStore = new PageRepository(dbName, dbPassword, DataDirectory, Misc.GetStoragePath(DataDirectory), Misc.GetImagesDirectory());
                 if (reconfigure)
                 {
                     EnsureSession();
@@ -409,7 +410,7 @@ namespace nornedex.General.Forms
 				// Guid.Empty is returned then.
 				foreach (Guid existingGuid in existingGuids)
 				{
-					if (Store.GetIdByGuid(existingGuid) == pageItem.Id)
+					if (Store.GetIdByGuid(existingGuid) == pageItem.Index)
 					{
 						createPage = false;
 						break;
