@@ -3,6 +3,7 @@ using System.Xml;
 using System.Collections;
 using System.Text;
 using SUtil = nornedex.General.Utilities.Misc;
+using App.Configuration;
 
 namespace App
 {
@@ -751,7 +752,7 @@ namespace App
                     }
                     else if (token == StringDecoder.DecodeString(113920))
                     {
-                        value = SUtil.FormatDisplayDate(SUtil.ParseTimestamp(referenceStamp));
+                        value = SUtil.ToShortDateCompact(SUtil.ParseDate(referenceStamp));
                     }
                     else if (token == StringDecoder.DecodeString(113945))
                     {

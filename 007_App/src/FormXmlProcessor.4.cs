@@ -2,6 +2,8 @@ using System;
 using System.Collections;
 using System.Xml;
 using nornedex.General.Forms;
+using App.Configuration;
+using Storage;
 namespace App
 {
 	public partial class FormXmlProcessor : IPageProvider
@@ -57,7 +59,7 @@ namespace App
 								string item_tag;
 								if (node_value is XmlElement)
 								{
-									item_tag=XmlHelper.GetAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),StringDecoder.DecodeString(2701));
+									item_tag=XmlHelper.ReadAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),StringDecoder.DecodeString(2701));
 								}
 								else
 								{
@@ -86,7 +88,7 @@ namespace App
 							object node_value=ReadNodeValue(-1,source_path,0);
 							if (node_value is XmlElement)
 							{
-								item_value=XmlHelper.GetAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),null);
+								item_value=XmlHelper.ReadAttribute((XmlElement)node_value,StringDecoder.DecodeString(3100),null);
 							}
 							else if (node_value!=null)
 							{
@@ -98,7 +100,7 @@ namespace App
 							CacheItem cache_item=ConfiguredApplication.Instance.Store.GetCacheItem(ContextId2);
 							if (cache_item!=null)
 							{
-								string section_ref=XmlHelper.GetAttribute(FindSectionDeep(source_path),StringDecoder.DecodeString(105747),"");
+								string section_ref=XmlHelper.ReadAttribute(FindSectionDeep(source_path),StringDecoder.DecodeString(105747),"");
 								if (!string.IsNullOrEmpty(section_ref))
 								{
 									string[] ref_parts=section_ref.Split('$');
@@ -107,7 +109,7 @@ namespace App
 										string ref_key=ref_parts[1];
 										if (!string.IsNullOrEmpty(ref_key))
 										{
-											item_value=XmlHelper.GetAttribute(cache_item.Document.SelectSingleNode(string.Format(StringDecoder.DecodeString(178581),ref_key)) as XmlElement,StringDecoder.DecodeString(74677),"");
+											item_value=XmlHelper.ReadAttribute(cache_item.Document.SelectSingleNode(string.Format(StringDecoder.DecodeString(178581),ref_key)) as XmlElement,StringDecoder.DecodeString(74677),"");
 										}
 									}
 								}
@@ -133,7 +135,7 @@ namespace App
 											{
 												Hashtable attrs=new Hashtable();
 												attrs.Add(StringDecoder.DecodeString(178686),entry_tag.ToString());
-												attrs.Add(StringDecoder.DecodeString(178703),entry.Text);
+												attrs.Add(StringDecoder.DecodeString(178703),entry.Name);
 												// Each entry gets a key from ResolveKey with the
 												// static flag set, which also saves a snapshot
 												// document for that entry.
@@ -212,7 +214,7 @@ namespace App
 				CacheItem cache_item=ConfiguredApplication.Instance.Store.ConfigStore.GetCacheItem(ContextId2);
 				if (cache_item!=null)
 				{
-					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Data,StringDecoder.DecodeString(109279),-1);
+					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Document,StringDecoder.DecodeString(109279),-1);
 				}
 				ConfiguredApplication.Instance.WriteCache(key_name,entry_value,expiry,pbPersist,false);
 				string backup_key=BuildBackupKey();
@@ -298,7 +300,7 @@ namespace App
 			,int piSessionNo
 			)
 		{
-			string s=CacheItem.BuildXml(piSessionNo,pdoClaimOffStatic,piDisplayTag,pnPrimaryKey,psTagName);
+			string s=CacheItem.BuildPageXml(piSessionNo,pdoClaimOffStatic,piDisplayTag,pnPrimaryKey,psTagName);
 			ConfiguredApplication.Instance.Store.SaveSession(piSessionNo,s);
 		}
 

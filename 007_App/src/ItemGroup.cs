@@ -14,6 +14,8 @@ using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using nornedex.General.Calculations;
+using App.Files;
+using Storage;
 
 namespace App
 {
@@ -309,7 +311,7 @@ namespace App
             }
             // The stored value is the entry's value combined with the data directory into a full
             // path.
-            mAttributes.Add(lName, Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, nEntry.Value));
+            mAttributes.Add(lName, Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, nEntry.FileName));
         }
 
         public bool HasMatch

@@ -5,6 +5,8 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Mono.Data.Sqlite;
+using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -71,7 +73,7 @@ namespace App
             {
                 try
                 {
-                    string searchPattern = XmlHelper.GetAttribute(settings, StringDecoder.DecodeString(85862), StringDecoder.DecodeString(85893));
+                    string searchPattern = XmlHelper.ReadAttribute(settings, StringDecoder.DecodeString(85862), StringDecoder.DecodeString(85893));
                     bool importFlag = XmlHelper.GetBoolAttribute(settings, StringDecoder.DecodeString(85916), false);
                     bool clearExisting = XmlHelper.GetBoolAttribute(settings, StringDecoder.DecodeString(85951), false);
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(85974) + storagePath);
@@ -127,7 +129,7 @@ namespace App
             this.Database.Connection.Close();
             string databasePath = Path.Combine(nornedex.General.Utilities.Misc.GetCurrentDirectory(), StringDecoder.DecodeString(3908));
             string sourcePath = databasePath;
-            System.IO.File.Copy(sourcePath, nornedex.General.Utilities.Misc.GetBackupPath(sourcePath));
+            System.IO.File.Copy(sourcePath, nornedex.General.Utilities.Misc.BuildTimestampedPath(sourcePath));
             nornedex.General.Utilities.FileHelper.DeleteFile(databasePath);
         }
 
@@ -140,7 +142,7 @@ namespace App
                 {
                     while (reader.Read())
                     {
-                        values.Add(DataAccess.ToInt(reader[0]));
+                        values.Add(SqliteStore.ToInt32(reader[0]));
                     }
                 }
             }
@@ -314,7 +316,7 @@ namespace App
                             document.AppendChild(root);
                         }
                         XmlElement element = XmlHelper.AppendElement(document, document.DocumentElement, StringDecoder.DecodeString(88913));
-                        element.SetAttribute(StringDecoder.DecodeString(6761), DataAccess.ToInt(reader[0]).ToString());
+                        element.SetAttribute(StringDecoder.DecodeString(6761), SqliteStore.ToInt32(reader[0]).ToString());
                         element.SetAttribute(StringDecoder.DecodeString(88932), reader[1].ToString());
                     }
                 }

@@ -16,6 +16,7 @@ using nornedex.General.Forms ;
 using nornedex.General.Utilities ;
 using nornedex.XCD.DataTransfer ;
 using nornedex.Android.UI ;
+using App.Configuration;
 
 namespace App
 {
@@ -1036,7 +1037,7 @@ namespace App
 					var fileName =
 						ViewHelpers . GetExternalFilesPath ( ConfiguredApplication . Instance . DataDirectory  ) +
 							System . IO . Path . DirectorySeparatorChar +
-								Misc . CreateUniqueName ( ) ;
+								Misc . NewTempFileName ( ) ;
 	
 					var shortFileName =
 						ConfiguredApplication . theApp . GetInvokingShortFileName ( ) ;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Xml;
 using NCalc;
 using static App.StringDecoder;
+using App.Configuration;
+using Storage;
 namespace App
 {
     /// <summary>
@@ -41,36 +43,36 @@ namespace App
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo(value);
-                        else if (string.IsNullOrEmpty(item.Owner.Name))
+                        else if (string.IsNullOrEmpty(item.Owner.FirstValue))
                             item.Owner.
-                                Name = value;
+                                FirstValue = value;
                     }
                     else if (childName == DecodeString(109396))
                     {
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo();
-                        if (string.IsNullOrEmpty(item.Owner.Value))
+                        if (string.IsNullOrEmpty(item.Owner.SecondValue))
                             item.Owner.
-                                Value = value;
+                                SecondValue = value;
                     }
                     else if (childName == DecodeString(109421))
                     {
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo();
-                        if (string.IsNullOrEmpty(item.Owner.Category))
+                        if (string.IsNullOrEmpty(item.Owner.ThirdValue))
                             item.Owner.
-                                Category = value;
+                                ThirdValue = value;
                     }
                     else if (childName == DecodeString(109446))
                     {
                         if (item.Owner == null)
                             item.Owner =
                                 new ContextInfo();
-                        if (string.IsNullOrEmpty(item.Owner.Description))
+                        if (string.IsNullOrEmpty(item.Owner.FourthValue))
                             item.Owner.
-                                Description = value;
+                                FourthValue = value;
                     }
                     else
                     {
@@ -91,12 +93,12 @@ namespace App
                 if (processor.Configuration != null)
                     foreach (XmlElement taskNode in processor.Configuration.SelectNodes(DecodeString(109504)))
                     {
-                        string paramName = XmlHelper.GetAttribute(taskNode, DecodeString(63451), "");
+                        string paramName = XmlHelper.ReadAttribute(taskNode, DecodeString(63451), "");
                         if (!string.IsNullOrEmpty(paramName))
                         {
                             foreach (XmlElement propNode in taskNode.SelectNodes(DecodeString(109557)))
                             {
-                                string propName = XmlHelper.GetAttribute(propNode, DecodeString(63451), "");
+                                string propName = XmlHelper.ReadAttribute(propNode, DecodeString(63451), "");
                                 if (!string.IsNullOrEmpty(propName))
                                     paramsByProperty.Add(propName, paramName);
                             }

@@ -24,9 +24,10 @@ using nornedex.General.Dashboard;
 using nornedex.MobileAppMD;
 using nornedex.General.Calculations;
 using nornedex.Document;
-using nornedex.Database;
+using Storage;
 using nornedex.General.MQTT;
 using App;
+using App.Configuration;
 
 namespace nornedex.General.Forms
 {
@@ -158,7 +159,7 @@ namespace nornedex.General.Forms
 			}
 			catch (Exception ex)
 			{
-				string logText = Misc.GetExceptionText(ex);
+				string logText = Misc.GetExceptionDetails(ex);
 				if (previousForm != null)
 				{
 					logText = logText + StringDecoder.DecodeString(4941) + previousForm.OperationName;
@@ -167,7 +168,7 @@ namespace nornedex.General.Forms
 				{
 					logText = logText + StringDecoder.DecodeString(4964) + activity.OperationName;
 				}
-				Misc.WriteErrorLog(ConfiguredApplication.Instance.DataDirectory, logText);
+				Misc.WriteLog(ConfiguredApplication.Instance.DataDirectory, logText);
 				result = new Result2(ex);
 			}
 			if (previousForm != null)
@@ -337,14 +338,14 @@ namespace nornedex.General.Forms
 
 		public string GetString(string sNameAttrib)
 		{
-			return this.ConfigDocument.GetString(sNameAttrib);
+			return this.ConfigDocument.GetSetting(sNameAttrib);
 		}
 
 		public string LocalizedTitle
 		{
 			get
 			{
-                return this.ConfigDocument.GetString(StringDecoder.DecodeString(5158));
+                return this.ConfigDocument.GetSetting(StringDecoder.DecodeString(5158));
 			}
 		}
 
@@ -360,7 +361,7 @@ namespace nornedex.General.Forms
 		/// Reads at most five numbered settings (1 to 5) and skips empty values, so the list can
 		/// hold 0 to 5 entries. A null setting is not equal to "" and would be added.
 		/// </summary>
-		private ArrayList LoadRecentDocuments(AppSettings rootFolders)
+		private ArrayList LoadRecentDocuments(XmlSettings rootFolders)
 		{
 			ArrayList arrayList = new ArrayList();
 			for (int i = 0; i < 5; i++)
@@ -390,7 +391,7 @@ namespace nornedex.General.Forms
 				}
 				else
 				{
-					XmlElement endpointElement = this.ConfigDocument.GetSettingElement(StringDecoder.DecodeString(5262));
+					XmlElement endpointElement = this.ConfigDocument.SelectElement(StringDecoder.DecodeString(5262));
 					if (endpointElement != null)
 					{
 						result = new XmlProfile(endpointElement);
