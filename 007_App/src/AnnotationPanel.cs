@@ -23,29 +23,29 @@ namespace App {
 			ViewHelpers.ConfigureTab((Android.Views.View)summaryPanel, parent.View);
 		}
 
-		public override int BottomY {
+		public override int Width {
 			get {
 				return ((Android.Views.View)PrimaryButton).Bottom;
 			}
 		}
 
-		public override int TopY {
+		public override int Height {
 			get {
 				return ((Android.Views.View)PrimaryButton).Top;
 			}
 		}
 
-		public override void SetButtonsEnabled(bool enabled) {
+		public override void SetEnabledState(bool enabled) {
 			ViewHelpers.SetViewVisible((Android.Views.View)PrimaryButton, enabled);
 			ViewHelpers.SetViewVisible((Android.Views.View)summaryPanel, enabled);
 		}
 
-		public override void ReleaseViews() {
+		public override void DetachViews() {
 			ViewHelpers.DisableViewTree(PrimaryButton);
 			ViewHelpers.DisableViewTree(summaryPanel);
 		}
 
-		public override void PositionButton(int top, int width) {
+		public override void LayoutItem(int top, int width) {
 			ViewHelpers.SetPosition((Android.Views.View)PrimaryButton, (width - ((Android.Views.View)PrimaryButton).Width) / 2, top);
 		}
 

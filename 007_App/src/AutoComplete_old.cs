@@ -100,7 +100,7 @@ namespace App
                 ViewHelpers.SetViewText((View)CountLabel, listView.Items.Count.ToString() + StringDecoder.DecodeString(3961) + listView.Items.Count.ToString());
             }
         }
-        public override void Layout(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
             ViewHelpers.SetPosition((View)listView, App.Layout.Margin, top);
         }
@@ -112,7 +112,7 @@ namespace App
         /// Activating shows the search bar only when the list is long enough; deactivating always
         /// hides it together with the list.
         /// </summary>
-        public override void SetActive(bool active)
+        public override void SetEnabledState(bool active)
         {
             ViewHelpers.SetViewVisible((View)listView, active);
             if (active)
@@ -129,32 +129,32 @@ namespace App
                 return countLabel;
             }
         }
-        public override int Bottom
+        public override int Width
         {
             get
             {
                 return listView.Bottom;
             }
         }
-        public override int Top
+        public override int Height
         {
             get
             {
                 return listView.Top;
             }
         }
-        public override void RemoveViews()
+        public override void DetachViews()
         {
             ViewHelpers.DisableViewTree(listView);
             ViewHelpers.DisableViewTree(searchBar);
         }
-        public override void Recycle()
+        public override void OnBindComplete()
         {
             if (listView != null)
             {
                 listView.ClearItems();
             }
-            base.Recycle();
+            base.OnBindComplete();
         }
         internal void RefreshAdapter()
         {

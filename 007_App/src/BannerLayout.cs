@@ -134,7 +134,7 @@ namespace App
         }
 
 
-        public override void UpdateLayout(int top, int panelWidth)
+        public override void LayoutItem(int top, int panelWidth)
         {
             if (imageView != null)
             {
@@ -190,14 +190,14 @@ namespace App
             }
         }
 
-        public override void ReleaseResources()
+        public override void OnBindComplete()
         {
             if (imageView != null)
             {
                 // The bitmap is cleared from the view before base resources are released.
                 ViewHelpers.SetImageBitmapIfPresent(imageView, null);
             }
-            base.ReleaseResources();
+            base.OnBindComplete();
         }
 
     }

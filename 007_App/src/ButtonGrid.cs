@@ -167,7 +167,7 @@ namespace App
             }
         }
 
-        public override void UpdateLayout(int top, int panelWidth)
+        public override void LayoutItem(int top, int panelWidth)
         {
             int xpos = top;
             int x = 0;
@@ -229,7 +229,7 @@ namespace App
         /// <summary>
         /// The flag drives visibility of every button, not their enabled state.
         /// </summary>
-        public override void SetAllEnabled(bool visible)
+        public override void SetEnabledState(bool visible)
         {
             if (Buttons != null)
             {
@@ -241,7 +241,7 @@ namespace App
 
         }
 
-        public override void ResetAll()
+        public override void DetachViews()
         {
             if (Buttons == null) return;
             foreach (ButtonEx theButton in Buttons)

@@ -163,7 +163,7 @@ namespace App
             Items.RemoveAt(index);
         }
 
-        public override bool ContainsControl(View view)
+        public override bool ContainsView(View view)
         {
             if (Items != null)
             {
@@ -176,7 +176,7 @@ namespace App
             return false;
         }
 
-        public override int LastBottom
+        public override int Width
         {
             get
             {
@@ -186,7 +186,7 @@ namespace App
             }
         }
 
-        public override int FirstTop
+        public override int Height
         {
             get
             {
@@ -196,19 +196,19 @@ namespace App
             }
         }
 
-        public override void SetControlsEnabled(bool enabled)
+        public override void SetEnabledState(bool enabled)
         {
             foreach (ControlItem item in Items)
                 ViewHelpers.SetViewVisible(item.GetControl(), enabled);
         }
 
-        public override void ShowControls()
+        public override void DetachViews()
         {
             foreach (ControlItem item in Items)
                 ViewHelpers.DisableViewTree(item.GetControl());
         }
 
-        public override void LayoutControls(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
             if (Items.Count == 1)
             {
@@ -712,7 +712,7 @@ namespace App
             }
         }
 
-        public override void PropagateView(View view)
+        public override void SetChildVisibility(View view)
         {
             if (Items.Count > 0)
             {

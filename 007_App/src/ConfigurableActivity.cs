@@ -227,7 +227,7 @@ namespace App
                 ViewRenderer entry = this.entries[(int)index];
                 if (entry != null)
                 {
-                    entry.SetVisibility(true);
+                    entry.SetEnabledState(true);
                     if (!visibilityOnly)
                     {
                         entry.SetEnabled(enabled);

@@ -34,14 +34,14 @@ namespace App
             offset = ScaleHeight(GetIntAttribute(StringDecoder.DecodeString(138010), 0));
         }
 
-        public override void Apply(int position, int extent)
+        public override void LayoutItem(int position, int extent)
         {
             // Only the position is kept; extent is ignored. Example: position 100 with offset 20
             // gives total 120.
             total = position + offset;
         }
 
-        public override int Value
+        public override int Width
         {
             get
             {
@@ -50,7 +50,7 @@ namespace App
             }
         }
 
-        public override int RawValue
+        public override int Height
         {
             get
             {

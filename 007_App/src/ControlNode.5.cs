@@ -141,7 +141,7 @@ namespace App
             var e = new ViewRenderer(this, node, caption, click, secondHandler, thirdHandler, fourthHandler, bindings);
             // Visibility is set before the element joins the child list, so refresh passes never
             // see it with its default visibility.
-            e.SetVisibility(visible);
+            e.SetEnabledState(visible);
             children.Add(e);
             return e;
         }
@@ -255,7 +255,7 @@ namespace App
         {
             foreach (TabNode e in Children)
             {
-                e.Reset();
+                e.DetachViews();
             }
         }
 

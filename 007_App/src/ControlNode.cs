@@ -402,10 +402,10 @@ namespace App
 
 				// Children whose condition fails are hidden but not placed, and do not advance x.
 				if (!child.IsConditionMet) {
-					child.SetVisibility(false);
+					child.SetEnabledState(false);
 				} else {
 					if (child.State == NodeState.AlwaysVisible) {
-						child.SetVisibility(true);
+						child.SetEnabledState(true);
 					} else {
 						bool shown = false;
 						// The first child is never shown by this rule; later children are shown
@@ -413,18 +413,18 @@ namespace App
 						if (idx > 0) {
 							TreeNodeView first = Children[0] as TreeNodeView;
 							if (first != null && first.HasCheckBox && !first.IsChecked) {
-								child.SetVisibility(true);
+								child.SetEnabledState(true);
 								shown = true;
 							}
 						}
 						if (!shown && idx > 0) {
 							TreeNodeView first = Children[0] as TreeNodeView;
 							if (first != null && first.Expandable && !first.Expanded) {
-								child.SetVisibility(true);
+								child.SetEnabledState(true);
 							}
 						}
 					}
-					child.Place(x, y);
+					child.LayoutItem(x, y);
 					// x is set from the child's width, not added to, so each placed child starts
 					// at the previous child's width plus spacing; y never changes.
 					x = child.Width + global::App.Layout.Spacing;

@@ -263,7 +263,7 @@ namespace App
             ComboInput.Enabled = false;
 		}
 
-		public override bool IsInputView(View view)
+		public override bool ContainsView(View view)
 		{
 			if (view == TextInput)
 			{
@@ -354,7 +354,7 @@ namespace App
 			ViewHelpers.SetPosition(ComboInput, Container.Width - ComboInput.Width, topPosition);
 		}
 
-		public override int BottomEdge
+		public override int Width
 		{
 			get
 			{
@@ -362,7 +362,7 @@ namespace App
 			}
 		}
 
-		public override int TopEdge
+		public override int Height
 		{
 			get
 			{

@@ -44,7 +44,7 @@ namespace App
                 isSelected = value;
             }
       	}
-     	public override void LayoutContent(
+     	public override void LayoutItem(
      	int top, int width)
        	{
             if (sideButton != null)
@@ -70,14 +70,14 @@ namespace App
 			ViewHelpers.SetPosition(
             imageButton, 3*width/8, top);
        	}
-       	public override int BottomPosition
+       	public override int Width
        	{
             get
             {
                 return imageButton.Bottom;
             }
       	}
-       	public override int TopPosition
+       	public override int Height
        	{
             get
             {

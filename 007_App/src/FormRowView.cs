@@ -78,7 +78,7 @@ namespace App
         /// Returns true only for this row's own controls, so clicks on them are treated as handled
         /// here.
         /// </summary>
-        public override bool HandleItemClick(View view)
+        public override bool ContainsView(View view)
         {
             if (view == _md_cbPhotoZone || view == _md_txtTextDesignatingOT || 
                     (view == _md_cbTradingObjectPhoto || view == _md_btnOk))
@@ -214,14 +214,14 @@ namespace App
         /// <summary>
         /// The button always exists after construction, so the bottom edge is taken from it.
         /// </summary>
-        public override int BottomEdge
+        public override int Width
         {
             get
             {
                 return _md_btnOk.Bottom;
             }
         }
-        public override int TopEdge
+        public override int Height
         {
             get
             {
@@ -236,7 +236,7 @@ namespace App
             get
             {
                 // For example, a top of 40 and a bottom of 200 give a height of 160.
-                return BottomEdge - TopEdge;
+                return Width - Height;
             }
         }
         public bool IsEmpty
@@ -278,7 +278,7 @@ namespace App
         /// Stacks the present controls top to bottom from absoluteScrollPosition, each separated by
         /// RelativeMargin, and places the button last.
         /// </summary>
-        public override void LayoutChildren(int absoluteScrollPosition, int parentResolutionWidth)
+        public override void LayoutItem(int absoluteScrollPosition, int parentResolutionWidth)
         {
             if (_md_txtTextDesignatingOT != null)
             {

@@ -28,7 +28,7 @@ namespace App
             ViewHelpers.AddViewToContainer((View)view, parent.View);
         }
 
-        public override void Layout(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
             // The picker fills the rest of the parent below top, less one pixel, three spacings
             // and the bottom margin; e.g. parent 800, top 100, spacing 10, margin 20 gives 649.
@@ -38,7 +38,7 @@ namespace App
             ViewHelpers.SetPosition((View)view, App.Layout.Margin, top);
         }
 
-        public override int Bottom
+        public override int Width
         {
             get
             {
@@ -46,7 +46,7 @@ namespace App
             }
         }
 
-        public override int Top
+        public override int Height
         {
             get
             {
@@ -54,7 +54,7 @@ namespace App
             }
         }
 
-        public override void Recycle()
+        public override void OnBindComplete()
         {
             // The view may be null if construction failed partway, so only clear items when it
             // exists.
@@ -62,7 +62,7 @@ namespace App
             {
                 view.ClearItems();
             }
-            base.Recycle();
+            base.OnBindComplete();
         }
 
     }

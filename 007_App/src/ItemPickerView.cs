@@ -69,7 +69,7 @@ namespace App
         {
             Refresh(false);
         }
-        public void Refresh(bool redraw)
+        public override void Refresh(bool redraw)
         {
             // Rebuilds only when there is no combo source or the selection differs from the id
             // stored by the last load. lastSelectedId starts at -1, so the first refresh with a

@@ -72,7 +72,7 @@ namespace App
         {
             ViewHelpers.DisableViewTree(linkLabel);
         }
-        public override void ApplySize(int top, int availableWidth)
+        public override void LayoutItem(int top, int availableWidth)
         {
             ViewHelpers.SetPosition(linkLabel, global::App.Layout.Margin, top);
         }
@@ -87,7 +87,7 @@ namespace App
             }
         }
 
-        public override int Bottom
+        public override int Width
         {
             get
             {
@@ -95,7 +95,7 @@ namespace App
             }
         }
 
-        public override int Top
+        public override int Height
         {
             get
             {
@@ -106,11 +106,11 @@ namespace App
         /// <summary>
         /// Derived from the edges, e.g. Top 40 and Bottom 90 give 50.
         /// </summary>
-        public int Height
+        public int TotalHeight
         {
             get
             {
-                return Bottom - Top;
+                return Width - Height;
             }
         }
     }

@@ -264,7 +264,7 @@ namespace App
             }
         }
 
-        public override int BottomEdge
+        public override int Width
         {
             get
             {
@@ -274,7 +274,7 @@ namespace App
                 {
                     return this.secondaryLabel.Bottom;
                 }
-                return base.BottomEdge;
+                return base.Width;
             }
         }
 

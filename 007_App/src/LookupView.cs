@@ -111,7 +111,7 @@ namespace App
 		/// Rebinds the record when the selection of the linked field has changed.
 		/// </summary>
 		/// <param name="redraw">If set to <c>true</c> the container is redrawn.</param>
-		public void Refresh (bool redraw)
+		public override void Refresh (bool redraw)
 		{
 			// The id is read again here because the comparison above is by reference; on a change
 			// it is stored first so GetSelectedItem loads the new selection.

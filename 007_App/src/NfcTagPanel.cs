@@ -89,7 +89,7 @@ namespace App
         }
 
 
-        public override void UnsubscribeNfcEvents()
+        public override void OnBindComplete()
         {
             // Removing a newly built delegate still detaches the handler added in the constructor,
             // because delegates compare equal when they share a target and a method. Without this,
@@ -156,7 +156,7 @@ namespace App
         }
 
 
-        public override bool ContainsChild(Android.Views.View view)
+        public override bool ContainsView(Android.Views.View view)
         {
             return view is ButtonEx && this.buttons != null && this.buttons.IndexOf((ButtonEx)view) != -1;
         }
@@ -164,7 +164,7 @@ namespace App
         /// With no buttons, the field reports the top position recorded by the last LayoutChildren
         /// call. This keeps its extent non-empty.
         /// </summary>
-        public override int ContentBottom
+        public override int Width
         {
             get
             {
@@ -175,7 +175,7 @@ namespace App
                 return fallbackOffset;
             }
         }
-        public override int ContentTop
+        public override int Height
         {
             get
             {
@@ -189,7 +189,7 @@ namespace App
         /// <summary>
         /// Enabling here only changes visibility; it does not set the Enabled flag.
         /// </summary>
-        public override void SetChildrenEnabled(bool enabled)
+        public override void SetEnabledState(bool enabled)
         {
             using (List<ButtonEx>.Enumerator enumerator = this.buttons.GetEnumerator())
             {
@@ -200,7 +200,7 @@ namespace App
                 }
             }
         }
-        public override void InvalidateButtons()
+        public override void DetachViews()
         {
             using (List<ButtonEx>.Enumerator enumerator = this.buttons.GetEnumerator())
             {
@@ -214,7 +214,7 @@ namespace App
         /// A single button is centred horizontally. Several buttons are placed left to right,
         /// separated by a scaled margin. With no buttons, only the top is recorded.
         /// </summary>
-        public override void LayoutChildren(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
             if (this.buttons.Count == 1)
             {
@@ -571,7 +571,7 @@ namespace App
                 (buttons[i]).Enabled = false;
             }
         }
-        public override void RealignChildren(Android.Views.View view)
+        public override void SetChildVisibility(Android.Views.View view)
         {
             if (buttons.Count > 0)
             {

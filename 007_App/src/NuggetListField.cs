@@ -164,9 +164,9 @@ namespace App
             statusElement.SetAttribute(StringDecoder.DecodeString(73634), nornedex.General.Utilities.Misc.FormatDateTime(System.DateTime.Now));
             this.ApplyItemValue(this.Items[0], statusElement);
         }
-        public override void Refresh()
+        public override void Refresh(bool redraw)
         {
-            base.Refresh();
+            base.Refresh(redraw);
         }
     }
 }

@@ -1485,7 +1485,7 @@ namespace App
 		}
 
 
-		public override int BottomEdge
+		public override int Width
 		{
 			get
 			{

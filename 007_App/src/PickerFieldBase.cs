@@ -749,7 +749,7 @@ namespace App
         /// <summary>
         /// Bottom corresponding to control rendered
         /// </summary>
-        public override int BottomEdge {
+        public override int Width {
             get {
                 if (PrefixView != null) {
                     return Math.Max(((View)PrefixView).Bottom, MainView.Bottom);
@@ -764,14 +764,14 @@ namespace App
         /// </summary>
         public int TotalHeight {
             get {
-                return BottomEdge - TopEdge;
+                return Width - Height;
             }
         }
 
         /// <summary>
         /// Top corresponding to control rendered
         /// </summary>
-        public override int TopEdge {
+        public override int Height {
             get {                               
                 if (PrefixView != null) {
                     return Math.Min(((View)PrefixView).Top, MainView.Top);
@@ -1501,17 +1501,17 @@ namespace App
 		/// edge actually changed.
 		/// </summary>
 		protected void RealignLabel(bool notifyParent) {
-		    int height = BottomEdge;
+		    int height = Width;
             ((SecondaryNuggetLabel)(object)MainView).ResetSize(-1, -1);
             ((SecondaryNuggetLabel)(object)MainView).SetFixedWidth(App.Layout.FieldWidth);
             
             if (Owner.IsContainer == false) {
-                AlignWithPrefix(TopEdge, PrefixView, 
+                AlignWithPrefix(Height, PrefixView, 
                     MainView, ((View)PrefixView).Left, MainView.Left);
             }
             
             if (notifyParent) {
-                if (BottomEdge != height) {
+                if (Width != height) {
                     Configuration.OnItemMoved(this);
                 }
             }

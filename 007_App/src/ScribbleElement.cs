@@ -1590,7 +1590,7 @@ namespace App
 			if(this.optionList != null)
 			{
 			this.Container.Children.Remove(this.optionList);
-			this.optionList.ResetAll();
+			this.optionList.DetachViews();
 			this.optionList = null;
 			}
 			if(this.buttonGrid != null)

@@ -89,14 +89,14 @@ namespace App
             }
             RunSearch();
         }
-        public override int BottomPosition
+        public override int Width
         {
             get
             {
                 return resultGrid.Bottom;
             }
         } 
-        public override int TopPosition
+        public override int Height
         {
             get
             {
@@ -158,7 +158,7 @@ namespace App
                 return ScaleWidth(Layout.Margin);
             }
         }
-        public override void LayoutControls(
+        public override void LayoutItem(
         int top, int width)
 		{
             int rowHeight = Math.Max(this.searchBox.Height, this.searchButton.Height);

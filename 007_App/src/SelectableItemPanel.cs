@@ -247,7 +247,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     ViewHelpers.SetMinimumHeight(this.MainView, layoutTotalHeight);
   }
 
-  public override int BottomEdge
+  public override int Width
   {
     get { return this.MainView.Bottom; }
   }

@@ -19,22 +19,38 @@ namespace App
 			InitializeState();
 		}
 
-		public abstract void computeWidgetHeight(int parentHeight, int parentWidth);
+		public abstract void LayoutItem(int top, int width);
 
-		public virtual Boolean checkLabelParentProperty(View v)
+		public virtual Boolean ContainsView(View v)
 		{
 			// The default implementation returns false
 			return false;
 		}
 
-		public virtual void changeSelectionLook(Boolean selected)
+		public virtual void SetEnabledState(Boolean visible)
 		{
 			// The default implementation does nothing
 		}
 
-		public virtual void forceLayout()
+		public virtual void DetachViews()
 		{
 			// The default implementation does nothing
+		}
+
+		public virtual void Refresh(Boolean redraw)
+		{
+			// The default implementation does nothing
+		}
+
+		public virtual Boolean TakeFocus()
+		{
+			// A node without a view of its own takes no focus
+			return false;
+		}
+
+		public virtual View ContentView
+		{
+			get { return null; }
 		}
 
 		/**
@@ -404,7 +420,7 @@ namespace App
 			return left;
 		}
 
-		public virtual void onViewCreated(View view)
+		public virtual void SetChildVisibility(View parent)
 		{
 			// The default implementation does nothing
 		}
@@ -461,7 +477,7 @@ namespace App
 			}
 		}
 
-		public virtual void onRefresh()
+		public virtual void OnBindComplete()
 		{
 			// The default implementation does nothing
 		}

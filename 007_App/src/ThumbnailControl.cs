@@ -65,7 +65,7 @@ namespace App
         /// Prefers the button for the lower edge but the host view for the upper edge; with neither
         /// set both report 0.
         /// </summary>
-        public override int Bottom
+        public override int Width
         {
             get
             {
@@ -81,7 +81,7 @@ namespace App
             }
         }
 
-        public override int Top
+        public override int Height
         {
             get
             {
@@ -100,7 +100,7 @@ namespace App
         /// <summary>
         /// Left empty: sizing follows the layout weights set in the constructor.
         /// </summary>
-        public override void ApplySize(int top, int availableWidth)
+        public override void LayoutItem(int top, int availableWidth)
         {
         }
 

@@ -296,7 +296,7 @@ namespace App
 			return true;
 		}
 
-		public override void ApplyEnabled(bool enabled)
+		public override void SetEnabledState(bool enabled)
 		{
 			ViewHelpers.SetViewVisible(this.LabelView, enabled);
 			if (this.actionButton != null)
@@ -315,7 +315,7 @@ namespace App
 		/// Without an action button the label is fitted to the width. With one, the label takes
 		/// half of the width left over by the button, and the button is placed at that same x.
 		/// </summary>
-		public override void LayoutChildren(int top, int width)
+		public override void LayoutItem(int top, int width)
 		{
 			int left = App.Layout.Margin;
 			if (this.actionButton == null)
@@ -346,7 +346,7 @@ namespace App
 			}
 		}
 
-		public override int ContentBottom
+		public override int Width
 		{
 			get
 			{
@@ -358,7 +358,7 @@ namespace App
 			}
 		}
 
-		public override int ContentTop
+		public override int Height
 		{
 			get
 			{
@@ -370,7 +370,7 @@ namespace App
 		{
 			get
 			{
-				return ContentBottom - ContentTop;
+				return Width - Height;
 			}
 		}
 

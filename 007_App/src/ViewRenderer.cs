@@ -31,7 +31,7 @@ namespace App
 
             this.Renderer.Bind(this, element, caption, handler1, handler2, handler3, handler4, bindings);
         }
-        public override void Layout(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
 
             // Fills the remaining parent height below top, leaving one pixel, three spacings and
@@ -42,7 +42,7 @@ namespace App
 
             ViewHelpers.SetPosition((Android.Views.View)this.Renderer, App.Layout.Margin, top);
         }
-        public override void SetVisibility(bool visible)
+        public override void SetEnabledState(bool visible)
         {
             ViewHelpers.SetViewVisible((Android.Views.View)this.Renderer, visible);
 
@@ -54,7 +54,7 @@ namespace App
             }
             this.currentState = NodeState.Form;
         }
-        public override void Draw()
+        public override void DetachViews()
         {
             ViewHelpers.DisableViewTree(this.Renderer);
         }
@@ -79,13 +79,13 @@ namespace App
                 return ((Android.Views.View)this.Renderer).Top;
             }
         }
-        public override void Dispose()
+        public override void OnBindComplete()
         {
             if (this.Renderer != null)
             {
                 this.Renderer.ClearStatusIcon();
             }
-            base.Dispose();
+            base.OnBindComplete();
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace App
         internal void SetLabel(string text, bool visible)
         {
             this.Renderer.StatusText = text;
-            SetVisibility(visible);
+            SetEnabledState(visible);
         }
     }
 }

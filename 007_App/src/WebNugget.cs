@@ -95,12 +95,12 @@ namespace App
             set { content = value; }
         }
 
-        public override int ViewWidth
+        public override int Width
         {
             get { return (int)ViewHelpers.GetViewBottom(Browser); }
         }
 
-        public override int ViewHeight
+        public override int Height
         {
             get { return (int)ViewHelpers.GetViewTop(Browser); }
         }
@@ -176,7 +176,7 @@ namespace App
             }
         }
 
-        public override void OnSizeChanged(int width, int height)
+        public override void LayoutItem(int width, int height)
         {
         }
 
@@ -285,7 +285,7 @@ namespace App
             return content;
         }
 
-        public override void SetVisible(bool visible)
+        public override void SetEnabledState(bool visible)
         {
             if (tabPage != null)
                 if (tabPage.Handle != null)

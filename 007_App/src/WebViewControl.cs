@@ -27,7 +27,7 @@ namespace App
 
             ViewHelpers.ConfigureTab(webView, View);
         }
-        public override void ApplySize(int top, int availableWidth)
+        public override void LayoutItem(int top, int availableWidth)
         {
             if (webView != null)
             {
@@ -36,7 +36,7 @@ namespace App
             }
         }
 
-        public override int Bottom
+        public override int Width
         {
             get
             {
@@ -44,7 +44,7 @@ namespace App
             }
         }
 
-        public override int Top
+        public override int Height
         {
             get
             {

@@ -687,7 +687,7 @@ namespace App {
                 foreach (TabNode child in ((ControlNode)group).Children) {
                     if (child is FormRowView) {
                         var row = child as FormRowView;
-                        if (row.HandleItemClick((View)sender) && buttonElements != null && buttonElements[row] != null) {
+                        if (row.ContainsView((View)sender) && buttonElements != null && buttonElements[row] != null) {
                             element = buttonElements[row] as XmlElement;
                         }
                     }

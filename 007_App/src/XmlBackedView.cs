@@ -23,21 +23,21 @@ if(register) RegisterView(NativeView);
 ///<remarks>This should only be called from the UI thread.</remarks>
 public XmlBackedView(ControlNode owner,System.Xml.XmlElement element):this(owner,element,"",false,false){
 }
-public override void SetVisibility(bool visible){
+public override void SetEnabledState(bool visible){
 ViewHelpers.SetViewVisible((Android.Views.View)NativeView,visible);
 }
 ///<summary>Replaces the intended content containing sub-view in the container. The contained view is clipped to the host size, and the host size does not adjust. Margins and height percentages do not apply as a container does. Retains the contained sub-view's margins. </summary>
-public override void AttachView(Android.Views.View view){
+public override void SetChildVisibility(Android.Views.View view){
 // When the host already has a parent group, the new content is configured on that group, otherwise
 // on the host itself.
 if(ViewHelpers.FindParentViewGroup(NativeView)!=null)
 ViewHelpers.ConfigureTab((Android.Views.View)ViewHelpers.FindParentViewGroup(NativeView),view);
 else ViewHelpers.ConfigureTab((Android.Views.View)NativeView,view);
 }
-public override void Detach(){
+public override void DetachViews(){
 ViewHelpers.DisableViewTree(NativeView);
 }
-public override void Place(int top,int width){
+public override void LayoutItem(int top,int width){
 // This centered left is kept unless the stretch attribute is set, which replaces it with the
 // margin.
 int left=GetCenteredLeft(NativeView,width,width);
@@ -61,19 +61,19 @@ ViewHelpers.SetBackgroundColorIfEmpty(NativeView,value);
 }
 ///<returns>Device Location Based Bottom of the control, which in this subclass is also the sub-view.</returns>
 ///<remarks>This feature is useful to have the keyboard not cover the bottom of a control that has no parent control (like an HTM inside a win).</remarks>
-public override int Bottom{
+public override int Width{
 get{return ((Android.Views.View)NativeView).Bottom;}
 }
 ///<returns>Device Location Based Top of the control, which in this subclass is also the sub-view.</returns>
 ///<remarks>This feature is useful to have the keyboard not cover the bottom of a control that has no parent control (like an HTM inside a win).</remarks>
-public override int Top{
+public override int Height{
 get{return ((Android.Views.View)NativeView).Top;}
 }
 ///<returns>Height of the control's sub-view.</returns>
-public int Height{
+public int TotalHeight{
 get{
 // Derived from the view's own edges, so a view with top 50 and bottom 170 reports 120.
-return Bottom-Top;
+return Width-Height;
 }
 }
 }
