@@ -275,7 +275,7 @@ namespace App
 
         public void PositionChildren()
         {
-            int width = renderer.Container.Width;
+            int width = renderer.Item.Width;
             int margin = renderer.ConvertId(Layout.Margin);
 
             // The status icon sits at a fixed x offset of 50 and is centred vertically in the

@@ -101,7 +101,7 @@ namespace App {
 				}
 
 				// The bool flag tells the detail screen whether delivery records were copied.
-				Application.StartDetailActivity(Activity, "", performCount, Layout.Key, Name, FindSiblingIndex(), Configuration.Level, withDeliveryRecords);
+				Application.StartDetailActivity(Activity, "", performCount, Layout.Key, Name, CountPreviousSiblings(), Root.Level, withDeliveryRecords);
 
 				return;
 			}

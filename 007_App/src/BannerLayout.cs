@@ -140,7 +140,7 @@ namespace App
             {
                 // The image is centred between the margins. For example, panel 400, margin 10 and
                 // image 200 give a left of 10 + (380 - 200) / 2 = 100.
-                ViewHelpers.SetPosition((View)imageView, Layout.Margin + (panelWidth - 2 * Layout.Margin - imageView.Width) / 2, top);
+                ViewHelpers.SetPosition((View)imageView, App.Layout.Margin + (panelWidth - 2 * App.Layout.Margin - imageView.Width) / 2, top);
             }
             if (theTextView != null)
             {
@@ -150,7 +150,7 @@ namespace App
                 int textTop = top;
                 if (imageView != null)
                 {
-                    textTop = imageView.Bottom + ScaleHeight(Layout.ImageTextGap);
+                    textTop = imageView.Bottom + ScaleHeight(App.Layout.ImageTextGap);
                 }
                 ViewHelpers.SetPosition((View)theTextView, textLeft, textTop);
             }

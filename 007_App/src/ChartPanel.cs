@@ -220,14 +220,14 @@ namespace App {
             if (hasPosition) {
                 int top = y;
                 if (PrefixView != null) {
-                    ViewHelpers.SetPosition(PrefixView, Layout.Margin, y);
-                    top = PrefixView.Bottom + Layout.Margin;
+                    ViewHelpers.SetPosition(PrefixView, App.Layout.Margin, y);
+                    top = PrefixView.Bottom + App.Layout.Margin;
                 }
 
                 ViewHelpers.SetPosition(MainView, 0, top);
             }
             else {
-                LayoutControls(y, PrefixView, MainView, width, true, false, true);
+                arrangeCaptionedWidget(y, PrefixView, MainView, width, true, false, true);
             }
         }
 

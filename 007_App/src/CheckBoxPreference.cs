@@ -11,7 +11,7 @@ namespace App
 		public CheckBoxPreference(ControlNode owner, XmlElement element) : base(owner, element, ViewHelpers.CreateCheckBox(owner.OwnerForm.Host), true)
 		{
             CheckBox eb = (CheckBox)MainView;
-            ViewHelpers.SetSize(eb, ScaleWidth(Layout.InputFieldWidth), ScaleHeight(Layout.InputFieldHeight));
+            ViewHelpers.SetSize(eb, ScaleWidth(App.Layout.InputFieldWidth), ScaleHeight(App.Layout.InputFieldHeight));
             eb.Text = "";
 
             ViewHelpers.BindCheckedChange(eb, eb_CheckedChange);

@@ -126,7 +126,7 @@ namespace App
 			{
 				// A fixed-size field fills the row between the two margins; with width 300 and
 				// margin 10, it becomes 280 wide.
-				ViewHelpers.SetSize(MainView, width - 2 * Layout.Margin, MainView.Height);
+				ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, MainView.Height);
 			}
 
 			LayoutCommon(top, PrefixView, MainView, width, fixedSize);

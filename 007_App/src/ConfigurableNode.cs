@@ -404,8 +404,8 @@ namespace App
                 // them from its parent, which must then be a ControlNode, or the cast fails.
                 if (this is TabNode && !string.IsNullOrEmpty(Name))
                 {
-                    siblingIndex = ((TabNode)this).FindSiblingIndex();
-                    level = ((TabNode)this).Configuration.Level;
+                    siblingIndex = ((TabNode)this).CountPreviousSiblings();
+                    level = ((TabNode)this).Root.Level;
                 }
                 else if (this is ControlNode)
                 {
@@ -644,7 +644,7 @@ namespace App
                     // Any node that is not a TabNode is assumed to be a ControlNode here, so a
                     // Dependent node of another type would fail this cast.
                     FormSection section = (node is TabNode ? (
-                        (TabNode)node).Configuration : (
+                        (TabNode)node).Root : (
                         (ControlNode)node).Configuration);
                     if (sections.IndexOf(section) == -1)
                     {

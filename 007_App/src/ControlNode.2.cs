@@ -275,7 +275,7 @@ namespace App
                         imageWidth = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(142633), 0);
                         if (imageWidth <= 0)
                         {
-                            imageWidth = (int)(ViewHelpers.GetWidth(Context) - 2 * LayoutMetrics.GetMargin() * 0.85);
+                            imageWidth = (int)(ViewHelpers.GetWidth(Context) - 2 * App.Layout.Margin * 0.85);
                         }
                         int maxWidth = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(142616), 0);
                         if (maxWidth > 0 && XmlHelper.GetBoolAttribute(xmlElement, StringDecoder.DecodeString(142654), false))

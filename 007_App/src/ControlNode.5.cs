@@ -189,14 +189,14 @@ namespace App
                     {
                         // Zero or negative free space means the widest row already fills the view,
                         // so no row is moved.
-                        int freeSpace = ViewHelpers.GetWidth(View) - 2 * Layout.Margin - maxWidth;
+                        int freeSpace = ViewHelpers.GetWidth(View) - 2 * App.Layout.Margin - maxWidth;
                         if (freeSpace > 0)
                         {
                             // For example, with a view 400 wide, a margin of 10 and a widest row
                             // of 300 whose left edge is 30, the free space is 80 and the offset is
                             // 10 + 40 - 30 = 20. Every picker row moves by that same offset, so
                             // rows keep their alignment relative to each other.
-                            int offset = Layout.Margin + freeSpace / 2 - widest.LeftEdge;
+                            int offset = App.Layout.Margin + freeSpace / 2 - widest.LeftEdge;
                             foreach (var e in children)
                             {
                                 if (e is PickerFieldBase)

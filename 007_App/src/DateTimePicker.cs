@@ -83,7 +83,7 @@ namespace App
             ViewHelpers.SetSize(
                 picker,
                 picker.Width,
-                ScaleHeight(Layout.RowHeight));
+                ScaleHeight(App.Layout.RowHeight));
             RegisterView(picker);
         }
         /// <summary>
@@ -177,7 +177,7 @@ namespace App
 
         public override void LayoutItem(int top, int width)
         {
-            LayoutRow(top, PrefixView, MainView, width);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width);
         }
 
         /// <summary>
@@ -291,14 +291,14 @@ namespace App
             ViewHelpers.ConfigureTab(TextInput, Container);
 			ViewHelpers.ApplyMinLines(TextInput, LineCount);
 			ViewHelpers.SetSize(TextInput, (int)(Container.Width * 0.75)
-				- Layout.Margin,
-				LineCount * ScaleHeight(Layout.RowHeight));
+				- App.Layout.Margin,
+				LineCount * ScaleHeight(App.Layout.RowHeight));
             // Height is accumulated from the text box plus the caption row, and the combo box does
             // not add to it because it sits beside the text box.
-            height += (TextInput.Height + Layout.Spacing);
+            height += (TextInput.Height + App.Layout.Spacing);
             ViewHelpers.ConfigureTab(ComboInput, Container);
 			ViewHelpers.SetSize(ComboInput, (int)(Container.Width * 0.25),
-				LineCount * ScaleHeight(Layout.RowHeight));
+				LineCount * ScaleHeight(App.Layout.RowHeight));
 
 			string label11Text = !string.IsNullOrEmpty(comboCaption) ? comboCaption : ConfiguredApplication.Instance.GetResourceString(2131427541);
 			string label12Text = !string.IsNullOrEmpty(textCaption) ? textCaption : ConfiguredApplication.Instance.GetResourceString(2131427386);
@@ -307,10 +307,10 @@ namespace App
 			rightCaption = CreateCaption(label11Text, true);
 			ViewHelpers.ConfigureTab(rightCaption, Container);
 
-            height += (leftCaption.Height + Layout.Spacing);
+            height += (leftCaption.Height + App.Layout.Spacing);
 			ViewHelpers.SetSize(Container,
 				ViewHelpers.GetWidth(Context)
-				- 2 * Layout.Margin, height);
+				- 2 * App.Layout.Margin, height);
             ViewHelpers.ConfigureTab(leftCaption, Container);
             ViewHelpers.ConfigureTab(TextInput, Container);
             ViewHelpers.ConfigureTab(rightCaption, Container);
@@ -345,12 +345,12 @@ namespace App
 			ViewHelpers.SetPosition(leftCaption, 0, 0);
 			ViewHelpers.SetPosition(rightCaption, (int)(Container.Width * 0.75), 0);
 
-			int topPosition = leftCaption.Height + Layout.Spacing;
-			ViewHelpers.SetSize(TextInput, (int)(Container.Width * 0.75) - Layout.Margin,
-				LineCount * ScaleHeight(Layout.RowHeight));
+			int topPosition = leftCaption.Height + App.Layout.Spacing;
+			ViewHelpers.SetSize(TextInput, (int)(Container.Width * 0.75) - App.Layout.Margin,
+				LineCount * ScaleHeight(App.Layout.RowHeight));
 			ViewHelpers.SetPosition(TextInput, 0, topPosition);
 			ViewHelpers.SetSize(ComboInput, (int)(Container.Width * 0.25),
-				ScaleHeight(Layout.RowHeight));
+				ScaleHeight(App.Layout.RowHeight));
 			ViewHelpers.SetPosition(ComboInput, Container.Width - ComboInput.Width, topPosition);
 		}
 

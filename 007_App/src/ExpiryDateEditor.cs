@@ -47,7 +47,7 @@ namespace App
 		public override void LayoutItem(int row, int column)
 		{
 			var option = GetBoolAttribute(StringDecoder.DecodeString(96537), false);
-			PlaceViews(row, PrefixView, MainView, column, option);
+			arrangeCaptionedWidget(row, PrefixView, MainView, column, option);
 		}
 
 		public override void OnBindComplete()

@@ -260,9 +260,9 @@ namespace App
 		private static void DrawSegment(Bitmap bitmap, LineStyle pencil, float fStartX, float fStartY,
 									float fEndX, float fEndY) {
 			Paint paint = new Paint();
-			paint.Color = pencil.strokeColor;
-			paint.TextSize = pencil.strokeWidth;
-			paint.StrokeWidth = pencil.strokeWidth;
+			paint.Color = pencil.Color;
+			paint.TextSize = pencil.Thickness;
+			paint.StrokeWidth = pencil.Thickness;
 			paint.SetStyle(Paint.Style.Stroke);
 			using (Canvas canvas = new Canvas(bitmap)) {
 				canvas.DrawLine(fStartX, fStartY, fEndX, fEndY, paint);

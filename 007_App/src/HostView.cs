@@ -9,7 +9,7 @@ using Android.OS;
 
 namespace App
 {
-	public abstract class HostView : ITextHost
+	public abstract class HostView : Annotation.StyledTextView
 	{
 		private bool isHighlighted;
 		

@@ -326,7 +326,7 @@ namespace App
         public override void LayoutItem(int cintLeft, int cintWidth)
         {
             bool cblnLayoutFlag = returnBoolean(StringDecoder.DecodeString(96537), false);
-            layoutControls(cintLeft, PrefixView, MainView, cintWidth, cblnLayoutFlag);
+            arrangeCaptionedWidget(cintLeft, PrefixView, MainView, cintWidth, cblnLayoutFlag);
         }
 
         /// <summary>

@@ -463,7 +463,7 @@ namespace App {
                     v = textSize;
                 }
                 StyleValue w = ViewHelpers.CreateStyleValue(
-                    h.FontFamily,
+                    h.FontName,
                     v,
                     StyleUnit.Bold);
                 TextSize ao = TextMeasurer.Measure(
@@ -481,11 +481,11 @@ namespace App {
                         ao.Height > height - padding) {
                         v--;
                         w = ViewHelpers.CreateStyleValue(
-                            h.FontFamily,
+                            h.FontName,
                             v,
                             bold ?
                                 StyleUnit.Bold :
-                                StyleUnit.Normal);
+                                StyleUnit.Regular);
                         ao = TextMeasurer.Measure(
                             canvas,
                             text,

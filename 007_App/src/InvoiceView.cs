@@ -196,7 +196,7 @@ namespace App
 				rows.Reset();
 				LoadFromXml(returnValue, true);
 
-				LayoutItem(Height, MainView.Width + 2 * Layout.Margin);
+				LayoutItem(Height, MainView.Width + 2 * App.Layout.Margin);
 
 				// A change in vatIncluded changes which columns are visible and how wide they are,
 				// so the page is recalculated. The flag stops that recalculation from re-entering
@@ -244,7 +244,7 @@ namespace App
 			{
 				if (sender is FieldRowPanel)
 				{
-					LayoutItem(Height, MainView.Width + 2 * Layout.Margin, (FieldRowPanel)sender);
+					LayoutItem(Height, MainView.Width + 2 * App.Layout.Margin, (FieldRowPanel)sender);
 				}
 			}
 		}
@@ -414,7 +414,7 @@ namespace App
 			int v = CountVisibleColumns();
 			// Subtracts the gaps between visible columns first. The widths from GetColumnWidth are
 			// then applied against the width that is left.
-			int availableWidth = width - (v - 1) * Layout.ColumnSpacing;
+			int availableWidth = width - (v - 1) * App.Layout.ColumnSpacing;
 			for (int i = 0; i < columnCount; i++)
 			{
 				int v2 = GetColumnWidth(i);
@@ -598,11 +598,11 @@ namespace App
 
 		private void LayoutItem(int top, int width, FieldRowPanel row)
 		{
-			int v = width - 2 * Layout.Margin;
+			int v = width - 2 * App.Layout.Margin;
 			int rowIndex = ((row == null) ? (-1) : Rows.IndexOf(row));
 			LayoutRowCells(v, rowIndex);
 			ArrangeLabels(v);
-			PlaceViews(top, PrefixView, MainView, width, true);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
 		}
 
 		public override void LayoutItem(int top, int width)
@@ -620,8 +620,8 @@ namespace App
 				ViewHelpers.AddViewToContainer(vatLabel, MainView);
 				ViewHelpers.AddViewToContainer(totalLabel, MainView);
 			}
-			int left = ScaleWidth(Layout.LabelWidth);
-			int top = ScaleHeight(Layout.LabelHeight);
+			int left = ScaleWidth(App.Layout.LabelWidth);
+			int top = ScaleHeight(App.Layout.LabelHeight);
 			ViewHelpers.SetSize(netLabel, left, top);
 			ViewHelpers.SetSize(vatLabel, left, top);
 			ViewHelpers.SetSize(totalLabel, left, top);

@@ -52,7 +52,7 @@ namespace App
             string sourceName = GetSourceFieldName();
             if (!string.IsNullOrEmpty(sourceName))
             {
-                comboSource = Activity.FindField(sourceName, FindSiblingIndex(), Configuration.PageIndex) as IComboHost;
+                comboSource = Activity.FindField(sourceName, CountPreviousSiblings(), Root.PageIndex) as IComboHost;
                 if (comboSource != null)
                 {
                     // Registers this control as dependent on the combo field, so a change of
@@ -115,8 +115,8 @@ namespace App
                 // without it.
                 if (redraw)
                 {
-                    Configuration.RebuildLayout(Container);
-                    Configuration.RootView.Invalidate();
+                    Root.RebuildLayout(Item);
+                    Root.RootView.Invalidate();
                 }
             }
         }
@@ -435,7 +435,7 @@ namespace App
                             // the button's parent, not the button.
                             if (pair.Value)
                             {
-                                ThumbnailControl thumbnail = new ThumbnailControl(Container,
+                                ThumbnailControl thumbnail = new ThumbnailControl(Item,
                                                                                                     Element,
                                                                                                     button,
                                                                                                     entry,
@@ -476,7 +476,7 @@ namespace App
                                 // Linked images get an empty holder filled by the
                                 // ThumbnailControl; unlinked ones load the bitmap from disk now.
                                 imageButton = ViewHelpers.CreateContextHolder(View);
-                                ThumbnailControl thumbnail = new ThumbnailControl(Container,
+                                ThumbnailControl thumbnail = new ThumbnailControl(Item,
                                                                                                     Element,
                                                                                                     imageButton,
                                                                                                     entry,

@@ -57,6 +57,103 @@ namespace App
 		public static int TextInset = 15;
 
 		/// <summary>
+		/// The metrics the fields lay out with, in unscaled pixels: the space kept at the sides of a
+		/// row, between rows, items, columns and buttons, and the default sizes of the views.
+		/// </summary>
+		public static int Margin = 10;
+
+		public static int Spacing = 5;
+
+		public static int SmallSpacing = 4;
+
+		public static int RowSpacing = 5;
+
+		public static int ItemSpacing = 5;
+
+		public static int ColumnSpacing = 10;
+
+		public static int ButtonSpacing = 5;
+
+		public static int HorizontalSpacing = 5;
+
+		public static int VerticalSpacing = 5;
+
+		public static int RelativeMargin = 10;
+
+		public static int BottomMargin = 20;
+
+		public static int Indent = 10;
+
+		public static int ButtonTopOffset = 5;
+
+		public static int ImageTextGap = 10;
+
+		public static int TextPadding = 8;
+
+		public static int ControlPaddingRight = 8;
+
+		public static int ControlPaddingBottom = 8;
+
+		public static int ComboBoxExtraWidth = 40;
+
+		public static int ScrollBarWidth = 10;
+
+		public static int RowHeight = 48;
+
+		public static int HeaderHeight = 60;
+
+		public static int FooterHeight = 60;
+
+		public static int LabelWidth = 160;
+
+		public static int LabelHeight = 30;
+
+		public static int LinkLabelWidth = 160;
+
+		public static int LinkLabelHeight = 30;
+
+		public static int FieldWidth = 200;
+
+		public static int FieldHeight = 40;
+
+		public static int DefaultWidth = 200;
+
+		public static int DefaultHeight = 40;
+
+		public static int InputFieldWidth = 200;
+
+		public static int InputFieldHeight = 40;
+
+		public static int ResultWidth = 200;
+
+		public static int ResultHeight = 40;
+
+		public static int PanelWidth = 300;
+
+		public static int PanelHeight = 200;
+
+		public static int ItemWidth = 200;
+
+		public static int ItemHeight = 40;
+
+		public static int ColumnWidth = 100;
+
+		public static int OptionWidth = 40;
+
+		public static int OptionHeight = 40;
+
+		public static int OptionGap = 5;
+
+		public static int CheckBoxWidth = 40;
+
+		public static int CheckBoxHeight = 40;
+
+		/// <summary>
+		/// Multiplies the row heights of the grids; 1 keeps them as measured.
+		/// </summary>
+		public static float ScaleFactor = 1f;
+
+		/// <summary>
 		/// Holds nine entries, the same count as SecondaryTexts and as the LayoutLevel values.
 		/// </summary>
 		public static string[] PrimaryTexts = new string[9] { 

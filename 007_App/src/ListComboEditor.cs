@@ -68,8 +68,8 @@ namespace App {
         }
         
         public override void LayoutItem(int position, int width) {
-            FieldPanel.SetContentWidth(width - 2 * Layout.Margin);
-            ArrangeViews(position, this.PrefixView, this.MainView, width, true);
+            FieldPanel.SetContentWidth(width - 2 * App.Layout.Margin);
+            arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, true);
         }
         
         internal void Rebind() {

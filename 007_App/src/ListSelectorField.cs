@@ -290,15 +290,15 @@ namespace App
             {
                 // In full-width mode the combo spans the width minus the two side margins, keeping
                 // its height.
-                ViewHelpers.SetSize(MainView, width - 2 * Layout.Margin, MainView.Height);
+                ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, MainView.Height);
             }
-            PlaceViews(top, PrefixView, MainView, width, v);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width, v);
             if (this.secondaryLabel != null)
             {
                 // The label takes the combo's height and sits one margin below it, so layout must
                 // place MainView first.
-                ViewHelpers.SetSize(this.secondaryLabel, width - 2 * Layout.Margin, MainView.Height);
-                ViewHelpers.SetPosition(this.secondaryLabel, Layout.Margin, MainView.Bottom + Layout.Margin);
+                ViewHelpers.SetSize(this.secondaryLabel, width - 2 * App.Layout.Margin, MainView.Height);
+                ViewHelpers.SetPosition(this.secondaryLabel, App.Layout.Margin, MainView.Bottom + App.Layout.Margin);
             }
         }
 

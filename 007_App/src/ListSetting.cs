@@ -32,7 +32,7 @@ namespace App
 			ViewHelpers.SetSize(this.MainView, this.ScaleWidth(App.Layout.ItemWidth), this.ScaleHeight(App.Layout.ItemHeight));
 			IDialogHost dialogHost = this.Activity as IDialogHost;
 			IDialogSettingsProvider settingsProvider = this.Activity as IDialogSettingsProvider;
-			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.GetIntValue, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
+			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.GetIntValue, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.CountPreviousSiblings(), Root.Level);
 			this.BindView(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
 			this.Activity.Root.AttachSelector(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);

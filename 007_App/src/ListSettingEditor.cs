@@ -78,7 +78,7 @@ namespace App
     {
       // Leaves one margin on each side, so a width of 300 with a margin of 8 gives 284.
       Controller.SetLayoutWidth( width - 2 * App.Layout.Margin );
-      ArrangeRow( offset, PrefixView, MainView, width, true );
+      arrangeCaptionedWidget( offset, PrefixView, MainView, width, true );
     }
 
     internal void Rebind()

@@ -32,7 +32,7 @@ namespace App
 		private Dictionary<int, Collection<object>> valuesByCode;
 		private LinearLayout containerLayout;
 		private global::Android.Widget.ProgressBar progressBar;
-		private ITextHost titleView;
+		private Annotation.StyledTextView titleView;
 		private ActionButton imageView;
 		protected global::Android.Locations.Location CurrentLocation;
 		protected global::Android.Locations.LocationManager LocationService;

@@ -61,7 +61,7 @@ namespace App
 			if (source == StringDecoder.DecodeString (63949)) {
 				string linkedName = GetLinkedFieldName ();
 				if (!string.IsNullOrEmpty (linkedName)) {
-					linkedComboHost = Activity.FindField (linkedName, FindSiblingIndex (), Configuration.Level) as IComboHost;
+					linkedComboHost = Activity.FindField (linkedName, CountPreviousSiblings (), Root.Level) as IComboHost;
 					if (linkedComboHost != null) {
 						// Registering the link lets the store notify this field when the linked
 						// selection changes; the item is then loaded with lastSelectedId still -1.
@@ -126,8 +126,8 @@ namespace App
 				ItemRecord2 item = GetSelectedItem ();
 				ComboRow.BindValue (item);
 				if (redraw) {
-					Configuration.UpdateContainer (Container);
-					Configuration.RootView.Invalidate ();
+					Root.UpdateContainer (Item);
+					Root.RootView.Invalidate ();
 				}
 			}
 		}
@@ -161,7 +161,7 @@ namespace App
 				// 8 gives 284.
 				ComboRow.SetLayoutWidth (width - 2 * App.Layout.Margin);
 			}
-			ArrangeViews (left, PrefixView, MainView, width, true);
+			arrangeCaptionedWidget (left, PrefixView, MainView, width, true);
 		}
 
 		internal void Rebind ()

@@ -34,7 +34,7 @@ namespace App
         private bool isWriter = false;
         private string tagValue = null;
         private bool isWriting = false;
-        private ITextHost hintLabel = null;
+        private Annotation.StyledTextView hintLabel = null;
         private NFCNdefTypeFormat typeFormat;
         public List<ButtonEx> buttons = new List<ButtonEx>();
         private string tagPrefix = "";
@@ -76,7 +76,7 @@ namespace App
                 CreateHorizontalStack(array, 2);
                 if (isWriter)
                 {
-                    hintLabel = new ITextHost(this.Activity);
+                    hintLabel = new Annotation.StyledTextView(this.Activity);
                     hintLabel.Text = StringDecoder.DecodeString(96300);
                     hintLabel.SetTextColor(Color.Red);
                     // Places the hint right after the row that holds the buttons. It stays hidden

@@ -224,7 +224,7 @@ namespace App
         {
             itemList.UpdateWidth(width);
             // Height follows the item list width plus spacing; width leaves a margin on each side.
-            ViewHelpers.SetSize(MainView, width - 2 * Layout.Margin, itemList.Width + Layout.ItemSpacing);
+            ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, itemList.Width + App.Layout.ItemSpacing);
             PlaceViews(top, PrefixView, MainView, width, true);
         }
 

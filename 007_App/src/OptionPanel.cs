@@ -19,7 +19,7 @@ namespace App
 			false)
 		{
 			ViewHelpers.SetViewText (MainView, "");
-			ViewHelpers.SetSize (MainView, ScaleWidth(Layout.PanelWidth), ScaleHeight(Layout.PanelHeight));
+			ViewHelpers.SetSize (MainView, ScaleWidth(App.Layout.PanelWidth), ScaleHeight(App.Layout.PanelHeight));
 
 			calculator = new ScoreCalculator ();
 			AttachView (MainView);

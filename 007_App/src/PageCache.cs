@@ -304,9 +304,9 @@ namespace App
 							ViewHelpers.SetViewText(this.MainView, Misc.FormatDateTime((DateTime)this.currentValue));
 						}
 					}
-					else if (this.MainView is CaptionView)
+					else if (this.MainView is HostView)
 					{
-						ViewHelpers.SetTextViewText((CaptionView)this.MainView, (string)this.currentValue);
+						ViewHelpers.SetTextViewText((HostView)this.MainView, (string)this.currentValue);
 					}
 					else
 					{
@@ -407,9 +407,9 @@ namespace App
 							ViewHelpers.SetViewText(this.MainView, Misc.FormatDateTime((DateTime)this.currentValue));
 						}
 					}
-					else if (this.MainView is CaptionView)
+					else if (this.MainView is HostView)
 					{
-						ViewHelpers.SetTextViewText(this.MainView as CaptionView, (string)this.currentValue);
+						ViewHelpers.SetTextViewText(this.MainView as HostView, (string)this.currentValue);
 					}
 					else
 					{
@@ -472,7 +472,7 @@ namespace App
 			{
 				return Misc.FormatStorageDateTime((DateTime)this.currentValue);
 			}
-			else if (this.MainView is CaptionView)
+			else if (this.MainView is HostView)
 			{
 				return (string)this.currentValue;
 			}
@@ -513,7 +513,7 @@ namespace App
 
 		public override void LayoutItem (int position, int width)
 		{
-			CaptionView caption = this.MainView as CaptionView;
+			HostView caption = this.MainView as HostView;
 			if (caption != null)
 			{
 				// Clears the caption's size so the sizes set below are measured from scratch.
@@ -546,9 +546,9 @@ namespace App
 				// Views are placed once so MainView.Left is known. The caption is then widened to
 				// fill the rest of the row, and the views are placed again with that width.
 				this.PlaceViews(position, this.PrefixView, this.MainView, width, false);
-				if (this.MainView is CaptionView)
+				if (this.MainView is HostView)
 				{
-					((CaptionView)this.MainView).SetWidth(width - this.MainView.Left);
+					((HostView)this.MainView).SetWidth(width - this.MainView.Left);
 				}
 				this.PlaceViews(position, this.PrefixView, this.MainView, width, false);
 			}

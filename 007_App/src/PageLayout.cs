@@ -73,14 +73,14 @@ namespace App
 						{
 							// && binds tighter than ||, so a choice is skipped when its order
 							// differs from the field's sibling index, whatever its values are.
-							if(values.IndexOf(field.Name) == -1 && !ContainsAny(values, handled) || choice.GetOrder() !=  field.FindSiblingIndex())
+							if(values.IndexOf(field.Name) == -1 && !ContainsAny(values, handled) || choice.GetOrder() !=  field.CountPreviousSiblings())
 							{
 								include = false;
 							}
 						}
 						if(!firstPass&&!dependsOnList)
 						{
-							if(values.IndexOf(field.Name) == -1 && !ContainsAny(values, handled) || choice.GetOrder() !=  field.FindSiblingIndex())
+							if(values.IndexOf(field.Name) == -1 && !ContainsAny(values, handled) || choice.GetOrder() !=  field.CountPreviousSiblings())
 							{
 								include = false;
 							}
@@ -205,7 +205,7 @@ namespace App
 					{
 						// A target that is not a ControlNode is cast to TabNode, so any other
 						// ConfigurableNode type would throw here.
-						ControlNode group = target is ControlNode ? (ControlNode) target : ((TabNode) target).Container;
+						ControlNode group = target is ControlNode ? (ControlNode) target : ((TabNode) target).Item;
 						// Only handlers whose group lies in the changed section, and whose group's
 						// first child is not selected, collect dependencies.
 						if(group.Configuration == section && !group.IsFirstChildSelected)
@@ -230,7 +230,7 @@ namespace App
 							// kept.
 							if(focusNode is TabNode)
 							{
-								ControlNode container = ((TabNode) focusNode).Container;
+								ControlNode container = ((TabNode) focusNode).Item;
 								int index = container.Children.IndexOf(focusNode);
 								while(index < container.Children.Count)
 								{
@@ -537,7 +537,7 @@ namespace App
 			templates = new Collection<TabNode>();
 			if(node != null)
 			{
-				if(!node.Configuration.IsProcessing )
+				if(!node.Root.IsProcessing )
 				{
 					RefreshVisibility(node, true);
 				}
@@ -564,7 +564,7 @@ namespace App
 			}
 			if(node != null)
 			{
-				if(!node.Configuration.IsProcessing )
+				if(!node.Root.IsProcessing )
 				{
 					RefreshVisibility(node, false);
 				}
@@ -591,7 +591,7 @@ namespace App
 									{
 										// The field is looked up at the template's own position
 										// first. If it is not there, the whole form is searched.
-										TabNode target = Activity.FindField(fieldName, template.FindSiblingIndex(), template.Configuration.Level);
+										TabNode target = Activity.FindField(fieldName, template.CountPreviousSiblings(), template.Root.Level);
 										if(target == null)
 										{
 											target = Activity.FindField(fieldName, 0, -1);
@@ -612,9 +612,9 @@ namespace App
 			}
 			if(node != null)
 			{
-				if(!node.Configuration.IsProcessing )
+				if(!node.Root.IsProcessing )
 				{
-					NotifyTargetChanged(node.Configuration);
+					NotifyTargetChanged(node.Root);
 				}
 			}
 			Collection<TextPreference> totals = FindMatchingItems(node);
@@ -712,8 +712,8 @@ namespace App
 					// condition.
 					if(!string.IsNullOrEmpty(node.Name))
 					{
-						siblingIndex = node.FindSiblingIndex();
-						level = node.Configuration.Level;
+						siblingIndex = node.CountPreviousSiblings();
+						level = node.Root.Level;
 					}
 					else
 					{
@@ -773,7 +773,7 @@ namespace App
 										string[] targetParts = target.Split(fieldSeparator);
 										string fieldName = targetParts[0];
 										string column = targetParts.Length > 1 ? targetParts[1] : StringDecoder.DecodeString(2359);
-										UploadFieldBase targetField = Activity.FindField(fieldName, node.FindSiblingIndex(), node.Configuration.Level) as UploadFieldBase;
+										UploadFieldBase targetField = Activity.FindField(fieldName, node.CountPreviousSiblings(), node.Root.Level) as UploadFieldBase;
 										if(targetField != null)
 										{
 											XmlDocumentActivity documentActivity = Activity as XmlDocumentActivity ;

@@ -29,8 +29,8 @@ namespace App
 				base(parent, xml, ViewHelpers.CreateSecondaryLabel(parent, AlertLevel.Severe), false)
 		{
 			ViewHelpers.SetViewText(MainView, "");
-			ViewHelpers.ResetView((ITextHost) MainView);
-			ViewHelpers.SetSize(MainView, ScaleWidth(Layout.FieldWidth), ScaleHeight(Layout.FieldHeight));
+			ViewHelpers.ResetView((Annotation.StyledTextView) MainView);
+			ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.FieldWidth), ScaleHeight(App.Layout.FieldHeight));
 			IDialogHost dialogHost = Activity as IDialogHost;
 			IDialogSettingsProvider settings = Activity as IDialogSettingsProvider;
 			IValidationProvider validationProvider = Activity as IValidationProvider;
@@ -67,7 +67,7 @@ namespace App
 			if (GetBoolAttribute(StringDecoder.DecodeString(168974), false))
 			{
 				// Create label
-				ViewHelpers.SetSize(MainView, ScaleWidth(Layout.FieldWidth) / 2, ScaleHeight(Layout.FieldHeight));
+				ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.FieldWidth) / 2, ScaleHeight(App.Layout.FieldHeight));
 				String caption = ReadAttribute(StringDecoder.DecodeString(169011), StringDecoder.DecodeString(90041));
 				linkLabel = ViewHelpers.CreateLinkLabel(caption, OnLinkClicked, View, this);
 				LinearLayout row = CreateHorizontalStack(new View[]{PrefixView, MainView, linkLabel}, new []{40f, 45f, 15f});
@@ -176,7 +176,7 @@ namespace App
 			{
 				// The link label is stretched over the width left to the right of the main view,
 				// minus the margin, and pinned to the right edge.
-				ViewHelpers.SetMinimumWidth(linkLabel, width - MainView.Right - Layout.Margin);
+				ViewHelpers.SetMinimumWidth(linkLabel, width - MainView.Right - App.Layout.Margin);
 				ViewHelpers.SetPosition((View) linkLabel, width - ((View) linkLabel).Width, top);
 			}
 		} // LayoutItem

@@ -33,7 +33,7 @@ namespace App {
         }
         
         public override void LayoutItem(int position, int width) {
-            ArrangeViews(position, this.PrefixView, this.MainView, width, true);
+            arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, true);
         }
         
         internal void Rebind() {

@@ -857,7 +857,7 @@ namespace App
           if (node.Activity.Root != null)
           {
             node.Activity.Root.UpdateNode(node);
-            node.Activity.Root.SaveConfiguration(node.Configuration);
+            node.Activity.Root.SaveConfiguration(node.Root);
           }
         }
       }

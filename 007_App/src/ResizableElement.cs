@@ -10,7 +10,7 @@ namespace App
 		public ResizableElement(ControlNode node, XmlElement element) : base(node, element, ViewHelpers.CreateSecondaryLabel(node, AlertLevel.Severe), false)
 		{
 			ViewHelpers.SetViewText(MainView, "");
-			ViewHelpers.SetSize(MainView, ScaleWidth(Layout.ResultWidth), ScaleHeight(Layout.ResultHeight));
+			ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.ResultWidth), ScaleHeight(App.Layout.ResultHeight));
 			_state = new LayoutState();
 			AttachView(MainView);
 			((PageLayout)((FormSection)node.Parent).Parent).AddScoreChangedHandler(new ScoreChangedHandler(OnItemChanged));
@@ -21,7 +21,7 @@ namespace App
 		{
 			// With the flag off (the default), items from any container count; with it on, only
 			// items sharing this field's container do.
-			if (!_sameContainerOnly || nugget.Container == Container) 
+			if (!_sameContainerOnly || nugget.Item == Item) 
 			{
 				this._state.UpdateScore(((RadioGroupPreference)nugget).Index, selection, nugget.Points, total);
 				ViewHelpers.SetViewText(MainView, ((IDocumentNode)_state).GetDisplayText());
@@ -33,7 +33,7 @@ namespace App
 		public override string GetValue()
 		{
 			// The value is the displayed text, not the stored index, points or total.
-			return ViewHelpers.GetViewText((View)(ITextHost)MainView);
+			return ViewHelpers.GetViewText((View)(Annotation.StyledTextView)MainView);
 		}
 		
 		public override XmlElement BuildXml(XmlDocument document)

@@ -79,7 +79,7 @@ namespace App {
 			// The fit to the largest entry runs only on the first layout, and only when the layout
 			// attribute is missing or set to -1.
 			if (!widthFitted) {
-				if (GetIntAttribute(Layout.AttributeNames[6], -1) == -1) {
+				if (GetIntAttribute(App.Layout.PrimaryTexts[6], -1) == -1) {
 					FitToLargest();
 				}
 				widthFitted = true;
@@ -87,10 +87,10 @@ namespace App {
 			// With _FOD set, the combo box fills the line minus a margin on each side and keeps
 			// its current height.
 			if (fillWidth) {
-				ViewHelpers.SetSize(MainView, totalWidth - 2 * Layout.Margin, MainView.Height);
+				ViewHelpers.SetSize(MainView, totalWidth - 2 * App.Layout.Margin, MainView.Height);
 			}
 
-			PlaceControls(lineLeft, PrefixView, MainView, totalWidth, fillWidth);
+			arrangeCaptionedWidget(lineLeft, PrefixView, MainView, totalWidth, fillWidth);
 		}
 
 		public void Reset() {

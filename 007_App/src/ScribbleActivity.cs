@@ -1595,7 +1595,7 @@ namespace App
 					24.0f ;
 				
 				var textStyle =
-					new TextStyle ( ViewHelpers . GetStyleValue ( this ) . Label , fontSize ,
+					new TextStyle ( ViewHelpers . GetStyleValue ( this ) . FontName , fontSize ,
 						FontStyle . Bold ) ;
 
 				var textSize =
@@ -1654,7 +1654,7 @@ namespace App
 				
 					var textStyle =
 						new TextStyle (
-							ViewHelpers . GetStyleValue ( this ) . Label ,
+							ViewHelpers . GetStyleValue ( this ) . FontName ,
 								fontSize ,
 									FontStyle . Bold ) ;
 

@@ -50,7 +50,7 @@ namespace App
 			if(!string.IsNullOrEmpty(imageSource))
 			{
 				TabNode sourceField = this.Activity.FindField(imageSource, 
-					this.FindSiblingIndex(), this.Configuration.ScreenId);
+					this.CountPreviousSiblings(), this.Root.ScreenId);
 				
 				comboHost = sourceField as IComboHost;
 				if(comboHost != null)
@@ -149,7 +149,7 @@ namespace App
 			ScribbleElement.LoadStatus status = this.LoadBackgroundImage(zoomLevel);
 				
 				if(notify)
-					this.Configuration.NotifyChanged(this);
+					this.Root.NotifyChanged(this);
 				
 				
 				// Reload leaves the element marked modified, so the next call or BuildXml treats
@@ -296,7 +296,7 @@ namespace App
 					// Reload keeps isDataModified true, so UpdateSelection tries again later.
 					if(this.Activity is TabbedActivity)
 					{
-						if(((TabbedActivity)this.Activity).CurrentTabPage != (object)this.Configuration)
+						if(((TabbedActivity)this.Activity).CurrentTabPage != (object)this.Root)
 						{
 							this.Log("ParceCommonTOS != this");
 							this.ResetScribbleBackground(this.pageImage.Index, this.pageImage.Key);
@@ -306,7 +306,7 @@ namespace App
 					}
 					if(this.Activity is TabbedActivity2)
 					{
-						if(((TabbedActivity2)this.Activity).CurrentTab != (object)this.Configuration)
+						if(((TabbedActivity2)this.Activity).CurrentTab != (object)this.Root)
 						{
 							this.Log("ParceCommonTOS != this (4)");
 							this.ResetScribbleBackground(this.pageImage.Index, this.pageImage.Key);
@@ -1463,12 +1463,12 @@ namespace App
 								new EventHandler(this.OnLocationClick),
 								new EventHandler(this.OnCloseOptions)
 							};
-							this.buttonGrid = this.Container.AddButtonElement(aNewElement, handlers);
+							this.buttonGrid = this.Item.AddButtonElement(aNewElement, handlers);
 							
 							XmlElement aPropertiesSheet = this.Activity.ToXmlElement();
 							
 							this.optionList = new XmlListControl(
-								this.Container, aPropertiesSheet, items,
+								this.Item, aPropertiesSheet, items,
 								new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(this.OnOptionItemClick),
 								defaultValue,
 		      false, // auto size bottom
@@ -1477,14 +1477,14 @@ namespace App
 							false);
 							
 		
-							this.Container.Children.Add(this.optionList);
+							this.Item.Children.Add(this.optionList);
 		
 							// The element is disabled while the picker is shown. OnCloseOptions
 							// and OnLocationClick enable it again.
 							this.SetEnabledState(false);
 							
-							this.Configuration.Relayout(
-									this.Container
+							this.Root.Relayout(
+									this.Item
 								);
 						}
 					}
@@ -1510,7 +1510,7 @@ namespace App
 			this.Activity.ShowProgress = true;
 			ConfiguredApplication.Instance.StartEditActivity(
 					this.Activity, "", this.Layout.ContextId, this.Name,
-					this.FindSiblingIndex(), this.Configuration.ScreenId, data, -1, -1,
+					this.CountPreviousSiblings(), this.Root.ScreenId, data, -1, -1,
 					Guid.Empty,
 					this.keyScaleId, this.Template.SecondaryId, this.Template.SourceId);
 		}
@@ -1560,7 +1560,7 @@ namespace App
 					this.Activity.ShowProgress = true;
 					ConfiguredApplication.Instance.StartEditActivity(
 					this.Activity, "", this.Layout.ContextId, this.Name,
-					this.FindSiblingIndex(), this.Configuration.ScreenId, templateXml, this.popupTemplateId, -1, Guid.Empty,
+					this.CountPreviousSiblings(), this.Root.ScreenId, templateXml, this.popupTemplateId, -1, Guid.Empty,
 					this.keyScaleId,
 					this.Template.SecondaryId, this.Template.SourceId);
 			}
@@ -1580,7 +1580,7 @@ namespace App
 		this.buttonGrid.SetAllEnabled(false);
 		this.SetEnabledState(true);
 		
-		this.Configuration.Relayout(this.Container);
+		this.Root.Relayout(this.Item);
 		}
 		
 		private void OnCloseOptions(object sender, System.EventArgs e)
@@ -1589,13 +1589,13 @@ namespace App
 			// once and with null arguments.
 			if(this.optionList != null)
 			{
-			this.Container.Children.Remove(this.optionList);
+			this.Item.Children.Remove(this.optionList);
 			this.optionList.DetachViews();
 			this.optionList = null;
 			}
 			if(this.buttonGrid != null)
 			{
-			this.Container.Children.Remove(this.buttonGrid);
+			this.Item.Children.Remove(this.buttonGrid);
 			this.buttonGrid.ClearChildrenState();
 			this.buttonGrid = null;
 			}
@@ -1603,7 +1603,7 @@ namespace App
 			this.SetEnabledState(true);
 			
 
-			this.Configuration.Relayout(this.Container);
+			this.Root.Relayout(this.Item);
 		}
 
 		private void OnOptionItemClick(object sender, EventArgs e)
@@ -1689,7 +1689,7 @@ namespace App
 									this.Activity.ShowProgress = true;
 									ConfiguredApplication.Instance.StartEditActivity(
 							this.Activity, "", this.Layout.ContextId, this.Name,
-							this.FindSiblingIndex(), this.Configuration.ScreenId, popupXml, newTemplateId, -1,
+							this.CountPreviousSiblings(), this.Root.ScreenId, popupXml, newTemplateId, -1,
 							Guid.Empty,
 							this.keyScaleId,
 							this.Template.SecondaryId, this.Template.SourceId);

@@ -155,7 +155,7 @@ namespace App
         {
             get
             {
-                return ScaleWidth(Layout.Margin);
+                return ScaleWidth(App.Layout.Margin);
             }
         }
         public override void LayoutItem(

@@ -419,14 +419,14 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     }
 
     ViewHelpers.LogInfo(StringDecoder.DecodeString(132611) + Name +
-                        StringDecoder.DecodeString(5396) + FindSiblingIndex().ToString() +
+                        StringDecoder.DecodeString(5396) + CountPreviousSiblings().ToString() +
                         StringDecoder.DecodeString(132658) + thumbnailMode.ToString() +
                         StringDecoder.DecodeString(132699) + itemWidth.ToString());
 
     if (Layout != null)
     {
-      PageListBuilder.LoadPages(this, Layout.ResultGuid, Name, FindSiblingIndex(), new System.EventHandler(onDeleteRow_click),
-                                new ControlValueHandler(SetTag), MainView, Container, Configuration.RepeatListItemId, itemWidth, null);
+      PageListBuilder.LoadPages(this, Layout.ResultGuid, Name, CountPreviousSiblings(), new System.EventHandler(onDeleteRow_click),
+                                new ControlValueHandler(SetTag), MainView, Container, Root.RepeatListItemId, itemWidth, null);
       return;
     }
 

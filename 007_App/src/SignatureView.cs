@@ -127,12 +127,12 @@ namespace App
                 }
                 if (getWVM == 0)
                 {
-                    getWVM = this.Width - 2 * LayoutMetrics.GetControlBorderInset();
+                    getWVM = this.Width - 2 * App.Layout.BorderWidth;
                     getHVM = this.Height;
                 }
                 if (getWVM == 0)
                 {
-                    getWVM = ViewHelpers.GetWidth(controlData) - 2 * LayoutMetrics.GetControlBorderInset();
+                    getWVM = ViewHelpers.GetWidth(controlData) - 2 * App.Layout.BorderWidth;
                 }
                 // MaxWidth caps whichever source won, but a buffer-derived height is kept. A
                 // 600x270 buffer with MaxWidth 500 therefore reports 500x270.
@@ -594,14 +594,14 @@ namespace App
                     {
                         StyleValue controlStyle = ViewHelpers.GetStyleValue(this);
                         float fSize = ConfiguredApplication.theApp.ScaleFactor * 2f;
-                        StyleValue theFont = ViewHelpers.CreateStyleValue(controlStyle.FontFamily, fSize, StyleUnit.Dip);
+                        StyleValue theFont = ViewHelpers.CreateStyleValue(controlStyle.FontName, fSize, StyleUnit.Dip);
                         TextSize f = TextMeasurer.Measure(_drawingCanvas, thePromptString, theFont);
                         // Shrinks the font one unit at a time until the text fits within 10 px of
                         // each side. At a small enough size the loop has no lower bound.
                         while ((f.Width > (m_cachedWidth - 20)))
                         {
                             fSize = fSize - 1;
-                            theFont = ViewHelpers.CreateStyleValue(controlStyle.FontFamily, fSize, StyleUnit.Dip);
+                            theFont = ViewHelpers.CreateStyleValue(controlStyle.FontName, fSize, StyleUnit.Dip);
                             f = TextMeasurer.Measure(_drawingCanvas, thePromptString, theFont);
                         }
                         ViewHelpers.DrawLabel(_drawingCanvas, thePromptString, theFont, thePromptPaint, (m_cachedWidth - f.Width) / 2f, (m_cachedHeight + f.Height) / 2f);

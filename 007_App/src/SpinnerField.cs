@@ -100,7 +100,7 @@ namespace App
 		public override void LayoutItem(int left, int width)
 		{
 			bool wrap = GetBoolAttribute(StringDecoder.DecodeString(96537), false);
-			PlaceViews(left, PrefixView, MainView, width, wrap);
+			arrangeCaptionedWidget(left, PrefixView, MainView, width, wrap);
 		}
 
 		/// <summary>

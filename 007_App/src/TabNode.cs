@@ -81,19 +81,19 @@ namespace App
 			return sequence;
 		}
 
-		public CaptionView addSecondaryNuggetLabel(string caption)
+		public HostView addSecondaryNuggetLabel(string caption)
 		{
 			return addSecondaryNuggetLabel(caption, false);
 		}
 
-		public CaptionView addSecondaryNuggetLabel(string caption, Boolean forceCreation)
+		public HostView addSecondaryNuggetLabel(string caption, Boolean forceCreation)
 		{
 			return addSecondaryNuggetLabel(caption, forceCreation, false);
 		}
 
-		public CaptionView addSecondaryNuggetLabel(string caption, Boolean forceCreation, Boolean highlight)
+		public HostView addSecondaryNuggetLabel(string caption, Boolean forceCreation, Boolean highlight)
 		{
-			  CaptionView label = null;
+			  HostView label = null;
 			  string title = GetAttributeText("snLabel", caption);
 
 			  if (!string.IsNullOrEmpty(title) || forceCreation)
@@ -196,9 +196,9 @@ namespace App
 					String fontName = ReadAttribute(dimensionsGroup[0], style.FontName);
 					// When the widget is already bold, the default is the bold value itself, and
 					// the bold flag is only ever added, never removed.
-					String boldValue = ReadAttribute(dimensionsGroup[1], (style.Style & StyleUnit.Bold) == StyleUnit.Bold ? dimensionsGroup[2] : "");
-					float size = GetFloatAttribute(StringDecoder.DecodeString(114905), style.Size);
-					ViewHelpers.ApplyStyle(widget, fontName, size, style.Style | (boldValue == dimensionsGroup[2] ? StyleUnit.Bold : StyleUnit.Normal));
+					String boldValue = ReadAttribute(dimensionsGroup[1], (style.FontStyle & StyleUnit.Bold) == StyleUnit.Bold ? dimensionsGroup[2] : "");
+					float size = GetFloatAttribute(StringDecoder.DecodeString(114905), style.FontSize);
+					ViewHelpers.ApplyStyle(widget, fontName, size, style.FontStyle | (boldValue == dimensionsGroup[2] ? StyleUnit.Bold : StyleUnit.Regular));
 				} catch { }
 			}
 
@@ -213,9 +213,9 @@ namespace App
 
 			// Captions take the raw attribute values, including -1 and the 9999 fill width,
 			// unscaled, and skip the masking and max-length steps below.
-			if (widget is CaptionView)
+			if (widget is HostView)
 			{
-				((CaptionView)widget).SetMeasuredSize(widgetWidth, widgetHeight);
+				((HostView)widget).SetMeasuredSize(widgetWidth, widgetHeight);
 				return;
 			}
 
@@ -257,19 +257,19 @@ namespace App
 			get { return Item.Configuration; }
 		}
 
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth)
     {
 			arrangeCaptionedWidget(top, caption, widget, availableWidth, false);
     }
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth, Boolean captionAbove)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth, Boolean captionAbove)
     {
 			arrangeCaptionedWidget(top, caption, widget, availableWidth, captionAbove, false);
     }
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget)
     {
 			arrangeCaptionedWidget(top, caption, widget, availableWidth, captionAbove, stretchWidget, false);
     }
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget, Boolean keepWidgetWidth)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget, Boolean keepWidgetWidth)
 		{
 			int captionWidth = Item.HalfHeight;
 			Boolean stacked = false;
@@ -368,7 +368,7 @@ namespace App
 			}
 		}
 
-		public void arrangeSideBySide(int top, CaptionView caption, View widget, int captionLeft, int widgetLeft)
+		public void arrangeSideBySide(int top, HostView caption, View widget, int captionLeft, int widgetLeft)
 		{
 			// Both views are centred in the taller one's height. Example: caption 20, widget 40
 			// puts the caption at top + 10.
@@ -377,7 +377,7 @@ namespace App
 			ViewHelpers.SetPosition(widget, widgetLeft, top + (rowHeight - widget.Height) / 2);
 		}
 
-		public int getCaptionLeft(CaptionView caption, int captionSpace, int captionWidth)
+		public int getCaptionLeft(HostView caption, int captionSpace, int captionWidth)
 		{
 			// The caption is resized before its width is read for alignment.
 			caption.AnimateToHeight(captionSpace);

@@ -61,9 +61,9 @@ namespace App
 		public override void LayoutItem(int top, int width)
 		{
 			((HostView)MainView).SetDimensions(-1, -1);
-			LayoutCommon(top, PrefixView, MainView, width, false);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, false);
 			((HostView)MainView).SetWidth(width - MainView.Left);
-			LayoutCommon(top, PrefixView, MainView, width, false);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, false);
 		}
     }
 }

@@ -211,9 +211,9 @@ namespace App
 		/// </summary>
 		private void ApplyExpandedState()
 		{
-			for (int i = 0; i < Container.Children.Count; i++)
+			for (int i = 0; i < Item.Children.Count; i++)
 			{
-				SelectableItemPanel panel = Container.Children[i] as SelectableItemPanel;
+				SelectableItemPanel panel = Item.Children[i] as SelectableItemPanel;
 				if (panel != null)
 				{
 					if (this.expanded)
@@ -230,12 +230,12 @@ namespace App
 			int imageId = this.expanded ? 2131099747 : 2131099749;
 			this.expanderImage.SetImageBitmap(Activity.LoadBitmap(Activity.Resources, imageId));
 			DensityHelper.SetClickableBackground(this.expanderImage, true, true, 1f);
-			int index = Container.Children.IndexOf(this);
+			int index = Item.Children.IndexOf(this);
 			// A summary is added only when this row is in the container and has a following
 			// sibling that is an upload field.
-			if (index != -1 && Container.Children.Count > index + 1)
+			if (index != -1 && Item.Children.Count > index + 1)
 			{
-				UploadFieldBase nextField = Container.Children[index + 1] as UploadFieldBase;
+				UploadFieldBase nextField = Item.Children[index + 1] as UploadFieldBase;
 				if (nextField != null)
 				{
 					XmlDocumentActivity documentActivity = Activity as XmlDocumentActivity;
@@ -257,7 +257,7 @@ namespace App
 			}
 			this.expanderImage.LayoutParameters = new LinearLayout.LayoutParams(DensityHelper.DpToPx(Activity, 0.5f), DensityHelper.DpToPx(Activity, 0.5f));
 			// Relayout must follow because the panels and icon size changed.
-			Configuration.Relayout(Container);
+			Root.Relayout(Item);
 		}
 
 		private void OnCheckItemClick(object sender, EventArgs e)
@@ -268,16 +268,16 @@ namespace App
 			// Dependents are refreshed after the checked state changes so they see the new value.
 			Collection<TextPreference> dependents = Activity.Root.CollectDependents(this);
 			Activity.Root.RefreshPreferences(dependents);
-			Configuration.Relayout(Container);
+			Root.Relayout(Item);
 		}
 
 		private void OnReloadButtonClick(object sender, EventArgs e)
 		{
 			// When the container asks for confirmation, the reload runs only from the dialog
 			// callback. Otherwise it runs at once.
-			if (Container.GetBoolAttribute(StringDecoder.DecodeString(107692), false))
+			if (Item.GetBoolAttribute(StringDecoder.DecodeString(107692), false))
 			{
-				ConfiguredApplication.ShowMessage(Container.ReadAttribute(StringDecoder.DecodeString(107751), StringDecoder.DecodeString(107810)), StringDecoder.DecodeString(107883), DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button1, new EventHandler<DialogClickEventArgs>(OnReloadClick));
+				ConfiguredApplication.ShowMessage(Item.ReadAttribute(StringDecoder.DecodeString(107751), StringDecoder.DecodeString(107810)), StringDecoder.DecodeString(107883), DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button1, new EventHandler<DialogClickEventArgs>(OnReloadClick));
 				return;
 			}
 			UpdateLabelText();
@@ -381,12 +381,12 @@ namespace App
 		public void ShowSelectionPath(object sender, EventArgs e)
 		{
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(107933));
-			int index = Configuration.Parent.Children.IndexOf(Configuration);
+			int index = Root.Parent.Children.IndexOf(Root);
 			// At index 0 this becomes -1, and the indexer below would throw.
 			int previousIndex = index - 1;
-			string name = Container.Name;
+			string name = Item.Name;
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), string.Format(StringDecoder.DecodeString(107962), index, previousIndex, name));
-			foreach (ControlNode node in Configuration.Parent.Children[previousIndex].Children)
+			foreach (ControlNode node in Root.Parent.Children[previousIndex].Children)
 			{
 				if (node.Name != name)
 				{
@@ -403,10 +403,10 @@ namespace App
 					{
 						continue;
 					}
-					object value = Activity.ReadString(source.Name, source.FindSiblingIndex(), node.Configuration.RowIndex);
+					object value = Activity.ReadString(source.Name, source.CountPreviousSiblings(), node.Configuration.RowIndex);
 					if (!IsEmptyValue(value))
 					{
-						foreach (TabNode targetNode in Container.Children)
+						foreach (TabNode targetNode in Item.Children)
 						{
 							UploadFieldBase target = targetNode as UploadFieldBase;
 							if (target == null)
@@ -414,13 +414,13 @@ namespace App
 								ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(108168));
 								continue;
 							}
-							ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), string.Format(StringDecoder.DecodeString(108045), target.Name, target.FindSiblingIndex(), source.FindSiblingIndex(), value.ToString()));
+							ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), string.Format(StringDecoder.DecodeString(108045), target.Name, target.CountPreviousSiblings(), source.CountPreviousSiblings(), value.ToString()));
 							// Source and target are matched by both name and sibling index.
-							if (target.Name != source.Name || target.FindSiblingIndex() != source.FindSiblingIndex())
+							if (target.Name != source.Name || target.CountPreviousSiblings() != source.CountPreviousSiblings())
 							{
 								continue;
 							}
-							object current = Activity.ReadString(target.Name, target.FindSiblingIndex(), target.Configuration.RowIndex);
+							object current = Activity.ReadString(target.Name, target.CountPreviousSiblings(), target.Root.RowIndex);
 							if (IsEmptyValue(current))
 							{
 								if (value is string text)
@@ -453,8 +453,8 @@ namespace App
 		/// </summary>
 		public void UpdateLabelText()
 		{
-			string value = Container.ReadAttribute(StringDecoder.DecodeString(108232), "");
-			foreach (TabNode node in Container.Children)
+			string value = Item.ReadAttribute(StringDecoder.DecodeString(108232), "");
+			foreach (TabNode node in Item.Children)
 			{
 				if (!SchemaConstants.IsPrimaryKind(node.Element.Name))
 				{

@@ -230,7 +230,7 @@ namespace App
 			if (! usePanel) {
 				e = new RadioGroup(node.OwnerForm.Context);
 			} else {
-				e = new ContentPanel(node.OwnerForm.Context);
+				e = new ContextViewHost(node.OwnerForm.Context);
 			}
 			// Only horizontal mode sets full width and a 10 px bottom margin. Other modes keep the
 			// defaults of the created layout.
@@ -254,8 +254,8 @@ namespace App
 			((InputMethodManager)activity.GetSystemService(Context.InputMethodService)).HideSoftInputFromWindow(e.WindowToken, HideSoftInputFlags.None); //hide the soft keyboard if visible
 		}
 
-		public static ContentPanel CreateRadioLayout(ConfigurableNode node) {
-			return new ContentPanel(node.OwnerForm.Context);
+		public static ContextViewHost CreateRadioLayout(ConfigurableNode node) {
+			return new ContextViewHost(node.OwnerForm.Context);
 		}
 
 		public static LinearLayout CreateLinearLayout(LocationActivity activity, string orientation) {

@@ -273,7 +273,7 @@ namespace App {
 
             Android.Graphics.Paint p = new Android.Graphics.Paint();
             p.Color = colorStyle.Color;
-            p.TextSize = textStyle.TextSize;
+            p.TextSize = textStyle.FontSize;
             canvas.DrawText(text, x, y, p);
 
         }
@@ -305,7 +305,7 @@ namespace App {
         }
 
         internal static Android.Graphics.Paint CreateTextPaint(StyleValue textStyle) {
-            Android.Graphics.Paint p = new Android.Graphics.Paint() { TextSize = textStyle.TextSize };
+            Android.Graphics.Paint p = new Android.Graphics.Paint() { TextSize = textStyle.FontSize };
             p.SetStyle(Android.Graphics.Paint.Style.Stroke);
             return p;
 

@@ -125,7 +125,7 @@ namespace App
             {
 
                 string controlName = GetSourceControlName();
-                IComboHost comboHost = Activity.FindControl(controlName, FindSiblingIndex(), EmptyMarker.Value) as IComboHost;
+                IComboHost comboHost = Activity.FindControl(controlName, CountPreviousSiblings(), EmptyMarker.Value) as IComboHost;
                 object selectedId = comboHost == null ? (object)-1 : (object)comboHost.GetComboBox().SelectedIdOrGuid();
                 if (!string.IsNullOrEmpty(controlName) && comboHost != null)
                 {

@@ -15,7 +15,7 @@ public XmlBackedView(ControlNode owner,System.Xml.XmlElement element,string text
 // The host must exist before sizing and registration below, which both use it.
 NativeView=CreateHostView(text,true,option);
 // Starts at the scaled layout defaults; Place may later change the width.
-ViewHelpers.SetSize((Android.Views.View)NativeView,ScaleWidth(Layout.DefaultWidth),ScaleHeight(Layout.DefaultHeight));
+ViewHelpers.SetSize((Android.Views.View)NativeView,ScaleWidth(App.Layout.DefaultWidth),ScaleHeight(App.Layout.DefaultHeight));
 // Only registered when the caller asks, and the two-argument constructor never does.
 if(register) RegisterView(NativeView);
 }
@@ -44,10 +44,10 @@ int left=GetCenteredLeft(NativeView,width,width);
 // Forms377: set sub-view width to parent's width less margins (not centered) if statically sized.
 if(GetBoolAttribute(StringDecoder.DecodeString(107904),false)){
 // Forms377: size to fit within margins...
-ViewHelpers.SetSize((Android.Views.View)NativeView,width-2*Layout.Margin,((Android.Views.View)NativeView).Height);
+ViewHelpers.SetSize((Android.Views.View)NativeView,width-2*App.Layout.Margin,((Android.Views.View)NativeView).Height);
 // Pairs with the width set just above, so the view sits inside both margins; for example, width
 // 400 and margin 10 give a 380-wide view from x=10 to x=390, with height unchanged.
-left=Layout.Margin;
+left=App.Layout.Margin;
 }
 ViewHelpers.SetPosition((Android.Views.View)NativeView,left,top);
 }
