@@ -96,12 +96,12 @@ namespace App
             renderer = viewRenderer;
 
             string iconName = XmlHelper.GetAttribute(element, StringDecoder.DecodeString(92509), "");
-            button = ImageViewFactory.CreateImageView(renderer.Host, this, iconName, null, true);
+            button = ImageViewFactory.CreateImageView(renderer.Activity, this, iconName, null, true);
 
             label = ViewHelpers.CreateSecondaryLabel(viewRenderer, AlertLevel.Severe);
             ViewHelpers.ConfigureTab(label, this);
 
-            StatusText = statusText != null ? statusText : renderer.GetText(StringDecoder.DecodeString(68316), "");
+            StatusText = statusText != null ? statusText : renderer.ReadAttribute(StringDecoder.DecodeString(68316), "");
 
             float labelWeight;
             float buttonWeight;
@@ -112,13 +112,13 @@ namespace App
                 // exists.
                 string secondaryIconName = fourthTap == null ? StringDecoder.DecodeString(92578) : StringDecoder.DecodeString(92541);
 
-                secondaryButton = ImageViewFactory.CreateImageView(renderer.Host, this, secondaryIconName, firstTap, true);
-                tertiaryButton = ImageViewFactory.CreateImageView(renderer.Host, this, StringDecoder.DecodeString(92595), secondTap, true);
-                quaternaryButton = ImageViewFactory.CreateImageView(renderer.Host, this, StringDecoder.DecodeString(92636), thirdTap, true);
+                secondaryButton = ImageViewFactory.CreateImageView(renderer.Activity, this, secondaryIconName, firstTap, true);
+                tertiaryButton = ImageViewFactory.CreateImageView(renderer.Activity, this, StringDecoder.DecodeString(92595), secondTap, true);
+                quaternaryButton = ImageViewFactory.CreateImageView(renderer.Activity, this, StringDecoder.DecodeString(92636), thirdTap, true);
 
                 if (fourthTap != null)
                 {
-                    quinaryButton = ImageViewFactory.CreateImageView(renderer.Host, this, StringDecoder.DecodeString(92673), fourthTap, true);
+                    quinaryButton = ImageViewFactory.CreateImageView(renderer.Activity, this, StringDecoder.DecodeString(92673), fourthTap, true);
                 }
 
                 if (bindings != null)
@@ -134,7 +134,7 @@ namespace App
                         string itemName = StringDecoder.DecodeString(92702) + index.ToString();
 
                         TabPageItem item = new TabPageItem(
-                            renderer.Host,
+                            renderer.Activity,
                             this,
                             null,
                             itemName,
@@ -229,7 +229,7 @@ namespace App
         public void UpdateStatusIcon(bool active)
         {
             string iconName = active ? StringDecoder.DecodeString(92761) : StringDecoder.DecodeString(92742);
-            Bitmap bitmap = ConfiguredApplication.Instance.LoadCachedImage(renderer.Host, true, iconName, true);
+            Bitmap bitmap = ConfiguredApplication.Instance.LoadCachedImage(renderer.Activity, true, iconName, true);
 
             ViewHelpers.SetImageBitmapIfPresent(button, bitmap);
         }
@@ -276,7 +276,7 @@ namespace App
         public void PositionChildren()
         {
             int width = renderer.Item.Width;
-            int margin = renderer.ConvertId(Layout.Margin);
+            int margin = renderer.ScaleWidth(Layout.Margin);
 
             // The status icon sits at a fixed x offset of 50 and is centred vertically in the
             // tallest child.
@@ -317,8 +317,8 @@ namespace App
 
             // The label height is kept and the width is left to SetAvailableWidth, which limits
             // the label to the space between the status icon and the action icons.
-            label.SetLayoutSize(-1, label.Height);
-            label.SetAvailableWidth(labelWidth);
+            label.SetMeasuredSize(-1, label.Height);
+            label.AnimateToHeight(labelWidth);
 
             ViewHelpers.SetPosition(label, button.Right + margin, (ContentHeight - label.Height) / 2);
         }

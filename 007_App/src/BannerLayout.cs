@@ -73,7 +73,7 @@ namespace App
                     }
                     theTextView = ViewHelpers.CreatePrimaryLabel(OwnerForm.TextStyle, textString, AlertLevel.Warning);
                     ViewHelpers.ResetStyledLabel(theTextView);
-                    SetTextButtonFont(theTextView);
+                    setWidgetAbsoluteSize(theTextView);
                 }
             }
 
@@ -146,7 +146,7 @@ namespace App
             {
                 // The caption starts at the banner top unless an image is present, in which case
                 // it sits below the image after a scaled gap.
-                int textLeft = CenteredLeft(theTextView, panelWidth, panelWidth);
+                int textLeft = getCaptionLeft(theTextView, panelWidth, panelWidth);
                 int textTop = top;
                 if (imageView != null)
                 {

@@ -35,7 +35,7 @@ namespace App {
         /// A height of -1 fixes only the width and leaves the view to choose its height.
         /// </summary>
         public ChartPanel(ControlNode node, XmlElement element, int width, int height): base(node, element, ViewHelpers.CreateXmlView(node, element, width, height), false) {
-            RegisterView(MainView);
+            setWidgetSize(MainView);
             SignatureView signatureView = (SignatureView) MainView;
             if (height == -1) {
                 signatureView.SetWidth(width);

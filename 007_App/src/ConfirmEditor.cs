@@ -19,7 +19,7 @@ namespace App {
                 // location.
                 String name = ItemNames.NewName();
                 FileLocation location = new FileLocation(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427505), name, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427525));
-                BindFileHandler(StringDecoder.DecodeString(95838), location, locationHandler);
+                BindSource(StringDecoder.DecodeString(95838), location, locationHandler);
             }
             ConfigureLayout();
         }

@@ -84,7 +84,7 @@ namespace App
                 picker,
                 picker.Width,
                 ScaleHeight(App.Layout.RowHeight));
-            RegisterView(picker);
+            setWidgetSize(picker);
         }
         /// <summary>
         /// A disabled picker, meaning a today-only range, is hidden together with its caption.
@@ -302,9 +302,9 @@ namespace App
 
 			string label11Text = !string.IsNullOrEmpty(comboCaption) ? comboCaption : ConfiguredApplication.Instance.GetResourceString(2131427541);
 			string label12Text = !string.IsNullOrEmpty(textCaption) ? textCaption : ConfiguredApplication.Instance.GetResourceString(2131427386);
-			leftCaption = CreateCaption(label12Text, true);
+			leftCaption = addSecondaryNuggetLabel(label12Text, true);
 			ViewHelpers.ConfigureTab(leftCaption, Container);
-			rightCaption = CreateCaption(label11Text, true);
+			rightCaption = addSecondaryNuggetLabel(label11Text, true);
 			ViewHelpers.ConfigureTab(rightCaption, Container);
 
             height += (leftCaption.Height + App.Layout.Spacing);

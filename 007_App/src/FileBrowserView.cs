@@ -31,7 +31,7 @@ namespace App
 		{
 			toggleItem = item;
 			Orientation = Orientation.Vertical;
-			StartDirectory = item.GetStringProperty(StringDecoder.DecodeString(91890), StringDecoder.DecodeString(3961));
+			StartDirectory = item.ReadAttribute(StringDecoder.DecodeString(91890), StringDecoder.DecodeString(3961));
 			// A start directory with this prefix names a public storage folder; an unrecognised
 			// name leaves the type empty, which resolves to the external storage root.
 			if (StartDirectory.StartsWith(StringDecoder.DecodeString(91903)))
@@ -60,8 +60,8 @@ namespace App
 				StartDirectory = Android.OS.Environment.GetExternalStoragePublicDirectory(publicDirectoryType).AbsolutePath;
 			}
 			// The size limit is in megabytes and defaults to 5.
-			maxFileSizeMb = item.GetIntProperty(StringDecoder.DecodeString(91997), 5);
-			fileNameFilter = item.GetStringProperty(StringDecoder.DecodeString(92014), "");
+			maxFileSizeMb = item.GetIntAttribute(StringDecoder.DecodeString(91997), 5);
+			fileNameFilter = item.ReadAttribute(StringDecoder.DecodeString(92014), "");
 		}
 		internal void OnAttach()
 		{
@@ -183,7 +183,7 @@ namespace App
 									return;
 								}
 								bool uploaded = toggleItem.Upload(selected.FullName, false, false, StringDecoder.DecodeString(74224) + selected.Name, null, false);
-								if (toggleItem.GetBoolProperty(StringDecoder.DecodeString(92440), false))
+								if (toggleItem.GetBoolAttribute(StringDecoder.DecodeString(92440), false))
 								{
 									toggleItem.Detach();
 								}

@@ -327,7 +327,7 @@ namespace App
             ViewHelpers.SetPosition(_dayView, 0, (TextHeight - _dayView.Height) / 2);
 
             ViewHelpers.SetPosition(_monthView,
-                _dayView.Right + _host.PixelPerScreenW(App.Layout.Margin),
+                _dayView.Right + _host.ScaleWidth(App.Layout.Margin),
                 (TextHeight - _dayView.Height) / 2);
         }
 

@@ -39,7 +39,7 @@ namespace App
             string sText = GetAttributeText(StringDecoder.DecodeString(68316), "");
             if (!string.IsNullOrEmpty(sText))
             {
-                _md_txtTextDesignatingOT = this.CreateSecondaryLabel(AlertLevel.Info);
+                _md_txtTextDesignatingOT = this.createSecondaryNuggetLabel(AlertLevel.Info);
                 ViewHelpers.ConfigureTab(_md_txtTextDesignatingOT, parent);
                 _md_txtTextDesignatingOT.Text = sText;
             }
@@ -50,7 +50,7 @@ namespace App
             {
                 if (_nZonePhotoId == -1)
                 {
-                    _md_cbPhotoZone = ViewHelpers.CreateComboBoxFromContext(AppHost.CurrentActivity);
+                    _md_cbPhotoZone = ViewHelpers.CreateComboBoxFromContext(Activity);
                     ViewHelpers.ConfigureTab(_md_cbPhotoZone, parent);
                     ConfiguredApplication.Instance.Store.SetComboBoxAdapter(_md_cbPhotoZone, -2, null, false,
                         ComboBoxOptions.None);
@@ -60,7 +60,7 @@ namespace App
             if (_eUitradingobjectphotos == ViewState.Visible || _eUitradingobjectphotos == ViewState.Disabled || 
                     _eUitradingobjectphotos == ViewState.Focused)
             {
-                _md_cbTradingObjectPhoto = ViewHelpers.CreateComboBoxFromContext(AppHost.CurrentActivity);
+                _md_cbTradingObjectPhoto = ViewHelpers.CreateComboBoxFromContext(Activity);
                 ViewHelpers.ConfigureTab(_md_cbTradingObjectPhoto, parent);
                 ConfiguredApplication.Instance.Store.SetComboBoxAdapter(_md_cbTradingObjectPhoto, -6);
                 ViewHelpers.SetSize((View)_md_cbTradingObjectPhoto, _md_cbTradingObjectPhoto.Width, _md_cbTradingObjectPhoto.Height);
@@ -286,7 +286,7 @@ namespace App
                 // = 688. Its height is then fitted to the wrapped text before the next control is
                 // placed.
                 ViewHelpers.SetMinimumWidth(_md_txtTextDesignatingOT, parentResolutionWidth - 2 * App.Layout.Margin);
-                _md_txtTextDesignatingOT.AdjustMultiLineHeigth(parentResolutionWidth - 2 * App.Layout.Margin);
+                _md_txtTextDesignatingOT.AnimateToHeight(parentResolutionWidth - 2 * App.Layout.Margin);
                 ViewHelpers.SetPosition(_md_txtTextDesignatingOT, App.Layout.Margin, absoluteScrollPosition);
                 absoluteScrollPosition += _md_txtTextDesignatingOT.Height + App.Layout.RelativeMargin;
             }

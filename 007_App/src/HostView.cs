@@ -86,7 +86,7 @@ namespace App
 		{
 			int measuredWidth = width;
 			int measuredHeight = height;
-			TextMetrics metrics = TextMeasurer.Measure(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
+			Annotation.FloatSize metrics = TextMeasurer.Measure(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
 			if (measuredWidth == -1)
 			{
 				measuredWidth = (int)(metrics.Width + ExtraPadding);

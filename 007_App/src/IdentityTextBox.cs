@@ -12,14 +12,14 @@ namespace App
         public IdentityTextBox(ControlNode cTable, XmlElement cDataField, bool cblnControls, bool varReadOnly, bool
             cblnRequiresData, bool varPassword, Android.Text.InputTypes cguesstype
             ) :
-            base(cTable, cDataField, ViewHelpers.CreateFlaggedView(cTable.AppHost.CurrentActivity, cblnControls), true)
+            base(cTable, cDataField, ViewHelpers.CreateFlaggedView(cTable.Activity, cblnControls), true)
         {
             setApperance(cblnRequiresData, varPassword, cguesstype);
         }
 
         public IdentityTextBox(ControlNode cTable, XmlElement cDataField,  bool cblnRequiresData, bool varPassword,
             Android.Text.InputTypes cguesstype) :
-            base(cTable, cDataField, ViewHelpers.InflateTextBox(cTable.AppHost.CurrentActivity), true)
+            base(cTable, cDataField, ViewHelpers.InflateTextBox(cTable.Activity), true)
         {
             setApperance(cblnRequiresData, varPassword, cguesstype);
         }
@@ -30,10 +30,10 @@ namespace App
             // unconditional.
             nornedex.Android.UI.TextBox  cView = ((nornedex.Android.UI.TextBox )MainView);
 
-            wireControlContextmenu(cView);
-            EnableContextMenu(returnInteger(StringDecoder.DecodeString(136394), -1));
+            addLabelMenu(cView);
+            EnableContextMenu(GetIntAttribute(StringDecoder.DecodeString(136394), -1));
 
-            if (returnBoolean(StringDecoder.DecodeString(134793), false))
+            if (GetBoolAttribute(StringDecoder.DecodeString(134793), false))
             {
                 ViewHelpers.AttachEventHandler(PrefixView, StringDecoder.DecodeString(170937), new EventHandler(OnSearchClicked));
             }
@@ -42,7 +42,7 @@ namespace App
 
             // The licence check lowercases its input, so forcing upper case does not affect
             // validation.
-            if (returnBoolean("ForceCase", false))
+            if (GetBoolAttribute("ForceCase", false))
             {
                 ViewHelpers.SetUppercaseFilter(cView, true);
             }
@@ -67,9 +67,9 @@ namespace App
 
                 // Sentence capitalisation applies only when neither of these two settings is on.
                 bool cblnCapSentences = (
-                    (!returnBoolean(StringDecoder.DecodeString(154500), false))
+                    (!GetBoolAttribute(StringDecoder.DecodeString(154500), false))
                     &&
-                    (!returnBoolean(StringDecoder.DecodeString(155238), false))
+                    (!GetBoolAttribute(StringDecoder.DecodeString(155238), false))
                 );
 
                 if (cblnCapSentences)
@@ -77,16 +77,16 @@ namespace App
                     cView.InputType = cView.InputType | Android.Text.InputTypes.TextFlagCapSentences;
                 }
 
-                if (!returnBoolean(StringDecoder.DecodeString(163783), false))
+                if (!GetBoolAttribute(StringDecoder.DecodeString(163783), false))
                 {
                     cView.InputType = cView.InputType | Android.Text.InputTypes.TextFlagNoSuggestions;
                 }
 
-                if (returnBoolean(StringDecoder.DecodeString(170970), false))
+                if (GetBoolAttribute(StringDecoder.DecodeString(170970), false))
                 {
                     cView.InputType = cView.InputType | Android.Text.InputTypes.TextFlagAutoComplete;
                 }
-                if (returnBoolean(StringDecoder.DecodeString(171017), false))
+                if (GetBoolAttribute(StringDecoder.DecodeString(171017), false))
                 {
                     cView.InputType = cView.InputType | Android.Text.InputTypes.TextFlagAutoCorrect;
                 }
@@ -94,7 +94,7 @@ namespace App
                 // Word capitalisation uses the same setting that disabled sentence capitalisation,
                 // so the two flags are never both added.
                 if ((!cblnCapSentences) &&
-                    (returnBoolean(StringDecoder.DecodeString(155238), false))
+                    (GetBoolAttribute(StringDecoder.DecodeString(155238), false))
                 )
                 {
                     cView.InputType = cView.InputType | Android.Text.InputTypes.TextFlagCapWords;
@@ -116,12 +116,12 @@ namespace App
 
             if (!string.IsNullOrEmpty(cstrValue))
             {
-                int cintMinLength = returnInteger(StringDecoder.DecodeString(94987), -1);
+                int cintMinLength = GetIntAttribute(StringDecoder.DecodeString(94987), -1);
                 if (cintMinLength != -1)
                 {
                     if (cstrValue.Length < cintMinLength)
                     {
-                        HostActivity.ShowMessage(string.Format(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427557), cintMinLength));
+                        Activity.ShowMessage(string.Format(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427557), cintMinLength));
                         // A too-short value returns here, so neither the licence check nor the
                         // change notification runs.
                         return;
@@ -131,18 +131,18 @@ namespace App
 
             if (!string.IsNullOrEmpty(cstrValue))
             {
-                if (returnString(StringDecoder.DecodeString(171062), "") == StringDecoder.DecodeString(4830))
+                if (ReadAttribute(StringDecoder.DecodeString(171062), "") == StringDecoder.DecodeString(4830))
                 {
                     string cstrMessage = checkLicenceNumber(cstrValue);
                     if (!string.IsNullOrEmpty(cstrMessage))
                     {
-                        HostActivity.ShowMessage(cstrMessage);
+                        Activity.ShowMessage(cstrMessage);
                     }
                 }
             }
 
             // Empty values skip the validation above but still notify.
-            AppHost.NotifyChanged(this, 0);
+            OwnerForm.NotifyChanged(this, 0);
         }
 
         private string checkLicenceNumber(string cstrValue)
@@ -161,7 +161,7 @@ namespace App
 
             // The suffix appended here is part of what the first five characters of the number are
             // checked against.
-            string cstrSurname = PageCache.ResolveText(StringDecoder.DecodeString(171364), BindingContext.Document, BindingContext.OwnerIndex) + StringDecoder.DecodeString(171387);
+            string cstrSurname = PageCache.ResolveText(StringDecoder.DecodeString(171364), Layout.Document, Layout.ContextId2) + StringDecoder.DecodeString(171387);
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(171398) + cstrSurname);
 
             // The checks run in a fixed order, and only the first mismatch is reported. A null
@@ -171,7 +171,7 @@ namespace App
                 return cstrPrefix + StringDecoder.DecodeString(171481);
             }
 
-            string cstrBirthDate = PageCache.ResolveText(StringDecoder.DecodeString(171596), BindingContext.Document, BindingContext.OwnerIndex);
+            string cstrBirthDate = PageCache.ResolveText(StringDecoder.DecodeString(171596), Layout.Document, Layout.ContextId2);
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(171617) + cstrBirthDate);
 
             // With no birth date, the year, month, day and gender checks are all skipped.
@@ -186,7 +186,7 @@ namespace App
                     return cstrPrefix + StringDecoder.DecodeString(171692);
                 }
 
-                string cstrGender = PageCache.ResolveText(StringDecoder.DecodeString(171803), BindingContext.Document, BindingContext.OwnerIndex);
+                string cstrGender = PageCache.ResolveText(StringDecoder.DecodeString(171803), Layout.Document, Layout.ContextId2);
                 bool cblnFemale =
                     (cstrGender.ToLower() == StringDecoder.DecodeString(171822))
                     ||
@@ -213,7 +213,7 @@ namespace App
                 }
             }
 
-            string cstrNames = PageCache.ResolveText(StringDecoder.DecodeString(172120), BindingContext.Document, BindingContext.OwnerIndex);
+            string cstrNames = PageCache.ResolveText(StringDecoder.DecodeString(172120), Layout.Document, Layout.ContextId2);
             if (!string.IsNullOrEmpty(cstrNames))
             {
                 string[] strNames = cstrNames.ToLower().Split(' ');
@@ -246,7 +246,7 @@ namespace App
             if (cintRequestCode != -1)
             {
                 ViewHolder.Create(MainView, cintRequestCode);
-                HostActivity.RegisterForContextMenu(MainView);
+                Activity.RegisterForContextMenu(MainView);
             }
         }
 
@@ -270,15 +270,15 @@ namespace App
             {
                 // In rich-text mode, a non-empty variable named after this field's alias overrides
                 // the text passed in.
-                if (XmlHelper.returnBoolean(cDataField, StringDecoder.DecodeString(146976), false))
+                if (XmlHelper.returnBoolean(xmlElement, StringDecoder.DecodeString(146976), false))
                 {
-                    if (BindingContext.Variables != null)
+                    if (Layout.Variables != null)
                     {
-                        if (BindingContext.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + cstrAlias + StringDecoder.DecodeString(172377)) != null)
+                        if (Layout.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)) != null)
                         {
-                            if (!string.IsNullOrEmpty(BindingContext.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + cstrAlias + StringDecoder.DecodeString(172377)).Value))
+                            if (!string.IsNullOrEmpty(Layout.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)).Value))
                             {
-                                sText = BindingContext.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + cstrAlias + StringDecoder.DecodeString(172377)).Value;
+                                sText = Layout.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)).Value;
                             }
                         }
                     }
@@ -299,7 +299,7 @@ namespace App
         {
             // This returns an empty string when rich text is off or the view holds no spannable
             // text.
-            if (XmlHelper.returnBoolean(cDataField, StringDecoder.DecodeString(146976), false))
+            if (XmlHelper.returnBoolean(xmlElement, StringDecoder.DecodeString(146976), false))
             {
                 Java.Lang.ICharSequence cText = ViewHelpers.GetFormattedText(MainView);
                 if (cText is SpannableStringBuilder)
@@ -325,7 +325,7 @@ namespace App
 
         public override void LayoutItem(int cintLeft, int cintWidth)
         {
-            bool cblnLayoutFlag = returnBoolean(StringDecoder.DecodeString(96537), false);
+            bool cblnLayoutFlag = GetBoolAttribute(StringDecoder.DecodeString(96537), false);
             arrangeCaptionedWidget(cintLeft, PrefixView, MainView, cintWidth, cblnLayoutFlag);
         }
 
@@ -337,32 +337,32 @@ namespace App
         {
             TextPair cResult = null;
 
-            string cstrExpression = returnString(StringDecoder.DecodeString(172404), "");
+            string cstrExpression = ReadAttribute(StringDecoder.DecodeString(172404), "");
             if (!string.IsNullOrEmpty(cstrExpression))
             {
                 string cstrValue = ViewHelpers.GetViewText(MainView);
-                string cstrExpected = HostActivity.Extract(cstrExpression);
+                string cstrExpected = Activity.Extract(cstrExpression);
                 // An empty value fails even when the expected expression also yields an empty
                 // string.
                 if (string.IsNullOrEmpty(cstrValue) || cstrValue != cstrExpected)
                 {
                     cResult = new TextPair();
-                    cResult.Name = returnString(StringDecoder.DecodeString(172449), StringDecoder.DecodeString(172502));
+                    cResult.Name = ReadAttribute(StringDecoder.DecodeString(172449), StringDecoder.DecodeString(172502));
                 }
             }
 
-            if (XmlHelper.returnBoolean(cDataField, StringDecoder.DecodeString(146976), false))
+            if (XmlHelper.returnBoolean(xmlElement, StringDecoder.DecodeString(146976), false))
             {
-                if (!string.IsNullOrEmpty(XmlHelper.returnString(cDataField, StringDecoder.DecodeString(172619), "")))
+                if (!string.IsNullOrEmpty(XmlHelper.returnString(xmlElement, StringDecoder.DecodeString(172619), "")))
                 {
-                    string[] strAllowed = XmlHelper.returnString(cDataField, StringDecoder.DecodeString(172619), "").Split(';');
+                    string[] strAllowed = XmlHelper.returnString(xmlElement, StringDecoder.DecodeString(172619), "").Split(';');
                     Java.Lang.ICharSequence cText = ViewHelpers.GetFormattedText(MainView);
                     if (cText is SpannableStringBuilder)
                     {
                         if (!ViewHelpers.HasOnlyAllowedSpans(MainView, cText, strAllowed))
                         {
                             cResult = new TextPair();
-                            cResult.Name = returnString(StringDecoder.DecodeString(172668), StringDecoder.DecodeString(172705));
+                            cResult.Name = ReadAttribute(StringDecoder.DecodeString(172668), StringDecoder.DecodeString(172705));
                         }
                     }
                 }

@@ -32,9 +32,9 @@ namespace App
 		public InvoiceView(ControlNode owner, XmlElement element)
 			: base(owner, element, true)
 		{
-			netLabel = CreateSecondaryLabel(AlertLevel.Severe);
-			totalLabel = CreateSecondaryLabel(AlertLevel.Severe);
-			vatLabel = CreateSecondaryLabel(AlertLevel.Severe);
+			netLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
+			totalLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
+			vatLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
 			ViewHelpers.ConfigureTextLayout(totalLabel);
 			ViewHelpers.ConfigureTextLayout(vatLabel);
 			ViewHelpers.ConfigureTextLayout(netLabel);
@@ -130,7 +130,7 @@ namespace App
 											v_forAttrVal = field.GetValue();
 											if (!string.IsNullOrEmpty(v_forAttrVal))
 											{
-												v_item_price = ViewHelpers.ParseDecimalInCulture(ApplicationConfig.XmlStore.GetValueText(v_forAttrVal), 0, null);
+												v_item_price = ViewHelpers.ParseDecimalInCulture(ConfiguredApplication.Instance.Store.GetValueText(v_forAttrVal), 0, null);
 											}
 										}
 										else if (field.Name == ReadAttribute(StringDecoder.DecodeString(137142), ""))
@@ -522,7 +522,7 @@ namespace App
 				{
 					if (value != StringDecoder.DecodeString(2701))
 					{
-						string text = ApplicationConfig.XmlStore.GetValueText(value);
+						string text = ConfiguredApplication.Instance.Store.GetValueText(value);
 						if (!string.IsNullOrEmpty(text))
 						{
 							num += ViewHelpers.ParseDecimalInCulture(text, 0, null);
@@ -568,13 +568,13 @@ namespace App
 									ViewHelpers.SetViewText(row.Cells[j], attribute);
 									if (text2 == StringDecoder.DecodeString(7156))
 									{
-										SetCellTag(row.Cells[j], xmlElement.GetAttribute(StringDecoder.DecodeString(137245), ""));
+										SetTag(row.Cells[j], xmlElement.GetAttribute(StringDecoder.DecodeString(137245), ""));
 									}
 								}
 								else
 								{
-									ViewHelpers.SetViewText(row.Cells[j], ApplicationConfig.XmlStore.GetValueText(attribute));
-									SetCellTag(row.Cells[j], attribute);
+									ViewHelpers.SetViewText(row.Cells[j], ConfiguredApplication.Instance.Store.GetValueText(attribute));
+									SetTag(row.Cells[j], attribute);
 								}
 							}
 						}
@@ -600,7 +600,7 @@ namespace App
 		{
 			int v = width - 2 * App.Layout.Margin;
 			int rowIndex = ((row == null) ? (-1) : Rows.IndexOf(row));
-			LayoutRowCells(v, rowIndex);
+			LayoutColumns(v, rowIndex);
 			ArrangeLabels(v);
 			arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
 		}

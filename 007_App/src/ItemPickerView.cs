@@ -49,10 +49,10 @@ namespace App
         }
         private void Initialize()
         {
-            string sourceName = GetSourceFieldName();
+            string sourceName = getLookupTable();
             if (!string.IsNullOrEmpty(sourceName))
             {
-                comboSource = Activity.FindField(sourceName, CountPreviousSiblings(), Root.PageIndex) as IComboHost;
+                comboSource = Activity.FindField(sourceName, CountPreviousSiblings(), Root.Level) as IComboHost;
                 if (comboSource != null)
                 {
                     // Registers this control as dependent on the combo field, so a change of
@@ -115,8 +115,8 @@ namespace App
                 // without it.
                 if (redraw)
                 {
-                    Root.RebuildLayout(Item);
-                    Root.RootView.Invalidate();
+                    Root.MoveBefore(Item);
+                    Root.ContainerView.Invalidate();
                 }
             }
         }
@@ -322,7 +322,7 @@ namespace App
                     if (lastSelectedId != null)
                     {
                         foreach (FileEntry entry in
-                            GetFilesForRecord(fileKey, lastSelectedId))
+                            getLookupRecords(fileKey, lastSelectedId))
                             entries.Add(entry, false);
                         // Linked files are looked up only for integer ids; a Guid selection shows
                         // just the record's own files.
@@ -368,7 +368,7 @@ namespace App
                 else if (fixedRecordId != -1)
                 {
                     foreach (FileEntry entry in
-                        GetFilesForRecord(fileKey, fixedRecordId))
+                        getLookupRecords(fileKey, fixedRecordId))
                         entries.Add(entry, false);
                 }
                 if (entries != null)

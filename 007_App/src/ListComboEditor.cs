@@ -97,7 +97,7 @@ namespace App {
         }
         
         public void Reset() {
-            ResetComboHost(this);
+            PopulateOptions(this);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace App
         public ListSelectorField(ControlNode node, XmlElement element, DrawFlags flags)
             : base(node, element, ViewHelpers.CreateXmlView(node.Activity, element, flags), false)
         {
-            this.RegisterView(this.MainView);
+            this.setWidgetSize(this.MainView);
             // Sets the owner's context before any command factory is chosen.
             this.Owner.Context = this;
             string listName = this.ReadAttribute(StringDecoder.DecodeString(96646), "");
@@ -70,7 +70,7 @@ namespace App
             // secondaryLabel stays null.
             if (this.GetBoolAttribute(StringDecoder.DecodeString(135428), false))
             {
-                this.secondaryLabel = CreateSecondaryLabel(AlertLevel.Severe);
+                this.secondaryLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
                 ViewHelpers.ConfigureTab(this.secondaryLabel, this.View);
                 ViewHelpers.ApplyViewIndex(this.secondaryLabel, -4);
                 // Only this branch binds the selection handler, so OnItemSelected runs on
@@ -198,7 +198,7 @@ namespace App
 
         public void Reset()
         {
-            this.ResetCombo(this);
+            this.PopulateOptions(this);
         }
 
         public ComboBoxWithButtons Owner

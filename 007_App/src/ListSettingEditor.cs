@@ -56,7 +56,7 @@ namespace App
 
     public void Reset()
     {
-      ResetHost( this );
+      PopulateOptions( this );
     }
 
     public ComboBoxEx GetComboBox()

@@ -13,7 +13,7 @@ namespace App
         public LookupField (ControlNode parent, System.Xml.XmlElement element) : base (parent, element, ViewHelpers.WrapPageContext(parent), true)
         {
             ((TimerView) this.MainView).Attach(this);
-            RegisterView(this.MainView);
+            setWidgetSize(this.MainView);
         }
         public override void SetValue(string value)
         {

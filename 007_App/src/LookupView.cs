@@ -59,7 +59,7 @@ namespace App
 			// sources; the item stays null when the linked field is missing or is not an
 			// IComboHost.
 			if (source == StringDecoder.DecodeString (63949)) {
-				string linkedName = GetLinkedFieldName ();
+				string linkedName = getLookupTable ();
 				if (!string.IsNullOrEmpty (linkedName)) {
 					linkedComboHost = Activity.FindField (linkedName, CountPreviousSiblings (), Root.Level) as IComboHost;
 					if (linkedComboHost != null) {
@@ -104,7 +104,7 @@ namespace App
 		/// <returns>The selected record.</returns>
 		private ItemRecord2 GetSelectedItem ()
 		{
-			return LoadItem (lastSelectedId);
+			return getLookupItem (lastSelectedId);
 		}
 
 		/// <summary>
@@ -126,8 +126,8 @@ namespace App
 				ItemRecord2 item = GetSelectedItem ();
 				ComboRow.BindValue (item);
 				if (redraw) {
-					Root.UpdateContainer (Item);
-					Root.RootView.Invalidate ();
+					Root.MoveBefore (Item);
+					Root.ContainerView.Invalidate ();
 				}
 			}
 		}

@@ -64,7 +64,7 @@ namespace App
                 // none, the item gets null.
                 itemElement = ((XmlNode) valueElement).SelectSingleNode(itemName) as XmlElement;
             }
-            this.ApplyItemValue(this.Items[0], itemElement);
+            this.StoreObject(this.Items[0], itemElement);
         }
         public override string GetValue()
         {
@@ -87,7 +87,7 @@ namespace App
         {
             if ((this.Items != null) && (this.Items.Count > 0))
             {
-                this.ApplyItemValue(this.Items[0], itemElement);
+                this.StoreObject(this.Items[0], itemElement);
                 if (this.Items[0] is TabPageItem)
                 {
                     ((TabPageItem) this.Items[0]).IsEnabled = true;
@@ -162,7 +162,7 @@ namespace App
             System.Xml.XmlElement statusElement = new System.Xml.XmlDocument().CreateElement(StringDecoder.DecodeString(106265));
             statusElement.SetAttribute(StringDecoder.DecodeString(106278), completed.ToString().ToLower());
             statusElement.SetAttribute(StringDecoder.DecodeString(73634), nornedex.General.Utilities.Misc.FormatDateTime(System.DateTime.Now));
-            this.ApplyItemValue(this.Items[0], statusElement);
+            this.StoreObject(this.Items[0], statusElement);
         }
         public override void Refresh(bool redraw)
         {

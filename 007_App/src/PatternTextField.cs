@@ -37,7 +37,7 @@ namespace App
 				// message; the text is kept as entered.
 				if (!new Regex(ValidationPattern, RegexOptions.IgnoreCase).Match(text).Success)
 				{
-					HostActivity.ShowMessage(ConfiguredApplication.Instance.GetResourceString(2131427538));
+					Activity.ShowMessage(ConfiguredApplication.Instance.GetResourceString(2131427538));
 				}
 			}
 		}

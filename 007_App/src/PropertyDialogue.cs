@@ -72,7 +72,7 @@ namespace App
 	 }
 	 // Items[0] is always present because one item was just added. The selected element is null
 	 // when no value element was given.
-	 SetEditButtonFromXmlElement(Items[0], selected);
+	 StoreObject(Items[0], selected);
  }
 
         public override string GetValue() {
@@ -93,7 +93,7 @@ namespace App
         internal void RefreshSelection(XmlElement selected) {
 	 if (Items != null) {
 		 if (Items.Count > 0) {
-			 SetEditButtonFromXmlElement(Items[0], selected);
+			 StoreObject(Items[0], selected);
 			 if (Items[0] is TabPageItem) {
 				 ((TabPageItem)(Items[0])).IsEnabled = true;
 			 }

@@ -47,7 +47,7 @@ namespace App
 			if (listId != -1)
 			{
 				RefreshLayout();
-				HostActivity.FillList(itemList, listId);
+				Activity.FillList(itemList, listId);
 			}
 		}
 

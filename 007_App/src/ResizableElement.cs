@@ -12,7 +12,7 @@ namespace App
 			ViewHelpers.SetViewText(MainView, "");
 			ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.ResultWidth), ScaleHeight(App.Layout.ResultHeight));
 			_state = new LayoutState();
-			AttachView(MainView);
+			setWidgetSize(MainView);
 			((PageLayout)((FormSection)node.Parent).Parent).AddScoreChangedHandler(new ScoreChangedHandler(OnItemChanged));
 			_sameContainerOnly = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
 		}

@@ -25,7 +25,7 @@ namespace App {
 			// settings, so the later read returns -4 as well.
 			element.SetAttribute(StringDecoder.DecodeString(96558)/*tlrtp.Width*/, (-4).ToString());
 
-			InitializeControlFromElement(MainView);
+			setWidgetSize(MainView);
 			
 			ComboBox.InitGeneral(this, GetIntAttribute(StringDecoder.DecodeString(96558)/*tlrtp.Width*/, -4));
 		}
@@ -94,7 +94,7 @@ namespace App {
 		}
 
 		public void Reset() {
-			ResetComboHost((IComboHost) this);
+			PopulateOptions((IComboHost) this);
 		}
 
 		public override void OnBindComplete() {

@@ -50,7 +50,7 @@ namespace App
 			if(!string.IsNullOrEmpty(imageSource))
 			{
 				TabNode sourceField = this.Activity.FindField(imageSource, 
-					this.CountPreviousSiblings(), this.Root.ScreenId);
+					this.CountPreviousSiblings(), this.Root.Level);
 				
 				comboHost = sourceField as IComboHost;
 				if(comboHost != null)
@@ -1265,7 +1265,7 @@ namespace App
 				if(this.imageView != null && this.imageView.ExclusiveLiveDrawingMode)
 				{
 				StringEnumerator lines
-					= XmlDocumentLoader.Split(
+					= Storage.ConfigXmlBuilder.SplitToCollection(
 							message, "Refresh", "", '\n', true).GetEnumerator();
 				// The first line that names a positive id marks updates as pending and returns, so
 				// the indicator stays on. If no line matches, it is switched off below.
@@ -1275,7 +1275,7 @@ namespace App
 					if(line.StartsWith("AttributeValue[") || line.StartsWith("Entity[")
 						|| line.StartsWith("AttributeCodedValueId["))
 					{
-						StringCollection parts = XmlDocumentLoader.Split(
+						StringCollection parts = Storage.ConfigXmlBuilder.SplitToCollection(
 							line, "", "", ':', true);
 						
 						if(parts.Count > 1)
@@ -1328,7 +1328,7 @@ namespace App
 			}
 			else
 			{
-				this.LayoutWithPrefix(top, this.PrefixView,
+				this.arrangeCaptionedWidget(top, this.PrefixView,
 				this.MainView, width, true, false, true);
 			}
 		}
@@ -1426,7 +1426,7 @@ namespace App
 					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntryList(cacheId))
 					{
 						// Only cache entries without a link guid value build the picker.
-						if(XmlHelper.ReadAttribute(XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId)).DocumentElement,
+						if(XmlHelper.ReadAttribute(Storage.SqliteStore.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId)).DocumentElement,
 							"LinkGuidValue", "") == "")
 						{
 							string defaultValue = ConfiguredApplication.Instance.Store.GetAttributeText(
@@ -1483,7 +1483,7 @@ namespace App
 							// and OnLocationClick enable it again.
 							this.SetEnabledState(false);
 							
-							this.Root.Relayout(
+							this.Root.MoveBefore(
 									this.Item
 								);
 						}
@@ -1510,7 +1510,7 @@ namespace App
 			this.Activity.ShowProgress = true;
 			ConfiguredApplication.Instance.StartEditActivity(
 					this.Activity, "", this.Layout.ContextId, this.Name,
-					this.CountPreviousSiblings(), this.Root.ScreenId, data, -1, -1,
+					this.CountPreviousSiblings(), this.Root.Level, data, -1, -1,
 					Guid.Empty,
 					this.keyScaleId, this.Template.SecondaryId, this.Template.SourceId);
 		}
@@ -1560,7 +1560,7 @@ namespace App
 					this.Activity.ShowProgress = true;
 					ConfiguredApplication.Instance.StartEditActivity(
 					this.Activity, "", this.Layout.ContextId, this.Name,
-					this.CountPreviousSiblings(), this.Root.ScreenId, templateXml, this.popupTemplateId, -1, Guid.Empty,
+					this.CountPreviousSiblings(), this.Root.Level, templateXml, this.popupTemplateId, -1, Guid.Empty,
 					this.keyScaleId,
 					this.Template.SecondaryId, this.Template.SourceId);
 			}
@@ -1577,10 +1577,10 @@ namespace App
 			x, y));
 		
 		this.optionList.SetEnabledState(false);
-		this.buttonGrid.SetAllEnabled(false);
+		this.buttonGrid.SetEnabledState(false);
 		this.SetEnabledState(true);
 		
-		this.Root.Relayout(this.Item);
+		this.Root.MoveBefore(this.Item);
 		}
 		
 		private void OnCloseOptions(object sender, System.EventArgs e)
@@ -1596,14 +1596,14 @@ namespace App
 			if(this.buttonGrid != null)
 			{
 			this.Item.Children.Remove(this.buttonGrid);
-			this.buttonGrid.ClearChildrenState();
+			this.buttonGrid.DetachViews();
 			this.buttonGrid = null;
 			}
 
 			this.SetEnabledState(true);
 			
 
-			this.Root.Relayout(this.Item);
+			this.Root.MoveBefore(this.Item);
 		}
 
 		private void OnOptionItemClick(object sender, EventArgs e)
@@ -1689,7 +1689,7 @@ namespace App
 									this.Activity.ShowProgress = true;
 									ConfiguredApplication.Instance.StartEditActivity(
 							this.Activity, "", this.Layout.ContextId, this.Name,
-							this.CountPreviousSiblings(), this.Root.ScreenId, popupXml, newTemplateId, -1,
+							this.CountPreviousSiblings(), this.Root.Level, popupXml, newTemplateId, -1,
 							Guid.Empty,
 							this.keyScaleId,
 							this.Template.SecondaryId, this.Template.SourceId);
@@ -2214,7 +2214,7 @@ FormXmlProcessor processor, LocationActivity activity)
 										// extender. Otherwise both stay false.
 										if(notSelected)
 										{
-											XmlDocument recordDocument = XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId));
+											XmlDocument recordDocument = Storage.SqliteStore.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId));
 											firstFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, StringDecoder.DecodeString(105573), false);
 											fcAimFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, "FCAim", false);
 										}

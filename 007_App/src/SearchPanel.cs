@@ -21,7 +21,7 @@ namespace App
             this.commandTemplate = searchCommand.CommandText;
             this.comboHandler = handler;
             this.searchBox = ViewHelpers.InflateTextBox(
-            AppHost.CurrentContext);
+            Context);
             this.searchBox.Text = ReadAttribute(StringDecoder.DecodeString(114667),"");
             ViewHelpers.ConfigureTab(
             this.searchBox,View);
@@ -117,7 +117,7 @@ namespace App
             this.command.CommandText = string.Format(this.commandTemplate, this.searchBox.Text.Replace("'", "''"));
             this.command.Prepare();
             ViewHelpers.LogInfo(StringDecoder.DecodeString(138052) + this.command.CommandText);
-            ApplicationConfig.XmlStore.LoadItems(
+            ConfiguredApplication.Instance.Store.LoadItems(
             resultGrid.Items,
             this.command,
             columnNodes,
@@ -144,8 +144,8 @@ namespace App
                 }
                 ((BaseAdapter)adapter).NotifyDataSetChanged();
                 this.resultGrid.Visibility = ViewStates.Visible;
-                HostActivity.RootLayout.Invalidate();
-                HostActivity.RootLayout.RequestLayout();
+                Activity.RootLayout.Invalidate();
+                Activity.RootLayout.RequestLayout();
                 resultGrid.RequestLayout();
                 resultGrid.InvalidateViews();
                 resultGrid.Invalidate();

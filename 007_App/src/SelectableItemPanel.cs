@@ -112,7 +112,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
 
   private void onSource_click(object sender, EventArgs e)
   {
-    OpenDocument(this.MainView, this.boundSource);
+    StartFilePicker(this.MainView, this.boundSource);
   }
 
   private void onPicker_click(object sender, EventArgs e)
@@ -234,7 +234,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     {
       if (this.m_itemDefinition.Count > 0)
       {
-        LayoutToAttachForCollection(this.m_itemDefinition, width, 1, layoutTotalHeight, false);
+        ArrangeInGrid(this.m_itemDefinition, width, 1, layoutTotalHeight, false);
 
         // With items, the view's minimum height extends to the bottom of the last laid-out item;
         // otherwise it covers only the buttons plus one row spacing.

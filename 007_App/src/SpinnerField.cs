@@ -36,7 +36,7 @@ namespace App
 			// change handler is wired last.
 			TimePickerView picker = (TimePickerView)MainView;
 			picker.Initialize(this);
-			RegisterView(MainView);
+			setWidgetSize(MainView);
 			picker.TimeChanged += new EventHandler(OnTimeChanged);
 		}
 
@@ -55,7 +55,7 @@ namespace App
 		private void OnTimeChanged(object sender, EventArgs e)
 		{
 			// Any time change notifies the host with index -1.
-			AppHost.NotifyChanged(this, -1);
+			OwnerForm.NotifyChanged(this, -1);
 		}
 
 		public int Index

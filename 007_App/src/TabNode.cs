@@ -449,7 +449,7 @@ namespace App
 					{
 						// The id attribute takes precedence over textAttribute and the fallback
 						// attribute; a non-numeric id throws.
-						text = ApplicationConfig.XmlStore.GetText(Convert.ToInt32(textId));
+						text = ConfiguredApplication.Instance.Store.GetText(Convert.ToInt32(textId));
 					}
 					else if (!string.IsNullOrEmpty(textAttribute) && element.HasAttribute(textAttribute))
 					{

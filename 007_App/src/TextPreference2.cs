@@ -60,7 +60,7 @@ namespace App
 		/// </summary>
 		public override void LayoutItem(int top, int width)
 		{
-			((HostView)MainView).SetDimensions(-1, -1);
+			((HostView)MainView).SetMeasuredSize(-1, -1);
 			arrangeCaptionedWidget(top, PrefixView, MainView, width, false);
 			((HostView)MainView).SetWidth(width - MainView.Left);
 			arrangeCaptionedWidget(top, PrefixView, MainView, width, false);

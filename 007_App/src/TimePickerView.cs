@@ -101,7 +101,7 @@ namespace App {
 
             ComboBoxEx.FitToLargest(hourBox, field);
 
-            clockButton = ImageViewFactory.CreateImageView(spinnerField.Form, this, StringDecoder.DecodeString(107235), OnClockClick, true);
+            clockButton = ImageViewFactory.CreateImageView(spinnerField.Activity, this, StringDecoder.DecodeString(107235), OnClockClick, true);
             ViewHelpers.SetSize((Android.Views.View)this, Width, ContentHeight);
 
             SetGravity(Android.Views.GravityFlags.CenterVertical);
@@ -259,8 +259,8 @@ namespace App {
 
             // Both boxes are centred vertically within the taller of the button and the hour box.
             ViewHelpers.SetPosition((Android.Views.View)hourBox, 0, (ContentHeight - hourBox.Height) / 2);
-            ViewHelpers.SetPosition((Android.Views.View)minuteBox, hourBox.Right + field.GetMetric(App.Layout.Margin), (ContentHeight - hourBox.Height) / 2);
-            ViewHelpers.SetPosition((Android.Views.View)clockButton, minuteBox.Right + field.GetMetric(App.Layout.Margin), (ContentHeight - clockButton.Height) / 2);
+            ViewHelpers.SetPosition((Android.Views.View)minuteBox, hourBox.Right + field.ScaleWidth(App.Layout.Margin), (ContentHeight - hourBox.Height) / 2);
+            ViewHelpers.SetPosition((Android.Views.View)clockButton, minuteBox.Right + field.ScaleWidth(App.Layout.Margin), (ContentHeight - clockButton.Height) / 2);
         }
 
         internal void StopClock()

@@ -34,10 +34,10 @@ namespace App
 		{
 			host = field;
 
-			button = ViewHelpers.InflateButton(field.cad8d257e2e9057909e8a5b52f4cc9d85, SwitchState.Off);
+			button = ViewHelpers.InflateButton(field.Activity, SwitchState.Off);
 			button.Click += new System.EventHandler(OnButtonClick);
 
-			chronometer = new Chronometer(field.cad8d257e2e9057909e8a5b52f4cc9d85);
+			chronometer = new Chronometer(field.Activity);
 
 
 			DisplayBox = ViewHelpers.InflateTextBox(host.cad8d257e2e9057909e8a5b52f4cc9d85);

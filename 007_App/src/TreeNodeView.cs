@@ -29,11 +29,11 @@ namespace App
 			: base(owner, labelElement)
 		{
 			this.owner = owner;
-			this.LabelView = CreateLabel(labelText, true, wrapText);
+			this.LabelView = addSecondaryNuggetLabel(labelText, true, wrapText);
 			ViewHelpers.SetSize(this.LabelView, ScaleWidth(App.Layout.LabelWidth), ScaleHeight(App.Layout.LabelHeight));
 			if (highlighted)
 			{
-				StyleAsHeader(this.LabelView);
+				setWidgetAbsoluteSize(this.LabelView);
 			}
 			if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(63583), false))
 			{
@@ -257,7 +257,7 @@ namespace App
 			}
 			this.expanderImage.LayoutParameters = new LinearLayout.LayoutParams(DensityHelper.DpToPx(Activity, 0.5f), DensityHelper.DpToPx(Activity, 0.5f));
 			// Relayout must follow because the panels and icon size changed.
-			Root.Relayout(Item);
+			Root.MoveBefore(Item);
 		}
 
 		private void OnCheckItemClick(object sender, EventArgs e)
@@ -268,7 +268,7 @@ namespace App
 			// Dependents are refreshed after the checked state changes so they see the new value.
 			Collection<TextPreference> dependents = Activity.Root.CollectDependents(this);
 			Activity.Root.RefreshPreferences(dependents);
-			Root.Relayout(Item);
+			Root.MoveBefore(Item);
 		}
 
 		private void OnReloadButtonClick(object sender, EventArgs e)
@@ -320,7 +320,7 @@ namespace App
 			int left = App.Layout.Margin;
 			if (this.actionButton == null)
 			{
-				left = FitTextSize(this.LabelView, width, width);
+				left = getCaptionLeft(this.LabelView, width, width);
 				if (GetBoolAttribute(StringDecoder.DecodeString(107904), false))
 				{
 					// With this attribute set, the label spans the full width minus both margins
@@ -403,7 +403,7 @@ namespace App
 					{
 						continue;
 					}
-					object value = Activity.ReadString(source.Name, source.CountPreviousSiblings(), node.Configuration.RowIndex);
+					object value = Activity.ReadString(source.Name, source.CountPreviousSiblings(), node.Configuration.Level);
 					if (!IsEmptyValue(value))
 					{
 						foreach (TabNode targetNode in Item.Children)
@@ -420,7 +420,7 @@ namespace App
 							{
 								continue;
 							}
-							object current = Activity.ReadString(target.Name, target.CountPreviousSiblings(), target.Root.RowIndex);
+							object current = Activity.ReadString(target.Name, target.CountPreviousSiblings(), target.Root.Level);
 							if (IsEmptyValue(current))
 							{
 								if (value is string text)

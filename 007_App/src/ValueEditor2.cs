@@ -25,8 +25,8 @@ namespace App
             this.MyForm = F;
             this.entry = entry;
             recursiveControl =
-                ((XmlDocumentActivity)MyForm.Host).HandlerContext.Settings.IsFlagSet(StringDecoder.DecodeString(131059));
-            cb = ViewHelpers.CreateCheckBox(MyForm.Screen.Activity);
+                ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.IsFlagSet(StringDecoder.DecodeString(131059));
+            cb = ViewHelpers.CreateCheckBox(MyForm.Activity);
             cb.Text = "";
             ViewHelpers.SetMinimumWidth(cb, Layout.CheckBoxWidth);
             layout = ViewHelpers.CreateSecondaryLabel(MyForm, AlertLevel.Info);
@@ -210,7 +210,7 @@ namespace App
         {
             if (cb.Checked == true)
             {
-                linkLabel = ViewHelpers.InflateLinkLabel(MyForm.Screen.Activity);
+                linkLabel = ViewHelpers.InflateLinkLabel(MyForm.Activity);
                 ViewHelpers.SetViewText(linkLabel, ConfiguredApplication.Instance.GetResourceString(2131427429));
                 ViewHelpers.SetSize(linkLabel, Layout.FieldWidth, linkLabel.Height);
                 linkLabel.Click += new System.EventHandler(doOnFillHandler);
@@ -283,7 +283,7 @@ namespace App
         /// </summary>
         private void resetLabel(string stQueryResult)
         {
-            textBox = ViewHelpers.InflateTextBox(MyForm.Screen.Activity);
+            textBox = ViewHelpers.InflateTextBox(MyForm.Activity);
             ViewHelpers.SetViewText(textBox, stQueryResult);
             ViewHelpers.SetPosition(textBox, boundaryBoxCaption.X, boundaryBoxCaption.Y);
             ViewHelpers.SetSize(textBox, new Dimensions(2 * Layout.FieldWidth, textBox.Height * 2));
@@ -301,7 +301,7 @@ namespace App
         {
             keyLabel = ViewHelpers.CreateSecondaryLabel(MyForm, AlertLevel.Info);
             ViewHelpers.SetTextViewText(keyLabel, ConfiguredApplication.Instance.GetResourceString(2131427387));
-            valueCtrl = ViewHelpers.InflateTextBox(MyForm.Screen.Activity);
+            valueCtrl = ViewHelpers.InflateTextBox(MyForm.Activity);
             ViewHelpers.SetViewText(valueCtrl, value);
             ViewHelpers.SetPosition(valueCtrl, boundaryBoxCaption.X, boundaryBoxCaption.Y);
             ViewHelpers.SetSize(valueCtrl, new Dimensions(2 * Layout.FieldWidth, valueCtrl.Height * 2));
@@ -309,15 +309,15 @@ namespace App
             ViewHelpers.LinkViews(valueCtrl, cb);
             // The list selector is always built, even when no list id is configured; ListIdInUse
             // then holds -1 and the selector stays unfilled.
-            ratioBar = ViewHelpers.CreateComboBoxWithFlag(MyForm.Screen.Activity, true);
-            int iListID = ((XmlDocumentActivity)MyForm.Host).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130937));
+            ratioBar = ViewHelpers.CreateComboBoxWithFlag(MyForm.Activity, true);
+            int iListID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130937));
             if (iListID != -1)
             {
                 ConfiguredApplication.theApp.Store.FillComboBox((nornedex.Android.UI.ComboBox)ratioBar, iListID, null, null, false, -1, false, null, null);
             }
             ratioBar.ListIdInUse = iListID;
             ViewHelpers.LinkViews(ratioBar, cb);
-            int iSettingsID = ((XmlDocumentActivity)MyForm.Host).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130966));
+            int iSettingsID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130966));
             // Attribute fields come only from a settings document with a positive id that can be
             // loaded; otherwise views stays null.
             if (iSettingsID > 0)
@@ -343,11 +343,11 @@ namespace App
                         View thisView = null;
                         if (rel.Name == StringDecoder.DecodeString(130991))
                         {
-                            thisView = ViewHelpers.InflateTextBox(MyForm.Screen.Activity);
+                            thisView = ViewHelpers.InflateTextBox(MyForm.Activity);
                         }
                         else if (rel.Name == StringDecoder.DecodeString(62))
                         {
-                            thisView = ViewHelpers.CreateComboBoxWithFlag(MyForm.Screen.Activity, true);
+                            thisView = ViewHelpers.CreateComboBoxWithFlag(MyForm.Activity, true);
                             // A missing list id falls back to -1, which is passed to FillComboBox
                             // as is.
                             int iComboListID = XmlHelper.GetInt(rel, StringDecoder.DecodeString(96558), -1);
@@ -428,12 +428,12 @@ namespace App
                     // index then moves forward so each later view lands below the one before it.
                     index = ViewHelpers.IndexOfView(vParent, value) + 1;
                     // The checkbox and caption split the row width 10 to 90.
-                    Android.Widget.LinearLayout thisLayout = MyForm.NewHGravRatioLayout(new View[] { cb, layout }, new float[] { 10, 90 }, vParent, index);
+                    Android.Widget.LinearLayout thisLayout = MyForm.CreateHorizontalStack(new View[] { cb, layout }, new float[] { 10, 90 }, vParent, index);
                     index++;
                 }
                 if (value != null)
                 {
-                    layout.SetExtent(-1, -1);
+                    layout.SetMeasuredSize(-1, -1);
                 }
 
                 // Only one of the two is added, because resetLabel never leaves both set.
@@ -451,7 +451,7 @@ namespace App
                 {
                     // keyLabel, valueCtrl and ratioBar go into one vertical layout, which takes a
                     // single index slot.
-                    MyForm.InsertArrayInVertLayout(new View[] { keyLabel, valueCtrl, ratioBar }, vParent, index);
+                    MyForm.CreateVerticalStack(new View[] { keyLabel, valueCtrl, ratioBar }, vParent, index);
                     index++;
                     if (views != null)
                     {

@@ -28,7 +28,7 @@ namespace App {
 				nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427503),
 				defaultName,
 				nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427521));
-			AddCommandButton(StringDecoder.DecodeString(95838)/*cmd*/, boundSource, new EventHandler(OnToggleClicked));
+			BindSource(StringDecoder.DecodeString(95838)/*cmd*/, boundSource, new EventHandler(OnToggleClicked));
 
 			ConfigureLayout();
 		}

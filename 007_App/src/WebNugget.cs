@@ -124,7 +124,7 @@ namespace App
             if (ReadAttribute(StringDecoder.DecodeString(106365), "") == StringDecoder.DecodeString(63949))
             {
 
-                string controlName = GetSourceControlName();
+                string controlName = getLookupTable();
                 IComboHost comboHost = Activity.FindControl(controlName, CountPreviousSiblings(), EmptyMarker.Value) as IComboHost;
                 object selectedId = comboHost == null ? (object)-1 : (object)comboHost.GetComboBox().SelectedIdOrGuid();
                 if (!string.IsNullOrEmpty(controlName) && comboHost != null)
@@ -132,7 +132,7 @@ namespace App
 #pragma warning disable 612
                     nornedex.General.Forms.ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)comboHost, this);
 #pragma warning restore 612
-                    record = LoadRecord(selectedId);
+                    record = getLookupItem(selectedId);
                 }
             }
 

@@ -13,11 +13,11 @@ public HostView NativeView;
 public XmlBackedView(ControlNode owner,System.Xml.XmlElement element,string text,bool register,bool option)
 :base(owner,element){
 // The host must exist before sizing and registration below, which both use it.
-NativeView=CreateHostView(text,true,option);
+NativeView=addSecondaryNuggetLabel(text,true,option);
 // Starts at the scaled layout defaults; Place may later change the width.
 ViewHelpers.SetSize((Android.Views.View)NativeView,ScaleWidth(App.Layout.DefaultWidth),ScaleHeight(App.Layout.DefaultHeight));
 // Only registered when the caller asks, and the two-argument constructor never does.
-if(register) RegisterView(NativeView);
+if(register) setWidgetSize(NativeView);
 }
 ///<summary>Used in derivations to create the control's sub-view(s).</summary>
 ///<remarks>This should only be called from the UI thread.</remarks>
