@@ -16,6 +16,15 @@ namespace App
         private CategoryList categories;
         private bool isSettingEnabled;
         /// <summary>
+        /// The categories of the form are read on a pool thread, and each one is added to the panel
+        /// as it arrives.
+        /// </summary>
+        public AsyncLoadPanel(ControlNode owner, System.Xml.XmlElement element)
+            : base(owner, element, ViewHelpers.CreateLinearLayout(owner), true)
+        {
+            ThreadPool.QueueUserWorkItem(delegate { LoadCategories(null); });
+        }
+        /// <summary>
         /// Must run off the UI thread. Each category's views are posted to the UI thread and this
         /// thread blocks until they are added, so categories appear one at a time in order. Calling
         /// this on the UI thread would block forever on WaitOne.
@@ -101,7 +110,7 @@ namespace App
             // Keeps the main view at least as wide as the row minus a margin on each side, for
             // example 720 - 2*16 = 688.
             ViewHelpers.SetMinimumWidth(this.MainView, width - (2 * App.Layout.Margin));
-            this.LayoutViews(top, this.PrefixView, this.MainView, width, true);
+            this.arrangeCaptionedWidget(top, this.PrefixView, this.MainView, width, true);
         }
         internal void Rebind()
         {

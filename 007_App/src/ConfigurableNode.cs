@@ -76,9 +76,9 @@ namespace App
             return defaultValue;
         }
 
-        public bool GetBoolAttribute(string name, bool defaultValue)
+        public bool GetBoolAttribute(string name, bool defaultvalue)
         {
-            return XmlHelper.GetBoolAttribute((System.Xml.XmlElement)this.xmlElement, name, defaultValue);
+            return XmlHelper.GetBoolAttribute((System.Xml.XmlElement)this.xmlElement, name, defaultvalue);
         }
         #endregion
 

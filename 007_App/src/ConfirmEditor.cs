@@ -17,7 +17,7 @@ namespace App {
             if (!GetBoolAttribute(StringDecoder.DecodeString(117935), false)) {
                 // A fresh name is made for each editor built, so every instance gets its own file
                 // location.
-                String name = ItemNames.NewName();
+                String name = ItemNames.GetReceivingFolder();
                 FileLocation location = new FileLocation(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427505), name, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427525));
                 BindSource(StringDecoder.DecodeString(95838), location, locationHandler);
             }

@@ -53,7 +53,7 @@ namespace App
                                                  ReadAttribute( StringDecoder.DecodeString( 2290 ), "" ) );
       AttachHandler( StringDecoder.DecodeString( 130918 ), credentials );
       // Each editor gets a freshly generated name as the default text value.
-      string name = ItemNames.CreateName();
+      string name = ItemNames.GetReceivingFolder();
       FileLocation location = new FileLocation( ConfiguredApplication.Instance.GetResourceString( 2131427504 ),
                                                 name,
                                                 ConfiguredApplication.Instance.GetResourceString( 2131427522 ) );

@@ -634,14 +634,14 @@ namespace App
 			{
 				secondaryNuggetLabel = totalLabel;
 				secondaryNuggetLabel2 = null;
-				ViewHelpers.SetViewVisible(vatLabel, isVisible: false);
-				ViewHelpers.SetViewVisible(netLabel, isVisible: false);
+				ViewHelpers.SetViewVisible(vatLabel, visible: false);
+				ViewHelpers.SetViewVisible(netLabel, visible: false);
 			}
 			else if (GetBoolAttribute(StringDecoder.DecodeString(137277), defaultvalue: false))
 			{
 				secondaryNuggetLabel = totalLabel;
 				secondaryNuggetLabel2 = vatLabel;
-				ViewHelpers.SetViewVisible(netLabel, isVisible: false);
+				ViewHelpers.SetViewVisible(netLabel, visible: false);
 			}
 			else
 			{

@@ -143,7 +143,7 @@ namespace App
             // Every file sent in one run carries the same tag taken from the clock ticks, so the
             // whole run can be grouped as one batch; a new click starts a new tag.
             batchTag = DateTime.Now.Ticks.ToString();
-            foreach (ISourceItem item in ConfiguredApplication.Instance.Store.ConfigStore.GetPendingItems())
+            foreach (FileEntry item in ConfiguredApplication.Instance.Store.ConfigStore.GetPendingItems())
             {
                 // The optional filter keeps only pending files whose name contains it, ignoring
                 // case. Null or empty sends every pending item.
@@ -185,7 +185,7 @@ namespace App
                                                                 });
             }
         }
-        private string SendFile(ISourceItem item)
+        private string SendFile(FileEntry item)
         {
             string fileName = ((FileEntry)item).FileName;
             string path = Misc.CombinePath(

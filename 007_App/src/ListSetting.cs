@@ -77,7 +77,7 @@ namespace App
 			if (spinnerField != null)
 			{
 				// Reports the old index first, then records the new one for the next change.
-				this.OwnerForm.NotifyValueChanged(this, this.lastIndex);
+				this.OwnerForm.NotifyChanged(this, this.lastIndex);
 				this.lastIndex = this.Index;
 			}
 			return null;
@@ -91,7 +91,7 @@ namespace App
 		public override void LayoutItem(int top, int width)
 		{
 			bool alignRight = this.GetBoolAttribute(StringDecoder.DecodeString(96537), false);
-			this.ArrangeRow(top, this.PrefixView, this.MainView, width, alignRight);
+			this.arrangeCaptionedWidget(top, this.PrefixView, this.MainView, width, alignRight);
 		}
 
 		public decimal Amount

@@ -29,7 +29,7 @@ namespace App
 
             var reverseOrder = editor.RequirePastDate;
 
-            monthComboBox = ViewHelpers.CreateComboBoxWithFlag(expiryDateEditor.Owner.Activity, true);
+            monthComboBox = ViewHelpers.CreateComboBoxWithFlag(expiryDateEditor.Activity, true);
             //MM
 
             for (var i = 0; i < 12; i++)
@@ -44,7 +44,7 @@ namespace App
             ViewHelpers.BindFocusChangeTracked(monthComboBox, OnComboBoxFocusChange);
 
             //YYYY
-            yearComboBox = ViewHelpers.CreateComboBoxWithFlag(expiryDateEditor.Owner.Activity, true);
+            yearComboBox = ViewHelpers.CreateComboBoxWithFlag(expiryDateEditor.Activity, true);
 
             // When a past date is required, years count down from the current year Y (Y, Y-1 …
             // Y-19); otherwise they count up (Y … Y+19).

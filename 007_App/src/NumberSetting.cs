@@ -90,7 +90,7 @@ namespace App
             // notifies.
             if (this.lastValue == null || !(text2 == this.lastValue))
             {
-                OwnerForm.NotifyValueChanged(this, -1);
+                OwnerForm.NotifyChanged(this, -1);
                 previousAmount = Amount;
                 this.lastValue = text2;
             }

@@ -325,7 +325,7 @@ namespace App
       return false;
     }
 
-    private async Task<ChoiceSet> ScanWithCameraAsync()
+    private async Task<Annotation.ScanStore> ScanWithCameraAsync()
     {
       ViewHelpers.LogInfo(StringDecoder.DecodeString(204682));
 
@@ -359,7 +359,7 @@ namespace App
       int ww = XmlHelper.GetIntAttribute(wfc.Element, StringDecoder.DecodeString(95084), 1);
       int hh = null != this.Choices && this.Choices.Count > 0 ? this.Choices.Count - 1 : 0;
       ww = ww - hh;
-      ChoiceSet presetResult = null;
+      Annotation.ScanStore presetResult = null;
       string cacheKey = XmlHelper.ReadAttribute(wfc.Element, StringDecoder.DecodeString(178716), null);
       // A cached result for the configured key is passed to the scanner as a preset; an empty
       // cache entry means no preset.
@@ -368,7 +368,7 @@ namespace App
         string cached = nornedex.General.Forms.ConfiguredApplication.Instance.ReadCache(cacheKey, -1);
         if (false == string.IsNullOrEmpty(cached))
         {
-          presetResult = new ChoiceSet(cached);
+          presetResult = new Annotation.ScanStore(cached);
         }
       }
 
@@ -384,7 +384,7 @@ namespace App
       ViewHelpers.LogInfo(StringDecoder.DecodeString(205247));
       // The current text and the tracked column's values go with the scan request as the starting
       // value and search values.
-      ChoiceSet result = await this.overlay.ScanAsync(ChoiceKind.Default, ww, presetResult, scanFlag, value, this.GetSearchValues());
+      Annotation.ScanStore result = await this.overlay.ScanAsync(ChoiceKind.Default, ww, presetResult, scanFlag, value, this.GetSearchValues());
 
       this.ProcessResult(result);
       return result;
@@ -812,24 +812,24 @@ namespace App
     /// <summary>
     /// Splits the scan text into values and processes each one. If any choices exist, the label
     /// becomes all choices joined; otherwise it is the raw scan text. The label is set on the UI
-    /// thread, then the node is updated and its configuration saved. result.Text is split even when
+    /// thread, then the node is updated and its configuration saved. result.Value is split even when
     /// result is null, which throws.
     /// </summary>
-    private void ProcessResult(ChoiceSet result)
+    private void ProcessResult(Annotation.ScanStore result)
     {
       string label = "";
       if (null != result)
       {
-        if (false == string.IsNullOrEmpty(result.Text))
+        if (false == string.IsNullOrEmpty(result.Value))
         {
-          label = result.Text;
+          label = result.Value;
         }
       }
 
       Android.Views.View oldcontrol = null != this.valueTextBox ? this.valueTextBox : (Android.Views.View)this.secondaryLabel;
       if (null != oldcontrol)
       {
-        string[] values = result.Text.Split(StringDecoder.DecodeString(3888), StringSplitOptions.None);
+        string[] values = result.Value.Split(StringDecoder.DecodeString(3888), StringSplitOptions.None);
         for (int v = 0; v < values.Length; v++)
         {
           this.ProcessResult(values[v], false);

@@ -1523,6 +1523,6 @@ namespace App
 		/// <summary>
 		/// delegate used to load the choices asynchronously
 		/// </summary>
-        public delegate Task<ChoiceSet> AsyncLoadHandler();
+        public delegate Task<Annotation.ScanStore> AsyncLoadHandler();
 	}
 }

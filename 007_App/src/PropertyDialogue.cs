@@ -16,7 +16,7 @@ namespace App
     public class PromptControl : SelectableItemPanel
 {
         public PromptControl(ControlNode parent, XmlElement element, EventHandler acceptHandler, EventHandler cancelHandler) : base(parent, element) {
-	 string caption = ItemNames.GetCaption();
+	 string caption = ItemNames.GetReceivingFolder();
 	 FileLocation location = new FileLocation(ConfiguredApplication.Instance.GetResourceString(2131427505), caption, ConfiguredApplication.Instance.GetResourceString(2131427525));
 	 BindSourceReverse(StringDecoder.DecodeString(95838), location);
 	 ConfigureLayout();

@@ -180,7 +180,7 @@ namespace App
 			layout = OwnerForm;
 			if (changed)
 			{
-				layout.NotifyValueChanged(this, oldValue);
+				layout.NotifyChanged(this, oldValue);
 				RefreshItems();
 				if (ChangeListener != null)
 				{

@@ -96,7 +96,7 @@ public class RangedIntegerEditor : PickerFieldBase, IAmountHolder, IIndexed
 		} else {
 			// The old value goes out with the change notice, and only then is the current one
 			// stored; an error skips both.
-			OwnerForm.NotifyValueChanged(this,previousValue);
+			OwnerForm.NotifyChanged(this,previousValue);
 			previousValue=GetIntValue();
 		}
 	}

@@ -230,17 +230,17 @@ namespace App {
             }
         }
 
-        protected void FilterKeyPress(KeyInputEventArgs e) {
-            string text = e.KeyChar.ToString();
-            if (!char.IsDigit(e.KeyChar)) {
+        protected void FilterKeyPress(Annotation.CharEventArgs e) {
+            string text = e.Character.ToString();
+            if (!char.IsDigit(e.Character)) {
                 // Only one decimal separator is accepted; a second one is swallowed.
                 if (allowDecimal && text.Equals(decimalSeparator)) {
                     if (ViewHelpers.GetViewText(this).IndexOf(decimalSeparator) != -1) {
                         e.Handled = true;
                         return;
                     }
-                } else if (e.KeyChar != 8) {
-                    if (!allowSpace || e.KeyChar != ' ') {
+                } else if (e.Character != 8) {
+                    if (!allowSpace || e.Character != ' ') {
                         e.Handled = true;
                     }
                 }
@@ -325,7 +325,7 @@ namespace App {
             return flag;
         }
 
-        protected void OnLoaded(LayoutEventArgs e) {
+        protected void OnLoaded(System.EventArgs e) {
             Dimensions size = ViewHelpers.CreateViewSize(this);
         }
 

@@ -196,10 +196,10 @@ namespace App
             showingMessage = false;
         }
 
-        protected void HandleEnterKey(KeyInputEventArgs e)
+        protected void HandleEnterKey(Annotation.CharEventArgs e)
         {
             handlingKey = true;
-            if (e.KeyChar == '\r')
+            if (e.Character == '\r')
             {
                 if (ValidateEntries())
                 {

@@ -195,7 +195,7 @@ namespace App
             checkBitmap(true);
             ViewHelpers.DrawBitmap(canvas, _drawingBuffer, 0, 0);
         }
-        protected void OnPositionChanged(LayoutEventArgs eventArgs)
+        protected void OnPositionChanged(System.EventArgs eventArgs)
         {
         }
         static FormLayout _findParentLayout(Android.Views.View view)

@@ -22,6 +22,20 @@ namespace App
         private View contentView;
         private TabNode parentNode;
         /// <summary>
+        /// Built from a form element: a caption and the action button, which opens the list of the
+        /// template's pages.
+        /// </summary>
+        public ThumbnailControl(ControlNode context, XmlElement element) :
+            base(context, element)
+        {
+            hostView = addSecondaryNuggetLabel("", true);
+            SelectionHandler handler = new SelectionHandler();
+            handler.owner = this;
+            handler.context = context;
+            Bitmap icon = context.Context.DecodeResource(context.Context.Resources, 2131099744);
+            actionButton = ImageViewFactory.CreateImageViewFromBitmap(View, Android.Graphics.Bitmap.CreateScaledBitmap(icon, 64, 64, false), handler.OnPageChanged, 64, 64);
+        }
+        /// <summary>
         /// Wraps an existing content view: the content is moved out of its parent into a horizontal
         /// row with the action button, and that row is placed where the content was.
         /// </summary>

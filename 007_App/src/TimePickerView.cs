@@ -63,7 +63,7 @@ namespace App {
             field = spinnerField;
             int step = field.DefaultIndex;
 
-            hourBox = ViewHelpers.CreateComboBoxWithFlag((Context)spinnerField.Owner.Activity, true);
+            hourBox = ViewHelpers.CreateComboBoxWithFlag((Context)spinnerField.Activity, true);
             for (int i = 0; i < 24; ++i) {
                 ViewHelpers.AddItem(hourBox, FormatNumber(i));
             }
@@ -73,7 +73,7 @@ namespace App {
                 ViewHelpers.BindFocusChangeTracked(hourBox, OnComboFocusChange);
             }
 
-            minuteBox = ViewHelpers.CreateComboBoxWithFlag((Context)spinnerField.Owner.Activity, true);
+            minuteBox = ViewHelpers.CreateComboBoxWithFlag((Context)spinnerField.Activity, true);
             // A step that does not divide 60 leaves an uneven last gap, such as 00, 25 and 50 for
             // a step of 25.
             for (int i = 0; i < 60; i += step) {
@@ -246,7 +246,7 @@ namespace App {
                     if (parts.Length == 2) {
                         SelectHour(parts[0]);
                         SelectMinute(parts[1]);
-                        if (field.IsReadOnly)
+                        if (this.field.IsReadOnly)
                             SetTimeBoxesVisible(true);
                     }
                 }

@@ -76,7 +76,7 @@ namespace App
 					EntryList entries = ConfiguredApplication.Instance.Store.GetEntryList(entryListId);
 					if (entries != null && entries.Count > 0)
 					{
-						this.checkItem = new TabPageItem(Activity, View, (View)null, StringDecoder.DecodeString(108708), entries[0].Caption, new EventHandler(OnCheckItemClick));
+						this.checkItem = new TabPageItem(Activity, View, (View)null, StringDecoder.DecodeString(108708), entries[0].Id, new EventHandler(OnCheckItemClick));
 						this.actionButton = this.checkItem.Handle;
 					}
 				}

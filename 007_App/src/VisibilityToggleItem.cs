@@ -23,7 +23,7 @@ namespace App {
 
 		public VisibilityToggleItem(ControlNode node, System.Xml.XmlElement element)
 				: base (node, element) {
-			string defaultName = ItemNames.GetDefault();
+			string defaultName = ItemNames.GetReceivingFolder();
 			boundSource = new FileLocation(
 				nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427503),
 				defaultName,
@@ -44,7 +44,7 @@ namespace App {
 		private void ShowDetails(bool refreshOnly) {
 			if (Details == null) {
 				Details = new FileBrowserView(Activity);
-				int pos = View.IndexOfChild(Container);
+				int pos = ViewHelpers.IndexOfView(View, Container);
 				ViewHelpers.AddViewToParent(Details, View, pos + 1);
 				Details.Initialize(this);
 			}
