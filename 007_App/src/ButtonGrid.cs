@@ -187,16 +187,16 @@ namespace App
                 {
                     if ((i % 2) == 0)
                     {
-                        x = midLine - Buttons[i].Width-Layout.Margin;
+                        x = midLine - Buttons[i].Width-App.Layout.Margin;
                     }
                     else
                     {
-                        x = midLine+Layout.Margin;
+                        x = midLine+App.Layout.Margin;
                     }
                     ViewHelpers.SetPosition((View)Buttons[i], x, xpos);
                     if ((i % 2) == 1)
                     {
-                        xpos += Buttons[i].Height + Layout.ButtonSpacing;
+                        xpos += Buttons[i].Height + App.Layout.ButtonSpacing;
                     }
                 }
                 return;
@@ -210,18 +210,18 @@ namespace App
             {
                 if ((i % numColumns) == 0)
                 {
-                    x = Layout.Margin;
+                    x = App.Layout.Margin;
                 }
                 else
                 {
-                    x += buttonWidth + Layout.Margin;
+                    x += buttonWidth + App.Layout.Margin;
                 }
                 ViewHelpers.SetPosition((View)Buttons[i], x, xpos);
                 // The row advances after the last column, by the height of that column's button.
                 if ((i % numColumns) == (numColumns - 1))
                 {
-                    xpos += Buttons[i].Height + Layout.ButtonSpacing;
-                    x = Layout.Margin;
+                    xpos += Buttons[i].Height + App.Layout.ButtonSpacing;
+                    x = App.Layout.Margin;
                 }
             }
         }

@@ -13,7 +13,7 @@ namespace App
         public ChoiceField (ControlNode parent, System.Xml.XmlElement element) : base (parent, element, ViewHelpers.WrapHostContext(parent), true)
         {
             ((TimeSpanEditor) this.MainView).Bind(this);
-            RegisterView(this.MainView);
+            setWidgetSize(this.MainView);
         }
         public override void SetValue(string value)
         {

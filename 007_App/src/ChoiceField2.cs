@@ -313,7 +313,7 @@ namespace App
 					}
 				}
 
-				ValidateForm(OwnerForm);
+				OwnerForm.ValidateAll();
 			}
 		}
 
@@ -345,7 +345,7 @@ namespace App
 
 		public void RefreshLayout ()
 		{
-			ClearContainer(MainView);
+			ViewHelpers.ClearViewLayout(MainView);
 		}
 
 		/// <summary>
@@ -601,15 +601,15 @@ namespace App
 		{
 			// If this field is not in the container, IndexOf gives -1 and the scan starts at the
 			// first child.
-			int start = Container.Children.IndexOf(this);
+			int start = Item.Children.IndexOf(this);
 			IdentityTextBox firstBox = null;
 			IdentityTextBox secondBox = null;
 			ComboPreference combo = null;
 			bool filled = false;
 
-			for (int index = start + 1; index < Container.Children.Count; index++)
+			for (int index = start + 1; index < Item.Children.Count; index++)
 			{
-				object node = Container.Children[index] as TabNode;
+				object node = Item.Children[index] as TabNode;
 
 				if (node is IdentityTextBox)
 				{
@@ -691,7 +691,7 @@ namespace App
 					{
 						ViewHelpers.SetPosition(row.Button, App.Layout.Indent, height);
 						ViewHelpers.SetPosition(row.Label, App.Layout.Indent + 40, height);
-						row.Label.FitToWidth(innerWidth - App.Layout.Indent - 40);
+						row.Label.AnimateToHeight(innerWidth - App.Layout.Indent - 40);
 						height += Math.Max(row.Label.Height, row.Button.Height);
 						height += App.Layout.Spacing;
 					}
@@ -710,7 +710,7 @@ namespace App
 				ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, itemList.LastBottom + App.Layout.Spacing);
 			}
 
-			PositionField(top, PrefixView, MainView, width, true);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
 		}
 
 		private void OnSelectionChanged (object sender, EventArgs e)
@@ -917,7 +917,7 @@ namespace App
 					controls = _controls;
 				}
 
-				owner.ArrangeControls(controls, width, count, 0);
+				owner.ArrangeInGrid(controls, width, count, 0, false);
 
 				foreach (object theObj in this)
 				{

@@ -19,9 +19,9 @@ namespace App
 			// Not applicable is offered as the default only when the attribute is false. Otherwise
 			// -1 is passed.
 			int num = this.GetBoolAttribute(StringDecoder.DecodeString(132547), false) ? -1 : ChoiceNugget.NotApplicableId;
-			this.LoadItems(ChoiceNugget.ChoiceEntries, num);
+			this.AddItems(ChoiceNugget.ChoiceEntries, num);
 			this.RefreshLayout();
-			this.itemList.CheckedChangeHandler = new EventHandler(this.OnRadioChecked);
+			this.itemList.Clicked = new EventHandler(this.OnRadioChecked);
 			this.UpdateCollections();
 			((TextView)this.PrefixView).Text = this.baseTitle + StringDecoder.DecodeString(132562) + this.Points.ToString();
 			this.UpdateScore(false, false);
@@ -723,8 +723,8 @@ namespace App
 		/// </summary>
 		public override void LayoutItem(int left, int width)
 		{
-			this.itemList.ArrangeItems(width, 3);
-			int num = this.itemList.BottomEdge + App.Layout.Spacing;
+			this.itemList.ArrangeControls(width, 3);
+			int num = this.itemList.LastBottom + App.Layout.Spacing;
 			if (this.commentBox != null)
 			{
 				ViewHelpers.ConfigureTab((View)this.commentBox, this.MainView);

@@ -64,7 +64,7 @@ namespace App
 
         public void Reset()
         {
-            ResetComboHost(this);
+            PopulateOptions(this);
         }
 
         public ComboBoxEx GetComboBox()
@@ -85,7 +85,7 @@ namespace App
         public override void LayoutItem(int top, int width)
         {
             _part_android_UI.SetLayoutWidth(width - 2 * App.Layout.Margin);
-            this.ArrangeViews(top, PrefixView, MainView, width, true);
+            this.arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
         }
 
         internal void Rebind()

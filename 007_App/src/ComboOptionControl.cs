@@ -71,7 +71,7 @@ namespace App
 
                     }
 
-                    UploadFieldBase field = Activity.FindField(fieldName, FindSiblingIndex(), Configuration.Scope) as UploadFieldBase;
+                    UploadFieldBase field = Activity.FindField(fieldName, CountPreviousSiblings(), Root.Level) as UploadFieldBase;
                     if ( !object.ReferenceEquals(field, null))
                     {
                         // Registering here makes this combo depend on each linked field that is
@@ -284,7 +284,7 @@ namespace App
 
             if (!(isSelected))
             {
-                FillItems(this);
+                PopulateOptions(this);
                 if ((source.StartsWith(StringDecoder.DecodeString(96631))))
                 {
                     if ((Inner.ComboEditor.SelectedIndex == -1))
@@ -336,7 +336,7 @@ namespace App
                                             string[] parts = reference.Split(new string[] { StringDecoder.DecodeString(4050) }, StringSplitOptions.None);
                                             string fieldName = parts[0];
                                             string columnName = parts[1];
-                                            string fieldValue = Activity.ReadString(fieldName, FindSiblingIndex(), PreferenceManager.Configuration.Scope);
+                                            string fieldValue = Activity.ReadString(fieldName, CountPreviousSiblings(), Root.Level);
                                             if ((!string.IsNullOrEmpty(fieldValue)))
                                             {
                                                 int id = -1;
@@ -360,7 +360,7 @@ namespace App
                                 // The depth is set so the template expands against this row's
                                 // sibling index. It is put back to 0 afterwards, but if
                                 // ExpandTemplate throws, the depth is not reset.
-                                Layout.SetDepth(FindSiblingIndex());
+                                Layout.SetDepth(CountPreviousSiblings());
                                 result = parent.Layout.ExpandTemplate(expression, positions, OwnerForm.Activity as XmlDocumentActivity, null);
                                 Layout.SetDepth(0);
                             }
@@ -414,7 +414,7 @@ namespace App
                                 SetValue(item.Value.ToString());
                                 if ((item.Value.ToString() != previous))
                                 {
-                                    OwnerForm.NotifyValueChanged(this, 0);
+                                    OwnerForm.NotifyChanged(this, 0);
                                 }
 
                                 return;
@@ -429,7 +429,7 @@ namespace App
                 SetValue(StringDecoder.DecodeString(2701));
                 if ((previous != StringDecoder.DecodeString(2701)))
                 {
-                    OwnerForm.NotifyValueChanged(this, 0);
+                    OwnerForm.NotifyChanged(this, 0);
                 }
 
                 return;
@@ -451,7 +451,7 @@ namespace App
 
             if (!(isSelected))
             {
-                FillItems(this);
+                PopulateOptions(this);
                 if ((source.StartsWith(StringDecoder.DecodeString(96631))))
                 {
                     if ((Inner.ComboEditor.SelectedIndex == -1))
@@ -478,7 +478,7 @@ namespace App
                 int offset = 0;
                 if ((!object.ReferenceEquals(documentActivity, null)))
                 {
-                    string offsetText = documentActivity.ReadString(StringDecoder.DecodeString(96935), FindSiblingIndex(), Configuration.Scope);
+                    string offsetText = documentActivity.ReadString(StringDecoder.DecodeString(96935), CountPreviousSiblings(), Root.Level);
                     if ((!string.IsNullOrEmpty(offsetText)))
                     {
                         // A value that is not an integer leaves offset at 0 because TryParse
@@ -590,7 +590,7 @@ namespace App
         public override void LayoutItem(int top, int width)
         {
             Inner.SetLayoutWidth(width - 2 * App.Layout.Margin);
-            ArrangeRow(top, PrefixView, MainView, width, true);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
         }
 
         internal void Rebind()

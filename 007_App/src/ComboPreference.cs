@@ -18,7 +18,7 @@ namespace App
 
         public ComboPreference(ControlNode owner, XmlElement element) : base(owner, element, ViewHelpers.CreateComboBoxFromContext((Context)owner.OwnerForm.Host), false)
 		{
-			AttachView(MainView);
+			setWidgetSize(MainView);
 			ComboBox.InitGeneral(this, GetIntAttribute(StringDecoder.DecodeString(96558), -1));
 		}
 
@@ -126,15 +126,15 @@ namespace App
 			{
 				// A fixed-size field fills the row between the two margins; with width 300 and
 				// margin 10, it becomes 280 wide.
-				ViewHelpers.SetSize(MainView, width - 2 * Layout.Margin, MainView.Height);
+				ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, MainView.Height);
 			}
 
-			LayoutCommon(top, PrefixView, MainView, width, fixedSize);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, fixedSize);
 		}
 
 		public void Reset()
 		{
-            RePopulate((IComboHost)this);
+            PopulateOptions((IComboHost)this);
         }
 
         public override void OnBindComplete()

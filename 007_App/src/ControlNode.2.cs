@@ -90,7 +90,7 @@ namespace App
                     {
                         Collection<string> keys = new Collection<string>();
                         keys.Add(StringDecoder.DecodeString(152987));
-                        OwnerForm.RegisterKeys(keys);
+                        OwnerForm.AddFilterValues(keys);
                     }
                 }
                 else if (name == StringDecoder.DecodeString(122043) || name == StringDecoder.DecodeString(162821))
@@ -242,7 +242,7 @@ namespace App
                     // The cast assumes both branches produce a PageLinkItem or a subclass of it;
                     // the child keys are registered with the owner form so they are tracked there.
                     Collection<string> childKeys = ((PageLinkItem)e).GetChildKeys();
-                    OwnerForm.RegisterKeys(childKeys);
+                    OwnerForm.AddFilterValues(childKeys);
                 }
                 else if (name == StringDecoder.DecodeString(231))
                 {
@@ -542,7 +542,7 @@ namespace App
                     e = new ComboOptionControl(this, xmlElement);
                     Collection<string> keys = new Collection<string>();
                     keys.Add(xmlElement.GetAttribute(StringDecoder.DecodeString(63451), ""));
-                    OwnerForm.RegisterKeys(keys);
+                    OwnerForm.AddFilterValues(keys);
                 }
                 else if (name == StringDecoder.DecodeString(163456) || name == StringDecoder.DecodeString(163613))
                 {
@@ -589,7 +589,7 @@ namespace App
                     e = new ComboBoxPreference(this, xmlElement);
                     Collection<string> keys = new Collection<string>();
                     keys.Add(xmlElement.GetAttribute(StringDecoder.DecodeString(63451), ""));
-                    OwnerForm.RegisterKeys(keys);
+                    OwnerForm.AddFilterValues(keys);
                 }
                 else if (name == StringDecoder.DecodeString(163654))
                 {
@@ -675,10 +675,10 @@ namespace App
             // keep the style attribute exactly as written in the form description.
             if (e != null && (Activity is XmlDocumentActivity || Activity is WorkOrderActivity2))
             {
-                if (e.Node.IsContainer)
+                if (e.Item.IsContainer)
                 {
                     string styleClass = e.Element.GetAttribute(StringDecoder.DecodeString(694));
-                    var gravity = e.Node.ResolvedGravity;
+                    var gravity = e.Item.ResolvedGravity;
                     if (gravity == MenuItem2.Account)
                     {
                         styleClass += StringDecoder.DecodeString(164341);
@@ -791,7 +791,7 @@ namespace App
             // otherwise the existing layout is kept.
             if (e is PickerFieldBase && Activity is XmlDocumentActivity)
             {
-                var gravity = e.Node.ResolvedGravity;
+                var gravity = e.Item.ResolvedGravity;
                 if (gravity == MenuItem2.View
                     || gravity == MenuItem2.Table
                     || gravity == MenuItem2.Format
@@ -807,7 +807,7 @@ namespace App
                         // Compares the two objects by reference, so the stack is only built while
                         // the field still sits directly in the node view and has not already been
                         // moved.
-                        if ((object)e.Node.View == (object)io.MainView.Parent)
+                        if ((object)e.Item.View == (object)io.MainView.Parent)
                         {
                             if (!e.GetBoolAttribute(StringDecoder.DecodeString(96537), false))
                             {
@@ -819,8 +819,8 @@ namespace App
                                     io.MainView
                                 }, new float[]
                                 {
-                                    h.TextRatio,
-                                    h.OtherRatio
+                                    h.Left,
+                                    h.Width
                                 });
                             }
                         }

@@ -172,7 +172,7 @@ namespace App
                                                                 // The template branch below starts at column 0.
                                                                 for (int column = 1; column < OptionGroupControl.MaxColumns; column++)
                                                                 {
-                                                                    string attributeName = OptionGroupControl.GetColumnAttribute(element, column);
+                                                                    string attributeName = OptionGroupControl.GetColumnName(element, column);
                                                                     if (!string.IsNullOrEmpty(attributeName))
                                                                     {
                                                                         string cellValue = FieldRowPanel.FormatCellValue((OptionGroupControl)e, column, rowId);
@@ -208,7 +208,7 @@ namespace App
                                                                         {
                                                                             combined += Documents.ExpandTemplate(parts[k], attributes, Activity, null);
                                                                         }
-                                                                        string attributeName = OptionGroupControl.GetColumnAttribute(element, column);
+                                                                        string attributeName = OptionGroupControl.GetColumnName(element, column);
                                                                         if (!string.IsNullOrEmpty(combined))
                                                                         {
                                                                             row.SetAttribute(attributeName, combined);
@@ -543,7 +543,7 @@ namespace App
                                     }
                                     else if (e is IValidatable)
                                     {
-                                        OwnerForm.RegisterValidator((IValidatable)e);
+                                        OwnerForm.RegisterCleanup((IValidatable)e);
                                     }
                                 }
                                 else if (value is string)

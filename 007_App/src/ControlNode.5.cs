@@ -29,25 +29,25 @@ namespace App
         public RangedIntegerEditor AddTextElement(XmlElement node)
         {
             var e = new RangedIntegerEditor(this, node);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public ComboPreference AddSpacerElement(XmlElement node)
         {
             var e = new ComboPreference(this, node);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public NumberSetting AddLabelElement(XmlElement node)
         {
             var e = new NumberSetting(this, node);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public PanelEditor AddImageElement(XmlElement node)
         {
             var e = new PanelEditor(this, node);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
 
@@ -56,7 +56,7 @@ namespace App
             // Input elements always get an empty caption and the same fixed pair of flags; only
             // the node varies.
             var e = new XmlBackedView(this, node, "", true, false);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
 
@@ -65,37 +65,37 @@ namespace App
             // Row elements share those caption and flag values, adding the row node, depth and
             // expanded state.
             var e = new TreeNodeView(this, node, "", true, false, rowNode, depth, isExpanded);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public TextComboControl AddPanelElement(XmlElement node, int size, string caption, string hint)
         {
             var e = new TextComboControl(this, node, size, caption, hint);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public SelectionListAdapter AddListElement(XmlElement node, EventHandler<AdapterView.ItemClickEventArgs> itemClick, List<Guid> selectedIds, int count, bool allowMultiple)
         {
             var e = new SelectionListAdapter(this, node, itemClick, selectedIds, count, allowMultiple);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public ItemListPage AddMenuElement(XmlElement node, FormXmlProcessor processor, EventHandler<AdapterView.ItemClickEventArgs> itemClick, ItemChangedHandler itemChanged)
         {
             var e = new ItemListPage(this, node, processor, itemClick, itemChanged);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public CheckedListElement AddQueryListElement(XmlElement node, SqliteCommand command, EventHandler<AdapterView.ItemClickEventArgs> itemClick, ComboChangeHandler changeHandler, ItemChangedHandler itemChanged, string firstText, ComboChangeHandler secondHandler, string secondText)
         {
             var e = new CheckedListElement(this, node, command, itemClick, changeHandler, itemChanged, firstText, secondHandler, secondText);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public OffsetValueItem AddFrameElement(XmlElement node)
         {
             var e = new OffsetValueItem(this, node);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
 
@@ -108,7 +108,7 @@ namespace App
         public ButtonGrid AddButtonElement(XmlElement node, EventHandler click, object tag, SwitchState state)
         {
             var e = new ButtonGrid(this, node, click, tag, state);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public ButtonGrid AddButtonElement(XmlElement node, EventHandler click, object tag)
@@ -118,13 +118,13 @@ namespace App
         public ButtonGrid AddButtonElement(XmlElement node, EventHandler[] handlers)
         {
             var e = new ButtonGrid(this, node, handlers);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public GalleryView AddSwitchElement(XmlElement node, EventHandler<AdapterView.ItemClickEventArgs> itemClick)
         {
             var e = new GalleryView(this, node, itemClick);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public ViewRenderer AddToggleElement(XmlElement node, bool visible)
@@ -142,19 +142,19 @@ namespace App
             // Visibility is set before the element joins the child list, so refresh passes never
             // see it with its default visibility.
             e.SetVisibility(visible);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public SearchPanel AddCursorElement(XmlElement node, SqliteCommand command, ComboChangeHandler changeHandler)
         {
             var e = new SearchPanel(this, node, command, changeHandler);
-            children.Add(e);
+            children2.Add(e);
             return e;
         }
         public FieldRow AddTitleElement(XmlElement node, string text, bool flag)
         {
             var e = new FieldRow(this, node, text, flag);
-            children.Add(e);
+            children2.Add(e);
             return e;
 
         }
@@ -165,11 +165,11 @@ namespace App
             {
                 // Centring is applied only to non-container nodes of these four kinds; every other
                 // node keeps its rows where they were placed.
-                if (kind == MenuItem2.Expanded || kind == MenuItem2.Collapsed || kind == MenuItem2.Selected || kind == MenuItem2.Focused)
+                if (ResolvedGravity == MenuItem2.Expanded || ResolvedGravity == MenuItem2.Collapsed || ResolvedGravity == MenuItem2.Selected || ResolvedGravity == MenuItem2.Focused)
                 {
                     int maxWidth = 0;
                     PickerFieldBase widest = null;
-                    foreach (var e in children)
+                    foreach (var e in children2)
                     {
                         if (e is PickerFieldBase)
                         {
@@ -189,15 +189,15 @@ namespace App
                     {
                         // Zero or negative free space means the widest row already fills the view,
                         // so no row is moved.
-                        int freeSpace = ViewHelpers.GetWidth(View) - 2 * Layout.Margin - maxWidth;
+                        int freeSpace = ViewHelpers.GetWidth(View) - 2 * App.Layout.Margin - maxWidth;
                         if (freeSpace > 0)
                         {
                             // For example, with a view 400 wide, a margin of 10 and a widest row
                             // of 300 whose left edge is 30, the free space is 80 and the offset is
                             // 10 + 40 - 30 = 20. Every picker row moves by that same offset, so
                             // rows keep their alignment relative to each other.
-                            int offset = Layout.Margin + freeSpace / 2 - widest.LeftEdge;
-                            foreach (var e in children)
+                            int offset = App.Layout.Margin + freeSpace / 2 - widest.LeftEdge;
+                            foreach (var e in children2)
                             {
                                 if (e is PickerFieldBase)
                                 {
@@ -285,7 +285,7 @@ namespace App
                     {
                         if (e is UploadFieldBase)
                         {
-                            if (HostActivity.Extract(e.Name, 0, -1) == label)
+                            if (Activity.Extract(e.Name, 0, -1) == label)
                             {
                                 marker = 0;
                                 lineOffset = initialPosition;
@@ -306,7 +306,7 @@ namespace App
                             // order until a field with index 0 carries this ordinal. That field
                             // resets the marker to zero and stops the scan, so fields after it are
                             // never counted.
-                            int index = HostActivity.FindIndex(e.Name, 0, -1);
+                            int index = Activity.FindIndex(e.Name, 0, -1);
                             if (index == 0)
                             {
                                 if (e.GetIntAttribute(StringDecoder.DecodeString(164836), -1) == ordinal)
@@ -324,11 +324,11 @@ namespace App
 
             // Only a TreeNodeView in the first slot shows the count text; for any other first
             // child the counters are computed but not shown.
-            if (children.Count > 0)
+            if (children2.Count > 0)
             {
-                if (children[0] is TreeNodeView)
+                if (children2[0] is TreeNodeView)
                 {
-                    ((TreeNodeView)children[0]).UpdateCountText(marker, anchor, lineOffset, baseSize);
+                    ((TreeNodeView)children2[0]).UpdateCountText(marker, anchor, lineOffset, baseSize);
                 }
             }
         }
@@ -347,8 +347,8 @@ namespace App
         {
             // A null or empty child list makes this a no-op, and the first child is expanded only
             // when it is a TreeNodeView.
-            if (children == null || children.Count == 0) return;
-            var first = children[0] as TreeNodeView;
+            if (children2 == null || children2.Count == 0) return;
+            var first = children2[0] as TreeNodeView;
             if (first != null) first.Expand();
         }
 
@@ -356,20 +356,20 @@ namespace App
         {
             // This mirrors the expand step: a null or empty list, or a first child of another
             // type, leaves everything unchanged.
-            if (children == null || children.Count == 0) return;
-            var first = children[0] as TreeNodeView;
+            if (children2 == null || children2.Count == 0) return;
+            var first = children2[0] as TreeNodeView;
             if (first != null) first.Collapse();
         }
 
         public class LayoutMargins
         {
-            public float Horizontal;
-            public float Vertical;
+            public float Left;
+            public float Width;
 
             public LayoutMargins(float horizontal, float vertical)
             {
-                Horizontal = horizontal;
-                Vertical = vertical;
+                Left = horizontal;
+                Width = vertical;
             }
         }
     }

@@ -54,12 +54,12 @@ namespace App
                 sideButton.Width, sideButton.Width);
 				ViewHelpers.SetPosition(
                 imageButton,
-                2*ScaleWidth(Layout.Margin),
+                2*ScaleWidth(App.Layout.Margin),
                 top);
 				ViewHelpers.SetPosition(
                 sideButton,
                 imageButton.Right +
-                ScaleWidth(Layout.Margin),
+                ScaleWidth(App.Layout.Margin),
                 top +
                 (imageButton.Height
                 -sideButton.Height)/2);

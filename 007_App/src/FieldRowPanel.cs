@@ -1475,7 +1475,7 @@ namespace App
                 int fallback = defaultAmountColumn;
                 if (!(this.owner is InvoiceView))
                 {
-                    string key = OptionGroupControl.GetColumnKey(this.owner.Element, fallback);
+                    string key = OptionGroupControl.GetColumnName(this.owner.Element, fallback);
                     if (string.IsNullOrEmpty(key) || key == StringDecoder.DecodeString(135896))
                     {
                         return -1;
@@ -1754,7 +1754,7 @@ namespace App
                         result += StringDecoder.DecodeString(59);
                     }
 
-                    result = result + this.owner.GetColumnKeys()[index] + StringDecoder.DecodeString(8908) + this.GetCellTextOrDefault(index, true);
+                    result = result + this.owner.GetColumnHeaders()[index] + StringDecoder.DecodeString(8908) + this.GetCellTextOrDefault(index, true);
                 }
 
                 if (this.cells[5] != null)
@@ -1821,7 +1821,7 @@ namespace App
         internal bool SaveCell(XmlElement element, int columnIndex)
         {
             bool saved = false;
-            string key = this.owner is InvoiceView ? InvoiceView.ColumnKeys[columnIndex] : OptionGroupControl.GetColumnKey(this.owner.Element, columnIndex);
+            string key = this.owner is InvoiceView ? InvoiceView.ColumnKeys[columnIndex] : OptionGroupControl.GetColumnName(this.owner.Element, columnIndex);
             string text = this.GetCellText(columnIndex);
             // A null text from an action button with nothing stored still sets the attribute.
             element.SetAttribute(key, text);

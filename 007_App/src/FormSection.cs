@@ -190,11 +190,11 @@ namespace App
                 var control = (ControlNode)child;
                 if ((!string.IsNullOrEmpty(control.Label) && control.Label != StringDecoder.DecodeString(2701)) ||
                     control.GetIntAttribute(StringDecoder.DecodeString(160298), -1) > 0)
-                    Activity.Root.RegisterDependentControl(control);
+                    Activity.Root.RegisterGroup(control);
             }
             isProcessing = false;
             if (!deferUpdate)
-                Activity.Root.UpdateDependencies(this);
+                Activity.Root.RefreshAll(this);
             isLoaded = true;
         }
         /// <summary>        
@@ -647,7 +647,7 @@ namespace App
             // The sender is a button inside the owner control's grid. The new item goes just
             // before that owner, and the item before it (previous) acts as the template.
             var buttonGrid = (ButtonGrid)Context.FindNodeForView((View)sender);
-            int position = children2.IndexOf(buttonGrid.OwnerControl);
+            int position = children2.IndexOf(buttonGrid.Item);
             if (position > 0)
             {
                 var previous = (ControlNode)children2[position - 1];
@@ -742,7 +742,7 @@ namespace App
 
                 // Dependencies are updated before the layout so that visibility conditions are
                 // current when Arrange positions the items.
-                OwnerForm.UpdateDependencies(null);
+                OwnerForm.RefreshAll(null);
                 Arrange(position);
                 newControl.HasVisibleDescendant();
             }
@@ -757,11 +757,11 @@ namespace App
         private void OnRemoveItem(object sender, EventArgs e)
         {
             var buttonGrid = (ButtonGrid)Context.FindNodeForView((View)sender);
-            removePosition = children2.IndexOf(buttonGrid.OwnerControl);
+            removePosition = children2.IndexOf(buttonGrid.Item);
             // Position 0 has no item before it, so nothing is offered for removal.
             if (removePosition > 0)
             {
-                ConfiguredApplication.ShowMessage(XmlHelper.ReadAttribute(buttonGrid.OwnerControl.Element, StringDecoder.DecodeString(160899), StringDecoder.DecodeString(160970)),
+                ConfiguredApplication.ShowMessage(XmlHelper.ReadAttribute(buttonGrid.Item.Element, StringDecoder.DecodeString(160899), StringDecoder.DecodeString(160970)),
                     Activity.DialogCaption, (DialogTheme)AlertDialog.ThemeDeviceDefaultDark, DialogKind.YesNo, DialogOptions.Scrollable,
                     new System.EventHandler<Android.Content.DialogClickEventArgs>(OnRemoveConfirmed));
             }
@@ -853,7 +853,7 @@ namespace App
                     var scribble = (ScribbleElement)item;
                     // Only scribbles configured in this section are restored, and only when values
                     // are being refreshed.
-                    if (scribble.Configuration == this && refreshValues)
+                    if (scribble.Root == this && refreshValues)
                     {
                         //The footprint change only from the object creator
                         if (!scribble.HasBaseImage())
@@ -1130,7 +1130,7 @@ namespace App
 
         public void OnItemMoved(TabNode node)
         {
-            var control = node.OwnerControl;
+            var control = node.Item;
             int index = control.Children.IndexOf(node);
             // After the last child of a control, the following controls are redistributed.
             // Otherwise only the next child moves, to just below this node plus the spacing.

@@ -27,8 +27,8 @@ namespace App
             Step = step;
             // Start arguments are applied before the click handler is attached and the layout is
             // refreshed.
-            ApplyArguments(ConfiguredApplication.Instance.StartArguments);
-            itemList.ItemClick = new EventHandler(OnItemClicked);
+            AddItems(ConfiguredApplication.Instance.StartArguments);
+            itemList.Clicked = new EventHandler(OnItemClicked);
             RefreshLayout();
             if (PrefixView != null)
                 BindClearButton();
@@ -171,7 +171,7 @@ namespace App
                 UpdateColor(h);
                 // The page receives the old score so totals can drop it before the new one is
                 // added.
-                v.ResetScore(this, e);
+                v.NotifyChanged(this, e);
                 ReloadItems(h);
 
                 // Selected/unselected this answer
@@ -187,6 +187,11 @@ namespace App
                 // unchanged score again.
                 RaiseScoreChanged(v, h);
             }
+        }
+
+        private void RaiseScoreChanged(PageLayout page, int answer)
+        {
+            page.NotifyChanged(this, answer * Step);
         }
 
         private void ReloadItems(int answer)
@@ -222,10 +227,10 @@ namespace App
 
         public override void LayoutItem(int top, int width)
         {
-            itemList.UpdateWidth(width);
+            itemList.ArrangeControls(width);
             // Height follows the item list width plus spacing; width leaves a margin on each side.
-            ViewHelpers.SetSize(MainView, width - 2 * Layout.Margin, itemList.Width + Layout.ItemSpacing);
-            PlaceViews(top, PrefixView, MainView, width, true);
+            ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, itemList.LastBottom + App.Layout.ItemSpacing);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
         }
 
         public bool Validate()

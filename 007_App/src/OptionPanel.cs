@@ -19,12 +19,12 @@ namespace App
 			false)
 		{
 			ViewHelpers.SetViewText (MainView, "");
-			ViewHelpers.SetSize (MainView, ScaleWidth(Layout.PanelWidth), ScaleHeight(Layout.PanelHeight));
+			ViewHelpers.SetSize (MainView, ScaleWidth(App.Layout.PanelWidth), ScaleHeight(App.Layout.PanelHeight));
 
 			calculator = new ScoreCalculator ();
-			AttachView (MainView);
+			setWidgetSize (MainView);
 
-            ((PageLayout)((FormSection)parentNode.Parent).Parent).AddScoreHandler(new ScoreUpdateHandler(OnOptionSelected));
+            ((PageLayout)((FormSection)parentNode.Parent).Parent).AddListener(new ScoreUpdateHandler(OnOptionSelected));
 
             useSingle = GetBoolAttribute("useSingle", false);
 			useDouble = GetBoolAttribute("useDouble", false);
@@ -38,8 +38,8 @@ namespace App
         {
 			// Accept every answer unless single/double is set; otherwise the answer's container or configuration must match this score
 			if ( (!useSingle && !useDouble) ||
-				  (group.Container == Container || 
-				   (useDouble && group.Configuration == Configuration))
+				  (group.Item == Item || 
+				   (useDouble && group.Root == Root))
 				   )
 				{
                 // The calculator receives the new score, the old score and the step so it can

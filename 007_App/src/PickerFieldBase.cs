@@ -42,7 +42,7 @@ namespace App
         /// activities, then builds the list filter.
         /// </summary>
         public PickerFieldBase(ControlNode owner, XmlElement element, View mainView, bool addToLayout) : base(owner, element) {
-            PrefixView = CreateHostView("");
+            PrefixView = addSecondaryNuggetLabel("");
             MainView = mainView;
             ViewHelpers.ApplyViewFlag(MainView, true);
             // The main view takes the section's next sequence number. The owner's parent must be a
@@ -51,7 +51,7 @@ namespace App
             ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.FieldWidth), MainView.Height);
 
             if (addToLayout) {
-                AddToLayout(MainView);
+                setWidgetSize(MainView);
             }
 
             if (Activity is XmlDocumentActivity) {
@@ -84,11 +84,11 @@ namespace App
                 if (filter.ToLower() == StringDecoder.DecodeString(167000)) {
                     // For the first two filter kinds, the key is this field's own stored integer
                     // at its sibling index, with -1 when it is not set.
-                    int userKey = Layout.GetIntValue(-1, Name, FindSiblingIndex());
+                    int userKey = Layout.GetIntValue(-1, Name, CountPreviousSiblings());
                     return new ComboChangeHandler(new UserAccessFilter(Layout, userKey).Matches);
                 }
                 if (filter.ToLower() == StringDecoder.DecodeString(167021)) {
-                    int pageKey = Layout.GetIntValue(-1, Name, FindSiblingIndex());
+                    int pageKey = Layout.GetIntValue(-1, Name, CountPreviousSiblings());
                     return new ComboChangeHandler(new UserPageFilter(Layout, pageKey).Matches);
                 }
                 if (filter.ToLower().StartsWith(StringDecoder.DecodeString(167040))) {
@@ -111,7 +111,7 @@ namespace App
                                 // while the expression is expanded, then restored, so the template
                                 // resolves against this row.
                                 int depth = Layout.Depth;
-                                Layout.SetDepth(FindSiblingIndex());
+                                Layout.SetDepth(CountPreviousSiblings());
                                 string expanded = Layout.ExpandTemplate(expression, null, Activity, null);
                                 Layout.SetDepth(depth);
                                 spec = String.Format(StringDecoder.DecodeString(167100), parts[0], parts[1], parts[2], expanded);
@@ -125,8 +125,8 @@ namespace App
                                         // marker removed and cut at the first '_'.
                                         string fieldName = tokens[1].Replace(StringDecoder.DecodeString(96932), "").Split('_')[0];
                                         if (!String.IsNullOrEmpty(fieldName)) {
-                                            UploadFieldBase field = (object)Activity.FindField(fieldName, FindSiblingIndex(), 
-                                                Configuration.Level) as UploadFieldBase;
+                                            UploadFieldBase field = (object)Activity.FindField(fieldName, CountPreviousSiblings(), 
+                                                Root.Level) as UploadFieldBase;
                                             if (field != null) {
                                                 ConfiguredApplication.Instance.Store.RegisterDependency(field, (TabNode)this);
                                             }
@@ -598,7 +598,7 @@ namespace App
         public override void SetChildVisibility(View child) {
             // When the main view sits in its own group, that group takes the tab settings.
             // Otherwise the prefix and the main view each take them.
-            if ((object)ViewHelpers.FindParentViewGroup(MainView) != (object)Configuration.ContainerView) {
+            if ((object)ViewHelpers.FindParentViewGroup(MainView) != (object)Root.ContainerView) {
                 ViewHelpers.ConfigureTab((View)ViewHelpers.FindParentViewGroup(MainView), child);
             } else {
                 ViewHelpers.ConfigureTab((View)PrefixView, child);
@@ -636,7 +636,7 @@ namespace App
         }
         
         protected void SetSelectionObject(TabNode node) {
-            ((FormSection)(object)Owner.Parent).OnItemMoved(node);
+            ((FormSection)(object)Item.Parent).OnItemMoved(node);
         }
 
         /// <summary>
@@ -646,7 +646,7 @@ namespace App
         /// </summary>
         public void Rebind(TabNode node) {
             View callControl = ContentView;
-            FormSection section = (FormSection)(object)Owner.Parent;
+            FormSection section = (FormSection)(object)Item.Parent;
             if (node != null) {
                 section.Reposition(node);
             } else {
@@ -787,7 +787,7 @@ namespace App
         /// <param name="left">X position</param>
         /// <param name="top">Specification for top position</param>
 		public override void LayoutItem(int left, int top) {
-            LayoutWithPrefix(left, PrefixView, MainView, top);
+            arrangeCaptionedWidget(left, PrefixView, MainView, top);
         }
 		
 		/// <summary>
@@ -1077,17 +1077,17 @@ namespace App
 				
 				IComboHost mainParent = null;
 				int condSubFilteringKey = -1;
-                string targetType = GetTargetFieldName();
+                string targetType = getLookupTable();
                 bool useFullList = false;
                 string cond1CompFormId, defVal;
                 if (!String.IsNullOrEmpty(targetType)) {
-                    IComboHost gen = (object)Activity.FindField(targetType, FindSiblingIndex(), 
-                        Configuration.Level) as IComboHost;
+                    IComboHost gen = (object)Activity.FindField(targetType, CountPreviousSiblings(), 
+                        Root.Level) as IComboHost;
                     // When no matching field exists at this field's sibling index, the field at
                     // index 0 is tried.
                     if (gen == null) {
                         gen = (object)Activity.FindField(targetType, 0, 
-                            Configuration.Level) as IComboHost;
+                            Root.Level) as IComboHost;
                     }
                     if (gen != null) {
                         // When a target field is found, the list id is taken from its selected
@@ -1101,7 +1101,7 @@ namespace App
                             if (intResultId != -1) {
                                 typeOfResult = intResultId;
                             } else {
-                                string resultIdCol = GetResultIdColumn();
+                                string resultIdCol = getLookupField();
                                 if (!String.IsNullOrEmpty(resultIdCol)) {
                                     typeOfResult = Application.Store.GetItemInt(selectedId, 
                                         resultIdCol, -1);
@@ -1116,7 +1116,7 @@ namespace App
                                 if (intResultId != -1) {
                                     typeOfResult = intResultId;
                                 } else {
-                                    string resultIdCol = GetResultIdColumn();
+                                    string resultIdCol = getLookupField();
                                     if (!String.IsNullOrEmpty(resultIdCol)) {
                                         typeOfResult = Application.Store.GetItemInt(selectedId, 
                                             resultIdCol, -1);
@@ -1131,8 +1131,8 @@ namespace App
                 
                 cond1CompFormId = ReadAttribute(StringDecoder.DecodeString(168327), "");
                 if (!String.IsNullOrEmpty(cond1CompFormId)) {
-	                IComboHost gen = (object)Activity.FindField(cond1CompFormId, FindSiblingIndex(), 
-	                    Configuration.Level) as IComboHost;
+	                IComboHost gen = (object)Activity.FindField(cond1CompFormId, CountPreviousSiblings(), 
+	                    Root.Level) as IComboHost;
 	                if (gen != null) {
                         if (gen.GetComboBox().SelectedId() != -1) {
                             string resultIdCol = ReadAttribute(StringDecoder.DecodeString(168368), "");
@@ -1348,7 +1348,7 @@ namespace App
 			// The invoking field is recorded before the intent starts, so the result handler can
 			// find this field by context id, name, sibling index and level.
 			ConfiguredApplication.theApp.SetInvokingResult(Layout.ContextId,
-                Name, FindSiblingIndex(), Configuration.Level);
+                Name, CountPreviousSiblings(), Root.Level);
             Intent intent = ViewHelpers.CreateListIntent(
 					ConfiguredApplication.Instance.Context, 
 					pageNameOfDetailsEntryPage, 
@@ -1502,17 +1502,17 @@ namespace App
 		/// </summary>
 		protected void RealignLabel(bool notifyParent) {
 		    int height = BottomEdge;
-            ((SecondaryNuggetLabel)(object)MainView).ResetSize(-1, -1);
-            ((SecondaryNuggetLabel)(object)MainView).SetFixedWidth(App.Layout.FieldWidth);
+            ((SecondaryNuggetLabel)(object)MainView).SetMeasuredSize(-1, -1);
+            ((SecondaryNuggetLabel)(object)MainView).AnimateToHeight(App.Layout.FieldWidth);
             
-            if (Owner.IsContainer == false) {
-                AlignWithPrefix(TopEdge, PrefixView, 
+            if (Item.IsContainer == false) {
+                arrangeSideBySide(TopEdge, PrefixView, 
                     MainView, ((View)PrefixView).Left, MainView.Left);
             }
             
             if (notifyParent) {
                 if (BottomEdge != height) {
-                    Configuration.OnItemMoved(this);
+                    Root.OnItemMoved(this);
                 }
             }
 		}
