@@ -64,7 +64,7 @@ namespace App
                             XmlElement xmlElement2 = ((XmlNode)value).SelectSingleNode(StringDecoder.DecodeString(135018) + attribute2) as XmlElement;
                             if (xmlElement2 != null)
                             {
-                                this.RestoreButtonState(buttonEx, xmlElement2);
+                                this.StoreObject(buttonEx, xmlElement2);
                             }
                         }
                     }

@@ -716,7 +716,7 @@ namespace App
         {
             if (Items.Count > 0)
             {
-                if (ViewHelpers.FindParentViewGroup(Items[0].GetControl()) != Configuration.ContainerView)
+                if (ViewHelpers.FindParentViewGroup(Items[0].GetControl()) != Root.ContainerView)
                 {
                     ViewHelpers.ConfigureTab(ViewHelpers.FindParentViewGroup(Items[0].GetControl()), view);
                     return;

@@ -585,7 +585,7 @@ namespace App
 
 				// Fields are cleared only when no item filled anything and the store holds no text
 				// for the source.
-				if (isDynamic && !filled && NumberParser.IsEmpty(ConfiguredApplication.theApp.Store.GetEntryText(sourceId)))
+				if (isDynamic && !filled && string.IsNullOrEmpty(ConfiguredApplication.theApp.Store.GetEntryText(sourceId)))
 				{
 					FillDependentFields(null, true);
 				}

@@ -660,7 +660,7 @@ namespace App
 										Dictionary<string, string> Styles = new Dictionary<string, string>();
 										StyleParser.Parse(Styles, Style);
 										ControlNode.LayoutMargins Margins = new ControlNode.LayoutMargins(100F, 0F);
-										_form.RootControl.ApplyStyles(StyledView, Styles, "", Margins);
+										_form.Item.ApplyStyles(StyledView, Styles, "", Margins);
 									}
 								}
 								// The delete image is added only to the first row, at a weight of

@@ -127,7 +127,7 @@ namespace App
 						this.titleView = ViewHelpers.CreateSecondaryLabel(this.pickerField!, AlertLevel.Severe);
 						ViewHelpers.ConfigureTab(this.titleView, this);
 						((global::Android.Widget.TextView)this.titleView).Text = info.Title;
-						this.pickerField!.StyleNode.ApplyStyles(
+						this.pickerField!.Item.ApplyStyles(
 							this.titleView, this.ListaParDb, "", this.colView
 						);
 					}
@@ -176,7 +176,7 @@ namespace App
 			if (!string.IsNullOrEmpty(zrif))
 			{
 				this.summaryLabel = ViewHelpers.CreateSecondaryLabel(this.pickerField!, AlertLevel.Severe);
-				this.pickerField!.StyleNode.ApplyStyles(this.summaryLabel, this.ListaParDb, "", this.colView);
+				this.pickerField!.Item.ApplyStyles(this.summaryLabel, this.ListaParDb, "", this.colView);
 				
 				string? vb_cont_esp = null;
 				// The layout's own expansion is used when there is one; otherwise the row-level

@@ -49,8 +49,8 @@ namespace App
             BindValue(item);
             // Grid and user-control cells get an inline editor and stop here; in a user-control
             // cell the editor is shown but disabled and unfocusable.
-            if (mode == DrawFlags.DataGridCell || mode == DrawFlags.UserControlCell) { if (tabNode is ComboOptionControl optionControl) { editor = ViewHelpers.CreateFromContextSource(optionControl); editor.Initialize(optionControl, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } else if (tabNode is ComboBoxPreference preference) { editor = ViewHelpers.CreateFromContextSource(preference); editor.Initialize(preference, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } if (mode == DrawFlags.UserControlCell) { ViewHelpers.DisableViewTree2(editor); editor.Enabled = editor.Focusable = editor.FocusableInTouchMode = false; } return; }
-            if (mode == DrawFlags.Combobox) { if (tabNode is ComboOptionControl comboControl) { editor = ViewHelpers.CreateFromContextSourceWithFlag(comboControl); editor.Initialize(comboControl); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } }
+            if (mode == DrawFlags.DataGridCell || mode == DrawFlags.UserControlCell) { if (tabNode is ComboOptionControl optionControl) { editor = ViewHelpers.CreateFromContextSource(optionControl); editor.SetCard(optionControl, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } else if (tabNode is ComboBoxPreference preference) { editor = ViewHelpers.CreateFromContextSource(preference); editor.SetCard(preference, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } if (mode == DrawFlags.UserControlCell) { ViewHelpers.DisableViewTree2(editor); editor.Enabled = editor.Focusable = editor.FocusableInTouchMode = false; } return; }
+            if (mode == DrawFlags.Combobox) { if (tabNode is ComboOptionControl comboControl) { editor = ViewHelpers.CreateFromContextSourceWithFlag(comboControl); editor.SetCard(comboControl); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } }
         }
 
         internal void PrepareNested() { if (editor != null) editor.ClearIcons(); }
@@ -271,8 +271,8 @@ namespace App
 
             if (!(editor == null))
             {
-                node.StyleNode.ApplyStyles(editor.ValueTextBox, styles, "", margins);
-                node.StyleNode.ApplyStyles(editor.SecondaryLabel, styles, "", margins);
+                node.Item.ApplyStyles(editor.ValueTextBox, styles, "", margins);
+                node.Item.ApplyStyles(editor.SecondaryLabel, styles, "", margins);
             }
         }
 
@@ -284,7 +284,7 @@ namespace App
             if (!string.IsNullOrEmpty(sSelectSearchInclude))
             {
                 CaptionLabel = ViewHelpers.CreateSecondaryLabel(node, AlertLevel.Severe);
-                node.StyleNode.ApplyStyles(CaptionLabel, styles, "", margins);
+                node.Item.ApplyStyles(CaptionLabel, styles, "", margins);
                 string xmlInclude = null;
 
                 // A layout node's own expander takes precedence; the static ExpandTemplate is used

@@ -262,7 +262,7 @@ namespace App
             context.Activity.StartActivityForResult(intent, formRequestCode);
         }
 
-        protected void OnActivityResult(LayoutEventArgs e)
+        protected void OnActivityResult(System.EventArgs e)
         {
         }
 

@@ -77,7 +77,7 @@ namespace App
                         // Registering here makes this combo depend on each linked field that is
                         // found. Names that do not resolve to an UploadFieldBase are skipped
                         // without an error.
-                        nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.RegisterDependency(field, this);
+                        nornedex.General.Forms.ConfiguredApplication.Instance.Store.RegisterDependency(field, this);
                     }
 
                 }
@@ -119,7 +119,7 @@ namespace App
             {
                 // Type -12 fills the list from a fixed source and then hides the editor, so the
                 // control only holds its value through ChangeValue.
-                nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, StringDecoder.DecodeString(95447), false, -1);
+                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, StringDecoder.DecodeString(95447), false, -1);
                 ViewHelpers.SetViewVisible((View)Inner.ComboEditor, false);
                 return;
             }
@@ -142,7 +142,7 @@ namespace App
                     source = CreateDailyCode(source);
                 }
 
-                nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -10, source, false, -1);
+                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -10, source, false, -1);
             }
             else
             {
@@ -258,7 +258,7 @@ namespace App
             Element.SetAttribute(StringDecoder.DecodeString(93455), value);
             // The list is refilled from the new value each time, so the list and the stored value
             // stay the same.
-            nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, value, false, -1);
+            nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, value, false, -1);
             Inner.SetResult(value, keepText);
         }
 
@@ -342,7 +342,7 @@ namespace App
                                                 int id = -1;
                                                 if ((int.TryParse(fieldValue, out id)))
                                                 {
-                                                    result = nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(id, columnName);
+                                                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(id, columnName);
                                                 }
 
                                             }
@@ -397,7 +397,7 @@ namespace App
                                     // An item matches only when every filter value is equal to its
                                     // database column. A null result from the filter never equals
                                     // a string column value, so that item is rejected.
-                                    if ((nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(item.Value, pair.Key) != pair.Value))
+                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(item.Value, pair.Key) != pair.Value))
                                     {
                                         matches = false;
                                         break;
@@ -474,7 +474,7 @@ namespace App
                 // The first two characters of the context id are read as hexadecimal, so this
                 // throws when the id is shorter than two characters or does not start with two hex
                 // digits. The result always lies between 0 and 255.
-                int contextNumber = int.Parse(((!object.ReferenceEquals(documentActivity, null) ? documentActivity.HandlerContext : subDocument.Document).ContextId.ToString().Substring(0, 2), NumberStyles.HexNumber));
+                int contextNumber = int.Parse((!object.ReferenceEquals(documentActivity, null) ? documentActivity.HandlerContext : subDocument.Document).ContextId.ToString().Substring(0, 2), NumberStyles.HexNumber);
                 int offset = 0;
                 if ((!object.ReferenceEquals(documentActivity, null)))
                 {
@@ -506,7 +506,7 @@ namespace App
                     OptionGroupControl group = documentActivity.FindField(StringDecoder.DecodeString(96999)) as OptionGroupControl;
                     if (!(group is null))
                     {
-                        nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.RegisterDependency(group, this);
+                        nornedex.General.Forms.ConfiguredApplication.Instance.Store.RegisterDependency(group, this);
                     }
 
                 }
@@ -648,7 +648,7 @@ namespace App
                 {
                     // When several items match the search key, the last one wins. With no match
                     // the caption is cleared.
-                    if (nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(((ConfigEntry)item).Value, StringDecoder.DecodeString(97146)) == searchKey)
+                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(((ConfigEntry)item).Value, StringDecoder.DecodeString(97146)) == searchKey)
                     {
                         index = ViewHelpers.GetItems(Inner.ComboEditor).IndexOf(item);
                         caption = ((ConfigEntry)item).Caption;
@@ -691,7 +691,7 @@ namespace App
                 string value = GetValue();
                 if ((!string.IsNullOrEmpty(value)))
                 {
-                    string amountText = ApplicationConfig.XmlStore.ResolveAmount(value);
+                    string amountText = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveAmount(value);
                     decimal amount;
                     if (ViewHelpers.TryParseDecimal(amountText, out amount, null))
                     {

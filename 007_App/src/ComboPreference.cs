@@ -164,7 +164,7 @@ namespace App
 				string v = GetValue();
 				if (!String.IsNullOrEmpty(v))
 				{
-					string lookup = ApplicationConfig.XmlStore.LookupFromResult(v);
+					string lookup = ConfiguredApplication.Instance.Store.LookupFromResult(v);
 					decimal n;
 					if (ViewHelpers.TryParseDecimal(lookup, out n, null))
 					{

@@ -142,7 +142,7 @@ namespace App
                         listId = int.Parse(listIdText);
                         // The id -14 is always treated as a radio group, whatever the store
                         // reports.
-                        isRadioGroup = ApplicationConfig.XmlStore.IsRadioGroup(listId) || listId == -14;
+                        isRadioGroup = nornedex.General.Forms.ConfiguredApplication.Instance.Store.IsRadioGroup(listId) || listId == -14;
                     }
                     ToggleMode mode = ToggleMode.On;
                     if (xmlElement.GetAttribute(StringDecoder.DecodeString(124904), "") == StringDecoder.DecodeString(2359))
@@ -275,7 +275,7 @@ namespace App
                         imageWidth = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(142633), 0);
                         if (imageWidth <= 0)
                         {
-                            imageWidth = (int)(ViewHelpers.GetWidth(Context) - 2 * LayoutMetrics.GetMargin() * 0.85);
+                            imageWidth = (int)(ViewHelpers.GetWidth(Context) - 2 * App.Layout.Margin * 0.85);
                         }
                         int maxWidth = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(142616), 0);
                         if (maxWidth > 0 && XmlHelper.GetBoolAttribute(xmlElement, StringDecoder.DecodeString(142654), false))

@@ -476,7 +476,7 @@ namespace App
         {
             // The grid's position in children2 is the insertion point for the new row. The count
             // of same-typed siblings before it is passed as the repeat number.
-            ButtonGrid source = (ButtonGrid)ContextResources.GetNode((View)sender);
+            ButtonGrid source = (ButtonGrid)Context.FindNodeForView((View)sender);
             int index = children2.IndexOf(source);
             XmlElement template = (XmlElement)source.Element.SelectSingleNode(StringDecoder.DecodeString(165384));
             int count = CountMatchingSiblings(index, template);

@@ -111,7 +111,7 @@ namespace App
                     continue;
                 }
 
-                int listId = control.GetListId(i);
+                int listId = control.GetLookupId(i);
                 // Question columns are only collected in this pass. Linking them needs every cell
                 // built, so it happens after the loop.
                 if (!string.IsNullOrEmpty(control.ReadAttribute("c_Questions" + i.ToString(), "")))
@@ -630,22 +630,22 @@ namespace App
             // leak between columns. Null cells match neither type and only advance columnIndex.
             foreach (Android.Views.View view in this.Cells)
             {
-                Dictionary<string, string> attributes = this.owner.StyleNode.BuildAttributeMap(this.owner);
+                Dictionary<string, string> attributes = this.owner.Item.BuildAttributeMap(this.owner);
                 Dictionary<string, string> xml_answers = attributes ?? new Dictionary<string, string>();
                 if (!string.IsNullOrEmpty(control.ReadAttribute("c_default" + columnIndex.ToString(), "")))
                 {
-                    AnswerParser.Merge(xml_answers, control.ReadAttribute("c_default" + columnIndex.ToString(), ""));
+                    Storage.StyleParser.AddStyles(xml_answers, control.ReadAttribute("c_default" + columnIndex.ToString(), ""));
                 }
 
                 ControlNode.LayoutMargins margins = new ControlNode.LayoutMargins(50f, 50f);
 
                 if (view is Android.Widget.EditText)
                 {
-                    this.owner.StyleNode.ApplyStyles(view as Android.Widget.TextView, xml_answers, "", margins);
+                    this.owner.Item.ApplyStyles(view as Android.Widget.TextView, xml_answers, "", margins);
                 }
                 else if (view is Android.Widget.TextView)
                 {
-                    this.owner.StyleNode.ApplyStyles(view as Android.Widget.TextView, xml_answers, "textboxgroup_header", margins);
+                    this.owner.Item.ApplyStyles(view as Android.Widget.TextView, xml_answers, "textboxgroup_header", margins);
                 }
 
                 columnIndex++;
@@ -1410,7 +1410,7 @@ namespace App
 
         private void NotifyOwner()
         {
-            this.owner.OnRowChanged(this);
+            this.owner.OnRowValueChanged(this, null);
         }
 
         private void OnAmountItemSelected(object sender, EventArgs e)

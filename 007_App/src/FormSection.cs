@@ -729,7 +729,7 @@ namespace App
                                             string value = documentActivity != null ? documentActivity.HandlerContext.ExpandTemplate(template, positionInfo, documentActivity, null) : template;
                                             if (string.IsNullOrEmpty(value))
                                                 break;
-                                            optionGroup.SetItemProperty(i, propertyName, value);
+                                            optionGroup.SetCellValue(i, propertyName, value);
                                         }
                                     }
                                 }
@@ -1174,7 +1174,7 @@ namespace App
             if (!Redistribute(control, changedItem, showAll, width, top))
             {
                 rearrange = true;
-                width -= LayoutMetrics.ScrollBarWidth();
+                width -= App.Layout.ScrollBarWidth;
                 Redistribute(control, changedItem, true, width, top);
             }
 
@@ -1296,7 +1296,7 @@ namespace App
             // The retry always fits, because showAll disables the overflow check. Its width leaves
             // room for the scroll bar.
             if (!ArrangeItems(showAll, width, up, skipItemsNumber))
-                ArrangeItems(true, width - LayoutMetrics.ScrollBarWidth(), up, skipItemsNumber);
+                ArrangeItems(true, width - App.Layout.ScrollBarWidth, up, skipItemsNumber);
             ArrangeChildren();
             ConnectAssociatedControls();
             ViewHelpers.AttachView(container);

@@ -125,8 +125,8 @@ namespace App
 		{
 			while (!TryApplySize(size, animate, step))
 			{
-				StyleValue style = ViewHelpers.GetStyleValue(this);
-				ViewHelpers.ApplyStyle(this, style.FontName, style.FontSize - 1f, style.FontStyle);
+				Annotation.ItemInfo style = ViewHelpers.GetStyleValue(this);
+				ViewHelpers.ApplyStyle(this, style.Label, style.Weight - 1f, style.Style);
 			}
 		}
 

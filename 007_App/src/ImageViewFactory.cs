@@ -455,17 +455,17 @@ namespace App {
             float textSize) {
             using (NullValue e = new NullValue(
                 textColor)) {
-                StyleValue h = ViewHelpers.GetStyleValue(
+                Annotation.ItemInfo h = ViewHelpers.GetStyleValue(
                     ViewHelpers.GetContextActivity(
                         view));
                 float v = 32f;
                 if (textSize != 0f) {
                     v = textSize;
                 }
-                StyleValue w = ViewHelpers.CreateStyleValue(
-                    h.FontFamily,
+                Annotation.ItemInfo w = ViewHelpers.CreateStyleValue(
+                    h.Label,
                     v,
-                    StyleUnit.Bold);
+                    Annotation.ItemStyle.Bold);
                 TextSize ao = TextMeasurer.Measure(
                     canvas,
                     text,
@@ -481,11 +481,11 @@ namespace App {
                         ao.Height > height - padding) {
                         v--;
                         w = ViewHelpers.CreateStyleValue(
-                            h.FontFamily,
+                            h.Label,
                             v,
                             bold ?
-                                StyleUnit.Bold :
-                                StyleUnit.Normal);
+                                Annotation.ItemStyle.Bold :
+                                Annotation.ItemStyle.Default);
                         ao = TextMeasurer.Measure(
                             canvas,
                             text,

@@ -28,7 +28,7 @@ namespace App
 		private bool selectionMode;
 		private Dictionary<int, Collection<FileEntry>> pagesByIndex;
 		private Dictionary<int, EntryList> entriesById;
-		private Dictionary<string, StyleValue> entriesByKey;
+		private Dictionary<string, Annotation.ItemInfo> entriesByKey;
 		private Dictionary<int, Collection<object>> valuesByCode;
 		private LinearLayout containerLayout;
 		private global::Android.Widget.ProgressBar progressBar;
@@ -187,13 +187,13 @@ namespace App
 		}
 
 
-		public Dictionary<string, StyleValue> EntriesByKey
+		public Dictionary<string, Annotation.ItemInfo> EntriesByKey
 		{
 			get
 			{
 				if (entriesByKey == null)
 				{
-					entriesByKey = new Dictionary<string, StyleValue>();
+					entriesByKey = new Dictionary<string, Annotation.ItemInfo>();
 				}
 				return entriesByKey;
 			}

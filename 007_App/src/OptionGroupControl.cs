@@ -137,7 +137,7 @@ namespace App
 						}
 					}
 
-					SecondaryNuggetLabel headerLabel = CreateSecondaryLabel(AlertLevel.Info);
+					SecondaryNuggetLabel headerLabel = createSecondaryNuggetLabel(AlertLevel.Info);
 					headerLabel.Text = hColumnHeaderText;
 					headerLabel.OriginalText = ViewHelpers.GetViewText(headerLabel);
 
@@ -163,7 +163,7 @@ namespace App
 					{
 						if (HasPermission())
 						{
-							SecondaryNuggetLabel extraLabel = CreateSecondaryLabel(AlertLevel.Info);
+							SecondaryNuggetLabel extraLabel = createSecondaryNuggetLabel(AlertLevel.Info);
 							extraLabel.Text = StringDecoder.DecodeString(170532);
 							extraLabel.OriginalText = ViewHelpers.GetViewText(extraLabel);
 
@@ -757,11 +757,11 @@ namespace App
 		/// <summary>
 		/// Suppressed while SetValue loads rows; SelectRow clears isLoading again.
 		/// </summary>
-		private void OnRowValueChanged(object sender, EventArgs e)
+		internal void OnRowValueChanged(object sender, EventArgs e)
 		{
 			if (isLoading == false)
 			{
-				((PageLayout)((FormSection)parent.Parent).Parent).RefreshFrom(this, -1);
+				((PageLayout)((FormSection)parent.Parent).Parent).NotifyChanged(this, -1);
 				Activity.OnViewClicked(MainView, null);
 			}
 		}
@@ -808,11 +808,11 @@ namespace App
 				if ((view is SecondaryNuggetLabel) && width > 0)
 				{
 					HostView label = (HostView)(object)view;
-					StyleValue style = ViewHelpers.GetStyleValue(label);
-					ViewHelpers.ApplyStyle(label, style.FontName, ViewHelpers.GetStyleValue(Activity).FontSize, style.FontStyle);
+					Annotation.ItemInfo style = ViewHelpers.GetStyleValue(label);
+					ViewHelpers.ApplyStyle(label, style.Label, ViewHelpers.GetStyleValue(Activity).Weight, style.Style);
 					bool isShort = ViewHelpers.GetViewText(label).Length < 5;
 
-					label.FitText(width, isShort, 3);
+					label.AnimateToHeight(width, isShort, 3);
 				}
 
 				ViewHelpers.SetSize(view, width, view.Height);
@@ -1178,8 +1178,8 @@ namespace App
 			MainView.Invalidate();
 			MainView.Parent.RequestLayout();
 			((View)MainView.Parent).Invalidate();
-			Configuration.ContainerView.RequestLayout();
-			Configuration.ContainerView.Invalidate();
+			Root.ContainerView.RequestLayout();
+			Root.ContainerView.Invalidate();
 
 			Rebind(null);
 		}
@@ -1220,7 +1220,7 @@ namespace App
 
 			if (clearButton == true)
 			{
-				FormSection section = (FormSection)PreferenceManager.Parent;
+				FormSection section = (FormSection)Item.Parent;
 
 				ViewHelpers.ClearButton(firstButton);
 			}
@@ -1429,7 +1429,7 @@ namespace App
 			LayoutColumns(innerWidth);
 			ArrangeLabels(innerWidth);
 
-			ArrangeViews(top, PrefixView, MainView, width, true);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
 		}
 
 
@@ -1673,11 +1673,11 @@ namespace App
 						}
 
 
-						if (row.CheckViews != null)
+						if (row.CheckBoxes != null)
 						{
-							if (row.CheckViews.ContainsKey(columnIndex) == true)
+							if (row.CheckBoxes.ContainsKey(columnIndex) == true)
 							{
-								View hElement = row.CheckViews[columnIndex];
+								View hElement = row.CheckBoxes[columnIndex];
 
 								if (hElement != null)
 								{

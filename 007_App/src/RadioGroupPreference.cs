@@ -215,7 +215,7 @@ namespace App
 			{
 				if (RequestedValue != GetItemValue(0) || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFlag(RequestedValue, StringDecoder.DecodeString(166778), false))
 				{
-					if (NumberParser.IsEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(RequestedValue)))
+					if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(RequestedValue)))
 					{
 						return;
 					}

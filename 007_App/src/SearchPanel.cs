@@ -35,8 +35,8 @@ namespace App
             node, ScaleHeight(h),0,null,this,false,null,false);
             var style = ViewHelpers.GetStyleValue(this.searchBox);
             ViewHelpers.ApplyStyle(
-            this.resultGrid,style.FontName,7f,
-            style.FontStyle);
+            this.resultGrid,style.Label,7f,
+            style.Style);
             ViewHelpers.SetSize(
             this.resultGrid,
             View.Width-2*Spacing,

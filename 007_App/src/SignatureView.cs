@@ -592,16 +592,16 @@ namespace App
                     string thePromptString = performFill ? promptText : ConfiguredApplication.Instance.GetResourceString(Resource.String.msgSignaturePostDrawComment);
                     using (NullValue thePromptPaint = new NullValue(Alignment.Prompt))
                     {
-                        StyleValue controlStyle = ViewHelpers.GetStyleValue(this);
+                        Annotation.ItemInfo controlStyle = ViewHelpers.GetStyleValue(this);
                         float fSize = ConfiguredApplication.theApp.ScaleFactor * 2f;
-                        StyleValue theFont = ViewHelpers.CreateStyleValue(controlStyle.FontFamily, fSize, StyleUnit.Dip);
+                        Annotation.ItemInfo theFont = ViewHelpers.CreateStyleValue(controlStyle.Label, fSize, Annotation.ItemStyle.Dip);
                         TextSize f = TextMeasurer.Measure(_drawingCanvas, thePromptString, theFont);
                         // Shrinks the font one unit at a time until the text fits within 10 px of
                         // each side. At a small enough size the loop has no lower bound.
                         while ((f.Width > (m_cachedWidth - 20)))
                         {
                             fSize = fSize - 1;
-                            theFont = ViewHelpers.CreateStyleValue(controlStyle.FontFamily, fSize, StyleUnit.Dip);
+                            theFont = ViewHelpers.CreateStyleValue(controlStyle.Label, fSize, Annotation.ItemStyle.Dip);
                             f = TextMeasurer.Measure(_drawingCanvas, thePromptString, theFont);
                         }
                         ViewHelpers.DrawLabel(_drawingCanvas, thePromptString, theFont, thePromptPaint, (m_cachedWidth - f.Width) / 2f, (m_cachedHeight + f.Height) / 2f);

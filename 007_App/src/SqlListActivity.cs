@@ -42,8 +42,8 @@ namespace App{
         /// when it is added.
         /// </summary>
         private void BuildLayout() {
-            StyleValue style = ViewHelpers.GetStyleValue(this);
-            ViewHelpers.ApplyStyle(this, style.FontName, (style.FontSize - 4f), style.FontStyle);
+            Annotation.ItemInfo style = ViewHelpers.GetStyleValue(this);
+            ViewHelpers.ApplyStyle(this, style.Label, (style.Weight - 4f), style.Style);
             // Assumes the base screen already holds a section whose first child is a control node;
             // the casts throw otherwise.
             FormSection section = ((FormSection)(this.Bridge.Children[0]));

@@ -176,13 +176,13 @@ namespace App
 				// A failure while styling is ignored so that sizing still runs.
 				try
 				{
-					StyleValue style = ViewHelpers.GetStyleValue(widget);
-					String fontName = ReadAttribute(dimensionsGroup[0], style.FontName);
+					Annotation.ItemInfo style = ViewHelpers.GetStyleValue(widget);
+					String fontName = ReadAttribute(dimensionsGroup[0], style.Label);
 					// When the widget is already bold, the default is the bold value itself, and
 					// the bold flag is only ever added, never removed.
-					String boldValue = ReadAttribute(dimensionsGroup[1], (style.Style & StyleUnit.Bold) == StyleUnit.Bold ? dimensionsGroup[2] : "");
-					float size = GetFloatAttribute(StringDecoder.DecodeString(114905), style.Size);
-					ViewHelpers.ApplyStyle(widget, fontName, size, style.Style | (boldValue == dimensionsGroup[2] ? StyleUnit.Bold : StyleUnit.Normal));
+					String boldValue = ReadAttribute(dimensionsGroup[1], (style.Style & Annotation.ItemStyle.Bold) == Annotation.ItemStyle.Bold ? dimensionsGroup[2] : "");
+					float size = GetFloatAttribute(StringDecoder.DecodeString(114905), style.Weight);
+					ViewHelpers.ApplyStyle(widget, fontName, size, style.Style | (boldValue == dimensionsGroup[2] ? Annotation.ItemStyle.Bold : Annotation.ItemStyle.Default));
 				} catch { }
 			}
 

@@ -312,7 +312,7 @@ namespace App
 		/// </summary>
 		public static void SetChildrenVisible(FieldRowPanel panel, bool visible)
 		{
-			for(int i = 0;i < panel.Cells.Count;i++)
+			for(int i = 0;i < panel.Cells.Length;i++)
 			{
 				SetViewVisible(panel.Cells[i], visible);
 			}

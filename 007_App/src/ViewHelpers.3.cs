@@ -159,8 +159,8 @@ namespace App
 			return "";
 		}
 
-		public static HeaderPanel CreateViewContext(ActivityBase activity) {
-			return new HeaderPanel(activity);
+		public static ITextHost CreateViewContext(ActivityBase activity) {
+			return new ITextHost(activity);
 		}
 
 		public static LinkLabel InflateLinkLabel(ActivityBase activity) {

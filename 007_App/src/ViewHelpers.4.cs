@@ -41,12 +41,9 @@ namespace App
             return new ComboBoxRow(node.OwnerForm.HostActivity) { Orientation = Android.Widget.Orientation.Vertical };
         }
 
-        /// <summary>
-        /// The view is always disabled, whatever value is passed.
-        /// </summary>
         internal static void DisableTextBox(nornedex.Android.UI.TextBox textBox, bool value)
         {
-            ((Android.Views.View)textBox).Enabled = false;
+            ((Android.Views.View)textBox).Enabled = !value;
         }
 
         internal static void ApplyTextBoxState(nornedex.Android.UI.TextBox textBox, bool state)
@@ -316,7 +313,7 @@ namespace App
         /// null, a fresh default is returned and nothing is cached, so separate calls get separate
         /// instances.
         /// </summary>
-        internal static StyleValue GetStyleValue(LocationActivity activity)
+        internal static Annotation.ItemInfo GetStyleValue(LocationActivity activity)
         {
             if (activity != null)
             {
@@ -328,37 +325,57 @@ namespace App
                     }
                     else
                     {
-                        StyleValue style = new StyleValue(StringDecoder.DecodeString(65227), 10f, StyleUnit.Regular);
+                        Annotation.ItemInfo style = new Annotation.ItemInfo(StringDecoder.DecodeString(65227), 10f, Annotation.ItemStyle.Default);
                         activity.EntriesByKey.Add(StringDecoder.DecodeString(65227), style);
                         return style;
                     }
                 }
             }
-            return new StyleValue(StringDecoder.DecodeString(65227), 10f, StyleUnit.Regular);
+            return new Annotation.ItemInfo(StringDecoder.DecodeString(65227), 10f, Annotation.ItemStyle.Default);
         }
 
         /// <summary>
         /// The view argument is ignored; this always returns a new default style instance.
         /// </summary>
-        internal static StyleValue GetStyleValue(Android.Views.View view)
+        internal static Annotation.ItemInfo GetStyleValue(Android.Views.View view)
         {
-            return new StyleValue(StringDecoder.DecodeString(65227), 10f, StyleUnit.Regular);
+            return new Annotation.ItemInfo(StringDecoder.DecodeString(65227), 10f, Annotation.ItemStyle.Default);
         }
 
-        internal static void ApplyStyle(Android.Views.View view, string fontName, float fontSize, StyleUnit fontStyle)
+        /// <summary>
+        /// Sets the font of a text view: the named family, bold when the style says so, and the
+        /// size in density-independent pixels when the style says so, else in scaled pixels.
+        /// Views without text are left as they are.
+        /// </summary>
+        internal static void ApplyStyle(Android.Views.View view, string fontName, float fontSize, Annotation.ItemStyle fontStyle)
+        {
+            Android.Widget.TextView textView = view as Android.Widget.TextView;
+            if (textView != null)
+            {
+                Android.Graphics.TypefaceStyle typefaceStyle = (fontStyle & Annotation.ItemStyle.Bold) == Annotation.ItemStyle.Bold ? Android.Graphics.TypefaceStyle.Bold : Android.Graphics.TypefaceStyle.Normal;
+                textView.SetTypeface(Android.Graphics.Typeface.Create(fontName, typefaceStyle), typefaceStyle);
+                textView.SetTextSize((fontStyle & Annotation.ItemStyle.Dip) == Annotation.ItemStyle.Dip ? Android.Util.ComplexUnitType.Dip : Android.Util.ComplexUnitType.Sp, fontSize);
+            }
+        }
+
+        internal static void ApplyStyle(Android.Views.View view, StyleSheet styleSheet, Annotation.ItemStyle fontStyle)
         {
         }
 
-        internal static void ApplyStyle(Android.Views.View view, StyleSheet styleSheet, StyleUnit fontStyle)
+        internal static void ApplyStyle(ActivityBase activity, StyleSheet styleSheet, Annotation.ItemStyle fontStyle)
         {
         }
 
-        internal static void ApplyStyle(ActivityBase activity, StyleSheet styleSheet, StyleUnit fontStyle)
+        /// <summary>
+        /// Replaces the activity's default style, the one GetStyleValue returns for it.
+        /// </summary>
+        internal static void ApplyStyle(ActivityBase activity, string fontName, float fontSize, Annotation.ItemStyle fontStyle)
         {
-        }
-
-        internal static void ApplyStyle(ActivityBase activity, string fontName, float fontSize, StyleUnit fontStyle)
-        {
+            LocationActivity host = activity as LocationActivity;
+            if (host != null && host.EntriesByKey != null)
+            {
+                host.EntriesByKey[StringDecoder.DecodeString(65227)] = CreateStyleValue(fontName, fontSize, fontStyle);
+            }
         }
 
         public static void ClearViewLayout(Android.Views.View view)
@@ -369,9 +386,9 @@ namespace App
         {
         }
 
-        internal static StyleValue CreateStyleValue(string fontName, float fontSize, StyleUnit fontStyle)
+        internal static Annotation.ItemInfo CreateStyleValue(string fontName, float fontSize, Annotation.ItemStyle fontStyle)
         {
-            return new StyleValue(fontName, fontSize, fontStyle);
+            return new Annotation.ItemInfo(fontName, fontSize, fontStyle);
         }
 
         internal static void ClearButton(nornedex.Android.UI.ButtonEx button)

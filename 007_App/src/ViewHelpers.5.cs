@@ -36,7 +36,18 @@ namespace App {
             return new SignatureView((Android.Content.Context)node.OwnerForm.Context, element, node.Activity);
         }
 
+        /// <summary>
+        /// Adds a menu item with the given text to the view's menu, creating the menu when the view
+        /// has none yet.
+        /// </summary>
         internal static void AttachEventHandler(Android.Views.View view, string eventName, System.EventHandler handler) {
+            ViewHolder holder;
+            if (view == null || !attachedHolders.TryGetValue(view, out holder)) {
+                holder = ViewHolder.Create(view);
+            }
+            if (holder != null) {
+                holder.AddItem(eventName, handler);
+            }
         }
 
         internal static void HideActivity(LocationActivity activity) {
@@ -269,11 +280,11 @@ namespace App {
         /// A new paint is made on each call with only the colour and text size set. All other paint
         /// settings stay at their defaults.
         /// </summary>
-        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, StyleValue textStyle, NullValue colorStyle, float x, float y) {
+        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, Annotation.ItemInfo textStyle, NullValue colorStyle, float x, float y) {
 
             Android.Graphics.Paint p = new Android.Graphics.Paint();
             p.Color = colorStyle.Color;
-            p.TextSize = textStyle.TextSize;
+            p.TextSize = textStyle.Weight;
             canvas.DrawText(text, x, y, p);
 
         }
@@ -282,7 +293,7 @@ namespace App {
         /// The bounds location is used as the text origin, which for Canvas.DrawText is the left
         /// end of the baseline, not the top-left corner.
         /// </summary>
-        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, StyleValue textStyle, NullValue colorStyle, LabelBounds bounds) {
+        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, Annotation.ItemInfo textStyle, NullValue colorStyle, LabelBounds bounds) {
 
             DrawLabel(canvas, text, textStyle, colorStyle, bounds.Location.X, bounds.Location.Y);
         }
@@ -304,8 +315,8 @@ namespace App {
 
         }
 
-        internal static Android.Graphics.Paint CreateTextPaint(StyleValue textStyle) {
-            Android.Graphics.Paint p = new Android.Graphics.Paint() { TextSize = textStyle.TextSize };
+        internal static Android.Graphics.Paint CreateTextPaint(Annotation.ItemInfo textStyle) {
+            Android.Graphics.Paint p = new Android.Graphics.Paint() { TextSize = textStyle.Weight };
             p.SetStyle(Android.Graphics.Paint.Style.Stroke);
             return p;
 
@@ -383,8 +394,14 @@ namespace App {
             return rect.Width();
         }
 
-        internal static void OnViewAttached(Android.Views.View view, ViewHolder holder) {
+        /// <summary>
+        /// Menus of views, as ViewHolder.Create attaches them, for ResolveResult and
+        /// AttachEventHandler to find again.
+        /// </summary>
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Android.Views.View, ViewHolder> attachedHolders = new System.Runtime.CompilerServices.ConditionalWeakTable<Android.Views.View, ViewHolder>();
 
+        internal static void OnViewAttached(Android.Views.View view, ViewHolder holder) {
+            attachedHolders.AddOrUpdate(view, holder);
         }
     }
 }

@@ -144,9 +144,13 @@ namespace App
 		{
 		}
 
+		/// <summary>
+		/// The menu attached to the view, or null when it has none.
+		/// </summary>
 		public static ViewHolder ResolveResult( HostView hostView )
 		{
-			return null;
+			ViewHolder holder;
+			return hostView != null && attachedHolders.TryGetValue( (Android.Views.View)hostView, out holder ) ? holder : null;
 		}
 
 		/// <summary>

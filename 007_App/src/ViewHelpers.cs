@@ -179,16 +179,30 @@ namespace App
             return GetSize(activity).Height;
         }
 
+        /// <summary>
+        /// Places the view's top-left corner at x, y of its parent; the view keeps its size, or
+        /// takes its minimum size while it has none.
+        /// </summary>
         public static void SetPosition(View control, int x, int y)
         {
+            if (control != null)
+            {
+                int width = Math.Max(control.Width, control.MinimumWidth);
+                int height = Math.Max(control.Height, control.MinimumHeight);
+                control.Layout(x, y, x + width, y + height);
+            }
         }
 
         public static void SetPosition(LocationActivity activity, int x, int y)
         {
         }
 
+        /// <summary>
+        /// Moves the view to the given top within its row, keeping its left.
+        /// </summary>
         public static void SetOffset(View control, int offset)
         {
+            SetPosition(control, control.Left, offset);
         }
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace App
             var h = XmlHelper.ReadAttribute(cellElement, StringDecoder.DecodeString(162519), "");
             if (!string.IsNullOrEmpty(h) && index > 0)
             {
-                e = ViewHelpers.ParseIntOrDefault(AppResources2.Database2.ReadValue(index, h), - 1);
+                e = ViewHelpers.ParseIntOrDefault(nornedex.General.Forms.ConfiguredApplication.Instance.Store.ReadValue(index, h), - 1);
             }
             if (e == -1)
             {
@@ -348,7 +348,7 @@ namespace App
                 var designIndex = tabNode.GetIntAttribute(StringDecoder.DecodeString(164836), - 1);
                 if (designIndex != - 1)
                 {
-                    tabDesign = AppResources2.Database2.ReadField(designIndex, StringDecoder.DecodeString(694));
+                    tabDesign = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ReadField(designIndex, StringDecoder.DecodeString(694));
                 }
             }
             string activityDesign = Configuration.Activity.ResolveAssetPath(SchemaConstants.SettingText05);

@@ -561,7 +561,7 @@ namespace nornedex.General.Forms
         {
             m_owningNugget = nugget;
 
-            ((PickerFieldBase)m_owningNugget).SetDefaultResultIfNotAlready((IComboHost)m_owningNugget);
+            ((PickerFieldBase)m_owningNugget).PopulateOptions((IComboHost)m_owningNugget);
             ViewHelpers.BindItemSelected(this, new EventHandler<AdapterView.ItemSelectedEventArgs>(m_owningNugget.Context.OnViewClicked));
 
             ViewHelpers.BindItemSelected(this, new EventHandler<AdapterView.ItemSelectedEventArgs>(scoringItem_Selected));
