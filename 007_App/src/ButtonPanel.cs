@@ -612,7 +612,7 @@ namespace App
                             }
                             string sSecondary = ConfiguredApplication.Instance.GetSecondaryText();
                             if (!string.IsNullOrEmpty(sSecondary))
-                                DialogHelper.ShowPopup((Android.Content.Context)Activity, sSecondary, "");
+                                Annotation.Dialogs.ShowAlert((Android.Content.Context)Activity, sSecondary, "");
                             break;
                         }
                     case Rank.Rank21:
@@ -621,7 +621,7 @@ namespace App
                             aForm.ExecuteAction();
                             string sSecondary = ConfiguredApplication.Instance.GetSecondaryText();
                             if (!string.IsNullOrEmpty(sSecondary))
-                                DialogHelper.ShowSummary((Android.Content.Context)Activity, sSecondary);
+                                Annotation.Dialogs.ShowAlert((Android.Content.Context)Activity, sSecondary, "");
                             break;
                         }
                     default:
@@ -689,7 +689,7 @@ namespace App
                 }
             }
 
-            OwnerForm.RefreshNavigation(this, 0);
+            OwnerForm.NotifyChanged(this, 0);
         }
 
         public override string GetValue()

@@ -285,7 +285,7 @@ namespace App
 				// force is set.
 				if (!(oldValue == -1) | force)
 				{
-					pageLayout.UpdatePoints(this, oldValue, this.points);
+					pageLayout.NotifyChanged(this, oldValue, this.points);
 				}
 				return true;
 			}
@@ -333,7 +333,7 @@ namespace App
 				{
 					int oldPoints = this.points;
 					this.points = value;
-					((PageLayout)((FormSection)this.parent).Parent).UpdatePoints(this, this.SavedValue, oldPoints);
+					((PageLayout)((FormSection)this.parent).Parent).NotifyChanged(this, this.SavedValue, oldPoints);
 				}
 			}
 		}
@@ -438,7 +438,7 @@ namespace App
 				int checkedCount = this.partialItems.CheckedCount;
 				if (checkedCount != this.partialItemCount)
 				{
-					pageLayout.UpdatePoints(this, this.partialItemCount, checkedCount, false);
+					pageLayout.NotifyChanged(this, this.partialItemCount, checkedCount, false);
 				}
 				this.partialItemCount = checkedCount;
 			}
@@ -447,7 +447,7 @@ namespace App
 				int checkedCount = this.annotations.CheckedCount;
 				if (checkedCount != this.annotationCount)
 				{
-					pageLayout.UpdatePoints(this, this.annotationCount, checkedCount, true);
+					pageLayout.NotifyChanged(this, this.annotationCount, checkedCount, true);
 				}
 				this.annotationCount = checkedCount;
 			}

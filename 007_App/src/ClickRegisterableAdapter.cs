@@ -945,9 +945,9 @@ namespace App
 							}
 							// Each upload field is written into the place given by its parent and
 							// sibling entries in the configuration.
-							XmlNode ParentNode = field.OwnerForm.FindParentNode((XmlElement)processor.WorkingDocument.DocumentElement.FirstChild, processor.WorkingDocument, ParentName);
-							XmlNode InsertNode = field.OwnerForm.FindInsertNode(processor.WorkingDocument.DocumentElement, processor.WorkingDocument, ParentNode, SiblingName);
-							field.OwnerForm.InsertElement(processor.WorkingDocument.DocumentElement, InsertNode, FieldName, FieldElement, true, processor.WorkingDocument);
+							XmlNode ParentNode = field.OwnerForm.GetOrCreateSection((XmlElement)processor.WorkingDocument.DocumentElement.FirstChild, processor.WorkingDocument, ParentName);
+							XmlNode InsertNode = field.OwnerForm.GetOrCreateChild(processor.WorkingDocument.DocumentElement, processor.WorkingDocument, ParentNode, SiblingName);
+							field.OwnerForm.ReplaceNode(processor.WorkingDocument.DocumentElement, InsertNode, FieldName, FieldElement, true, processor.WorkingDocument);
 						}
 					}
 				}

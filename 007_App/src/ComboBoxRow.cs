@@ -43,7 +43,7 @@ namespace App
             node = tabNode;
             // A null options XML selects a plain combo box; otherwise an XML-backed view is built
             // whose command depends on whether rowId is -6 (current user) or a concrete row id.
-            if (createCombo) { XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(tabNode); if (optionsXml == null) host = ViewHelpers.CreateComboBox((Android.App.Activity)tabNode.OwnerForm.HostActivity, mode); else host = ViewHelpers.CreateXmlView(tabNode, rowId == -6 ? ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(ConfiguredApplication.Instance.CurrentUser.UserId) : ConfiguredApplication.Instance.Store.ConfigStore.CreateCommand(rowId), optionsXml, mode, rowId); ViewHelpers.BindItemSelected((nornedex.Android.UI.ComboBox)host.GetComboBoxEx(), OnComboItemSelected); ViewHelpers.ConfigureTab(host.MainControl(), (View)this); }
+            if (createCombo) { XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(tabNode); if (optionsXml == null) host = ViewHelpers.CreateComboBox((Android.App.Activity)tabNode.OwnerForm.Host, mode); else host = ViewHelpers.CreateXmlView(tabNode, rowId == -6 ? ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(ConfiguredApplication.Instance.CurrentUser.UserId) : ConfiguredApplication.Instance.Store.ConfigStore.CreateCommand(rowId), optionsXml, mode, rowId); ViewHelpers.BindItemSelected((nornedex.Android.UI.ComboBox)host.GetComboBoxEx(), OnComboItemSelected); ViewHelpers.ConfigureTab(host.MainControl(), (View)this); }
             // BindValue runs before the editor is created, so styles are applied to the editor
             // only on later rebinds.
             BindValue(item);
@@ -304,7 +304,7 @@ namespace App
         /// Order matters: the combo index event fires and the activity is notified before the
         /// caption is reloaded, and the owner form hears of the change last.
         /// </summary>
-        private void OnEditorValueChanged(object sender, EventArgs e) { host.GetComboBoxEx().ForceIndexChangedEventForSomeReason(); node.Activity.NotifyValueChanged(this, null); ReloadSelection(); node.OwnerForm.OnNodeChanged(node); }
+        private void OnEditorValueChanged(object sender, EventArgs e) { host.GetComboBoxEx().ForceIndexChangedEventForSomeReason(); node.Activity.NotifyValueChanged(this, null); ReloadSelection(); node.OwnerForm.NotifyChanged(node, -1); }
 
         private void OnComboItemSelected(object sender, AdapterView.ItemSelectedEventArgs e) => ReloadSelection();
 

@@ -330,7 +330,7 @@ namespace App
             bool isNotEmpty = false;
 
 
-            System.Xml.XmlElement controlElement = context.GetConfigElement(DecodeString(114602));
+            System.Xml.XmlElement controlElement = context.FindElement(DecodeString(114602));
 
 
             controlElement.SetAttribute(DecodeString(114667), "");
@@ -340,7 +340,7 @@ namespace App
 
             // The config value is newline-separated, one unit per line, with fields separated by
             // ';'.
-            foreach (string oneIdInUse in context.GetConfigValue(DecodeString(114716), "").Split('\n'))
+            foreach (string oneIdInUse in context.ReadAttribute(DecodeString(114716), "").Split('\n'))
             {
                 System.Xml.XmlElement controlScientificUnitElement = controlElement.OwnerDocument.CreateElement(DecodeString(114737));
                 // Each line is split on ';' and '\r', so a CRLF-terminated "a;b;c\r" yields a

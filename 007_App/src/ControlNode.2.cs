@@ -365,7 +365,10 @@ namespace App
                 }
                 else if (name == StringDecoder.DecodeString(163159))
                 {
-                    e = new ThumbnailControl(this, xmlElement);
+                    // From XML the thumbnail wraps an empty image holder placed in the node's view.
+                    ActionButton holder = ViewHelpers.CreateContextHolder(View);
+                    ViewHelpers.ConfigureTab(holder, View);
+                    e = new ThumbnailControl(this, xmlElement, holder, null, "", null);
                 }
                 else if (name == StringDecoder.DecodeString(440))
                 {

@@ -158,12 +158,12 @@ namespace App
                                     prefix = "~";
                                 }
 
-                                this.cells[i] = ViewHelpers.CreateLabeledEditorWithText(this.owner.OwnerForm.HostActivity, isLookupStyle, prefix);
+                                this.cells[i] = ViewHelpers.CreateLabeledEditorWithText(this.owner.OwnerForm.Host, isLookupStyle, prefix);
                                 this.AttachAmountHandlers(this.cells[i]);
                             }
                             else if (caption.ToLower().EndsWith("lookup"))
                             {
-                                this.cells[i] = ViewHelpers.CreateLabeledEditor(this.owner.OwnerForm.HostActivity, true);
+                                this.cells[i] = ViewHelpers.CreateLabeledEditor(this.owner.OwnerForm.Host, true);
 
                                 // The cast assumes CreateLabeledEditor returns a NumericTextBox.
                                 // Lookup entries are limited to 8 characters.
@@ -172,7 +172,7 @@ namespace App
                                 {
                                     if (control.HasPermission())
                                     {
-                                        Android.Widget.CheckBox dropdownCheckBox = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.HostActivity);
+                                        Android.Widget.CheckBox dropdownCheckBox = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.Host);
                                         // At most one check box per column. A second Add for the
                                         // same index would throw.
                                         this.checkBoxes.Add(i, dropdownCheckBox);
@@ -181,13 +181,13 @@ namespace App
                             }
                             else if (control.GetBoolAttribute("c_Multiline" + i.ToString(), false))
                             {
-                                this.cells[i] = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.HostActivity);
+                                this.cells[i] = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.Host);
 
                                 this.owner.SetSelectedColumn(i);
                             }
                             else
                             {
-                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.HostActivity);
+                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.Host);
                                 if (this.owner.Name == "subform_saf_index")
                                 {
                                     ViewHelpers.BindFocusChange(this.cells[i], new System.EventHandler<Android.Views.View.FocusChangeEventArgs>(this.OnChanged));
@@ -254,13 +254,13 @@ namespace App
                         {
                             case 0:
 
-                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.HostActivity);
+                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.Host);
                                 break;
                             case 1:
 
                                 if (!control.GetBoolAttribute("cc-twolines", false))
                                 {
-                                    this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.HostActivity, true);
+                                    this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.Host, true);
 
                                     ViewHelpers.BindFocusChange(this.cells[i], new System.EventHandler<Android.Views.View.FocusChangeEventArgs>(this.OnLookupFocusChanged));
                                     if (this.cells[i] is nornedex.Android.UI.TextBox)
@@ -277,7 +277,7 @@ namespace App
                                 break;
                             case 2:
 
-                                this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.HostActivity, false);
+                                this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.Host, false);
                                 ViewHelpers.BindFocusChange(this.cells[i], new System.EventHandler<Android.Views.View.FocusChangeEventArgs>(this.OnAmountFocusChanged));
                                 this.AttachAmountHandlers(this.cells[i]);
                                 break;
@@ -345,14 +345,14 @@ namespace App
                         }
                         else
                         {
-                            this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.HostActivity, DrawFlags.Standard);
+                            this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.Host, DrawFlags.Standard);
                             comboBox = (nornedex.General.Forms.ComboBoxEx)this.cells[i];
 
                         }
                     }
                     else
                     {
-                        this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.HostActivity, DrawFlags.Standard);
+                        this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.Host, DrawFlags.Standard);
                         comboBox = (nornedex.General.Forms.ComboBoxEx)this.cells[i];
                     }
 
@@ -1189,7 +1189,7 @@ namespace App
 
         private void FitCellHeight(Android.Views.View view)
         {
-            float height = TextMeasurer.Measure((Android.App.Activity)this.owner.OwnerForm.HostActivity, view, ViewHelpers.GetViewText(view)).Height;
+            float height = TextMeasurer.Measure((Android.App.Activity)this.owner.OwnerForm.Host, view, ViewHelpers.GetViewText(view)).Height;
             if (view.Height < height)
             {
                 ViewHelpers.SetMinimumHeight(view, (int)height);

@@ -1,7 +1,7 @@
 namespace App
 {
     /// <summary>
-    /// Handles a touch on a view at the given point (ImageViewFactory's nudge handlers).
+    /// Handles a gesture on a view, with the point where it happened.
     /// </summary>
     public delegate void ViewEventHandler(object sender, Annotation.IntPoint point);
 }

@@ -159,8 +159,8 @@ namespace App
 			return "";
 		}
 
-		public static ITextHost CreateViewContext(ActivityBase activity) {
-			return new ITextHost(activity);
+		public static Annotation.StyledTextView CreateViewContext(ActivityBase activity) {
+			return new Annotation.StyledTextView(activity);
 		}
 
 		public static LinkLabel InflateLinkLabel(ActivityBase activity) {

@@ -23,12 +23,12 @@ namespace App
 
         internal static nornedex.General.Forms.SecondaryNuggetLabel CreateSecondaryLabel(ConfigurableNode node, AlertLevel level)
         {
-            return new nornedex.General.Forms.SecondaryNuggetLabel((Android.Content.Context)node.OwnerForm.HostActivity, level);
+            return new nornedex.General.Forms.SecondaryNuggetLabel((Android.Content.Context)node.OwnerForm.Host, level);
         }
 
         internal static FieldLayout CreateCheckableLabel(ConfigurableNode node, bool isChecked, System.Xml.XmlElement element)
         {
-            return new FieldLayout(node.OwnerForm.HostActivity, isChecked, element);
+            return new FieldLayout(node.OwnerForm.Host, isChecked, element);
         }
 
         internal static Dimensions CreateViewSize(Android.Views.View view)
@@ -38,7 +38,7 @@ namespace App
 
         internal static Android.Views.View CreateVerticalLayout(ControlNode node)
         {
-            return new ComboBoxRow(node.OwnerForm.HostActivity) { Orientation = Android.Widget.Orientation.Vertical };
+            return new ComboBoxRow(node.OwnerForm.Host) { Orientation = Android.Widget.Orientation.Vertical };
         }
 
         internal static void DisableTextBox(nornedex.Android.UI.TextBox textBox, bool value)
@@ -444,7 +444,7 @@ namespace App
         {
             if (!string.IsNullOrEmpty(text))
             {
-                nornedex.Android.UI.LinkLabel label = InflateLinkLabel(tab.OwnerForm.HostActivity);
+                nornedex.Android.UI.LinkLabel label = InflateLinkLabel(tab.OwnerForm.Host);
                 ConfigureTab(label, parent);
                 Android.Text.SpannableString underlined = new Android.Text.SpannableString(text);
                 // InclusiveInclusive means text inserted at either edge of the span is also
@@ -493,7 +493,7 @@ namespace App
 
         public static TimePickerView CreateContextMenu(ControlNode node)
         {
-            return new TimePickerView(node.OwnerForm.HostActivity);
+            return new TimePickerView(node.OwnerForm.Host);
         }
     }
 }

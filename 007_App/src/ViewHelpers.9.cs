@@ -408,13 +408,13 @@ namespace App
         {
             try
             {
-                return new ForegroundColorSpan(Alignment.ParseColor(colorName));
+                return new ForegroundColorSpan(global::Android.Graphics.Color.ParseColor(colorName));
             }
             catch (Exception)
             {
                 try
                 {
-                    return new ForegroundColorSpan(Alignment.ParseColor("#" + colorName));
+                    return new ForegroundColorSpan(global::Android.Graphics.Color.ParseColor("#" + colorName));
                 }
                 catch (Exception)
                 {
@@ -434,7 +434,7 @@ namespace App
                 var newColorName = colorName.Replace("BackgroundColor","");
                 try
                 {
-                    return new BackgroundColorSpan(Alignment.ParseColor(newColorName));
+                    return new BackgroundColorSpan(global::Android.Graphics.Color.ParseColor(newColorName));
 
                 }
                 catch (Exception)

@@ -598,7 +598,7 @@ namespace nornedex.General.Forms
                     bool changedScore = SetScoreFromListEntry(sectedf.Id);
                     if (changedScore)
                     {
-                        o.FinishedExpressionEvaluationContinueProcessing(m_owningNugget, oldScore);
+                        o.NotifyChanged(m_owningNugget, oldScore);
                         o.ApplyBindings(m_owningNugget);
                         return;
                     }
