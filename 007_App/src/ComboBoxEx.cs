@@ -359,7 +359,7 @@ namespace App
 				if (child is HostView)
 				{
 					ViewHelpers.SetMinimumWidth(child, this.Width);
-					((HostView)child).AdjustWidth(this.Width);
+					((HostView)child).AnimateToHeight(this.Width);
 				}
 				else if (child is LabeledField)
 				{

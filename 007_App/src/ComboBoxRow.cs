@@ -365,7 +365,7 @@ namespace App
             if (!(view == null))
             {
                 ViewHelpers.SetPosition(view, 0, top);
-                if (view is HostView) { ViewHelpers.SetMinimumWidth(view, Width); ((HostView)view).SetWrapWidth(Width); }
+                if (view is HostView) { ViewHelpers.SetMinimumWidth(view, Width); ((HostView)view).AnimateToHeight(Width); }
                 else ViewHelpers.SetMinimumWidth(view, Width);
                 // The next top is this view's bottom plus the spacing, so positions depend on
                 // views already being laid out.

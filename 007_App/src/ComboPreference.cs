@@ -115,7 +115,7 @@ namespace App
             // setting is given.
             if (!m_SizeInit)
 			{
-				if (GetIntAttribute(Layout.Settings[6], -1) == -1)
+				if (GetIntAttribute(App.Layout.PrimaryTexts[6], -1) == -1)
 				{
 					InitSizeToLargest();
 				}

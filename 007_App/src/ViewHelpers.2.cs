@@ -490,12 +490,12 @@ namespace App
 
 		public static ParameterEditorView CreateFromContextSource(TabNode node)
 		{
-			return new ParameterEditorView(node.cad8d257e2e9057909e8a5b52f4cc9d85);
+			return new ParameterEditorView(node.Activity);
 		}
 
 		public static ParameterEditorView CreateFromContextSourceWithFlag(TabNode node)
 		{
-			return new ParameterEditorView(node.cad8d257e2e9057909e8a5b52f4cc9d85, true);
+			return new ParameterEditorView(node.Activity, true);
 		}
 
 		public static ParameterEditorView CreateFromHostWithFlag(LocationActivity activity, bool flag)

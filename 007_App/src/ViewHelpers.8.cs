@@ -311,7 +311,7 @@ namespace App
 
         internal static ActionRowLayout CreateDataSource(ConfigurableNode theApp)
         {
-            return new ActionRowLayout(theApp.OwnerForm.ConfiguredDatabase);
+            return new ActionRowLayout(theApp.OwnerForm.Context);
         }
 
         internal static void SuppressActivityTransition(Android.App.Activity activity)
