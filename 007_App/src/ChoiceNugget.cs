@@ -19,9 +19,9 @@ namespace App
 			// Not applicable is offered as the default only when the attribute is false. Otherwise
 			// -1 is passed.
 			int num = this.GetBoolAttribute(StringDecoder.DecodeString(132547), false) ? -1 : ChoiceNugget.NotApplicableId;
-			this.LoadItems(ChoiceNugget.ChoiceEntries, num);
+			this.AddItems(ChoiceNugget.ChoiceEntries, num);
 			this.RefreshLayout();
-			this.itemList.CheckedChangeHandler = new EventHandler(this.OnRadioChecked);
+			this.itemList.Clicked = new EventHandler(this.OnRadioChecked);
 			this.UpdateCollections();
 			((TextView)this.PrefixView).Text = this.baseTitle + StringDecoder.DecodeString(132562) + this.Points.ToString();
 			this.UpdateScore(false, false);
@@ -285,7 +285,7 @@ namespace App
 				// force is set.
 				if (!(oldValue == -1) | force)
 				{
-					pageLayout.UpdatePoints(this, oldValue, this.points);
+					pageLayout.NotifyChanged(this, oldValue, this.points);
 				}
 				return true;
 			}
@@ -333,7 +333,7 @@ namespace App
 				{
 					int oldPoints = this.points;
 					this.points = value;
-					((PageLayout)((FormSection)this.parent).Parent).UpdatePoints(this, this.SavedValue, oldPoints);
+					((PageLayout)((FormSection)this.parent).Parent).NotifyChanged(this, this.SavedValue, oldPoints);
 				}
 			}
 		}
@@ -438,7 +438,7 @@ namespace App
 				int checkedCount = this.partialItems.CheckedCount;
 				if (checkedCount != this.partialItemCount)
 				{
-					pageLayout.UpdatePoints(this, this.partialItemCount, checkedCount, false);
+					pageLayout.NotifyChanged(this, this.partialItemCount, checkedCount, false);
 				}
 				this.partialItemCount = checkedCount;
 			}
@@ -447,7 +447,7 @@ namespace App
 				int checkedCount = this.annotations.CheckedCount;
 				if (checkedCount != this.annotationCount)
 				{
-					pageLayout.UpdatePoints(this, this.annotationCount, checkedCount, true);
+					pageLayout.NotifyChanged(this, this.annotationCount, checkedCount, true);
 				}
 				this.annotationCount = checkedCount;
 			}
@@ -723,8 +723,8 @@ namespace App
 		/// </summary>
 		public override void LayoutItem(int left, int width)
 		{
-			this.itemList.ArrangeItems(width, 3);
-			int num = this.itemList.BottomEdge + App.Layout.Spacing;
+			this.itemList.ArrangeControls(width, 3);
+			int num = this.itemList.LastBottom + App.Layout.Spacing;
 			if (this.commentBox != null)
 			{
 				ViewHelpers.ConfigureTab((View)this.commentBox, this.MainView);

@@ -43,14 +43,14 @@ namespace App
             node = tabNode;
             // A null options XML selects a plain combo box; otherwise an XML-backed view is built
             // whose command depends on whether rowId is -6 (current user) or a concrete row id.
-            if (createCombo) { XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(tabNode); if (optionsXml == null) host = ViewHelpers.CreateComboBox((Android.App.Activity)tabNode.OwnerForm.HostActivity, mode); else host = ViewHelpers.CreateXmlView(tabNode, rowId == -6 ? ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(ConfiguredApplication.Instance.CurrentUser.UserId) : ConfiguredApplication.Instance.Store.ConfigStore.CreateCommand(rowId), optionsXml, mode, rowId); ViewHelpers.BindItemSelected((nornedex.Android.UI.ComboBox)host.GetComboBoxEx(), OnComboItemSelected); ViewHelpers.ConfigureTab(host.MainControl(), (View)this); }
+            if (createCombo) { XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(tabNode); if (optionsXml == null) host = ViewHelpers.CreateComboBox((Android.App.Activity)tabNode.OwnerForm.Host, mode); else host = ViewHelpers.CreateXmlView(tabNode, rowId == -6 ? ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(ConfiguredApplication.Instance.CurrentUser.UserId) : ConfiguredApplication.Instance.Store.ConfigStore.CreateCommand(rowId), optionsXml, mode, rowId); ViewHelpers.BindItemSelected((nornedex.Android.UI.ComboBox)host.GetComboBoxEx(), OnComboItemSelected); ViewHelpers.ConfigureTab(host.MainControl(), (View)this); }
             // BindValue runs before the editor is created, so styles are applied to the editor
             // only on later rebinds.
             BindValue(item);
             // Grid and user-control cells get an inline editor and stop here; in a user-control
             // cell the editor is shown but disabled and unfocusable.
-            if (mode == DrawFlags.DataGridCell || mode == DrawFlags.UserControlCell) { if (tabNode is ComboOptionControl optionControl) { editor = ViewHelpers.CreateFromContextSource(optionControl); editor.Initialize(optionControl, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } else if (tabNode is ComboBoxPreference preference) { editor = ViewHelpers.CreateFromContextSource(preference); editor.Initialize(preference, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } if (mode == DrawFlags.UserControlCell) { ViewHelpers.DisableViewTree2(editor); editor.Enabled = editor.Focusable = editor.FocusableInTouchMode = false; } return; }
-            if (mode == DrawFlags.Combobox) { if (tabNode is ComboOptionControl comboControl) { editor = ViewHelpers.CreateFromContextSourceWithFlag(comboControl); editor.Initialize(comboControl); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } }
+            if (mode == DrawFlags.DataGridCell || mode == DrawFlags.UserControlCell) { if (tabNode is ComboOptionControl optionControl) { editor = ViewHelpers.CreateFromContextSource(optionControl); editor.SetCard(optionControl, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } else if (tabNode is ComboBoxPreference preference) { editor = ViewHelpers.CreateFromContextSource(preference); editor.SetCard(preference, mode == DrawFlags.UserControlCell); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } if (mode == DrawFlags.UserControlCell) { ViewHelpers.DisableViewTree2(editor); editor.Enabled = editor.Focusable = editor.FocusableInTouchMode = false; } return; }
+            if (mode == DrawFlags.Combobox) { if (tabNode is ComboOptionControl comboControl) { editor = ViewHelpers.CreateFromContextSourceWithFlag(comboControl); editor.SetCard(comboControl); ViewHelpers.ConfigureTab(editor, this); editor.ValueChanged += OnEditorValueChanged; } }
         }
 
         internal void PrepareNested() { if (editor != null) editor.ClearIcons(); }
@@ -271,8 +271,8 @@ namespace App
 
             if (!(editor == null))
             {
-                node.StyleNode.ApplyStyles(editor.ValueTextBox, styles, "", margins);
-                node.StyleNode.ApplyStyles(editor.SecondaryLabel, styles, "", margins);
+                node.Item.ApplyStyles(editor.ValueTextBox, styles, "", margins);
+                node.Item.ApplyStyles(editor.SecondaryLabel, styles, "", margins);
             }
         }
 
@@ -284,7 +284,7 @@ namespace App
             if (!string.IsNullOrEmpty(sSelectSearchInclude))
             {
                 CaptionLabel = ViewHelpers.CreateSecondaryLabel(node, AlertLevel.Severe);
-                node.StyleNode.ApplyStyles(CaptionLabel, styles, "", margins);
+                node.Item.ApplyStyles(CaptionLabel, styles, "", margins);
                 string xmlInclude = null;
 
                 // A layout node's own expander takes precedence; the static ExpandTemplate is used
@@ -304,7 +304,7 @@ namespace App
         /// Order matters: the combo index event fires and the activity is notified before the
         /// caption is reloaded, and the owner form hears of the change last.
         /// </summary>
-        private void OnEditorValueChanged(object sender, EventArgs e) { host.GetComboBoxEx().ForceIndexChangedEventForSomeReason(); node.Activity.NotifyValueChanged(this, null); ReloadSelection(); node.OwnerForm.OnNodeChanged(node); }
+        private void OnEditorValueChanged(object sender, EventArgs e) { host.GetComboBoxEx().ForceIndexChangedEventForSomeReason(); node.Activity.NotifyValueChanged(this, null); ReloadSelection(); node.OwnerForm.NotifyChanged(node, -1); }
 
         private void OnComboItemSelected(object sender, AdapterView.ItemSelectedEventArgs e) => ReloadSelection();
 
@@ -365,7 +365,7 @@ namespace App
             if (!(view == null))
             {
                 ViewHelpers.SetPosition(view, 0, top);
-                if (view is HostView) { ViewHelpers.SetMinimumWidth(view, Width); ((HostView)view).SetWrapWidth(Width); }
+                if (view is HostView) { ViewHelpers.SetMinimumWidth(view, Width); ((HostView)view).AnimateToHeight(Width); }
                 else ViewHelpers.SetMinimumWidth(view, Width);
                 // The next top is this view's bottom plus the spacing, so positions depend on
                 // views already being laid out.

@@ -71,13 +71,13 @@ namespace App
 
                     }
 
-                    UploadFieldBase field = Activity.FindField(fieldName, FindSiblingIndex(), Configuration.Scope) as UploadFieldBase;
+                    UploadFieldBase field = Activity.FindField(fieldName, CountPreviousSiblings(), Root.Level) as UploadFieldBase;
                     if ( !object.ReferenceEquals(field, null))
                     {
                         // Registering here makes this combo depend on each linked field that is
                         // found. Names that do not resolve to an UploadFieldBase are skipped
                         // without an error.
-                        nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.RegisterDependency(field, this);
+                        nornedex.General.Forms.ConfiguredApplication.Instance.Store.RegisterDependency(field, this);
                     }
 
                 }
@@ -119,7 +119,7 @@ namespace App
             {
                 // Type -12 fills the list from a fixed source and then hides the editor, so the
                 // control only holds its value through ChangeValue.
-                nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, StringDecoder.DecodeString(95447), false, -1);
+                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, StringDecoder.DecodeString(95447), false, -1);
                 ViewHelpers.SetViewVisible((View)Inner.ComboEditor, false);
                 return;
             }
@@ -142,7 +142,7 @@ namespace App
                     source = CreateDailyCode(source);
                 }
 
-                nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -10, source, false, -1);
+                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -10, source, false, -1);
             }
             else
             {
@@ -258,7 +258,7 @@ namespace App
             Element.SetAttribute(StringDecoder.DecodeString(93455), value);
             // The list is refilled from the new value each time, so the list and the stored value
             // stay the same.
-            nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, value, false, -1);
+            nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, value, false, -1);
             Inner.SetResult(value, keepText);
         }
 
@@ -284,7 +284,7 @@ namespace App
 
             if (!(isSelected))
             {
-                FillItems(this);
+                PopulateOptions(this);
                 if ((source.StartsWith(StringDecoder.DecodeString(96631))))
                 {
                     if ((Inner.ComboEditor.SelectedIndex == -1))
@@ -336,13 +336,13 @@ namespace App
                                             string[] parts = reference.Split(new string[] { StringDecoder.DecodeString(4050) }, StringSplitOptions.None);
                                             string fieldName = parts[0];
                                             string columnName = parts[1];
-                                            string fieldValue = Activity.ReadString(fieldName, FindSiblingIndex(), PreferenceManager.Configuration.Scope);
+                                            string fieldValue = Activity.ReadString(fieldName, CountPreviousSiblings(), Root.Level);
                                             if ((!string.IsNullOrEmpty(fieldValue)))
                                             {
                                                 int id = -1;
                                                 if ((int.TryParse(fieldValue, out id)))
                                                 {
-                                                    result = nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(id, columnName);
+                                                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(id, columnName);
                                                 }
 
                                             }
@@ -360,7 +360,7 @@ namespace App
                                 // The depth is set so the template expands against this row's
                                 // sibling index. It is put back to 0 afterwards, but if
                                 // ExpandTemplate throws, the depth is not reset.
-                                Layout.SetDepth(FindSiblingIndex());
+                                Layout.SetDepth(CountPreviousSiblings());
                                 result = parent.Layout.ExpandTemplate(expression, positions, OwnerForm.Activity as XmlDocumentActivity, null);
                                 Layout.SetDepth(0);
                             }
@@ -397,7 +397,7 @@ namespace App
                                     // An item matches only when every filter value is equal to its
                                     // database column. A null result from the filter never equals
                                     // a string column value, so that item is rejected.
-                                    if ((nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(item.Value, pair.Key) != pair.Value))
+                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(item.Value, pair.Key) != pair.Value))
                                     {
                                         matches = false;
                                         break;
@@ -414,7 +414,7 @@ namespace App
                                 SetValue(item.Value.ToString());
                                 if ((item.Value.ToString() != previous))
                                 {
-                                    OwnerForm.NotifyValueChanged(this, 0);
+                                    OwnerForm.NotifyChanged(this, 0);
                                 }
 
                                 return;
@@ -429,7 +429,7 @@ namespace App
                 SetValue(StringDecoder.DecodeString(2701));
                 if ((previous != StringDecoder.DecodeString(2701)))
                 {
-                    OwnerForm.NotifyValueChanged(this, 0);
+                    OwnerForm.NotifyChanged(this, 0);
                 }
 
                 return;
@@ -451,7 +451,7 @@ namespace App
 
             if (!(isSelected))
             {
-                FillItems(this);
+                PopulateOptions(this);
                 if ((source.StartsWith(StringDecoder.DecodeString(96631))))
                 {
                     if ((Inner.ComboEditor.SelectedIndex == -1))
@@ -474,11 +474,11 @@ namespace App
                 // The first two characters of the context id are read as hexadecimal, so this
                 // throws when the id is shorter than two characters or does not start with two hex
                 // digits. The result always lies between 0 and 255.
-                int contextNumber = int.Parse(((!object.ReferenceEquals(documentActivity, null) ? documentActivity.HandlerContext : subDocument.Document).ContextId.ToString().Substring(0, 2), NumberStyles.HexNumber));
+                int contextNumber = int.Parse((!object.ReferenceEquals(documentActivity, null) ? documentActivity.HandlerContext : subDocument.Document).ContextId.ToString().Substring(0, 2), NumberStyles.HexNumber);
                 int offset = 0;
                 if ((!object.ReferenceEquals(documentActivity, null)))
                 {
-                    string offsetText = documentActivity.ReadString(StringDecoder.DecodeString(96935), FindSiblingIndex(), Configuration.Scope);
+                    string offsetText = documentActivity.ReadString(StringDecoder.DecodeString(96935), CountPreviousSiblings(), Root.Level);
                     if ((!string.IsNullOrEmpty(offsetText)))
                     {
                         // A value that is not an integer leaves offset at 0 because TryParse
@@ -506,7 +506,7 @@ namespace App
                     OptionGroupControl group = documentActivity.FindField(StringDecoder.DecodeString(96999)) as OptionGroupControl;
                     if (!(group is null))
                     {
-                        nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.RegisterDependency(group, this);
+                        nornedex.General.Forms.ConfiguredApplication.Instance.Store.RegisterDependency(group, this);
                     }
 
                 }
@@ -590,7 +590,7 @@ namespace App
         public override void LayoutItem(int top, int width)
         {
             Inner.SetLayoutWidth(width - 2 * App.Layout.Margin);
-            ArrangeRow(top, PrefixView, MainView, width, true);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
         }
 
         internal void Rebind()
@@ -648,7 +648,7 @@ namespace App
                 {
                     // When several items match the search key, the last one wins. With no match
                     // the caption is cleared.
-                    if (nornedex.General.Forms.ConfiguredApplication.AppResources2.Database2.GetFieldValue(((ConfigEntry)item).Value, StringDecoder.DecodeString(97146)) == searchKey)
+                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(((ConfigEntry)item).Value, StringDecoder.DecodeString(97146)) == searchKey)
                     {
                         index = ViewHelpers.GetItems(Inner.ComboEditor).IndexOf(item);
                         caption = ((ConfigEntry)item).Caption;
@@ -691,7 +691,7 @@ namespace App
                 string value = GetValue();
                 if ((!string.IsNullOrEmpty(value)))
                 {
-                    string amountText = ApplicationConfig.XmlStore.ResolveAmount(value);
+                    string amountText = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveAmount(value);
                     decimal amount;
                     if (ViewHelpers.TryParseDecimal(amountText, out amount, null))
                     {

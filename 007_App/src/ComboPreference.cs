@@ -18,7 +18,7 @@ namespace App
 
         public ComboPreference(ControlNode owner, XmlElement element) : base(owner, element, ViewHelpers.CreateComboBoxFromContext((Context)owner.OwnerForm.Host), false)
 		{
-			AttachView(MainView);
+			setWidgetSize(MainView);
 			ComboBox.InitGeneral(this, GetIntAttribute(StringDecoder.DecodeString(96558), -1));
 		}
 
@@ -115,7 +115,7 @@ namespace App
             // setting is given.
             if (!m_SizeInit)
 			{
-				if (GetIntAttribute(Layout.Settings[6], -1) == -1)
+				if (GetIntAttribute(App.Layout.PrimaryTexts[6], -1) == -1)
 				{
 					InitSizeToLargest();
 				}
@@ -129,12 +129,12 @@ namespace App
 				ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, MainView.Height);
 			}
 
-			LayoutCommon(top, PrefixView, MainView, width, fixedSize);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, fixedSize);
 		}
 
 		public void Reset()
 		{
-            RePopulate((IComboHost)this);
+            PopulateOptions((IComboHost)this);
         }
 
         public override void OnBindComplete()
@@ -164,7 +164,7 @@ namespace App
 				string v = GetValue();
 				if (!String.IsNullOrEmpty(v))
 				{
-					string lookup = ApplicationConfig.XmlStore.LookupFromResult(v);
+					string lookup = ConfiguredApplication.Instance.Store.LookupFromResult(v);
 					decimal n;
 					if (ViewHelpers.TryParseDecimal(lookup, out n, null))
 					{

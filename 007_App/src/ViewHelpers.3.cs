@@ -159,8 +159,8 @@ namespace App
 			return "";
 		}
 
-		public static HeaderPanel CreateViewContext(ActivityBase activity) {
-			return new HeaderPanel(activity);
+		public static Annotation.StyledTextView CreateViewContext(ActivityBase activity) {
+			return new Annotation.StyledTextView(activity);
 		}
 
 		public static LinkLabel InflateLinkLabel(ActivityBase activity) {
