@@ -239,7 +239,7 @@ namespace App {
 					// FormSection.
 					PageLayout core = (PageLayout)((FormSection)Parent.Parent).Parent;
 					bool zeroCost = XmlHelper.GetBoolAttribute(e_cost_summary, StringDecoder.DecodeString(94656), false);
-					core.SetCostState((TabNode)this, (zeroCost ? 1 : 0));
+					core.NotifyChanged((TabNode)this, (zeroCost ? 1 : 0));
 				}
 			}
 		}

@@ -71,7 +71,7 @@ namespace App
                     {
                         textString = textString.Replace(StringDecoder.DecodeString(172987), ConfiguredApplication.theApp.ReleaseChannel);
                     }
-                    theTextView = ViewHelpers.CreatePrimaryLabel(OwnerForm.TextStyle, textString, AlertLevel.Warning);
+                    theTextView = ViewHelpers.CreatePrimaryLabel(OwnerForm.Host, textString, AlertLevel.Warning);
                     ViewHelpers.ResetStyledLabel(theTextView);
                     setWidgetAbsoluteSize(theTextView);
                 }

@@ -23,7 +23,7 @@ namespace App
         /// </summary>
         private void eb_CheckedChange(object sender, CompoundButton.CheckedChangeEventArgs e)
         {
-            ((PageLayout)((FormSection)parent.Parent).Parent).HandleClick(this, 0);
+            ((PageLayout)((FormSection)parent.Parent).Parent).NotifyChanged(this, 0);
         }
 
 

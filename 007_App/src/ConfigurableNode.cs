@@ -387,6 +387,28 @@ namespace App
                     return false;
             }
         }
+        /// <summary>
+        ///     Returns true if this node has content or events attached to it
+        /// </summary>
+        public bool HasContent
+        {
+            get
+            {
+                string formEvent = ReadAttribute(StringDecoder.DecodeString(105747), "");
+                string firstEvent = ReadAttribute(StringDecoder.DecodeString(160446), "");
+                // Without the flag, a meaningful form event, a first event, a positive count or
+                // the other attribute, content depends only on the last attribute being non-empty.
+                if (!GetBoolAttribute(StringDecoder.DecodeString(63583), false)
+                    && (String.IsNullOrEmpty(formEvent) || formEvent == StringDecoder.DecodeString(2701))
+                    && String.IsNullOrEmpty(firstEvent)
+                    && GetIntAttribute(StringDecoder.DecodeString(162474), -1) <= 0
+                    && String.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(162519), "")))
+                    return !String.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(160491), ""));
+                // Any one of the checked attributes being set counts as content.
+                return true;
+            }
+        }
+
         public bool IsValid
         {
             get { return isValid; }

@@ -27,7 +27,7 @@ namespace App
 		void OnValueChanged (object sender, EventArgs e)
 		{
 			// Every change of the picker starts the form's run action for this field.
-			OwnerForm.ActivateRun (this, -1);
+			OwnerForm.NotifyChanged (this, -1);
 		}
 
 		public bool RequirePastDate {

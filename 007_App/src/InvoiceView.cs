@@ -48,7 +48,7 @@ namespace App
 			}
 			if (ReadAttribute(StringDecoder.DecodeString(136178), "") != "")
 			{
-				OwnerForm.RegisterCalculation(new ScoreSelector(BuildSection), false, null, this);
+				OwnerForm.AddListener(new ScoreSelector(BuildSection), false, null, this);
 			}
 			if (GetBoolAttribute(StringDecoder.DecodeString(137505), defaultvalue: false))
 			{
@@ -205,7 +205,7 @@ namespace App
 				{
 					var PA = (PageLayout)((FormSection)parent.Parent).Parent;
 					isRecalculating = true;
-					PA.Recalculate(this, index);
+					PA.NotifyChanged(this, index);
 					isRecalculating = false;
 				}
 

@@ -35,7 +35,7 @@ namespace App
 			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.GetIntValue, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.CountPreviousSiblings(), Root.Level);
 			this.BindView(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
-			this.Activity.Root.AttachSelector(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
+			this.Activity.Root.AddSourcedChoice(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
 		}
 
 		public int Index

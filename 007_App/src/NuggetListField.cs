@@ -104,7 +104,7 @@ namespace App
             string title = this.ReadAttribute(StringDecoder.DecodeString(74832), "");
             string message = this.ReadAttribute(StringDecoder.DecodeString(106147), "");
             // Guid.Empty marks "no binding", which keeps processor as Layout.
-            System.Guid bindingId = (this.Binding != null) ? this.Binding.Id : System.Guid.Empty;
+            System.Guid bindingId = (this.Binding != null) ? this.Binding.RecordId : System.Guid.Empty;
             FormXmlProcessor processor = this.Layout;
             if (bindingId != System.Guid.Empty)
             {
@@ -115,7 +115,7 @@ namespace App
                 title = this.Layout.ExpandTemplate(title, null, this.Context, null);
                 message = this.Layout.ExpandTemplate(message, null, this.Context, null);
             }
-            else if ((processor != null) && string.IsNullOrEmpty(this.Binding.SourceType))
+            else if ((processor != null) && string.IsNullOrEmpty(this.Binding.SourceKind))
             {
                 title = processor.ExpandTemplate(title, null, this.Context, null);
                 message = processor.ExpandTemplate(message, null, this.Context, null);
@@ -125,10 +125,10 @@ namespace App
                 System.Collections.Hashtable values = new System.Collections.Hashtable();
                 // SourceId is parsed through its string form, so it must print as an integer or
                 // int.Parse throws.
-                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(this.Binding.SourceId.ToString()));
+                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(this.Binding.ConfigId.ToString()));
                 if (entry != null)
                 {
-                    string sourceType = this.Binding.SourceType;
+                    string sourceType = this.Binding.SourceKind;
                     if (sourceType == StringDecoder.DecodeString(106168))
                     {
                         values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFormData(entry.FormId).Values;

@@ -28,7 +28,7 @@ namespace App
         private decimal previousAmount = -1;
 
         public NumberSetting(ControlNode parent, XmlElement element)
-            : base(parent, element, ViewHelpers.CreateLabeledEditor(parent.OwnerForm.CurrentActivity, true), true)
+            : base(parent, element, ViewHelpers.CreateLabeledEditor(parent.OwnerForm.Host, true), true)
         {
             TextBox editText = (TextBox)MainView;
             if (GetBoolAttribute(StringDecoder.DecodeString(134793), false))

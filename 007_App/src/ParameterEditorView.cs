@@ -397,7 +397,7 @@ namespace App
     /// </summary>
     void UpdateTrackedCount()
     {
-      var data = this.node.ParentNode;
+      var data = this.node.Parent;
       int iPos = data.Children.IndexOf(this.node);
       if (iPos > 1)
       {
@@ -856,8 +856,8 @@ namespace App
         {
           if (node.Activity.Root != null)
           {
-            node.Activity.Root.UpdateNode(node);
-            node.Activity.Root.SaveConfiguration(node.Root);
+            node.Activity.Root.ApplyBindings(node);
+            node.Activity.Root.NotifyTargetChanged(node.Root);
           }
         }
       }

@@ -193,7 +193,7 @@ namespace App
 			}
 			else if (isValidated)
 			{
-				UpdateDependents(layout, RequestedValue);
+				layout.ForwardSourceChange(this, RequestedValue);
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace App
 					{
 						return;
 					}
-					UpdateDependents(OwnerForm, RequestedValue);
+					OwnerForm.ForwardSourceChange(this, RequestedValue);
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace App
 			{
 				if (RequestedValue != GetItemValue(0))
 				{
-					UpdateDependents(OwnerForm, RequestedValue);
+					OwnerForm.ForwardSourceChange(this, RequestedValue);
 				}
 			}
 		}

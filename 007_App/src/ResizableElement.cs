@@ -13,7 +13,7 @@ namespace App
 			ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.ResultWidth), ScaleHeight(App.Layout.ResultHeight));
 			_state = new LayoutState();
 			setWidgetSize(MainView);
-			((PageLayout)((FormSection)node.Parent).Parent).AddScoreChangedHandler(new ScoreChangedHandler(OnItemChanged));
+			((PageLayout)((FormSection)node.Parent).Parent).AddListener(new ScoreChangedHandler(OnItemChanged));
 			_sameContainerOnly = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
 		}
 

@@ -107,7 +107,7 @@ namespace App
         {
             get
             {
-                return GetIntAttribute(StringDecoder.DecodeString(138010),BottomPosition-TopPosition);
+                return GetIntAttribute(StringDecoder.DecodeString(138010),Width-Height);
             }
         }   
         public void RunSearch()
@@ -144,8 +144,8 @@ namespace App
                 }
                 ((BaseAdapter)adapter).NotifyDataSetChanged();
                 this.resultGrid.Visibility = ViewStates.Visible;
-                Activity.RootLayout.Invalidate();
-                Activity.RootLayout.RequestLayout();
+                Activity.ContentContainer.Invalidate();
+                Activity.ContentContainer.RequestLayout();
                 resultGrid.RequestLayout();
                 resultGrid.InvalidateViews();
                 resultGrid.Invalidate();

@@ -376,7 +376,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     // instead of trusting the stored number.
     if (value != "")
     {
-      if (!PreferenceManager.IsRecordsCountPerFormEnabled)
+      if (!ConfiguredApplication.Instance.IsRecordsCountPerFormEnabled)
       {
         LoadPages();
         return;
@@ -453,7 +453,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     }
     // Once items are loaded their live count wins; otherwise the stored count is used only when
     // per-form counting is on and a value was parsed, with -1 meaning none.
-    if (PreferenceManager.IsRecordsCountPerFormEnabled && md_count != -1)
+    if (ConfiguredApplication.Instance.IsRecordsCountPerFormEnabled && md_count != -1)
     {
       return md_count.ToString();
     }

@@ -125,7 +125,7 @@ namespace App
                 // The known values are lower-cased and wrapped in the same marker used around each
                 // entry below, so a match only succeeds on a whole value and the check ignores
                 // case.
-                string knownValues = StringDecoder.DecodeString(74750) + textSource.JoinValues(StringDecoder.DecodeString(114533), "").ToLower() + StringDecoder.DecodeString(74750);
+                string knownValues = StringDecoder.DecodeString(74750) + textSource.ReadAttribute(StringDecoder.DecodeString(114533), "").ToLower() + StringDecoder.DecodeString(74750);
                 if (lengthSpec > 0)
                 {
                     string[] entries = ViewHelpers.GetViewText(this).Replace(StringDecoder.DecodeString(59), "").Split('\r');

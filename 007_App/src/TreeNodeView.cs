@@ -266,8 +266,8 @@ namespace App
 			TabPageItem item = sender as TabPageItem;
 			SetChecked(!item.IsEnabled);
 			// Dependents are refreshed after the checked state changes so they see the new value.
-			Collection<TextPreference> dependents = Activity.Root.CollectDependents(this);
-			Activity.Root.RefreshPreferences(dependents);
+			Collection<TextPreference> dependents = Activity.Root.FindMatchingItems(this);
+			Activity.Root.ComputeTotals(dependents);
 			Root.MoveBefore(Item);
 		}
 

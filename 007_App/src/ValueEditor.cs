@@ -65,7 +65,7 @@ namespace App
         private void OnFocusLost(object sender, System.EventArgs e)
         {
             // Leaving the box hands focus on through the owner form with a step of -1.
-            OwnerForm.MoveFocus(this, -1);
+            OwnerForm.NotifyChanged(this, -1);
         }
 
         private void OnEnterPressed(object sender, System.EventArgs e)

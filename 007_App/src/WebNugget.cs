@@ -64,7 +64,7 @@ namespace App
                         ViewHelpers.ConfigureTab(tabPage.Handle, containerLayout);
             }
 
-            webView = new WebView(PreferenceManager.Context);
+            webView = new WebView(Context);
             webView.Settings.JavaScriptEnabled = true;
 
             //Add JavaScript interface
