@@ -503,7 +503,7 @@ namespace App
                 {
                     // Value changes are forwarded to the owner form's handler.
                     e = new ValueEditor(this, xmlElement);
-                    ((ValueEditor)e).Changed += new EventHandler(OwnerForm.OnValueChanged);
+                    ((ValueEditor)e).Changed += new EventHandler(OwnerForm.OnLoaded);
                 }
                 else if (name == StringDecoder.DecodeString(162210))
                 {

@@ -31,7 +31,7 @@ namespace App
                                       string.Concat( Misc.NormalizeDirectory( ConfiguredApplication.Instance.DataDirectory ),
                                                      Path.DirectorySeparatorChar.ToString(),
                                                      StringDecoder.DecodeString( 130820 ) ) );
-      AddItem( StringDecoder.DecodeString( 130843 ), boundSource, new EventHandler( ItemSelectedHandler ) );
+      BindSource( StringDecoder.DecodeString( 130843 ), boundSource, new EventHandler( ItemSelectedHandler ) );
       // Read after the item is added, so the item's setup never depends on these option values.
       firstOption = ReadAttribute( StringDecoder.DecodeString( 130872 ), "" );
       secondOption = ReadAttribute( StringDecoder.DecodeString( 130895 ), "" );
@@ -57,7 +57,7 @@ namespace App
       FileLocation location = new FileLocation( ConfiguredApplication.Instance.GetResourceString( 2131427504 ),
                                                 name,
                                                 ConfiguredApplication.Instance.GetResourceString( 2131427522 ) );
-      AddItem( StringDecoder.DecodeString( 95838 ), location );
+      BindSource( StringDecoder.DecodeString( 95838 ), location );
       ConfigureLayout();
     }
   }

@@ -145,7 +145,7 @@ namespace App
                         if (_eUitradingobjectphotos == ViewState.Focused)
                         {
                             manipulationDia.PrepareXmlDocument();
-                            manipulationDia.HandlerContext.SetupCurrentNugget(_nTradingObjectPhotoId, BindingContext.eCustomZone.CustomZoneFromCustomizationKey,
+                            manipulationDia.HandlerContext.SetupCurrentNugget(_nTradingObjectPhotoId, Layout.eCustomZone.CustomZoneFromCustomizationKey,
                                     true, Layout);
                         }
                         manipulationDia.HandlerContext.CurrentNuggetSetCustomZoneId(_nTradingObjectPhotoId);

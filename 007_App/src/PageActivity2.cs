@@ -105,7 +105,7 @@ namespace App
         {
             // Validation runs once on the shared fields before any form is touched, so an invalid
             // entry writes nothing to any form.
-            if (!this.Bridge.ValidatePanels())
+            if (!this.Bridge.ValidateAll())
             {
                 return;
             }
@@ -167,10 +167,10 @@ namespace App
 
                     // The table is searched under the root's first child, so the working document
                     // must have at least one child element under its root.
-                    var table = this.Bridge.FindTable((XmlElement)root.FirstChild, processor.WorkingDocument, tableName);
-                    var row = this.Bridge.FindRow(root, processor.WorkingDocument, table, rowName);
+                    var table = this.Bridge.GetOrCreateSection((XmlElement)root.FirstChild, processor.WorkingDocument, tableName);
+                    var row = this.Bridge.GetOrCreateChild(root, processor.WorkingDocument, table, rowName);
 
-                    this.Bridge.ReplaceElement(root, row, targetName, replacement, true, processor.WorkingDocument);
+                    this.Bridge.ReplaceNode(root, row, targetName, replacement, true, processor.WorkingDocument);
                 }
 
                 // Reassigning the document's XML from the patched root reparses it, so later steps

@@ -59,7 +59,7 @@ namespace App
 				}
 				else
 				{
-					pageLayout.RegisterHandler(new ScoreSelector(ApplyLinkState), node.GetDependencies(), node, (TabNode) this);
+					pageLayout.AddListener(new ScoreSelector(ApplyLinkState), node.GetDependencies(), node, (TabNode) this);
 				}
 			}
 			// With the link option on, the field takes half the normal width and shares a row with

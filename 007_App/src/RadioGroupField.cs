@@ -38,7 +38,7 @@ namespace App
 			LoadList(StringDecoder.DecodeString(136775));
 			LoadList(StringDecoder.DecodeString(136816));
 			// The handler is attached after the lists are filled.
-			itemList.CheckedHandler = new EventHandler(OnItemChecked);
+			itemList.Clicked = new EventHandler(OnItemChecked);
 		}
 
 		private void LoadList(string attributeName)

@@ -32,7 +32,7 @@ namespace App
 		public RadioGroupPreference(ControlNode node, XmlElement element, ToggleMode mode)
 			: base(node, element, mode, false)
 		{
-			itemList.SelectionChanged = new EventHandler(OnItemSelected);
+			itemList.Clicked = new EventHandler(OnItemSelected);
 		}
 
 		public int Index

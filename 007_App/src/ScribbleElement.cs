@@ -46,7 +46,7 @@ namespace App
 			imageView.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(
 				-1, -2);
 			
-			string imageSource = this.ReadImageSource();
+			string imageSource = this.getLookupTable();
 			if(!string.IsNullOrEmpty(imageSource))
 			{
 				TabNode sourceField = this.Activity.FindField(imageSource, 
@@ -1190,7 +1190,7 @@ namespace App
 		{
 			try
 			{
-			if(ActionFilter.IsEntityUpdate(args.Action))
+			if(Transfers.TypeCodeChecks.IsTextLikeType(args.Action))
 			{
 				if(args.Action == ActionKind.Refresh)
 				{

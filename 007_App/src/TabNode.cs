@@ -433,7 +433,7 @@ namespace App
 			if (nodes != null)
 			{
 				ViewHolder menu = ViewHolder.Create(anchor);
-				menu.Dismissed += new EventHandler(onMenuDismissed);
+				menu.Dismissed += new EventHandler(Activity.OnDialogDismissed);
 				EventHandler clickHandler = handler;
 				if (clickHandler == null)
 				{

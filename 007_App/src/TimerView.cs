@@ -40,7 +40,7 @@ namespace App
 			chronometer = new Chronometer(field.Activity);
 
 
-			DisplayBox = ViewHelpers.InflateTextBox(host.cad8d257e2e9057909e8a5b52f4cc9d85);
+			DisplayBox = ViewHelpers.InflateTextBox(host.Activity);
 
 			ViewHelpers.DisableTextBox(DisplayBox, true);
 

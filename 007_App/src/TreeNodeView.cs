@@ -68,7 +68,7 @@ namespace App
 			// path, then confirm-start, in that order.
 			if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(108634), false))
 			{
-				int entryListId = BindingContext.Current.GetInt(StringDecoder.DecodeString(108667));
+				int entryListId = Layout.Current.GetInt(StringDecoder.DecodeString(108667));
 				// The check item exists only when the bound id is positive and the list has at
 				// least one entry. Its caption comes from the first entry.
 				if (entryListId > 0)

@@ -502,7 +502,7 @@ namespace App
 			}
 			// BuildElement gets the old page element as well as the options, so the new element is
 			// built from it.
-			PageElement = Bridge.BuildElement(DocumentHandler.WorkingDocument, xPrevious, DocumentHandler.Context.Options);
+			PageElement = Bridge.BuildXml(DocumentHandler.WorkingDocument, xPrevious, DocumentHandler.Context.Options);
 			// The first build appends the page element; later builds replace it, so the root never
 			// holds two copies of the page.
 			if (xPrevious != null)
@@ -540,7 +540,7 @@ namespace App
 			EnsureUserIdentity();
 			// Field-level validation runs first; if it fails nothing is written to the working
 			// document and bDocumentSaved stays false.
-			if (!Bridge.ValidateFields())
+			if (!Bridge.ValidateAll())
 			{
 				return false;
 			}
@@ -996,7 +996,7 @@ namespace App
 			}
 			if (eState == ChartPanel.DisplayState.Minimized || eState == ChartPanel.DisplayState.Maximized)
 			{
-				if (!Bridge.ValidateFields())
+				if (!Bridge.ValidateAll())
 				{
 					return new DisplayFlags(false, true);
 				}
@@ -1017,7 +1017,7 @@ namespace App
 		{
 			// The document is not stored or imported again when it is the same as the last one
 			// stored for this form, and the call then returns false.
-			if (!Bridge.ValidateFields())
+			if (!Bridge.ValidateAll())
 			{
 				return false;
 			}
