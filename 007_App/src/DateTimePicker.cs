@@ -426,7 +426,7 @@ namespace App
         {
             if (node != null)
             {
-				AttachHandler(node, attributeName, TextInput, handler, StringDecoder.DecodeString(93319));
+				addMenuItems(node, attributeName, TextInput, handler, StringDecoder.DecodeString(93319));
             }
         }
 	}

@@ -319,7 +319,7 @@ namespace App
         {
             if (cNode != null)
             {
-                AttachHandler(cNode, cstrEventName, MainView, cHandler, StringDecoder.DecodeString(93304));
+                addMenuItems(cNode, cstrEventName, MainView, cHandler, StringDecoder.DecodeString(93304));
             }
         }
 

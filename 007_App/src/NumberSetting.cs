@@ -144,7 +144,7 @@ namespace App
         {
             if (node != null)
             {
-                BindHandler(node, eventName, MainView, handler, null);
+                addMenuItems(node, eventName, MainView, handler, null);
             }
         }
 

@@ -103,7 +103,7 @@ public class RangedIntegerEditor : PickerFieldBase, IAmountHolder, IIndexed
 		
 	public void Bind(XmlNode element,String attributeName,EventHandler eventhandler)
 	{
-		if (element!=null) Bind(element,attributeName,base.MainView,eventhandler,null);
+		if (element!=null) addMenuItems(element,attributeName,base.MainView,eventhandler,null);
 	}
 
 	public int Index
