@@ -54,7 +54,7 @@ namespace App
             buttonElement.SetAttribute(StringDecoder.DecodeString(68316), ConfiguredApplication.Instance.GetResourceString(2131427499));
 
             ButtonEx button = controls.AddButtonElement(buttonElement, OnSuccessClick)
-                .AddAction(ConfiguredApplication.Instance.GetResourceString(2131427406), OnNotifyClick);
+                .AddButton(ConfiguredApplication.Instance.GetResourceString(2131427406), OnNotifyClick);
 
             // Arrange and Refresh run after every element is added, so the new title row and
             // button are laid out and drawn together.

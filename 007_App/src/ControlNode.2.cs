@@ -178,13 +178,13 @@ namespace App
                                     int width = (int)mode == 0 ? 140 : metrics.WidthPixels / 2;
                                     float cornerSize = 24f;
                                     string imagePath = nornedex.General.Utilities.Misc.CombinePath(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(92795) + entry.Id.ToString() + StringDecoder.DecodeString(92786));
-                                    using (Bitmap selectedBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Caption, View, new Color(2130968633), width, scaledSize, true, new Color(2130968632), textSize, cornerSize))
+                                    using (Bitmap selectedBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Caption, View, new Color((int)View.Resources.GetColor(2130968633)), width, scaledSize, true, new Color((int)View.Resources.GetColor(2130968632)), textSize, cornerSize))
                                     {
                                         nornedex.General.Utilities.FileHelper.DeleteFile(imagePath);
                                         ViewHelpers.SaveBitmap(selectedBitmap, imagePath);
                                     }
                                     imagePath = nornedex.General.Utilities.Misc.CombinePath(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(155398) + entry.Id.ToString() + StringDecoder.DecodeString(92786));
-                                    using (Bitmap plainBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Caption, View, new Color(2130968633), width, scaledSize, true, Color.White, textSize, cornerSize))
+                                    using (Bitmap plainBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Caption, View, new Color((int)View.Resources.GetColor(2130968633)), width, scaledSize, true, Color.White, textSize, cornerSize))
                                     {
                                         nornedex.General.Utilities.FileHelper.DeleteFile(imagePath);
                                         ViewHelpers.SaveBitmap(plainBitmap, imagePath);

@@ -83,7 +83,7 @@ namespace App
                     OptionGroupControl optionGroup = PreferenceManager.Children[iIndex - 1] as OptionGroupControl;
                     if (optionGroup != null)
                     {
-                        int expectedCount = optionGroup.GetSelectionCount(StringDecoder.DecodeString(95167));
+                        int expectedCount = optionGroup.GetIntTotal(StringDecoder.DecodeString(95167));
                         if (expectedCount == 0)
                         {
                             result = StringDecoder.DecodeString(3888);
@@ -163,7 +163,7 @@ namespace App
                     if (optionGroup != null)
                     {
                         string valueText = GetValue();
-                        int expectedCount = optionGroup.GetSelectionCount(StringDecoder.DecodeString(95167));
+                        int expectedCount = optionGroup.GetIntTotal(StringDecoder.DecodeString(95167));
                         if (expectedCount > 0)
                         {
                             int actualCount = valueText.Replace(StringDecoder.DecodeString(75096), "").Split(new string[] { StringDecoder.DecodeString(59) }, StringSplitOptions.RemoveEmptyEntries).Length;

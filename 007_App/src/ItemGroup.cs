@@ -218,7 +218,7 @@ namespace App
                                 // Tag must hold text that parses as an int here, or int.Parse
                                 // throws and the build stops with the item still registered.
                                 CacheItem lSpr = ConfiguredApplication.Instance.Store.SelectParameterById(int.Parse(Tag.ToString()));
-                                ((ComboPreference) lElem).SetParameter((IComboHost) lElem, lSpr);
+                                ((ComboPreference) lElem).PopulateOptions((IComboHost) lElem, lSpr);
                             }
                             else if (lElem is PageCache)
                             {

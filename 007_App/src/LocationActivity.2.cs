@@ -126,7 +126,7 @@ namespace App
 							bool storageNeedsRequesting = ConfiguredApplication.Instance.GetListFlag();
 							FileLocation selection = ConfiguredApplication.Instance.GetListSelection();
 
-							field.ShowPicker(null, selection, kind, storageNeedsRequesting);
+							field.StartFilePicker(null, selection, kind, storageNeedsRequesting);
 						}
 					}
 					break;

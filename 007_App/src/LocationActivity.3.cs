@@ -50,7 +50,7 @@ namespace App
                                     // Only combo option controls have an inner view to redraw
                                     // after the entry changes.
                                     if (lookupField is ComboOptionControl optionControl) {
-                                        optionControl.Inner.Refresh();
+                                        optionControl.Inner.RefreshNested();
                                     }
                                 }
                                 break;

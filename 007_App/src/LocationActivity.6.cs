@@ -278,10 +278,10 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 		FormXmlProcessor callerArgs = ConfiguredApplication.theApp.Callback.Value as FormXmlProcessor;
 		if (callerArgs != null)
 			{
-			string keyName = OptionGroupControl.GetKeyName(group.Element, nIndex);
+			string keyName = OptionGroupControl.GetColumnName(group.Element, nIndex);
 			XmlDocumentActivity mainActivity = this as XmlDocumentActivity;
-			ActionButton theButton = group.Rows[nRow].arrAllKeysAndAliases[nIndex] as ActionButton;
-			Guid caseGUID = (group.Rows[nRow].LinkedId != Guid.Empty) ? group.Rows[nRow].LinkedId : callerArgs.ContextId;
+			ActionButton theButton = group.Rows[nRow].Cells[nIndex] as ActionButton;
+			Guid caseGUID = (group.Rows[nRow].NodeGuid != Guid.Empty) ? group.Rows[nRow].NodeGuid : callerArgs.ContextId;
 			// The chosen case id is written onto the working document before it is copied, so the
 			// stored snapshot carries it.
 			callerArgs.WorkingDocument.DocumentElement.SetAttribute(StringDecoder.DecodeString(135505), caseGUID.ToString());

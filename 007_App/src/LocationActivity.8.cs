@@ -289,7 +289,7 @@ namespace App
 				{
 					if (totalPath is OptionGroupControl)
 					{
-						return ((OptionGroupControl)totalPath).GetComputedValueAsInteger(nodeAttributeNameOnContext);
+						return ((OptionGroupControl)totalPath).GetIntTotal(nodeAttributeNameOnContext);
 					}
 					else
 					{
@@ -391,7 +391,7 @@ namespace App
 							if (field is OptionGroupControl)
 							{
 								OptionGroupControl group = (OptionGroupControl)field;
-								total += group.GetComputedValueAsInteger(nodeAttributeNameOnContext, sourceControlValue);
+								total += group.GetIntTotal(nodeAttributeNameOnContext, sourceControlValue);
 								// Rows of every other option group are copied into one document
 								// that is later written into the source group.
 								if (source != null && field != source)
@@ -496,7 +496,7 @@ namespace App
 						// Writing the source group and repositioning its layout happens only after
 						// the full scan, so it receives every collected row at once.
 						source.SetValue(sourceDoc.DocumentElement);
-						source.Configuration.Reposition(source);
+						source.Root.Reposition(source);
 					}
 					return total;
 				}

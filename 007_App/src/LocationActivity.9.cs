@@ -140,11 +140,11 @@ namespace App
 									// example, 2500 becomes 25.
 									if (hasValue)
 									{
-										total += group.CalculateTotal(attribute, rate);
+										total += group.GetTotal(attribute, rate);
 									}
 									else
 									{
-										total += group.CalculateTotal(attribute, rate) / 100;
+										total += group.GetTotal(attribute, rate) / 100;
 									}
 									found = true;
 								}
@@ -240,7 +240,7 @@ namespace App
 						}
 
 						totalField.SetValue(document.DocumentElement);
-						totalField.Configuration.Reposition((TabNode)totalField);
+						totalField.Root.Reposition((TabNode)totalField);
 					}
 
 					// The total is returned only when something contributed. Otherwise the method
@@ -257,7 +257,7 @@ namespace App
 					{
 						// An option group reports its own total. Later instances of the key are
 						// not summed.
-						return ((OptionGroupControl)field).CalculateTotal(attribute);
+						return ((OptionGroupControl)field).GetTotal(attribute);
 					}
 
 					if (!string.IsNullOrEmpty(attribute))

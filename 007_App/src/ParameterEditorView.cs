@@ -404,7 +404,7 @@ namespace App
         var trackedControl = data.Children[iPos - 1] as OptionGroupControl;
         if (null != trackedControl)
         {
-          int ww = trackedControl.GetCount(StringDecoder.DecodeString(95167));
+          int ww = trackedControl.GetIntTotal(StringDecoder.DecodeString(95167));
           this.node.Element.SetAttribute(StringDecoder.DecodeString(95084), ww.ToString());
         }
       }

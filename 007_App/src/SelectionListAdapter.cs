@@ -230,7 +230,7 @@ namespace App
             // more than one registration.
             if (listView.Adapter is ClickRegisterableAdapter adapter)
             {
-                adapter.RegisterRemoveHandler (OnRemoveRequested);
+                adapter.SetActionHandler (OnRemoveRequested);
             }
         }
 

@@ -283,7 +283,7 @@ namespace App
 				}
 				else
 				{
-					Request.RegisterButton(text, handler, node, SwitchState.Off);
+					Request.AddButton(text, handler, node, SwitchState.Off);
 				}
 				int listIndex = -1;
 				View listView = m_LC.listView;

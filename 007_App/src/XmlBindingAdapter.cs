@@ -36,7 +36,7 @@ namespace App
 				 int columnCount = OptionGroupControl.CountColumns(element);
 				 XmlElement rowSource = source as XmlElement;
 				 int rowCount = OptionGroupControl.CountRows(rowSource);
-				 string[] headerValues = OptionGroupControl.ReadHeaderValues(element);
+				 string[] headerValues = OptionGroupControl.GetColumnHeaders(element);
 				 formElement.FixInitialColour(headerValues, columnCount);
 				 // The order is fixed: set the initial colours, then add each row by index, then
 				 // finalise. This path returns early and never reaches ProcessValueChange.

@@ -426,7 +426,7 @@ namespace App
 			button = ViewHelpers.CreateRadioButton(choiceField);
 			// The visible text lives in the separate label; the button itself stays blank.
 			button.Text = "";
-			ViewHelpers.SetSize(button, choiceField.GetWidth(Layout.RadioButton), choiceField.GetHeight(Layout.RadioButton));
+			ViewHelpers.SetSize(button, choiceField.ScaleWidth(App.Layout.OptionWidth), choiceField.ScaleHeight(App.Layout.OptionHeight));
 			ViewHelpers.ConfigureTab(button, choiceField.MainView);
 
 			index = rowIndex;

@@ -373,7 +373,7 @@ namespace nornedex.General.Forms {
             if (sourceGroupControl != null) {
                 bool isFound = false;
                 for (int i = 0; i < sourceGroupControl.Rows.Count; i++) {
-                    View[] rowViews = sourceGroupControl.Rows[i].Views;
+                    View[] rowViews = sourceGroupControl.Rows[i].Cells;
                     for (int j = 0; j < rowViews.Length; j++) {
                         View innerView = rowViews[j];
                         // Matches either the view itself or a view nested inside it. The first

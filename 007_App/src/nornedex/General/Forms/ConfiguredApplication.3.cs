@@ -127,9 +127,9 @@ namespace nornedex.General.Forms
 					{
 						if (this.InvokingNugget.InvokingTableColumn >= 0)
 						{
-							if (this.InvokingNugget.InvokingTableColumn < table.Rows[this.InvokingNugget.InvokingTableRow].Views.Length)
+							if (this.InvokingNugget.InvokingTableColumn < table.Rows[this.InvokingNugget.InvokingTableRow].Cells.Length)
 							{
-								return table.Rows[this.InvokingNugget.InvokingTableRow].Views[this.InvokingNugget.InvokingTableColumn];
+								return table.Rows[this.InvokingNugget.InvokingTableRow].Cells[this.InvokingNugget.InvokingTableColumn];
 							}
 						}
 					}
