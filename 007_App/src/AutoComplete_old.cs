@@ -207,7 +207,7 @@ namespace App
                     ClickRegisterableAdapter adapter = listView.Adapter as ClickRegisterableAdapter;
                     if (adapter != null)
                     {
-                        return adapter.AdapterLabel;
+                        return adapter.TabText;
                     }
                 }
                 return null;
