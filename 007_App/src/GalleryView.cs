@@ -8,6 +8,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Xml;
+using App.Configuration;
+using App.Files;
+using Storage;
 
 namespace App
 {
@@ -163,9 +166,9 @@ namespace App
                         if (queryNode != null)
                         {
                           string sql = XmlParser.GetSql((XmlElement)queryNode);
-                          DataAccess dataAccess = ConfiguredApplication.Instance.Store.ConfigStore;
+                          SqliteStore dataAccess = ConfiguredApplication.Instance.Store.ConfigStore;
                           customCommand = dataAccess.CreateCommand(sql);
-                          dataAccess.AddParameter(customCommand, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
+                          dataAccess.AddInt32Parameter(customCommand, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
                           foreach (XmlNode parameterNode in queryNode.SelectNodes(StringDecoder.DecodeString(150488)))
                           {
                             XmlElement parameterElement = (XmlElement)parameterNode;
@@ -174,7 +177,7 @@ namespace App
                             string parameterValue = parameterElement.GetAttribute(StringDecoder.DecodeString(7190));
                             if (parameterType == StringDecoder.DecodeString(150501))
                             {
-                              dataAccess.AddParameter(customCommand, parameterName, Convert.ToInt32(parameterValue));
+                              dataAccess.AddInt32Parameter(customCommand, parameterName, Convert.ToInt32(parameterValue));
                             }
                           }
                           customCommand.Prepare();
@@ -236,7 +239,7 @@ namespace App
                   }
                 }
 
-                string badgeImage = XmlHelper.GetChildText(item, StringDecoder.DecodeString(173121));
+                string badgeImage = XmlHelper.GetNodeText(item, StringDecoder.DecodeString(173121));
                 bool forceBadge = false;
                 // This badge image always shows a badge, even when its count is zero.
                 if (badgeImage == StringDecoder.DecodeString(173140))
@@ -287,7 +290,7 @@ namespace App
     {
       if (idFilter != null)
       {
-        int rowId = DataAccess.ToInt(reader[StringDecoder.DecodeString(66353)]);
+        int rowId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
         return idFilter.Matches(rowId);
       }
       return true;
@@ -322,7 +325,7 @@ namespace App
           // Tables without a priority setting get 100000.
           priorities.Add(tableId, ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(tableId, StringDecoder.DecodeString(173639), 100000));
         }
-        PriorityComparer priorityComparer = new PriorityComparer(tableIds, priorities);
+        LookupComparer priorityComparer = new LookupComparer(tableIds, priorities);
         // Sorted by priority and then reversed. Each new table node is inserted right after the
         // template, so this reversal decides the final on-screen order.
         tableIds.Sort(priorityComparer);
@@ -805,10 +808,10 @@ namespace App
         {
           while (reader.Read())
           {
-            int rowId = DataAccess.ToInt(reader[StringDecoder.DecodeString(66353)]);
+            int rowId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
             if (filter == null || filter.Matches(rowId))
             {
-              ids.Add(DataAccess.ToInt(reader[StringDecoder.DecodeString(3934)]));
+              ids.Add(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]));
             }
           }
         }
@@ -1150,7 +1153,7 @@ namespace App
         XmlElement templateExtras = template.SelectSingleNode(StringDecoder.DecodeString(176272)) as XmlElement;
         if (templateExtras != null)
         {
-          XmlHelper.AppendCopy(tableNode, templateExtras);
+          XmlHelper.CloneElementAppend(tableNode, templateExtras);
         }
         xmlElement.InsertAfter(tableNode, template);
         if (isPrimary)

@@ -6,6 +6,8 @@ using System.Xml;
 using nornedex.General.Utilities;
 using nornedex.General.Forms;
 using Mono.Data.Sqlite;
+using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -152,8 +154,8 @@ namespace App
                                 // Handles a plain date column. The text is added and the loop
                                 // moves to the next column with continue, so the composite
                                 // handling below runs only when a separator is present.
-                                notice = new DateNotice(DataAccess.ToDateTime(reader[columnName]));
-                                String dateText = Misc.GetHTMLDate(notice.Date);
+                                notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName]));
+                                String dateText = Misc.FormatDate(notice.Date);
 
                                 if (type == StringDecoder.DecodeString(73396) || type == StringDecoder.DecodeString(73462))
                                     dateText = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + dateText;
@@ -162,8 +164,8 @@ namespace App
                                 continue;
                             }
 
-                            notice = new DateNotice(DataAccess.ToDateTime(reader[columnName.Substring(0, index)]));
-                            String id0 = Misc.GetHTMLDate(notice.Date);
+                            notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName.Substring(0, index)]));
+                            String id0 = Misc.FormatDate(notice.Date);
 
                             if (type == StringDecoder.DecodeString(73396) || type == StringDecoder.DecodeString(73462))
                                 id0 = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + id0;
@@ -182,7 +184,7 @@ namespace App
                                     // non-empty result from the field resolver must therefore be
                                     // parseable, or the whole population fails.
                                     DateTime fieldDate = DateTime.Parse(fieldText);
-                                    id0 += StringDecoder.DecodeString(73651) + Misc.GetHTMLDate(fieldDate);
+                                    id0 += StringDecoder.DecodeString(73651) + Misc.FormatDate(fieldDate);
                                 }
                             }
 
@@ -192,8 +194,8 @@ namespace App
                         {
                             if (index == -1)
                             {
-                                notice = new DateNotice(DataAccess.ToDateTime(reader[columnName]));
-                                String dateTimeText = Misc.GetHTMLDateTime(notice.Date);
+                                notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName]));
+                                String dateTimeText = Misc.FormatDateTime(notice.Date);
 
                                 if (type == StringDecoder.DecodeString(73503) || type == StringDecoder.DecodeString(73544))
                                     dateTimeText = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + dateTimeText;
@@ -202,8 +204,8 @@ namespace App
                                 continue;
                             }
 
-                            notice = new DateNotice(DataAccess.ToDateTime(reader[columnName.Substring(0, index)]));
-                            String id1 = Misc.GetHTMLDateTime(notice.Date);
+                            notice = new DateNotice(SqliteStore.ToDateTime(reader[columnName.Substring(0, index)]));
+                            String id1 = Misc.FormatDateTime(notice.Date);
 
                             if (type == StringDecoder.DecodeString(73503) || type == StringDecoder.DecodeString(73544))
                                 id1 = notice.Date.DayOfWeek.ToString() + StringDecoder.DecodeString(5396) + id1;
@@ -219,7 +221,7 @@ namespace App
                                 if (!String.IsNullOrEmpty(fieldText))
                                 {
                                     DateTime fieldDate = DateTime.Parse(fieldText);
-                                    id1 += StringDecoder.DecodeString(73651) + Misc.GetHTMLDate(fieldDate);
+                                    id1 += StringDecoder.DecodeString(73651) + Misc.FormatDate(fieldDate);
                                 }
                                 else
                                 {
@@ -246,14 +248,14 @@ namespace App
                         else if (switchType == StringDecoder.DecodeString(73602))
                         {
                             String statusText = "";
-                            int entryCount = DataAccess.ToInt32(reader[StringDecoder.DecodeString(66353)]);
+                            int entryCount = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
 
                             // The status text is shown only when the column config has a node
                             // matching this row's entry count, and the flag field is null or
                             // false.
                             if (keepColumn.SelectNodes(String.Format(StringDecoder.DecodeString(73658), entryCount)).Count > 0)
                             {
-                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !DataAccess.IsTrue(reader[StringDecoder.DecodeString(69351)]))
+                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !SqliteStore.ToBoolean(reader[StringDecoder.DecodeString(69351)]))
                                     statusText = StringDecoder.DecodeString(73701);
                             }
 
@@ -269,7 +271,7 @@ namespace App
 
                             if (columnName == StringDecoder.DecodeString(73701))
                             {
-                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !DataAccess.IsTrue(reader[StringDecoder.DecodeString(69351)]))
+                                if (reader[StringDecoder.DecodeString(69351)] == DBNull.Value || !SqliteStore.ToBoolean(reader[StringDecoder.DecodeString(69351)]))
                                     textOut = StringDecoder.DecodeString(73701);
                             }
                             else if (columnName == StringDecoder.DecodeString(73714))
@@ -345,7 +347,7 @@ namespace App
                             {
                                 if (groupColumn == StringDecoder.DecodeString(69258))
                                 {
-                                    notice = new DateNotice(DataAccess.ToDateTime(reader[groupColumn]));
+                                    notice = new DateNotice(SqliteStore.ToDateTime(reader[groupColumn]));
                                 }
                                 else
                                 {
@@ -384,7 +386,7 @@ namespace App
 
                                                 if (!String.IsNullOrEmpty(part))
                                                 {
-                                                    if (XmlHelper.GetBaseXmlAttribute(groupingElement, StringDecoder.DecodeString(73877), false))
+                                                    if (XmlHelper.GetBoolAttribute(groupingElement, StringDecoder.DecodeString(73877), false))
                                                         part = part.Split('T')[0];
                                                 }
 
@@ -393,12 +395,12 @@ namespace App
                                         }
 
                                         String subtitle = title;
-                                        int subtitleIndex = XmlHelper.GetBaseXmlIntAttribute(groupingElement, StringDecoder.DecodeString(73920), -1);
+                                        int subtitleIndex = XmlHelper.GetIntAttribute(groupingElement, StringDecoder.DecodeString(73920), -1);
 
                                         if (subtitleIndex != -1 && subtitleIndex < parts.Length)
                                         {
                                             subtitle = parts[subtitleIndex];
-                                            int secondIndex = XmlHelper.GetBaseXmlIntAttribute(groupingElement, StringDecoder.DecodeString(73961), -1);
+                                            int secondIndex = XmlHelper.GetIntAttribute(groupingElement, StringDecoder.DecodeString(73961), -1);
 
                                             if (secondIndex != -1 && secondIndex < parts.Length)
                                                 subtitle += StringDecoder.DecodeString(5396) + parts[secondIndex];
@@ -424,7 +426,7 @@ namespace App
                                 if (lastNotice.Date == DateTime.MinValue || !IsOlderThanLimitDays(lastNotice.Date, groupingElement))
                                 {
                                     currentGroup = new SortableItem();
-                                    currentGroup.AddText(XmlHelper.GetLocalizedText(groupingElement, StringDecoder.DecodeString(74004), StringDecoder.DecodeString(74043), ConfiguredApplication.Instance.AppSettingValue));
+                                    currentGroup.AddText(XmlHelper.GetAttributeText(groupingElement, StringDecoder.DecodeString(74004), StringDecoder.DecodeString(74043), ConfiguredApplication.Instance.AppSettingValue));
                                     containerCollection.Add(currentGroup);
                                     lastNotice = notice;
                                     noOfGroups++;
@@ -435,7 +437,7 @@ namespace App
                                 if (lastNotice.Date == DateTime.MinValue || !IsNewerThanMaxDays(lastNotice.Date, groupingElement))
                                 {
                                     currentGroup = new SortableItem();
-                                    currentGroup.AddText(XmlHelper.GetLocalizedText(groupingElement, StringDecoder.DecodeString(74054), StringDecoder.DecodeString(74097), ConfiguredApplication.Instance.AppSettingValue));
+                                    currentGroup.AddText(XmlHelper.GetAttributeText(groupingElement, StringDecoder.DecodeString(74054), StringDecoder.DecodeString(74097), ConfiguredApplication.Instance.AppSettingValue));
                                     containerCollection.Add(currentGroup);
                                     lastNotice = notice;
                                     noOfGroups++;
@@ -481,7 +483,7 @@ namespace App
                         {
                             // When this flag is configured, every group touched by a row is
                             // reversed. It overrides the per-date decisions made above.
-                            if (XmlHelper.GetBaseXmlAttribute(groupingElement, StringDecoder.DecodeString(74110), false))
+                            if (XmlHelper.GetBoolAttribute(groupingElement, StringDecoder.DecodeString(74110), false))
                                 currentGroup.Reversed = true;
                         }
                     }
@@ -653,7 +655,7 @@ namespace App
             // placeholder row, and headers that were dropped as duplicates are all removed from
             // the result. This works with a null groupingElement only if the attribute reader
             // allows null.
-            if (XmlHelper.GetBaseXmlAttribute(groupingElement, StringDecoder.DecodeString(74239), false))
+            if (XmlHelper.GetBoolAttribute(groupingElement, StringDecoder.DecodeString(74239), false))
             {
                 List<SortableItem> list = new List<SortableItem>();
 

@@ -8,6 +8,9 @@ namespace App
     using nornedex.General.Utilities;
     using System.IO;
     using System.Xml;
+    using App.Configuration;
+    using App.Files;
+    using Storage;
 
     public partial class PageRepository : IDocumentStore, IDocumentCache
     {
@@ -97,10 +100,10 @@ namespace App
                                 record.Document = document;
                             }
                         }
-                        record.Properties = XmlHelper.ReadProperties(document, text1);
+                        record.Properties = XmlHelper.GetChildValueTable(document, text1);
                         if (readId)
                         {
-                            record.RecordId = DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
+                            record.RecordId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
                         }
                         return record;
                     }
@@ -129,10 +132,10 @@ namespace App
                                 record.Document = document;
                             }
                         }
-                        record.Properties = XmlHelper.ReadProperties(document, text1);
+                        record.Properties = XmlHelper.GetChildValueTable(document, text1);
                         if (readId)
                         {
-                            record.RecordId = DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
+                            record.RecordId = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x14192)]);
                         }
                         return record;
                     }
@@ -151,7 +154,7 @@ namespace App
                 {
                     if (reader.Read())
                     {
-                        return DataAccess.ToBoolean(reader[StringDecoder.DecodeString(0x10ee7)]);
+                        return SqliteStore.ToBoolean(reader[StringDecoder.DecodeString(0x10ee7)]);
                     }
                 }
             }
@@ -225,7 +228,7 @@ namespace App
                     int value = int.Parse(text4);
                     // The file on disk is deleted only when SaveBlob reports success, so a failed
                     // save leaves it in place to be imported again.
-                    if (SaveBlob(new Guid(text6), text3, FileHelper.ReadFileBytes(text1), value, text5, string.IsNullOrEmpty(text7) ? Guid.Empty : new Guid(text7), true))
+                    if (SaveBlob(new Guid(text6), text3, FileHelper.ReadAllBytes(text1), value, text5, string.IsNullOrEmpty(text7) ? Guid.Empty : new Guid(text7), true))
                     {
                         FileHelper.DeleteFile(text1);
                     }
@@ -370,7 +373,7 @@ namespace App
                     {
                         // The name column is cast directly, so a NULL name throws an
                         // InvalidCastException.
-                        Category newCategory = new Category(DataAccess.ToInt32(reader[StringDecoder.DecodeString(0xf5e)]), (string)reader[StringDecoder.DecodeString(0x111ba)], DataAccess.ConvertValue(reader[StringDecoder.DecodeString(0x14c7c)]));
+                        Category newCategory = new Category(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0xf5e)]), (string)reader[StringDecoder.DecodeString(0x111ba)], SqliteStore.ConvertValue(reader[StringDecoder.DecodeString(0x14c7c)]));
                         categories.Add(newCategory);
                     }
                 }
@@ -386,7 +389,7 @@ namespace App
                     {
                         while (reader.Read())
                         {
-                            CategoryField field = new CategoryField(DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x13069)]), DataAccess.ToInt32(reader[StringDecoder.DecodeString(0x13080)]), (string)reader[StringDecoder.DecodeString(0x14d51)]);
+                            CategoryField field = new CategoryField(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x13069)]), SqliteStore.ToInt32(reader[StringDecoder.DecodeString(0x13080)]), (string)reader[StringDecoder.DecodeString(0x14d51)]);
                             category.Fields.Add(field);
                         }
                     }
