@@ -367,10 +367,7 @@ namespace App
                 }
                 else if (name == StringDecoder.DecodeString(163159))
                 {
-                    // From XML the thumbnail wraps an empty image holder placed in the node's view.
-                    ActionButton holder = ViewHelpers.CreateContextHolder(View);
-                    ViewHelpers.ConfigureTab(holder, View);
-                    e = new ThumbnailControl(this, xmlElement, holder, null, "", null);
+                    e = new ThumbnailControl(this, xmlElement);
                 }
                 else if (name == StringDecoder.DecodeString(440))
                 {
