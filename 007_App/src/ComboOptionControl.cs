@@ -399,7 +399,7 @@ namespace App
                                     // An item matches only when every filter value is equal to its
                                     // database column. A null result from the filter never equals
                                     // a string column value, so that item is rejected.
-                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(item.Name, pair.Key) != pair.Value))
+                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(item.Id, pair.Key) != pair.Value))
                                     {
                                         matches = false;
                                         break;
@@ -650,7 +650,7 @@ namespace App
                 {
                     // When several items match the search key, the last one wins. With no match
                     // the caption is cleared.
-                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(((ConfigEntry)item).Name, StringDecoder.DecodeString(97146)) == searchKey)
+                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(((ConfigEntry)item).Id, StringDecoder.DecodeString(97146)) == searchKey)
                     {
                         index = ViewHelpers.GetItems(Inner.ComboEditor).IndexOf(item);
                         caption = ((ConfigEntry)item).Name;

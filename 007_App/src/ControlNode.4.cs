@@ -378,7 +378,7 @@ namespace App
                     // remaining conditions are skipped.
                     foreach (XmlNode conditionNode in conditionNodes)
                     {
-                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Name);
+                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Id);
                         if (!condition.Evaluate())
                         {
                             removeItems.Add(item);
