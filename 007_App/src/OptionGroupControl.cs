@@ -330,7 +330,7 @@ namespace App
 		{
 			get
 			{
-				return MainView.IndexOfChild(headerLayout);
+				return ((ViewGroup)MainView).IndexOfChild(headerLayout);
 			}
 		}
 
