@@ -103,7 +103,7 @@ namespace Android.App
 
         public void SetContentView(int layoutResID) => window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
 
-        public void SetContentView(View view) => window.SetContentView(view);
+        public virtual void SetContentView(View view) => window.SetContentView(view);
 
         public virtual void Finish() => IsFinishing = true;
 
@@ -210,6 +210,12 @@ namespace Android.App
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
+    }
+
+    /// <summary>The app's process-wide context.</summary>
+    public class Application : ContextWrapper
+    {
+        public static Context Context { get; } = new Application();
     }
 
     public abstract class Service : ContextWrapper

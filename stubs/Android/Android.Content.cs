@@ -26,8 +26,33 @@ namespace Android.Content
             ClassName = className;
         }
 
+        internal ComponentName(string packageName, Type type) : this(packageName, type.FullName)
+        {
+            Type = type;
+        }
+
         public string PackageName { get; }
         public string ClassName { get; }
+
+        /// <summary>The class in this process, when the component is one of the app's own.</summary>
+        internal Type Type { get; }
+    }
+
+    [Flags]
+    public enum Bind
+    {
+        AutoCreate = 1,
+    }
+
+    public interface IServiceConnection : Android.Runtime.IJavaObject
+    {
+        void OnServiceConnected(ComponentName name, IBinder service);
+        void OnServiceDisconnected(ComponentName name);
+    }
+
+    public class ClipboardManager : Java.Lang.Object
+    {
+        public ClipData PrimaryClip { get; set; }
     }
 
     public class Intent : Java.Lang.Object
@@ -55,7 +80,7 @@ namespace Android.Content
         /// <summary>An explicit intent for the activity or service class.</summary>
         public Intent(Context packageContext, Type type)
         {
-            Component = new ComponentName(packageContext.PackageName, type.FullName);
+            Component = new ComponentName(packageContext.PackageName, type);
         }
 
         public Intent(Context packageContext, Java.Lang.Class cls) : this(packageContext, cls.Type)
@@ -162,19 +187,34 @@ namespace Android.Content
     {
         public class Item : Java.Lang.Object
         {
-            public Item(Android.Net.Uri uri)
+            public Item(string text)
             {
-                Uri = uri;
+                Text = text;
             }
 
+            public string Text { get; }
             public Android.Net.Uri Uri { get; }
         }
 
         readonly List<Item> items = new List<Item>();
 
+        ClipData(string label)
+        {
+            Label = label;
+        }
+
+        public string Label { get; }
+
         public int ItemCount => items.Count;
 
         public Item GetItemAt(int index) => items[index];
+
+        public static ClipData NewPlainText(string label, string text)
+        {
+            ClipData clip = new ClipData(label);
+            clip.items.Add(new Item(text));
+            return clip;
+        }
     }
 
     public enum DialogButtonType
@@ -186,6 +226,7 @@ namespace Android.Content
 
     public abstract class Context : Java.Lang.Object
     {
+        public const string ClipboardService = "clipboard";
         public const string InputMethodService = "input_method";
         public const string LocationService = "location";
         public const string NotificationService = "notification";
@@ -193,7 +234,7 @@ namespace Android.Content
         readonly Android.Content.PM.PackageManager packageManager;
         readonly Android.Content.Res.Resources resources = new Android.Content.Res.Resources();
         readonly ContentResolver contentResolver = new ContentResolver();
-        readonly Dictionary<string, Java.Lang.Object> services = new Dictionary<string, Java.Lang.Object>();
+        readonly Dictionary<string, Java.Lang.Object> systemServices = new Dictionary<string, Java.Lang.Object>();
 
         protected Context()
         {
@@ -224,24 +265,69 @@ namespace Android.Content
         {
         }
 
-        /// <summary>No host runs services yet: the service named by the intent is not created, and its component is answered, as on Android.</summary>
-        public virtual ComponentName StartService(Intent intent) => intent.Component;
+        // The app's services that run, one per class in the process, as on Android.
+        static readonly Dictionary<Type, Android.App.Service> services = new Dictionary<Type, Android.App.Service>();
+        static int startId;
+
+        static Android.App.Service RunningService(Intent intent)
+        {
+            Type type = intent.Component?.Type;
+            if (type == null)
+            {
+                return null;
+            }
+            lock (services)
+            {
+                if (!services.TryGetValue(type, out Android.App.Service service))
+                {
+                    service = (Android.App.Service)Activator.CreateInstance(type);
+                    services[type] = service;
+                    service.OnCreate();
+                }
+                return service;
+            }
+        }
+
+        /// <summary>Creates the app's service the intent names, when it does not run yet, and hands it the intent; null for another app's.</summary>
+        public virtual ComponentName StartService(Intent intent)
+        {
+            Android.App.Service service = RunningService(intent);
+            if (service == null)
+            {
+                return null;
+            }
+            service.OnStartCommand(intent, 0, System.Threading.Interlocked.Increment(ref startId));
+            return intent.Component;
+        }
+
+        /// <summary>Creates the app's service the intent names, when needed, and connects: the connection gets the binder that OnBind answers.</summary>
+        public virtual bool BindService(Intent service, IServiceConnection conn, Bind flags)
+        {
+            Android.App.Service running = RunningService(service);
+            if (running == null)
+            {
+                return false;
+            }
+            conn.OnServiceConnected(service.Component, running.OnBind(service));
+            return true;
+        }
 
         /// <summary>The system's service of that name, one per context; null for a name the device has not.</summary>
         public virtual Java.Lang.Object GetSystemService(string name)
         {
-            lock (services)
+            lock (systemServices)
             {
-                if (!services.TryGetValue(name, out Java.Lang.Object service))
+                if (!systemServices.TryGetValue(name, out Java.Lang.Object service))
                 {
                     service = name switch
                     {
+                        ClipboardService => new ClipboardManager(),
                         InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                         LocationService => new Android.Locations.LocationManager(),
                         NotificationService => new Android.App.NotificationManager(),
                         _ => null,
                     };
-                    services[name] = service;
+                    systemServices[name] = service;
                 }
                 return service;
             }

@@ -646,7 +646,10 @@ namespace Android.Graphics
         public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
         public static Typeface Serif { get; } = new Typeface("serif", TypefaceStyle.Normal);
 
-        public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
+        internal static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
+
+        /// <summary>The family of that name; null asks for the default one.</summary>
+        public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName ?? "sans-serif", style);
     }
 
     public enum Format

@@ -150,8 +150,6 @@ namespace Android.Views
             public bool HasFocus { get; }
         }
 
-        int minimumWidth;
-        int minimumHeight;
         bool focused;
 
         public View(Context context)
@@ -287,9 +285,28 @@ namespace Android.Views
         {
         }
 
-        public void SetMinimumWidth(int minWidth) => minimumWidth = minWidth;
+        public int MinimumWidth { get; private set; }
+        public int MinimumHeight { get; private set; }
 
-        public void SetMinimumHeight(int minHeight) => minimumHeight = minHeight;
+        public void SetMinimumWidth(int minWidth) => MinimumWidth = minWidth;
+
+        public void SetMinimumHeight(int minHeight) => MinimumHeight = minHeight;
+
+        /// <summary>Places the view in its parent; a change of size calls OnSizeChanged first, then OnLayout runs, as on Android.</summary>
+        public void Layout(int l, int t, int r, int b)
+        {
+            int oldWidth = Width, oldHeight = Height;
+            bool changed = l != Left || t != Top || r != Right || b != Bottom;
+            Left = l;
+            Top = t;
+            Right = r;
+            Bottom = b;
+            if (Width != oldWidth || Height != oldHeight)
+            {
+                OnSizeChanged(Width, Height, oldWidth, oldHeight);
+            }
+            OnLayout(changed, l, t, r, b);
+        }
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
@@ -317,7 +334,7 @@ namespace Android.Views
         /// <summary>As Android: the spec's size unless the spec leaves it open, then the minimum size.</summary>
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(DefaultSize(minimumWidth, widthMeasureSpec), DefaultSize(minimumHeight, heightMeasureSpec));
+            SetMeasuredDimension(DefaultSize(MinimumWidth, widthMeasureSpec), DefaultSize(MinimumHeight, heightMeasureSpec));
         }
 
         static int DefaultSize(int size, int measureSpec) => MeasureSpec.GetMode(measureSpec) == MeasureSpecMode.Unspecified ? size : MeasureSpec.GetSize(measureSpec);
