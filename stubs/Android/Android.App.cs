@@ -64,7 +64,8 @@ namespace Android.App
         public IWindowManager WindowManager => new Android.Views.WindowManager(Resources.DisplayMetrics);
         public Window Window => window;
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
-        public Intent Intent { get; set; } = new Intent();
+        /// <summary>The intent that started the activity; null for one that was not started through an intent.</summary>
+        public Intent Intent { get; set; }
         public string Title { get; set; }
         public bool IsFinishing { get; private set; }
         public View CurrentFocus => window.CurrentFocus;
