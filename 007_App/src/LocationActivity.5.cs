@@ -285,7 +285,7 @@ namespace App
 			}
 			catch (Exception ex)
 			{
-				Misc.HandleExceptionAndGetTraceLog(ConfiguredApplication.Instance.DataDirectory, ex);
+				Misc.LogException(ConfiguredApplication.Instance.DataDirectory, ex);
 				this.Preferences = new Result2(ex);
 			}
 		   return this.Preferences;
@@ -293,12 +293,12 @@ namespace App
 
 		public string GetString2(string simpleurl) 
 		{
-			return this.ConfigSource.ResolveSimpleURL(simpleurl);
+			return this.ConfigSource.GetInnerXml(simpleurl);
 		}
 		
       public XmlNodeList GetNodes(string simpleurl) 
       {
-         return this.ConfigSource.EvaluateXpath(simpleurl);
+         return this.ConfigSource.GetNodes(simpleurl);
       }
       
 		public void SubscribeEvent(string name, EventHandler eventhandler)

@@ -2,6 +2,8 @@ using System;
 using System.Collections.ObjectModel;
 using System.Resources;
 using System.Xml;
+using App.Configuration;
+using Storage;
 
 namespace App {
 	public partial class LocationActivity : global::App.ActivityBase, global::Android.Locations.ILocationListener {
@@ -120,7 +122,7 @@ namespace App {
 			bool result = false;
 			// Returns true only when the date row sees that neither the profile date nor the
 			// register date is today; every other row leaves the result false.
-			if (this.ConfigSource.GetNode (StringDecoder.DecodeString (148330))!=null) {
+			if (this.ConfigSource.SelectElement (StringDecoder.DecodeString (148330))!=null) {
 				if (node != null) {
 					bool created = false;
 					// The first call creates the rows in order; later calls relabel the existing
@@ -244,12 +246,12 @@ namespace App {
 			string outsyncMessage = null;
 			if (string.IsNullOrEmpty (dateValue)==false) {
 				isValid = true;
-				date = string.Format (StringDecoder.DecodeString (148591), (object)nornedex.General.Utilities.Misc.FormatDisplayDate (dateValue));
+				date = string.Format (StringDecoder.DecodeString (148591), (object)nornedex.General.Utilities.Misc.ToShortDateCompactFromString (dateValue));
 				if ((string.IsNullOrEmpty (changeValue)==false)) {
 					DateTime geoDate = nornedex.General.Utilities.Misc.ParseDate (dateValue);
 					if (nornedex.General.Utilities.Misc.ParseDate (changeValue) > geoDate) {
 						isOutOfSync=true;
-						outsyncMessage = string.Format (StringDecoder.DecodeString (148618), (object)nornedex.General.Utilities.Misc.FormatDisplayDate (changeValue));
+						outsyncMessage = string.Format (StringDecoder.DecodeString (148618), (object)nornedex.General.Utilities.Misc.ToShortDateCompactFromString (changeValue));
 					}
 				}
 

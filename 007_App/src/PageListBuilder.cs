@@ -31,7 +31,7 @@ namespace App
 				{
 					while (reader.Read())
 					{
-						pageId = App.DataAccess.ToLong(reader[App.StringDecoder.DecodeString(3934)]);
+						pageId = Storage.SqliteStore.ToInt64(reader[App.StringDecoder.DecodeString(3934)]);
 						string caption = reader[App.StringDecoder.DecodeString(109328)] == global::System.DBNull.Value ? "" : (string)reader[App.StringDecoder.DecodeString(109328)];
 						// knownIds is read from the registry after Clear, so it only gains ids as
 						// pages are added in this loop.
@@ -68,7 +68,7 @@ namespace App
 							{
 								// A DBNull image column would make this cast fail, so non-caption
 								// rows need stored image bytes.
-								imageData = global::nornedex.General.Utilities.Misc.CacheImage((byte[])reader[App.StringDecoder.DecodeString(79088)], pageId.ToString(), global::nornedex.General.Utilities.Misc.GetCacheDirectory(global::nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory));
+								imageData = global::nornedex.General.Utilities.Misc.ResolveBinaryContent((byte[])reader[App.StringDecoder.DecodeString(79088)], pageId.ToString(), global::nornedex.General.Utilities.Misc.GetCacheDirectory(global::nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory));
 							}
 							// Rows without image data get no button and are not registered, so
 							// they may appear on a later load.

@@ -23,12 +23,15 @@ using nornedex.General.Renderers.UIColorMapper;
 using nornedex.General.Services.Interfaces;
 using nornedex.General.Utilities;
 using nornedex.General.Services.Threading;
+using App.Configuration;
+using App.Files;
+using Storage;
 
 namespace nornedex.General.Forms
 {
     public partial class ConfiguredApplication
     {
-        private AppSettings database;
+        private XmlSettings database;
 
         private string cachedConfigValue;
 
@@ -375,7 +378,7 @@ namespace nornedex.General.Forms
                     XmlElement appSettingsNode_CN = ConfigDocument.Document.SelectSingleNode(StringDecoder.DecodeString(3120)) as XmlElement;
                     // An empty string is cached when the attribute is missing, so a missing
                     // attribute is not looked up again.
-                    cachedConfigValue = XmlHelper.GetAttribute(appSettingsNode_CN, StringDecoder.DecodeString(3147), "");
+                    cachedConfigValue = XmlHelper.ReadAttribute(appSettingsNode_CN, StringDecoder.DecodeString(3147), "");
                 }
                 return cachedConfigValue;
             }
@@ -416,7 +419,7 @@ namespace nornedex.General.Forms
                         // file entry is removed right after, so a second call finds nothing to
                         // install.
                         System.IO.File.Copy(fileContainer, runtimeFile, true);
-                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.EntryId);
+                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.Id);
                         detected = true;
                     }
                 }
@@ -458,7 +461,7 @@ namespace nornedex.General.Forms
                 {
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(3659) + GetApkPath());
                     //try to force a resolution of how to open the given media...
-                    PermissionChecker.OpenFile(viewOwner.Context, GetApkPath(),
+                    FileActions.ViewFile(viewOwner.Context, GetApkPath(),
                         theApp.Context.PackageName + StringDecoder.DecodeString(3698));
                     return;
                 }
@@ -469,7 +472,7 @@ namespace nornedex.General.Forms
                         AlertDialog alertDialog = sender as AlertDialog;
                         if (alertDialog != null)
                         {
-                            PermissionChecker.OpenFile(alertDialog.Context, GetApkPath(),
+                            FileActions.ViewFile(alertDialog.Context, GetApkPath(),
                                 theApp.Context.PackageName + StringDecoder.DecodeString(3698));
                         }
                     }
@@ -557,7 +560,7 @@ namespace nornedex.General.Forms
             }
         }
 
-        public AppSettings ConfigDocument
+        public XmlSettings ConfigDocument
         {
             get
             {
@@ -570,7 +573,7 @@ namespace nornedex.General.Forms
                 }
                 if (database == null)
                 {
-                    database = new AppSettings(databaseFileName);
+                    database = new XmlSettings(databaseFileName);
                 }
                 return database;
             }
