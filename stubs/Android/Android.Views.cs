@@ -231,6 +231,17 @@ namespace Android.Views
 
         public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
+        /// <summary>A click on the view: raises Click; true when a handler took it.</summary>
+        public bool PerformClick()
+        {
+            if (Click == null)
+            {
+                return false;
+            }
+            Click(this, EventArgs.Empty);
+            return true;
+        }
+
         /// <summary>A focusable view takes the focus and raises FocusChange.</summary>
         public bool RequestFocus()
         {
