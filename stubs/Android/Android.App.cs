@@ -64,7 +64,8 @@ namespace Android.App
         public IWindowManager WindowManager => new Android.Views.WindowManager(Resources.DisplayMetrics);
         public Window Window => window;
         public ScreenOrientation RequestedOrientation { get; set; } = ScreenOrientation.Unspecified;
-        public Intent Intent { get; set; } = new Intent();
+        /// <summary>The intent that started the activity; null for one that was not started through an intent.</summary>
+        public Intent Intent { get; set; }
         public string Title { get; set; }
         public bool IsFinishing { get; private set; }
         public View CurrentFocus => window.CurrentFocus;
@@ -103,7 +104,7 @@ namespace Android.App
 
         public void SetContentView(int layoutResID) => window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
 
-        public void SetContentView(View view) => window.SetContentView(view);
+        public virtual void SetContentView(View view) => window.SetContentView(view);
 
         public virtual void Finish() => IsFinishing = true;
 
@@ -210,6 +211,12 @@ namespace Android.App
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
+    }
+
+    /// <summary>The app's process-wide context.</summary>
+    public class Application : ContextWrapper
+    {
+        public static Context Context { get; } = new Application();
     }
 
     public abstract class Service : ContextWrapper
