@@ -12,6 +12,8 @@ using System.Xml;
 using Mono.Data.Sqlite;
 
 using nornedex.Android.UI;
+using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -207,7 +209,7 @@ namespace App
                     ClickRegisterableAdapter adapter = listView.Adapter as ClickRegisterableAdapter;
                     if (adapter != null)
                     {
-                        return adapter.AdapterLabel;
+                        return adapter.TabText;
                     }
                 }
                 return null;

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Xml;
 using nornedex.Android.UI;
 using nornedex.Android;
-using nornedex.Data.SQLite;
+using Storage;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.Utilities;
@@ -56,11 +56,11 @@ namespace App
                         ChildEntry lb = _cb.Choices[nIndex];
                         if (nIndex == 0)
                         {
-                            result = lb.Text;
+                            result = lb.Name;
                         }
                         else
                         {
-                            result += StringDecoder.DecodeString(4050) + lb.Text;
+                            result += StringDecoder.DecodeString(4050) + lb.Name;
                         }
                         nIndex++;
                     }
@@ -83,7 +83,7 @@ namespace App
                     OptionGroupControl optionGroup = PreferenceManager.Children[iIndex - 1] as OptionGroupControl;
                     if (optionGroup != null)
                     {
-                        int expectedCount = optionGroup.GetSelectionCount(StringDecoder.DecodeString(95167));
+                        int expectedCount = optionGroup.GetIntTotal(StringDecoder.DecodeString(95167));
                         if (expectedCount == 0)
                         {
                             result = StringDecoder.DecodeString(3888);
@@ -163,7 +163,7 @@ namespace App
                     if (optionGroup != null)
                     {
                         string valueText = GetValue();
-                        int expectedCount = optionGroup.GetSelectionCount(StringDecoder.DecodeString(95167));
+                        int expectedCount = optionGroup.GetIntTotal(StringDecoder.DecodeString(95167));
                         if (expectedCount > 0)
                         {
                             int actualCount = valueText.Replace(StringDecoder.DecodeString(75096), "").Split(new string[] { StringDecoder.DecodeString(59) }, StringSplitOptions.RemoveEmptyEntries).Length;

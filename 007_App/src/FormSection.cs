@@ -34,6 +34,8 @@ using nam = nornedex.General.Forms.ConfiguredApplication;
 using nornedex.General.NetMobile;
 using Android.Graphics.Pdf;
 using Calculations;
+using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -675,7 +677,7 @@ namespace App
                 string initialValues = XmlHelper.ReadAttribute(previous.Element, StringDecoder.DecodeString(160852), "");
                 if (!string.IsNullOrEmpty(initialValues))
                 {
-                    var parameters = nornedex.General.Utilities.Misc.SplitParameters(initialValues);
+                    var parameters = nornedex.General.Utilities.Misc.SplitLines(initialValues);
                     if (parameters != null)
                     {
                         char valueSeparator = ';';

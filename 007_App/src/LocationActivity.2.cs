@@ -17,6 +17,7 @@ namespace App
 	using Android.Support.V4.Content;
 	using Android.Graphics;
 	using Plugin.NFC;
+	using App.Configuration;
 
 	public partial class LocationActivity : ActivityBase, ILocationListener
 	{
@@ -126,7 +127,7 @@ namespace App
 							bool storageNeedsRequesting = ConfiguredApplication.Instance.GetListFlag();
 							FileLocation selection = ConfiguredApplication.Instance.GetListSelection();
 
-							field.ShowPicker(null, selection, kind, storageNeedsRequesting);
+							field.StartFilePicker(null, selection, kind, storageNeedsRequesting);
 						}
 					}
 					break;

@@ -7,6 +7,7 @@ using Android.Locations;
 using Android.Util;
 
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
@@ -186,9 +187,9 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			if (!string.IsNullOrEmpty(listSource))
 				{
 				lsTable = new ContextInfo(listSource);
-				lsTable.sValueField = arrDesired.Length > 3 ? arrDesired[3] : "";
-				lsTable.sWhereCondition = arrDesired.Length > 4 ? arrDesired[4] : "";
-				lsTable.sOrderBy = arrDesired.Length > 5 ? arrDesired[5] : "";
+				lsTable.SecondValue = arrDesired.Length > 3 ? arrDesired[3] : "";
+				lsTable.ThirdValue = arrDesired.Length > 4 ? arrDesired[4] : "";
+				lsTable.FourthValue = arrDesired.Length > 5 ? arrDesired[5] : "";
 				}
 			Guid idToFetch = Guid.Empty;
 			switch (nRefID)
@@ -278,10 +279,10 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 		FormXmlProcessor callerArgs = ConfiguredApplication.theApp.Callback.Value as FormXmlProcessor;
 		if (callerArgs != null)
 			{
-			string keyName = OptionGroupControl.GetKeyName(group.Element, nIndex);
+			string keyName = OptionGroupControl.GetColumnName(group.Element, nIndex);
 			XmlDocumentActivity mainActivity = this as XmlDocumentActivity;
-			ActionButton theButton = group.Rows[nRow].arrAllKeysAndAliases[nIndex] as ActionButton;
-			Guid caseGUID = (group.Rows[nRow].LinkedId != Guid.Empty) ? group.Rows[nRow].LinkedId : callerArgs.ContextId;
+			ActionButton theButton = group.Rows[nRow].Cells[nIndex] as ActionButton;
+			Guid caseGUID = (group.Rows[nRow].NodeGuid != Guid.Empty) ? group.Rows[nRow].NodeGuid : callerArgs.ContextId;
 			// The chosen case id is written onto the working document before it is copied, so the
 			// stored snapshot carries it.
 			callerArgs.WorkingDocument.DocumentElement.SetAttribute(StringDecoder.DecodeString(135505), caseGUID.ToString());
@@ -291,7 +292,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			XmlElement newOne = xmlRoot.CreateElement(keyName);
 
 			newOne.InnerXml = callerArgs.WorkingDocument.OuterXml;
-			newOne.SetAttribute(StringDecoder.DecodeString(6951), nornedex.General.Utilities.Misc.ToTimestampString(DateTime.Now));
+			newOne.SetAttribute(StringDecoder.DecodeString(6951), nornedex.General.Utilities.Misc.FormatTimestamp(DateTime.Now));
 
 			group.SetStoredValue(nRow, nIndex, newOne);
 

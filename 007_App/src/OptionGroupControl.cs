@@ -12,6 +12,8 @@ using System.Collections.ObjectModel;
 using System.Threading;
 using System.Xml;
 using View = Android.Views.View;
+using App.Configuration;
+using Storage;
 
 
 namespace App
@@ -328,7 +330,7 @@ namespace App
 		{
 			get
 			{
-				return MainView.IndexOfChild(headerLayout);
+				return ((ViewGroup)MainView).IndexOfChild(headerLayout);
 			}
 		}
 
@@ -517,7 +519,7 @@ namespace App
 						// second tap cannot start a selection while one is in progress.
 						optionsLayout.Enabled = false;
 
-						int index = ConfigEntry.IndexOfText(ViewHelpers.GetItems(((ComboBoxWithButtons)Rows[0].Cells[0]).ComboBox), state.selectedValue);
+						int index = ConfigEntry.IndexOfNameIgnoreCase(ViewHelpers.GetItems(((ComboBoxWithButtons)Rows[0].Cells[0]).ComboBox), state.selectedValue);
 
 						if (index == -1)
 						{
@@ -656,7 +658,7 @@ namespace App
 
 		private void AddOptionRow(ConfigEntry entry)
 		{
-			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetText(entry.Id), ConfiguredApplication.theApp.Store.GetEntryAttribute(entry.Id, StringDecoder.DecodeString(106344)), entry.Description, null, OnOptionChecked), optionsLayout);
+			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetText(entry.Id), ConfiguredApplication.theApp.Store.GetEntryAttribute(entry.Id, StringDecoder.DecodeString(106344)), entry.Name, null, OnOptionChecked), optionsLayout);
 		}
 
 
@@ -789,7 +791,7 @@ namespace App
 		protected void ApplyColumnWidth(int columnIndex, int percent, int availableWidth)
 		{
 			// Rounded, so 33 percent of 580 gives 191 (191.4 rounded).
-			int width = nornedex.General.Utilities.Misc.DivideRounded(percent * availableWidth, 100);
+			int width = nornedex.General.Utilities.Misc.DivideAndRound(percent * availableWidth, 100);
 			SetViewWidth(headerLabels[columnIndex], width);
 
 			foreach (FieldRowPanel row in rows)
@@ -1591,7 +1593,7 @@ namespace App
 
 							int itemValue = XmlHelper.GetIntAttribute(rowElement, hAttributeName + StringDecoder.DecodeString(115655), -1);
 
-							int indexOfRefBackup = ConfigEntry.IndexOfId(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
+							int indexOfRefBackup = ConfigEntry.FindIndexById(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
 
 							if (indexOfRefBackup != -1)
 							{
@@ -1604,7 +1606,7 @@ namespace App
 
 							int itemValue = XmlHelper.GetIntAttribute(rowElement, hAttributeName + StringDecoder.DecodeString(115655), -1);
 
-							int indexOfRefBackup = ConfigEntry.IndexOfId(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
+							int indexOfRefBackup = ConfigEntry.FindIndexById(ViewHelpers.GetItems(formHost.GetComboBoxEx()), itemValue);
 
 							if (indexOfRefBackup != -1)
 							{
@@ -2353,7 +2355,7 @@ namespace App
 			{
 				Owner.ApplyDefaults(true);
 				ComboBoxEx comboBox = ((ComboBoxWithButtons)Owner.Rows[0].Cells[0]).ComboBox;
-				selectedIndex = ConfigEntry.IndexOfText(ViewHelpers.GetItems(comboBox), selectedValue);
+				selectedIndex = ConfigEntry.IndexOfNameIgnoreCase(ViewHelpers.GetItems(comboBox), selectedValue);
 				ViewHelpers.RemoveFromParent(container);
 				Owner.defaultApplied = true;
 				Owner.AssignOption(checkBox, selectedIndex);

@@ -1,5 +1,8 @@
 using System;
 using System.Xml;
+using App.Configuration;
+using App.Files;
+using Storage;
 
 namespace App {
     public class PageImageLoader {
@@ -28,7 +31,7 @@ namespace App {
                 return Resolve(-1, fileName, (new Guid()));
             }
             else {
-                string file = XmlHelper.GetAttributeValue(element, StringDecoder.DecodeString(63837), null);
+                string file = XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(63837), null);
                 if (!string.IsNullOrEmpty(file)) {
                     // The attribute value is appended to the images directory without checking
                     // that the file exists.
@@ -144,8 +147,8 @@ namespace App {
                             // Only the first row is used. The image path is the store directory
                             // combined with the row's numeric id, not with fileName.
                             while (reader.Read()) {
-                                long recordId = DataAccess.ToInt64(reader[StringDecoder.DecodeString(3934)]);
-                                string imagePath = nornedex.General.Utilities.Misc.CombineFileName(nornedex.General.Utilities.Misc.GetStoreDirectory(nornedex.General.Forms.ConfiguredApplication.theApp.DataDirectory), recordId.ToString());
+                                long recordId = SqliteStore.ToInt64(reader[StringDecoder.DecodeString(3934)]);
+                                string imagePath = nornedex.General.Utilities.Misc.BuildFilePath(nornedex.General.Utilities.Misc.GetStoragePath(nornedex.General.Forms.ConfiguredApplication.theApp.DataDirectory), recordId.ToString());
                                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(64321) + imagePath);
                                 return new PageImage(imagePath, fileName);
                             }

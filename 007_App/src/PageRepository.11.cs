@@ -14,7 +14,7 @@ using nornedex.General.DynamicalEntities;
 using nornedex.General.DataTransfer.XmlSetting;
 using nornedex.General.DataTransfer.MessageBox;
 using nornedex.General.Entities;
-using nornedex.General.DataBaseAccess.SqlServer;
+using Storage;
 using nornedex.General.XmlReport.Entities;
 using nornedex.General.Images;
 using nornedex.General.Forms.UserControls;
@@ -23,6 +23,8 @@ using nornedex.General.Forms;
 using nornedex.General.Forms.XmlSetting.Actions.Controls.ActionControlInputs;
 using nornedex.General.Network;
 using nornedex.General.Utilities;
+using App.Configuration;
+using App.Files;
 
 
 namespace App
@@ -83,15 +85,15 @@ namespace App
         {
             if (date.Date == DateTime.Today.Date)
             {
-                return XmlHelper.GetText(element, StringDecoder.DecodeString(89549), StringDecoder.DecodeString(68253), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
+                return XmlHelper.GetAttributeText(element, StringDecoder.DecodeString(89549), StringDecoder.DecodeString(68253), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
             }
             else if (date.Date == DateTime.Today.Date.AddDays(1))
             {
-                return XmlHelper.GetText(element, StringDecoder.DecodeString(89560), StringDecoder.DecodeString(68276), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
+                return XmlHelper.GetAttributeText(element, StringDecoder.DecodeString(89560), StringDecoder.DecodeString(68276), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
             }
             else if (date.Date == DateTime.Today.Date.AddDays(-1))
             {
-                return XmlHelper.GetText(element, StringDecoder.DecodeString(89577), StringDecoder.DecodeString(89596), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
+                return XmlHelper.GetAttributeText(element, StringDecoder.DecodeString(89577), StringDecoder.DecodeString(89596), nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
             }
             return nornedex.General.Utilities.Misc.FormatDate(date);
         }

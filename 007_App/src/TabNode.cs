@@ -5,6 +5,9 @@ using nornedex.General.Forms;
 using Android.Views;
 using Android.Widget;
 using nornedex.Android.UI;
+using App.Configuration;
+using App.Files;
+using Storage;
 
 namespace App
 {

@@ -8,6 +8,8 @@ using Android.Views;
 using Android.Widget;
 
 using nornedex.General.Forms;
+using App.Configuration;
+using Storage;
 
 namespace App
 {

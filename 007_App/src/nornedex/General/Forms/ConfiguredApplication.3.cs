@@ -9,6 +9,7 @@ using Android.Views;
 using App;
 using nornedex.General.Utilities;
 using Intent = Android.Content.Intent;
+using Storage;
 
 namespace nornedex.General.Forms
 {
@@ -22,7 +23,7 @@ namespace nornedex.General.Forms
 			set { pendingIds = value; }
 		}
 
-		public Android.Content.Res.Resources AppResources
+		public global::Android.Content.Res.Resources AppResources
 		{
 			get 
             {
@@ -127,9 +128,9 @@ namespace nornedex.General.Forms
 					{
 						if (this.InvokingNugget.InvokingTableColumn >= 0)
 						{
-							if (this.InvokingNugget.InvokingTableColumn < table.Rows[this.InvokingNugget.InvokingTableRow].Views.Length)
+							if (this.InvokingNugget.InvokingTableColumn < table.Rows[this.InvokingNugget.InvokingTableRow].Cells.Length)
 							{
-								return table.Rows[this.InvokingNugget.InvokingTableRow].Views[this.InvokingNugget.InvokingTableColumn];
+								return table.Rows[this.InvokingNugget.InvokingTableRow].Cells[this.InvokingNugget.InvokingTableColumn];
 							}
 						}
 					}
@@ -161,7 +162,7 @@ namespace nornedex.General.Forms
 			else return null;
 		}
 
-		public void StartWithLogin(string configFile, string databaseName, string databasePassword, string appName, LoginOptions notificationIcon, int tabsId, int contentId, Android.App.Activity startActivity)
+		public void StartWithLogin(string configFile, string databaseName, string databasePassword, string appName, LoginOptions notificationIcon, int tabsId, int contentId, global::Android.App.Activity startActivity)
 		{
 			try
 			{
@@ -271,9 +272,9 @@ namespace nornedex.General.Forms
 			}
 		}
 
-		private void HandleRaiseThrowable(object sender, Android.Runtime.RaiseThrowableEventArgs e)
+		private void HandleRaiseThrowable(object sender, global::Android.Runtime.RaiseThrowableEventArgs e)
 		{
-			Misc.LogToFile(Instance.DataDirectory, e.Exception.ToString());
+			Misc.WriteLog(Instance.DataDirectory, e.Exception.ToString());
 		}
 
 		private void InitializeLogging(string dbName, string dbPassword, bool reconfigure)
@@ -288,7 +289,7 @@ namespace nornedex.General.Forms
                         this.CloseSession();
                 }
 
-                dataStore = new PageRepository(dbName, dbPassword, DataDirectory, Misc.GetStoragePath(DataDirectory), Misc.GetImagesPath(DataDirectory));
+                dataStore = new PageRepository(dbName, dbPassword, DataDirectory, Misc.GetStoragePath(DataDirectory), Misc.GetImagesDirectory());
                 if (reconfigure)
                 {
                     EnsureSession();
@@ -409,7 +410,7 @@ namespace nornedex.General.Forms
 				// Guid.Empty is returned then.
 				foreach (Guid existingGuid in existingGuids)
 				{
-					if (Store.GetIdByGuid(existingGuid) == pageItem.Id)
+					if (Store.GetIdByGuid(existingGuid) == pageItem.Index)
 					{
 						createPage = false;
 						break;
