@@ -277,7 +277,7 @@ namespace App
         public void PositionChildren()
         {
             int width = renderer.Item.Width;
-            int margin = renderer.ScaleWidth(Layout.Margin);
+            int margin = renderer.ScaleWidth(App.Layout.Margin);
 
             // The status icon sits at a fixed x offset of 50 and is centred vertically in the
             // tallest child.

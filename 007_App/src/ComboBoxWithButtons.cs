@@ -292,9 +292,9 @@ namespace App
 
         public void LayoutChildren()
         {
-            int trailingIconsWidth = browseButton.Width + Layout.Margin;
+            int trailingIconsWidth = browseButton.Width + App.Layout.Margin;
             if (addButton != null)
-                trailingIconsWidth += addButton.Width + Layout.Margin;
+                trailingIconsWidth += addButton.Width + App.Layout.Margin;
             // The combo box takes whatever width the row leaves after the trailing buttons and
             // their margins. For example, with a 400 px row, a 48 px browse button, a 48 px add
             // button and a margin of 8, it gets 400 - (56 + 56) = 288.
@@ -308,7 +308,7 @@ namespace App
             ViewHelpers.SetPosition(comboBox, 0, (height - comboBox.Height) / 2);
             ViewHelpers.SetPosition(browseButton, comboBox.Width + 1, (height - browseButton.Height) / 2);
             if (addButton != null)
-                ViewHelpers.SetPosition(addButton, browseButton.Right + Layout.Margin, (height - addButton.Height) / 2);
+                ViewHelpers.SetPosition(addButton, browseButton.Right + App.Layout.Margin, (height - addButton.Height) / 2);
 
         }
 

@@ -179,7 +179,7 @@ namespace App
             ViewHelpers.SetMinimumWidth(yearComboBox, monthComboBox.Width);
             // PanelHeight is the month box height, so this offset is always 0.
             ViewHelpers.SetPosition(monthComboBox, 0, (PanelHeight - monthComboBox.Height) / 2);
-            ViewHelpers.SetPosition(yearComboBox, monthComboBox.Right + editor.ScaleWidth(Layout.Margin),
+            ViewHelpers.SetPosition(yearComboBox, monthComboBox.Right + editor.ScaleWidth(App.Layout.Margin),
                     (PanelHeight - monthComboBox.Height) / 2);
         }
     }

@@ -727,8 +727,8 @@ namespace App
       {
         // searchIcon is placed relative to linkIcon and only inside this block, so it is never
         // positioned when there is no link icon.
-        ViewHelpers.SetPosition(this.linkIcon, firstview.Right + this.node.ScaleWidth(Layout.Margin), (this.ContentHeight - this.linkIcon.Height) / 2);
-        ViewHelpers.SetPosition(this.searchIcon, this.linkIcon.Right + this.node.ScaleWidth(Layout.Margin), (this.ContentHeight - this.linkIcon.Height) / 2);
+        ViewHelpers.SetPosition(this.linkIcon, firstview.Right + this.node.ScaleWidth(App.Layout.Margin), (this.ContentHeight - this.linkIcon.Height) / 2);
+        ViewHelpers.SetPosition(this.searchIcon, this.linkIcon.Right + this.node.ScaleWidth(App.Layout.Margin), (this.ContentHeight - this.linkIcon.Height) / 2);
       }
     }
 

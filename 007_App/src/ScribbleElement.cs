@@ -341,7 +341,7 @@ namespace App
 					return ScribbleElement.LoadStatus.NotFound;
 				}
 
-				SettingsDocument settings = ConfiguredApplication.Instance.LoadSettingsDocument(this.pageImage.Index);
+				Annotation.MatrixTransformState settings = ConfiguredApplication.Instance.LoadSettingsDocument(this.pageImage.Index);
 				
 				// Each pass decodes the file at the current sample size. After a failed pass the
 				// sample size becomes 2^attempts: after pass 1 it is 2, after pass 2 it is 4,

@@ -489,7 +489,7 @@ namespace nornedex.General.Forms
 
             TextMeasurer measurer = TextMeasurer.Create(combo);
 
-            int addedWidth = nugget.ScaleWidth(Layout.ComboBoxExtraWidth);
+            int addedWidth = nugget.ScaleWidth(App.Layout.ComboBoxExtraWidth);
 
             foreach (var item in ViewHelpers.GetItems(combo))
             {
