@@ -33,7 +33,7 @@ namespace App
 			IDialogHost dialogHost = this.Activity as IDialogHost;
 			IDialogSettingsProvider settingsProvider = this.Activity as IDialogSettingsProvider;
 			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.GetIntValue, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.CountPreviousSiblings(), Root.Level);
-			this.BindView(this.MainView);
+			this.setWidgetSize(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
 			this.Activity.Root.AddSourcedChoice(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
 		}
