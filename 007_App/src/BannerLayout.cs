@@ -71,9 +71,9 @@ namespace App
                     {
                         textString = textString.Replace(StringDecoder.DecodeString(172987), ConfiguredApplication.theApp.ReleaseChannel);
                     }
-                    theTextView = ViewHelpers.CreatePrimaryLabel(OwnerForm.TextStyle, textString, AlertLevel.Warning);
+                    theTextView = ViewHelpers.CreatePrimaryLabel(OwnerForm.Host, textString, AlertLevel.Warning);
                     ViewHelpers.ResetStyledLabel(theTextView);
-                    SetTextButtonFont(theTextView);
+                    setWidgetAbsoluteSize(theTextView);
                 }
             }
 
@@ -134,23 +134,23 @@ namespace App
         }
 
 
-        public override void UpdateLayout(int top, int panelWidth)
+        public override void LayoutItem(int top, int panelWidth)
         {
             if (imageView != null)
             {
                 // The image is centred between the margins. For example, panel 400, margin 10 and
                 // image 200 give a left of 10 + (380 - 200) / 2 = 100.
-                ViewHelpers.SetPosition((View)imageView, Layout.Margin + (panelWidth - 2 * Layout.Margin - imageView.Width) / 2, top);
+                ViewHelpers.SetPosition((View)imageView, App.Layout.Margin + (panelWidth - 2 * App.Layout.Margin - imageView.Width) / 2, top);
             }
             if (theTextView != null)
             {
                 // The caption starts at the banner top unless an image is present, in which case
                 // it sits below the image after a scaled gap.
-                int textLeft = CenteredLeft(theTextView, panelWidth, panelWidth);
+                int textLeft = getCaptionLeft(theTextView, panelWidth, panelWidth);
                 int textTop = top;
                 if (imageView != null)
                 {
-                    textTop = imageView.Bottom + ScaleHeight(Layout.ImageTextGap);
+                    textTop = imageView.Bottom + ScaleHeight(App.Layout.ImageTextGap);
                 }
                 ViewHelpers.SetPosition((View)theTextView, textLeft, textTop);
             }
@@ -190,14 +190,14 @@ namespace App
             }
         }
 
-        public override void ReleaseResources()
+        public override void OnBindComplete()
         {
             if (imageView != null)
             {
                 // The bitmap is cleared from the view before base resources are released.
                 ViewHelpers.SetImageBitmapIfPresent(imageView, null);
             }
-            base.ReleaseResources();
+            base.OnBindComplete();
         }
 
     }

@@ -168,7 +168,7 @@ namespace App
             }
         }
 
-        public override void UpdateLayout(int top, int panelWidth)
+        public override void LayoutItem(int top, int panelWidth)
         {
             int xpos = top;
             int x = 0;
@@ -188,16 +188,16 @@ namespace App
                 {
                     if ((i % 2) == 0)
                     {
-                        x = midLine - Buttons[i].Width-Layout.Margin;
+                        x = midLine - Buttons[i].Width-App.Layout.Margin;
                     }
                     else
                     {
-                        x = midLine+Layout.Margin;
+                        x = midLine+App.Layout.Margin;
                     }
                     ViewHelpers.SetPosition((View)Buttons[i], x, xpos);
                     if ((i % 2) == 1)
                     {
-                        xpos += Buttons[i].Height + Layout.ButtonSpacing;
+                        xpos += Buttons[i].Height + App.Layout.ButtonSpacing;
                     }
                 }
                 return;
@@ -211,18 +211,18 @@ namespace App
             {
                 if ((i % numColumns) == 0)
                 {
-                    x = Layout.Margin;
+                    x = App.Layout.Margin;
                 }
                 else
                 {
-                    x += buttonWidth + Layout.Margin;
+                    x += buttonWidth + App.Layout.Margin;
                 }
                 ViewHelpers.SetPosition((View)Buttons[i], x, xpos);
                 // The row advances after the last column, by the height of that column's button.
                 if ((i % numColumns) == (numColumns - 1))
                 {
-                    xpos += Buttons[i].Height + Layout.ButtonSpacing;
-                    x = Layout.Margin;
+                    xpos += Buttons[i].Height + App.Layout.ButtonSpacing;
+                    x = App.Layout.Margin;
                 }
             }
         }
@@ -230,7 +230,7 @@ namespace App
         /// <summary>
         /// The flag drives visibility of every button, not their enabled state.
         /// </summary>
-        public override void SetAllEnabled(bool visible)
+        public override void SetEnabledState(bool visible)
         {
             if (Buttons != null)
             {
@@ -242,7 +242,7 @@ namespace App
 
         }
 
-        public override void ResetAll()
+        public override void DetachViews()
         {
             if (Buttons == null) return;
             foreach (ButtonEx theButton in Buttons)

@@ -663,7 +663,7 @@ namespace App
 										Dictionary<string, string> Styles = new Dictionary<string, string>();
 										StyleParser.Parse(Styles, Style);
 										ControlNode.LayoutMargins Margins = new ControlNode.LayoutMargins(100F, 0F);
-										_form.RootControl.ApplyStyles(StyledView, Styles, "", Margins);
+										_form.Item.ApplyStyles(StyledView, Styles, "", Margins);
 									}
 								}
 								// The delete image is added only to the first row, at a weight of
@@ -948,9 +948,9 @@ namespace App
 							}
 							// Each upload field is written into the place given by its parent and
 							// sibling entries in the configuration.
-							XmlNode ParentNode = field.OwnerForm.FindParentNode((XmlElement)processor.WorkingDocument.DocumentElement.FirstChild, processor.WorkingDocument, ParentName);
-							XmlNode InsertNode = field.OwnerForm.FindInsertNode(processor.WorkingDocument.DocumentElement, processor.WorkingDocument, ParentNode, SiblingName);
-							field.OwnerForm.InsertElement(processor.WorkingDocument.DocumentElement, InsertNode, FieldName, FieldElement, true, processor.WorkingDocument);
+							XmlNode ParentNode = field.OwnerForm.GetOrCreateSection((XmlElement)processor.WorkingDocument.DocumentElement.FirstChild, processor.WorkingDocument, ParentName);
+							XmlNode InsertNode = field.OwnerForm.GetOrCreateChild(processor.WorkingDocument.DocumentElement, processor.WorkingDocument, ParentNode, SiblingName);
+							field.OwnerForm.ReplaceNode(processor.WorkingDocument.DocumentElement, InsertNode, FieldName, FieldElement, true, processor.WorkingDocument);
 						}
 					}
 				}

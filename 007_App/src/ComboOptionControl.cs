@@ -73,7 +73,7 @@ namespace App
 
                     }
 
-                    UploadFieldBase field = Activity.FindField(fieldName, FindSiblingIndex(), Configuration.Scope) as UploadFieldBase;
+                    UploadFieldBase field = Activity.FindField(fieldName, CountPreviousSiblings(), Root.Level) as UploadFieldBase;
                     if ( !object.ReferenceEquals(field, null))
                     {
                         // Registering here makes this combo depend on each linked field that is
@@ -286,7 +286,7 @@ namespace App
 
             if (!(isSelected))
             {
-                FillItems(this);
+                PopulateOptions(this);
                 if ((source.StartsWith(StringDecoder.DecodeString(96631))))
                 {
                     if ((Inner.ComboEditor.SelectedIndex == -1))
@@ -338,7 +338,7 @@ namespace App
                                             string[] parts = reference.Split(new string[] { StringDecoder.DecodeString(4050) }, StringSplitOptions.None);
                                             string fieldName = parts[0];
                                             string columnName = parts[1];
-                                            string fieldValue = Activity.ReadString(fieldName, FindSiblingIndex(), PreferenceManager.Configuration.Scope);
+                                            string fieldValue = Activity.ReadString(fieldName, CountPreviousSiblings(), Root.Level);
                                             if ((!string.IsNullOrEmpty(fieldValue)))
                                             {
                                                 int id = -1;
@@ -362,7 +362,7 @@ namespace App
                                 // The depth is set so the template expands against this row's
                                 // sibling index. It is put back to 0 afterwards, but if
                                 // ExpandTemplate throws, the depth is not reset.
-                                Layout.SetDepth(FindSiblingIndex());
+                                Layout.SetDepth(CountPreviousSiblings());
                                 result = parent.Layout.ExpandTemplate(expression, positions, OwnerForm.Activity as XmlDocumentActivity, null);
                                 Layout.SetDepth(0);
                             }
@@ -399,7 +399,7 @@ namespace App
                                     // An item matches only when every filter value is equal to its
                                     // database column. A null result from the filter never equals
                                     // a string column value, so that item is rejected.
-                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(item.Name, pair.Key) != pair.Value))
+                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(item.Id, pair.Key) != pair.Value))
                                     {
                                         matches = false;
                                         break;
@@ -416,7 +416,7 @@ namespace App
                                 SetValue(item.Name.ToString());
                                 if ((item.Name.ToString() != previous))
                                 {
-                                    OwnerForm.NotifyValueChanged(this, 0);
+                                    OwnerForm.NotifyChanged(this, 0);
                                 }
 
                                 return;
@@ -431,7 +431,7 @@ namespace App
                 SetValue(StringDecoder.DecodeString(2701));
                 if ((previous != StringDecoder.DecodeString(2701)))
                 {
-                    OwnerForm.NotifyValueChanged(this, 0);
+                    OwnerForm.NotifyChanged(this, 0);
                 }
 
                 return;
@@ -453,7 +453,7 @@ namespace App
 
             if (!(isSelected))
             {
-                FillItems(this);
+                PopulateOptions(this);
                 if ((source.StartsWith(StringDecoder.DecodeString(96631))))
                 {
                     if ((Inner.ComboEditor.SelectedIndex == -1))
@@ -476,11 +476,11 @@ namespace App
                 // The first two characters of the context id are read as hexadecimal, so this
                 // throws when the id is shorter than two characters or does not start with two hex
                 // digits. The result always lies between 0 and 255.
-                int contextNumber = int.Parse(((!object.ReferenceEquals(documentActivity, null) ? documentActivity.HandlerContext : subDocument.Document).ContextId.ToString().Substring(0, 2), NumberStyles.HexNumber));
+                int contextNumber = int.Parse((!object.ReferenceEquals(documentActivity, null) ? documentActivity.HandlerContext : subDocument.Document).ContextId.ToString().Substring(0, 2), NumberStyles.HexNumber);
                 int offset = 0;
                 if ((!object.ReferenceEquals(documentActivity, null)))
                 {
-                    string offsetText = documentActivity.ReadString(StringDecoder.DecodeString(96935), FindSiblingIndex(), Configuration.Scope);
+                    string offsetText = documentActivity.ReadString(StringDecoder.DecodeString(96935), CountPreviousSiblings(), Root.Level);
                     if ((!string.IsNullOrEmpty(offsetText)))
                     {
                         // A value that is not an integer leaves offset at 0 because TryParse
@@ -592,7 +592,7 @@ namespace App
         public override void LayoutItem(int top, int width)
         {
             Inner.SetLayoutWidth(width - 2 * App.Layout.Margin);
-            ArrangeRow(top, PrefixView, MainView, width, true);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
         }
 
         internal void Rebind()
@@ -650,7 +650,7 @@ namespace App
                 {
                     // When several items match the search key, the last one wins. With no match
                     // the caption is cleared.
-                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(((ConfigEntry)item).Name, StringDecoder.DecodeString(97146)) == searchKey)
+                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(((ConfigEntry)item).Id, StringDecoder.DecodeString(97146)) == searchKey)
                     {
                         index = ViewHelpers.GetItems(Inner.ComboEditor).IndexOf(item);
                         caption = ((ConfigEntry)item).Name;
@@ -693,7 +693,7 @@ namespace App
                 string value = GetValue();
                 if ((!string.IsNullOrEmpty(value)))
                 {
-                    string amountText = ApplicationConfig.Store.ResolveAmount(value);
+                    string amountText = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveAmount(value);
                     decimal amount;
                     if (ViewHelpers.TryParseDecimal(amountText, out amount, null))
                     {

@@ -7,6 +7,7 @@ using Android.Widget;
 using Android.Views;
 using NCalc;
 using App.Configuration;
+using nornedex.Android.UI;
 
 namespace App
 {
@@ -77,9 +78,9 @@ namespace App
             return defaultValue;
         }
 
-        public bool GetBoolAttribute(string name, bool defaultValue)
+        public bool GetBoolAttribute(string name, bool defaultvalue)
         {
-            return XmlHelper.GetBoolAttribute((System.Xml.XmlElement)this.xmlElement, name, defaultValue);
+            return XmlHelper.GetBoolAttribute((System.Xml.XmlElement)this.xmlElement, name, defaultvalue);
         }
         #endregion
 
@@ -388,6 +389,28 @@ namespace App
                     return false;
             }
         }
+        /// <summary>
+        ///     Returns true if this node has content or events attached to it
+        /// </summary>
+        public bool HasContent
+        {
+            get
+            {
+                string formEvent = ReadAttribute(StringDecoder.DecodeString(105747), "");
+                string firstEvent = ReadAttribute(StringDecoder.DecodeString(160446), "");
+                // Without the flag, a meaningful form event, a first event, a positive count or
+                // the other attribute, content depends only on the last attribute being non-empty.
+                if (!GetBoolAttribute(StringDecoder.DecodeString(63583), false)
+                    && (String.IsNullOrEmpty(formEvent) || formEvent == StringDecoder.DecodeString(2701))
+                    && String.IsNullOrEmpty(firstEvent)
+                    && GetIntAttribute(StringDecoder.DecodeString(162474), -1) <= 0
+                    && String.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(162519), "")))
+                    return !String.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(160491), ""));
+                // Any one of the checked attributes being set counts as content.
+                return true;
+            }
+        }
+
         public bool IsValid
         {
             get { return isValid; }
@@ -405,8 +428,8 @@ namespace App
                 // them from its parent, which must then be a ControlNode, or the cast fails.
                 if (this is TabNode && !string.IsNullOrEmpty(Name))
                 {
-                    siblingIndex = ((TabNode)this).FindSiblingIndex();
-                    level = ((TabNode)this).Configuration.Level;
+                    siblingIndex = ((TabNode)this).CountPreviousSiblings();
+                    level = ((TabNode)this).Root.Level;
                 }
                 else if (this is ControlNode)
                 {
@@ -645,7 +668,7 @@ namespace App
                     // Any node that is not a TabNode is assumed to be a ControlNode here, so a
                     // Dependent node of another type would fail this cast.
                     FormSection section = (node is TabNode ? (
-                        (TabNode)node).Configuration : (
+                        (TabNode)node).Root : (
                         (ControlNode)node).Configuration);
                     if (sections.IndexOf(section) == -1)
                     {

@@ -40,7 +40,7 @@ namespace App
             string sText = GetAttributeText(StringDecoder.DecodeString(68316), "");
             if (!string.IsNullOrEmpty(sText))
             {
-                _md_txtTextDesignatingOT = this.CreateSecondaryLabel(AlertLevel.Info);
+                _md_txtTextDesignatingOT = this.createSecondaryNuggetLabel(AlertLevel.Info);
                 ViewHelpers.ConfigureTab(_md_txtTextDesignatingOT, parent);
                 _md_txtTextDesignatingOT.Text = sText;
             }
@@ -51,7 +51,7 @@ namespace App
             {
                 if (_nZonePhotoId == -1)
                 {
-                    _md_cbPhotoZone = ViewHelpers.CreateComboBoxFromContext(AppHost.CurrentActivity);
+                    _md_cbPhotoZone = ViewHelpers.CreateComboBoxFromContext(Activity);
                     ViewHelpers.ConfigureTab(_md_cbPhotoZone, parent);
                     ConfiguredApplication.Instance.Store.SetComboBoxAdapter(_md_cbPhotoZone, -2, null, false,
                         ComboBoxOptions.None);
@@ -61,7 +61,7 @@ namespace App
             if (_eUitradingobjectphotos == ViewState.Visible || _eUitradingobjectphotos == ViewState.Disabled || 
                     _eUitradingobjectphotos == ViewState.Focused)
             {
-                _md_cbTradingObjectPhoto = ViewHelpers.CreateComboBoxFromContext(AppHost.CurrentActivity);
+                _md_cbTradingObjectPhoto = ViewHelpers.CreateComboBoxFromContext(Activity);
                 ViewHelpers.ConfigureTab(_md_cbTradingObjectPhoto, parent);
                 ConfiguredApplication.Instance.Store.SetComboBoxAdapter(_md_cbTradingObjectPhoto, -6);
                 ViewHelpers.SetSize((View)_md_cbTradingObjectPhoto, _md_cbTradingObjectPhoto.Width, _md_cbTradingObjectPhoto.Height);
@@ -79,7 +79,7 @@ namespace App
         /// Returns true only for this row's own controls, so clicks on them are treated as handled
         /// here.
         /// </summary>
-        public override bool HandleItemClick(View view)
+        public override bool ContainsView(View view)
         {
             if (view == _md_cbPhotoZone || view == _md_txtTextDesignatingOT || 
                     (view == _md_cbTradingObjectPhoto || view == _md_btnOk))
@@ -146,7 +146,7 @@ namespace App
                         if (_eUitradingobjectphotos == ViewState.Focused)
                         {
                             manipulationDia.PrepareXmlDocument();
-                            manipulationDia.HandlerContext.SetupCurrentNugget(_nTradingObjectPhotoId, BindingContext.eCustomZone.CustomZoneFromCustomizationKey,
+                            manipulationDia.HandlerContext.SetupCurrentNugget(_nTradingObjectPhotoId, Layout.eCustomZone.CustomZoneFromCustomizationKey,
                                     true, Layout);
                         }
                         manipulationDia.HandlerContext.CurrentNuggetSetCustomZoneId(_nTradingObjectPhotoId);
@@ -215,14 +215,14 @@ namespace App
         /// <summary>
         /// The button always exists after construction, so the bottom edge is taken from it.
         /// </summary>
-        public override int BottomEdge
+        public override int Width
         {
             get
             {
                 return _md_btnOk.Bottom;
             }
         }
-        public override int TopEdge
+        public override int Height
         {
             get
             {
@@ -237,7 +237,7 @@ namespace App
             get
             {
                 // For example, a top of 40 and a bottom of 200 give a height of 160.
-                return BottomEdge - TopEdge;
+                return Width - Height;
             }
         }
         public bool IsEmpty
@@ -279,7 +279,7 @@ namespace App
         /// Stacks the present controls top to bottom from absoluteScrollPosition, each separated by
         /// RelativeMargin, and places the button last.
         /// </summary>
-        public override void LayoutChildren(int absoluteScrollPosition, int parentResolutionWidth)
+        public override void LayoutItem(int absoluteScrollPosition, int parentResolutionWidth)
         {
             if (_md_txtTextDesignatingOT != null)
             {
@@ -287,7 +287,7 @@ namespace App
                 // = 688. Its height is then fitted to the wrapped text before the next control is
                 // placed.
                 ViewHelpers.SetMinimumWidth(_md_txtTextDesignatingOT, parentResolutionWidth - 2 * App.Layout.Margin);
-                _md_txtTextDesignatingOT.AdjustMultiLineHeigth(parentResolutionWidth - 2 * App.Layout.Margin);
+                _md_txtTextDesignatingOT.AnimateToHeight(parentResolutionWidth - 2 * App.Layout.Margin);
                 ViewHelpers.SetPosition(_md_txtTextDesignatingOT, App.Layout.Margin, absoluteScrollPosition);
                 absoluteScrollPosition += _md_txtTextDesignatingOT.Height + App.Layout.RelativeMargin;
             }

@@ -9,7 +9,7 @@ using Android.OS;
 
 namespace App
 {
-	public abstract class HostView : ITextHost
+	public abstract class HostView : Annotation.StyledTextView
 	{
 		private bool isHighlighted;
 		
@@ -86,7 +86,7 @@ namespace App
 		{
 			int measuredWidth = width;
 			int measuredHeight = height;
-			TextMetrics metrics = TextMeasurer.Measure(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
+			Annotation.FloatSize metrics = TextMeasurer.Measure(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
 			if (measuredWidth == -1)
 			{
 				measuredWidth = (int)(metrics.Width + ExtraPadding);
@@ -125,8 +125,8 @@ namespace App
 		{
 			while (!TryApplySize(size, animate, step))
 			{
-				StyleValue style = ViewHelpers.GetStyleValue(this);
-				ViewHelpers.ApplyStyle(this, style.FontName, style.FontSize - 1f, style.FontStyle);
+				Annotation.ItemInfo style = ViewHelpers.GetStyleValue(this);
+				ViewHelpers.ApplyStyle(this, style.Label, style.Weight - 1f, style.Style);
 			}
 		}
 

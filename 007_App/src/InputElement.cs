@@ -29,7 +29,7 @@ namespace App
             ViewHelpers.AddViewToContainer((View)view, parent.View);
         }
 
-        public override void Layout(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
             // The picker fills the rest of the parent below top, less one pixel, three spacings
             // and the bottom margin; e.g. parent 800, top 100, spacing 10, margin 20 gives 649.
@@ -39,7 +39,7 @@ namespace App
             ViewHelpers.SetPosition((View)view, App.Layout.Margin, top);
         }
 
-        public override int Bottom
+        public override int Width
         {
             get
             {
@@ -47,7 +47,7 @@ namespace App
             }
         }
 
-        public override int Top
+        public override int Height
         {
             get
             {
@@ -55,7 +55,7 @@ namespace App
             }
         }
 
-        public override void Recycle()
+        public override void OnBindComplete()
         {
             // The view may be null if construction failed partway, so only clear items when it
             // exists.
@@ -63,7 +63,7 @@ namespace App
             {
                 view.ClearItems();
             }
-            base.Recycle();
+            base.OnBindComplete();
         }
 
     }

@@ -69,8 +69,8 @@ namespace App {
         }
         
         public override void LayoutItem(int position, int width) {
-            FieldPanel.SetContentWidth(width - 2 * Layout.Margin);
-            ArrangeViews(position, this.PrefixView, this.MainView, width, true);
+            FieldPanel.SetContentWidth(width - 2 * App.Layout.Margin);
+            arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, true);
         }
         
         internal void Rebind() {
@@ -98,7 +98,7 @@ namespace App {
         }
         
         public void Reset() {
-            ResetComboHost(this);
+            PopulateOptions(this);
         }
     }
 }

@@ -27,7 +27,7 @@ namespace App
         public ListSelectorField(ControlNode node, XmlElement element, DrawFlags flags)
             : base(node, element, ViewHelpers.CreateXmlView(node.Activity, element, flags), false)
         {
-            this.RegisterView(this.MainView);
+            this.setWidgetSize(this.MainView);
             // Sets the owner's context before any command factory is chosen.
             this.Owner.Context = this;
             string listName = this.ReadAttribute(StringDecoder.DecodeString(96646), "");
@@ -71,7 +71,7 @@ namespace App
             // secondaryLabel stays null.
             if (this.GetBoolAttribute(StringDecoder.DecodeString(135428), false))
             {
-                this.secondaryLabel = CreateSecondaryLabel(AlertLevel.Severe);
+                this.secondaryLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
                 ViewHelpers.ConfigureTab(this.secondaryLabel, this.View);
                 ViewHelpers.ApplyViewIndex(this.secondaryLabel, -4);
                 // Only this branch binds the selection handler, so OnItemSelected runs on
@@ -199,7 +199,7 @@ namespace App
 
         public void Reset()
         {
-            this.ResetCombo(this);
+            this.PopulateOptions(this);
         }
 
         public ComboBoxWithButtons Owner
@@ -265,7 +265,7 @@ namespace App
             }
         }
 
-        public override int BottomEdge
+        public override int Width
         {
             get
             {
@@ -275,7 +275,7 @@ namespace App
                 {
                     return this.secondaryLabel.Bottom;
                 }
-                return base.BottomEdge;
+                return base.Width;
             }
         }
 
@@ -291,15 +291,15 @@ namespace App
             {
                 // In full-width mode the combo spans the width minus the two side margins, keeping
                 // its height.
-                ViewHelpers.SetSize(MainView, width - 2 * Layout.Margin, MainView.Height);
+                ViewHelpers.SetSize(MainView, width - 2 * App.Layout.Margin, MainView.Height);
             }
-            PlaceViews(top, PrefixView, MainView, width, v);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width, v);
             if (this.secondaryLabel != null)
             {
                 // The label takes the combo's height and sits one margin below it, so layout must
                 // place MainView first.
-                ViewHelpers.SetSize(this.secondaryLabel, width - 2 * Layout.Margin, MainView.Height);
-                ViewHelpers.SetPosition(this.secondaryLabel, Layout.Margin, MainView.Bottom + Layout.Margin);
+                ViewHelpers.SetSize(this.secondaryLabel, width - 2 * App.Layout.Margin, MainView.Height);
+                ViewHelpers.SetPosition(this.secondaryLabel, App.Layout.Margin, MainView.Bottom + App.Layout.Margin);
             }
         }
 

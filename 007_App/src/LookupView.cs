@@ -60,9 +60,9 @@ namespace App
 			// sources; the item stays null when the linked field is missing or is not an
 			// IComboHost.
 			if (source == StringDecoder.DecodeString (63949)) {
-				string linkedName = GetLinkedFieldName ();
+				string linkedName = getLookupTable ();
 				if (!string.IsNullOrEmpty (linkedName)) {
-					linkedComboHost = Activity.FindField (linkedName, FindSiblingIndex (), Configuration.Level) as IComboHost;
+					linkedComboHost = Activity.FindField (linkedName, CountPreviousSiblings (), Root.Level) as IComboHost;
 					if (linkedComboHost != null) {
 						// Registering the link lets the store notify this field when the linked
 						// selection changes; the item is then loaded with lastSelectedId still -1.
@@ -105,14 +105,14 @@ namespace App
 		/// <returns>The selected record.</returns>
 		private ItemRecord2 GetSelectedItem ()
 		{
-			return LoadItem (lastSelectedId);
+			return getLookupItem (lastSelectedId);
 		}
 
 		/// <summary>
 		/// Rebinds the record when the selection of the linked field has changed.
 		/// </summary>
 		/// <param name="redraw">If set to <c>true</c> the container is redrawn.</param>
-		public void Refresh (bool redraw)
+		public override void Refresh (bool redraw)
 		{
 			// The id is read again here because the comparison above is by reference; on a change
 			// it is stored first so GetSelectedItem loads the new selection.
@@ -127,8 +127,8 @@ namespace App
 				ItemRecord2 item = GetSelectedItem ();
 				ComboRow.BindValue (item);
 				if (redraw) {
-					Configuration.UpdateContainer (Container);
-					Configuration.RootView.Invalidate ();
+					Root.MoveBefore (Item);
+					Root.ContainerView.Invalidate ();
 				}
 			}
 		}
@@ -162,7 +162,7 @@ namespace App
 				// 8 gives 284.
 				ComboRow.SetLayoutWidth (width - 2 * App.Layout.Margin);
 			}
-			ArrangeViews (left, PrefixView, MainView, width, true);
+			arrangeCaptionedWidget (left, PrefixView, MainView, width, true);
 		}
 
 		internal void Rebind ()

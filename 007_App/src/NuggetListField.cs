@@ -65,7 +65,7 @@ namespace App
                 // none, the item gets null.
                 itemElement = ((XmlNode) valueElement).SelectSingleNode(itemName) as XmlElement;
             }
-            this.ApplyItemValue(this.Items[0], itemElement);
+            this.StoreObject(this.Items[0], itemElement);
         }
         public override string GetValue()
         {
@@ -88,7 +88,7 @@ namespace App
         {
             if ((this.Items != null) && (this.Items.Count > 0))
             {
-                this.ApplyItemValue(this.Items[0], itemElement);
+                this.StoreObject(this.Items[0], itemElement);
                 if (this.Items[0] is TabPageItem)
                 {
                     ((TabPageItem) this.Items[0]).IsEnabled = true;
@@ -105,7 +105,7 @@ namespace App
             string title = this.ReadAttribute(StringDecoder.DecodeString(74832), "");
             string message = this.ReadAttribute(StringDecoder.DecodeString(106147), "");
             // Guid.Empty marks "no binding", which keeps processor as Layout.
-            System.Guid bindingId = (this.Binding != null) ? this.Binding.Id : System.Guid.Empty;
+            System.Guid bindingId = (this.Binding != null) ? this.Binding.RecordId : System.Guid.Empty;
             FormXmlProcessor processor = this.Layout;
             if (bindingId != System.Guid.Empty)
             {
@@ -116,7 +116,7 @@ namespace App
                 title = this.Layout.ExpandTemplate(title, null, this.Context, null);
                 message = this.Layout.ExpandTemplate(message, null, this.Context, null);
             }
-            else if ((processor != null) && string.IsNullOrEmpty(this.Binding.SourceType))
+            else if ((processor != null) && string.IsNullOrEmpty(this.Binding.SourceKind))
             {
                 title = processor.ExpandTemplate(title, null, this.Context, null);
                 message = processor.ExpandTemplate(message, null, this.Context, null);
@@ -126,10 +126,10 @@ namespace App
                 System.Collections.Hashtable values = new System.Collections.Hashtable();
                 // SourceId is parsed through its string form, so it must print as an integer or
                 // int.Parse throws.
-                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(this.Binding.SourceId.ToString()));
+                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(this.Binding.ConfigId.ToString()));
                 if (entry != null)
                 {
-                    string sourceType = this.Binding.SourceType;
+                    string sourceType = this.Binding.SourceKind;
                     if (sourceType == StringDecoder.DecodeString(106168))
                     {
                         values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFormData(entry.FormId).Values;
@@ -163,11 +163,11 @@ namespace App
             System.Xml.XmlElement statusElement = new System.Xml.XmlDocument().CreateElement(StringDecoder.DecodeString(106265));
             statusElement.SetAttribute(StringDecoder.DecodeString(106278), completed.ToString().ToLower());
             statusElement.SetAttribute(StringDecoder.DecodeString(73634), nornedex.General.Utilities.Misc.FormatDateTime(System.DateTime.Now));
-            this.ApplyItemValue(this.Items[0], statusElement);
+            this.StoreObject(this.Items[0], statusElement);
         }
-        public override void Refresh()
+        public override void Refresh(bool redraw)
         {
-            base.Refresh();
+            base.Refresh(redraw);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace App
         private decimal previousAmount = -1;
 
         public NumberSetting(ControlNode parent, XmlElement element)
-            : base(parent, element, ViewHelpers.CreateLabeledEditor(parent.OwnerForm.CurrentActivity, true), true)
+            : base(parent, element, ViewHelpers.CreateLabeledEditor(parent.OwnerForm.Host, true), true)
         {
             TextBox editText = (TextBox)MainView;
             if (GetBoolAttribute(StringDecoder.DecodeString(134793), false))
@@ -90,7 +90,7 @@ namespace App
             // notifies.
             if (this.lastValue == null || !(text2 == this.lastValue))
             {
-                OwnerForm.NotifyValueChanged(this, -1);
+                OwnerForm.NotifyChanged(this, -1);
                 previousAmount = Amount;
                 this.lastValue = text2;
             }
@@ -144,7 +144,7 @@ namespace App
         {
             if (node != null)
             {
-                BindHandler(node, eventName, MainView, handler, null);
+                addMenuItems(node, eventName, MainView, handler, null);
             }
         }
 

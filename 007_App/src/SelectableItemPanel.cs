@@ -40,7 +40,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
   {
     InitializeContainer();
 
-    Container = new LinearLayout((Context)curContext.OwnerForm.MainActivity);
+    Container = new LinearLayout((Context)curContext.OwnerForm.Host);
     Container.Orientation = Orientation.Vertical;
     ViewHelpers.ConfigureTab(Container, parent.View);
   }
@@ -112,7 +112,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
 
   private void onSource_click(object sender, EventArgs e)
   {
-    OpenDocument(this.MainView, this.boundSource);
+    StartFilePicker(this.MainView, this.boundSource);
   }
 
   private void onPicker_click(object sender, EventArgs e)
@@ -206,7 +206,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
 
     if (Label != null)
     {
-      ViewHelpers.SetMinimumHeight(Label, (int)TextMeasurer.Measure((Android.App.Activity)OwnerForm.MainActivity, Label, ViewHelpers.GetViewText(Label)).Height +
+      ViewHelpers.SetMinimumHeight(Label, (int)TextMeasurer.Measure((Android.App.Activity)OwnerForm.Host, Label, ViewHelpers.GetViewText(Label)).Height +
                                           ScaleWidth(2 * App.Layout.TextPadding));
       ViewHelpers.SetMinimumWidth(Label, rightWidth);
 
@@ -234,7 +234,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     {
       if (this.m_itemDefinition.Count > 0)
       {
-        LayoutToAttachForCollection(this.m_itemDefinition, width, 1, layoutTotalHeight, false);
+        ArrangeInGrid(this.m_itemDefinition, width, 1, layoutTotalHeight, false);
 
         // With items, the view's minimum height extends to the bottom of the last laid-out item;
         // otherwise it covers only the buttons plus one row spacing.
@@ -247,7 +247,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     ViewHelpers.SetMinimumHeight(this.MainView, layoutTotalHeight);
   }
 
-  public override int BottomEdge
+  public override int Width
   {
     get { return this.MainView.Bottom; }
   }
@@ -376,7 +376,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     // instead of trusting the stored number.
     if (value != "")
     {
-      if (!PreferenceManager.IsRecordsCountPerFormEnabled)
+      if (!ConfiguredApplication.Instance.IsRecordsCountPerFormEnabled)
       {
         LoadPages();
         return;
@@ -419,14 +419,14 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     }
 
     ViewHelpers.LogInfo(StringDecoder.DecodeString(132611) + Name +
-                        StringDecoder.DecodeString(5396) + FindSiblingIndex().ToString() +
+                        StringDecoder.DecodeString(5396) + CountPreviousSiblings().ToString() +
                         StringDecoder.DecodeString(132658) + thumbnailMode.ToString() +
                         StringDecoder.DecodeString(132699) + itemWidth.ToString());
 
     if (Layout != null)
     {
-      PageListBuilder.LoadPages(this, Layout.ResultGuid, Name, FindSiblingIndex(), new System.EventHandler(onDeleteRow_click),
-                                new ControlValueHandler(SetTag), MainView, Container, Configuration.RepeatListItemId, itemWidth, null);
+      PageListBuilder.LoadPages(this, Layout.ResultGuid, Name, CountPreviousSiblings(), new System.EventHandler(onDeleteRow_click),
+                                new ControlValueHandler(SetTag), MainView, Container, Root.RepeatListItemId, itemWidth, null);
       return;
     }
 
@@ -453,7 +453,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     }
     // Once items are loaded their live count wins; otherwise the stored count is used only when
     // per-form counting is on and a value was parsed, with -1 meaning none.
-    if (PreferenceManager.IsRecordsCountPerFormEnabled && md_count != -1)
+    if (ConfiguredApplication.Instance.IsRecordsCountPerFormEnabled && md_count != -1)
     {
       return md_count.ToString();
     }

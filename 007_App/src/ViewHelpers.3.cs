@@ -160,8 +160,8 @@ namespace App
 			return "";
 		}
 
-		public static HeaderPanel CreateViewContext(ActivityBase activity) {
-			return new HeaderPanel(activity);
+		public static Annotation.StyledTextView CreateViewContext(ActivityBase activity) {
+			return new Annotation.StyledTextView(activity);
 		}
 
 		public static LinkLabel InflateLinkLabel(ActivityBase activity) {
@@ -231,7 +231,7 @@ namespace App
 			if (! usePanel) {
 				e = new RadioGroup(node.OwnerForm.Context);
 			} else {
-				e = new ContentPanel(node.OwnerForm.Context);
+				e = new ContextViewHost(node.OwnerForm.Context);
 			}
 			// Only horizontal mode sets full width and a 10 px bottom margin. Other modes keep the
 			// defaults of the created layout.
@@ -255,8 +255,8 @@ namespace App
 			((InputMethodManager)activity.GetSystemService(Context.InputMethodService)).HideSoftInputFromWindow(e.WindowToken, HideSoftInputFlags.None); //hide the soft keyboard if visible
 		}
 
-		public static ContentPanel CreateRadioLayout(ConfigurableNode node) {
-			return new ContentPanel(node.OwnerForm.Context);
+		public static ContextViewHost CreateRadioLayout(ConfigurableNode node) {
+			return new ContextViewHost(node.OwnerForm.Context);
 		}
 
 		public static LinearLayout CreateLinearLayout(LocationActivity activity, string orientation) {

@@ -489,7 +489,7 @@ namespace nornedex.General.Forms
 
             TextMeasurer measurer = TextMeasurer.Create(combo);
 
-            int addedWidth = nugget.ScaleWidth(Layout.ComboBoxExtraWidth);
+            int addedWidth = nugget.ScaleWidth(App.Layout.ComboBoxExtraWidth);
 
             foreach (var item in ViewHelpers.GetItems(combo))
             {
@@ -562,7 +562,7 @@ namespace nornedex.General.Forms
         {
             m_owningNugget = nugget;
 
-            ((PickerFieldBase)m_owningNugget).SetDefaultResultIfNotAlready((IComboHost)m_owningNugget);
+            ((PickerFieldBase)m_owningNugget).PopulateOptions((IComboHost)m_owningNugget);
             ViewHelpers.BindItemSelected(this, new EventHandler<AdapterView.ItemSelectedEventArgs>(m_owningNugget.Context.OnViewClicked));
 
             ViewHelpers.BindItemSelected(this, new EventHandler<AdapterView.ItemSelectedEventArgs>(scoringItem_Selected));
@@ -599,7 +599,7 @@ namespace nornedex.General.Forms
                     bool changedScore = SetScoreFromListEntry(sectedf.Id);
                     if (changedScore)
                     {
-                        o.FinishedExpressionEvaluationContinueProcessing(m_owningNugget, oldScore);
+                        o.NotifyChanged(m_owningNugget, oldScore);
                         o.ApplyBindings(m_owningNugget);
                         return;
                     }
