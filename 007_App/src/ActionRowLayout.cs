@@ -9,6 +9,7 @@ using Android.Widget;
 
 using nornedex.General.Forms;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {

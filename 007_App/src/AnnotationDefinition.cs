@@ -2,6 +2,7 @@ using System.Xml;
 using nornedex.General;
 using nornedex.General.Forms;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {

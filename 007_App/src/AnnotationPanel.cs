@@ -5,6 +5,7 @@ namespace App {
 	using nornedex.Android.UI;
 	using nornedex.General.Forms;
 	using App.Configuration;
+	using Annotation;
 
 	/// <summary>
 	/// Form field that shows the job's cost summary and starts the detail screen; its value is the

@@ -5,6 +5,7 @@ using Android.Widget;
 using Android.Graphics;
 
 using nornedex.General.Forms;
+using Annotation;
 
 namespace App
 {
@@ -53,7 +54,7 @@ namespace App
                                 ViewHelpers.ApplyMinimumSize((View)imageView, imageBitmap.Width, imageBitmap.Height);
                             }
                             ViewHelpers.ApplyViewSize(imageView);
-                            DensityHelper.SetBackground((View)imageView, true, true, 1.0f);
+                            DensityHelper.ScaleToDensity((View)imageView, true, true, 1.0f);
                         }
                     }
                     catch (Exception ex) { }

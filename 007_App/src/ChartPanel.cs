@@ -8,6 +8,7 @@ using nornedex;
 using nornedex.Android.AndroidUI;
 using nornedex.Android.UI;
 using nornedex.General.Utilities;
+using Annotation;
 namespace App {
     public class ChartPanel : PickerFieldBase {
         public delegate DisplayFlags ResultProvider();
@@ -246,9 +247,9 @@ namespace App {
                 writer.Write(width * scale);
                 writer.Write(height * scale);
                 writer.Write(strokes.Count);
-                foreach (Location2[] stroke in strokes) {
+                foreach (IntPoint[] stroke in strokes) {
                     writer.Write(stroke.Length);
-                    foreach (Location2 point in stroke) {
+                    foreach (IntPoint point in stroke) {
                         writer.Write(point.X * scale);
                         writer.Write(point.Y * scale);
                     }

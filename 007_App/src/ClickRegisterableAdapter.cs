@@ -14,6 +14,7 @@ using nornedex.General.Utilities;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -355,7 +356,7 @@ namespace App
 							ActionImage.Clickable = true;
 							ActionImage.Click += new EventHandler(ActionImage_Click);
 							ActionImage.Tag = position;
-							DensityHelper.SetClickableBackground(ActionImage, true, true, 0.75F);
+							DensityHelper.ScaleToDensity(ActionImage, true, true, 0.75F);
 							ActionLayout.AddView(ActionImage);
 							TextLayout.AddView(ActionLayout);
 						}
@@ -382,7 +383,7 @@ namespace App
 								DoneImage.Focusable = false;
 								DoneImage.Clickable = false;
 								DoneImage.Tag = position;
-								DensityHelper.SetClickableBackground(DoneImage, true, true, 0.75F);
+								DensityHelper.ScaleToDensity(DoneImage, true, true, 0.75F);
 								DoneLayout.AddView(DoneImage);
 							}
 							TextLayout.AddView(DoneLayout);
@@ -677,7 +678,7 @@ namespace App
 									DeleteImage.Clickable = true;
 									DeleteImage.Click += new EventHandler(DeleteImage_Click);
 									DeleteImage.Tag = position;
-									DensityHelper.SetClickableBackground(DeleteImage, true, true, 0.75F);
+									DensityHelper.ScaleToDensity(DeleteImage, true, true, 0.75F);
 									RowViews.Add(DeleteImage);
 									RowWeights.Add(10F);
 								}
@@ -986,7 +987,7 @@ namespace App
 			ActionButton button = ImageViewFactory.CreateImageView(_form.Activity, layout, CheckedText + StringDecoder.DecodeString(141143) + ExpandedText + StringDecoder.DecodeString(141154), ClickHandler, true);
 			button.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, _GridView.ItemHeight);
 			button.Tag = position;
-			DensityHelper.SetClickableBackground(button, true, true, 0.75F);
+			DensityHelper.ScaleToDensity(button, true, true, 0.75F);
 			return button;
 		}
 

@@ -11,6 +11,7 @@ using nornedex.Calculations.Forms;
 using App.Configuration;
 using nornedex.Android;
 using nornedex.Android.UI;
+using Annotation;
 
 namespace App
 {

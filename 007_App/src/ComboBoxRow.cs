@@ -8,6 +8,7 @@ using Android.Widget;
 using nornedex.General.Utilities;
 using nornedex.General.Forms;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -5,6 +5,7 @@ using nornedex.General.Forms;
 using static App.StringDecoder;
 using static nornedex.General.Forms.ConfiguredApplication;
 using Storage;
+using Annotation;
 
 namespace App
 {

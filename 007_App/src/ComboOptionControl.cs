@@ -7,6 +7,7 @@ using System.Globalization;
 using Android.Views;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -7,6 +7,7 @@ using Android.Widget;
 using Android.Views;
 using NCalc;
 using App.Configuration;
+using nornedex.Android.UI;
 
 namespace App
 {

@@ -9,6 +9,8 @@ using Android.Util;
 using Android.Widget;
 using App.Configuration;
 using Storage;
+using Annotation;
+using nornedex.Android.UI;
 
 namespace App
 {
@@ -170,7 +172,7 @@ namespace App
                                     float textSize = 30f;
                                     // Created once per entry even though the value does not depend
                                     // on the entry; it is half a dip turned into pixels.
-                                    int scaledSize = DensityHelper.DipToPixels((Android.Content.Context)Activity, 0.5f);
+                                    int scaledSize = DensityHelper.ToPixels((Android.Content.Context)Activity, 0.5f);
                                     Android.Views.Display display = ((Android.App.Activity)Activity).WindowManager.DefaultDisplay;
                                     DisplayMetrics metrics = new DisplayMetrics();
                                     display.GetMetrics(metrics);

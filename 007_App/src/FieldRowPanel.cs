@@ -10,6 +10,7 @@ using nornedex.General.Forms;
 using nornedex.Android.UI;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -1191,7 +1192,7 @@ namespace App
 
         private void FitCellHeight(Android.Views.View view)
         {
-            float height = TextMeasurer.Measure((Android.App.Activity)this.owner.OwnerForm.HostActivity, view, ViewHelpers.GetViewText(view)).Height;
+            float height = Annotation.TextMeasurer.MeasureViewInActivity((Android.App.Activity)this.owner.OwnerForm.HostActivity, view, ViewHelpers.GetViewText(view)).Height;
             if (view.Height < height)
             {
                 ViewHelpers.SetMinimumHeight(view, (int)height);

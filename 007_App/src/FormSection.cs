@@ -36,6 +36,7 @@ using Android.Graphics.Pdf;
 using Calculations;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -1285,7 +1286,7 @@ namespace App
         /// <param name="holder"></param>
         public void Arrange(BannerLayout banner, ItemHolder holder)
         {
-            Arrange(banner, (View)holder.HolderView, -1);
+            Arrange(banner, (View)holder.TabHostView, -1);
         }
         public void Arrange(BannerLayout banner, Android.Views.View anchor, int skipItemsNumber)
         {

@@ -17,6 +17,7 @@ using Android.Support.V7.App;
 using Android.Graphics;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 
 namespace App
@@ -359,7 +360,7 @@ namespace App
 				return;
 
 			ArrayList series = new ArrayList();
-			series.Add(new Location2[] { new Location2(x, y) });
+			series.Add(new IntPoint[] { new IntPoint(x, y) });
 			int assetLocation = ConfiguredApplication.Instance.InvokingNugget.InvokingAssetLocation;
 			string encoded = ChartPanel.EncodeSeries(0, 0, DefaultValue, series, 1);
 			locationElement.SetAttribute(StringDecoder.DecodeString(3100), encoded);

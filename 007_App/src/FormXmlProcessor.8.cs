@@ -17,6 +17,7 @@ using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {
@@ -315,7 +316,7 @@ namespace App
 						{
 							throw new InvalidDataException();
 						}
-						Location2[] pTempArray = new Location2[nPointCount];
+						IntPoint[] pTempArray = new IntPoint[nPointCount];
 						int nX1 = -1;
 						int nY1 = -1;
 						for (int i = 0; i < nPointCount; ++i)

@@ -11,6 +11,7 @@ using System.Xml;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -6,6 +6,7 @@ using Android.Widget;
 using Android.Text;
 using Android.Views;
 using Android.OS;
+using Annotation;
 
 namespace App
 {
@@ -86,7 +87,7 @@ namespace App
 		{
 			int measuredWidth = width;
 			int measuredHeight = height;
-			TextMetrics metrics = TextMeasurer.Measure(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
+			FloatSize metrics = Annotation.TextMeasurer.MeasureTextView(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
 			if (measuredWidth == -1)
 			{
 				measuredWidth = (int)(metrics.Width + ExtraPadding);
@@ -126,7 +127,7 @@ namespace App
 			while (!TryApplySize(size, animate, step))
 			{
 				StyleValue style = ViewHelpers.GetStyleValue(this);
-				ViewHelpers.ApplyStyle(this, style.FontName, style.FontSize - 1f, style.FontStyle);
+				ViewHelpers.ApplyStyle(this, style.FontName, style.Weight - 1f, style.Style);
 			}
 		}
 

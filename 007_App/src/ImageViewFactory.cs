@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Android.Graphics;
 using Android.Views;
+using Annotation;
 namespace App {
 	public class ImageViewFactory {
 			public static int DefaultThumbnailWidth = 128;
@@ -111,11 +112,11 @@ namespace App {
             ViewHelpers.DoNothingSecond();
         }
 
-        public static void NudgeRight(object sender, TouchPoint args) {
+        public static void NudgeRight(object sender, IntPoint args) {
             MoveViewBy(sender, 1);
         }
 
-        public static void NudgeLeft(object sender, TouchPoint args) {
+        public static void NudgeLeft(object sender, IntPoint args) {
             MoveViewBy(sender, -1);
         }
 
@@ -463,10 +464,10 @@ namespace App {
                     v = textSize;
                 }
                 StyleValue w = ViewHelpers.CreateStyleValue(
-                    h.FontFamily,
+                    h.FontName,
                     v,
                     StyleUnit.Bold);
-                TextSize ao = TextMeasurer.Measure(
+                FloatSize ao = Annotation.TextMeasurer.MeasureOnCanvas(
                     canvas,
                     text,
                     w);
@@ -481,12 +482,12 @@ namespace App {
                         ao.Height > height - padding) {
                         v--;
                         w = ViewHelpers.CreateStyleValue(
-                            h.FontFamily,
+                            h.FontName,
                             v,
                             bold ?
                                 StyleUnit.Bold :
                                 StyleUnit.Normal);
-                        ao = TextMeasurer.Measure(
+                        ao = Annotation.TextMeasurer.MeasureOnCanvas(
                             canvas,
                             text,
                             w);

@@ -13,6 +13,7 @@ using System.Xml;
 using nornedex.General.Forms;
 using System;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -6,6 +6,7 @@ using Mono.Data.Sqlite;
 
 using nornedex.General.Forms;
 using Storage;
+using Annotation;
 
 namespace App
 {

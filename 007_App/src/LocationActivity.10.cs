@@ -4,6 +4,7 @@ using System.Xml;
 using Android.Locations;
 using nornedex.General.Forms;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -18,6 +18,7 @@ namespace App
 	using Android.Graphics;
 	using Plugin.NFC;
 	using App.Configuration;
+	using Annotation;
 
 	public partial class LocationActivity : ActivityBase, ILocationListener
 	{

@@ -1,5 +1,6 @@
 using App.Configuration;
 using Storage;
+using Annotation;
 namespace App
 {
 

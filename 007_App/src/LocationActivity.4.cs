@@ -6,6 +6,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using Android.Locations;
 using Android.Views;
+using Annotation;
 namespace App
 {
 	public partial class LocationActivity : ActivityBase, ILocationListener
@@ -103,7 +104,7 @@ namespace App
 		{
 			View viewControl = ContentHost;
 			if (Loader != null)
-				viewControl = Loader.TabHost;
+				viewControl = Loader.TabHostView;
 			if (viewControl != null)
 				WriteViewTree(viewControl, 0);
 		}
@@ -249,7 +250,7 @@ namespace App
 					if (this is SettingsActivity || base.MainLayout != null)
 					{
 						Dimensions e = ViewHelpers.GetSize(this);
-						int titleBarHeight = e.TotalHeight;
+						int titleBarHeight = e.Height;
 						Collection<ConfigurableNode> mps = Bridge.Children;
 						// This local is never assigned, so every loaded section takes the
 						// parameterless Arrange call.
@@ -282,7 +283,7 @@ namespace App
 			ViewHelpers.ConfigureTab(scrollViewMagicParent, ContentContainer);
 			scrollViewMagicParent.AutoScroll = false;
 			Dimensions e = ViewHelpers.GetSize(this);
-			ViewHelpers.SetSize(scrollViewMagicParent, e.TotalWidth, e.TotalHeight);
+			ViewHelpers.SetSize(scrollViewMagicParent, e.Width, e.Height);
 			return scrollViewMagicParent;
 		}
 

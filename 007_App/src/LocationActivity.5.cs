@@ -16,6 +16,7 @@ using Android.Content.PM;
 using Android.Locations;
 using Android.OS;
 using Android.Views;
+using Annotation;
 
 namespace App
 {

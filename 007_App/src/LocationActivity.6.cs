@@ -8,6 +8,7 @@ using Android.Util;
 
 using nornedex.General.Forms;
 using Storage;
+using Annotation;
 
 namespace App
 {

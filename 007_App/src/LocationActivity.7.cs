@@ -4,9 +4,10 @@ using System.Resources;
 using System.Xml;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 namespace App {
-	public partial class LocationActivity : global::App.ActivityBase, global::Android.Locations.ILocationListener {
+	public partial class LocationActivity : global::Annotation.ActivityBase, global::Android.Locations.ILocationListener {
 
 		public void UpdateSelection (PageLinkItem pageItem, string pageName, bool isDirect) {
 			Result2 result = global::nornedex.General.Forms.ConfiguredApplication.theApp.Callback;
@@ -86,7 +87,7 @@ namespace App {
 						tempExpansionCodeListID = ViewHelpers.ParseIntOrDefault (asset.Properties [StringDecoder.DecodeString (102741)].ToString (), -1);
 					}
 				}
-				ScribbleElement.ProcessLiveDrawing (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetGuid, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingTemplateId, global::nornedex.General.Forms.ConfiguredApplication.theApp.PopupResults.GenericResult, new Location2 (tempExpansionCodeID, tempExpansionCodeListID), processor.Context, element, processor, this);
+				ScribbleElement.ProcessLiveDrawing (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetGuid, global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingTemplateId, global::nornedex.General.Forms.ConfiguredApplication.theApp.PopupResults.GenericResult, new IntPoint (tempExpansionCodeID, tempExpansionCodeListID), processor.Context, element, processor, this);
 			}
 			return;
 		}

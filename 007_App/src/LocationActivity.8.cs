@@ -8,6 +8,7 @@ using Android.Locations;
 using Android.OS;
 
 using nornedex.General.Forms;
+using Annotation;
 
 namespace App
 {

@@ -1,6 +1,7 @@
 using System.Xml;
 using Android.Locations;
 using nornedex.General.Forms;
+using Annotation;
 
 namespace App
 {

@@ -9,6 +9,7 @@ using Android.Widget;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -14,6 +14,7 @@ using Android.Widget;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {
@@ -438,7 +439,7 @@ namespace App
 			float textSize = 30f;
 			// Each entry gets two bitmaps, white on green and black on light gray, both 140 wide
 			// with the scaled height. They are rewritten on every call.
-			int height = DensityHelper.ScaleToPixels ( this, 0.5f );
+			int height = DensityHelper.ToPixels ( this, 0.5f );
 			int width = 140;
 			float cornerRadius = 24f;
 

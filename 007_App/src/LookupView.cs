@@ -4,6 +4,7 @@ using Android.Content;
 using Android.Views;
 using nornedex.General.Forms;
 using Storage;
+using Annotation;
 
 namespace App
 {

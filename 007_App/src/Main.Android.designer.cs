@@ -1,3 +1,4 @@
+using Annotation;
 #pragma warning disable 1591
 
 namespace App
@@ -28,7 +29,7 @@ namespace App
 			ViewHelpers.DoNothingFirst ();
 			ContentHost = CreateTabBar ();
 			Dimensions size = ViewHelpers.GetSize (this);
-			ViewHelpers.SetSize ((global::Android.Views.View) ContentHost, ToAdjustedWidth (size.TotalWidth), ToAdjustedOffset (size.TotalHeight));
+			ViewHelpers.SetSize ((global::Android.Views.View) ContentHost, ToAdjustedWidth (size.Width), ToAdjustedOffset (size.Height));
 			FormSection section = Bridge.AddChild ((global::Android.Views.View) ContentHost, ConfigSource.SelectElement (PagePath + StringDecoder.DecodeString (115772)));
 			section.Load (false);
 

@@ -14,6 +14,7 @@ using System.Xml;
 using View = Android.Views.View;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 
 namespace App
@@ -811,7 +812,7 @@ namespace App
 				{
 					HostView label = (HostView)(object)view;
 					StyleValue style = ViewHelpers.GetStyleValue(label);
-					ViewHelpers.ApplyStyle(label, style.FontName, ViewHelpers.GetStyleValue(Activity).FontSize, style.FontStyle);
+					ViewHelpers.ApplyStyle(label, style.FontName, ViewHelpers.GetStyleValue(Activity).Weight, style.Style);
 					bool isShort = ViewHelpers.GetViewText(label).Length < 5;
 
 					label.FitText(width, isShort, 3);

@@ -3,6 +3,7 @@ using Android.Views;
 using Android.Widget;
 using Java.Lang;
 using nornedex.General.Forms;
+using Annotation;
 
 
 namespace App
@@ -57,7 +58,7 @@ namespace App
             ImageView previewImage = itemLayout.FindViewById(2131230831) as ImageView;
             previewImage.SetScaleType(ImageView.ScaleType.FitXy);
             previewImage.SetImageBitmap(this.grid.Thumbnails.Bitmaps[position]);
-            DensityHelper.ScaleView(previewImage, true, true, 0.75f);
+            DensityHelper.ScaleToDensity(previewImage, true, true, 0.75f);
             // Indexes Highlights, Titles, Subtitles and Previews at the same position as the
             // thumbnails. Any list shorter than Thumbnails throws when that position is reached.
             if (((PageGrid)parent).Highlights[position] == true)
@@ -71,9 +72,9 @@ namespace App
             ImageView infoImage = itemLayout.FindViewById(2131230749) as ImageView;
             infoImage.SetScaleType(ImageView.ScaleType.FitXy);
             infoImage.SetImageBitmap(this.grid.Previews.Bitmaps[position]);
-            DensityHelper.ScaleView(infoImage, true, true, 0.75f);
+            DensityHelper.ScaleToDensity(infoImage, true, true, 0.75f);
             // Scales the whole tile after both images have been scaled on their own.
-            DensityHelper.ScaleView(itemLayout, false, true, 1.25f);
+            DensityHelper.ScaleToDensity(itemLayout, false, true, 1.25f);
             return itemLayout;
         }
 

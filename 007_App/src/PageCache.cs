@@ -4,6 +4,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -4,6 +4,7 @@ using Android.Widget;
 using Android.Graphics;
 using Android.Views;
 using nornedex.General.Forms.XmlSetting.Actions.Controls.ActionControlInputs;
+using Annotation;
 
 
 namespace App

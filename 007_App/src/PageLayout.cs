@@ -7,6 +7,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using Android.Widget;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {
@@ -303,7 +304,7 @@ namespace App
 		public FormSection AddChild(ItemHolder holder, Android.Widget.TabHost.TabSpec tabSpec, XmlElement element, string name, bool selected)
 		{
 			int index = holder.TabSpecs.IndexOf(tabSpec);
-			FormSection section = new FormSection(this, element, holder.TabViews[index], name, selected);
+			FormSection section = new FormSection(this, element, holder.ContentLayouts[index], name, selected);
 			children2.Add(section);
 			return section;
 		}

@@ -14,6 +14,7 @@ using ConfGUI = nornedex.General.Forms.ConfiguredApplication;
 using nornedex.Android;
 using nornedex.Android.UI;
 using App.Configuration;
+using Annotation;
 
 namespace App {
     public class CheckableGridView : GridView {
@@ -124,7 +125,7 @@ namespace App {
 			// The check and selection logic runs only on Down. The event is still passed to the
 			// base view so its normal touch handling goes on.
 			if (e.Action == MotionEventActions.Down) {
-				HandleTouchDown(new TouchPoint((int)e.GetX(), (int)e.GetY()));
+				HandleTouchDown(new IntPoint((int)e.GetX(), (int)e.GetY()));
 				// The view is made focusable in touch mode so that the focus request below can
 				// take effect on a touch.
 				if (!base.FocusableInTouchMode) {
@@ -136,7 +137,7 @@ namespace App {
 			return base.OnTouchEvent(e);
 		}
 
-		protected void HandleTouchDown(TouchPoint point) {
+		protected void HandleTouchDown(IntPoint point) {
 			// PointToPosition returns -1 when no row is under the touch. The range check below
 			// also drops positions past the end of Items.
 			int off = this.PointToPosition(point.X, point.Y);

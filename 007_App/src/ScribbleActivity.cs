@@ -17,6 +17,7 @@ using nornedex.General.Utilities ;
 using nornedex.XCD.DataTransfer ;
 using nornedex.Android.UI ;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {
@@ -89,7 +90,7 @@ namespace App
 		Button
 			showNavigationButton ;
 		
-		AnnotationJobMode
+		JobMode
 			jobMode ;
 
 		bool pageToSupportingPictures ;
@@ -202,7 +203,7 @@ namespace App
 
 				// The scribble toggle is offered only in delivery closing when a delivery result
 				// exists. Otherwise it stays invisible but keeps its space.
-				if ( jobMode == AnnotationJobMode . DeliveryClosing )
+				if ( jobMode == JobMode . DeliveryClosing )
 				{
 					if ( ConfiguredApplication . theApp . LayeredResults . DeliveryResult != null )
 					{
@@ -230,10 +231,10 @@ namespace App
 					1 ;
 				
 				imageView .
-					SetOverlayHighlighter ( new OverlayDrawer ( DrawHighlightOverlay ) ) ;
+					SetOverlayHighlighter ( new OverlayRenderer ( DrawHighlightOverlay ) ) ;
 
 				imageView .
-					SetOverlayKeyDrawer ( new OverlayDrawer ( DrawOverlayKey ) ) ;
+					SetOverlayKeyDrawer ( new OverlayRenderer ( DrawOverlayKey ) ) ;
 
 				annotationDefinition =
 					ConfiguredApplication . Instance . LayeredResults .
@@ -356,7 +357,7 @@ namespace App
 			// background when the checklist query matches at least one node.
 			if ( jobMode
 				 ==
-				 AnnotationJobMode . DeliveryClosing )
+				 JobMode . DeliveryClosing )
 			{
 				var hasFailedAnswers =
 					false ;
@@ -737,15 +738,15 @@ namespace App
 					var dimensions =
 						imageView . GetScribbleDimensions ( ) ;
 
-					if ( dimensions . TotalWidth != -1 )
+					if ( dimensions . Width != -1 )
 					{
 						var penWidth =
 							imageView . GetScribblePenWidth ( ) ;
 
 						var encodedScribble =
 							ChartPanel . EncodeSeries (
-								dimensions . TotalWidth ,
-									dimensions . TotalHeight ,
+								dimensions . Width ,
+									dimensions . Height ,
 										penWidth ,
 											scribbleLines ,
 												1 ) ;
@@ -765,7 +766,7 @@ namespace App
 
 			switch ( jobMode )
 			{
-				case AnnotationJobMode . Inspection :
+				case JobMode . Inspection :
 					
 					modeText =
 						StringDecoder . DecodeString (
@@ -773,7 +774,7 @@ namespace App
 					
 					break ;
 				
-				case AnnotationJobMode . DeliveryClosing :
+				case JobMode . DeliveryClosing :
 					
 					modeText =
 						StringDecoder . DecodeString (
@@ -781,8 +782,8 @@ namespace App
 					
 					break ;
 
-				case AnnotationJobMode . Unknown :
-				case AnnotationJobMode . Closing :
+				case JobMode . Unknown :
+				case JobMode . Closing :
 				default :
 
 					modeText =
@@ -1248,7 +1249,7 @@ namespace App
 	
 			LoadLayerBitmaps ( currentLayer ) ;
 				
-			if ( jobMode == AnnotationJobMode . DeliveryClosing )
+			if ( jobMode == JobMode . DeliveryClosing )
 			{
 				// In delivery closing, the stored delivery scribble is laid under the layer's own
 				// scribble on every layer except layer 1.
@@ -1305,7 +1306,7 @@ namespace App
 			if ( !string . IsNullOrEmpty ( scribble ) )
 			{
 				var deliveryBitmap =
-					imageView . SetScribbleFromStoredBytes ( scribble , AnnotationJobMode . Inspection , true , 1 , -1 ) ;
+					imageView . SetScribbleFromStoredBytes ( scribble , JobMode . Inspection , true , 1 , -1 ) ;
 				
 				imageView . SetDeliveryScribble ( deliveryBitmap ) ;
 			}
@@ -1589,25 +1590,25 @@ namespace App
 			using
 				(
 					var paint =
-						new BorderStyle ( Color . Black )
+						new NullValue ( Color . Black )
 				)
 			{
 				var fontSize =
 					24.0f ;
 				
 				var textStyle =
-					new TextStyle ( ViewHelpers . GetStyleValue ( this ) . Label , fontSize ,
-						FontStyle . Bold ) ;
+					new StyleValue ( ViewHelpers . GetStyleValue ( this ) . FontName , fontSize ,
+						StyleUnit . Bold ) ;
 
 				var textSize =
-					TextMeasurer . Measure ( canvas , claimReference , textStyle ) ;
+					Annotation.TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
 
 				// The text is centred in the badge. Its x is left + (badgeWidth - textWidth) / 2.
 				// Its baseline y is top + badgeHeight - (badgeHeight - textHeight) / 2, so a 60
 				// high badge with 24 high text gives 5 + 60 - 18 = 47.
 				ViewHelpers . DrawLabel (canvas, claimReference, textStyle,
-				paint, left + (badge . IntrinsicWidth - textSize . TotalWidth) / 2.0f,
-						top + badge . IntrinsicHeight - (badge . IntrinsicHeight - textSize . TotalHeight) / 2.0f);
+				paint, left + (badge . IntrinsicWidth - textSize . Width) / 2.0f,
+						top + badge . IntrinsicHeight - (badge . IntrinsicHeight - textSize . Height) / 2.0f);
 			}
 		}
 		
@@ -1648,19 +1649,19 @@ namespace App
 				using
 					(
 						var paint =
-							new BorderStyle ( Color . Black ))
+							new NullValue ( Color . Black ))
 				{
 					var fontSize =
 						24.0f ;
 				
 					var textStyle =
-						new TextStyle (
-							ViewHelpers . GetStyleValue ( this ) . Label ,
+						new StyleValue (
+							ViewHelpers . GetStyleValue ( this ) . FontName ,
 								fontSize ,
-									FontStyle . Bold ) ;
+									StyleUnit . Bold ) ;
 
 					var textSize =
-						TextMeasurer . Measure ( canvas , claimReference , textStyle ) ;
+						Annotation.TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
 					
 					ViewHelpers .
 						DrawLabel (
@@ -1668,8 +1669,8 @@ namespace App
 							claimReference ,
 							textStyle ,
 							paint ,
-							left + ( badge . IntrinsicWidth - textSize . TotalWidth) / 2.0f ,
-							top + badge . IntrinsicHeight - (badge . IntrinsicHeight - textSize . TotalHeight) / 2.0f ) ;
+							left + ( badge . IntrinsicWidth - textSize . Width) / 2.0f ,
+							top + badge . IntrinsicHeight - (badge . IntrinsicHeight - textSize . Height) / 2.0f ) ;
 				}
 			}
 		}

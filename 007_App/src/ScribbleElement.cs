@@ -14,6 +14,7 @@ using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -88,10 +89,10 @@ namespace App
 			this.backgroundImageFileName = null;
 			this.UpdateSelection(false, -1);
 			
-			imageView.SetGenericDialogLauncher(new GenericDialogCallback(this.OnOptionsReceived), this.Element, new 
-				OptionExtenderCallback(this.RefreshOptionExtender));
-				imageView.SetLiveDrawingHandler(new LiveDrawingCallback(this.OnLiveDrawingReceived), new 
-				IconAdjustedCallback(this.OnIconAdjusted));
+			imageView.SetGenericDialogLauncher(new GenericDialogLauncher(this.OnOptionsReceived), this.Element, new 
+				ExtenderConfigCallback(this.RefreshOptionExtender));
+				imageView.SetLiveDrawingHandler(new LiveDrawingHandler(this.OnLiveDrawingReceived), new 
+				IconMovedHandler(this.OnIconAdjusted));
 				
 			this.Activity.TrackingActive = true;
 		}
@@ -100,11 +101,11 @@ namespace App
 		{
 			if(view != null)
 			{
-				this.imageView.SetGenericDialogLauncher(new GenericDialogCallback(this.OnOptionsReceived), this.Element, new 
-				OptionExtenderCallback(this.RefreshOptionExtender));
+				this.imageView.SetGenericDialogLauncher(new GenericDialogLauncher(this.OnOptionsReceived), this.Element, new 
+				ExtenderConfigCallback(this.RefreshOptionExtender));
 				
-			this.imageView.SetLiveDrawingHandler(new LiveDrawingCallback(this.OnLiveDrawingReceived),
-				new IconAdjustedCallback(this.OnIconAdjusted));
+			this.imageView.SetLiveDrawingHandler(new LiveDrawingHandler(this.OnLiveDrawingReceived),
+				new IconMovedHandler(this.OnIconAdjusted));
 			
 				if(this.GetBoolAttribute("IsKeyVisionAllowed", false))
 					view.AddExtender(
@@ -341,7 +342,7 @@ namespace App
 					return ScribbleElement.LoadStatus.NotFound;
 				}
 
-				SettingsDocument settings = ConfiguredApplication.Instance.LoadSettingsDocument(this.pageImage.Index);
+				MatrixTransformState settings = ConfiguredApplication.Instance.LoadSettingsDocument(this.pageImage.Index);
 				
 				// Each pass decodes the file at the current sample size. After a failed pass the
 				// sample size becomes 2^attempts: after pass 1 it is 2, after pass 2 it is 4,
@@ -574,7 +575,7 @@ namespace App
 			}
 		}
 
-		private void WriteSourceAttributes(XmlElement element, Location2 point)
+		private void WriteSourceAttributes(XmlElement element, IntPoint point)
 		{
 			// Points are stored in view coordinates and scaled back to file pixels. For example,
 			// (120, 80) at zoom 4 is written as (480, 320), together with the zoom itself.
@@ -628,7 +629,7 @@ namespace App
 					ViewHelpers.LogInfo("ToXref: (2) scribbleFile is not null");
 					// With useAverage false this is the first point of the first line, not the
 					// average. The result (-1, -1) means there are no lines.
-					Location2 centre = this.GetScribbleCentre(false);
+					IntPoint centre = this.GetScribbleCentre(false);
 					
 					if(centre.X != -1) {
 					ViewHelpers.LogInfo("ToXref: (3) context = " + centre.X.ToString() + " " + centre.Y.ToString());
@@ -643,25 +644,25 @@ namespace App
 					if(this.imageView.OptionExtenders != null)
 					{
 						ViewHelpers.LogInfo("ToXref: (6) Yes it has OptionExtenders");
-						foreach(OptionExtender extender in this.imageView.OptionExtenders)
+						foreach(IMapTool extender in this.imageView.OptionExtenders)
 						{
-							if(extender.IsOptionSelected()
+							if(extender.HasPendingMeasure()
 							|| this.GetBoolAttribute("IsOmit", false))
 							{
 								ViewHelpers.LogInfo("ToXref: (7) Yes it IsOptionSelected");
 								if(extender.IsOptionNewImageAllowed())
 								{
 									ViewHelpers.LogInfo("ToXref: (8) Yes it IsOptionNewImageAllowed");
-									extender.WriteOptionXml(
+									extender.WriteXml(
 										element, this.zoom);
 									// When no scribble point exists, the first selected extender's
 									// centre stands in as the source position, and only one is
 									// used.
 									if(!hasSource)
 									{
-									FloatPoint extenderCentre = extender.GetCentre();
+									FloatPoint extenderCentre = extender.GetPattern();
 									this.WriteSourceAttributes(
-										element, new Location2((int)extenderCentre.X,
+										element, new IntPoint((int)extenderCentre.X,
 										(int)extenderCentre.Y));
 										hasSource = true;
 									}
@@ -682,7 +683,7 @@ namespace App
 		/// <summary>
 		/// Averaging uses integer division. For example, x values 10 and 21 give 15.
 		/// </summary>
-		private Location2 GetScribbleCentre(bool useAverage)
+		private IntPoint GetScribbleCentre(bool useAverage)
 		{
 		ArrayList scribbleLines = this.imageView.GetScribbleLines();
 		int sumX = 0;
@@ -691,13 +692,13 @@ namespace App
 		
 		if(scribbleLines != null)
 		{
-			foreach(Location2[] line in scribbleLines)
+			foreach(IntPoint[] line in scribbleLines)
 			{
-				foreach(Location2 point in line)
+				foreach(IntPoint point in line)
 				{
 					// Returns on the very first point it sees when averaging is off.
 					if(useAverage == false)
-						return new Location2(point.X, point.Y);
+						return new IntPoint(point.X, point.Y);
 					
 					sumX += point.X;
 					sumY += point.Y;
@@ -706,10 +707,10 @@ namespace App
 			}
 			
 			if(pointCount > 0)
-				return new Location2(sumX / pointCount, sumY / pointCount);
+				return new IntPoint(sumX / pointCount, sumY / pointCount);
 		}
 		
-		return new Location2(-1, -1);
+		return new IntPoint(-1, -1);
 		}
 		
 		
@@ -801,7 +802,7 @@ namespace App
 					}
 				}
 				
-					OptionExtender extender = OptionExtenderFactory.Create(
+					IMapTool extender = ShapeFactory.CreateShapeFromXml(
 						optionElement, this.imageView,
 						false, this.Element, replaceExisting);
 						
@@ -1170,9 +1171,9 @@ namespace App
 		// The new extender replaces the previous one and starts with nothing selected (-1).
 		if(mergeOnly == false)
 		{
-			OptionExtender extender = OptionExtenderFactory.Create(aDoc.DocumentElement, this.imageView, false, this.Element, true);
+			IMapTool extender = ShapeFactory.CreateShapeFromXml(aDoc.DocumentElement, this.imageView, false, this.Element, true);
 			this.imageView.AddExtender(extender, true);
-			extender.SelectOption(-1);
+			extender.SelectButton(-1);
 			return;
 		}
 		
@@ -1757,7 +1758,7 @@ namespace App
 		/// </summary>
 		public static ScribbleElement.ScribbleLoadResult LoadScribbles(int entityId,
 Guid entityGuid,
-int settingsId, XmlDocument document, Location2 position,
+int settingsId, XmlDocument document, IntPoint position,
 ListItemRecord context, int contextId, XmlDocument targetDocument,
 int scaleId, LocationActivity activity,
 ScribbleElement element)
@@ -2008,7 +2009,7 @@ ScribbleElement element)
 		
 		public void OnLiveDrawingReceived(int entityId,
 Guid entityGuid,
-int settingsId, XmlDocument document, Location2 position)
+int settingsId, XmlDocument document, IntPoint position)
 		{
 		ScribbleElement.ScribbleLoadResult result = ScribbleElement.LoadScribbles(
 		entityId,
@@ -2087,7 +2088,7 @@ int settingsId, XmlDocument document, Location2 position)
 		
 		public static void ProcessLiveDrawing(int entityId,
 Guid entityGuid,
-int settingsId, XmlDocument document, Location2 position,
+int settingsId, XmlDocument document, IntPoint position,
 ListItemRecord context, ScribbleElement element,
 FormXmlProcessor processor, LocationActivity activity)
 		{
@@ -2148,7 +2149,7 @@ FormXmlProcessor processor, LocationActivity activity)
 		}
 		
 		
-		public void OnIconAdjusted(int entityId, Guid entityGuid, Location2 position)
+		public void OnIconAdjusted(int entityId, Guid entityGuid, IntPoint position)
 		{
 			// Adjusting mode is cleared before the new position is stored, in whole pixels.
 			this.imageView.SetAdjustingModeForIcon(-1, Guid.Empty);
@@ -2158,10 +2159,10 @@ FormXmlProcessor processor, LocationActivity activity)
 				position.Y.ToString());
 		}
 		
-		public void RefreshOptionExtender(OptionExtender extender)
+		public void RefreshOptionExtender(IMapTool extender)
 		{
 			// Template and cache ids are looked up per extender, by extender name.
-			int templateId = this.GetIntAttribute(extender.GetName() + "_TemplateId", -1);
+			int templateId = this.GetIntAttribute(extender.GetOverlayElementName() + "_TemplateId", -1);
 
 			if(templateId > 0)
 			{
@@ -2181,15 +2182,15 @@ FormXmlProcessor processor, LocationActivity activity)
 				}
 			}
 			
-			int cacheId = this.GetIntAttribute(extender.GetName() + ".CacheDefaultData", -1);
+			int cacheId = this.GetIntAttribute(extender.GetOverlayElementName() + ".CacheDefaultData", -1);
 			
 			if(cacheId > 0)
 			{
 				EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntryList(cacheId);
 				if(cacheEntries != null)
 				{
-					bool notSelected = !extender.IsOptionSelected();
-					bool isExpanded = extender.IsExpanded;
+					bool notSelected = !extender.HasPendingMeasure();
+					bool isExpanded = extender.GetIsVisible();
 					// A selected, collapsed extender is reset before its images are reloaded.
 					if(!notSelected && !isExpanded)
 					{

@@ -37,7 +37,7 @@ namespace App
             var style = ViewHelpers.GetStyleValue(this.searchBox);
             ViewHelpers.ApplyStyle(
             this.resultGrid,style.FontName,7f,
-            style.FontStyle);
+            style.Style);
             ViewHelpers.SetSize(
             this.resultGrid,
             View.Width-2*Spacing,

@@ -206,7 +206,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
 
     if (Label != null)
     {
-      ViewHelpers.SetMinimumHeight(Label, (int)TextMeasurer.Measure((Android.App.Activity)OwnerForm.MainActivity, Label, ViewHelpers.GetViewText(Label)).Height +
+      ViewHelpers.SetMinimumHeight(Label, (int)Annotation.TextMeasurer.MeasureViewInActivity((Android.App.Activity)OwnerForm.MainActivity, Label, ViewHelpers.GetViewText(Label)).Height +
                                           ScaleWidth(2 * App.Layout.TextPadding));
       ViewHelpers.SetMinimumWidth(Label, rightWidth);
 

@@ -6,11 +6,12 @@ using Android.Views;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
+using Annotation;
 
 namespace App
 { 
     /// <summary>
-    /// Touch-driven signature pad. Strokes are kept twice: as Location2[] arrays in _sigSet and as
+    /// Touch-driven signature pad. Strokes are kept twice: as IntPoint[] arrays in _sigSet and as
     /// lines already drawn into _drawingBuffer, which OnDraw copies to the screen unchanged.
     /// </summary>
     public class SignatureView : Android.Views.View, IDisposable
@@ -49,12 +50,12 @@ namespace App
         private string promptText;
         private bool presetInkArea = true;
         /// <summary>
-        /// Holds one Location2[] per finished stroke. RefreshLayout and StartX/StartY rely on every
-        /// element being a Location2[].
+        /// Holds one IntPoint[] per finished stroke. RefreshLayout and StartX/StartY rely on every
+        /// element being a IntPoint[].
         /// </summary>
         private System.Collections.ArrayList _sigSet = new System.Collections.ArrayList();
         private System.Collections.ArrayList _currentLine = new System.Collections.ArrayList();
-        private Location2 currentPoint = new Location2(0, 0);
+        private IntPoint currentPoint = new IntPoint(0, 0);
         /// <summary>
         /// Bottom-right zone where the caption image sits. A zero width means there is no zone, and
         /// InitializeDrawingSurface resets it to empty on every rebuild.
@@ -219,7 +220,7 @@ namespace App
                 if (e.Action == MotionEventActions.Down)
                 {
                     // Consume this event, perform local drawing in response
-                    BeginStroke(new TouchPoint((int)e.GetX(), (int)e.GetY()));
+                    BeginStroke(new IntPoint((int)e.GetX(), (int)e.GetY()));
                     // Stroke start also pulls focus into this view so the surrounding form sees it
                     // as the active field.
                     if ((this.FocusableInTouchMode == false))
@@ -238,7 +239,7 @@ namespace App
                 }
                 else if (e.Action == MotionEventActions.Up)
                 {
-                    EndStroke(new TouchPoint((int)e.GetX(), (int)e.GetY()));
+                    EndStroke(new IntPoint((int)e.GetX(), (int)e.GetY()));
                     FormLayout itsParent = _findParentLayout(this);
                     if ((itsParent != null))
                     {
@@ -247,13 +248,13 @@ namespace App
                 }
                 else if (e.Action == MotionEventActions.Move)
                 {
-                    ContinueStroke(new TouchPoint((int)e.GetX(), (int)e.GetY()));
+                    ContinueStroke(new IntPoint((int)e.GetX(), (int)e.GetY()));
                 }
             }
             // Every event is passed to the base view so click handling still runs.
             return base.OnTouchEvent(e);
         }
-        protected void BeginStroke(TouchPoint p)
+        protected void BeginStroke(IntPoint p)
         {
             if ((this.IsDrawing == false))
             {
@@ -326,18 +327,18 @@ namespace App
                 this.IsDrawing = true;
             }
         }
-        protected void EndStroke(TouchPoint p)
+        protected void EndStroke(IntPoint p)
         {
             if ((this.IsDrawing))
             {
                 this.IsDrawing = false;
                 // Copies points into a fresh array so the shared _currentLine can be reused.
-                // Location2 fields are assigned per element, which requires it to be a value type.
-                Location2[] _myPointArray = new Location2[this._currentLine.Count];
+                // IntPoint fields are assigned per element, which requires it to be a value type.
+                IntPoint[] _myPointArray = new IntPoint[this._currentLine.Count];
                 var _loopTo = this._currentLine.Count - 1;
                 for (int ts = 0; ts <= _loopTo; ts++)
                 {
-                    Location2 cp = (Location2)this._currentLine[ts];
+                    IntPoint cp = (IntPoint)this._currentLine[ts];
                     _myPointArray[ts].X = cp.X;
                     _myPointArray[ts].Y = cp.Y;
                 }
@@ -347,7 +348,7 @@ namespace App
                 penAreaBordersExpanded();
             }
         }
-        protected void ContinueStroke(TouchPoint p)
+        protected void ContinueStroke(IntPoint p)
         {
             if ((this.IsDrawing))
             {
@@ -356,7 +357,7 @@ namespace App
         }
         private void drawOnePoint(int newX, int newY)
         {
-            int ts = this._currentLine.Add(new Location2(newX, newY));
+            int ts = this._currentLine.Add(new IntPoint(newX, newY));
             // Segments are drawn straight into the bitmap as the pen moves. Only Invalidate is
             // needed for them to appear.
             ViewHelpers.DrawLine(_drawingCanvas, _drawProperties, currentPoint.X, currentPoint.Y, newX, newY);
@@ -443,7 +444,7 @@ namespace App
                 for (int iner = 0; iner <= _loopTo; iner++)
                 {
                     int nPoints = br.ReadInt32();
-                    Location2[] _myPointArray = new Location2[nPoints];
+                    IntPoint[] _myPointArray = new IntPoint[nPoints];
                     int prevX = -1;
                     int prevY = -1;
                     var _loopTo1 = nPoints - 1;
@@ -595,15 +596,15 @@ namespace App
                     {
                         StyleValue controlStyle = ViewHelpers.GetStyleValue(this);
                         float fSize = ConfiguredApplication.theApp.ScaleFactor * 2f;
-                        StyleValue theFont = ViewHelpers.CreateStyleValue(controlStyle.FontFamily, fSize, StyleUnit.Dip);
-                        TextSize f = TextMeasurer.Measure(_drawingCanvas, thePromptString, theFont);
+                        StyleValue theFont = ViewHelpers.CreateStyleValue(controlStyle.FontName, fSize, StyleUnit.Dip);
+                        FloatSize f = Annotation.TextMeasurer.MeasureOnCanvas(_drawingCanvas, thePromptString, theFont);
                         // Shrinks the font one unit at a time until the text fits within 10 px of
                         // each side. At a small enough size the loop has no lower bound.
                         while ((f.Width > (m_cachedWidth - 20)))
                         {
                             fSize = fSize - 1;
-                            theFont = ViewHelpers.CreateStyleValue(controlStyle.FontFamily, fSize, StyleUnit.Dip);
-                            f = TextMeasurer.Measure(_drawingCanvas, thePromptString, theFont);
+                            theFont = ViewHelpers.CreateStyleValue(controlStyle.FontName, fSize, StyleUnit.Dip);
+                            f = Annotation.TextMeasurer.MeasureOnCanvas(_drawingCanvas, thePromptString, theFont);
                         }
                         ViewHelpers.DrawLabel(_drawingCanvas, thePromptString, theFont, thePromptPaint, (m_cachedWidth - f.Width) / 2f, (m_cachedHeight + f.Height) / 2f);
                     }
@@ -618,7 +619,7 @@ namespace App
                     iupSiteImage = ViewHelpers.LoadBitmapCached(controlData, sSignatureFieldCaptionFile);
                     // The zone is square, sized by the larger of half a dip and the caption image
                     // height, and anchored to the buffer's bottom-right corner.
-                    int iupImageSize = DensityHelper.DipToPixels(controlData, 0.5f);
+                    int iupImageSize = DensityHelper.ToPixels(controlData, 0.5f);
                     Rect source = new Rect(0, 0, iupSiteImage.Width, iupSiteImage.Height);
                     int cropSize = System.Math.Max(iupImageSize, iupSiteImage.Height);
                     extensionArea = new Rect(_drawingBuffer.Width - cropSize, _drawingBuffer.Height - cropSize, _drawingBuffer.Width, _drawingBuffer.Height);
@@ -657,7 +658,7 @@ namespace App
                 {
                     if (_sigSet.Count > 0)
                     {
-                        Location2[] p = _sigSet[0] as Location2[];
+                        IntPoint[] p = _sigSet[0] as IntPoint[];
                         if (p != null && p.Length > 0)
                         {
                             iReturn = p[0].X;
@@ -679,7 +680,7 @@ namespace App
                 {
                     if (_sigSet.Count > 0)
                     {
-                        Location2[] p = _sigSet[0] as Location2[];
+                        IntPoint[] p = _sigSet[0] as IntPoint[];
                         if (p != null && p.Length > 0)
                         {
                             iReturn = p[0].Y;

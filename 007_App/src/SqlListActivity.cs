@@ -6,6 +6,7 @@ using Mono.Data.Sqlite;
 using System;
 using System.Collections;
 using System.Xml;
+using Annotation;
 
 
 namespace App{
@@ -43,7 +44,7 @@ namespace App{
         /// </summary>
         private void BuildLayout() {
             StyleValue style = ViewHelpers.GetStyleValue(this);
-            ViewHelpers.ApplyStyle(this, style.FontName, (style.FontSize - 4f), style.FontStyle);
+            ViewHelpers.ApplyStyle(this, style.FontName, (style.Weight - 4f), style.Style);
             // Assumes the base screen already holds a section whose first child is a control node;
             // the casts throw otherwise.
             FormSection section = ((FormSection)(this.Bridge.Children[0]));

@@ -8,6 +8,7 @@ using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -184,7 +185,7 @@ namespace App
 					// When the widget is already bold, the default is the bold value itself, and
 					// the bold flag is only ever added, never removed.
 					String boldValue = ReadAttribute(dimensionsGroup[1], (style.Style & StyleUnit.Bold) == StyleUnit.Bold ? dimensionsGroup[2] : "");
-					float size = GetFloatAttribute(StringDecoder.DecodeString(114905), style.Size);
+					float size = GetFloatAttribute(StringDecoder.DecodeString(114905), style.Weight);
 					ViewHelpers.ApplyStyle(widget, fontName, size, style.Style | (boldValue == dimensionsGroup[2] ? StyleUnit.Bold : StyleUnit.Normal));
 				} catch { }
 			}

@@ -12,6 +12,7 @@ using Android.Widget;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Files;
+using nornedex.Android.UI;
 
 namespace App
 {

@@ -1,5 +1,6 @@
 using App.Configuration;
 using Storage;
+using Annotation;
 #pragma warning disable 1591
 
 namespace App
@@ -33,8 +34,8 @@ namespace App
 			Loader = ViewHelpers.CreateItemHolder (this);
 			ViewHelpers.ConfigureTab (Loader, this);
 			Dimensions size = ViewHelpers.GetSize (this);
-			int width = ToAdjustedWidth (size.TotalWidth);
-			int height = ToRowOffset (size.TotalHeight);
+			int width = ToAdjustedWidth (size.Width);
+			int height = ToRowOffset (size.Height);
 			ViewHelpers.SetSize (Loader, width, height);
 			ViewHelpers.ReleaseItemHolder (Loader);
 			bool hasTabs = false;
@@ -83,12 +84,12 @@ namespace App
 			ViewHelpers.BindTabChanged (Loader, new global::System.EventHandler<global::Android.Widget.TabHost.TabChangeEventArgs> (OnTabChanged));
 			ViewHelpers.AttachActivityArgsHandler (this, new TabChangeHandler (HandleActivityArgs));
 
-			SetContentView (Loader.Host);
+			SetContentView (Loader.TabHostView);
 
 			int selectedTab = global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout);
 			if (selectedTab != -1) {
 				if (selectedTab < Loader.TabSpecs.Count)
-					Loader.Host.CurrentTab = selectedTab;
+					Loader.TabHostView.CurrentTab = selectedTab;
 			}
 
 			ViewHelpers.DoNothingSecond ();
@@ -101,7 +102,7 @@ namespace App
 				string tabBackgroundAsString = dictAttributes [StringDecoder.DecodeString (114922)];
 				if (!global::System.String.IsNullOrEmpty (tabBackgroundAsString)) {
 					int colorValue = global::Android.Graphics.Color.ParseColor (tabBackgroundAsString);
-					ViewHelpers.SetBackgroundColorIfEmpty (Loader.Host, new global::Android.Graphics.Color (colorValue));
+					ViewHelpers.SetBackgroundColorIfEmpty (Loader.TabHostView, new global::Android.Graphics.Color (colorValue));
 				}
 			}
 		}
@@ -160,7 +161,7 @@ namespace App
 
 			if (!global::System.String.IsNullOrEmpty (indicatorBackgroundAsString)) {
 				int colorValue = global::Android.Graphics.Color.ParseColor (indicatorBackgroundAsString);
-				ApplyColor (Loader.Host.TabWidget.GetChildAt (Loader.TabSpecs.Count - 1), colorValue);
+				ApplyColor (Loader.TabHostView.TabWidget.GetChildAt (Loader.TabSpecs.Count - 1), colorValue);
 			}
 
 			newSection.Level = source;
@@ -176,7 +177,7 @@ namespace App
 			}
 
 			if (ShouldHideTab (newSection, source)) {
-				Loader.Host.TabWidget.GetChildTabViewAt (Loader.TabSpecs.Count - 1).Visibility = global::Android.Views.ViewStates.Gone;
+				Loader.TabHostView.TabWidget.GetChildTabViewAt (Loader.TabSpecs.Count - 1).Visibility = global::Android.Views.ViewStates.Gone;
 			}
 			return retval;
 		}
@@ -218,7 +219,7 @@ namespace App
 		{
 			base.OnPause ();
 			if (!IsSubDocMode) {
-				global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.Host.CurrentTab);
+				global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.TabHostView.CurrentTab);
 				global::nornedex.General.Forms.ConfiguredApplication.theApp.SelectedIds = Bridge.GetSelectedIds ();
 			}
 		}
@@ -248,7 +249,7 @@ namespace App
 		private void OnTabChanged (object sender, global::Android.Widget.TabHost.TabChangeEventArgs e)
 		{
 			PersistDocument ();
-			global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.Host.CurrentTab);
+			global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.TabHostView.CurrentTab);
 			FormSection thisTop = CurrentTabPage;
 			if (thisTop != null) {
 				bool firstCollapseNeeded = true;

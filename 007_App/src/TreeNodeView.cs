@@ -10,6 +10,7 @@ using Android.Widget;
 using nornedex.General.Forms;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -231,7 +232,7 @@ namespace App
 			// The two ids select the expanded and collapsed icon resources.
 			int imageId = this.expanded ? 2131099747 : 2131099749;
 			this.expanderImage.SetImageBitmap(Activity.LoadBitmap(Activity.Resources, imageId));
-			DensityHelper.SetClickableBackground(this.expanderImage, true, true, 1f);
+			DensityHelper.ScaleToDensity(this.expanderImage, true, true, 1f);
 			int index = Container.Children.IndexOf(this);
 			// A summary is added only when this row is in the container and has a following
 			// sibling that is an upload field.
@@ -257,7 +258,7 @@ namespace App
 					}
 				}
 			}
-			this.expanderImage.LayoutParameters = new LinearLayout.LayoutParams(DensityHelper.DpToPx(Activity, 0.5f), DensityHelper.DpToPx(Activity, 0.5f));
+			this.expanderImage.LayoutParameters = new LinearLayout.LayoutParams(DensityHelper.ToPixels(Activity, 0.5f), DensityHelper.ToPixels(Activity, 0.5f));
 			// Relayout must follow because the panels and icon size changed.
 			Configuration.Relayout(Container);
 		}

@@ -5,6 +5,7 @@ using Android.Views;
 using nornedex.General.Forms;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -366,19 +367,19 @@ namespace App
             }
         }
 
-        private Location2 boundaryBoxCaption
+        private IntPoint boundaryBoxCaption
         {
             get
             {
-                return new Location2(cb.Left, bottomElement + Layout.SmallSpacing);
+                return new IntPoint(cb.Left, bottomElement + Layout.SmallSpacing);
             }
         }
 
-        private Location2 boundaryBoxKey
+        private IntPoint boundaryBoxKey
         {
             get
             {
-                return new Location2(cb.Left, bottomKeyLabel + Layout.SmallSpacing);
+                return new IntPoint(cb.Left, bottomKeyLabel + Layout.SmallSpacing);
             }
         }
 
@@ -470,7 +471,7 @@ namespace App
             }
         }
 
-        public Location2 Bounds
+        public IntPoint Bounds
         {
             set
             {
@@ -478,7 +479,7 @@ namespace App
                 ViewHelpers.SetPosition(layout, cb.Right + Layout.Margin, value.Y);
                 // The field under the caption starts SmallSpacing below whichever is lower, the
                 // checkbox or the caption.
-                Location2 idEdit = boundaryBoxCaption;
+                IntPoint idEdit = boundaryBoxCaption;
                 if (linkLabel != null)
                 {
                     ViewHelpers.SetPosition(linkLabel, idEdit.X, idEdit.Y);
@@ -491,7 +492,7 @@ namespace App
                 {
                     // The secondary group starts below the link label or text box when one exists,
                     // otherwise below the caption row.
-                    Location2 idKey = boundaryBoxKey;
+                    IntPoint idKey = boundaryBoxKey;
                     ViewHelpers.SetPosition(keyLabel, idKey.X, idKey.Y);
                     ViewHelpers.SetPosition(valueCtrl, idKey.X, keyLabel.Bottom + Layout.SmallSpacing);
                     ViewHelpers.SetPosition(ratioBar, idKey.X, valueCtrl.Bottom + Layout.SmallSpacing);

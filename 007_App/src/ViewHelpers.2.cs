@@ -7,6 +7,7 @@ using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
 using nornedex.Android.Media;
+using Annotation;
 
 namespace App
 {

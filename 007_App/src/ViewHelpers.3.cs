@@ -13,6 +13,7 @@ using nornedex.Android.UI;
 using Android.Text;
 using static Android.Views.View;
 using Storage;
+using Annotation;
 
 namespace App
 {
@@ -331,7 +332,7 @@ namespace App
 					ViewHelpers.ClearItems(w);
 					ViewHelpers.AddItem(w, StringDecoder.DecodeString(119913));
 					ViewHelpers.AddItem(w, StringDecoder.DecodeString(119920));
-					ViewHelpers.ConfigureComboBox(w, ComboBoxMode.DropDownItemView);
+					ViewHelpers.ConfigureComboBox(w, DrawFlags.Expanded);
 					if (string.IsNullOrEmpty(selectedValue) == false) {
 						// A value not among the items gives IndexOf -1.
 						w.SelectedIndex = w.Items.IndexOf(selectedValue);

@@ -1,4 +1,5 @@
 using Storage;
+using Annotation;
 namespace App
 {
     public partial class ViewHelpers

@@ -1,5 +1,6 @@
 using App.Configuration;
 using Storage;
+using Annotation;
 namespace App {
     using global::Android.Views;
     using global::nornedex.Android.UI;
@@ -130,7 +131,7 @@ namespace App {
         /// goes through the colon-tag rules above.
         /// </summary>
         internal static void ConfigureComboBox(nornedex.Android.UI.ComboBox comboBox, DrawFlags addType, string current) {
-            comboBox.SetAdapter(addType, current, new ItemLabelResolver(ResolveItemLabel));
+            comboBox.SetAdapter(addType, current, new ValueLookup(ResolveItemLabel));
         }
 
         /// <summary>
@@ -183,11 +184,11 @@ namespace App {
         }
 
         public static int GetCurrentTab(ItemHolder holder) {
-            return holder.TabHost.CurrentTab;
+            return holder.TabHostView.CurrentTab;
         }
 
         public static void SetCurrentTab(ItemHolder holder, int index) {
-            holder.TabHost.CurrentTab = index;
+            holder.TabHostView.CurrentTab = index;
         }
 
         public static void ClearItems(nornedex.Android.UI.ComboBox comboBox) {
@@ -275,7 +276,7 @@ namespace App {
 
             Android.Graphics.Paint p = new Android.Graphics.Paint();
             p.Color = colorStyle.Color;
-            p.TextSize = textStyle.TextSize;
+            p.TextSize = textStyle.Weight;
             canvas.DrawText(text, x, y, p);
 
         }
@@ -284,9 +285,9 @@ namespace App {
         /// The bounds location is used as the text origin, which for Canvas.DrawText is the left
         /// end of the baseline, not the top-left corner.
         /// </summary>
-        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, StyleValue textStyle, NullValue colorStyle, LabelBounds bounds) {
+        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, StyleValue textStyle, NullValue colorStyle, BoundsF bounds) {
 
-            DrawLabel(canvas, text, textStyle, colorStyle, bounds.Location.X, bounds.Location.Y);
+            DrawLabel(canvas, text, textStyle, colorStyle, bounds.Origin.X, bounds.Origin.Y);
         }
 
         internal static void DrawLine(Android.Graphics.Canvas canvas, LineStyle line, int x1, int y1, int x2, int y2) {
@@ -307,7 +308,7 @@ namespace App {
         }
 
         internal static Android.Graphics.Paint CreateTextPaint(StyleValue textStyle) {
-            Android.Graphics.Paint p = new Android.Graphics.Paint() { TextSize = textStyle.TextSize };
+            Android.Graphics.Paint p = new Android.Graphics.Paint() { TextSize = textStyle.Weight };
             p.SetStyle(Android.Graphics.Paint.Style.Stroke);
             return p;
 

@@ -3,6 +3,7 @@ using Android.Content;
 using System.Collections;
 using System.Xml;
 using Android.App;
+using Annotation;
 
 namespace App
 {
@@ -169,7 +170,7 @@ namespace App
 
 		internal static void BindTabChanged( ItemHolder holder, EventHandler<Android.Widget.TabHost.TabChangeEventArgs> handler )
 		{
-			holder.TabHost.TabChanged += handler;
+			holder.TabHostView.TabChanged += handler;
 		}
 
 		internal static void AttachActivityArgsHandler( Activity activity, TabChangeHandler argsHandler )

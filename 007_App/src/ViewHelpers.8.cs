@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {
@@ -426,7 +427,7 @@ namespace App
 
         internal static void SetClickableBackground(Android.Views.View view)
         {
-            DensityHelper.SetClickableBackground(view, true, true, 1f);
+            DensityHelper.ScaleToDensity(view, true, true, 1f);
         }
 
         /// <summary>

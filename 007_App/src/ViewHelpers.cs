@@ -7,6 +7,7 @@ namespace App
     using Android.Widget;
     using nornedex.Android.UI;
     using Storage;
+    using Annotation;
 
     public partial class ViewHelpers
     {
@@ -318,7 +319,7 @@ namespace App
         {
             // The tab tag is the current tab count, so the first tab is "0", the second "1", and
             // so on; this assumes the count grows with each tab added.
-            var tabSpec = holder.TabHostView.NewTabSpec(holder.Tabs.Count.ToString());
+            var tabSpec = holder.TabHostView.NewTabSpec(holder.TabSpecs.Count.ToString());
             var indicatorSpec = tabSpec.SetIndicator(title);
 
             var formLayout = new FormLayout(holder.TabHostView.Context);
@@ -344,7 +345,7 @@ namespace App
 
             // The content must be registered before SetContent and AddTab so the holder can supply
             // it when the tab host asks for this tab's view.
-            holder.RegisterTabContent(indicatorSpec, contentLayout);
+            holder.AddTab(indicatorSpec, contentLayout);
             var contentSpec = indicatorSpec.SetContent(holder);
             holder.TabHostView.AddTab(indicatorSpec);
 
@@ -356,7 +357,7 @@ namespace App
                 {
                     // l'altezza delle tab
                     var child = holder.TabHostView.TabWidget.GetChildAt(index);
-                    child.LayoutParameters.Height = ItemHolder.GetTabHeight(holder.TabHostView);
+                    child.LayoutParameters.Height = ItemHolder.DpToPixels(holder.TabHostView);
 
                     int minWidthDip = 70;
 

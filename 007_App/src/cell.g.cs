@@ -10,6 +10,7 @@ namespace App
     using System.Collections.ObjectModel;
     using System.Xml;
     using App.Configuration;
+    using Annotation;
 
     public partial class ControlNode : DefaultLimits
     {

@@ -12,7 +12,7 @@ namespace Tests.Annotation
         [Fact]
         public void The_items_follow_a_blank_row_and_the_selection_counts_from_the_first_item()
         {
-            CachedActivity activity = new CachedActivity();
+            ActivityBase activity = new ActivityBase();
             ComboBox combo = new ComboBox(activity);
             combo.Items.Add("Oak");
             combo.Items.Add("Elm");

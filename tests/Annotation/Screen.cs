@@ -14,7 +14,7 @@ namespace Tests.Annotation
         /// </summary>
         public static TouchableImageView FittedPhoto(JobMode jobMode = JobMode.Standard)
         {
-            CachedActivity activity = new CachedActivity();
+            ActivityBase activity = new ActivityBase();
             activity.Resources.DisplayMetrics.WidthPixels = 1000;
             activity.Resources.DisplayMetrics.HeightPixels = 800;
             activity.Resources.DisplayMetrics.Density = 2f;

@@ -89,7 +89,7 @@ namespace Tests.Annotation
 
             Screen.Stroke(view, (100, 100), (150, 120), (200, 160));
             XmlElement saved = Saved();
-            pen.WriteStrokes(saved, 1);
+            pen.WriteXml(saved, 1);
 
             XmlElement stroke = (XmlElement)saved.SelectSingleNode("Option[@Class='Signatures']/Stroke");
             Assert.Equal("5", stroke.GetAttribute("paintWidth"));
@@ -100,7 +100,7 @@ namespace Tests.Annotation
             WithTool(reloaded, Settings(false), new List<string>());
             reloaded.ReadXml((XmlElement)saved.FirstChild);
             XmlElement again = Saved();
-            reloaded.WriteStrokes(again, 1);
+            reloaded.WriteXml(again, 1);
             Assert.Equal(saved.InnerXml, again.InnerXml);
         }
 
@@ -163,7 +163,7 @@ namespace Tests.Annotation
             pen.HandleNudge(3);
 
             XmlElement saved = Saved();
-            pen.WriteStrokes(saved, 1);
+            pen.WriteXml(saved, 1);
             XmlElement stroke = (XmlElement)Assert.Single(saved.SelectNodes("Option/Stroke").Cast<XmlNode>());
             Assert.Equal("200", ((XmlElement)stroke.FirstChild).GetAttribute("Left"));
         }

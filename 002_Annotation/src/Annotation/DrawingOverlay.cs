@@ -183,7 +183,7 @@ namespace Annotation
             return new FloatPoint(0, 0);
         }
 
-        public Boolean HasStrokes()
+        public Boolean HasPendingMeasure()
         {
             if (_Strokes != null)
             {
@@ -255,7 +255,7 @@ namespace Annotation
             return strokeXml;
         }
 
-        public void WriteStrokes(XmlElement settingsXml, int ASettingsItemIndex)
+        public void WriteXml(XmlElement settingsXml, int ASettingsItemIndex)
         {
             XmlElement strokeList = this.AppendPinElement(settingsXml, this.GetOverlayElementName(), ASettingsItemIndex);
             if (_Strokes != null)

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.ObjectModel;
 using System.Xml;
 using Android.Graphics;
@@ -52,5 +53,31 @@ namespace Annotation
         bool GetIsPaused();
 
         bool GetIsRunning();
+
+        /// <summary>Appends the tool's saved element to parent, for the page.</summary>
+        void WriteXml(XmlElement parent, int pageNumber);
+
+        /// <summary>True while the tool holds a mark that is to be saved.</summary>
+        bool HasPendingMeasure();
+
+        /// <summary>The tool's start point.</summary>
+        FloatPoint GetPattern();
+
+        bool SelectButton(int index);
+
+        /// <summary>The photo link groups whose images the tool offers.</summary>
+        void AddPhotoLinkGroup(string code);
+
+        /// <summary>Adds a stored image as an image button, in front when first; an aimed image is selected unless
+        /// the tool keeps its selection.</summary>
+        void AddImage(Bitmap image, Guid id, string caption, bool keepSelection, bool first, bool aim);
+
+        /// <summary>Removes the image buttons that AddImage added.</summary>
+        void ClearImages();
+
+        void ResetSelection();
+
+        /// <summary>True unless one of the stored images is the selected button, so a new photo is taken.</summary>
+        bool IsOptionNewImageAllowed();
     }
 }

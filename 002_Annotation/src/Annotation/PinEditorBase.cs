@@ -38,6 +38,7 @@ namespace Annotation
         protected Collection<ImageItem> Buttons { get; } = new Collection<ImageItem>();
         protected Collection<ImageItem> HiddenButtons { get; } = new Collection<ImageItem>();
         protected ImageItem SelectedButton { get; private set; }
+        protected Collection<string> PhotoLinkGroups { get; } = new Collection<string>();
 
         /// <summary>The buttons that are active, in order: the ones the view shows and the index of a press counts in.</summary>
         protected Collection<ImageItem> EnabledButtons
@@ -131,7 +132,7 @@ namespace Annotation
         /// Selects the active button at the index; a colour button (one without a bitmap) becomes the pen colour.
         /// The tool stays current, so this returns false.
         /// </summary>
-        protected bool SelectButton(int index)
+        public bool SelectButton(int index)
         {
             Collection<ImageItem> enabled = EnabledButtons;
             if (index >= 0 && index < enabled.Count)
@@ -195,13 +196,13 @@ namespace Annotation
         }
 
         /// <summary>Draws the text with its baseline at (x, y), sized by the item's weight.</summary>
-        public static void DrawLabel(Canvas canvas, string text, ItemInfo itemInfo, ColorScope color, float x, float y)
+        public static void DrawLabel(Canvas canvas, string text, StyleValue itemInfo, NullValue color, float x, float y)
         {
             canvas.DrawText(text, x, y, LabelPaint(itemInfo, color));
         }
 
         /// <summary>Draws each line of the text centred within width, the first baseline at y.</summary>
-        public static void DrawCenteredText(Canvas canvas, string text, ItemInfo itemInfo, ColorScope color, float x, float y, int width)
+        public static void DrawCenteredText(Canvas canvas, string text, StyleValue itemInfo, NullValue color, float x, float y, int width)
         {
             Paint paint = LabelPaint(itemInfo, color);
             foreach (string line in text.Split(new[] { Environment.NewLine }, StringSplitOptions.None))
@@ -211,7 +212,7 @@ namespace Annotation
             }
         }
 
-        private static Paint LabelPaint(ItemInfo itemInfo, ColorScope color)
+        private static Paint LabelPaint(StyleValue itemInfo, NullValue color)
         {
             Paint paint = new Paint();
             paint.Color = color.Color;
@@ -223,6 +224,49 @@ namespace Annotation
         public virtual FloatPoint GetPattern()
         {
             return Pattern;
+        }
+
+        public void AddPhotoLinkGroup(string code)
+        {
+            if (!PhotoLinkGroups.Contains(code))
+            {
+                PhotoLinkGroups.Add(code);
+            }
+        }
+
+        public void AddImage(Bitmap image, Guid id, string caption, bool keepSelection, bool first, bool aim)
+        {
+            ImageItem item = new ImageItem(image, ImageOptions.Select, id) { Label = caption };
+            if (first)
+            {
+                Buttons.Insert(0, item);
+            }
+            else
+            {
+                Buttons.Add(item);
+            }
+            if (aim && !keepSelection)
+            {
+                SelectedButton = item;
+            }
+        }
+
+        public void ClearImages()
+        {
+            foreach (ImageItem item in Buttons.Where(b => b.Id != Guid.Empty).ToList())
+            {
+                Buttons.Remove(item);
+            }
+        }
+
+        public void ResetSelection()
+        {
+            SelectedButton = null;
+        }
+
+        public bool IsOptionNewImageAllowed()
+        {
+            return SelectedButton == null || SelectedButton.Id == Guid.Empty;
         }
 
         public virtual bool CanEdit()

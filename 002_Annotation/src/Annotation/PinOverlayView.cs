@@ -22,7 +22,7 @@ namespace Annotation
 		bool viewOnly;
 		bool sizeByElementBox;
 		bool multiSelectEnabled;
-		Dictionary<float, ItemInfo> itemInfoCache;
+		Dictionary<float, StyleValue> itemInfoCache;
 		Marker pendingPin;
 		Marker selectedPin;
 		Collection<Marker> pins = new Collection<Marker>();
@@ -645,18 +645,18 @@ namespace Annotation
 		}
 
 		/// <summary>
-		/// Caches one ItemInfo per exact float size. Sizes derived from rect heights vary
+		/// Caches one StyleValue per exact float size. Sizes derived from rect heights vary
 		/// continuously, so the cache can keep growing.
 		/// </summary>
-		private ItemInfo GetItemInfo(float size)
+		private StyleValue GetItemInfo(float size)
 		{
 			if (itemInfoCache == null)
 			{
-				itemInfoCache = new Dictionary<float, ItemInfo>();
+				itemInfoCache = new Dictionary<float, StyleValue>();
 			}
 			if (!itemInfoCache.ContainsKey(size))
 			{
-				itemInfoCache.Add(size, new ItemInfo(Strings.Get(3208), size, ItemStyle.Default));
+				itemInfoCache.Add(size, new StyleValue(Strings.Get(3208), size, StyleUnit.Default));
 			}
 			return itemInfoCache[size];
 		}
@@ -738,7 +738,7 @@ namespace Annotation
 						}
 					}
 				}
-				using (var textColor = new ColorScope(Color.Black))
+				using (var textColor = new NullValue(Color.Black))
 				{
 					if (pendingPin != null)
 					{
@@ -892,7 +892,7 @@ namespace Annotation
 							// Font size 200 seeds the measurement only. FitText picks its own
 							// starting size from the rect height and ignores this argument.
 							float fontSize = 200;
-							ItemInfo info = GetItemInfo(fontSize);
+							StyleValue info = GetItemInfo(fontSize);
 
 							FloatSize textSize = TextMeasurer.MeasureOnCanvas(canvas, pin.Title, info);
 
@@ -975,10 +975,10 @@ namespace Annotation
 		/// once to its first 3 and last 3 characters, and the fit restarts. Because DisplayTitle
 		/// then differs from Title, the restart cannot recurse again.
 		/// </summary>
-		public ItemInfo FitText(float fontSize, RectF area, BoundsF bounds, Marker pin, float minFontSize, bool wrapped, Canvas canvas)
+		public StyleValue FitText(float fontSize, RectF area, BoundsF bounds, Marker pin, float minFontSize, bool wrapped, Canvas canvas)
 		{
 			float size = (float)(area.Height() * 0.25f);
-			ItemInfo info = GetItemInfo(size);
+			StyleValue info = GetItemInfo(size);
 			FloatSize textSize = wrapped ?
 			TextMeasurer.MeasureStaticLayout(pin.DisplayTitle, info, (int)bounds.Extent.Width)
 			: TextMeasurer.MeasureOnCanvas(canvas, pin.Title, info);
@@ -1017,7 +1017,7 @@ namespace Annotation
 			return new FloatPoint(0f, 0f);
 		}
 
-		public bool HasPins()
+		public bool HasPendingMeasure()
 		{
 			if (pins != null)
 			{

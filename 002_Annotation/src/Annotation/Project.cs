@@ -17,9 +17,9 @@ namespace Annotation {
     public SizeView(Context context) : base(context) {
     }
 
-    public IntSize Size {
+    public Dimensions Size {
       get {
-        return new IntSize(this.Width, this.Height);
+        return new Dimensions(this.Width, this.Height);
       }
       set {
       }

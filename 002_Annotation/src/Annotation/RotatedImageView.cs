@@ -155,13 +155,13 @@ namespace Annotation
 		}
 	}
 
-	public struct IntSize
+	public struct Dimensions
 	{
 		private int width;
 
 		private int height;
 
-		public IntSize(int width, int height)
+		public Dimensions(int width, int height)
 		{
 			this.width = width;
 			this.height = height;

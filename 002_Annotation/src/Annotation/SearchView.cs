@@ -15,18 +15,18 @@ namespace Annotation
 	/// Holds a size and a list of bitmaps; the list starts empty, never null, unless the setter
 	/// assigns null.
 	/// </summary>
-	public class BitmapGroup
+	public class BitmapSet
 	{
-		private IntSize size;
+		private Dimensions size;
 
 		private Collection<Bitmap> bitmaps;
 
-		public BitmapGroup( )
+		public BitmapSet( )
 		{
 			this.bitmaps = new Collection<Bitmap>();
 		}
 
-		public IntSize Size
+		public Dimensions Size
 		{
 			get
 			{
@@ -62,22 +62,22 @@ namespace Annotation
 	/// Plain data holder for a label, a float weight and a style; no range check is applied to the
 	/// weight.
 	/// </summary>
-	public class ItemInfo
+	public class StyleValue
 	{
 		private string label;
 
 		private float weight;
 
-		private ItemStyle style;
+		private StyleUnit style;
 
-		public ItemInfo(string label, float weight, ItemStyle style)
+		public StyleValue(string label, float weight, StyleUnit style)
 		{
 			this.label = label;
 			this.weight = weight;
 			this.style = style;
 		}
 
-		public string Label
+		public string FontName
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace Annotation
 			}
 		}
 
-		public ItemStyle Style
+		public StyleUnit Style
 		{
 			get
 			{
@@ -118,11 +118,11 @@ namespace Annotation
 	/// Dispose does nothing, so a using block over this struct only scopes the colour value and
 	/// restores nothing.
 	/// </summary>
-	public struct ColorScope : IDisposable
+	public struct NullValue : IDisposable
 	{
 		private Color color;
 
-		public ColorScope( Color color )
+		public NullValue( Color color )
 		{
 			this.color = color;
 		}

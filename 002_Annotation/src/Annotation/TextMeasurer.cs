@@ -59,7 +59,7 @@ namespace Annotation
         /// Tight glyph bounds, so width can differ from MeasureText and height excludes line
         /// spacing; text must not be null.
         /// </summary>
-        internal static FloatSize MeasureOnCanvas(Canvas view, string text, ItemInfo itemInfo)
+        public static FloatSize MeasureOnCanvas(Canvas view, string text, StyleValue itemInfo)
         {
             // Weight is used as the text size in pixels.
             var paint = new Paint { TextSize = itemInfo.Weight };
@@ -76,13 +76,13 @@ namespace Annotation
             return new TextMeasurer(view);
         }
         //--------------------------------------------------------------------------------------
-        internal static TextMeasurer ForView(View view)
+        public static TextMeasurer ForView(View view)
         {
             // Uses the default paint of a fresh TextView, not the paint of the given view.
             return new TextMeasurer(new TextView(view.Context));
         }
         //--------------------------------------------------------------------------------------
-        internal static FloatSize MeasureStaticLayout(string text, ItemInfo itemInfo, int maxWidth)
+        internal static FloatSize MeasureStaticLayout(string text, StyleValue itemInfo, int maxWidth)
         {
             Android.Text.TextPaint tp = new Android.Text.TextPaint();
             tp.TextSize = itemInfo.Weight;

@@ -125,7 +125,7 @@ namespace Annotation {
             }
         }
 
-        public bool NeedsRedraw() {
+        public bool HasPendingMeasure() {
             if (HasPattern) {
                 if (_hasPoints) {
                     // With ratings switched on, nothing is drawn until at least one rating has
@@ -145,7 +145,7 @@ namespace Annotation {
             return SelectButton(command);
         }
 
-        public void SaveToXml(XmlElement parent, int count) {
+        public void WriteXml(XmlElement parent, int count) {
             XmlElement trip = AppendPinElement(parent, GetOverlayElementName(), count);
 
             int i = 0;

@@ -365,7 +365,7 @@ namespace nornedex.Android.UI {
 				foreach (var extender in m_registeredOptionExtenders) {
 					if (extender.GetAnchorBitmaps() != null) {
 						foreach (var bmp in extender.GetAnchorBitmaps()) {
-							CachedActivity.RecycleBitmap(bmp);
+							ActivityBase.RecycleBitmap(bmp);
 						}
 					}
 				}
@@ -373,14 +373,14 @@ namespace nornedex.Android.UI {
 			if (m_currentOptionExtender != null) {
 				if (m_currentOptionExtender.GetStateBitmaps() != null) {
 					foreach (var bmp in m_currentOptionExtender.GetStateBitmaps()) {
-						CachedActivity.RecycleBitmap(bmp);
+						ActivityBase.RecycleBitmap(bmp);
 					}
 				}
 			}
 			if (m_currentOptionExtender != null) {
 				if (m_currentOptionExtender.GetButtons() != null) {
 					foreach (var item in m_currentOptionExtender.GetButtons()) {
-						CachedActivity.RecycleBitmap(item.Bitmap);
+						ActivityBase.RecycleBitmap(item.Bitmap);
 					}
 				}
 			}
@@ -415,7 +415,7 @@ namespace nornedex.Android.UI {
 		}
 
 		public Bitmap DecodeResource(global::Android.Content.Res.Resources res, int resourceId) {
-			CachedActivity owner = Context as CachedActivity;
+			ActivityBase owner = Context as ActivityBase;
 			if (owner != null) {
 				return owner.GetBitmap(res, resourceId);
 			}
@@ -1894,11 +1894,11 @@ namespace nornedex.Android.UI {
 			return m_lines;
 		}
 
-		public IntSize GetScribbleDimensions() {
+		public Dimensions GetScribbleDimensions() {
 			if (m_zoomableScribblesBitmap != null) {
-				return new IntSize(m_zoomableScribblesBitmap.Width, m_zoomableScribblesBitmap.Height);
+				return new Dimensions(m_zoomableScribblesBitmap.Width, m_zoomableScribblesBitmap.Height);
 			} else {
-				return new IntSize(-1, -1);
+				return new Dimensions(-1, -1);
 			}
 		}
 

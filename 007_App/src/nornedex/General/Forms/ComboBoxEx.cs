@@ -487,7 +487,7 @@ namespace nornedex.General.Forms
 
             float highest = 0;
 
-            TextMeasurer measurer = TextMeasurer.Create(combo);
+            Annotation.TextMeasurer measurer = Annotation.TextMeasurer.ForView(combo);
 
             int addedWidth = nugget.ScaleWidth(Layout.ComboBoxExtraWidth);
 

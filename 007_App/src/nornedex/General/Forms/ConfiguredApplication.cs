@@ -26,6 +26,7 @@ using nornedex.General.Services.Threading;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
 
 namespace nornedex.General.Forms
 {
@@ -602,24 +603,24 @@ namespace nornedex.General.Forms
             }
         }
 
-        internal SettingsDocument LoadSettingsDocument(int id)
+        internal MatrixTransformState LoadSettingsDocument(int id)
         {
             // Each item's settings live under one store key built from the prefix, a fixed
             // separator and the id, so item 7 and item 70 get different keys.
             string xml = Store.GetValue(settingsKeyPrefix + StringDecoder.DecodeString(3782) + id.ToString());
             if (!string.IsNullOrEmpty(xml))
             {
-                return (SettingsDocument)new XmlSerializer(typeof(SettingsDocument)).Deserialize(new StringReader(xml));
+                return (MatrixTransformState)new XmlSerializer(typeof(MatrixTransformState)).Deserialize(new StringReader(xml));
             }
             // A missing or empty entry yields a fresh default document rather than null; text that
             // is not valid XML for the type makes Deserialize throw.
-            return new SettingsDocument();
+            return new MatrixTransformState();
         }
 
-        internal void SaveSettingsDocument(int id, SettingsDocument document)
+        internal void SaveSettingsDocument(int id, MatrixTransformState document)
         {
             StringWriter writer = new StringWriter();
-            new XmlSerializer(typeof(SettingsDocument)).Serialize(writer, document);
+            new XmlSerializer(typeof(MatrixTransformState)).Serialize(writer, document);
             // Uses the same key layout as LoadSettingsDocument, so a document saved for an id is
             // read back by that id.
             Store.SetValue(settingsKeyPrefix + StringDecoder.DecodeString(3782) + id.ToString(), writer.ToString());

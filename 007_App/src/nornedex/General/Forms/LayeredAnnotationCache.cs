@@ -3,6 +3,7 @@ using System.Xml;
 using UtilitiesMD;
 using App;
 using App.Configuration;
+using Annotation;
 
 namespace nornedex.General.Forms
 {

@@ -8,15 +8,15 @@ using Android.Widget;
 
 namespace Annotation
 {
-    public class ViewSizer
+    public class DensityHelper
     {
-        public static void SetMinimumSize(View view, bool forceMinWidth, bool forceMinHieight, float magicPadding)
+        public static void ScaleToDensity(View view, bool forceMinWidth, bool forceMinHieight, float magicPadding)
         {
             // A null view is ignored.
             if (view != null)
             {
                 // One size is used for both dimensions.
-                int minSize = DpToPixels(view.Context, magicPadding);
+                int minSize = ToPixels(view.Context, magicPadding);
                 if (forceMinHieight)
                 {
                     view.SetMinimumHeight(minSize);
@@ -28,7 +28,7 @@ namespace Annotation
             }
         }
         //------------------------------------------------------------------------------------------
-        public static int DpToPixels(Context context, float magicPadding)
+        public static int ToPixels(Context context, float magicPadding)
         {
             int baseSize = 50;
             // The cast truncates toward zero, so fractional pixels are dropped.

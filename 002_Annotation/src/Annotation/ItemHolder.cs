@@ -12,14 +12,14 @@ namespace Annotation
 	/// Builds a TabHost and hands out tab content, taking the index of the content layout from the
 	/// tab tag.
 	/// </summary>
-	public class TabContentFactory : Java.Lang.Object, TabHost.ITabContentFactory
+	public class ItemHolder : Java.Lang.Object, TabHost.ITabContentFactory
 	{
 		private TabHost host;
 		private System.Collections.ObjectModel.Collection<TabHost.TabSpec> tabSpecs;
 		private System.Collections.ObjectModel.Collection<Android.Widget.LinearLayout> contentLayouts;
 		public static int TabPaddingDp = 35;
 
-		public TabHost Host
+		public TabHost TabHostView
 		{
 			get
 			{
@@ -70,7 +70,7 @@ namespace Annotation
 			}
 		}
 
-		public TabContentFactory(Context context, ViewGroup parent)
+		public ItemHolder(Context context, ViewGroup parent)
 		{
 			this.host = ((Activity)context).LayoutInflater.Inflate((int)2131361876, parent, false) as TabHost;
 			FrameLayout frameLayout = new FrameLayout(context);

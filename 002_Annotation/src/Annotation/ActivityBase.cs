@@ -25,7 +25,7 @@ namespace Annotation
 	[Preserve(AllMembers = true)]
     //runtime handling of screen rotation
     [Android.App.Activity(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
-	public class CachedActivity : AppCompatActivity, IDisposable
+	public class ActivityBase : AppCompatActivity, IDisposable
 	{
 		private ActivityState state;
 
@@ -77,15 +77,15 @@ namespace Annotation
 
 		#region
 
-		public CachedActivity( ) 
+		public ActivityBase( ) 
 		{
 		}
 
-		public CachedActivity( string title )
+		public ActivityBase( string title )
 		{
 		}
 
-		public CachedActivity( string title, string subtitle )
+		public ActivityBase( string title, string subtitle )
 		{
 		}
 

@@ -1,7 +1,0 @@
-namespace Annotation
-{
-    public enum ItemStyle
-    {
-        Default,
-    }
-}

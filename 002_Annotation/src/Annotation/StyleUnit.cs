@@ -1,0 +1,11 @@
+namespace Annotation
+{
+    public enum StyleUnit
+    {
+        Default,
+        Regular = Default,
+        Normal = Default,
+        Bold,
+        Dip,
+    }
+}
