@@ -9,10 +9,10 @@ namespace App
     public class ListChoice
     {
         private ScoreSelector callback;
-        private IDocumentNode source;
+        private PercentageCalculatorBase source;
         private UploadFieldBase field;
 
-        public ListChoice(ScoreSelector selector, IDocumentNode valueSource, UploadFieldBase uploadField) {
+        public ListChoice(ScoreSelector selector, PercentageCalculatorBase valueSource, UploadFieldBase uploadField) {
 	 callback = selector;
 	 source = valueSource;
 	 field = uploadField;
@@ -29,7 +29,7 @@ namespace App
  }
 
         public Collection<string> GetValues() {
-	 return source.GetValues();
+	 return source.GetOptions();
  }
 
         public string GetLabel() {
@@ -105,7 +105,7 @@ namespace App
 
     /// <summary>
     /// Like ListChoice, except that the values come through a cast of ChoiceSource to
-    /// IDocumentNode. The cast fails at run time if the source does not implement that interface.
+    /// PercentageCalculatorBase. The cast fails at run time if the source does not implement that interface.
     /// </summary>
     public class SourcedChoice
     {
@@ -130,7 +130,7 @@ namespace App
  }
 
         public Collection<string> GetValues() {
-	 return ((IDocumentNode)source).GetValues();
+	 return ((PercentageCalculatorBase)source).GetOptions();
  }
 
         public string GetLabel() {

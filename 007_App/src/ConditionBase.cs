@@ -228,7 +228,7 @@ namespace App
 						var subjectNumber = decimal.MinusOne;
 						var expectedNumber = decimal.MinusOne;
 
-						if (DecimalParser.TryParseDecimal(Subject, out subjectNumber)) {
+						if (ItemParser.TryParseDecimal(Subject, out subjectNumber)) {
 							if (decimal.TryParse(ExpectedValue, out expectedNumber)) {
 								switch (Operator) {
 									case ErrorCode.Error11:

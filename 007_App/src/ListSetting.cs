@@ -30,9 +30,9 @@ namespace App
 			: base(parent, element, ViewHelpers.CreateSecondaryLabel(parent, AlertLevel.Severe), false)
 		{
 			ViewHelpers.SetSize(this.MainView, this.ScaleWidth(App.Layout.ItemWidth), this.ScaleHeight(App.Layout.ItemHeight));
-			IDialogHost dialogHost = this.Activity as IDialogHost;
-			IDialogSettingsProvider settingsProvider = this.Activity as IDialogSettingsProvider;
-			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.GetIntValue, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
+			IValueSource dialogHost = this.Activity as IValueSource;
+			IResultDocument settingsProvider = this.Activity as IResultDocument;
+			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
 			this.BindView(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
 			this.Activity.Root.AttachSelector(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
@@ -57,7 +57,7 @@ namespace App
 
 		public override void SetValue(string value)
 		{
-			((IDocumentNode)this.selectionDialog).SetText(value);
+			((PercentageCalculatorBase)this.selectionDialog).SetInputText(value);
 			// Taken after SetText so the next change reports the index that was loaded, not -1.
 			this.lastIndex = this.selectionDialog.GetSelectedIndex();
 			this.RefreshText();
@@ -85,7 +85,7 @@ namespace App
 
 		public override string GetValue()
 		{
-			return ((IDocumentNode)this.selectionDialog).GetText();
+			return ((PercentageCalculatorBase)this.selectionDialog).GetInputText();
 		}
 
 		public override void LayoutItem(int top, int width)

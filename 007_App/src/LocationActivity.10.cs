@@ -10,7 +10,7 @@ namespace App
 {
 	public partial class LocationActivity : ActivityBase, ILocationListener
 	{
-		public string ExpandTemplate(IDialogSettingsProvider localLayout, string sFormula)
+		public string ExpandTemplate(IResultDocument localLayout, string sFormula)
 		{
 			// Each '$'-separated piece is handled on its own, so a literal '$' cannot appear in
 			// the template; pieces that match no prefix go to the layout's own resolver.
@@ -32,7 +32,7 @@ namespace App
 								return "";
 							}
 						}
-						output += App.AcquirePage(layoutObjectFormID, localLayout.GetPageGuid()).ToString();
+						output += App.AcquirePage(layoutObjectFormID, localLayout.GetDocumentId()).ToString();
 					}
 				}
 				else if (piece.StartsWith(StringDecoder.DecodeString(149733)))
@@ -50,7 +50,7 @@ namespace App
 						{
 							// If the stored value does not parse, TryParse leaves the ID at zero,
 							// not -1, before the lookup.
-							Int32.TryParse(localLayout.GetValue(specialsCode, ""), out iReachThroughPropertyID);
+							Int32.TryParse(localLayout.Substitute(specialsCode, ""), out iReachThroughPropertyID);
 							// This branch assigns rather than appends, so any text built from
 							// earlier pieces is replaced by this value.
 							output = ConfiguredApplication.theApp.Store.T_CDPValues(iReachThroughPropertyID).ToString();
@@ -207,7 +207,7 @@ namespace App
 				else if (localLayout != null)
 				{
 					// Without a layout, unmatched pieces add nothing to the output.
-					output += localLayout.ResolveEquationString(piece);
+					output += localLayout.FormatText(piece);
 				}
 
 			}  // end for each piece

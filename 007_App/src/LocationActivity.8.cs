@@ -210,7 +210,7 @@ namespace App
 			return null;
 		}
 
-		public int GetIntValue(IDialogSettingsProvider docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public int GetIntValue(IResultDocument docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (attributeOrElementName == StringDecoder.DecodeString(149175))
 			{
@@ -221,7 +221,7 @@ namespace App
 			// XML fallback.
 			if (result == -1 && docElement != null)
 			{
-				object o = docElement.GetNodeObject(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
+				object o = docElement.GetValue(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
 				if (o != null)
 				{
 					XmlElement el = o as XmlElement;
@@ -245,7 +245,7 @@ namespace App
 		}
 
 
-		public decimal GetDecimalValue(IDialogSettingsProvider docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public decimal GetDecimalValue(IResultDocument docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (attributeOrElementName == StringDecoder.DecodeString(149175))
 			{
@@ -259,7 +259,7 @@ namespace App
 			// As with the integer reader, -1 means "not found" and triggers the XML fallback.
 			if (result == -1 && docElement != null)
 			{
-				object o = docElement.GetNodeObject(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
+				object o = docElement.GetValue(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
 				if (o != null)
 				{
 					XmlElement el = o as XmlElement;
@@ -281,7 +281,7 @@ namespace App
 		}
 
 
-		public int CalculateTotal(IDialogSettingsProvider docElement, string attributeOrElementName, string nodeAttributeNameOnContext, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public int CalculateTotal(IResultDocument docElement, string attributeOrElementName, string nodeAttributeNameOnContext, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (!attributeOrElementName.StartsWith(StringDecoder.DecodeString(91903)))
 			{
@@ -507,10 +507,10 @@ namespace App
 			return -1;
 		}
 
-		private decimal ReadDecimal(IDialogSettingsProvider mainParent) {
+		private decimal ReadDecimal(IResultDocument mainParent) {
 			if (mainParent != null)
 			{
-				return ViewHelpers.ParseDecimalOrDefault(mainParent.GetAttributeValue(StringDecoder.DecodeString(149347)), decimal.Zero);
+				return ViewHelpers.ParseDecimalOrDefault(mainParent.Localize(StringDecoder.DecodeString(149347)), decimal.Zero);
 			}
 			return decimal.Zero;
 		}

@@ -10,7 +10,7 @@ namespace App
 		/// <summary>
 		/// Method to work out a Calculated attribute for a given element
 		/// </summary>
-		public decimal GetPrice(IDialogSettingsProvider settingsProvider, string key, string attribute, int index, int subIndex)
+		public decimal GetPrice(IResultDocument settingsProvider, string key, string attribute, int index, int subIndex)
 		{
 			// The text after the first dot always begins "restrictions.num_places", so the prefix
 			// on line 24 is always its first three characters. For example,
@@ -304,7 +304,7 @@ namespace App
 		/// Method to work out a Calculated attribute for a given element
 		/// - as a string
 		/// </summary>
-		public string GetDisplayText(IDialogSettingsProvider settingsProvider, string key, int index, int subIndex, string format)
+		public string GetDisplayText(IResultDocument settingsProvider, string key, int index, int subIndex, string format)
 		{
 			if (key == "dibs.error" || key == "pay_card.error")
 			{
@@ -502,7 +502,7 @@ namespace App
 				// rather than the raw value.
 				if (settingsProvider != null)
 				{
-					return settingsProvider.FormatValue(key, value);
+					return settingsProvider.Substitute(key, value);
 				}
 			}
 			return "";

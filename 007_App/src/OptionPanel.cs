@@ -2,14 +2,12 @@ using System.Xml;
 
 using Android.Widget;
 using Android.Views;
-using CalculationsMD.Expression;
-using CalculationsMD.Calculations;
 
 namespace App
 {
 	public class OptionPanel : PickerFieldBase
 	{
-		private ScoreCalculator calculator;
+		private ScoreSetting calculator;
 		private bool useSingle = false;
 		private bool useDouble = false;
 
@@ -21,7 +19,7 @@ namespace App
 			ViewHelpers.SetViewText (MainView, "");
 			ViewHelpers.SetSize (MainView, ScaleWidth(Layout.PanelWidth), ScaleHeight(Layout.PanelHeight));
 
-			calculator = new ScoreCalculator ();
+			calculator = new ScoreSetting ();
 			AttachView (MainView);
 
             ((PageLayout)((FormSection)parentNode.Parent).Parent).AddScoreHandler(new ScoreUpdateHandler(OnOptionSelected));
@@ -44,10 +42,10 @@ namespace App
 				{
                 // The calculator receives the new score, the old score and the step so it can
                 // replace one contribution.
-                calculator.UpdateScore ((int)group.SelectedIndex, previousScore, (int)group.Step);
+                calculator.Adjust((int)group.SelectedIndex, previousScore, (int)group.Step);
 
 				// The panel text is rebuilt from the calculator after each accepted update.
-				ViewHelpers.SetViewText(MainView, ((IDocumentNode)calculator).GetText());
+				ViewHelpers.SetViewText(MainView, ((PercentageCalculatorBase)calculator).GetInputText());
 				
 				RealignLabel(true);
 			}
@@ -63,8 +61,8 @@ namespace App
 		}
 		public override void SetValue (string value)
 		{
-			((IDocumentNode) calculator).LoadText (value);
-			((TextView)MainView).Text = ((IDocumentNode)calculator).GetText();
+			((PercentageCalculatorBase)calculator).SetInputText(value);
+			((TextView)MainView).Text = ((PercentageCalculatorBase)calculator).GetInputText();
 		}
 
 	}

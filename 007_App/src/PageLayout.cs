@@ -476,7 +476,7 @@ namespace App
 		/// Every list choice fires on each change. Deferred ones also go into deferredChoices so
 		/// they fire after all the others.
 		/// </summary>
-		public void AddListener(ScoreSelector selector, bool deferred, IDocumentNode documentNode, TabNode field)
+		public void AddListener(ScoreSelector selector, bool deferred, PercentageCalculatorBase documentNode, TabNode field)
 		{
 			if(listChoices == null)
 			{

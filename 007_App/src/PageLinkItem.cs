@@ -20,7 +20,7 @@ namespace App
 {
 	public class PageLinkItem : PickerFieldBase, IIndexed, IAmountHolder
 	{
-		private IDocumentNode node;
+		private PercentageCalculatorBase node;
 		private String displayFormat;
 		private LinkLabel linkLabel;
 		private Boolean matchContainer;
@@ -31,10 +31,10 @@ namespace App
 			ViewHelpers.SetViewText(MainView, "");
 			ViewHelpers.ResetView((ITextHost) MainView);
 			ViewHelpers.SetSize(MainView, ScaleWidth(Layout.FieldWidth), ScaleHeight(Layout.FieldHeight));
-			IDialogHost dialogHost = Activity as IDialogHost;
-			IDialogSettingsProvider settings = Activity as IDialogSettingsProvider;
-			IValidationProvider validationProvider = Activity as IValidationProvider;
-			ValidatorImpl validator = validationProvider != null ? validationProvider.Validator : null;
+			IValueSource dialogHost = Activity as IValueSource;
+			IResultDocument settings = Activity as IResultDocument;
+			IConditionSource validationProvider = Activity as IConditionSource;
+			ConditionEvaluator validator = validationProvider != null ? validationProvider.Evaluator : null;
 			displayFormat = ReadAttribute(StringDecoder.DecodeString(137325), "");
 			if (!String.IsNullOrEmpty(displayFormat))
 			{
@@ -42,24 +42,24 @@ namespace App
 				// activity supplies dialog settings.
 				if (displayFormat.IndexOf(StringDecoder.DecodeString(96932)) != -1 && settings != null)
 				{
-					displayFormat = settings.ExpandText(displayFormat);
+					displayFormat = settings.FormatText(displayFormat);
 				}
 			}
-			node = DecimalParser.CreateNode(settings, xmlElement, dialogHost, FindSiblingIndex(), Configuration.Level, validator, option);
+			node = ItemParser.CreateItem(settings, xmlElement, dialogHost, FindSiblingIndex(), Configuration.Level, validator, option);
 			AttachView(MainView);
 			ViewHelpers.ClearViewLayout(MainView);
 			PageLayout pageLayout = (PageLayout) ((FormSection) parent.Parent).Parent;
 			// Link nodes get no score or dependency handler, so only non-link nodes are refreshed
 			// through ApplyLinkState.
-			if (!(node is LinkElement))
+			if (!(node is FormatSetting))
 			{
-				if (node is ScoreElement)
+				if (node is ScoreSetting)
 				{
-					Activity.PageLayout.RegisterScore(new ScoreSelector(ApplyLinkState), (ScoreElement) node, this);
+					Activity.PageLayout.RegisterScore(new ScoreSelector(ApplyLinkState), (ScoreSetting) node, this);
 				}
 				else
 				{
-					pageLayout.RegisterHandler(new ScoreSelector(ApplyLinkState), node.GetDependencies(), node, (TabNode) this);
+					pageLayout.RegisterHandler(new ScoreSelector(ApplyLinkState), node.GetOptions(), node, (TabNode) this);
 				}
 			}
 			// With the link option on, the field takes half the normal width and shares a row with
@@ -91,22 +91,22 @@ namespace App
 			{
 				// A null source re-evaluates the node with no list context, so row and index are
 				// both -1.
-				previousText = DecimalParser.GetDisplayText(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
-				DecimalParser.UpdateState(node, false, false, -1, -1);
+				previousText = ItemParser.GetTextValue(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
+				ItemParser.ApplyRange(node, false, false, -1, -1);
 				updated = true;
 			}
 			else if ((!matchContainer && !matchSection) || (source.PreferenceManager == PreferenceManager || (matchSection && source.Configuration == Configuration)))
 			{
-				previousText = DecimalParser.GetDisplayText(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
+				previousText = ItemParser.GetTextValue(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
 				Boolean isList = source is ListSetting;
 				// Sources that are not IIndexed pass -1 as the index.
 				int index = source is IIndexed indexed ? indexed.Index : -1;
-				DecimalParser.UpdateState(node, isList, source is IIndexed, index, row);
+				ItemParser.ApplyRange(node, isList, source is IIndexed, index, row);
 				updated = true;
 			}
 			if (updated)
 			{
-				String text = DecimalParser.GetDisplayText(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
+				String text = ItemParser.GetTextValue(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
 				// The text is read before and after the update so the view and label are touched
 				// only when the shown text changes.
 				if (text != previousText)
@@ -124,25 +124,25 @@ namespace App
 		
 		public void OnLinkClicked(Object sender, EventArgs e)
 		{
-			// This casts the node to LinkElement, so it assumes a link node.
-			Application.StartPageActivity(Activity, ((LinkElement) node).GetPageName(), nornedex.General.Forms.ConfiguredApplication.AppResources2.GetString2(2131427552), true, this, false);
+			// This casts the node to FormatSetting, so it assumes a link node.
+			Application.StartPageActivity(Activity, ((FormatSetting) node).GetTemplateKey(), nornedex.General.Forms.ConfiguredApplication.AppResources2.GetString2(2131427552), true, this, false);
 		}
 
 		/// <summary>
-		/// Selecting casts the node to LinkElement and then shows the node's own text, not the
+		/// Selecting casts the node to FormatSetting and then shows the node's own text, not the
 		/// formatted display text.
 		/// </summary>
 		public void SelectIndex(int index)
 		{
-			((LinkElement) node).Select((String) null, index);
-			ViewHelpers.SetViewText(MainView, node.GetText());
+			((FormatSetting) node).SetValue((String) null, index);
+			ViewHelpers.SetViewText(MainView, node.GetInputText());
 		}
 
 		public Int32 Index
 		{
 			get
 			{
-				return DecimalParser.GetIndex(node);
+				return ItemParser.GetIntValue(node);
 			}
 		} // Index
 		
@@ -150,18 +150,18 @@ namespace App
 		{
 			get
 			{
-				return DecimalParser.GetAmount(node, displayFormat);
+				return ItemParser.GetDecimalValue(node, displayFormat);
 			}
 		} // Amount
 		
 		public override String GetValue()
 		{
-			return DecimalParser.GetValue(node, displayFormat, GetIntAttribute(StringDecoder.DecodeString(168953), 1));
+			return ItemParser.GetItemValue(node, displayFormat, GetIntAttribute(StringDecoder.DecodeString(168953), 1));
 		} // GetValue
 		
 		public override void SetValue(String value)
 		{
-			DecimalParser.SetValue(node, value, displayFormat, GetIntAttribute(StringDecoder.DecodeString(168953), 1));
+			ItemParser.SetItemValue(node, value, displayFormat, GetIntAttribute(StringDecoder.DecodeString(168953), 1));
 			// The view shows the value read back through GetValue, so it reflects how the node
 			// stored the input.
 			ViewHelpers.SetViewText(MainView, GetValue());
@@ -185,9 +185,9 @@ namespace App
 		{
 			get
 			{
-				if (node is LinkElement)
+				if (node is FormatSetting)
 				{
-					return ((LinkElement) node).GetPageName();
+					return ((FormatSetting) node).GetTemplateKey();
 				}
 				return null;
 			}
@@ -200,7 +200,7 @@ namespace App
 		{
 			if (node != null)
 			{
-				return node.GetKeys();
+				return node.GetOptions();
 			}
 			return null;
 		}

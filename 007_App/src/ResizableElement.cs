@@ -24,7 +24,7 @@ namespace App
 			if (!_sameContainerOnly || nugget.Container == Container) 
 			{
 				this._state.UpdateScore(((RadioGroupPreference)nugget).Index, selection, nugget.Points, total);
-				ViewHelpers.SetViewText(MainView, ((IDocumentNode)_state).GetDisplayText());
+				ViewHelpers.SetViewText(MainView, ((PercentageCalculatorBase)_state).GetInputText());
 				this.RealignLabel((bool) true);
 				return;
 			}
@@ -48,8 +48,8 @@ namespace App
 		
 		public override void SetValue(string value)
 		{
-			((IDocumentNode)_state).Load(value);
-			ViewHelpers.SetViewText(MainView, ((IDocumentNode)_state).GetDisplayText());
+			((PercentageCalculatorBase)_state).SetInputText(value);
+			ViewHelpers.SetViewText(MainView, ((PercentageCalculatorBase)_state).GetInputText());
 			// Unlike a live score change, restoring realigns the label with false.
 			this.RealignLabel((bool) false);
 		}

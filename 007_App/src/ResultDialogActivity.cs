@@ -37,7 +37,7 @@ namespace App
     /// an XML result when it closes or pauses.
     /// </summary>
     [Activity(Theme = "@style/magic5Dialog", ConfigurationChanges=Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden)]
-    public class ResultDialogActivity:SettingsActivity,IDialogHost,IDialogSettingsProvider {
+    public class ResultDialogActivity:SettingsActivity,IValueSource,IResultDocument {
 
         /// <summary>
         /// Loads the layout before BuildForm, which reads layoutDocument.DocumentElement; an empty
@@ -230,58 +230,58 @@ namespace App
             return w;
         }
 
-        ContentSpecProvider IDialogHost.ResultsProvider { 
-            get { return new ContentSpecProvider(GetDisplayText); } 
+        FormattedGetter IValueSource.Formatted { 
+            get { return new FormattedGetter(GetDisplayText); } 
         }
-        HostViewProvider IDialogHost.DataProvider { 
-            get { return new HostViewProvider(GetDisplayText); } 
+        TextGetter IValueSource.Text { 
+            get { return new TextGetter(GetDisplayText); } 
         }
-        IndicatorProvider IDialogHost.TemplateProvider { 
-            get { return new IndicatorProvider(GetPrice); } 
+        DecimalSubItemGetter IValueSource.DecimalSubItem { 
+            get { return new DecimalSubItemGetter(GetPrice); } 
         }
-        TabHostAccessor IDialogHost.FormProvider { 
-            get { return new TabHostAccessor(CalculateTotal); } 
+        IntSubItemGetter IValueSource.IntSubItem { 
+            get { return new IntSubItemGetter(CalculateTotal); } 
         }
-        ListenerProvider IDialogHost.ViewProvider { 
-            get { return new ListenerProvider(ExpandTemplate); } 
+        FormatGetter IValueSource.Format { 
+            get { return new FormatGetter(ExpandTemplate); } 
         }
-        AdapterProvider IDialogHost.LayoutProvider { 
-            get { return new AdapterProvider(GetDecimalValue); } 
+        DecimalGetter IValueSource.Decimal { 
+            get { return new DecimalGetter(GetDecimalValue); } 
         }
-        ResourceProvider IDialogHost.ResourceProvider { 
-            get { return new ResourceProvider(GetIntValue); } 
+        IntGetter IValueSource.Int { 
+            get { return new IntGetter(GetIntValue); } 
         }
         /// <summary>
         /// No lookups, size, settings or session come from this host; -1 and Guid.Empty stand for
         /// "none".
         /// </summary>
-        object IDialogSettingsProvider.LookupValue(int index,string key,int row) {
+        object IResultDocument.GetValue(int index,string key,int row) {
             return null;
         }
-        int IDialogSettingsProvider.Width() {
+        int IResultDocument.GetInstanceCount() {
             return -1;
         }
-        int IDialogSettingsProvider.Height() {
+        int IResultDocument.GetPageCount() {
             return -1;
         }
-        System.String IDialogSettingsProvider.ReadSetting(string name) {
+        System.String IResultDocument.Localize(string name) {
             return null;
         }
-        System.Guid IDialogSettingsProvider.GetSessionId() {
+        System.Guid IResultDocument.GetDocumentId() {
             return Guid.Empty;
         }
 
         /// <summary>
         /// defaultValue is ignored; only ReadString(text) decides the result.
         /// </summary>
-        System.String IDialogSettingsProvider.ResolveString(System.String text,System.String defaultValue) {
+        System.String IResultDocument.Substitute(System.String text,System.String defaultValue) {
             return ReadString(text);
         }
-        System.String IDialogSettingsProvider.GetDefaultText(System.String key) {
+        System.String IResultDocument.FormatText(System.String key) {
             return "";
             
         }
-        System.String IDialogSettingsProvider.GetDefaultText(System.String key, int index) {
+        System.String IResultDocument.FormatText(System.String key, int index) {
             return "";
         }
         private XmlDocument resultDocument;

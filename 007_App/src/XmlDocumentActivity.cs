@@ -33,7 +33,7 @@ namespace App
 	/// </summary>
 	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	[IntentFilter(new[] { "android.nfc.action.NDEF_DISCOVERED" }, Categories = new[] { "android.intent.category.DEFAULT" }, DataMimeType = "application/com.ralrania-software.fas")]
-	public abstract class XmlDocumentActivity : LocationActivity, IRefreshable, IDialogHost, IDialogSettingsProvider, IValidationProvider
+	public abstract class XmlDocumentActivity : LocationActivity, IRefreshable, IValueSource, IResultDocument, IConditionSource
 	{
 		#region Protected / private data members
 
@@ -79,19 +79,19 @@ namespace App
 		/// </summary>
 		/// <param name="sFieldRuleActions">Text to resolve.</param>
 		/// <param name="iRecursionDepth">Recursion depth.</param>
-		public string ResolveText(string sFieldRuleActions, int iRecursionDepth)
+		public string FormatText(string sFieldRuleActions, int iRecursionDepth)
 		{
 			if (DocumentHandler != null)
 			{
 				DocumentHandler.SetDepth(iRecursionDepth);
 			}
-			return ResolveText(sFieldRuleActions);
+			return FormatText(sFieldRuleActions);
 		}
 		/// <summary>
 		/// Resolves the specified text.
 		/// </summary>
 		/// <param name="sFieldRuleActions">Text to resolve.</param>
-		public string ResolveText(string sFieldRuleActions)
+		public string FormatText(string sFieldRuleActions)
 		{
 			if (DocumentHandler != null)
 			{
@@ -1188,71 +1188,71 @@ namespace App
 			CloseDocument();
 		}
 
-		ContentSpecProvider IDialogHost.ContentSpecs
+		FormattedGetter IValueSource.Formatted
 		{
 			get
 			{
-				return new ContentSpecProvider(GetDisplayText);
+				return new FormattedGetter(GetDisplayText);
 			}
 		}
 
-		HostViewProvider IDialogHost.HostViews
+		TextGetter IValueSource.Text
 		{
 			get
 			{
-				return new HostViewProvider(GetDisplayText);
+				return new TextGetter(GetDisplayText);
 			}
 		}
 
-		IndicatorProvider IDialogHost.Indicators
+		DecimalSubItemGetter IValueSource.DecimalSubItem
 		{
 			get
 			{
-				return new IndicatorProvider(GetPrice);
+				return new DecimalSubItemGetter(GetPrice);
 			}
 		}
 
-		TabHostAccessor IDialogHost.TabHosts
+		IntSubItemGetter IValueSource.IntSubItem
 		{
 			get
 			{
-				return new TabHostAccessor(CalculateTotal);
+				return new IntSubItemGetter(CalculateTotal);
 			}
 		}
 
-		ListenerProvider IDialogHost.Listeners
+		FormatGetter IValueSource.Format
 		{
 			get
 			{
-				return new ListenerProvider(ExpandTemplate);
+				return new FormatGetter(ExpandTemplate);
 			}
 		}
 
-		AdapterProvider IDialogHost.Adapters
+		DecimalGetter IValueSource.Decimal
 		{
 			get
 			{
-				return new AdapterProvider(GetDecimalValue);
+				return new DecimalGetter(GetDecimalValue);
 			}
 		}
 
-		ResourceProvider IDialogHost.ResourceSet
+		IntGetter IValueSource.Int
 		{
 			get
 			{
-				return new ResourceProvider(GetIntValue);
+				return new IntGetter(GetIntValue);
 			}
 		}
 
-		ValidatorImpl IValidationProvider.Validator
+		ConditionEvaluator IConditionSource.Evaluator
 		{
 			get
 			{
-				return new ValidatorImpl(RunImport);
+				return new ConditionEvaluator(RunImport);
 			}
 		}
 
-		object IDialogSettingsProvider.ReadNodeValue(int iIndex, string sName, int iLevel)
+		object IResultDocument.GetValue(int iIndex, string sName, int iLevel)
 		{
 			if (DocumentHandler != null)
 			{
@@ -1261,27 +1261,27 @@ namespace App
 			return null;
 		}
 
-		int IDialogSettingsProvider.GetStartIndex()
+		int IResultDocument.GetInstanceCount()
 		{
 			return DocumentHandler.Context.StartIndex;
 		}
 
-		int IDialogSettingsProvider.GetEndIndex()
+		int IResultDocument.GetPageCount()
 		{
 			return DocumentHandler.Context.EndIndex;
 		}
 
-		string IDialogSettingsProvider.ResolveValue(string sValue)
+		string IResultDocument.Localize(string sValue)
 		{
 			return DocumentHandler.ResolveValue(sValue);
 		}
 
-		Guid IDialogSettingsProvider.ContextId()
+		Guid IResultDocument.GetDocumentId()
 		{
 			return DocumentHandler.ContextId;
 		}
 
-		string IDialogSettingsProvider.FormatValue2(string sValue, string sFormat)
+		string IResultDocument.Substitute(string sValue, string sFormat)
 		{
 			return DocumentHandler.FormatValue2(sValue, sFormat);
 		}
