@@ -143,6 +143,14 @@ if (worker != null)
  worker.AttachSecondary(handler, owner);
 		}
 		
+		/// <summary>
+		/// The user and password the worker sends with the jobs it posts from now on.
+		/// </summary>
+		public void SetCredentials(String userName, String password)
+		{
+			worker.SetCredentials(userName, password);
+		}
+
 		public void SetActivity(Activity owner)
         {
 if (worker != null)

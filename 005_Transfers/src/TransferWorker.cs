@@ -153,6 +153,12 @@ namespace Transfers
 			running = false;
 		}
 
+		public void SetCredentials(String userName, String password)
+		{
+			this.userName = userName;
+			this.password = password;
+		}
+
 		public UiCallbackDispatcher Enqueue(TransferKind kind)
 		{
 			return Add(new UiCallbackDispatcher(kind));

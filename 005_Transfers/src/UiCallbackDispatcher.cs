@@ -161,6 +161,20 @@ namespace Transfers
 			}
 		} // IsPending
 
+		/// <summary>
+		/// True once the job has ended: it ran out, was removed, or failed.
+		/// </summary>
+		public bool IsCompleted {
+			get {
+				return status == ColumnKind.Exited || status == ColumnKind.Deleted || IsFailed || IsPending;
+			}
+		} // IsCompleted
+
+		/// <summary>
+		/// Set by a handler that has dealt with this update, so the others it reaches skip it.
+		/// </summary>
+		public bool Processed { get; set; }
+
 		public System.DateTime ExpiresAt {
 			get {
 				return expiresAt;

@@ -14,6 +14,7 @@ using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Transfers;
 
 namespace App
 {

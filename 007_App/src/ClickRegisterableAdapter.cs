@@ -15,6 +15,7 @@ using App.Configuration;
 using App.Files;
 using Storage;
 using Annotation;
+using Transfers;
 
 namespace App
 {

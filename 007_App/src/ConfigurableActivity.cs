@@ -1,17 +1,18 @@
+using Transfers;
 namespace App
 {
     [Android.App.ActivityAttribute(ConfigurationChanges=(Android.Content.PM.ConfigChanges.Orientation|Android.Content.PM.ConfigChanges.Locale|Android.Content.PM.ConfigChanges.KeyboardHidden))]
     public class ConfigurableActivity : SettingsActivity
     {
         XmlBackedView inputView;
-        SettingValue activation;
+        UiCallbackDispatcher activation;
         ButtonGrid buttonGrid;
         System.Collections.ObjectModel.Collection<ViewRenderer> entries;
         bool finishRequested;
         bool isLicensed;
         bool autoStart;
         bool isRenewal;
-        ActionKind lastStatus;
+        ColumnKind lastStatus;
         System.Xml.XmlElement configElement;
         int mode;
 
@@ -102,28 +103,28 @@ namespace App
             // A running activation is reused and only re-attached to this screen, so rebuilding
             // the layout does not start a second activation; a new one is started only when none
             // is current.
-            activation = nornedex.General.Forms.ConfiguredApplication.theApp.AppState.CurrentActivation;
+            activation = nornedex.General.Forms.ConfiguredApplication.theApp.AppState.Result;
             if (activation == null)
             {
-                activation = nornedex.General.Forms.ConfiguredApplication.theApp.AppState.StartActivation(resultCode, this, this.ResultCallback, mode, autoStart, configElement, null, -1, -1);
+                activation = nornedex.General.Forms.ConfiguredApplication.theApp.AppState.Enqueue(resultCode, this, this.ResultCallback, mode, autoStart, configElement, null, -1, -1);
             }
             else
             {
-                activation.Attach(this, this.ResultCallback);
+                activation.AttachActivity(this, this.ResultCallback);
             }
         }
 
-        public LocationSubscriber ResultCallback
+        public SyncUpdateHandler ResultCallback
         {
             get
             {
-                return new LocationSubscriber(this.OnActivationProgress);
+                return new SyncUpdateHandler(this.OnActivationProgress);
             }
         }
 
-        void OnActivationProgress(string message, SettingValue status)
+        void OnActivationProgress(string message, UiCallbackDispatcher status)
         {
-            ActionKind currentStatus;
+            ColumnKind currentStatus;
             // Messages equal to this decoded value leave the status text unchanged, while the
             // status below is still applied.
             if (message != StringDecoder.DecodeString(121565))
@@ -141,7 +142,7 @@ namespace App
             // finishRequested, which is the value reported when the screen closes.
             if (status.IsCompleted)
             {
-                if (status.Status == ActionKind.Succeeded)
+                if (status.Status == ColumnKind.Succeeded)
                 {
                     finishRequested = true;
                 }
@@ -153,54 +154,54 @@ namespace App
         /// Updates the toggles only when the status differs from the last one applied, and returns
         /// true in that case. Repeated reports of the same status change nothing.
         /// </summary>
-        bool ApplyStatus(ActionKind status)
+        bool ApplyStatus(ColumnKind status)
         {
             bool changed = false;
             if (status != lastStatus)
             {
                 switch (status)
                 {
-                    case ActionKind.Aborted:
+                    case ColumnKind.Aborted:
                         SetEntryState(ConfigurableActivity.EntryIndex.Transfer, false);
                         SetEntryState(ConfigurableActivity.EntryIndex.Completion, false);
                         break;
-                    case ActionKind.Succeeded:
+                    case ColumnKind.Succeeded:
                         SetEntryState(ConfigurableActivity.EntryIndex.Connection, true);
                         SetEntryState(ConfigurableActivity.EntryIndex.Registration, false);
                         break;
-                    case ActionKind.Downloading:
+                    case ColumnKind.Downloading:
                         SetEntryState(ConfigurableActivity.EntryIndex.Connection, true);
                         SetEntryState(ConfigurableActivity.EntryIndex.Registration, true);
                         SetEntryState(ConfigurableActivity.EntryIndex.Transfer, true, true);
                         break;
-                    case ActionKind.Connecting:
+                    case ColumnKind.Connecting:
                         SetEntryState(ConfigurableActivity.EntryIndex.Transfer, true);
                         SetEntryState(ConfigurableActivity.EntryIndex.Completion, true);
                         break;
-                    case ActionKind.Connected:
+                    case ColumnKind.Connected:
                         SetEntryState(ConfigurableActivity.EntryIndex.Transfer, false);
                         SetEntryState(ConfigurableActivity.EntryIndex.Completion, false);
                         break;
-                    case ActionKind.Checking:
+                    case ColumnKind.Checking:
                         SetEntryState(ConfigurableActivity.EntryIndex.Connection, false);
                         break;
-                    case ActionKind.Failed:
+                    case ColumnKind.Failed:
                         SetEntryState(ConfigurableActivity.EntryIndex.Transfer, false);
                         SetEntryState(ConfigurableActivity.EntryIndex.Completion, false);
                         break;
-                    case ActionKind.Installing:
+                    case ColumnKind.Installing:
                         SetEntryState(ConfigurableActivity.EntryIndex.Connection, false);
                         SetEntryState(ConfigurableActivity.EntryIndex.Download, false, true);
                         break;
-                    case ActionKind.InstallFailed:
+                    case ColumnKind.InstallFailed:
                         SetEntryState(ConfigurableActivity.EntryIndex.Download, false);
                         break;
-                    case ActionKind.Installed:
+                    case ColumnKind.Installed:
                         SetEntryState(ConfigurableActivity.EntryIndex.Download, true);
                         break;
-                    case ActionKind.None:
+                    case ColumnKind.None:
                         break;
-                    case ActionKind.Started:
+                    case ColumnKind.Started:
                         break;
                 }
                 lastStatus = status;
@@ -273,16 +274,16 @@ namespace App
             // is looked up again before deciding what the button does.
             if (this.activation == null)
             {
-                activation = nornedex.General.Forms.ConfiguredApplication.theApp.AppState.CurrentActivation;
+                activation = nornedex.General.Forms.ConfiguredApplication.theApp.AppState.Result;
             }
             if (activation != null)
             {
                 // While the activation is started, downloading or installing, the button cancels
                 // it and the screen closes only after the dialog is confirmed. The update install
                 // and closing below are skipped.
-                if (activation.Status == ActionKind.Started || (activation.Status == ActionKind.Downloading || activation.Status == ActionKind.Installing))
+                if (activation.Status == ColumnKind.Started || (activation.Status == ColumnKind.Downloading || activation.Status == ColumnKind.Installing))
                 {
-                    nornedex.General.Forms.ConfiguredApplication.Instance.AppState.Stop(activation);
+                    nornedex.General.Forms.ConfiguredApplication.Instance.AppState.Remove(activation);
                     SetEntryState(ConfigurableActivity.EntryIndex.Completion, false);
                     ShowDialog(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427415), new System.EventHandler<Android.Content.DialogClickEventArgs>(this.OnDialogClick));
                     return;

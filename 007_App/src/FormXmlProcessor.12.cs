@@ -15,6 +15,7 @@ using nornedex.Data.DataTransfer;
 using nornedex.General.Data.Helper.ObjectFactories;
 using nornedex.Data.DataTransfer.DataSaving;
 using nornedex.Data.DataTransfer.DataGeneration;
+using Transfers;
 
 namespace App
 {
@@ -649,7 +650,7 @@ namespace App
 			// The validation logic runs only when the root document reports itself as hidden.
 			if (this.rootNode.IsHidden())
 			{
-				Navigator.RunValidationCustomLogic(ConfiguredApplication.Instance.AppState);
+				Navigator.Update(ConfiguredApplication.Instance.AppState);
 			}
 		}
 

@@ -15,7 +15,7 @@ using nornedex.General.Utilities;
 using nornedex.General.Utilities.Calculations;
 using nornedex.General.Utilities.NFC;
 using nornedex_GeneralUtilitiesDataImport;
-using nornedex_GeneralUtilitiesDataTransfer;
+using Transfers;
 using nornedex_GeneralUtilitiesDataTransferForms;
 using nornedex_GeneralUtilitiesData_Db;
 using nornedex_GeneralUtilitiesForms;
@@ -442,7 +442,7 @@ namespace App
             if (showResult){
                 // Only a hidden root node returns to the menu and shows the confirmation toast.
                 if (rootNode.IsHidden()){
-                    Navigator.ReturnToMenu(ConfiguredApplication.Instance.AppState);
+                    Navigator.Navigate(ConfiguredApplication.Instance.AppState);
                     if (activity != null){
                         Android.Widget.Toast.MakeText(activity,StringDecoder.DecodeString(177870),ToastLength.Short).Show();
                     }

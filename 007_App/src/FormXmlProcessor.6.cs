@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System.Xml.XPath;
 
 using nornedex.General.Forms;
-using DataTransferMD;
+using Transfers;
 
 using Android.App;
 using Android.Content;

@@ -275,8 +275,8 @@ namespace App
 			{
 				// Unsubscribing here pairs with AddSubscriber in OnResume, keeping exactly one
 				// subscription per visible period.
-				ConfiguredApplication.Instance.AppState.RemoveSubscriber(this.SettingChanged);
-				ConfiguredApplication.Instance.AppState.DetachActivity(this);
+				ConfiguredApplication.Instance.AppState.RemoveCompletedHandler(this.SettingChanged);
+				ConfiguredApplication.Instance.AppState.SetActivity(this);
 			}
 		}
 
@@ -318,7 +318,7 @@ namespace App
 			}
 			if (ConfiguredApplication.Instance.AppState != null)
 			{
-				ConfiguredApplication.Instance.AppState.AddSubscriber(this.SettingChanged, this);
+				ConfiguredApplication.Instance.AppState.SetCompletedHandler(this.SettingChanged, this);
 			}
 
 			if (this is WorkOrderActivity2)

@@ -9,6 +9,7 @@ using Android.OS;
 
 using nornedex.General.Forms;
 using Annotation;
+using Transfers;
 
 namespace App
 {
@@ -147,9 +148,9 @@ namespace App
 			this.StartActivity(intent);
 		}
 
-		public LocationSubscriber SettingChanged { get { return new LocationSubscriber(OnSettingChanged); } }
+		public SyncUpdateHandler SettingChanged { get { return new SyncUpdateHandler(OnSettingChanged); } }
 
-		protected virtual void OnSettingChanged(string n, SettingValue ps) { }
+		protected virtual void OnSettingChanged(string n, UiCallbackDispatcher ps) { }
 
 
 		internal void UpdateComboBoxEntries(int parentNodeHashCode, Guid listId, string newValue, nornedex.General.Forms.ComboBoxEx origin)

@@ -10,6 +10,7 @@ using App.Configuration;
 using App.Files;
 using Storage;
 using Annotation;
+using Transfers;
 
 namespace App
 {
@@ -222,22 +223,22 @@ namespace App
 
 
 
-		public void UpdateStatus (string message, SettingValue status)
+		public void UpdateStatus (string message, UiCallbackDispatcher status)
 		{
 			try
 			{
 				((TextView)titleView).Text = message;
 				// Success shows one icon; cancelled, pending, denied and unavailable leave the
 				// current icon unchanged; any other state shows a second icon.
-				if (status.Kind == ActionKind.Succeeded)
+				if (status.Status == ColumnKind.Succeeded)
 				{
 					ViewHelpers.SetBitmapImage(imageView, BitmapFactory.DecodeFile(System.IO.Path.Combine(nornedex.General.Utilities.Misc.GetImagesDirectory(), StringDecoder.DecodeString(143993)), new BitmapFactory.Options()));
 				}
 				else
 				{
-					if (status.Kind != ActionKind.Cancelled && status.Kind != ActionKind.Pending)
+					if (status.Status != ColumnKind.Cancelled && status.Status != ColumnKind.Pending)
 					{
-						if (status.Kind != ActionKind.Denied && status.Kind != ActionKind.Unavailable)
+						if (status.Status != ColumnKind.Denied && status.Status != ColumnKind.Unavailable)
 						{
 							ViewHelpers.SetBitmapImage(imageView, BitmapFactory.DecodeFile(System.IO.Path.Combine(nornedex.General.Utilities.Misc.GetImagesDirectory(), StringDecoder.DecodeString(107254)), new BitmapFactory.Options()));
 						}
@@ -249,11 +250,11 @@ namespace App
 				nornedex.General.Utilities.Misc.WriteLog(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(106897) + e.ToString());
 			}
 		}
-		public void ShowStatusToast (string message, SettingValue status)
+		public void ShowStatusToast (string message, UiCallbackDispatcher status)
 		{
 			try
 			{
-				if (status.Kind == ActionKind.Succeeded)
+				if (status.Status == ColumnKind.Succeeded)
 				{
 					// Only a WorkOrderActivity refreshes its form and shows the toast; on other
 					// screens a success does nothing here.
@@ -274,7 +275,7 @@ namespace App
 		{
 			// The per-request codes are handed on, but the requestCode argument itself is not
 			// passed; 0 is always sent in its place.
-			Navigator.RequestPermissions(nornedex.General.Forms.ConfiguredApplication.Instance.AppState, this, new LocationSubscriber(UpdateStatus), permissions, requestCodes, 0);
+			Navigator.Export(nornedex.General.Forms.ConfiguredApplication.Instance.AppState, this, new SyncUpdateHandler(UpdateStatus), permissions, requestCodes, 0);
 			// The status row (icon and text) is built once, on the first permission request, and
 			// added to Content; later requests reuse the same views.
 			if (containerLayout == null)
@@ -290,13 +291,13 @@ namespace App
 
 		public void RequestPermission (int permissionCode, int requestCode)
 		{
-			RequestPermission(permissionCode, requestCode, new LocationSubscriber(UpdateStatus));
+			RequestPermission(permissionCode, requestCode, new SyncUpdateHandler(UpdateStatus));
 		}
-		public void RequestPermission (int permissionCode, int requestCode, LocationSubscriber callback)
+		public void RequestPermission (int permissionCode, int requestCode, SyncUpdateHandler callback)
 		{
 			// This overload asks for a single permission selected by permissionCode and reports
 			// through the given callback.
-			Navigator.RequestPermissions(nornedex.General.Forms.ConfiguredApplication.Instance.AppState, this, callback, StringDecoder.DecodeString(102891), permissionCode, 0);
+			Navigator.Export(nornedex.General.Forms.ConfiguredApplication.Instance.AppState, this, callback, StringDecoder.DecodeString(102891), permissionCode, 0);
 			if (containerLayout == null)
 			{
 				containerLayout = ViewHelpers.CreateLinearLayout(this, StringDecoder.DecodeString(144051));

@@ -15,6 +15,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
 using Annotation;
+using Transfers;
 
 namespace App
 {
@@ -650,7 +651,7 @@ namespace App
 			string sessionUser = StringDecoder.DecodeString ( 155909 );
 			string sessionKey = StringDecoder.DecodeString ( 155922 );
 			ConfiguredApplication.Instance.BeginSession ( sessionUser, sessionKey );
-			ActivationService.RequestActivation ( ConfiguredApplication.Instance.AppState, this, new ActivationCallback ( OnActivationResponse ) );
+			Navigator.Synchronize ( ConfiguredApplication.Instance.AppState, this, new SyncUpdateHandler ( OnActivationResponse ) );
 		}
 
 		/// <summary>
@@ -659,12 +660,12 @@ namespace App
 		/// layout rebuilt with needsActivation false, so the login fields appear. Any exception is
 		/// only logged, and in that case the message dialog is not shown.
 		/// </summary>
-		public void OnActivationResponse ( string response, StatusArgs args )
+		public void OnActivationResponse ( string response, UiCallbackDispatcher args )
 		{
 			try
 			{
 				string message = response;
-				if ( args.Status == ActivationStatus.Activated )
+				if ( args.Status == ColumnKind.Activated )
 				{
 					message += StringDecoder.DecodeString ( 155977 );
 					ConfiguredApplication.Instance.CloseSession ( );
@@ -698,13 +699,13 @@ namespace App
 			App.EnsureSession ( );
 			if ( ConfiguredApplication.Instance.Store.GetQueuedCount ( ) > 0 )
 			{
-				ActivationService.SendQueued ( App.AppState );
+				Navigator.Synchronize ( App.AppState );
 			}
 
 			XmlElement settings = ConfiguredApplication.Instance.ConfigDocument.Document.SelectSingleNode ( StringDecoder.DecodeString ( 6303 ) ) as XmlElement;
 			if ( XmlHelper.GetBoolAttribute ( settings, StringDecoder.DecodeString ( 156160 ), false ) )
 			{
-				ActivationService.Synchronize ( App.AppState );
+				Navigator.Synchronize ( App.AppState );
 			}
 
 			// This synchronize runs at most once per calendar day, judged by comparing the
@@ -714,7 +715,7 @@ namespace App
 				string lastSync = ConfiguredApplication.Instance.Store.GetValue ( ConfiguredApplication.Instance.KeyFeedback );
 				if ( string.IsNullOrEmpty ( lastSync ) || Misc.FormatDate ( DateTime.Now ) != lastSync )
 				{
-					ActivationService.Synchronize ( App.AppState );
+					Navigator.Synchronize ( App.AppState );
 					ConfiguredApplication.Instance.Store.SetValue ( ConfiguredApplication.Instance.KeyFeedback, Misc.FormatDate ( DateTime.Now ) );
 				}
 			}

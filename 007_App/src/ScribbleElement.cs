@@ -15,6 +15,7 @@ using App.Configuration;
 using App.Files;
 using Storage;
 using Annotation;
+using Transfers;
 
 namespace App
 {
@@ -1183,20 +1184,20 @@ namespace App
 		
 		private void SubscribeToKey(int keyId)
 		{
-			Navigator.Subscribe(
+			Navigator.Export(
 				ConfiguredApplication.Instance.AppState,
 					this.Activity,
-					new LocationSubscriber(this.HandleLiveUpdate),
+					new SyncUpdateHandler(this.HandleLiveUpdate),
 					"LinkKeyGoesOnAttributeName", keyId, 0);
 		}
 		
-		public void HandleLiveUpdate(string message, SettingValue args)
+		public void HandleLiveUpdate(string message, UiCallbackDispatcher args)
 		{
 			try
 			{
-			if(ActionFilter.IsEntityUpdate(args.Action))
+			if(TypeCodeChecks.IsTextLikeType(args.Status))
 			{
-				if(args.Action == ActionKind.Refresh)
+				if(args.Status == ColumnKind.Refresh)
 				{
 					// Processed stops the same refresh from being handled twice by several
 					// subscribers.
@@ -1204,7 +1205,7 @@ namespace App
 					{
 						if(this.imageView != null && this.imageView.ExclusiveLiveDrawingMode)
 						{
-							if(args.Context.UpdateCount > 0)
+							if(args.Kind.TotalOutcomes > 0)
 							{
 								this.imageView.SetSyncIndicatorHaveUpdates();
 								
@@ -1229,11 +1230,11 @@ namespace App
 				// The subscription is renewed for each refresh, but only when a key id is
 				// configured.
 				if(keyId >= 0)
-				Navigator.Resubscribe(
+				Navigator.Continue(
 					ConfiguredApplication.Instance.AppState,
 					args,
 					this.Activity,
-					new LocationSubscriber(this.HandleLiveUpdate),
+					new SyncUpdateHandler(this.HandleLiveUpdate),
 					keyId
 					);
 					
@@ -1241,7 +1242,7 @@ namespace App
 					}
 				}
 			}
-			else if(args.Action == ActionKind.SetEntityObjectName && this.imageView != null)
+			else if(args.Status == ColumnKind.SetEntityObjectName && this.imageView != null)
 			{
 				if(this.imageView.ExclusiveLiveDrawingMode)
 					this.imageView.SetSyncIndicatorOn();
@@ -1255,16 +1256,16 @@ namespace App
 			}
 		}
 		
-		public void HandleLiveMessage(string message, SettingValue args)
+		public void HandleLiveMessage(string message, UiCallbackDispatcher args)
 		{
 			try
 			{
-			if(args.Action == ActionKind.SetEntityObjectName)
+			if(args.Status == ColumnKind.SetEntityObjectName)
 			{
 				if(this.imageView != null && this.imageView.ExclusiveLiveDrawingMode)
 					this.imageView.SetSyncIndicatorOn();
 			}
-			else if(args.Action == ActionKind.Refresh)
+			else if(args.Status == ColumnKind.Refresh)
 			{
 				if(this.imageView != null && this.imageView.ExclusiveLiveDrawingMode)
 				{
@@ -1302,7 +1303,7 @@ namespace App
 							this.imageView.SetSyncIndicatorOff();
 				}
 			}
-			else if(args.Action == ActionKind.GetEntityObject && this.imageView != null && this.imageView.ExclusiveLiveDrawingMode)
+			else if(args.Status == ColumnKind.GetEntityObject && this.imageView != null && this.imageView.ExclusiveLiveDrawingMode)
 			{
 				this.imageView.SetSyncIndicatorOff();
 			}
@@ -2027,7 +2028,7 @@ int settingsId, XmlDocument document, IntPoint position)
 			Navigator.RequestRefresh(
 				ConfiguredApplication.Instance.AppState,
 					this.Activity,
-					new LocationSubscriber(this.HandleLiveMessage));
+					new SyncUpdateHandler(this.HandleLiveMessage));
 						
 			Android.Widget.Toast.MakeText(this.Activity,
 				"Please select a valid LEGAL POLYGON, Scale ",

@@ -14,6 +14,7 @@ using nornedex.Forms.Normal;
 using Android.Graphics;
 using App.Files;
 using Storage;
+using Transfers;
 
 namespace App
 {
@@ -50,7 +51,7 @@ namespace App
                 int pageId = (int)ConfiguredApplication.Instance.Store.ConfigStore.ReadLong(
                     StringDecoder.DecodeString(207629) + item.Id.ToString() + StringDecoder.DecodeString(65349), -1L);
                 ids.Add(pageId);
-                Navigator.Navigate(ConfiguredApplication.Instance.AppState, (Android.App.Activity)Activity, new LocationSubscriber(ApplyAction), captions, ids, 0);
+                Navigator.Export(ConfiguredApplication.Instance.AppState, (Android.App.Activity)Activity, new SyncUpdateHandler(ApplyAction), captions, ids, 0);
             };
             // The icon is scaled to 64 by 64 pixels to match the button size passed below.
             Bitmap icon = context.Context.DecodeResource(context.Context.Resources, 2131099744);
@@ -109,13 +110,13 @@ namespace App
         /// <summary>
         /// Receives the result of the choice list opened by the button.
         /// </summary>
-        public void ApplyAction(string key, SettingValue setting)
+        public void ApplyAction(string key, UiCallbackDispatcher setting)
         {
             try
             {
                 // On removal the button is dropped, a picker parent is told the handle was
                 // released, and the content fills the whole row.
-                if (setting.Kind == ActionKind.Removed)
+                if (setting.Status == ColumnKind.Removed)
                 {
                     ViewHelpers.RemoveFromParent(actionButton as View);
                     if (parentNode != null)
@@ -130,10 +131,10 @@ namespace App
                         contentView.LayoutParameters = new LinearLayout.LayoutParams(-1, -1);
                     }
                 }
-                else if (setting.Kind == ActionKind.Captured ||
-                    setting.Kind == ActionKind.Created ||
-                    setting.Kind == ActionKind.Updated ||
-                    setting.Kind == ActionKind.Restored)
+                else if (setting.Status == ColumnKind.Captured ||
+                    setting.Status == ColumnKind.Created ||
+                    setting.Status == ColumnKind.Updated ||
+                    setting.Status == ColumnKind.Restored)
                 {
                     // Only refreshes a button still attached to the view tree, so a removed button
                     // is not updated.

@@ -6,6 +6,7 @@ using Android.Webkit;
 using Android.Content;
 using nornedex.General.Utilities;
 using Storage;
+using Transfers;
 
 namespace App
 {
@@ -186,11 +187,11 @@ namespace App
         /// </summary>
         /// <param name="response"></param>
         /// <param name="args"></param>
-        public void OnStatusChanged(string response, SettingValue args)
+        public void OnStatusChanged(string response, UiCallbackDispatcher args)
         {
             try
             {
-                if (args.Status == global::App.ActionKind.Completed)
+                if (args.Status == ColumnKind.Completed)
                 {
                     if (!string.IsNullOrEmpty(response))
                     {
@@ -209,7 +210,7 @@ namespace App
                         }
                     }
                 }
-                else if (args.Status == global::App.ActionKind.Failed)
+                else if (args.Status == ColumnKind.Failed)
                 {
                     //Report error
                     requestPending = false;
@@ -218,7 +219,7 @@ namespace App
                     statusText.Text = StringDecoder.DecodeString(106617);
                 }
                 else
-                if (args.Status == global::App.ActionKind.Aborted)
+                if (args.Status == ColumnKind.Aborted)
                 {
                     //Report error
                     requestPending = false;

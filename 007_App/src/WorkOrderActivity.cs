@@ -19,6 +19,7 @@ using Mono.Data.Sqlite;
 using nornedex.General.Forms;
 using App.Configuration;
 using Storage;
+using Transfers;
 
 namespace App {
     [Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
@@ -271,7 +272,7 @@ namespace App {
                             ((XmlElement)document.SelectSingleNode(StringDecoder.DecodeString(156749))).SetAttribute(StringDecoder.DecodeString(145648), coordinates);
                         }
                         ConfiguredApplication.Instance.Store.SaveLocationDocument(document, ConfiguredApplication.Instance.UserId);
-                        Navigator.Synchronize(ConfiguredApplication.Instance.AppState, this, new LocationSubscriber(HandleWebMessage));
+                        Navigator.Synchronize(ConfiguredApplication.Instance.AppState, this, new SyncUpdateHandler(HandleWebMessage));
                     }
                 }
             }
@@ -301,9 +302,9 @@ namespace App {
         /// and ids of -1 are dropped. Any failure is logged rather than thrown back to the sync
         /// caller.
         /// </summary>
-        public void HandleWebMessage(String message, SettingValue status) {
+        public void HandleWebMessage(String message, UiCallbackDispatcher status) {
             try {
-                if (status.Status == ActionKind.Completed) {
+                if (status.Status == ColumnKind.Completed) {
                     if (message.StartsWith(StringDecoder.DecodeString(106606))) {
                         String xml = message.Replace(StringDecoder.DecodeString(106606), "");
                         XmlDocument document = new XmlDocument();
@@ -321,7 +322,7 @@ namespace App {
                             foreach (Int32 id in ids) {
                                 names.Add(StringDecoder.DecodeString(156797));
                             }
-                            Navigator.RequestItems(ConfiguredApplication.Instance.AppState, this, new LocationSubscriber(ShowStatusToast), names, ids, 0);
+                            Navigator.Export(ConfiguredApplication.Instance.AppState, this, new SyncUpdateHandler(ShowStatusToast), names, ids, 0);
                         }
                     }
                 }

@@ -74,7 +74,7 @@ namespace Tests.Transfers
         {
             server.Publish("Parts", DateTime.Now, "1", "<row />");
             Start(server.Endpoint, null);
-            ReportCommands.Export(controller, screen, Record, "Orders", 7, 0);
+            Navigator.Export(controller, screen, Record, "Orders", 7, 0);
 
             Assert.True(ended.WaitOne(20000), "the job did not end");
             Assert.Equal(new[] { ColumnKind.Loaded, ColumnKind.Exited }, seen);

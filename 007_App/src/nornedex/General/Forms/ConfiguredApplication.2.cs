@@ -8,11 +8,12 @@ using Android.Views;
 using Mono.Data.Sqlite;
 using nornedex.General.Utilities;
 using App;
+using Transfers;
 
 namespace nornedex.General.Forms {
     public partial class ConfiguredApplication {
         #region Public Properties
-        public ApplicationState AppState
+        public TransferController AppState
         {
             get
             {

@@ -27,6 +27,7 @@ using App.Configuration;
 using App.Files;
 using Storage;
 using Annotation;
+using Transfers;
 
 namespace nornedex.General.Forms
 {
@@ -62,7 +63,7 @@ namespace nornedex.General.Forms
 
         private string updateUrl;
 
-        private ApplicationState authSession;
+        private TransferController authSession;
 
         private string settingsKeyPrefix;
 

@@ -10,9 +10,9 @@ namespace nornedex.General.Forms
     {
         global::Android.App.Activity m_context = null;
         global::App.TabNode m_parentNugget = null;
-        global::App.LocationSubscriber m_callback = null;
+        global::Transfers.SyncUpdateHandler m_callback = null;
         public MyJSInterface(global::Android.App.Activity context, global::App.TabNode parentNugget,
-            global::App.LocationSubscriber callback)
+            global::Transfers.SyncUpdateHandler callback)
         {
             m_context = context;
             m_parentNugget = parentNugget;
@@ -55,7 +55,7 @@ namespace nornedex.General.Forms
                     xmlReq, nornedex.General.Forms.ConfiguredApplication.Instance.UserId);
 
 #pragma warning disable 612
-                global::App.Navigator.SendRequest(nornedex.General.Forms.ConfiguredApplication.Instance.AppState,
+                global::Transfers.Navigator.SendRequest(nornedex.General.Forms.ConfiguredApplication.Instance.AppState,
                     (global::Android.App.Activity)m_parentNugget.Context, m_callback);
 #pragma warning restore 612
             }

@@ -5,25 +5,25 @@ namespace Transfers
 	/// Each command only forwards a fixed TransferKind to the controller; the returned dispatcher
 	/// is discarded, so callers get no handle to the started transfer.
 	/// </summary>
-	public class ReportCommands
+	public class Navigator
 	{
-		public static void Open (TransferController controller)
+		public static void Synchronize (TransferController controller)
 		{
 			UiCallbackDispatcher dispatcher = controller.Enqueue (TransferKind.Kind1);
 		}
-		public static void Open (TransferController controller, global::Android.App.Activity activity, SyncUpdateHandler handler)
+		public static void Synchronize (TransferController controller, global::Android.App.Activity activity, SyncUpdateHandler handler)
 		{
 			UiCallbackDispatcher dispatcher = controller.Enqueue (TransferKind.Kind1, activity, handler);
 		}
-		public static void Close (TransferController controller)
+		public static void Navigate (TransferController controller)
 		{
 			UiCallbackDispatcher dispatcher = controller.Enqueue (TransferKind.Kind2);
 		}
-		public static void Refresh (TransferController controller)
+		public static void Update (TransferController controller)
 		{
 			controller.Enqueue (TransferKind.Kind5);
 		}
-		public static void Print (TransferController controller, global::Android.App.Activity activity, SyncUpdateHandler handler)
+		public static void RequestRefresh (TransferController controller, global::Android.App.Activity activity, SyncUpdateHandler handler)
 		{
 			UiCallbackDispatcher dispatcher = controller.Enqueue (TransferKind.Kind6, activity, handler);
 		}
@@ -47,7 +47,7 @@ namespace Transfers
 		{
 			controller.Enqueue (pending.Host, activity, handler, pending.Key, pending.RetryCount, mode);
 		}
-		public static void Archive (TransferController controller, global::Android.App.Activity activity, SyncUpdateHandler handler)
+		public static void SendRequest (TransferController controller, global::Android.App.Activity activity, SyncUpdateHandler handler)
 		{
 			UiCallbackDispatcher dispatcher = controller.Enqueue (TransferKind.Kind8, activity, handler);
 		}
