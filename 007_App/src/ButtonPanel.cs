@@ -167,7 +167,7 @@ namespace App
             Items.RemoveAt(index);
         }
 
-        public override bool ContainsControl(View view)
+        public override bool ContainsView(View view)
         {
             if (Items != null)
             {
@@ -180,7 +180,7 @@ namespace App
             return false;
         }
 
-        public override int LastBottom
+        public override int Width
         {
             get
             {
@@ -190,7 +190,7 @@ namespace App
             }
         }
 
-        public override int FirstTop
+        public override int Height
         {
             get
             {
@@ -200,19 +200,19 @@ namespace App
             }
         }
 
-        public override void SetControlsEnabled(bool enabled)
+        public override void SetEnabledState(bool enabled)
         {
             foreach (ControlItem item in Items)
                 ViewHelpers.SetViewVisible(item.GetControl(), enabled);
         }
 
-        public override void ShowControls()
+        public override void DetachViews()
         {
             foreach (ControlItem item in Items)
                 ViewHelpers.DisableViewTree(item.GetControl());
         }
 
-        public override void LayoutControls(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
             if (Items.Count == 1)
             {
@@ -616,7 +616,7 @@ namespace App
                             }
                             string sSecondary = ConfiguredApplication.Instance.GetSecondaryText();
                             if (!string.IsNullOrEmpty(sSecondary))
-                                DialogHelper.ShowPopup((Android.Content.Context)Activity, sSecondary, "");
+                                Annotation.Dialogs.ShowAlert((Android.Content.Context)Activity, sSecondary, "");
                             break;
                         }
                     case Rank.Rank21:
@@ -625,7 +625,7 @@ namespace App
                             aForm.ExecuteAction();
                             string sSecondary = ConfiguredApplication.Instance.GetSecondaryText();
                             if (!string.IsNullOrEmpty(sSecondary))
-                                DialogHelper.ShowSummary((Android.Content.Context)Activity, sSecondary);
+                                Annotation.Dialogs.ShowAlert((Android.Content.Context)Activity, sSecondary, "");
                             break;
                         }
                     default:
@@ -693,7 +693,7 @@ namespace App
                 }
             }
 
-            OwnerForm.RefreshNavigation(this, 0);
+            OwnerForm.NotifyChanged(this, 0);
         }
 
         public override string GetValue()
@@ -716,11 +716,11 @@ namespace App
             }
         }
 
-        public override void PropagateView(View view)
+        public override void SetChildVisibility(View view)
         {
             if (Items.Count > 0)
             {
-                if (ViewHelpers.FindParentViewGroup(Items[0].GetControl()) != Configuration.ContainerView)
+                if (ViewHelpers.FindParentViewGroup(Items[0].GetControl()) != Root.ContainerView)
                 {
                     ViewHelpers.ConfigureTab(ViewHelpers.FindParentViewGroup(Items[0].GetControl()), view);
                     return;

@@ -129,7 +129,7 @@ namespace App
 						this.titleView = ViewHelpers.CreateSecondaryLabel(this.pickerField!, AlertLevel.Severe);
 						ViewHelpers.ConfigureTab(this.titleView, this);
 						((global::Android.Widget.TextView)this.titleView).Text = info.FirstValue;
-						this.pickerField!.StyleNode.ApplyStyles(
+						this.pickerField!.Item.ApplyStyles(
 							this.titleView, this.ListaParDb, "", this.colView
 						);
 					}
@@ -178,7 +178,7 @@ namespace App
 			if (!string.IsNullOrEmpty(zrif))
 			{
 				this.summaryLabel = ViewHelpers.CreateSecondaryLabel(this.pickerField!, AlertLevel.Severe);
-				this.pickerField!.StyleNode.ApplyStyles(this.summaryLabel, this.ListaParDb, "", this.colView);
+				this.pickerField!.Item.ApplyStyles(this.summaryLabel, this.ListaParDb, "", this.colView);
 				
 				string? vb_cont_esp = null;
 				// The layout's own expansion is used when there is one; otherwise the row-level
@@ -361,7 +361,7 @@ namespace App
 				if (child is HostView)
 				{
 					ViewHelpers.SetMinimumWidth(child, this.Width);
-					((HostView)child).AdjustWidth(this.Width);
+					((HostView)child).AnimateToHeight(this.Width);
 				}
 				else if (child is LabeledField)
 				{

@@ -221,7 +221,7 @@ namespace App
 				case ErrorCode.Error12:
 				case ErrorCode.Error13:
 				case ErrorCode.Error14:
-					// Subject goes through DecimalParser and ExpectedValue through
+					// Subject goes through ItemParser and ExpectedValue through
 					// decimal.TryParse, so both must parse before any comparison happens. An empty
 					// or unparsable side returns false for all four operators.
 					if (!string.IsNullOrEmpty(Subject) && !string.IsNullOrEmpty(ExpectedValue)) {

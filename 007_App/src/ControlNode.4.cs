@@ -378,7 +378,7 @@ namespace App
                     // remaining conditions are skipped.
                     foreach (XmlNode conditionNode in conditionNodes)
                     {
-                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Name);
+                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Id);
                         if (!condition.Evaluate())
                         {
                             removeItems.Add(item);
@@ -478,7 +478,7 @@ namespace App
         {
             // The grid's position in children2 is the insertion point for the new row. The count
             // of same-typed siblings before it is passed as the repeat number.
-            ButtonGrid source = (ButtonGrid)ContextResources.GetNode((View)sender);
+            ButtonGrid source = (ButtonGrid)Context.FindNodeForView((View)sender);
             int index = children2.IndexOf(source);
             XmlElement template = (XmlElement)source.Element.SelectSingleNode(StringDecoder.DecodeString(165384));
             int count = CountMatchingSiblings(index, template);

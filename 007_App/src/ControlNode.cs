@@ -214,27 +214,6 @@ namespace App
 			}
 		}
 
-		/// <summary>
-		///     Returns true if this node has content or events attached to it
-		/// </summary>
-		public bool HasContent
-		{
-			get
-			{
-				string formEvent = ReadAttribute(StringDecoder.DecodeString(105747), "");
-				string firstEvent = ReadAttribute(StringDecoder.DecodeString(160446), "");
-				// Without the flag, a meaningful form event, a first event, a positive count or
-				// the other attribute, content depends only on the last attribute being non-empty.
-				if (!GetBoolAttribute(StringDecoder.DecodeString(63583), false)
-				    && (String.IsNullOrEmpty(formEvent) || formEvent == StringDecoder.DecodeString(2701))
-				    && String.IsNullOrEmpty(firstEvent)
-				    && GetIntAttribute(StringDecoder.DecodeString(162474), -1) <= 0
-				    && String.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(162519), "")))
-					return !String.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(160491), ""));
-				// Any one of the checked attributes being set counts as content.
-				return true;
-			}
-		}
 
 		/// <summary>
 		///     Returns the index of this node among the siblings
@@ -404,10 +383,10 @@ namespace App
 
 				// Children whose condition fails are hidden but not placed, and do not advance x.
 				if (!child.IsConditionMet) {
-					child.SetVisibility(false);
+					child.SetEnabledState(false);
 				} else {
 					if (child.State == NodeState.AlwaysVisible) {
-						child.SetVisibility(true);
+						child.SetEnabledState(true);
 					} else {
 						bool shown = false;
 						// The first child is never shown by this rule; later children are shown
@@ -415,18 +394,18 @@ namespace App
 						if (idx > 0) {
 							TreeNodeView first = Children[0] as TreeNodeView;
 							if (first != null && first.HasCheckBox && !first.IsChecked) {
-								child.SetVisibility(true);
+								child.SetEnabledState(true);
 								shown = true;
 							}
 						}
 						if (!shown && idx > 0) {
 							TreeNodeView first = Children[0] as TreeNodeView;
 							if (first != null && first.Expandable && !first.Expanded) {
-								child.SetVisibility(true);
+								child.SetEnabledState(true);
 							}
 						}
 					}
-					child.Place(x, y);
+					child.LayoutItem(x, y);
 					// x is set from the child's width, not added to, so each placed child starts
 					// at the previous child's width plus spacing; y never changes.
 					x = child.Width + global::App.Layout.Spacing;

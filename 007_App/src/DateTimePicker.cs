@@ -84,8 +84,8 @@ namespace App
             ViewHelpers.SetSize(
                 picker,
                 picker.Width,
-                ScaleHeight(Layout.RowHeight));
-            RegisterView(picker);
+                ScaleHeight(App.Layout.RowHeight));
+            setWidgetSize(picker);
         }
         /// <summary>
         /// A disabled picker, meaning a today-only range, is hidden together with its caption.
@@ -178,7 +178,7 @@ namespace App
 
         public override void LayoutItem(int top, int width)
         {
-            LayoutRow(top, PrefixView, MainView, width);
+            arrangeCaptionedWidget(top, PrefixView, MainView, width);
         }
 
         /// <summary>
@@ -264,7 +264,7 @@ namespace App
             ComboInput.Enabled = false;
 		}
 
-		public override bool IsInputView(View view)
+		public override bool ContainsView(View view)
 		{
 			if (view == TextInput)
 			{
@@ -292,26 +292,26 @@ namespace App
             ViewHelpers.ConfigureTab(TextInput, Container);
 			ViewHelpers.ApplyMinLines(TextInput, LineCount);
 			ViewHelpers.SetSize(TextInput, (int)(Container.Width * 0.75)
-				- Layout.Margin,
-				LineCount * ScaleHeight(Layout.RowHeight));
+				- App.Layout.Margin,
+				LineCount * ScaleHeight(App.Layout.RowHeight));
             // Height is accumulated from the text box plus the caption row, and the combo box does
             // not add to it because it sits beside the text box.
-            height += (TextInput.Height + Layout.Spacing);
+            height += (TextInput.Height + App.Layout.Spacing);
             ViewHelpers.ConfigureTab(ComboInput, Container);
 			ViewHelpers.SetSize(ComboInput, (int)(Container.Width * 0.25),
-				LineCount * ScaleHeight(Layout.RowHeight));
+				LineCount * ScaleHeight(App.Layout.RowHeight));
 
 			string label11Text = !string.IsNullOrEmpty(comboCaption) ? comboCaption : ConfiguredApplication.Instance.GetResourceString(2131427541);
 			string label12Text = !string.IsNullOrEmpty(textCaption) ? textCaption : ConfiguredApplication.Instance.GetResourceString(2131427386);
-			leftCaption = CreateCaption(label12Text, true);
+			leftCaption = addSecondaryNuggetLabel(label12Text, true);
 			ViewHelpers.ConfigureTab(leftCaption, Container);
-			rightCaption = CreateCaption(label11Text, true);
+			rightCaption = addSecondaryNuggetLabel(label11Text, true);
 			ViewHelpers.ConfigureTab(rightCaption, Container);
 
-            height += (leftCaption.Height + Layout.Spacing);
+            height += (leftCaption.Height + App.Layout.Spacing);
 			ViewHelpers.SetSize(Container,
 				ViewHelpers.GetWidth(Context)
-				- 2 * Layout.Margin, height);
+				- 2 * App.Layout.Margin, height);
             ViewHelpers.ConfigureTab(leftCaption, Container);
             ViewHelpers.ConfigureTab(TextInput, Container);
             ViewHelpers.ConfigureTab(rightCaption, Container);
@@ -346,16 +346,16 @@ namespace App
 			ViewHelpers.SetPosition(leftCaption, 0, 0);
 			ViewHelpers.SetPosition(rightCaption, (int)(Container.Width * 0.75), 0);
 
-			int topPosition = leftCaption.Height + Layout.Spacing;
-			ViewHelpers.SetSize(TextInput, (int)(Container.Width * 0.75) - Layout.Margin,
-				LineCount * ScaleHeight(Layout.RowHeight));
+			int topPosition = leftCaption.Height + App.Layout.Spacing;
+			ViewHelpers.SetSize(TextInput, (int)(Container.Width * 0.75) - App.Layout.Margin,
+				LineCount * ScaleHeight(App.Layout.RowHeight));
 			ViewHelpers.SetPosition(TextInput, 0, topPosition);
 			ViewHelpers.SetSize(ComboInput, (int)(Container.Width * 0.25),
-				ScaleHeight(Layout.RowHeight));
+				ScaleHeight(App.Layout.RowHeight));
 			ViewHelpers.SetPosition(ComboInput, Container.Width - ComboInput.Width, topPosition);
 		}
 
-		public override int BottomEdge
+		public override int Width
 		{
 			get
 			{
@@ -363,7 +363,7 @@ namespace App
 			}
 		}
 
-		public override int TopEdge
+		public override int Height
 		{
 			get
 			{
@@ -427,7 +427,7 @@ namespace App
         {
             if (node != null)
             {
-				AttachHandler(node, attributeName, TextInput, handler, StringDecoder.DecodeString(93319));
+				addMenuItems(node, attributeName, TextInput, handler, StringDecoder.DecodeString(93319));
             }
         }
 	}

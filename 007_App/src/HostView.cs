@@ -10,7 +10,7 @@ using Annotation;
 
 namespace App
 {
-	public abstract class HostView : ITextHost
+	public abstract class HostView : Annotation.StyledTextView
 	{
 		private bool isHighlighted;
 		
@@ -126,8 +126,8 @@ namespace App
 		{
 			while (!TryApplySize(size, animate, step))
 			{
-				StyleValue style = ViewHelpers.GetStyleValue(this);
-				ViewHelpers.ApplyStyle(this, style.FontName, style.Weight - 1f, style.Style);
+				Annotation.ItemInfo style = ViewHelpers.GetStyleValue(this);
+				ViewHelpers.ApplyStyle(this, style.Label, style.Weight - 1f, style.Style);
 			}
 		}
 

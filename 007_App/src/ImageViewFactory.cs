@@ -456,17 +456,17 @@ namespace App {
             float textSize) {
             using (NullValue e = new NullValue(
                 textColor)) {
-                StyleValue h = ViewHelpers.GetStyleValue(
+                Annotation.ItemInfo h = ViewHelpers.GetStyleValue(
                     ViewHelpers.GetContextActivity(
                         view));
                 float v = 32f;
                 if (textSize != 0f) {
                     v = textSize;
                 }
-                StyleValue w = ViewHelpers.CreateStyleValue(
-                    h.FontName,
+                Annotation.ItemInfo w = ViewHelpers.CreateStyleValue(
+                    h.Label,
                     v,
-                    StyleUnit.Bold);
+                    Annotation.ItemStyle.Bold);
                 FloatSize ao = Annotation.TextMeasurer.MeasureOnCanvas(
                     canvas,
                     text,
@@ -482,11 +482,11 @@ namespace App {
                         ao.Height > height - padding) {
                         v--;
                         w = ViewHelpers.CreateStyleValue(
-                            h.FontName,
+                            h.Label,
                             v,
                             bold ?
-                                StyleUnit.Bold :
-                                StyleUnit.Normal);
+                                Annotation.ItemStyle.Bold :
+                                Annotation.ItemStyle.Default);
                         ao = Annotation.TextMeasurer.MeasureOnCanvas(
                             canvas,
                             text,

@@ -51,10 +51,10 @@ namespace App
         }
         private void Initialize()
         {
-            string sourceName = GetSourceFieldName();
+            string sourceName = getLookupTable();
             if (!string.IsNullOrEmpty(sourceName))
             {
-                comboSource = Activity.FindField(sourceName, FindSiblingIndex(), Configuration.PageIndex) as IComboHost;
+                comboSource = Activity.FindField(sourceName, CountPreviousSiblings(), Root.Level) as IComboHost;
                 if (comboSource != null)
                 {
                     // Registers this control as dependent on the combo field, so a change of
@@ -71,7 +71,7 @@ namespace App
         {
             Refresh(false);
         }
-        public void Refresh(bool redraw)
+        public override void Refresh(bool redraw)
         {
             // Rebuilds only when there is no combo source or the selection differs from the id
             // stored by the last load. lastSelectedId starts at -1, so the first refresh with a
@@ -117,8 +117,8 @@ namespace App
                 // without it.
                 if (redraw)
                 {
-                    Configuration.RebuildLayout(Container);
-                    Configuration.RootView.Invalidate();
+                    Root.MoveBefore(Item);
+                    Root.ContainerView.Invalidate();
                 }
             }
         }
@@ -145,7 +145,7 @@ namespace App
             // Every file sent in one run carries the same tag taken from the clock ticks, so the
             // whole run can be grouped as one batch; a new click starts a new tag.
             batchTag = DateTime.Now.Ticks.ToString();
-            foreach (ISourceItem item in ConfiguredApplication.Instance.Store.ConfigStore.GetPendingItems())
+            foreach (FileEntry item in ConfiguredApplication.Instance.Store.ConfigStore.GetPendingItems())
             {
                 // The optional filter keeps only pending files whose name contains it, ignoring
                 // case. Null or empty sends every pending item.
@@ -187,7 +187,7 @@ namespace App
                                                                 });
             }
         }
-        private string SendFile(ISourceItem item)
+        private string SendFile(FileEntry item)
         {
             string fileName = ((FileEntry)item).FileName;
             string path = Misc.CombinePath(
@@ -324,7 +324,7 @@ namespace App
                     if (lastSelectedId != null)
                     {
                         foreach (FileEntry entry in
-                            GetFilesForRecord(fileKey, lastSelectedId))
+                            getLookupRecords(fileKey, lastSelectedId))
                             entries.Add(entry, false);
                         // Linked files are looked up only for integer ids; a Guid selection shows
                         // just the record's own files.
@@ -370,7 +370,7 @@ namespace App
                 else if (fixedRecordId != -1)
                 {
                     foreach (FileEntry entry in
-                        GetFilesForRecord(fileKey, fixedRecordId))
+                        getLookupRecords(fileKey, fixedRecordId))
                         entries.Add(entry, false);
                 }
                 if (entries != null)
@@ -380,7 +380,7 @@ namespace App
                     // Newlines are stripped from the filter. It is matched case-sensitively
                     // against the file name, unlike the send filter.
                     string filterText = ReadAttribute(StringDecoder.DecodeString(135289), "").Replace(
-                        Environment.NewLine,
+                        System.Environment.NewLine,
                         "");
                     // -1 means no cap. A cap of 0 leaves the list empty, so nothing is shown.
                     int maxCount = GetIntAttribute(StringDecoder.DecodeString(135306), -1);
@@ -437,7 +437,7 @@ namespace App
                             // the button's parent, not the button.
                             if (pair.Value)
                             {
-                                ThumbnailControl thumbnail = new ThumbnailControl(Container,
+                                ThumbnailControl thumbnail = new ThumbnailControl(Item,
                                                                                                     Element,
                                                                                                     button,
                                                                                                     entry,
@@ -478,7 +478,7 @@ namespace App
                                 // Linked images get an empty holder filled by the
                                 // ThumbnailControl; unlinked ones load the bitmap from disk now.
                                 imageButton = ViewHelpers.CreateContextHolder(View);
-                                ThumbnailControl thumbnail = new ThumbnailControl(Container,
+                                ThumbnailControl thumbnail = new ThumbnailControl(Item,
                                                                                                     Element,
                                                                                                     imageButton,
                                                                                                     entry,

@@ -73,7 +73,7 @@ namespace App
         {
             ViewHelpers.DisableViewTree(linkLabel);
         }
-        public override void ApplySize(int top, int availableWidth)
+        public override void LayoutItem(int top, int availableWidth)
         {
             ViewHelpers.SetPosition(linkLabel, global::App.Layout.Margin, top);
         }
@@ -88,7 +88,7 @@ namespace App
             }
         }
 
-        public override int Bottom
+        public override int Width
         {
             get
             {
@@ -96,7 +96,7 @@ namespace App
             }
         }
 
-        public override int Top
+        public override int Height
         {
             get
             {
@@ -107,11 +107,11 @@ namespace App
         /// <summary>
         /// Derived from the edges, e.g. Top 40 and Bottom 90 give 50.
         /// </summary>
-        public int Height
+        public int TotalHeight
         {
             get
             {
-                return Bottom - Top;
+                return Width - Height;
             }
         }
     }

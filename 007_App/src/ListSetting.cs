@@ -33,9 +33,9 @@ namespace App
 			IValueSource dialogHost = this.Activity as IValueSource;
 			IResultDocument settingsProvider = this.Activity as IResultDocument;
 			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
-			this.BindView(this.MainView);
+			this.setWidgetSize(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
-			this.Activity.Root.AttachSelector(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
+			this.Activity.Root.AddSourcedChoice(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
 		}
 
 		public int Index
@@ -77,7 +77,7 @@ namespace App
 			if (spinnerField != null)
 			{
 				// Reports the old index first, then records the new one for the next change.
-				this.OwnerForm.NotifyValueChanged(this, this.lastIndex);
+				this.OwnerForm.NotifyChanged(this, this.lastIndex);
 				this.lastIndex = this.Index;
 			}
 			return null;
@@ -91,7 +91,7 @@ namespace App
 		public override void LayoutItem(int top, int width)
 		{
 			bool alignRight = this.GetBoolAttribute(StringDecoder.DecodeString(96537), false);
-			this.ArrangeRow(top, this.PrefixView, this.MainView, width, alignRight);
+			this.arrangeCaptionedWidget(top, this.PrefixView, this.MainView, width, alignRight);
 		}
 
 		public decimal Amount

@@ -35,7 +35,7 @@ namespace App
         private bool isWriter = false;
         private string tagValue = null;
         private bool isWriting = false;
-        private ITextHost hintLabel = null;
+        private Annotation.StyledTextView hintLabel = null;
         private NFCNdefTypeFormat typeFormat;
         public List<ButtonEx> buttons = new List<ButtonEx>();
         private string tagPrefix = "";
@@ -77,7 +77,7 @@ namespace App
                 CreateHorizontalStack(array, 2);
                 if (isWriter)
                 {
-                    hintLabel = new ITextHost(this.Activity);
+                    hintLabel = new Annotation.StyledTextView(this.Activity);
                     hintLabel.Text = StringDecoder.DecodeString(96300);
                     hintLabel.SetTextColor(Color.Red);
                     // Places the hint right after the row that holds the buttons. It stays hidden
@@ -90,7 +90,7 @@ namespace App
         }
 
 
-        public override void UnsubscribeNfcEvents()
+        public override void OnBindComplete()
         {
             // Removing a newly built delegate still detaches the handler added in the constructor,
             // because delegates compare equal when they share a target and a method. Without this,
@@ -157,7 +157,7 @@ namespace App
         }
 
 
-        public override bool ContainsChild(Android.Views.View view)
+        public override bool ContainsView(Android.Views.View view)
         {
             return view is ButtonEx && this.buttons != null && this.buttons.IndexOf((ButtonEx)view) != -1;
         }
@@ -165,7 +165,7 @@ namespace App
         /// With no buttons, the field reports the top position recorded by the last LayoutChildren
         /// call. This keeps its extent non-empty.
         /// </summary>
-        public override int ContentBottom
+        public override int Width
         {
             get
             {
@@ -176,7 +176,7 @@ namespace App
                 return fallbackOffset;
             }
         }
-        public override int ContentTop
+        public override int Height
         {
             get
             {
@@ -190,7 +190,7 @@ namespace App
         /// <summary>
         /// Enabling here only changes visibility; it does not set the Enabled flag.
         /// </summary>
-        public override void SetChildrenEnabled(bool enabled)
+        public override void SetEnabledState(bool enabled)
         {
             using (List<ButtonEx>.Enumerator enumerator = this.buttons.GetEnumerator())
             {
@@ -201,7 +201,7 @@ namespace App
                 }
             }
         }
-        public override void InvalidateButtons()
+        public override void DetachViews()
         {
             using (List<ButtonEx>.Enumerator enumerator = this.buttons.GetEnumerator())
             {
@@ -215,7 +215,7 @@ namespace App
         /// A single button is centred horizontally. Several buttons are placed left to right,
         /// separated by a scaled margin. With no buttons, only the top is recorded.
         /// </summary>
-        public override void LayoutChildren(int top, int width)
+        public override void LayoutItem(int top, int width)
         {
             if (this.buttons.Count == 1)
             {
@@ -572,7 +572,7 @@ namespace App
                 (buttons[i]).Enabled = false;
             }
         }
-        public override void RealignChildren(Android.Views.View view)
+        public override void SetChildVisibility(Android.Views.View view)
         {
             if (buttons.Count > 0)
             {

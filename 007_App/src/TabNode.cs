@@ -23,22 +23,38 @@ namespace App
 			InitializeState();
 		}
 
-		public abstract void computeWidgetHeight(int parentHeight, int parentWidth);
+		public abstract void LayoutItem(int top, int width);
 
-		public virtual Boolean checkLabelParentProperty(View v)
+		public virtual Boolean ContainsView(View v)
 		{
 			// The default implementation returns false
 			return false;
 		}
 
-		public virtual void changeSelectionLook(Boolean selected)
+		public virtual void SetEnabledState(Boolean visible)
 		{
 			// The default implementation does nothing
 		}
 
-		public virtual void forceLayout()
+		public virtual void DetachViews()
 		{
 			// The default implementation does nothing
+		}
+
+		public virtual void Refresh(Boolean redraw)
+		{
+			// The default implementation does nothing
+		}
+
+		public virtual Boolean TakeFocus()
+		{
+			// A node without a view of its own takes no focus
+			return false;
+		}
+
+		public virtual View ContentView
+		{
+			get { return null; }
 		}
 
 		/**
@@ -69,19 +85,19 @@ namespace App
 			return sequence;
 		}
 
-		public CaptionView addSecondaryNuggetLabel(string caption)
+		public HostView addSecondaryNuggetLabel(string caption)
 		{
 			return addSecondaryNuggetLabel(caption, false);
 		}
 
-		public CaptionView addSecondaryNuggetLabel(string caption, Boolean forceCreation)
+		public HostView addSecondaryNuggetLabel(string caption, Boolean forceCreation)
 		{
 			return addSecondaryNuggetLabel(caption, forceCreation, false);
 		}
 
-		public CaptionView addSecondaryNuggetLabel(string caption, Boolean forceCreation, Boolean highlight)
+		public HostView addSecondaryNuggetLabel(string caption, Boolean forceCreation, Boolean highlight)
 		{
-			  CaptionView label = null;
+			  HostView label = null;
 			  string title = GetAttributeText("snLabel", caption);
 
 			  if (!string.IsNullOrEmpty(title) || forceCreation)
@@ -180,13 +196,13 @@ namespace App
 				// A failure while styling is ignored so that sizing still runs.
 				try
 				{
-					StyleValue style = ViewHelpers.GetStyleValue(widget);
-					String fontName = ReadAttribute(dimensionsGroup[0], style.FontName);
+					Annotation.ItemInfo style = ViewHelpers.GetStyleValue(widget);
+					String fontName = ReadAttribute(dimensionsGroup[0], style.Label);
 					// When the widget is already bold, the default is the bold value itself, and
 					// the bold flag is only ever added, never removed.
-					String boldValue = ReadAttribute(dimensionsGroup[1], (style.Style & StyleUnit.Bold) == StyleUnit.Bold ? dimensionsGroup[2] : "");
+					String boldValue = ReadAttribute(dimensionsGroup[1], (style.Style & Annotation.ItemStyle.Bold) == Annotation.ItemStyle.Bold ? dimensionsGroup[2] : "");
 					float size = GetFloatAttribute(StringDecoder.DecodeString(114905), style.Weight);
-					ViewHelpers.ApplyStyle(widget, fontName, size, style.Style | (boldValue == dimensionsGroup[2] ? StyleUnit.Bold : StyleUnit.Normal));
+					ViewHelpers.ApplyStyle(widget, fontName, size, style.Style | (boldValue == dimensionsGroup[2] ? Annotation.ItemStyle.Bold : Annotation.ItemStyle.Default));
 				} catch { }
 			}
 
@@ -201,9 +217,9 @@ namespace App
 
 			// Captions take the raw attribute values, including -1 and the 9999 fill width,
 			// unscaled, and skip the masking and max-length steps below.
-			if (widget is CaptionView)
+			if (widget is HostView)
 			{
-				((CaptionView)widget).SetMeasuredSize(widgetWidth, widgetHeight);
+				((HostView)widget).SetMeasuredSize(widgetWidth, widgetHeight);
 				return;
 			}
 
@@ -245,19 +261,19 @@ namespace App
 			get { return Item.Configuration; }
 		}
 
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth)
     {
 			arrangeCaptionedWidget(top, caption, widget, availableWidth, false);
     }
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth, Boolean captionAbove)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth, Boolean captionAbove)
     {
 			arrangeCaptionedWidget(top, caption, widget, availableWidth, captionAbove, false);
     }
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget)
     {
 			arrangeCaptionedWidget(top, caption, widget, availableWidth, captionAbove, stretchWidget, false);
     }
-    public void arrangeCaptionedWidget(int top, CaptionView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget, Boolean keepWidgetWidth)
+    public void arrangeCaptionedWidget(int top, HostView caption, View widget, int availableWidth, Boolean captionAbove, Boolean stretchWidget, Boolean keepWidgetWidth)
 		{
 			int captionWidth = Item.HalfHeight;
 			Boolean stacked = false;
@@ -356,7 +372,7 @@ namespace App
 			}
 		}
 
-		public void arrangeSideBySide(int top, CaptionView caption, View widget, int captionLeft, int widgetLeft)
+		public void arrangeSideBySide(int top, HostView caption, View widget, int captionLeft, int widgetLeft)
 		{
 			// Both views are centred in the taller one's height. Example: caption 20, widget 40
 			// puts the caption at top + 10.
@@ -365,7 +381,7 @@ namespace App
 			ViewHelpers.SetPosition(widget, widgetLeft, top + (rowHeight - widget.Height) / 2);
 		}
 
-		public int getCaptionLeft(CaptionView caption, int captionSpace, int captionWidth)
+		public int getCaptionLeft(HostView caption, int captionSpace, int captionWidth)
 		{
 			// The caption is resized before its width is read for alignment.
 			caption.AnimateToHeight(captionSpace);
@@ -408,7 +424,7 @@ namespace App
 			return left;
 		}
 
-		public virtual void onViewCreated(View view)
+		public virtual void SetChildVisibility(View parent)
 		{
 			// The default implementation does nothing
 		}
@@ -421,7 +437,7 @@ namespace App
 			if (nodes != null)
 			{
 				ViewHolder menu = ViewHolder.Create(anchor);
-				menu.Dismissed += new EventHandler(onMenuDismissed);
+				menu.Dismissed += new EventHandler(Activity.OnDialogDismissed);
 				EventHandler clickHandler = handler;
 				if (clickHandler == null)
 				{
@@ -437,7 +453,7 @@ namespace App
 					{
 						// The id attribute takes precedence over textAttribute and the fallback
 						// attribute; a non-numeric id throws.
-						text = ApplicationConfig.XmlStore.GetText(Convert.ToInt32(textId));
+						text = ConfiguredApplication.Instance.Store.GetText(Convert.ToInt32(textId));
 					}
 					else if (!string.IsNullOrEmpty(textAttribute) && element.HasAttribute(textAttribute))
 					{
@@ -465,7 +481,7 @@ namespace App
 			}
 		}
 
-		public virtual void onRefresh()
+		public virtual void OnBindComplete()
 		{
 			// The default implementation does nothing
 		}

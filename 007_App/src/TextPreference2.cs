@@ -61,10 +61,10 @@ namespace App
 		/// </summary>
 		public override void LayoutItem(int top, int width)
 		{
-			((HostView)MainView).SetDimensions(-1, -1);
-			LayoutCommon(top, PrefixView, MainView, width, false);
+			((HostView)MainView).SetMeasuredSize(-1, -1);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, false);
 			((HostView)MainView).SetWidth(width - MainView.Left);
-			LayoutCommon(top, PrefixView, MainView, width, false);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, false);
 		}
     }
 }

@@ -66,7 +66,7 @@ namespace App
                         ViewHelpers.ConfigureTab(tabPage.Handle, containerLayout);
             }
 
-            webView = new WebView(PreferenceManager.Context);
+            webView = new WebView(Context);
             webView.Settings.JavaScriptEnabled = true;
 
             //Add JavaScript interface
@@ -97,12 +97,12 @@ namespace App
             set { content = value; }
         }
 
-        public override int ViewWidth
+        public override int Width
         {
             get { return (int)ViewHelpers.GetViewBottom(Browser); }
         }
 
-        public override int ViewHeight
+        public override int Height
         {
             get { return (int)ViewHelpers.GetViewTop(Browser); }
         }
@@ -126,15 +126,15 @@ namespace App
             if (ReadAttribute(StringDecoder.DecodeString(106365), "") == StringDecoder.DecodeString(63949))
             {
 
-                string controlName = GetSourceControlName();
-                IComboHost comboHost = Activity.FindControl(controlName, FindSiblingIndex(), EmptyMarker.Value) as IComboHost;
+                string controlName = getLookupTable();
+                IComboHost comboHost = Activity.FindControl(controlName, CountPreviousSiblings(), EmptyMarker.Value) as IComboHost;
                 object selectedId = comboHost == null ? (object)-1 : (object)comboHost.GetComboBox().SelectedIdOrGuid();
                 if (!string.IsNullOrEmpty(controlName) && comboHost != null)
                 {
 #pragma warning disable 612
                     nornedex.General.Forms.ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)comboHost, this);
 #pragma warning restore 612
-                    record = LoadRecord(selectedId);
+                    record = getLookupItem(selectedId);
                 }
             }
 
@@ -178,7 +178,7 @@ namespace App
             }
         }
 
-        public override void OnSizeChanged(int width, int height)
+        public override void LayoutItem(int width, int height)
         {
         }
 
@@ -287,7 +287,7 @@ namespace App
             return content;
         }
 
-        public override void SetVisible(bool visible)
+        public override void SetEnabledState(bool visible)
         {
             if (tabPage != null)
                 if (tabPage.Handle != null)

@@ -196,13 +196,13 @@ namespace Annotation
         }
 
         /// <summary>Draws the text with its baseline at (x, y), sized by the item's weight.</summary>
-        public static void DrawLabel(Canvas canvas, string text, StyleValue itemInfo, NullValue color, float x, float y)
+        public static void DrawLabel(Canvas canvas, string text, ItemInfo itemInfo, NullValue color, float x, float y)
         {
             canvas.DrawText(text, x, y, LabelPaint(itemInfo, color));
         }
 
         /// <summary>Draws each line of the text centred within width, the first baseline at y.</summary>
-        public static void DrawCenteredText(Canvas canvas, string text, StyleValue itemInfo, NullValue color, float x, float y, int width)
+        public static void DrawCenteredText(Canvas canvas, string text, ItemInfo itemInfo, NullValue color, float x, float y, int width)
         {
             Paint paint = LabelPaint(itemInfo, color);
             foreach (string line in text.Split(new[] { Environment.NewLine }, StringSplitOptions.None))
@@ -212,7 +212,7 @@ namespace Annotation
             }
         }
 
-        private static Paint LabelPaint(StyleValue itemInfo, NullValue color)
+        private static Paint LabelPaint(ItemInfo itemInfo, NullValue color)
         {
             Paint paint = new Paint();
             paint.Color = color.Color;

@@ -22,7 +22,7 @@ namespace Annotation
 		bool viewOnly;
 		bool sizeByElementBox;
 		bool multiSelectEnabled;
-		Dictionary<float, StyleValue> itemInfoCache;
+		Dictionary<float, ItemInfo> itemInfoCache;
 		Marker pendingPin;
 		Marker selectedPin;
 		Collection<Marker> pins = new Collection<Marker>();
@@ -645,18 +645,18 @@ namespace Annotation
 		}
 
 		/// <summary>
-		/// Caches one StyleValue per exact float size. Sizes derived from rect heights vary
+		/// Caches one ItemInfo per exact float size. Sizes derived from rect heights vary
 		/// continuously, so the cache can keep growing.
 		/// </summary>
-		private StyleValue GetItemInfo(float size)
+		private ItemInfo GetItemInfo(float size)
 		{
 			if (itemInfoCache == null)
 			{
-				itemInfoCache = new Dictionary<float, StyleValue>();
+				itemInfoCache = new Dictionary<float, ItemInfo>();
 			}
 			if (!itemInfoCache.ContainsKey(size))
 			{
-				itemInfoCache.Add(size, new StyleValue(Strings.Get(3208), size, StyleUnit.Default));
+				itemInfoCache.Add(size, new ItemInfo(Strings.Get(3208), size, ItemStyle.Default));
 			}
 			return itemInfoCache[size];
 		}
@@ -892,7 +892,7 @@ namespace Annotation
 							// Font size 200 seeds the measurement only. FitText picks its own
 							// starting size from the rect height and ignores this argument.
 							float fontSize = 200;
-							StyleValue info = GetItemInfo(fontSize);
+							ItemInfo info = GetItemInfo(fontSize);
 
 							FloatSize textSize = TextMeasurer.MeasureOnCanvas(canvas, pin.Title, info);
 
@@ -975,10 +975,10 @@ namespace Annotation
 		/// once to its first 3 and last 3 characters, and the fit restarts. Because DisplayTitle
 		/// then differs from Title, the restart cannot recurse again.
 		/// </summary>
-		public StyleValue FitText(float fontSize, RectF area, BoundsF bounds, Marker pin, float minFontSize, bool wrapped, Canvas canvas)
+		public ItemInfo FitText(float fontSize, RectF area, BoundsF bounds, Marker pin, float minFontSize, bool wrapped, Canvas canvas)
 		{
 			float size = (float)(area.Height() * 0.25f);
-			StyleValue info = GetItemInfo(size);
+			ItemInfo info = GetItemInfo(size);
 			FloatSize textSize = wrapped ?
 			TextMeasurer.MeasureStaticLayout(pin.DisplayTitle, info, (int)bounds.Extent.Width)
 			: TextMeasurer.MeasureOnCanvas(canvas, pin.Title, info);

@@ -62,22 +62,22 @@ namespace Annotation
 	/// Plain data holder for a label, a float weight and a style; no range check is applied to the
 	/// weight.
 	/// </summary>
-	public class StyleValue
+	public class ItemInfo
 	{
 		private string label;
 
 		private float weight;
 
-		private StyleUnit style;
+		private ItemStyle style;
 
-		public StyleValue(string label, float weight, StyleUnit style)
+		public ItemInfo(string label, float weight, ItemStyle style)
 		{
 			this.label = label;
 			this.weight = weight;
 			this.style = style;
 		}
 
-		public string FontName
+		public string Label
 		{
 			get
 			{
@@ -101,7 +101,7 @@ namespace Annotation
 			}
 		}
 
-		public StyleUnit Style
+		public ItemStyle Style
 		{
 			get
 			{

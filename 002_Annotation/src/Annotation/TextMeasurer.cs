@@ -59,7 +59,7 @@ namespace Annotation
         /// Tight glyph bounds, so width can differ from MeasureText and height excludes line
         /// spacing; text must not be null.
         /// </summary>
-        public static FloatSize MeasureOnCanvas(Canvas view, string text, StyleValue itemInfo)
+        public static FloatSize MeasureOnCanvas(Canvas view, string text, ItemInfo itemInfo)
         {
             // Weight is used as the text size in pixels.
             var paint = new Paint { TextSize = itemInfo.Weight };
@@ -82,7 +82,7 @@ namespace Annotation
             return new TextMeasurer(new TextView(view.Context));
         }
         //--------------------------------------------------------------------------------------
-        internal static FloatSize MeasureStaticLayout(string text, StyleValue itemInfo, int maxWidth)
+        internal static FloatSize MeasureStaticLayout(string text, ItemInfo itemInfo, int maxWidth)
         {
             Android.Text.TextPaint tp = new Android.Text.TextPaint();
             tp.TextSize = itemInfo.Weight;

@@ -23,7 +23,7 @@ namespace nornedex.General.Forms
 			set { pendingIds = value; }
 		}
 
-		public Android.Content.Res.Resources AppResources
+		public global::Android.Content.Res.Resources AppResources
 		{
 			get 
             {
@@ -128,9 +128,9 @@ namespace nornedex.General.Forms
 					{
 						if (this.InvokingNugget.InvokingTableColumn >= 0)
 						{
-							if (this.InvokingNugget.InvokingTableColumn < table.Rows[this.InvokingNugget.InvokingTableRow].Views.Length)
+							if (this.InvokingNugget.InvokingTableColumn < table.Rows[this.InvokingNugget.InvokingTableRow].Cells.Length)
 							{
-								return table.Rows[this.InvokingNugget.InvokingTableRow].Views[this.InvokingNugget.InvokingTableColumn];
+								return table.Rows[this.InvokingNugget.InvokingTableRow].Cells[this.InvokingNugget.InvokingTableColumn];
 							}
 						}
 					}
@@ -162,7 +162,7 @@ namespace nornedex.General.Forms
 			else return null;
 		}
 
-		public void StartWithLogin(string configFile, string databaseName, string databasePassword, string appName, LoginOptions notificationIcon, int tabsId, int contentId, Android.App.Activity startActivity)
+		public void StartWithLogin(string configFile, string databaseName, string databasePassword, string appName, LoginOptions notificationIcon, int tabsId, int contentId, global::Android.App.Activity startActivity)
 		{
 			try
 			{
@@ -272,7 +272,7 @@ namespace nornedex.General.Forms
 			}
 		}
 
-		private void HandleRaiseThrowable(object sender, Android.Runtime.RaiseThrowableEventArgs e)
+		private void HandleRaiseThrowable(object sender, global::Android.Runtime.RaiseThrowableEventArgs e)
 		{
 			Misc.WriteLog(Instance.DataDirectory, e.Exception.ToString());
 		}
