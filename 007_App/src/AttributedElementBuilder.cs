@@ -1,4 +1,3 @@
-using static nornedex.Android.UI.Forms;
 using System.Xml;
 
 namespace App

@@ -2,8 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml;
 using nornedex.Android.UI;
-using nornedex.General.BLL;
-using nornedex.General.Text;
 
 namespace App
 {

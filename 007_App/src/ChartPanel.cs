@@ -5,7 +5,6 @@ using System.Collections;
 using Android.Views;
 using Android.Widget;
 using nornedex;
-using nornedex.Android.AndroidUI;
 using nornedex.Android.UI;
 using nornedex.General.Utilities;
 using Annotation;

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 
 using Android.Locations;
 
-using NCalc;
 using Mono.Data.Sqlite;
 
 using Android.App;

@@ -2,13 +2,11 @@ using System;
 using System.Drawing;
 
 using nornedex.Android.UI;
-using nornedex.General.Controls;
 using nornedex.General.Utilities;
 using nornedex.General.Forms;
 using Android.Views;
 using System.IO;
 using System.Collections.Generic;
-using nornedex.Utilities;
 using nornedex.General;
 
 using System.Xml;
@@ -18,9 +16,6 @@ using Android.OS;
 using Android.Widget;
 using Android.Util;
 using Android.Graphics;
-using nornedex.DataTransfer;
-using nornedex.UI.Forms;
-using ActivityF = nornedex.Android.Forms.ActivityForm;
 using Storage;
 
 namespace App

@@ -1,19 +1,13 @@
 using System;
 using System.Collections;
 using System.Data;
-using System.Web;
 using System.Xml;
 using System.Xml.Schema;
 using System.Text;
 using System.Timers;
-using NCalc;
 using Mono.Data.Sqlite;
 using System.Collections.Generic;
 using App.Configuration;
-using nornedex.XmlMD.Xslt;
-using nornedex.DataMD;
-using nornedex.DataTransferMD;
-using nornedex.Calculations;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
@@ -24,9 +18,6 @@ using Android.OS;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
-using nornedex.Xml.Native.Element;
-using nornedex.Android.ApplicationMD;
-using nornedex.Android.UI.Document;
 namespace App
 {
     /// <summary>

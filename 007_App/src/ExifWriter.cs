@@ -1,7 +1,4 @@
-using Microsoft.Win32;
-using NCalc;
 using nornedex.General;
-using nornedex.Calculations;
 
 namespace App
 {

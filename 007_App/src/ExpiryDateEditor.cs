@@ -2,11 +2,6 @@ using System;
 using System.Xml;
 using Android.Views;
 using Android.Widget;
-using magic.forms;
-using magic.forms.code;
-using magic.library;
-using magic.forms.hypereditors;
-using magic.forms.managed.android;
 
 namespace App
 {

@@ -1,13 +1,10 @@
 using Android.Content.Res;
-using nornedex.General.Forms.Fields;
-using nornedex.Android.UI.BaseHandlers;
 using System;
 using Android.Graphics;
 using Android.Text.Method;
 using Android.Views;
 using System.Xml;
 using Android.Widget;
-using nornedex.Utilities;
 using nornedex.General.Forms;
 
 #region "Classes: FieldRow" 

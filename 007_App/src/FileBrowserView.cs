@@ -8,7 +8,6 @@ using Android.Views;
 using Android.Widget;
 using nornedex.General;
 using nornedex.General.Forms;
-using nornedex.General.MenuItems;
 using nornedex.General.Utilities;
 
 namespace App

@@ -10,10 +10,6 @@ using nornedex.Android;
 using Storage;
 using nornedex.General;
 using nornedex.General.Forms;
-using nornedex.Utilities;
-using nornedex.Utilities.Forms;
-using nornedex.XmlMD.Forms;
-using nornedex.Calculations.Forms;
 
 namespace App
 {

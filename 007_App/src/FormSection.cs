@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Web.Services;
 using System.Xml;
 using System.Collections;
 using System.Collections.Generic;
@@ -21,19 +20,12 @@ using Android.Content.Res;
 using nornedex.General;
 
 using nornedex.Android.UI;
-using nornedex.General.UI;
-using AndroidUIMD.Chart;
 using Android.Runtime;
 using nornedex.General.Utilities;
-using nornedex.General.ObjectsUIManagement;
 using System.IO.IsolatedStorage;
-using NCalc;
 using Android.Content.PM;
 using System.Linq;
 using nam = nornedex.General.Forms.ConfiguredApplication;
-using nornedex.General.NetMobile;
-using Android.Graphics.Pdf;
-using Calculations;
 using App.Configuration;
 using Storage;
 using Annotation;

@@ -4,17 +4,9 @@ using System.Collections;
 using System.Xml;
 using System.Xml.Serialization;
 using System.Text;
-using Calculations;
 using nornedex.General;
 using nornedex.General.Utilities;
-using nornedex.General.Data.Helper;
-using nornedex.General.Data;
-using nornedex.Data.DataTransfer.DataSaving.STPDBE;
 using nornedex.General.Forms;
-using nornedex.Data.DataTransfer;
-using nornedex.General.Data.Helper.ObjectFactories;
-using nornedex.Data.DataTransfer.DataSaving;
-using nornedex.Data.DataTransfer.DataGeneration;
 using Transfers;
 
 namespace App

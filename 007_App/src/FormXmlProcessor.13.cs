@@ -1,10 +1,7 @@
 using System;
 using System.Collections.ObjectModel;
-using DataTransferMD.ProfileObject.Settings.SubLevelToOpenSynchronousGridView;
 using nornedex;
-using nornedex.Calculations.Business.Logic;
 using nornedex.General;
-using nornedex.Services.Auxiliary_Class;
 using App.Configuration;
 using App.Files;
 

@@ -12,15 +12,7 @@ using Android.Widget;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
-using nornedex.General.Utilities.Calculations;
-using nornedex.General.Utilities.NFC;
-using nornedex_GeneralUtilitiesDataImport;
 using Transfers;
-using nornedex_GeneralUtilitiesDataTransferForms;
-using nornedex_GeneralUtilitiesData_Db;
-using nornedex_GeneralUtilitiesForms;
-using nornedex_GeneralUtilitiesForms_Sql;
-using nornedex_GeneralUtilitiesXml;
 using Android.Locations;
 
 namespace App

@@ -1,14 +1,10 @@
 using System;
 using nornedex.General.Forms;
-using System.Web.Services;
-using System.Web.Services.Description;
-using System.Web.Services.Protocols;
 using System.Xml.Serialization;
 using System.Xml;
 using System.Xml.XPath;
 using System.Linq;
 using System.Text;
-using Calculations;
 using System.Data.Common;
 using Mono.Data.Sqlite;
 using App.Configuration;

@@ -3,13 +3,10 @@ using System.ComponentModel;
 using System.Xml;
 using System.IO;
 using Android.App;
-using Android.Bluetooth;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
 using Android.OS;
-using Android.PrintServices;
-using Android.Print;
 using Android.Runtime;
 using Android.Views;
 using Android.Widget;
@@ -329,8 +326,8 @@ namespace App
 							{
 								DrawSegment(returnValue, pencil, nX1, nY1, nx, ny);
 							}
-							pTempArray[i].x = nx;
-							pTempArray[i].y = ny;
+							pTempArray[i].X = nx;
+							pTempArray[i].Y = ny;
 							nX1 = nx;
 							nY1 = ny;
 						}

@@ -4,8 +4,6 @@ namespace App {
     using System.Collections;
     using System.Linq;
     using System.Collections.Generic;
-    using Plugin.NFC;
-    using System.Web.Services;
     using Android.Content;
     using Android.Views;
     using Android.OS;

@@ -1,7 +1,6 @@
 namespace App {
     using System;
     using System.Collections.Generic;
-    using System.Windows.Forms;
     using Android.Content;
     using nornedex.General;
     using nornedex.General.Forms;

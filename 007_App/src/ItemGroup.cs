@@ -13,7 +13,6 @@ using System.Timers;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
-using nornedex.General.Calculations;
 using App.Files;
 using Storage;
 

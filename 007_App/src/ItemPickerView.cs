@@ -13,9 +13,7 @@ using Android.Views;
 using Android.Widget;
 using nornedex.General;
 using nornedex.General.Forms;
-using nornedex.General.Text;
 using nornedex.General.Utilities;
-using nornedex.General.Xml;
 using App.Files;
 using Storage;
 

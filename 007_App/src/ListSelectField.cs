@@ -4,7 +4,6 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 
-using nornedex.General.XmlAttributes;
 
 namespace App
 {

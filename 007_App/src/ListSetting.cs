@@ -3,13 +3,8 @@ using System.Xml;
 
 using App;
 
-using nornedex.Android.Runtime;
 using nornedex.Android.UI;
 using nornedex.General.Forms;
-using nornedex.General.Forms.Drawing;
-using nornedex.General.BLL;
-using nornedex.General.Text;
-using nornedex.Android.Graphics;
 using Android.Graphics;
 namespace App
 {

@@ -3,13 +3,8 @@ using System.Xml;
 using Android.Graphics;
 using Android.Views;
 using App;
-using nornedex.General.Forms.Drawing;
-using nornedex.Android.Graphics;
 using nornedex.Android.UI;
-using nornedex.General.BLL;
-using nornedex.General.Calculations;
 using nornedex.General.Forms;
-using nornedex.General.Text;
 
 namespace App
 {

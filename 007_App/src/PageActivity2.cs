@@ -17,9 +17,7 @@ using Debug = System.Diagnostics.Debug;
 using Android.Media;
 using System.Xml;
 using static nornedex.General.Forms.ConfiguredApplication;
-using Xamarin.Android.Net;
 using File = System.IO.File;
-using static nornedex.General.XmlUtils;
 
 namespace App
 {

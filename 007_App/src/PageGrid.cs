@@ -3,7 +3,6 @@ using Android.Content;
 using Android.Widget;
 using Android.Graphics;
 using Android.Views;
-using nornedex.General.Forms.XmlSetting.Actions.Controls.ActionControlInputs;
 using Annotation;
 
 

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Mono.Data.Sqlite;
 using System.Xml;
 
-using nornedex.UtilitiesMD;
-using nornedex.XMLMD;
 using Storage;
 
 namespace App

@@ -5,7 +5,6 @@ using System.Data;
 using System.Data.Common;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Web.Services;
 using System.Xml;
 using Mono.Data.Sqlite;
 using Storage;

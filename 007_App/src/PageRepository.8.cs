@@ -4,7 +4,6 @@ using System.Xml;
 using Mono.Data.Sqlite;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
-using System.Web.Services;
 using System.Collections;
 using System.IO;
 using App.Configuration;

@@ -1,9 +1,4 @@
 using System.Xml;
-using magic.forms;
-using magic.forms.code;
-using magic.library;
-using magic.forms.hypereditors;
-using magic.forms.managed.android;
 
 namespace App
 {

@@ -6,7 +6,6 @@ using System.Xml;
 
 using nornedex.General.Utilities;
 
-using nornedex.Android.Forms;
 using nornedex.General.Forms;
 
 using nornedex.Android.UI;

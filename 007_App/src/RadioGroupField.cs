@@ -15,7 +15,6 @@ using Android.Widget;
 
 using nornedex.General;
 using nornedex.Android.UI;
-using nornedex.General.XmlAttributes;
 
 
 namespace App

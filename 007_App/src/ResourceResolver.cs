@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using nornedex.General.Utilities.Entities;
-using nornedex.General.Settings;
 
 
 namespace App

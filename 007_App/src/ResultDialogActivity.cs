@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Diagnostics;
 using System.Xml;
-using Microsoft.Win32;
-using NCalc;
 using nornedex.General;
-using nornedex.DataTransfer;
 
 using Android.App; 
 using Android.Content;
@@ -24,11 +21,8 @@ using Android.Support.V4.Content;
 using nornedex.General.Forms;
 using Android.Support.V4.View;
 using System.Runtime.InteropServices;
-using nornedex.Calculations;
-using nornedex.XmlProcessing2;
 using App;
 using Android.Support.V7.App;
-using nornedex.General.Forms.Android;
 
 namespace App
 {

@@ -4,8 +4,6 @@ namespace App {
 	using Android.Content;
 	using nornedex.General;
 	using nornedex.General.Forms;
-	using nornedex.ParserGrammar;
-		using nornedex.Calculations;
 	using Android.App;
 	using Android.Views;
 	using Android.Text.Method;
@@ -14,8 +12,6 @@ namespace App {
 	using Android.Runtime;
 	using Android.Widget;
 		using nornedex.General;
-		using nornedex.Calculations.Operators;
-		using nornedex.Calculations.Functions;
 	using nornedex.General;
 
 	public class ScoredComboBoxItem : PickerFieldBase, IComboHost {

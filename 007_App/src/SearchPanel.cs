@@ -1,6 +1,6 @@
 using Storage;
-using System;using System.Xml;using nornedex.General.Forms;using nornedex.Android.UI;using Android.Widget;using nornedex.ClassLibrary1.Forms;using Android.Content;using Android.Views;using Android.Views.InputMethods;using Android.Runtime;using System.Collections.Generic;
-using SD=System.Drawing;using Mono.Data.Sqlite;using nornedex.General.Forms.Fields;using nornedex.Android.UI.Handlers;using nornedex.Android.UI.BaseHandlers;using System.Collections.ObjectModel;using System.Text.RegularExpressions;using nornedex.Utilities;using System.IO;using System.Xml.Xsl;
+using System;using System.Xml;using nornedex.General.Forms;using nornedex.Android.UI;using Android.Widget;using Android.Content;using Android.Views;using Android.Views.InputMethods;using Android.Runtime;using System.Collections.Generic;
+using SD=System.Drawing;using Mono.Data.Sqlite;using System.Collections.ObjectModel;using System.Text.RegularExpressions;using System.IO;using System.Xml.Xsl;
 
 #region "Classes: SearchPanel" 
 namespace App

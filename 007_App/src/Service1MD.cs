@@ -9,7 +9,6 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Locations;
-using Android.Nfc;
 using Android.Provider;
 using App.Configuration;
 

@@ -17,15 +17,7 @@ using Android.Runtime;
 
 using nornedex.Android.UI;
 using nornedex.Android;
-using nornedex.Android.UI.Style;
-using nornedex.Android.UI.Control;
 using nornedex.General.Forms;
-using nornedex.Android.Database;
-using nornedex.Android.Json;
-using nornedex.Java.Xml;
-using nornedex.Android.Tts;
-using nornedex.Android.Curl;
-using nornedex.Android.Misc;
 
 namespace App
 {

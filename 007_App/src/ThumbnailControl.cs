@@ -1,4 +1,3 @@
-using static nornedex.Android.UI.Forms;
 using static nornedex.General.Forms.ConfiguredApplication;
 using static nornedex.General.Utilities.Misc;
 using System;
@@ -10,7 +9,6 @@ using System.IO;
 using Android.Views;
 using Android.Widget;
 using System.Linq;
-using nornedex.Forms.Normal;
 using Android.Graphics;
 using App.Files;
 using Storage;

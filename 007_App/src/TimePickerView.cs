@@ -1,9 +1,7 @@
 namespace App {
     using System;
     using System.Collections.Generic;
-    using System.Windows.Forms;
     using nornedex.Android.UI;
-    using nornedex.ControlExpressions;
     using nornedex.General.Forms;
     using App;
     using Android.Content;

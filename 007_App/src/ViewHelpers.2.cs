@@ -6,7 +6,6 @@ using Android.Widget;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
-using nornedex.Android.Media;
 using Annotation;
 
 namespace App

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Views.InputMethods;
 using Android.App;
 using Android.Graphics;
-using FormsMD;
 using nornedex.General.Forms;
 using Android.Runtime;
 using nornedex.Android.UI;

@@ -9,7 +9,6 @@ using nornedex.Android.UI;
 using nornedex.General.Forms;
 using System.Xml;
 using nornedex.Singletons;
-using MagicSingleton;
 using App.Configuration;
 
 namespace App

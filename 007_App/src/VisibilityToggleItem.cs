@@ -4,8 +4,6 @@ namespace App {
 	using System.Diagnostics;
 	using nornedex.General;
 	using nornedex.General.Forms;
-	using nornedex.ParserGrammar;
-		using nornedex.Calculations;
 	using Android.App;
 	using Android.Content;
 	using Android.Views;
@@ -15,8 +13,6 @@ namespace App {
 	using Android.Runtime;
 	using Android.Widget;
 		using nornedex.General;
-		using nornedex.Calculations.Operators;
-		using nornedex.Calculations.Functions;
 	using nornedex.General;
 
 	public class VisibilityToggleItem : SelectableItemPanel {

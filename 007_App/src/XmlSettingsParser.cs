@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Xml;
-using NCalc;
 using static App.StringDecoder;
 using App.Configuration;
 using Storage;

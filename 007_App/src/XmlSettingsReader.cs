@@ -5,14 +5,11 @@ using Android.OS;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
-using Android.Graphics.Drawables.Shapes;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
 using Android.Webkit;
-using nornedex.General.Forms.Elements;
 using nornedex.General.Utilities;
-using nornedex.Utilities;
 
 namespace App {
 

@@ -1,14 +1,8 @@
 using System;
 using System.Collections.Generic;
-using DataTransferMD.General;
-using DataTransferMD.ProfileObject.Settings.SubLevelToOpenSynchronousGridView;
-using FormsMD.General;
 using nornedex;
-using nornedex.Android.Controller;
-using nornedex.Calculations.Business.Logic;
 using nornedex.General;
 using nornedex.General.Forms;
-using nornedex.Services.Auxiliary_Class;
 using Android.Views;
 using Android.Widget;
 

@@ -4,7 +4,7 @@ namespace App
     using Android.Util;
     using Android.Views;
     using Android.Widget;
-    using nornedex.General.Forms.ConfiguredApplication;
+    using static nornedex.General.Forms.ConfiguredApplication;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;

@@ -269,6 +269,8 @@ namespace App.Files
         public string Kind { get; set; }
         public string FieldName { get; set; }
         public int SortOrder { get; set; }
+        public int SourceId { get; set; }
+        public int RecordId { get; set; }
     }
     public class ValueFilter
     {

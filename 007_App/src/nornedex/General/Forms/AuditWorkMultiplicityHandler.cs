@@ -1,12 +1,5 @@
-using CalculationsMD;
 using Storage;
-using pelnero.General.Xml;
 using nornedex.General;
-using nornedex.General.Assemblies;
-using nornedex.General.Documents.Chaining;
-using nornedex.General.Documents.Loading;
-using nornedex.General.Documents.SubDocuments;
-using nornedex.General.Document;
 using nornedex.General.Utilities;
 using App;
 using System;

@@ -494,7 +494,7 @@ namespace nornedex.General.Forms
             foreach (var item in ViewHelpers.GetItems(combo))
             {
 
-                float nextWidth = measurer.Measure(item.ToString(), combo).TotalWidth;
+                float nextWidth = measurer.Measure(item.ToString(), combo).Width;
 
                 if (nextWidth > highest)
                 {

@@ -1,5 +1,4 @@
 using App;
-using DataMD;
 
 namespace nornedex.General.Forms
 {

@@ -2,7 +2,6 @@ using System;
 using System.Xml;
 using System.Xml.XPath;
 using System.Xml.Serialization;
-using nornedex.General.Calculations;
 using App;
 
 namespace nornedex.General.Forms
