@@ -14,7 +14,7 @@ namespace App
 	/// </summary>
 	public class ListSetting : PickerFieldBase, IIndexed, IAmountHolder
 	{
-		private SelectionDialog selectionDialog;
+		private MinuteDifferenceValue selectionDialog;
 
 		/// <summary>
 		/// -1 until a value is set or a change is reported.
@@ -27,7 +27,7 @@ namespace App
 			ViewHelpers.SetSize(this.MainView, this.ScaleWidth(App.Layout.ItemWidth), this.ScaleHeight(App.Layout.ItemHeight));
 			IValueSource dialogHost = this.Activity as IValueSource;
 			IResultDocument settingsProvider = this.Activity as IResultDocument;
-			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
+			this.selectionDialog = new MinuteDifferenceValue(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
 			this.setWidgetSize(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
 			this.Activity.Root.AddSourcedChoice(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
@@ -37,7 +37,7 @@ namespace App
 		{
 			get
 			{
-				return this.selectionDialog.GetSelectedIndex();
+				return this.selectionDialog.GetMinutes();
 			}
 		}
 
@@ -54,19 +54,19 @@ namespace App
 		{
 			((PercentageCalculatorBase)this.selectionDialog).SetInputText(value);
 			// Taken after SetText so the next change reports the index that was loaded, not -1.
-			this.lastIndex = this.selectionDialog.GetSelectedIndex();
+			this.lastIndex = this.selectionDialog.GetMinutes();
 			this.RefreshText();
 		}
 
 		private void RefreshText()
 		{
-			ViewHelpers.SetViewText(this.MainView, DateFormatter.Format(this.selectionDialog.GetSelectedIndex()));
+			ViewHelpers.SetViewText(this.MainView, DateFormatter.Format(this.selectionDialog.GetMinutes()));
 			this.RealignLabel(true);
 		}
 
 		public FormSection OnSelectionChanged(TabNode sender, int index)
 		{
-			this.selectionDialog.ApplySelection();
+			this.selectionDialog.Calculate();
 			this.RefreshText();
 			SpinnerField spinnerField = sender as SpinnerField;
 			if (spinnerField != null)

@@ -1595,8 +1595,8 @@ namespace App
 					24.0f ;
 				
 				var textStyle =
-					new StyleValue ( ViewHelpers . GetStyleValue ( this ) . FontName , fontSize ,
-						StyleUnit . Bold ) ;
+					new ItemInfo ( ViewHelpers . GetStyleValue ( this ) . Label , fontSize ,
+						ItemStyle . Bold ) ;
 
 				var textSize =
 					Annotation.TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
@@ -1653,10 +1653,10 @@ namespace App
 						24.0f ;
 				
 					var textStyle =
-						new StyleValue (
-							ViewHelpers . GetStyleValue ( this ) . FontName ,
+						new ItemInfo (
+							ViewHelpers . GetStyleValue ( this ) . Label ,
 								fontSize ,
-									StyleUnit . Bold ) ;
+									ItemStyle . Bold ) ;
 
 					var textSize =
 						Annotation.TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
