@@ -3,19 +3,16 @@ using System.Data;
 using System.Text;
 using System.Xml;
 using System.Data.Common;
-using nornedex.Data;
 using nornedex.General;
-using nornedex.General.Calculations;
-using nornedex.General.Collections;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
-using nornedex.UI.Objects;
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Locations;
 using Android.OS;
 using Android.Views;
+using Annotation;
 
 namespace App
 {

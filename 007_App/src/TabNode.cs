@@ -8,6 +8,7 @@ using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
 
 namespace App
 {

@@ -1,4 +1,3 @@
-using static nornedex.Android.UI.Forms;
 using static nornedex.General.Forms.ConfiguredApplication;
 using static nornedex.General.Utilities.Misc;
 using System;
@@ -10,10 +9,10 @@ using System.IO;
 using Android.Views;
 using Android.Widget;
 using System.Linq;
-using nornedex.Forms.Normal;
 using Android.Graphics;
 using App.Files;
 using Storage;
+using Transfers;
 
 namespace App
 {
@@ -34,7 +33,7 @@ namespace App
             SelectionHandler handler = new SelectionHandler();
             handler.owner = this;
             handler.context = context;
-            Bitmap icon = context.Context.DecodeResource(context.Context.Resources, 2131099744);
+            Bitmap icon = context.Context.GetBitmap(context.Context.Resources, 2131099744);
             actionButton = ImageViewFactory.CreateImageViewFromBitmap(View, Android.Graphics.Bitmap.CreateScaledBitmap(icon, 64, 64, false), handler.OnPageChanged, 64, 64);
         }
         /// <summary>
@@ -64,7 +63,7 @@ namespace App
                 int pageId = (int)ConfiguredApplication.Instance.Store.ConfigStore.ReadLong(
                     StringDecoder.DecodeString(207629) + item.Id.ToString() + StringDecoder.DecodeString(65349), -1L);
                 ids.Add(pageId);
-                Navigator.Navigate(ConfiguredApplication.Instance.AppState, (Android.App.Activity)Activity, new LocationSubscriber(ApplyAction), captions, ids, 0);
+                Navigator.Export(ConfiguredApplication.Instance.AppState, (Android.App.Activity)Activity, new SyncUpdateHandler(ApplyAction), captions, ids, 0);
             };
             // The icon is scaled to 64 by 64 pixels to match the button size passed below.
             Bitmap icon = context.Context.GetBitmap(context.Context.Resources, 2131099744);
@@ -123,13 +122,13 @@ namespace App
         /// <summary>
         /// Receives the result of the choice list opened by the button.
         /// </summary>
-        public void ApplyAction(string key, SettingValue setting)
+        public void ApplyAction(string key, UiCallbackDispatcher setting)
         {
             try
             {
                 // On removal the button is dropped, a picker parent is told the handle was
                 // released, and the content fills the whole row.
-                if (setting.Kind == ActionKind.Removed)
+                if (setting.Status == ColumnKind.Removed)
                 {
                     ViewHelpers.RemoveFromParent(actionButton as View);
                     if (parentNode != null)
@@ -144,10 +143,10 @@ namespace App
                         contentView.LayoutParameters = new LinearLayout.LayoutParams(-1, -1);
                     }
                 }
-                else if (setting.Kind == ActionKind.Captured ||
-                    setting.Kind == ActionKind.Created ||
-                    setting.Kind == ActionKind.Updated ||
-                    setting.Kind == ActionKind.Restored)
+                else if (setting.Status == ColumnKind.Captured ||
+                    setting.Status == ColumnKind.Created ||
+                    setting.Status == ColumnKind.Updated ||
+                    setting.Status == ColumnKind.Restored)
                 {
                     // Only refreshes a button still attached to the view tree, so a removed button
                     // is not updated.

@@ -4,12 +4,13 @@ namespace App
     using Android.Util;
     using Android.Views;
     using Android.Widget;
-    using nornedex.General.Forms.ConfiguredApplication;
+    using static nornedex.General.Forms.ConfiguredApplication;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
     using System.Xml;
     using App.Configuration;
+    using Annotation;
 
     public partial class ControlNode : DefaultLimits
     {

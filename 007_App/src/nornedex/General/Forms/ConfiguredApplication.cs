@@ -16,16 +16,12 @@ using Android.Runtime;
 using Android.Views;
 using Mono.Data.Sqlite;
 using App;
-using nornedex.General.CalculationClasses;
-using nornedex.General.MappingClasses;
-using nornedex.General.Renderers;
-using nornedex.General.Renderers.UIColorMapper;
-using nornedex.General.Services.Interfaces;
 using nornedex.General.Utilities;
-using nornedex.General.Services.Threading;
 using App.Configuration;
 using App.Files;
 using Storage;
+using Annotation;
+using Transfers;
 
 namespace nornedex.General.Forms
 {
@@ -61,7 +57,7 @@ namespace nornedex.General.Forms
 
         private string updateUrl;
 
-        private ApplicationState authSession;
+        private TransferController authSession;
 
         private string settingsKeyPrefix;
 
@@ -602,24 +598,24 @@ namespace nornedex.General.Forms
             }
         }
 
-        internal SettingsDocument LoadSettingsDocument(int id)
+        internal MatrixTransformState LoadSettingsDocument(int id)
         {
             // Each item's settings live under one store key built from the prefix, a fixed
             // separator and the id, so item 7 and item 70 get different keys.
             string xml = Store.GetValue(settingsKeyPrefix + StringDecoder.DecodeString(3782) + id.ToString());
             if (!string.IsNullOrEmpty(xml))
             {
-                return (SettingsDocument)new XmlSerializer(typeof(SettingsDocument)).Deserialize(new StringReader(xml));
+                return (MatrixTransformState)new XmlSerializer(typeof(MatrixTransformState)).Deserialize(new StringReader(xml));
             }
             // A missing or empty entry yields a fresh default document rather than null; text that
             // is not valid XML for the type makes Deserialize throw.
-            return new SettingsDocument();
+            return new MatrixTransformState();
         }
 
-        internal void SaveSettingsDocument(int id, SettingsDocument document)
+        internal void SaveSettingsDocument(int id, MatrixTransformState document)
         {
             StringWriter writer = new StringWriter();
-            new XmlSerializer(typeof(SettingsDocument)).Serialize(writer, document);
+            new XmlSerializer(typeof(MatrixTransformState)).Serialize(writer, document);
             // Uses the same key layout as LoadSettingsDocument, so a document saved for an id is
             // read back by that id.
             Store.SetValue(settingsKeyPrefix + StringDecoder.DecodeString(3782) + id.ToString(), writer.ToString());
