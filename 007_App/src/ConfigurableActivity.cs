@@ -43,24 +43,24 @@ namespace App
 
         void BuildLayout()
         {
-            ResultCode resultCode = ResultCode.Unknown;
+            TransferKind resultCode = TransferKind.Kind0;
             if (isLicensed)
             {
                 // isRenewal is set only from intent parameters in SetupLayout, so when the
                 // constructor calls this method it is still false and a licensed state always maps
-                // to Licensed.
+                // to Kind4.
                 if (isRenewal)
                 {
-                    resultCode = ResultCode.Renewal;
+                    resultCode = TransferKind.Kind3;
                 }
                 else
                 {
-                    resultCode = ResultCode.Licensed;
+                    resultCode = TransferKind.Kind4;
                 }
             }
             else
             {
-                resultCode = ResultCode.Unlicensed;
+                resultCode = TransferKind.Kind1;
             }
             // Assumes the base layout already holds a FormSection as the first child of Bridge,
             // with a ControlNode as its first child; any other shape throws an
