@@ -374,16 +374,16 @@ namespace App
                 {
                     if (!ValidateNode(attribute).IsQuoted)
                     {
-                        return FormXmlProcessor.SectionStatus.Active;
+                        return FormXmlProcessor.SectionStatus.Invalid;
                     }
                     flag = true;
                 }
             }
             if (!flag)
             {
-                return FormXmlProcessor.SectionStatus.Pending;
+                return FormXmlProcessor.SectionStatus.Empty;
             }
-            return FormXmlProcessor.SectionStatus.Completed;
+            return FormXmlProcessor.SectionStatus.Valid;
         }
         /// <summary>
         /// Returns -1 when there is no document. An index of -1 leaves the path unscoped, and any

@@ -187,8 +187,8 @@ namespace App
 			bool isMmi = false;
 			bool isError = false;
 			// Label and flag rules: a failed validation shows the error text and sets isError;
-			// IsEnabled3 wins over the section status; a Pending or Active status sets isMmi; any other
-			// non-Completed status leaves the text empty.
+			// IsEnabled3 wins over the section status; a Top or Page status sets isMmi; any other
+			// non-Full status leaves the text empty.
 			if (m_contextInformation.ValidateAll())
 			{
 				if (m_contextInformation.IsEnabled3)
@@ -198,9 +198,9 @@ namespace App
 				else
 				{
 					FormXmlProcessor.SectionStatus state = m_contextInformation.GetStatus();
-					if (state != FormXmlProcessor.SectionStatus.Completed)
+					if (state != FormXmlProcessor.SectionStatus.Full)
 					{
-						if (((state == FormXmlProcessor.SectionStatus.Pending) || (state == FormXmlProcessor.SectionStatus.Active)))
+						if (((state == FormXmlProcessor.SectionStatus.Top) || (state == FormXmlProcessor.SectionStatus.Page)))
 						{
 							text = nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427392);
 							isMmi = true;
