@@ -255,15 +255,16 @@ namespace Android.App
             Window = new Window(context);
         }
 
+        bool showing;
+
         public Context Context { get; }
         public Window Window { get; }
-        public bool IsShowing { get; private set; }
 
         public void SetContentView(View view) => Window.SetContentView(view);
 
-        public void Show() => IsShowing = true;
+        public void Show() => showing = true;
 
-        public void Dismiss() => IsShowing = false;
+        public void Dismiss() => showing = false;
     }
 
     /// <summary>A dialog's title, message and buttons (positive -1, negative -2, neutral -3, as Android numbers them).</summary>
@@ -357,34 +358,35 @@ namespace Android.App
 
     public class Notification : Java.Lang.Object
     {
+        readonly int icon;
+        readonly string tickerText;
+        string contentTitle;
+        string contentText;
+
         public Notification(int icon, string tickerText)
         {
-            Icon = icon;
-            TickerText = tickerText;
+            this.icon = icon;
+            this.tickerText = tickerText;
         }
 
-        public int Icon { get; }
-        public string TickerText { get; }
         public NotificationDefaults Defaults { get; set; }
         public NotificationFlags Flags { get; set; }
         public PendingIntent ContentIntent { get; set; }
-        public string ContentTitle { get; private set; }
-        public string ContentText { get; private set; }
 
         public void SetLatestEventInfo(Context context, string contentTitle, string contentText, PendingIntent contentIntent)
         {
-            ContentTitle = contentTitle;
-            ContentText = contentText;
+            this.contentTitle = contentTitle;
+            this.contentText = contentText;
             ContentIntent = contentIntent;
         }
     }
 
-    /// <summary>The notifications posted, by id; a newer one replaces the one of the same id.</summary>
+    /// <summary>Keeps the notifications posted, by id; a newer one replaces the one of the same id.</summary>
     public class NotificationManager : Java.Lang.Object
     {
-        public Dictionary<int, Notification> Posted { get; } = new Dictionary<int, Notification>();
+        readonly Dictionary<int, Notification> posted = new Dictionary<int, Notification>();
 
-        public void Notify(int id, Notification notification) => Posted[id] = notification;
+        public void Notify(int id, Notification notification) => posted[id] = notification;
     }
 
     [Flags]
@@ -396,12 +398,12 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
+        readonly Intent intent;
+
         PendingIntent(Intent intent)
         {
-            Intent = intent;
+            this.intent = intent;
         }
-
-        public Intent Intent { get; }
 
         /// <summary>NoCreate asks only for one that exists already; the stand-in keeps none, so that gives null, as on Android.</summary>
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)

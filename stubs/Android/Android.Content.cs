@@ -94,8 +94,6 @@ namespace Android.Content
         public ActivityFlags Flags { get; private set; }
         public ComponentName Component { get; set; }
         public ClipData ClipData { get; set; }
-        public Bundle Extras => extras;
-        public ICollection<string> Categories => categories;
 
         public Intent SetFlags(ActivityFlags flags)
         {
@@ -187,23 +185,24 @@ namespace Android.Content
     {
         public class Item : Java.Lang.Object
         {
-            public Item(string text)
+            readonly string text;
+
+            internal Item(string text)
             {
-                Text = text;
+                this.text = text;
             }
 
-            public string Text { get; }
             public Android.Net.Uri Uri { get; }
         }
 
         readonly List<Item> items = new List<Item>();
 
+        readonly string label;
+
         ClipData(string label)
         {
-            Label = label;
+            this.label = label;
         }
-
-        public string Label { get; }
 
         public int ItemCount => items.Count;
 
@@ -229,7 +228,6 @@ namespace Android.Content
         public const string ClipboardService = "clipboard";
         public const string InputMethodService = "input_method";
         public const string LocationService = "location";
-        public const string NotificationService = "notification";
 
         readonly Android.Content.PM.PackageManager packageManager;
         readonly Android.Content.Res.Resources resources = new Android.Content.Res.Resources();
@@ -324,7 +322,7 @@ namespace Android.Content
                         ClipboardService => new ClipboardManager(),
                         InputMethodService => new Android.Views.InputMethods.InputMethodManager(),
                         LocationService => new Android.Locations.LocationManager(),
-                        NotificationService => new Android.App.NotificationManager(),
+                        "notification" => new Android.App.NotificationManager(),
                         _ => null,
                     };
                     systemServices[name] = service;
@@ -575,12 +573,10 @@ namespace Android.Content.PM
         public string Name { get; set; }
     }
 
-    /// <summary>An installed package's version; the stand-in's app is at version 1 ("1.0").</summary>
+    /// <summary>An installed package's version; the stand-in's app is at version 1.</summary>
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
         public int VersionCode { get; set; } = 1;
-        public string VersionName { get; set; } = "1.0";
     }
 
     public class ResolveInfo : Java.Lang.Object
@@ -614,7 +610,7 @@ namespace Android.Content.PM
             {
                 throw new NameNotFoundException(packageName);
             }
-            return new PackageInfo { PackageName = packageName };
+            return new PackageInfo();
         }
 
         /// <summary>The intent that launches another app: none is installed beside this one, so null, as on Android.</summary>

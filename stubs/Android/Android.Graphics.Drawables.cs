@@ -13,9 +13,9 @@ namespace Android.Graphics.Drawables
         public virtual int Alpha { get; set; } = 255;
         public virtual int IntrinsicWidth => -1;
         public virtual int IntrinsicHeight => -1;
-        public Rect Bounds { get; } = new Rect();
+        public Rect Bounds { get; set; } = new Rect();
 
-        public void SetBounds(int left, int top, int right, int bottom) => Bounds.Set(left, top, right, bottom);
+        public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
 
         public void SetCallback(ICallback cb) => callback = cb;
 
@@ -43,11 +43,11 @@ namespace Android.Graphics.Drawables
     /// <summary>A plain colour, as a view's background holds it.</summary>
     public class ColorDrawable : Drawable
     {
+        readonly Color color;
+
         public ColorDrawable(Color color)
         {
-            Color = color;
+            this.color = color;
         }
-
-        public Color Color { get; }
     }
 }

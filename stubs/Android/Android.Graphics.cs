@@ -632,21 +632,21 @@ namespace Android.Graphics
     /// <summary>A font family and style; there are no fonts here, only the names.</summary>
     public class Typeface : Java.Lang.Object
     {
+        readonly string family;
+        readonly TypefaceStyle style;
+
         Typeface(string family, TypefaceStyle style)
         {
-            Family = family;
-            Style = style;
+            this.family = family;
+            this.style = style;
         }
-
-        public string Family { get; }
-        public TypefaceStyle Style { get; }
 
         public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
         public static Typeface Monospace { get; } = new Typeface("monospace", TypefaceStyle.Normal);
         public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
         public static Typeface Serif { get; } = new Typeface("serif", TypefaceStyle.Normal);
 
-        internal static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family ?? "sans-serif", style);
+        internal static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.family ?? "sans-serif", style);
 
         /// <summary>The family of that name; null asks for the default one.</summary>
         public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName ?? "sans-serif", style);

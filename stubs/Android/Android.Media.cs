@@ -26,10 +26,10 @@ namespace Android.Media
             {
                 throw new System.ArgumentException("filename cannot be null");
             }
-            FileName = filename;
+            fileName = filename;
         }
 
-        public string FileName { get; }
+        readonly string fileName;
 
         public string GetAttribute(string tag) => attributes.TryGetValue(tag, out string value) ? value : null;
 

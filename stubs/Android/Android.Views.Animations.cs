@@ -4,12 +4,12 @@ namespace Android.Views.Animations
     /// <summary>An animation resource; nothing is drawn here, so it does not run.</summary>
     public class Animation : Java.Lang.Object
     {
+        readonly int id;
+
         internal Animation(int id)
         {
-            Id = id;
+            this.id = id;
         }
-
-        public int Id { get; }
     }
 
     public static class AnimationUtils

@@ -356,7 +356,7 @@ namespace Android.Views
             MeasuredHeight = measuredHeight;
         }
 
-        public void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
+        internal void Measure(int widthMeasureSpec, int heightMeasureSpec) => OnMeasure(widthMeasureSpec, heightMeasureSpec);
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom)
         {
@@ -700,7 +700,7 @@ namespace Android.Views
 
         public View CurrentFocus => ((ViewGroup)DecorView).FindFocus();
 
-        public void SetContentView(View view)
+        internal void SetContentView(View view)
         {
             ((ViewGroup)DecorView).RemoveAllViews();
             ((ViewGroup)DecorView).AddView(view);

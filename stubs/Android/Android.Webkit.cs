@@ -53,22 +53,23 @@ namespace Android.Webkit
         {
         }
 
+        string url;
+        string data;
+
         public WebSettings Settings { get; } = new WebSettings();
-        public string Url { get; private set; }
-        public string Data { get; private set; }
 
         public void SetWebViewClient(WebViewClient client) => this.client = client;
 
         public void LoadUrl(string url)
         {
-            Url = url;
-            Data = null;
+            this.url = url;
+            data = null;
         }
 
         public void LoadData(string data, string mimeType, string encoding)
         {
-            Url = null;
-            Data = data;
+            url = null;
+            this.data = data;
         }
 
         public void AddJavascriptInterface(Java.Lang.Object @object, string name) => interfaces[name] = @object;

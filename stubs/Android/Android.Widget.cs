@@ -391,7 +391,7 @@ namespace Android.Widget
                 Tag = tag;
             }
 
-            public string Tag { get; }
+            internal string Tag { get; }
             internal string Label { get; private set; }
             internal ITabContentFactory Factory { get; private set; }
             internal View Content { get; set; }
@@ -680,20 +680,21 @@ namespace Android.Widget
         {
         }
 
-        public int NumColumns { get; set; } = 1;
+        int numColumns = 1;
+        int verticalSpacing;
+        int horizontalSpacing;
+
         public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
-        public int VerticalSpacing { get; private set; }
-        public int HorizontalSpacing { get; private set; }
 
-        public GravityFlags Gravity { get; private set; } = GravityFlags.Left;
+        GravityFlags gravity = GravityFlags.Left;
 
-        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+        public void SetGravity(GravityFlags gravity) => this.gravity = gravity;
 
-        public void SetNumColumns(int numColumns) => NumColumns = numColumns;
+        public void SetNumColumns(int numColumns) => this.numColumns = numColumns;
 
-        public void SetVerticalSpacing(int verticalSpacing) => VerticalSpacing = verticalSpacing;
+        public void SetVerticalSpacing(int verticalSpacing) => this.verticalSpacing = verticalSpacing;
 
-        public void SetHorizontalSpacing(int horizontalSpacing) => HorizontalSpacing = horizontalSpacing;
+        public void SetHorizontalSpacing(int horizontalSpacing) => this.horizontalSpacing = horizontalSpacing;
     }
 
     public class ListView : AbsListView

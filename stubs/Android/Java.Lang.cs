@@ -158,7 +158,7 @@ namespace Java.Lang
             Type = type;
         }
 
-        public Type Type { get; }
+        internal Type Type { get; }
 
         public static Class FromType(Type type) => new Class(type);
     }
@@ -172,11 +172,11 @@ namespace Java.Util
 {
     public class Locale : Java.Lang.Object
     {
+        readonly string language;
+
         public Locale(string language)
         {
-            Language = language;
+            this.language = language;
         }
-
-        public string Language { get; }
     }
 }
