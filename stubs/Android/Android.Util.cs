@@ -13,6 +13,8 @@ namespace Android.Util
 
         public static int Debug(string tag, string msg) => Write("D", tag, msg);
 
+        internal static int Warn(string tag, string msg) => Write("W", tag, msg);
+
         public static int Error(string tag, string msg) => Write("E", tag, msg);
 
         public static int Error(string tag, Java.Lang.Throwable tr, string msg) => Write("E", tag, msg + "\n" + tr);

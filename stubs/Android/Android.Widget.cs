@@ -245,8 +245,19 @@ namespace Android.Widget
 
         public void SetImageDrawable(Drawable drawable) => Drawable = drawable;
 
-        /// <summary>The drawable resource's image, as its file gives it.</summary>
-        public void SetImageResource(int resId) => Drawable = Resources.GetDrawable(resId);
+        /// <summary>The drawable resource's image; an id with no image leaves the view empty, as Android does (it only logs).</summary>
+        public void SetImageResource(int resId)
+        {
+            try
+            {
+                Drawable = Resources.GetDrawable(resId);
+            }
+            catch (Android.Content.Res.Resources.NotFoundException e)
+            {
+                Drawable = null;
+                Log.Warn("ImageView", "Unable to find resource: " + resId + "\n" + e.Message);
+            }
+        }
 
         public void SetScaleType(ScaleType scaleType) => this.scaleType = scaleType;
     }
