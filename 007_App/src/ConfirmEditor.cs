@@ -17,9 +17,9 @@ namespace App {
             if (!GetBoolAttribute(StringDecoder.DecodeString(117935), false)) {
                 // A fresh name is made for each editor built, so every instance gets its own file
                 // location.
-                String name = ItemNames.NewName();
+                String name = ItemNames.GetReceivingFolder();
                 FileLocation location = new FileLocation(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427505), name, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427525));
-                BindFileHandler(StringDecoder.DecodeString(95838), location, locationHandler);
+                BindSource(StringDecoder.DecodeString(95838), location, locationHandler);
             }
             ConfigureLayout();
         }

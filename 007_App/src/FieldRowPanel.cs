@@ -113,7 +113,7 @@ namespace App
                     continue;
                 }
 
-                int listId = control.GetListId(i);
+                int listId = control.GetLookupId(i);
                 // Question columns are only collected in this pass. Linking them needs every cell
                 // built, so it happens after the loop.
                 if (!string.IsNullOrEmpty(control.ReadAttribute("c_Questions" + i.ToString(), "")))
@@ -160,12 +160,12 @@ namespace App
                                     prefix = "~";
                                 }
 
-                                this.cells[i] = ViewHelpers.CreateLabeledEditorWithText(this.owner.OwnerForm.HostActivity, isLookupStyle, prefix);
+                                this.cells[i] = ViewHelpers.CreateLabeledEditorWithText(this.owner.OwnerForm.Host, isLookupStyle, prefix);
                                 this.AttachAmountHandlers(this.cells[i]);
                             }
                             else if (caption.ToLower().EndsWith("lookup"))
                             {
-                                this.cells[i] = ViewHelpers.CreateLabeledEditor(this.owner.OwnerForm.HostActivity, true);
+                                this.cells[i] = ViewHelpers.CreateLabeledEditor(this.owner.OwnerForm.Host, true);
 
                                 // The cast assumes CreateLabeledEditor returns a NumericTextBox.
                                 // Lookup entries are limited to 8 characters.
@@ -174,7 +174,7 @@ namespace App
                                 {
                                     if (control.HasPermission())
                                     {
-                                        Android.Widget.CheckBox dropdownCheckBox = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.HostActivity);
+                                        Android.Widget.CheckBox dropdownCheckBox = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.Host);
                                         // At most one check box per column. A second Add for the
                                         // same index would throw.
                                         this.checkBoxes.Add(i, dropdownCheckBox);
@@ -183,13 +183,13 @@ namespace App
                             }
                             else if (control.GetBoolAttribute("c_Multiline" + i.ToString(), false))
                             {
-                                this.cells[i] = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.HostActivity);
+                                this.cells[i] = ViewHelpers.CreateCheckBox(this.owner.OwnerForm.Host);
 
                                 this.owner.SetSelectedColumn(i);
                             }
                             else
                             {
-                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.HostActivity);
+                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.Host);
                                 if (this.owner.Name == "subform_saf_index")
                                 {
                                     ViewHelpers.BindFocusChange(this.cells[i], new System.EventHandler<Android.Views.View.FocusChangeEventArgs>(this.OnChanged));
@@ -256,13 +256,13 @@ namespace App
                         {
                             case 0:
 
-                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.HostActivity);
+                                this.cells[i] = ViewHelpers.InflateTextBox(this.owner.OwnerForm.Host);
                                 break;
                             case 1:
 
                                 if (!control.GetBoolAttribute("cc-twolines", false))
                                 {
-                                    this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.HostActivity, true);
+                                    this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.Host, true);
 
                                     ViewHelpers.BindFocusChange(this.cells[i], new System.EventHandler<Android.Views.View.FocusChangeEventArgs>(this.OnLookupFocusChanged));
                                     if (this.cells[i] is nornedex.Android.UI.TextBox)
@@ -279,7 +279,7 @@ namespace App
                                 break;
                             case 2:
 
-                                this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.HostActivity, false);
+                                this.cells[i] = ViewHelpers.CreateLabeledEditor(control.OwnerForm.Host, false);
                                 ViewHelpers.BindFocusChange(this.cells[i], new System.EventHandler<Android.Views.View.FocusChangeEventArgs>(this.OnAmountFocusChanged));
                                 this.AttachAmountHandlers(this.cells[i]);
                                 break;
@@ -347,14 +347,14 @@ namespace App
                         }
                         else
                         {
-                            this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.HostActivity, DrawFlags.Standard);
+                            this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.Host, DrawFlags.Standard);
                             comboBox = (nornedex.General.Forms.ComboBoxEx)this.cells[i];
 
                         }
                     }
                     else
                     {
-                        this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.HostActivity, DrawFlags.Standard);
+                        this.cells[i] = ViewHelpers.CreateComboBox((Android.App.Activity)control.OwnerForm.Host, DrawFlags.Standard);
                         comboBox = (nornedex.General.Forms.ComboBoxEx)this.cells[i];
                     }
 
@@ -632,22 +632,22 @@ namespace App
             // leak between columns. Null cells match neither type and only advance columnIndex.
             foreach (Android.Views.View view in this.Cells)
             {
-                Dictionary<string, string> attributes = this.owner.StyleNode.BuildAttributeMap(this.owner);
+                Dictionary<string, string> attributes = this.owner.Item.BuildAttributeMap(this.owner);
                 Dictionary<string, string> xml_answers = attributes ?? new Dictionary<string, string>();
                 if (!string.IsNullOrEmpty(control.ReadAttribute("c_default" + columnIndex.ToString(), "")))
                 {
-                    AnswerParser.Merge(xml_answers, control.ReadAttribute("c_default" + columnIndex.ToString(), ""));
+                    Storage.StyleParser.AddStyles(xml_answers, control.ReadAttribute("c_default" + columnIndex.ToString(), ""));
                 }
 
                 ControlNode.LayoutMargins margins = new ControlNode.LayoutMargins(50f, 50f);
 
                 if (view is Android.Widget.EditText)
                 {
-                    this.owner.StyleNode.ApplyStyles(view as Android.Widget.TextView, xml_answers, "", margins);
+                    this.owner.Item.ApplyStyles(view as Android.Widget.TextView, xml_answers, "", margins);
                 }
                 else if (view is Android.Widget.TextView)
                 {
-                    this.owner.StyleNode.ApplyStyles(view as Android.Widget.TextView, xml_answers, "textboxgroup_header", margins);
+                    this.owner.Item.ApplyStyles(view as Android.Widget.TextView, xml_answers, "textboxgroup_header", margins);
                 }
 
                 columnIndex++;
@@ -1191,7 +1191,7 @@ namespace App
 
         private void FitCellHeight(Android.Views.View view)
         {
-            float height = TextMeasurer.Measure((Android.App.Activity)this.owner.OwnerForm.HostActivity, view, ViewHelpers.GetViewText(view)).Height;
+            float height = TextMeasurer.Measure((Android.App.Activity)this.owner.OwnerForm.Host, view, ViewHelpers.GetViewText(view)).Height;
             if (view.Height < height)
             {
                 ViewHelpers.SetMinimumHeight(view, (int)height);
@@ -1412,7 +1412,7 @@ namespace App
 
         private void NotifyOwner()
         {
-            this.owner.OnRowChanged(this);
+            this.owner.OnRowValueChanged(this, null);
         }
 
         private void OnAmountItemSelected(object sender, EventArgs e)
@@ -1477,7 +1477,7 @@ namespace App
                 int fallback = defaultAmountColumn;
                 if (!(this.owner is InvoiceView))
                 {
-                    string key = OptionGroupControl.GetColumnKey(this.owner.Element, fallback);
+                    string key = OptionGroupControl.GetColumnName(this.owner.Element, fallback);
                     if (string.IsNullOrEmpty(key) || key == StringDecoder.DecodeString(135896))
                     {
                         return -1;
@@ -1756,7 +1756,7 @@ namespace App
                         result += StringDecoder.DecodeString(59);
                     }
 
-                    result = result + this.owner.GetColumnKeys()[index] + StringDecoder.DecodeString(8908) + this.GetCellTextOrDefault(index, true);
+                    result = result + this.owner.GetColumnHeaders()[index] + StringDecoder.DecodeString(8908) + this.GetCellTextOrDefault(index, true);
                 }
 
                 if (this.cells[5] != null)
@@ -1823,7 +1823,7 @@ namespace App
         internal bool SaveCell(XmlElement element, int columnIndex)
         {
             bool saved = false;
-            string key = this.owner is InvoiceView ? InvoiceView.ColumnKeys[columnIndex] : OptionGroupControl.GetColumnKey(this.owner.Element, columnIndex);
+            string key = this.owner is InvoiceView ? InvoiceView.ColumnKeys[columnIndex] : OptionGroupControl.GetColumnName(this.owner.Element, columnIndex);
             string text = this.GetCellText(columnIndex);
             // A null text from an action button with nothing stored still sets the attribute.
             element.SetAttribute(key, text);

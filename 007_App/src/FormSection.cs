@@ -192,11 +192,11 @@ namespace App
                 var control = (ControlNode)child;
                 if ((!string.IsNullOrEmpty(control.Label) && control.Label != StringDecoder.DecodeString(2701)) ||
                     control.GetIntAttribute(StringDecoder.DecodeString(160298), -1) > 0)
-                    Activity.Root.RegisterDependentControl(control);
+                    Activity.Root.RegisterGroup(control);
             }
             isProcessing = false;
             if (!deferUpdate)
-                Activity.Root.UpdateDependencies(this);
+                Activity.Root.RefreshAll(this);
             isLoaded = true;
         }
         /// <summary>        
@@ -649,7 +649,7 @@ namespace App
             // The sender is a button inside the owner control's grid. The new item goes just
             // before that owner, and the item before it (previous) acts as the template.
             var buttonGrid = (ButtonGrid)Context.FindNodeForView((View)sender);
-            int position = children2.IndexOf(buttonGrid.OwnerControl);
+            int position = children2.IndexOf(buttonGrid.Item);
             if (position > 0)
             {
                 var previous = (ControlNode)children2[position - 1];
@@ -731,7 +731,7 @@ namespace App
                                             string value = documentActivity != null ? documentActivity.HandlerContext.ExpandTemplate(template, positionInfo, documentActivity, null) : template;
                                             if (string.IsNullOrEmpty(value))
                                                 break;
-                                            optionGroup.SetItemProperty(i, propertyName, value);
+                                            optionGroup.SetCellValue(i, propertyName, value);
                                         }
                                     }
                                 }
@@ -744,7 +744,7 @@ namespace App
 
                 // Dependencies are updated before the layout so that visibility conditions are
                 // current when Arrange positions the items.
-                OwnerForm.UpdateDependencies(null);
+                OwnerForm.RefreshAll(null);
                 Arrange(position);
                 newControl.HasVisibleDescendant();
             }
@@ -759,11 +759,11 @@ namespace App
         private void OnRemoveItem(object sender, EventArgs e)
         {
             var buttonGrid = (ButtonGrid)Context.FindNodeForView((View)sender);
-            removePosition = children2.IndexOf(buttonGrid.OwnerControl);
+            removePosition = children2.IndexOf(buttonGrid.Item);
             // Position 0 has no item before it, so nothing is offered for removal.
             if (removePosition > 0)
             {
-                ConfiguredApplication.ShowMessage(XmlHelper.ReadAttribute(buttonGrid.OwnerControl.Element, StringDecoder.DecodeString(160899), StringDecoder.DecodeString(160970)),
+                ConfiguredApplication.ShowMessage(XmlHelper.ReadAttribute(buttonGrid.Item.Element, StringDecoder.DecodeString(160899), StringDecoder.DecodeString(160970)),
                     Activity.DialogCaption, (DialogTheme)AlertDialog.ThemeDeviceDefaultDark, DialogKind.YesNo, DialogOptions.Scrollable,
                     new System.EventHandler<Android.Content.DialogClickEventArgs>(OnRemoveConfirmed));
             }
@@ -855,7 +855,7 @@ namespace App
                     var scribble = (ScribbleElement)item;
                     // Only scribbles configured in this section are restored, and only when values
                     // are being refreshed.
-                    if (scribble.Configuration == this && refreshValues)
+                    if (scribble.Root == this && refreshValues)
                     {
                         //The footprint change only from the object creator
                         if (!scribble.HasBaseImage())
@@ -1132,7 +1132,7 @@ namespace App
 
         public void OnItemMoved(TabNode node)
         {
-            var control = node.OwnerControl;
+            var control = node.Item;
             int index = control.Children.IndexOf(node);
             // After the last child of a control, the following controls are redistributed.
             // Otherwise only the next child moves, to just below this node plus the spacing.
@@ -1176,7 +1176,7 @@ namespace App
             if (!Redistribute(control, changedItem, showAll, width, top))
             {
                 rearrange = true;
-                width -= LayoutMetrics.ScrollBarWidth();
+                width -= App.Layout.ScrollBarWidth;
                 Redistribute(control, changedItem, true, width, top);
             }
 
@@ -1298,7 +1298,7 @@ namespace App
             // The retry always fits, because showAll disables the overflow check. Its width leaves
             // room for the scroll bar.
             if (!ArrangeItems(showAll, width, up, skipItemsNumber))
-                ArrangeItems(true, width - LayoutMetrics.ScrollBarWidth(), up, skipItemsNumber);
+                ArrangeItems(true, width - App.Layout.ScrollBarWidth, up, skipItemsNumber);
             ArrangeChildren();
             ConnectAssociatedControls();
             ViewHelpers.AttachView(container);

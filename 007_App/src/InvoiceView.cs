@@ -33,9 +33,9 @@ namespace App
 		public InvoiceView(ControlNode owner, XmlElement element)
 			: base(owner, element, true)
 		{
-			netLabel = CreateSecondaryLabel(AlertLevel.Severe);
-			totalLabel = CreateSecondaryLabel(AlertLevel.Severe);
-			vatLabel = CreateSecondaryLabel(AlertLevel.Severe);
+			netLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
+			totalLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
+			vatLabel = createSecondaryNuggetLabel(AlertLevel.Severe);
 			ViewHelpers.ConfigureTextLayout(totalLabel);
 			ViewHelpers.ConfigureTextLayout(vatLabel);
 			ViewHelpers.ConfigureTextLayout(netLabel);
@@ -49,7 +49,7 @@ namespace App
 			}
 			if (ReadAttribute(StringDecoder.DecodeString(136178), "") != "")
 			{
-				OwnerForm.RegisterCalculation(new ScoreSelector(BuildSection), false, null, this);
+				OwnerForm.AddListener(new ScoreSelector(BuildSection), false, null, this);
 			}
 			if (GetBoolAttribute(StringDecoder.DecodeString(137505), defaultvalue: false))
 			{
@@ -131,7 +131,7 @@ namespace App
 											v_forAttrVal = field.GetValue();
 											if (!string.IsNullOrEmpty(v_forAttrVal))
 											{
-												v_item_price = ViewHelpers.ParseDecimalInCulture(ApplicationConfig.XmlStore.GetValueText(v_forAttrVal), 0, null);
+												v_item_price = ViewHelpers.ParseDecimalInCulture(ConfiguredApplication.Instance.Store.GetValueText(v_forAttrVal), 0, null);
 											}
 										}
 										else if (field.Name == ReadAttribute(StringDecoder.DecodeString(137142), ""))
@@ -197,7 +197,7 @@ namespace App
 				rows.Reset();
 				LoadFromXml(returnValue, true);
 
-				LayoutItem(Height, MainView.Width + 2 * Layout.Margin);
+				LayoutItem(Height, MainView.Width + 2 * App.Layout.Margin);
 
 				// A change in vatIncluded changes which columns are visible and how wide they are,
 				// so the page is recalculated. The flag stops that recalculation from re-entering
@@ -206,7 +206,7 @@ namespace App
 				{
 					var PA = (PageLayout)((FormSection)parent.Parent).Parent;
 					isRecalculating = true;
-					PA.Recalculate(this, index);
+					PA.NotifyChanged(this, index);
 					isRecalculating = false;
 				}
 
@@ -245,7 +245,7 @@ namespace App
 			{
 				if (sender is FieldRowPanel)
 				{
-					LayoutItem(Height, MainView.Width + 2 * Layout.Margin, (FieldRowPanel)sender);
+					LayoutItem(Height, MainView.Width + 2 * App.Layout.Margin, (FieldRowPanel)sender);
 				}
 			}
 		}
@@ -415,7 +415,7 @@ namespace App
 			int v = CountVisibleColumns();
 			// Subtracts the gaps between visible columns first. The widths from GetColumnWidth are
 			// then applied against the width that is left.
-			int availableWidth = width - (v - 1) * Layout.ColumnSpacing;
+			int availableWidth = width - (v - 1) * App.Layout.ColumnSpacing;
 			for (int i = 0; i < columnCount; i++)
 			{
 				int v2 = GetColumnWidth(i);
@@ -523,7 +523,7 @@ namespace App
 				{
 					if (value != StringDecoder.DecodeString(2701))
 					{
-						string text = ApplicationConfig.XmlStore.GetValueText(value);
+						string text = ConfiguredApplication.Instance.Store.GetValueText(value);
 						if (!string.IsNullOrEmpty(text))
 						{
 							num += ViewHelpers.ParseDecimalInCulture(text, 0, null);
@@ -569,13 +569,13 @@ namespace App
 									ViewHelpers.SetViewText(row.Cells[j], attribute);
 									if (text2 == StringDecoder.DecodeString(7156))
 									{
-										SetCellTag(row.Cells[j], xmlElement.GetAttribute(StringDecoder.DecodeString(137245), ""));
+										SetTag(row.Cells[j], xmlElement.GetAttribute(StringDecoder.DecodeString(137245), ""));
 									}
 								}
 								else
 								{
-									ViewHelpers.SetViewText(row.Cells[j], ApplicationConfig.XmlStore.GetValueText(attribute));
-									SetCellTag(row.Cells[j], attribute);
+									ViewHelpers.SetViewText(row.Cells[j], ConfiguredApplication.Instance.Store.GetValueText(attribute));
+									SetTag(row.Cells[j], attribute);
 								}
 							}
 						}
@@ -599,11 +599,11 @@ namespace App
 
 		private void LayoutItem(int top, int width, FieldRowPanel row)
 		{
-			int v = width - 2 * Layout.Margin;
+			int v = width - 2 * App.Layout.Margin;
 			int rowIndex = ((row == null) ? (-1) : Rows.IndexOf(row));
-			LayoutRowCells(v, rowIndex);
+			LayoutColumns(v, rowIndex);
 			ArrangeLabels(v);
-			PlaceViews(top, PrefixView, MainView, width, true);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
 		}
 
 		public override void LayoutItem(int top, int width)
@@ -621,8 +621,8 @@ namespace App
 				ViewHelpers.AddViewToContainer(vatLabel, MainView);
 				ViewHelpers.AddViewToContainer(totalLabel, MainView);
 			}
-			int left = ScaleWidth(Layout.LabelWidth);
-			int top = ScaleHeight(Layout.LabelHeight);
+			int left = ScaleWidth(App.Layout.LabelWidth);
+			int top = ScaleHeight(App.Layout.LabelHeight);
 			ViewHelpers.SetSize(netLabel, left, top);
 			ViewHelpers.SetSize(vatLabel, left, top);
 			ViewHelpers.SetSize(totalLabel, left, top);
@@ -635,14 +635,14 @@ namespace App
 			{
 				secondaryNuggetLabel = totalLabel;
 				secondaryNuggetLabel2 = null;
-				ViewHelpers.SetViewVisible(vatLabel, isVisible: false);
-				ViewHelpers.SetViewVisible(netLabel, isVisible: false);
+				ViewHelpers.SetViewVisible(vatLabel, visible: false);
+				ViewHelpers.SetViewVisible(netLabel, visible: false);
 			}
 			else if (GetBoolAttribute(StringDecoder.DecodeString(137277), defaultvalue: false))
 			{
 				secondaryNuggetLabel = totalLabel;
 				secondaryNuggetLabel2 = vatLabel;
-				ViewHelpers.SetViewVisible(netLabel, isVisible: false);
+				ViewHelpers.SetViewVisible(netLabel, visible: false);
 			}
 			else
 			{

@@ -31,11 +31,11 @@ namespace App
 		private bool selectionMode;
 		private Dictionary<int, Collection<FileEntry>> pagesByIndex;
 		private Dictionary<int, EntryList> entriesById;
-		private Dictionary<string, StyleValue> entriesByKey;
+		private Dictionary<string, Annotation.ItemInfo> entriesByKey;
 		private Dictionary<int, Collection<object>> valuesByCode;
 		private LinearLayout containerLayout;
 		private global::Android.Widget.ProgressBar progressBar;
-		private ITextHost titleView;
+		private Annotation.StyledTextView titleView;
 		private ActionButton imageView;
 		protected global::Android.Locations.Location CurrentLocation;
 		protected global::Android.Locations.LocationManager LocationService;
@@ -190,13 +190,13 @@ namespace App
 		}
 
 
-		public Dictionary<string, StyleValue> EntriesByKey
+		public Dictionary<string, Annotation.ItemInfo> EntriesByKey
 		{
 			get
 			{
 				if (entriesByKey == null)
 				{
-					entriesByKey = new Dictionary<string, StyleValue>();
+					entriesByKey = new Dictionary<string, Annotation.ItemInfo>();
 				}
 				return entriesByKey;
 			}

@@ -139,7 +139,7 @@ namespace App
 						}
 					}
 
-					SecondaryNuggetLabel headerLabel = CreateSecondaryLabel(AlertLevel.Info);
+					SecondaryNuggetLabel headerLabel = createSecondaryNuggetLabel(AlertLevel.Info);
 					headerLabel.Text = hColumnHeaderText;
 					headerLabel.OriginalText = ViewHelpers.GetViewText(headerLabel);
 
@@ -165,7 +165,7 @@ namespace App
 					{
 						if (HasPermission())
 						{
-							SecondaryNuggetLabel extraLabel = CreateSecondaryLabel(AlertLevel.Info);
+							SecondaryNuggetLabel extraLabel = createSecondaryNuggetLabel(AlertLevel.Info);
 							extraLabel.Text = StringDecoder.DecodeString(170532);
 							extraLabel.OriginalText = ViewHelpers.GetViewText(extraLabel);
 
@@ -330,7 +330,7 @@ namespace App
 		{
 			get
 			{
-				return MainView.IndexOfChild(headerLayout);
+				return ((ViewGroup)MainView).IndexOfChild(headerLayout);
 			}
 		}
 
@@ -759,11 +759,11 @@ namespace App
 		/// <summary>
 		/// Suppressed while SetValue loads rows; SelectRow clears isLoading again.
 		/// </summary>
-		private void OnRowValueChanged(object sender, EventArgs e)
+		internal void OnRowValueChanged(object sender, EventArgs e)
 		{
 			if (isLoading == false)
 			{
-				((PageLayout)((FormSection)parent.Parent).Parent).RefreshFrom(this, -1);
+				((PageLayout)((FormSection)parent.Parent).Parent).NotifyChanged(this, -1);
 				Activity.OnViewClicked(MainView, null);
 			}
 		}
@@ -810,11 +810,11 @@ namespace App
 				if ((view is SecondaryNuggetLabel) && width > 0)
 				{
 					HostView label = (HostView)(object)view;
-					StyleValue style = ViewHelpers.GetStyleValue(label);
-					ViewHelpers.ApplyStyle(label, style.FontName, ViewHelpers.GetStyleValue(Activity).FontSize, style.FontStyle);
+					Annotation.ItemInfo style = ViewHelpers.GetStyleValue(label);
+					ViewHelpers.ApplyStyle(label, style.Label, ViewHelpers.GetStyleValue(Activity).Weight, style.Style);
 					bool isShort = ViewHelpers.GetViewText(label).Length < 5;
 
-					label.FitText(width, isShort, 3);
+					label.AnimateToHeight(width, isShort, 3);
 				}
 
 				ViewHelpers.SetSize(view, width, view.Height);
@@ -1180,8 +1180,8 @@ namespace App
 			MainView.Invalidate();
 			MainView.Parent.RequestLayout();
 			((View)MainView.Parent).Invalidate();
-			Configuration.ContainerView.RequestLayout();
-			Configuration.ContainerView.Invalidate();
+			Root.ContainerView.RequestLayout();
+			Root.ContainerView.Invalidate();
 
 			Rebind(null);
 		}
@@ -1222,7 +1222,7 @@ namespace App
 
 			if (clearButton == true)
 			{
-				FormSection section = (FormSection)PreferenceManager.Parent;
+				FormSection section = (FormSection)Item.Parent;
 
 				ViewHelpers.ClearButton(firstButton);
 			}
@@ -1431,7 +1431,7 @@ namespace App
 			LayoutColumns(innerWidth);
 			ArrangeLabels(innerWidth);
 
-			ArrangeViews(top, PrefixView, MainView, width, true);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, true);
 		}
 
 
@@ -1487,7 +1487,7 @@ namespace App
 		}
 
 
-		public override int BottomEdge
+		public override int Width
 		{
 			get
 			{
@@ -1675,11 +1675,11 @@ namespace App
 						}
 
 
-						if (row.CheckViews != null)
+						if (row.CheckBoxes != null)
 						{
-							if (row.CheckViews.ContainsKey(columnIndex) == true)
+							if (row.CheckBoxes.ContainsKey(columnIndex) == true)
 							{
-								View hElement = row.CheckViews[columnIndex];
+								View hElement = row.CheckBoxes[columnIndex];
 
 								if (hElement != null)
 								{

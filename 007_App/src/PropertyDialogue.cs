@@ -16,7 +16,7 @@ namespace App
     public class PromptControl : SelectableItemPanel
 {
         public PromptControl(ControlNode parent, XmlElement element, EventHandler acceptHandler, EventHandler cancelHandler) : base(parent, element) {
-	 string caption = ItemNames.GetCaption();
+	 string caption = ItemNames.GetReceivingFolder();
 	 FileLocation location = new FileLocation(ConfiguredApplication.Instance.GetResourceString(2131427505), caption, ConfiguredApplication.Instance.GetResourceString(2131427525));
 	 BindSourceReverse(StringDecoder.DecodeString(95838), location);
 	 ConfigureLayout();
@@ -72,7 +72,7 @@ namespace App
 	 }
 	 // Items[0] is always present because one item was just added. The selected element is null
 	 // when no value element was given.
-	 SetEditButtonFromXmlElement(Items[0], selected);
+	 StoreObject(Items[0], selected);
  }
 
         public override string GetValue() {
@@ -93,7 +93,7 @@ namespace App
         internal void RefreshSelection(XmlElement selected) {
 	 if (Items != null) {
 		 if (Items.Count > 0) {
-			 SetEditButtonFromXmlElement(Items[0], selected);
+			 StoreObject(Items[0], selected);
 			 if (Items[0] is TabPageItem) {
 				 ((TabPageItem)(Items[0])).IsEnabled = true;
 			 }

@@ -32,7 +32,7 @@ namespace App
 		public RadioGroupPreference(ControlNode node, XmlElement element, ToggleMode mode)
 			: base(node, element, mode, false)
 		{
-			itemList.SelectionChanged = new EventHandler(OnItemSelected);
+			itemList.Clicked = new EventHandler(OnItemSelected);
 		}
 
 		public int Index
@@ -180,7 +180,7 @@ namespace App
 			layout = OwnerForm;
 			if (changed)
 			{
-				layout.NotifyValueChanged(this, oldValue);
+				layout.NotifyChanged(this, oldValue);
 				RefreshItems();
 				if (ChangeListener != null)
 				{
@@ -193,7 +193,7 @@ namespace App
 			}
 			else if (isValidated)
 			{
-				UpdateDependents(layout, RequestedValue);
+				layout.ForwardSourceChange(this, RequestedValue);
 			}
 		}
 
@@ -215,7 +215,7 @@ namespace App
 			{
 				if (RequestedValue != GetItemValue(0) || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFlag(RequestedValue, StringDecoder.DecodeString(166778), false))
 				{
-					if (NumberParser.IsEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(RequestedValue)))
+					if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(RequestedValue)))
 					{
 						return;
 					}
@@ -223,7 +223,7 @@ namespace App
 					{
 						return;
 					}
-					UpdateDependents(OwnerForm, RequestedValue);
+					OwnerForm.ForwardSourceChange(this, RequestedValue);
 				}
 			}
 		}
@@ -259,7 +259,7 @@ namespace App
 			{
 				if (RequestedValue != GetItemValue(0))
 				{
-					UpdateDependents(OwnerForm, RequestedValue);
+					OwnerForm.ForwardSourceChange(this, RequestedValue);
 				}
 			}
 		}

@@ -49,11 +49,11 @@ namespace App
 			imageView.LayoutParameters = new Android.Widget.LinearLayout.LayoutParams(
 				-1, -2);
 			
-			string imageSource = this.ReadImageSource();
+			string imageSource = this.getLookupTable();
 			if(!string.IsNullOrEmpty(imageSource))
 			{
 				TabNode sourceField = this.Activity.FindField(imageSource, 
-					this.FindSiblingIndex(), this.Configuration.ScreenId);
+					this.CountPreviousSiblings(), this.Root.Level);
 				
 				comboHost = sourceField as IComboHost;
 				if(comboHost != null)
@@ -152,7 +152,7 @@ namespace App
 			ScribbleElement.LoadStatus status = this.LoadBackgroundImage(zoomLevel);
 				
 				if(notify)
-					this.Configuration.NotifyChanged(this);
+					this.Root.NotifyChanged(this);
 				
 				
 				// Reload leaves the element marked modified, so the next call or BuildXml treats
@@ -299,7 +299,7 @@ namespace App
 					// Reload keeps isDataModified true, so UpdateSelection tries again later.
 					if(this.Activity is TabbedActivity)
 					{
-						if(((TabbedActivity)this.Activity).CurrentTabPage != (object)this.Configuration)
+						if(((TabbedActivity)this.Activity).CurrentTabPage != (object)this.Root)
 						{
 							this.Log("ParceCommonTOS != this");
 							this.ResetScribbleBackground(this.pageImage.Index, this.pageImage.Key);
@@ -309,7 +309,7 @@ namespace App
 					}
 					if(this.Activity is TabbedActivity2)
 					{
-						if(((TabbedActivity2)this.Activity).CurrentTab != (object)this.Configuration)
+						if(((TabbedActivity2)this.Activity).CurrentTab != (object)this.Root)
 						{
 							this.Log("ParceCommonTOS != this (4)");
 							this.ResetScribbleBackground(this.pageImage.Index, this.pageImage.Key);
@@ -341,7 +341,7 @@ namespace App
 					return ScribbleElement.LoadStatus.NotFound;
 				}
 
-				SettingsDocument settings = ConfiguredApplication.Instance.LoadSettingsDocument(this.pageImage.Index);
+				Annotation.MatrixTransformState settings = ConfiguredApplication.Instance.LoadSettingsDocument(this.pageImage.Index);
 				
 				// Each pass decodes the file at the current sample size. After a failed pass the
 				// sample size becomes 2^attempts: after pass 1 it is 2, after pass 2 it is 4,
@@ -1193,7 +1193,7 @@ namespace App
 		{
 			try
 			{
-			if(ActionFilter.IsEntityUpdate(args.Action))
+			if(Transfers.TypeCodeChecks.IsTextLikeType(args.Action))
 			{
 				if(args.Action == ActionKind.Refresh)
 				{
@@ -1268,7 +1268,7 @@ namespace App
 				if(this.imageView != null && this.imageView.ExclusiveLiveDrawingMode)
 				{
 				StringEnumerator lines
-					= XmlDocumentLoader.Split(
+					= Storage.ConfigXmlBuilder.SplitToCollection(
 							message, "Refresh", "", '\n', true).GetEnumerator();
 				// The first line that names a positive id marks updates as pending and returns, so
 				// the indicator stays on. If no line matches, it is switched off below.
@@ -1278,7 +1278,7 @@ namespace App
 					if(line.StartsWith("AttributeValue[") || line.StartsWith("Entity[")
 						|| line.StartsWith("AttributeCodedValueId["))
 					{
-						StringCollection parts = XmlDocumentLoader.Split(
+						StringCollection parts = Storage.ConfigXmlBuilder.SplitToCollection(
 							line, "", "", ':', true);
 						
 						if(parts.Count > 1)
@@ -1331,7 +1331,7 @@ namespace App
 			}
 			else
 			{
-				this.LayoutWithPrefix(top, this.PrefixView,
+				this.arrangeCaptionedWidget(top, this.PrefixView,
 				this.MainView, width, true, false, true);
 			}
 		}
@@ -1429,7 +1429,7 @@ namespace App
 					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntryList(cacheId))
 					{
 						// Only cache entries without a link guid value build the picker.
-						if(XmlHelper.ReadAttribute(XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id)).DocumentElement,
+						if(XmlHelper.ReadAttribute(Storage.SqliteStore.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id)).DocumentElement,
 							"LinkGuidValue", "") == "")
 						{
 							string defaultValue = ConfiguredApplication.Instance.Store.GetAttributeText(
@@ -1466,12 +1466,12 @@ namespace App
 								new EventHandler(this.OnLocationClick),
 								new EventHandler(this.OnCloseOptions)
 							};
-							this.buttonGrid = this.Container.AddButtonElement(aNewElement, handlers);
+							this.buttonGrid = this.Item.AddButtonElement(aNewElement, handlers);
 							
 							XmlElement aPropertiesSheet = this.Activity.ToXmlElement();
 							
 							this.optionList = new XmlListControl(
-								this.Container, aPropertiesSheet, items,
+								this.Item, aPropertiesSheet, items,
 								new EventHandler<Android.Widget.AdapterView.ItemClickEventArgs>(this.OnOptionItemClick),
 								defaultValue,
 		      false, // auto size bottom
@@ -1480,14 +1480,14 @@ namespace App
 							false);
 							
 		
-							this.Container.Children.Add(this.optionList);
+							this.Item.Children.Add(this.optionList);
 		
 							// The element is disabled while the picker is shown. OnCloseOptions
 							// and OnLocationClick enable it again.
 							this.SetEnabledState(false);
 							
-							this.Configuration.Relayout(
-									this.Container
+							this.Root.MoveBefore(
+									this.Item
 								);
 						}
 					}
@@ -1513,7 +1513,7 @@ namespace App
 			this.Activity.ShowProgress = true;
 			ConfiguredApplication.Instance.StartEditActivity(
 					this.Activity, "", this.Layout.ContextId, this.Name,
-					this.FindSiblingIndex(), this.Configuration.ScreenId, data, -1, -1,
+					this.CountPreviousSiblings(), this.Root.Level, data, -1, -1,
 					Guid.Empty,
 					this.keyScaleId, this.Template.SecondaryId, this.Template.SourceId);
 		}
@@ -1563,7 +1563,7 @@ namespace App
 					this.Activity.ShowProgress = true;
 					ConfiguredApplication.Instance.StartEditActivity(
 					this.Activity, "", this.Layout.ContextId, this.Name,
-					this.FindSiblingIndex(), this.Configuration.ScreenId, templateXml, this.popupTemplateId, -1, Guid.Empty,
+					this.CountPreviousSiblings(), this.Root.Level, templateXml, this.popupTemplateId, -1, Guid.Empty,
 					this.keyScaleId,
 					this.Template.SecondaryId, this.Template.SourceId);
 			}
@@ -1580,10 +1580,10 @@ namespace App
 			x, y));
 		
 		this.optionList.SetEnabledState(false);
-		this.buttonGrid.SetAllEnabled(false);
+		this.buttonGrid.SetEnabledState(false);
 		this.SetEnabledState(true);
 		
-		this.Configuration.Relayout(this.Container);
+		this.Root.MoveBefore(this.Item);
 		}
 		
 		private void OnCloseOptions(object sender, System.EventArgs e)
@@ -1592,21 +1592,21 @@ namespace App
 			// once and with null arguments.
 			if(this.optionList != null)
 			{
-			this.Container.Children.Remove(this.optionList);
-			this.optionList.ResetAll();
+			this.Item.Children.Remove(this.optionList);
+			this.optionList.DetachViews();
 			this.optionList = null;
 			}
 			if(this.buttonGrid != null)
 			{
-			this.Container.Children.Remove(this.buttonGrid);
-			this.buttonGrid.ClearChildrenState();
+			this.Item.Children.Remove(this.buttonGrid);
+			this.buttonGrid.DetachViews();
 			this.buttonGrid = null;
 			}
 
 			this.SetEnabledState(true);
 			
 
-			this.Configuration.Relayout(this.Container);
+			this.Root.MoveBefore(this.Item);
 		}
 
 		private void OnOptionItemClick(object sender, EventArgs e)
@@ -1692,7 +1692,7 @@ namespace App
 									this.Activity.ShowProgress = true;
 									ConfiguredApplication.Instance.StartEditActivity(
 							this.Activity, "", this.Layout.ContextId, this.Name,
-							this.FindSiblingIndex(), this.Configuration.ScreenId, popupXml, newTemplateId, -1,
+							this.CountPreviousSiblings(), this.Root.Level, popupXml, newTemplateId, -1,
 							Guid.Empty,
 							this.keyScaleId,
 							this.Template.SecondaryId, this.Template.SourceId);
@@ -2217,7 +2217,7 @@ FormXmlProcessor processor, LocationActivity activity)
 										// extender. Otherwise both stay false.
 										if(notSelected)
 										{
-											XmlDocument recordDocument = XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id));
+											XmlDocument recordDocument = Storage.SqliteStore.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id));
 											firstFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, StringDecoder.DecodeString(105573), false);
 											fcAimFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, "FCAim", false);
 										}

@@ -22,7 +22,7 @@ namespace App
             this.commandTemplate = searchCommand.CommandText;
             this.comboHandler = handler;
             this.searchBox = ViewHelpers.InflateTextBox(
-            AppHost.CurrentContext);
+            Context);
             this.searchBox.Text = ReadAttribute(StringDecoder.DecodeString(114667),"");
             ViewHelpers.ConfigureTab(
             this.searchBox,View);
@@ -36,8 +36,8 @@ namespace App
             node, ScaleHeight(h),0,null,this,false,null,false);
             var style = ViewHelpers.GetStyleValue(this.searchBox);
             ViewHelpers.ApplyStyle(
-            this.resultGrid,style.FontName,7f,
-            style.FontStyle);
+            this.resultGrid,style.Label,7f,
+            style.Style);
             ViewHelpers.SetSize(
             this.resultGrid,
             View.Width-2*Spacing,
@@ -90,14 +90,14 @@ namespace App
             }
             RunSearch();
         }
-        public override int BottomPosition
+        public override int Width
         {
             get
             {
                 return resultGrid.Bottom;
             }
         } 
-        public override int TopPosition
+        public override int Height
         {
             get
             {
@@ -108,7 +108,7 @@ namespace App
         {
             get
             {
-                return GetIntAttribute(StringDecoder.DecodeString(138010),BottomPosition-TopPosition);
+                return GetIntAttribute(StringDecoder.DecodeString(138010),Width-Height);
             }
         }   
         public void RunSearch()
@@ -118,7 +118,7 @@ namespace App
             this.command.CommandText = string.Format(this.commandTemplate, this.searchBox.Text.Replace("'", "''"));
             this.command.Prepare();
             ViewHelpers.LogInfo(StringDecoder.DecodeString(138052) + this.command.CommandText);
-            ApplicationConfig.XmlStore.LoadItems(
+            ConfiguredApplication.Instance.Store.LoadItems(
             resultGrid.Items,
             this.command,
             columnNodes,
@@ -145,8 +145,8 @@ namespace App
                 }
                 ((BaseAdapter)adapter).NotifyDataSetChanged();
                 this.resultGrid.Visibility = ViewStates.Visible;
-                HostActivity.RootLayout.Invalidate();
-                HostActivity.RootLayout.RequestLayout();
+                Activity.ContentContainer.Invalidate();
+                Activity.ContentContainer.RequestLayout();
                 resultGrid.RequestLayout();
                 resultGrid.InvalidateViews();
                 resultGrid.Invalidate();
@@ -156,10 +156,10 @@ namespace App
         {
             get
             {
-                return ScaleWidth(Layout.Margin);
+                return ScaleWidth(App.Layout.Margin);
             }
         }
-        public override void LayoutControls(
+        public override void LayoutItem(
         int top, int width)
 		{
             int rowHeight = Math.Max(this.searchBox.Height, this.searchButton.Height);

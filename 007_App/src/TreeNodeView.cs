@@ -31,11 +31,11 @@ namespace App
 			: base(owner, labelElement)
 		{
 			this.owner = owner;
-			this.LabelView = CreateLabel(labelText, true, wrapText);
+			this.LabelView = addSecondaryNuggetLabel(labelText, true, wrapText);
 			ViewHelpers.SetSize(this.LabelView, ScaleWidth(App.Layout.LabelWidth), ScaleHeight(App.Layout.LabelHeight));
 			if (highlighted)
 			{
-				StyleAsHeader(this.LabelView);
+				setWidgetAbsoluteSize(this.LabelView);
 			}
 			if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(63583), false))
 			{
@@ -70,7 +70,7 @@ namespace App
 			// path, then confirm-start, in that order.
 			if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(108634), false))
 			{
-				int entryListId = BindingContext.Current.GetInt(StringDecoder.DecodeString(108667));
+				int entryListId = Layout.Current.GetInt(StringDecoder.DecodeString(108667));
 				// The check item exists only when the bound id is positive and the list has at
 				// least one entry. Its caption comes from the first entry.
 				if (entryListId > 0)
@@ -78,7 +78,7 @@ namespace App
 					EntryList entries = ConfiguredApplication.Instance.Store.GetEntryList(entryListId);
 					if (entries != null && entries.Count > 0)
 					{
-						this.checkItem = new TabPageItem(Activity, View, (View)null, StringDecoder.DecodeString(108708), entries[0].Name, new EventHandler(OnCheckItemClick));
+						this.checkItem = new TabPageItem(Activity, View, (View)null, StringDecoder.DecodeString(108708), entries[0].Id, new EventHandler(OnCheckItemClick));
 						this.actionButton = this.checkItem.Handle;
 					}
 				}
@@ -213,9 +213,9 @@ namespace App
 		/// </summary>
 		private void ApplyExpandedState()
 		{
-			for (int i = 0; i < Container.Children.Count; i++)
+			for (int i = 0; i < Item.Children.Count; i++)
 			{
-				SelectableItemPanel panel = Container.Children[i] as SelectableItemPanel;
+				SelectableItemPanel panel = Item.Children[i] as SelectableItemPanel;
 				if (panel != null)
 				{
 					if (this.expanded)
@@ -232,12 +232,12 @@ namespace App
 			int imageId = this.expanded ? 2131099747 : 2131099749;
 			this.expanderImage.SetImageBitmap(Activity.LoadBitmap(Activity.Resources, imageId));
 			DensityHelper.SetClickableBackground(this.expanderImage, true, true, 1f);
-			int index = Container.Children.IndexOf(this);
+			int index = Item.Children.IndexOf(this);
 			// A summary is added only when this row is in the container and has a following
 			// sibling that is an upload field.
-			if (index != -1 && Container.Children.Count > index + 1)
+			if (index != -1 && Item.Children.Count > index + 1)
 			{
-				UploadFieldBase nextField = Container.Children[index + 1] as UploadFieldBase;
+				UploadFieldBase nextField = Item.Children[index + 1] as UploadFieldBase;
 				if (nextField != null)
 				{
 					XmlDocumentActivity documentActivity = Activity as XmlDocumentActivity;
@@ -259,7 +259,7 @@ namespace App
 			}
 			this.expanderImage.LayoutParameters = new LinearLayout.LayoutParams(DensityHelper.DpToPx(Activity, 0.5f), DensityHelper.DpToPx(Activity, 0.5f));
 			// Relayout must follow because the panels and icon size changed.
-			Configuration.Relayout(Container);
+			Root.MoveBefore(Item);
 		}
 
 		private void OnCheckItemClick(object sender, EventArgs e)
@@ -268,18 +268,18 @@ namespace App
 			TabPageItem item = sender as TabPageItem;
 			SetChecked(!item.IsEnabled);
 			// Dependents are refreshed after the checked state changes so they see the new value.
-			Collection<TextPreference> dependents = Activity.Root.CollectDependents(this);
-			Activity.Root.RefreshPreferences(dependents);
-			Configuration.Relayout(Container);
+			Collection<TextPreference> dependents = Activity.Root.FindMatchingItems(this);
+			Activity.Root.ComputeTotals(dependents);
+			Root.MoveBefore(Item);
 		}
 
 		private void OnReloadButtonClick(object sender, EventArgs e)
 		{
 			// When the container asks for confirmation, the reload runs only from the dialog
 			// callback. Otherwise it runs at once.
-			if (Container.GetBoolAttribute(StringDecoder.DecodeString(107692), false))
+			if (Item.GetBoolAttribute(StringDecoder.DecodeString(107692), false))
 			{
-				ConfiguredApplication.ShowMessage(Container.ReadAttribute(StringDecoder.DecodeString(107751), StringDecoder.DecodeString(107810)), StringDecoder.DecodeString(107883), DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button1, new EventHandler<DialogClickEventArgs>(OnReloadClick));
+				ConfiguredApplication.ShowMessage(Item.ReadAttribute(StringDecoder.DecodeString(107751), StringDecoder.DecodeString(107810)), StringDecoder.DecodeString(107883), DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button1, new EventHandler<DialogClickEventArgs>(OnReloadClick));
 				return;
 			}
 			UpdateLabelText();
@@ -298,7 +298,7 @@ namespace App
 			return true;
 		}
 
-		public override void ApplyEnabled(bool enabled)
+		public override void SetEnabledState(bool enabled)
 		{
 			ViewHelpers.SetViewVisible(this.LabelView, enabled);
 			if (this.actionButton != null)
@@ -317,12 +317,12 @@ namespace App
 		/// Without an action button the label is fitted to the width. With one, the label takes
 		/// half of the width left over by the button, and the button is placed at that same x.
 		/// </summary>
-		public override void LayoutChildren(int top, int width)
+		public override void LayoutItem(int top, int width)
 		{
 			int left = App.Layout.Margin;
 			if (this.actionButton == null)
 			{
-				left = FitTextSize(this.LabelView, width, width);
+				left = getCaptionLeft(this.LabelView, width, width);
 				if (GetBoolAttribute(StringDecoder.DecodeString(107904), false))
 				{
 					// With this attribute set, the label spans the full width minus both margins
@@ -348,7 +348,7 @@ namespace App
 			}
 		}
 
-		public override int ContentBottom
+		public override int Width
 		{
 			get
 			{
@@ -360,7 +360,7 @@ namespace App
 			}
 		}
 
-		public override int ContentTop
+		public override int Height
 		{
 			get
 			{
@@ -372,7 +372,7 @@ namespace App
 		{
 			get
 			{
-				return ContentBottom - ContentTop;
+				return Width - Height;
 			}
 		}
 
@@ -383,12 +383,12 @@ namespace App
 		public void ShowSelectionPath(object sender, EventArgs e)
 		{
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(107933));
-			int index = Configuration.Parent.Children.IndexOf(Configuration);
+			int index = Root.Parent.Children.IndexOf(Root);
 			// At index 0 this becomes -1, and the indexer below would throw.
 			int previousIndex = index - 1;
-			string name = Container.Name;
+			string name = Item.Name;
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), string.Format(StringDecoder.DecodeString(107962), index, previousIndex, name));
-			foreach (ControlNode node in Configuration.Parent.Children[previousIndex].Children)
+			foreach (ControlNode node in Root.Parent.Children[previousIndex].Children)
 			{
 				if (node.Name != name)
 				{
@@ -405,10 +405,10 @@ namespace App
 					{
 						continue;
 					}
-					object value = Activity.ReadString(source.Name, source.FindSiblingIndex(), node.Configuration.RowIndex);
+					object value = Activity.ReadString(source.Name, source.CountPreviousSiblings(), node.Configuration.Level);
 					if (!IsEmptyValue(value))
 					{
-						foreach (TabNode targetNode in Container.Children)
+						foreach (TabNode targetNode in Item.Children)
 						{
 							UploadFieldBase target = targetNode as UploadFieldBase;
 							if (target == null)
@@ -416,13 +416,13 @@ namespace App
 								ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(108168));
 								continue;
 							}
-							ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), string.Format(StringDecoder.DecodeString(108045), target.Name, target.FindSiblingIndex(), source.FindSiblingIndex(), value.ToString()));
+							ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), string.Format(StringDecoder.DecodeString(108045), target.Name, target.CountPreviousSiblings(), source.CountPreviousSiblings(), value.ToString()));
 							// Source and target are matched by both name and sibling index.
-							if (target.Name != source.Name || target.FindSiblingIndex() != source.FindSiblingIndex())
+							if (target.Name != source.Name || target.CountPreviousSiblings() != source.CountPreviousSiblings())
 							{
 								continue;
 							}
-							object current = Activity.ReadString(target.Name, target.FindSiblingIndex(), target.Configuration.RowIndex);
+							object current = Activity.ReadString(target.Name, target.CountPreviousSiblings(), target.Root.Level);
 							if (IsEmptyValue(current))
 							{
 								if (value is string text)
@@ -455,8 +455,8 @@ namespace App
 		/// </summary>
 		public void UpdateLabelText()
 		{
-			string value = Container.ReadAttribute(StringDecoder.DecodeString(108232), "");
-			foreach (TabNode node in Container.Children)
+			string value = Item.ReadAttribute(StringDecoder.DecodeString(108232), "");
+			foreach (TabNode node in Item.Children)
 			{
 				if (!SchemaConstants.IsPrimaryKind(node.Element.Name))
 				{

@@ -312,7 +312,7 @@ namespace App
 		/// </summary>
 		public static void SetChildrenVisible(FieldRowPanel panel, bool visible)
 		{
-			for(int i = 0;i < panel.Cells.Count;i++)
+			for(int i = 0;i < panel.Cells.Length;i++)
 			{
 				SetViewVisible(panel.Cells[i], visible);
 			}
@@ -490,12 +490,12 @@ namespace App
 
 		public static ParameterEditorView CreateFromContextSource(TabNode node)
 		{
-			return new ParameterEditorView(node.cad8d257e2e9057909e8a5b52f4cc9d85);
+			return new ParameterEditorView(node.Activity);
 		}
 
 		public static ParameterEditorView CreateFromContextSourceWithFlag(TabNode node)
 		{
-			return new ParameterEditorView(node.cad8d257e2e9057909e8a5b52f4cc9d85, true);
+			return new ParameterEditorView(node.Activity, true);
 		}
 
 		public static ParameterEditorView CreateFromHostWithFlag(LocationActivity activity, bool flag)
