@@ -12,15 +12,7 @@ using Android.Widget;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
-using nornedex.General.Utilities.Calculations;
-using nornedex.General.Utilities.NFC;
-using nornedex_GeneralUtilitiesDataImport;
-using nornedex_GeneralUtilitiesDataTransfer;
-using nornedex_GeneralUtilitiesDataTransferForms;
-using nornedex_GeneralUtilitiesData_Db;
-using nornedex_GeneralUtilitiesForms;
-using nornedex_GeneralUtilitiesForms_Sql;
-using nornedex_GeneralUtilitiesXml;
+using Transfers;
 using Android.Locations;
 
 namespace App
@@ -442,7 +434,7 @@ namespace App
             if (showResult){
                 // Only a hidden root node returns to the menu and shows the confirmation toast.
                 if (rootNode.IsHidden()){
-                    Navigator.ReturnToMenu(ConfiguredApplication.Instance.AppState);
+                    Navigator.Navigate(ConfiguredApplication.Instance.AppState);
                     if (activity != null){
                         Android.Widget.Toast.MakeText(activity,StringDecoder.DecodeString(177870),ToastLength.Short).Show();
                     }

@@ -3,13 +3,8 @@ using System.Xml;
 
 using App;
 
-using nornedex.Android.Runtime;
 using nornedex.Android.UI;
 using nornedex.General.Forms;
-using nornedex.General.Forms.Drawing;
-using nornedex.General.BLL;
-using nornedex.General.Text;
-using nornedex.Android.Graphics;
 using Android.Graphics;
 namespace App
 {
@@ -19,7 +14,7 @@ namespace App
 	/// </summary>
 	public class ListSetting : PickerFieldBase, IIndexed, IAmountHolder
 	{
-		private SelectionDialog selectionDialog;
+		private MinuteDifferenceValue selectionDialog;
 
 		/// <summary>
 		/// -1 until a value is set or a change is reported.
@@ -30,9 +25,9 @@ namespace App
 			: base(parent, element, ViewHelpers.CreateSecondaryLabel(parent, AlertLevel.Severe), false)
 		{
 			ViewHelpers.SetSize(this.MainView, this.ScaleWidth(App.Layout.ItemWidth), this.ScaleHeight(App.Layout.ItemHeight));
-			IDialogHost dialogHost = this.Activity as IDialogHost;
-			IDialogSettingsProvider settingsProvider = this.Activity as IDialogSettingsProvider;
-			this.selectionDialog = new SelectionDialog(settingsProvider, dialogHost.GetIntValue, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.CountPreviousSiblings(), Root.Level);
+			IValueSource dialogHost = this.Activity as IValueSource;
+			IResultDocument settingsProvider = this.Activity as IResultDocument;
+			this.selectionDialog = new MinuteDifferenceValue(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
 			this.setWidgetSize(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
 			this.Activity.Root.AddSourcedChoice(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);
@@ -42,7 +37,7 @@ namespace App
 		{
 			get
 			{
-				return this.selectionDialog.GetSelectedIndex();
+				return this.selectionDialog.GetMinutes();
 			}
 		}
 
@@ -57,21 +52,21 @@ namespace App
 
 		public override void SetValue(string value)
 		{
-			((IDocumentNode)this.selectionDialog).SetText(value);
+			((PercentageCalculatorBase)this.selectionDialog).SetInputText(value);
 			// Taken after SetText so the next change reports the index that was loaded, not -1.
-			this.lastIndex = this.selectionDialog.GetSelectedIndex();
+			this.lastIndex = this.selectionDialog.GetMinutes();
 			this.RefreshText();
 		}
 
 		private void RefreshText()
 		{
-			ViewHelpers.SetViewText(this.MainView, DateFormatter.Format(this.selectionDialog.GetSelectedIndex()));
+			ViewHelpers.SetViewText(this.MainView, DateFormatter.Format(this.selectionDialog.GetMinutes()));
 			this.RealignLabel(true);
 		}
 
 		public FormSection OnSelectionChanged(TabNode sender, int index)
 		{
-			this.selectionDialog.ApplySelection();
+			this.selectionDialog.Calculate();
 			this.RefreshText();
 			SpinnerField spinnerField = sender as SpinnerField;
 			if (spinnerField != null)
@@ -85,7 +80,7 @@ namespace App
 
 		public override string GetValue()
 		{
-			return ((IDocumentNode)this.selectionDialog).GetText();
+			return ((PercentageCalculatorBase)this.selectionDialog).GetInputText();
 		}
 
 		public override void LayoutItem(int top, int width)

@@ -8,6 +8,8 @@ using Android.Locations;
 using Android.OS;
 
 using nornedex.General.Forms;
+using Annotation;
+using Transfers;
 
 namespace App
 {
@@ -146,9 +148,9 @@ namespace App
 			this.StartActivity(intent);
 		}
 
-		public LocationSubscriber SettingChanged { get { return new LocationSubscriber(OnSettingChanged); } }
+		public SyncUpdateHandler SettingChanged { get { return new SyncUpdateHandler(OnSettingChanged); } }
 
-		protected virtual void OnSettingChanged(string n, SettingValue ps) { }
+		protected virtual void OnSettingChanged(string n, UiCallbackDispatcher ps) { }
 
 
 		internal void UpdateComboBoxEntries(int parentNodeHashCode, Guid listId, string newValue, nornedex.General.Forms.ComboBoxEx origin)
@@ -209,7 +211,7 @@ namespace App
 			return null;
 		}
 
-		public int GetIntValue(IDialogSettingsProvider docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public int GetIntValue(IResultDocument docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (attributeOrElementName == StringDecoder.DecodeString(149175))
 			{
@@ -220,7 +222,7 @@ namespace App
 			// XML fallback.
 			if (result == -1 && docElement != null)
 			{
-				object o = docElement.GetNodeObject(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
+				object o = docElement.GetValue(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
 				if (o != null)
 				{
 					XmlElement el = o as XmlElement;
@@ -244,7 +246,7 @@ namespace App
 		}
 
 
-		public decimal GetDecimalValue(IDialogSettingsProvider docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public decimal GetDecimalValue(IResultDocument docElement, string attributeOrElementName, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (attributeOrElementName == StringDecoder.DecodeString(149175))
 			{
@@ -258,7 +260,7 @@ namespace App
 			// As with the integer reader, -1 means "not found" and triggers the XML fallback.
 			if (result == -1 && docElement != null)
 			{
-				object o = docElement.GetNodeObject(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
+				object o = docElement.GetValue(callerOrCurrentContextMemberIndex, attributeOrElementName, alreadyLooked);
 				if (o != null)
 				{
 					XmlElement el = o as XmlElement;
@@ -280,7 +282,7 @@ namespace App
 		}
 
 
-		public int CalculateTotal(IDialogSettingsProvider docElement, string attributeOrElementName, string nodeAttributeNameOnContext, int alreadyLooked, int callerOrCurrentContextMemberIndex)
+		public int CalculateTotal(IResultDocument docElement, string attributeOrElementName, string nodeAttributeNameOnContext, int alreadyLooked, int callerOrCurrentContextMemberIndex)
 		{
 			if (!attributeOrElementName.StartsWith(StringDecoder.DecodeString(91903)))
 			{
@@ -506,10 +508,10 @@ namespace App
 			return -1;
 		}
 
-		private decimal ReadDecimal(IDialogSettingsProvider mainParent) {
+		private decimal ReadDecimal(IResultDocument mainParent) {
 			if (mainParent != null)
 			{
-				return ViewHelpers.ParseDecimalOrDefault(mainParent.GetAttributeValue(StringDecoder.DecodeString(149347)), decimal.Zero);
+				return ViewHelpers.ParseDecimalOrDefault(mainParent.Localize(StringDecoder.DecodeString(149347)), decimal.Zero);
 			}
 			return decimal.Zero;
 		}

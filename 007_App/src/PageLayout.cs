@@ -7,6 +7,7 @@ using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using Android.Widget;
 using App.Configuration;
+using Annotation;
 
 namespace App
 {
@@ -303,7 +304,7 @@ namespace App
 		public FormSection AddChild(ItemHolder holder, Android.Widget.TabHost.TabSpec tabSpec, XmlElement element, string name, bool selected)
 		{
 			int index = holder.TabSpecs.IndexOf(tabSpec);
-			FormSection section = new FormSection(this, element, holder.TabViews[index], name, selected);
+			FormSection section = new FormSection(this, element, holder.ContentLayouts[index], name, selected);
 			children2.Add(section);
 			return section;
 		}
@@ -475,7 +476,7 @@ namespace App
 		/// Every list choice fires on each change. Deferred ones also go into deferredChoices so
 		/// they fire after all the others.
 		/// </summary>
-		public void AddListener(ScoreSelector selector, bool deferred, IDocumentNode documentNode, TabNode field)
+		public void AddListener(ScoreSelector selector, bool deferred, PercentageCalculatorBase documentNode, TabNode field)
 		{
 			if(listChoices == null)
 			{

@@ -738,7 +738,7 @@ namespace Annotation
 						}
 					}
 				}
-				using (var textColor = new ColorScope(Color.Black))
+				using (var textColor = new NullValue(Color.Black))
 				{
 					if (pendingPin != null)
 					{
@@ -1017,7 +1017,7 @@ namespace Annotation
 			return new FloatPoint(0f, 0f);
 		}
 
-		public bool HasPins()
+		public bool HasPendingMeasure()
 		{
 			if (pins != null)
 			{

@@ -15,18 +15,18 @@ namespace Annotation
 	/// Holds a size and a list of bitmaps; the list starts empty, never null, unless the setter
 	/// assigns null.
 	/// </summary>
-	public class BitmapGroup
+	public class BitmapSet
 	{
-		private IntSize size;
+		private Dimensions size;
 
 		private Collection<Bitmap> bitmaps;
 
-		public BitmapGroup( )
+		public BitmapSet( )
 		{
 			this.bitmaps = new Collection<Bitmap>();
 		}
 
-		public IntSize Size
+		public Dimensions Size
 		{
 			get
 			{
@@ -118,11 +118,11 @@ namespace Annotation
 	/// Dispose does nothing, so a using block over this struct only scopes the colour value and
 	/// restores nothing.
 	/// </summary>
-	public struct ColorScope : IDisposable
+	public struct NullValue : IDisposable
 	{
 		private Color color;
 
-		public ColorScope( Color color )
+		public NullValue( Color color )
 		{
 			this.color = color;
 		}
