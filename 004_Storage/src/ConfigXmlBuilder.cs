@@ -9,7 +9,7 @@ namespace Storage
   /// </summary>
   public class ConfigXmlBuilder
   {
-    public static XmlDocument BuildXmlDocument(ConfigSection section)
+    public static XmlDocument BuildXmlDocument(ItemRecord2 section)
     {
       // A null section gives an empty text, so the result is just the loaded template with no
       // added attributes.

@@ -21,7 +21,7 @@ namespace Storage
 				///<summary>
         /// Traverses the doc children, return a hashtable of their guids
         ///</summary>
-        public static  OrderedSection BuildResolution(IndexedEntryCollection  entries,string keyName,IIdentitySource identitySource)
+        public static  OrderedSection BuildResolution(IndexedEntryCollection  entries,string keyName,IDocumentCache identitySource)
         {
             // Keys are record labels plus the two flag names, each mapped to a guid; insertion
             // order is kept.
@@ -29,12 +29,12 @@ namespace Storage
             Guid defaultGuid = Guid.Empty;
             foreach (IndexedEntry rowData in entries)
             {
-                Guid guidResult = identitySource.GetGuid(rowData.Index);
+                Guid guidResult = identitySource.GetPageGuid(rowData.Index);
                 // Records whose guid is Guid.Empty are skipped entirely and never become the
                 // default.
                 if (guidResult != Guid.Empty)
                 {
-                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(rowData.Index));
+                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(rowData.Index));
                     string label = XmlHelper.GetStringAttribute(doc.DocumentElement, keyName, "");
                     if (!string.IsNullOrEmpty(label))
                     {
@@ -82,9 +82,9 @@ namespace Storage
 
         /// <summary>Return a guid for Address Type in the <see cref="OrderedDictionary"/> or
         /// if not found, default to type 1 then default to billing</summary>
-        public static Guid ResolveCachedGuid(ConfigSection section, int addressType,
+        public static Guid ResolveCachedGuid(ItemRecord2 section, int addressType,
             Guid addressGuid, int targetType, Guid targetGuid, OrderedDictionary guidsByKey,string typeKey,
-            Dictionary<int, string> keysByType,string keyName,IIdentitySource identitySource)
+            Dictionary<int, string> keysByType,string keyName,IDocumentCache identitySource)
         {
             // If address type passed, try to find key, then just guid
 
@@ -148,14 +148,14 @@ namespace Storage
         /// label up among the resolved guids.
         /// </summary>
         public static Guid ResolveByIndex(OrderedDictionary guidsByKey,
-            Dictionary<int, string> keysByType,string keyName,IIdentitySource identitySource, int typeId)
+            Dictionary<int, string> keysByType,string keyName,IDocumentCache identitySource, int typeId)
         {
             // Ids of zero or below skip the lookup and go straight to the primary fallback.
             if (typeId > 0)
             {
                 if (!keysByType.ContainsKey(typeId))
                 {
-                    string key = XmlHelper.GetStringAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(typeId)).DocumentElement, keyName, "");
+                    string key = XmlHelper.GetStringAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(typeId)).DocumentElement, keyName, "");
                     // An empty label is cached too, so a type without a label is read only once
                     // and later resolves to the primary guid.
                     keysByType.Add(typeId, key);

@@ -238,7 +238,7 @@ namespace Storage
             return command;
         }
 
-        public SqliteCommand CreateInsertEventCommand(Guid recordKey, string message, DateTime eventTime, SqlResultCode resultCode)
+        public SqliteCommand CreateInsertEventCommand(Guid recordKey, string message, DateTime eventTime, DisplayMode2 resultCode)
         {
             SqliteCommand command = this.CreateCommand(StringTable.ReadString(0x6821));
             this.AddTextParameter(command, StringTable.ReadString(0x6975), (message == null) ? "" : message);
@@ -249,7 +249,7 @@ namespace Storage
             return command;
         }
 
-        public SqliteCommand CreateUpdateEventCommand(Guid recordKey, int parentId, int orderIndex, int typeId, DateTime timestamp, int sourceId, string message, DateTime eventTime, SqlResultCode resultCode)
+        public SqliteCommand CreateUpdateEventCommand(Guid recordKey, int parentId, int orderIndex, int typeId, DateTime timestamp, int sourceId, string message, DateTime eventTime, DisplayMode2 resultCode)
         {
             SqliteCommand command = this.CreateCommand(StringTable.ReadString(0x69c2));
             this.AddGuidParameter(command, StringTable.ReadString(0x64c6), recordKey);

@@ -324,7 +324,7 @@ namespace Storage
         /// The created time is local DateTime.Now, taken when the command is built, not when it
         /// runs.
         /// </summary>
-        private SqliteCommand CreateEntryCommand(Guid id, int typeId, string name, Hashtable attributes, Dictionary<string, string> elements, ReadState readState)
+        private SqliteCommand CreateEntryCommand(Guid id, int typeId, string name, Hashtable attributes, Dictionary<string, string> elements, NuggetFlags readState)
         {
             SqliteCommand command = CreateCommand(StringTable.ReadString(42792));
             AddGuidParameter(command, StringTable.ReadString(25798), id);
@@ -342,7 +342,7 @@ namespace Storage
         /// The GUID is made before the command is built, so it is returned even if nothing was
         /// inserted. The affected-row count is not checked.
         /// </summary>
-        public Guid InsertEntry(int typeId, string name, Hashtable attributes, Dictionary<string, string> elements, ReadState readState)
+        public Guid InsertEntry(int typeId, string name, Hashtable attributes, Dictionary<string, string> elements, NuggetFlags readState)
         {
             Guid id = Guid.NewGuid();
             using (SqliteCommand command = CreateEntryCommand(id, typeId, name, attributes, elements, readState))

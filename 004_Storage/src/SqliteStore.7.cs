@@ -32,9 +32,9 @@ namespace Storage
             return id;
         }
 
-        public PageXmlBuilder GetPageRecord(int pageId)
+        public CacheItem GetPageRecord(int pageId)
         {
-            var page = new PageXmlBuilder(pageId);
+            var page = new CacheItem(pageId);
             using (var command = CreatePageQueryCommand(pageId))
             using (var reader = command.ExecuteReader())
             {

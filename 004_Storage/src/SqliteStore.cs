@@ -149,11 +149,11 @@ namespace Storage
 		/// Execute a command take no data
 		/// </summary>
 		/// <param name="pStatement">Statement to execute</param>
-		public void RunNonQuery(string pStatement)
+		public int RunNonQuery(string pStatement)
 		{
 			using (Mono.Data.Sqlite.SqliteCommand vCommand = new Mono.Data.Sqlite.SqliteCommand(pStatement, connection))
 			{
-				int NumRows = vCommand.ExecuteNonQuery();
+				return vCommand.ExecuteNonQuery();
 			}
 		}
 
@@ -439,7 +439,7 @@ namespace Storage
 		/// Update a record
 		/// </summary>
 		/// <returns>Identifier of the record</returns>
-		public Guid UpdateRecord(Guid pId, int pSubject, int pVerb, int pObject, DateTime pValidOnDate, int pMagic5AObjectType, string pValue, DateTime pCreation, SqlResultCode pStatus)
+		public Guid UpdateRecord(Guid pId, int pSubject, int pVerb, int pObject, DateTime pValidOnDate, int pMagic5AObjectType, string pValue, DateTime pCreation, DisplayMode2 pStatus)
 		{
 			using (Mono.Data.Sqlite.SqliteCommand vSQL = CreateUpdateEventCommand(pId, pSubject, pVerb, pObject, pValidOnDate, pMagic5AObjectType, pValue, pCreation, pStatus))
 			{
@@ -457,7 +457,7 @@ namespace Storage
 		/// <param name="pCreation">Creation</param>
 		/// <param name="pStatus">Status</param>
 		/// <returns>Identifier of the record</returns>
-		public Guid UpdateRecordPart(Guid pId, string pValue, DateTime pCreation, SqlResultCode pStatus)
+		public Guid UpdateRecordPart(Guid pId, string pValue, DateTime pCreation, DisplayMode2 pStatus)
 		{
 			using (Mono.Data.Sqlite.SqliteCommand vSQL = CreateInsertEventCommand(pId, pValue, pCreation, pStatus))
 			{

@@ -19,9 +19,9 @@ namespace Storage
     /// <summary>
     /// Some additional generic mutator methods for dictionarys
     /// </summary>
-    public class KeyValueParser
+    public class StyleParser
     {
-        public KeyValueParser()
+        public StyleParser()
         {
         }
         /// <summary>
@@ -29,7 +29,7 @@ namespace Storage
         /// </summary>
         /// <param name="values"></param>
         /// <param name="text"></param>
-        public static void ParseKeyValues(System.Collections.Generic.Dictionary<string, string> values, string text)
+        public static void AddStyles(System.Collections.Generic.Dictionary<string, string> values, string text)
         {
             if (!string.IsNullOrEmpty(text))
             {
@@ -65,7 +65,7 @@ namespace Storage
         }
     }
 
-    public class PageXmlBuilder
+    public class CacheItem
     {
         private int firstPage;
         private int lastPage;
@@ -79,7 +79,7 @@ namespace Storage
         private int index = -1;
 
         private int parentIndex = -1;
-        public PageXmlBuilder(int index)
+        public CacheItem(int index)
         {
             this.index = index;
         }

@@ -10,6 +10,7 @@ using Mono.Data.Sqlite;
 using nornedex;
 using nornedex.General;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App {
     public partial class PageRepository: IDocumentStore, IDocumentCache {
@@ -22,7 +23,7 @@ namespace App {
 				while (reader.Read()) {
 					ConfigEntry entry = new ConfigEntry(DataAccess.ToInt32(reader[StringDecoder.DecodeString(3934)]), reader[StringDecoder.DecodeString(70074)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(70074)].ToString());
 					Guid pageGuid = ConfiguredApplication.Instance.Store.GetGuidById(entry.Id);
-					if ((pageGuid == Guid.Empty) || (Database.GetPageState(pageGuid) != 2)) {
+					if ((pageGuid == Guid.Empty) || (database.GetPageState(pageGuid) != 2)) {
 						if (String.IsNullOrEmpty(value) == false) {
 							string settingText = GetSettingText(entry.Id, StringDecoder.DecodeString(76364));
 							if (String.IsNullOrEmpty(settingText) == false) {
@@ -118,7 +119,7 @@ namespace App {
 
 		public Collection<ChildEntry> FindPageInfos(Int32 formId, ComboChangeHandler filter) {
 			SqliteCommand command = database.CreateCommand("SELECT `CATEGORY_NR`, `CATEGORY_NAME` FROM `INFORMATIONPANELCATEGORIES` WHERE `FORM_ID` =  " + formId.ToString() + " ORDER BY `CATEGORY_NAME`");
-			database.AddParameter(command, "@TYPE", 2);
+			database.AddInt32Parameter(command, "@TYPE", 2);
 			Collection<ChildEntry> result = new Collection<ChildEntry>();
 			if (command != null) {
 				SqliteDataReader reader = command.ExecuteReader();
@@ -165,7 +166,7 @@ namespace App {
 		}
 
 		public bool PageExists(int pageId) {
-			return database.ExecuteNonQuery(string.Format("INSERT INTO `CONTROL_TYPES` (`CONTROL_TYPE_NR`) VALUES ({0});", pageId)) > 0;
+			return database.RunNonQuery(string.Format("INSERT INTO `CONTROL_TYPES` (`CONTROL_TYPE_NR`) VALUES ({0});", pageId)) > 0;
 		}
 
 		public EntryList GetChildPages(int pageId) {
@@ -202,13 +203,13 @@ namespace App {
 		}
 
 		public System.Xml.XmlDocument GetPageXmlById(Int32 recordId) {
-			return ParseXml(database.ExecuteText("/case/data" + recordId.ToString()));
+			return ParseXml(database.Lookup("/case/data" + recordId.ToString()));
 		}
 
         private System.Xml.XmlDocument QueryXml(Guid id, String column) {
 			SqliteCommand command = database.CreateCommand(string.Format("SELECT {0} AS DATA FROM `CategoryData` WHERE `CATEGORYDATA_NR` = @CATEGORYID;", column));
 			database.AddGuidParameter(command, "@CATEGORYID", id);
-			return ParseXml(database.ExecuteScalarText(command));
+			return ParseXml(database.ReadCommandString(command));
 		}
 
 		private System.Xml.XmlDocument ParseXml(String xml) {
@@ -225,7 +226,7 @@ namespace App {
 		public void DeletePagesByFilter(string sql) {
 			using (SqliteCommand command = database.CreateCommand(sql)) {
 				if (command != null) {
-					database.AddParameter(command, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
+					database.AddInt32Parameter(command, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
 					using (SqliteDataReader reader = command.ExecuteReader()) {
 						Int32 ordinal = FindColumnOrdinal(reader);
 						ArrayList recordIds	= new ArrayList();
@@ -255,41 +256,41 @@ namespace App {
 		}
 
 		public bool HasLink(int layoutId, int formId) {
-			return database.ExecuteNonQuery("INSERT INTO `FORM_LAYOUT` (`FORM_NR`,`FORM_LAYOUT_NR`) VALUES (" + layoutId.ToString() + ", " + formId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `FORM_LAYOUT` (`FORM_NR`,`FORM_LAYOUT_NR`) VALUES (" + layoutId.ToString() + ", " + formId.ToString()) > 0;
 		}
 
 		public bool HasRelation(int panelId, int controlId) {
-			return database.ExecuteNonQuery("INSERT INTO `INFORMATIONPANEL` (`INFORMATIONPANEL_NR`,`CONTROL_NR`) VALUES (" + panelId.ToString() + ", " + controlId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `INFORMATIONPANEL` (`INFORMATIONPANEL_NR`,`CONTROL_NR`) VALUES (" + panelId.ToString() + ", " + controlId.ToString()) > 0;
 		}
 
 		public bool HasRelationOrLink(int pageId, int panelId, int controlId) {
 			if (HasRelation(panelId, controlId)) {
 				return(true);
 			}
-			return database.ExecuteNonQuery("INSERT INTO `RECORDDATA` (`RECORDDATA_NR`,`RECORD_NR`,`CONTROL_NR`) VALUES (" + pageId.ToString() + ", " + controlId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `RECORDDATA` (`RECORDDATA_NR`,`RECORD_NR`,`CONTROL_NR`) VALUES (" + pageId.ToString() + ", " + controlId.ToString()) > 0;
 		}
 
 		public int CountByName(String controlId) {
-			return database.ExecuteNonQuery("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES (" + controlId + ", -1);", -1);
+			return database.ReadInt("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES (" + controlId + ", -1);", -1);
 		}
 
 		public void UpdateName(Int32 recordId, String name) {
-			database.UpdateName(recordId, name);
+			database.UpdateTitle(recordId, name);
 		}
 
 		public void UpdateLink(Int32 recordId, int controlId, String name) {
-			database.UpdateLink(recordId, controlId, name);
+			database.UpdateSlotValue(recordId, controlId, name);
 		}
 
 		public void UpdateNameByGuid(Guid guid, String name) {
-			database.UpdateNameByGuid(guid, name);
+			database.SetPageContent(guid, name);
 		}
 
 		public void RenamePage(string controlId, int id) {
 			string sql = string.Format("DELETE FROM TABLES_ASSIGNMENTS WHERE CONTROL_ID = {0};", controlId);
-			database.ExecuteText(sql);
+			database.RunNonQuery(sql);
 			sql = string.Format("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES({0},{1});", controlId, id);
-			database.ExecuteText(sql);
+			database.RunNonQuery(sql);
 		}
 		#endregion
 	}

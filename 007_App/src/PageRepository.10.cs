@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Xml;
 using Mono.Data.Sqlite;
+using Storage;
 
 namespace App
 {
@@ -12,7 +13,7 @@ namespace App
     {
         internal int GetScalarById(int id)
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(85354) + id);
+            return this.database.Measure(StringDecoder.DecodeString(85354) + id);
         }
 
         internal XmlDocument LoadXmlById(int id)
@@ -29,23 +30,23 @@ namespace App
             {
                 command.ExecuteNonQuery();
             }
-            this.database.ExecuteSql(StringDecoder.DecodeString(85449));
+            this.database.RunNonQuery(StringDecoder.DecodeString(85449));
         }
 
         internal void UpdateField(string fieldName, string fieldValue)
         {
             string sql = string.Format(StringDecoder.DecodeString(85627), fieldName, fieldValue);
-            this.database.ExecuteSql(sql);
+            this.database.RunNonQuery(sql);
         }
 
         internal void ResetData()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(85789));
+            this.database.RunNonQuery(StringDecoder.DecodeString(85789));
         }
 
         internal void DropTables()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(85802));
+            this.database.RunNonQuery(StringDecoder.DecodeString(85802));
         }
 
         internal string ReadLinesJoined()
@@ -79,7 +80,7 @@ namespace App
                     if (clearExisting)
                     {
                         ViewHelpers.LogInfo(StringDecoder.DecodeString(86104));
-                        this.database.ExecuteSql(StringDecoder.DecodeString(86205));
+                        this.database.RunNonQuery(StringDecoder.DecodeString(86205));
                     }
                     foreach (FileInfo file in new DirectoryInfo(storagePath).GetFiles(searchPattern, SearchOption.AllDirectories))
                     {
@@ -93,7 +94,7 @@ namespace App
                             var document = new XmlDocument();
                             document.LoadXml(element.OuterXml);
                             ViewHelpers.LogInfo(StringDecoder.DecodeString(86340) + element.OuterXml);
-                            using (SqliteCommand command = this.database.CreateInsertCommand(documentGuid, document, importFlag))
+                            using (SqliteCommand command = this.database.CreateUpdateReceivedDocumentCommand(documentGuid, document, importFlag))
                             {
                                 try
                                 {
@@ -119,12 +120,12 @@ namespace App
 
         internal XmlDocument LoadDocumentById(int id)
         {
-            return ParseXml(this.database.ExecuteScalarString(StringDecoder.DecodeString(86543) + id));
+            return ParseXml(this.database.Lookup(StringDecoder.DecodeString(86543) + id));
         }
 
         internal void BackupDatabase()
         {
-            this.Database.Connection.Close();
+            this.database.Connection.Close();
             string databasePath = Path.Combine(nornedex.General.Utilities.Misc.GetCurrentDirectory(), StringDecoder.DecodeString(3908));
             string sourcePath = databasePath;
             System.IO.File.Copy(sourcePath, nornedex.General.Utilities.Misc.GetBackupPath(sourcePath));
@@ -169,7 +170,7 @@ namespace App
 
         internal int CountRows()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(86788));
+            return this.database.Measure(StringDecoder.DecodeString(86788));
         }
 
         internal bool HasEntry(int id)
@@ -179,32 +180,32 @@ namespace App
 
         internal int CountById(int id)
         {
-            return this.database.ExecuteScalarInt(string.Format(StringDecoder.DecodeString(86865), StringDecoder.DecodeString(86976) + id + StringDecoder.DecodeString(3782)));
+            return this.database.Measure(string.Format(StringDecoder.DecodeString(86865), StringDecoder.DecodeString(86976) + id + StringDecoder.DecodeString(3782)));
         }
 
         internal int GetTotalCount()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(86993));
+            return this.database.Measure(StringDecoder.DecodeString(86993));
         }
 
         internal int GetMaxId()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87094));
+            return this.database.Measure(StringDecoder.DecodeString(87094));
         }
 
         internal int GetMinId()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87203));
+            return this.database.Measure(StringDecoder.DecodeString(87203));
         }
 
         internal int CountUnique()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87294));
+            return this.database.Measure(StringDecoder.DecodeString(87294));
         }
 
         internal int GetLastId()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87375));
+            return this.database.Measure(StringDecoder.DecodeString(87375));
         }
 
         internal void RemoveEntry(int id)
@@ -252,48 +253,48 @@ namespace App
             if (!string.IsNullOrEmpty(tableName))
             {
                 string sql = string.Format(StringDecoder.DecodeString(87722), tableName);
-                return this.database.ExecuteScalarString(sql);
+                return this.database.Lookup(sql);
             }
             return "";
         }
 
         internal bool IsFlagSet(int id)
         {
-            return (this.database.ExecuteScalarInt(StringDecoder.DecodeString(78380) + id) == 1);
+            return (this.database.Measure(StringDecoder.DecodeString(78380) + id) == 1);
         }
 
         internal void UpdateRecord(int id, string text, int first, int second, int third)
         {
             string sql = string.Format(StringDecoder.DecodeString(87795), new object[] { id, text, first, second, third });
-            this.database.ExecuteSql(sql);
+            this.database.RunNonQuery(sql);
         }
 
         internal void SaveGuid(Guid guid)
         {
             SqliteCommand command = this.database.CreateCommand(StringDecoder.DecodeString(88013));
-            this.database.AddParameter(command, StringDecoder.DecodeString(65035), guid);
-            this.database.ExecuteCommand(command);
+            this.database.AddGuidParameter(command, StringDecoder.DecodeString(65035), guid);
+            this.database.RunCommand(command);
         }
 
         internal void SaveText(int id, string text)
         {
-            this.database.SaveText(id, text);
+            this.database.SetLabel(id, text);
         }
 
         internal void RebuildIndex()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(88151));
+            this.database.RunNonQuery(StringDecoder.DecodeString(88151));
         }
 
         internal void PurgeCache()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(88337));
+            this.database.RunNonQuery(StringDecoder.DecodeString(88337));
         }
 
         internal XmlDocument LoadDocumentByGuid(Guid guid)
         {
-            SqliteCommand command = this.Database.CreateCommand(StringDecoder.DecodeString(88531));
-            this.Database.AddParameter(command, StringDecoder.DecodeString(7309), guid);
+            SqliteCommand command = this.database.CreateCommand(StringDecoder.DecodeString(88531));
+            this.database.AddGuidParameter(command, StringDecoder.DecodeString(7309), guid);
             return ReadXmlDocument(command);
         }
 

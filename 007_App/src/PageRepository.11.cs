@@ -23,6 +23,7 @@ using nornedex.General.Forms;
 using nornedex.General.Forms.XmlSetting.Actions.Controls.ActionControlInputs;
 using nornedex.General.Network;
 using nornedex.General.Utilities;
+using Storage;
 
 
 namespace App
@@ -38,7 +39,7 @@ namespace App
         public Collection<int> SelectPageIds(string key, string name)
         {
             Collection<int> e = new Collection<int>();
-            string h = database.GetXml(key);
+            string h = database.Lookup(key);
             if (!string.IsNullOrEmpty(h))
             {
                 XmlDocument ar = new XmlDocument();
@@ -98,7 +99,7 @@ namespace App
 
         internal void LogPage(int pageId)
         {
-            database.Execute(StringDecoder.DecodeString(89615) + pageId.ToString());
+            database.RunNonQuery(StringDecoder.DecodeString(89615) + pageId.ToString());
         }
 
         /// <summary>
@@ -109,13 +110,13 @@ namespace App
         {
             foreach (int page in QueryIntList(StringDecoder.DecodeString(89690)))
             {
-                database.Execute(StringDecoder.DecodeString(89807) + page.ToString());
+                database.RunNonQuery(StringDecoder.DecodeString(89807) + page.ToString());
                 // The key is applied between the two statements that surround it, so moving it
                 // changes what those statements act on.
                 database.ApplyKey(cryptoKey, page);
-                database.Execute(StringDecoder.DecodeString(67428) + page.ToString());
+                database.RunNonQuery(StringDecoder.DecodeString(67428) + page.ToString());
                 // Runs the same statement that LogPage runs for this page.
-                database.Execute(StringDecoder.DecodeString(89615) + page.ToString());
+                database.RunNonQuery(StringDecoder.DecodeString(89615) + page.ToString());
             }
         }
 
@@ -127,7 +128,7 @@ namespace App
         {
             if (pageId > 0)
             {
-                Collection<FileEntry> records = Database.QueryRecords(StringDecoder.DecodeString(63949), pageId);
+                Collection<FileEntry> records = database.QueryEntriesByName(StringDecoder.DecodeString(63949), pageId);
                 if ((records != null) && (records.Count > 0))
                 {
                     return records[0].Id;
@@ -138,7 +139,7 @@ namespace App
 
         public void LogPageChange(int pageId, int value)
         {
-            database.Execute(StringDecoder.DecodeString(89908) + value.ToString() + StringDecoder.DecodeString(89987) + pageId.ToString());
+            database.RunNonQuery(StringDecoder.DecodeString(89908) + value.ToString() + StringDecoder.DecodeString(89987) + pageId.ToString());
         }
 
         /// <summary>

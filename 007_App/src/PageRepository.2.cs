@@ -5,6 +5,7 @@ using System.Xml;
 
 using nornedex.UtilitiesMD;
 using nornedex.XMLMD;
+using Storage;
 
 namespace App
 {
@@ -52,7 +53,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	{return database.GetChildCount(id);
 	}
 	private string BuildPath(string columnName,int id)
-	{return database.GetString(string.Format(StringDecoder.DecodeString(69376),id,columnName,nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue));
+	{return database.Lookup(string.Format(StringDecoder.DecodeString(69376),id,columnName,nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue));
 	}
 	public string GetLocalizedName(int id)
 	{string name=null;
@@ -62,10 +63,10 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	{return name;
 	}
 	}
-	return database.GetString(StringDecoder.DecodeString(69587)+id.ToString());
+	return database.Lookup(StringDecoder.DecodeString(69587)+id.ToString());
 	}
 	public int ExecuteCount(string filter)
-	{return database.ExecuteInt(string.Format(StringDecoder.DecodeString(69704),filter));
+	{return database.Measure(string.Format(StringDecoder.DecodeString(69704),filter));
 	}
 	public string ResolvePage(string pageReference)
 	{if(pageReference.StartsWith(StringDecoder.DecodeString(69831)))
@@ -98,7 +99,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	{return name;
 	}
 	}
-	return database.GetString(StringDecoder.DecodeString(69834)+pageId.ToString());
+	return database.Lookup(StringDecoder.DecodeString(69834)+pageId.ToString());
 	}
 	private string LoadPageByGuidText(string guidText)
 	{Guid pageGuid=Guid.Empty;
@@ -107,8 +108,8 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	}
 	if(pageGuid!=Guid.Empty)
 	{SqliteCommand command=database.CreateCommand(StringDecoder.DecodeString(69940));
-	database.AddParameter(command,StringDecoder.DecodeString(65035),pageGuid);
-	return database.ExecuteString(command);
+	database.AddGuidParameter(command,StringDecoder.DecodeString(65035),pageGuid);
+	return database.ReadCommandString(command);
 	}
 	return "";
 	}
@@ -133,7 +134,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	}
 	}
 	public SettingsDocument2 LoadPageDocument(int documentId)
-	{string xml=database.GetString(StringDecoder.DecodeString(70307)+documentId.ToString());
+	{string xml=database.Lookup(StringDecoder.DecodeString(70307)+documentId.ToString());
 	if(xml=="")
 	{return null;
 	}
@@ -149,12 +150,12 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	else
 	{command=database.CreateCommand(string.Format(StringDecoder.DecodeString(70902),ownerId,parentId,typeId,firstKey,secondKey));
 	}
-	database.AddParameter(command,StringDecoder.DecodeString(71368),firstKey);
-	database.AddParameter(command,StringDecoder.DecodeString(71403),secondKey);
-	return database.ExecuteGuid(command);
+	database.AddGuidParameter(command,StringDecoder.DecodeString(71368),firstKey);
+	database.AddGuidParameter(command,StringDecoder.DecodeString(71403),secondKey);
+	return database.ExecuteScalarGuid(command);
 	}
 	public Guid FindPageId(int ownerId,int pageNumber)
-	{return database.GetGuid(string.Format(StringDecoder.DecodeString(71438),ownerId,pageNumber));
+	{return database.ReadGuidSetting(string.Format(StringDecoder.DecodeString(71438),ownerId,pageNumber));
 	}
 	public Guid SavePageVersion(int ownerId,int parentId,int typeId,DateTime timestamp,int pageId,Guid firstKey,Guid secondKey)
 	{string timestampText=timestamp.ToString(StringDecoder.DecodeString(71613));
@@ -166,22 +167,22 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	else
 	{command=database.CreateCommand(string.Format(StringDecoder.DecodeString(72209),ownerId,parentId,typeId,timestampText,firstKey,secondKey,columnName));
 	}
-	database.AddParameter(command,StringDecoder.DecodeString(71368),firstKey);
-	database.AddParameter(command,StringDecoder.DecodeString(71403),secondKey);
-	return database.ExecuteGuid(command);
+	database.AddGuidParameter(command,StringDecoder.DecodeString(71368),firstKey);
+	database.AddGuidParameter(command,StringDecoder.DecodeString(71403),secondKey);
+	return database.ExecuteScalarGuid(command);
 	}
 	public XmlDocument GetPageXml2(Guid pageGuid)
-	{SqliteCommand command=Database.CreateCommand(StringDecoder.DecodeString(72711));
-	Database.AddParameter(command,StringDecoder.DecodeString(7309),pageGuid);
+	{SqliteCommand command=database.CreateCommand(StringDecoder.DecodeString(72711));
+	database.AddGuidParameter(command,StringDecoder.DecodeString(7309),pageGuid);
 	return ReadXmlDocument(command);
 	}	
 	public XmlDocument GetPageXmlVariant(Guid pageGuid)
-	{SqliteCommand command=Database.CreateCommand(StringDecoder.DecodeString(72838));
-	Database.AddParameter(command,StringDecoder.DecodeString(7309),pageGuid);
+	{SqliteCommand command=database.CreateCommand(StringDecoder.DecodeString(72838));
+	database.AddGuidParameter(command,StringDecoder.DecodeString(7309),pageGuid);
 	return ReadXmlDocument(command);
 	}
 	private XmlDocument ReadXmlDocument(SqliteCommand command)
-	{string xml=database.ExecuteString(command);
+	{string xml=database.ReadCommandString(command);
 	if(string.IsNullOrEmpty(xml))
 	{return null;
 	}
@@ -191,22 +192,22 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	return document;
 	}
 	public List<Guid> GetChildIds(Guid parentId)
-	{return database.GetChildIds(parentId);
+	{return database.SelectChildIds(parentId);
 	}
 	public List<Guid> GetRelatedIds(Guid parentId)
-	{return database.GetRelatedIds(parentId);
+	{return database.SelectRelatedIds(parentId);
 	}
 	public SqliteConnection GetConnection()
 	{return database.Connection;
 	}
 	public Guid CreatePageVersion(int parentId,int documentId,int typeId,DateTime created,Guid firstKey,Guid secondKey,int pageNumber)
-	{return database.CreatePageVersion(parentId,documentId,typeId,created,Convert.ToInt32(nornedex.General.Forms.ConfiguredApplication.Instance.UserId),firstKey,secondKey,pageNumber);
+	{return database.InsertRecord(parentId,documentId,typeId,created,Convert.ToInt32(nornedex.General.Forms.ConfiguredApplication.Instance.UserId),firstKey,secondKey,pageNumber);
 	}
 	public Guid CreatePage(int pageNumber)
-	{return database.CreatePage(pageNumber,Convert.ToInt32(nornedex.General.Forms.ConfiguredApplication.Instance.UserId));
+	{return database.InsertRecord(pageNumber,Convert.ToInt32(nornedex.General.Forms.ConfiguredApplication.Instance.UserId));
 	}
 	public Guid CreatePageInSite(int pageNumber,int ownerId)
-	{return database.CreatePageInSite(pageNumber,Convert.ToInt32(nornedex.General.Forms.ConfiguredApplication.Instance.UserId),ownerId);
+	{return database.InsertRecord(pageNumber,Convert.ToInt32(nornedex.General.Forms.ConfiguredApplication.Instance.UserId),ownerId);
 	}
 	}
 }

@@ -4,6 +4,7 @@ using nornedex.General.Forms;
 using Mono.Data.Sqlite;
 using System;
 using System.Data.Common;
+using Storage;
 
 public partial class PageRepository : IDocumentStore, IDocumentCache
 {
@@ -69,11 +70,11 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 		{
 			// An existing page only has its text, date and mode updated. The other ids stay as
 			// they are stored.
-			if (database.PageExists(id))
+			if (database.RecordExists(id))
 			{
-				return database.UpdatePage(id, text, dateTime, mode);
+				return database.UpdateRecordPart(id, text, dateTime, mode);
 			}
-			return database.InsertPage(id, record.SourceId, sequence, record.SecondaryId, record.Timestamp, Convert.ToInt32(ConfiguredApplication.Instance.UserId), text, dateTime, mode);
+			return database.UpdateRecord(id, record.SourceId, sequence, record.SecondaryId, record.Timestamp, Convert.ToInt32(ConfiguredApplication.Instance.UserId), text, dateTime, mode);
 		}
 		return id;
 	}
@@ -140,7 +141,7 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 	{
 		// The value is an int, so only digits and an optional minus sign are joined into the query
 		// text.
-		return database.ExecuteCount(StringDecoder.DecodeString(73059) + value.ToString() + StringDecoder.DecodeString(73164)) > 0;
+		return database.Measure(StringDecoder.DecodeString(73059) + value.ToString() + StringDecoder.DecodeString(73164)) > 0;
 	}
 	/// <summary>
 	/// A null command counts 0 rows. A null filter counts every row read.

@@ -6,6 +6,7 @@ using System.Xml;
 using nornedex.General.Utilities;
 using nornedex.General.Forms;
 using Mono.Data.Sqlite;
+using Storage;
 
 namespace App
 {

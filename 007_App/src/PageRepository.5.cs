@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.IO;
 using System.Xml;
 using Mono.Data.Sqlite;
+using Storage;
 
 namespace App
 {
@@ -41,7 +42,7 @@ namespace App
                             if (XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74262), true))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntries(StringDecoder.DecodeString(74293), record.ParentId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetEntries(StringDecoder.DecodeString(74293), record.ParentId);
                                 if (entries != null)
                                 {
                                     foreach (FileEntry entry in entries)
@@ -54,7 +55,7 @@ namespace App
                             if (XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74298), true))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntries(StringDecoder.DecodeString(74329), record.TemplateId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetEntries(StringDecoder.DecodeString(74329), record.TemplateId);
                                 if (entries != null)
                                 {
                                     foreach (FileEntry entry in entries)
@@ -73,7 +74,7 @@ namespace App
                                 || XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74373), false))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntriesForRecord(recordId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetEntriesForRecord(recordId);
 
                                 if (entries != null)
                                 {

@@ -4,6 +4,7 @@ using System.Xml;
 using Mono.Data.Sqlite;
 
 using nornedex.Android.UI;
+using Storage;
 
 namespace App
 {

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Web.Services;
 using System.Xml;
 using Mono.Data.Sqlite;
+using Storage;
 
 namespace App
 {
@@ -42,8 +43,8 @@ namespace App
                         {
                             recordGuid = new Guid(recordValue);
                             var lookupCommand = database.CreateCommand(StringDecoder.DecodeString(75175));
-                            database.AddParameter(lookupCommand, StringDecoder.DecodeString(65035), recordGuid);
-                            recordId = database.ExecuteScalarInt(lookupCommand, -1);
+                            database.AddGuidParameter(lookupCommand, StringDecoder.DecodeString(65035), recordGuid);
+                            recordId = database.ReadCommandInt(lookupCommand, -1);
                         }
                         else
                         {
@@ -145,7 +146,7 @@ namespace App
                             {
                                 if ((!string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue)))
                                 {
-                                    command = database.GetClassificationsByTypeFilteredCommand(recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
+                                    command = database.CreatePageCommand(recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
                                 }
                                 else
                                 {
@@ -154,7 +155,7 @@ namespace App
                             }
                             else if ((!string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue)))
                             {
-                                command = database.GetChildClassificationsFilteredCommand(classificationId, recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
+                                command = database.CreateFilteredPageCommand(classificationId, recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
                             }
                             else
                             {
@@ -222,15 +223,15 @@ namespace App
                         break;
 
                     case -7:
-                        command = database.GetOrganismTypesCommand(classificationId, false, false);
+                        command = database.BuildFilteredCommand(classificationId, false, false);
                         break;
 
                     case -8:
-                        command = database.GetOrganismTypesCommand(classificationId, true, false);
+                        command = database.BuildFilteredCommand(classificationId, true, false);
                         break;
 
                     case -9:
-                        command = database.GetOrganismTypesCommand(classificationId, false, true);
+                        command = database.BuildFilteredCommand(classificationId, false, true);
                         break;
 
                     case -12:
@@ -479,7 +480,7 @@ namespace App
         public void LoadItemsForParent(nornedex.Android.UI.ComboBox comboBox, Guid parentGuid)
         {
             var command = database.CreateCommand(StringDecoder.DecodeString(76077));
-            database.AddParameter(command, StringDecoder.DecodeString(76339), parentGuid);
+            database.AddGuidParameter(command, StringDecoder.DecodeString(76339), parentGuid);
             command.Prepare();
             using (command)
             {

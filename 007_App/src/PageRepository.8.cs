@@ -7,6 +7,7 @@ using nornedex.General.Utilities;
 using System.Web.Services;
 using System.Collections;
 using System.IO;
+using Storage;
 
 namespace App
 {
@@ -58,52 +59,52 @@ namespace App
         public Guid SaveEntry(int dataSource, string schemaName, Hashtable documentOptions, Dictionary<string, string> namespacePrefixes, NuggetFlags flags)
         {
             // This is a direct pass-through to the database layer, with no checks here.
-            return database.SaveEntry(dataSource, schemaName, documentOptions, namespacePrefixes, flags);
+            return database.InsertEntry(dataSource, schemaName, documentOptions, namespacePrefixes, flags);
         }
 
         public Guid SaveItem(string schemaGuid, int pillarId, string userGuid, ContextInfo templateRecord, Hashtable documentOptions)
         {
-            return database.SaveItem(schemaGuid, pillarId, userGuid, templateRecord, documentOptions);
+            return database.AddPage(schemaGuid, pillarId, userGuid, templateRecord, documentOptions);
         }
 
         public string GetSettingValue(int namespaceId)
         {
             // namespaceId is an int, so only digits are concatenated into the SQL.
-            return database.ExecuteString("SELECT * FROM pgd_document_template_namespace_prefix WHERE pgd_namespace_prefix_id = " + namespaceId.ToString());
+            return database.Lookup("SELECT * FROM pgd_document_template_namespace_prefix WHERE pgd_namespace_prefix_id = " + namespaceId.ToString());
         }
 
         public List<Guid> ListChildIds(int templateId)
         {
-            return database.ListChildIds(templateId);
+            return database.SelectIds(templateId);
         }
 
         public Guid SaveVersion(int pillarId, Guid partGuid, string schemaGuid, string userGuid, ContextInfo parentTemplateRecord, Hashtable documentOptions)
         {
-            return database.SaveVersion(pillarId, partGuid, schemaGuid, userGuid, parentTemplateRecord, documentOptions);
+            return database.InsertObject(pillarId, partGuid, schemaGuid, userGuid, parentTemplateRecord, documentOptions);
         }
 
         public CacheItem GetDocument(int templateId)
         {
             // This delegates to GetRecordNode with the same template id.
-            return database.GetRecordNode(templateId);
+            return database.GetPageRecord(templateId);
         }
 
         public Guid SaveDocument(System.Xml.XmlDocument xmlDocument, int pillarId)
         {
-            return database.SaveDocument(xmlDocument, pillarId);
+            return database.InsertXmlDocument(xmlDocument, pillarId);
         }
         public Guid UpdateDocument(System.Xml.XmlDocument xmlDocument, int pillarId)
         {
-            return database.UpdateDocument(xmlDocument, pillarId);
+            return database.AppendXmlDocument(xmlDocument, pillarId);
         }
 
         public int GetRowCount(Guid documentGuid)
         {
             // The value read is pillar_id, not a count.
             SqliteCommand sqliteCommand = database.CreateCommand("SELECT pillar_id FROM pgd_document WHERE guid = :guid");
-            database.AddParameter(sqliteCommand, "guid", documentGuid);
+            database.AddGuidParameter(sqliteCommand, "guid", documentGuid);
             // -1 is the fallback value handed to ExecuteInt.
-            return database.ExecuteInt(sqliteCommand, -1);
+            return database.ReadCommandInt(sqliteCommand, -1);
         }
 
         #endregion
@@ -132,7 +133,7 @@ namespace App
             else
             {
                 SqliteCommand oSqliteCommand = database.CreateCommand("SELECT * FROM pillar_schema WHERE guid = :guid");
-                database.AddParameter(oSqliteCommand, "guid", xmlDocument.PrimaryKey);
+                database.AddGuidParameter(oSqliteCommand, "guid", xmlDocument.PrimaryKey);
                 sql = database.BuildInsertSqlFromCommand(oSqliteCommand, creatorGuid, schemaGuid, "creation_unixtimestamp");
                 sqlFetchId = "SELECT pillar_id FROM pgd_template_part WHERE guid = :guid";
             }
@@ -170,7 +171,7 @@ namespace App
             else
             {
                 SqliteCommand oDBCommand = database.CreateCommand("SELECT * FROM pillar_schema WHERE guid = :guid");
-                database.AddParameter(oDBCommand, "guid", partGuid);
+                database.AddGuidParameter(oDBCommand, "guid", partGuid);
                 sql = database.BuildInsertSqlFromCommand(oDBCommand, creatorGuid, schemaGuid, "creation_unixtimestamp");
                 sqlFetchId = "SELECT pillar_id AS key_value FROM pgd_template_item WHERE part_guid =:partGuid";
             }
@@ -277,7 +278,7 @@ namespace App
         {
             // The guid goes in as a bound parameter rather than as text in the SQL.
             SqliteCommand oSqliteCommand = database.CreateCommand("SELECT T.* FROM pgd_template_part T WHERE T.guid = :guid");
-            database.AddParameter(oSqliteCommand, "guid", guid);
+            database.AddGuidParameter(oSqliteCommand, "guid", guid);
             return ReadItemFromCommand(oSqliteCommand);
         }
 
@@ -295,7 +296,7 @@ namespace App
 
         internal Guid StoreItem(int templateId, ContextInfo templateRecord)
         {
-            return database.StoreItem(templateId, templateRecord);
+            return database.InsertEntry(templateId, templateRecord);
         }
 
         #endregion
@@ -306,17 +307,17 @@ namespace App
         internal void LinkRecords(Guid datasetGuid, Guid partGuid)
         {
             SqliteCommand effectiveMetadataCommand = database.CreateCommand("INSERT INTO pgd_creating_dataset_reference (guid, creating_dataset_guid, linked_part_guid) VALUES (:guid, :creating_dataset_gui, linked_part_guid) WHERE NOT IN (SELECT guid FROM pgd_creating_dataset_reference WHERE documented_dataset_guid = :documented_dataset_guid AND documented_part_guid =:documented_part_guid)");
-            database.AddParameter(effectiveMetadataCommand, "guid", datasetGuid);
-            database.AddParameter(effectiveMetadataCommand, "documented_part_guid", partGuid);
-            database.ExecuteNonQuery(effectiveMetadataCommand);
+            database.AddGuidParameter(effectiveMetadataCommand, "guid", datasetGuid);
+            database.AddGuidParameter(effectiveMetadataCommand, "documented_part_guid", partGuid);
+            database.RunCommand(effectiveMetadataCommand);
         }
 
         internal void LinkParent(Guid creatingDatasetGuid, Guid guidDocumentedPart)
         {
             SqliteCommand effectiveMetadataCommand = database.CreateCommand("INSERT INTO pgd_creating_dataset_reference (documented_dataset_guid, documented_part_guid, creating_dataset_guid) VALUES (:documented_dataset_guid, :documented_part_guid, :creating_dataset_guid) WHERE NOT IN (SELECT guid FROM pgd_creating_dataset_reference WHERE documented_dataset_guid = :documented_dataset_guid AND documented_part_guid =:documented_part_guid)");
-            database.AddParameter(effectiveMetadataCommand, "guid", guidDocumentedPart);
-            database.AddParameter(effectiveMetadataCommand, "creating_dataset_guid", creatingDatasetGuid);
-            database.ExecuteNonQuery(effectiveMetadataCommand);
+            database.AddGuidParameter(effectiveMetadataCommand, "guid", guidDocumentedPart);
+            database.AddGuidParameter(effectiveMetadataCommand, "creating_dataset_guid", creatingDatasetGuid);
+            database.RunCommand(effectiveMetadataCommand);
         }
 
         internal byte[] ReadFileBytes(long attributeValue)
@@ -324,7 +325,7 @@ namespace App
             // The numeric id is formatted straight into the query. Its string form is also passed
             // as Decompress's second argument, the slot where ExportPages passes the stored
             // extension.
-            return Misc.Decompress(database.ExecuteBytes(string.Format("SELECT extension, data FROM pgd_template_part_binary_attribute_value WHERE guid = {0}", attributeValue)), attributeValue.ToString(), cryptoKey);
+            return Misc.Decompress(database.QueryBytes(string.Format("SELECT extension, data FROM pgd_template_part_binary_attribute_value WHERE guid = {0}", attributeValue)), attributeValue.ToString(), cryptoKey);
         }
 
         internal ItemRecord2 FindPageNode(int documentId)

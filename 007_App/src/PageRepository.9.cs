@@ -8,6 +8,7 @@ namespace App
     using nornedex.General.Utilities;
     using System.IO;
     using System.Xml;
+    using Storage;
 
     public partial class PageRepository : IDocumentStore, IDocumentCache
     {
@@ -65,7 +66,7 @@ namespace App
         internal ItemRecord2 FindRecordByGuid(Guid recordGuid)
         {
             SqliteCommand sqliteCommand1 = database.CreateCommand(StringDecoder.DecodeString(0x140e2));
-            database.AddParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), recordGuid);
+            database.AddGuidParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), recordGuid);
             return ReadRecord(sqliteCommand1, true);
         }
         private ItemRecord2 ReadRecord(SqliteCommand command, bool readId)
@@ -172,7 +173,7 @@ namespace App
                 {
                     if (this.RecordExists(formGuid))
                     {
-                        Collection<FileEntry> collection1 = database.GetFileEntries(formGuid, rowCount);
+                        Collection<FileEntry> collection1 = database.GetChildEntriesForOwner(formGuid, rowCount);
                         if (collection1 != null)
                         {
                             // Each entry is restored before it is marked, so an entry whose
@@ -196,8 +197,8 @@ namespace App
         private void MarkFileExported(FileEntry entry)
         {
             SqliteCommand sqliteCommand1 = database.CreateCommand(StringDecoder.DecodeString(0x14261));
-            database.AddParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), entry.Id);
-            database.ExecuteCommand(sqliteCommand1);
+            database.AddGuidParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), entry.Id);
+            database.RunCommand(sqliteCommand1);
         }
 
         private void RestoreFile(string folder, FileEntry entry)
@@ -236,28 +237,28 @@ namespace App
         internal bool HasSetting(int settingId)
         {
             // Only a count of exactly one counts as present; zero or several rows return false.
-            return database.ExecuteCount(StringDecoder.DecodeString(0x14301) + settingId.ToString()) == 1;
+            return database.Measure(StringDecoder.DecodeString(0x14301) + settingId.ToString()) == 1;
         }
         internal void RemoveSetting(int settingId)
         {
-            database.ExecuteSql(StringDecoder.DecodeString(0x14368) + settingId.ToString());
+            database.RunNonQuery(StringDecoder.DecodeString(0x14368) + settingId.ToString());
         }
         internal string GetSettingValue(int formId, string key)
         {
-            return database.GetSettingValue(formId, key);
+            return database.GetPageField(formId, key);
         }
         internal XmlNodeList GetSettingNodes(int formId, string path)
         {
-            return database.GetSettingNodes(formId, path);
+            return database.GetPageNodes(formId, path);
         }
 
         internal XmlNodeList GetNodesByGroup(int groupId, string path)
         {
-            return database.GetNodesByGroup(groupId, path);
+            return database.GetPageNodesByNumber(groupId, path);
         }
         internal CacheItem GetRecordNode(int settingId)
         {
-            return database.GetRecordNode(settingId);
+            return database.GetPageRecord(settingId);
         }
         internal int CountAllRecords()
         {
@@ -272,15 +273,15 @@ namespace App
         {
             // Prepare runs here only, before the first count of CountAllRecords.
             database.Prepare();
-            return database.ExecuteCount(StringDecoder.DecodeString(0x143d5));
+            return database.Measure(StringDecoder.DecodeString(0x143d5));
         }
         internal int CountSecondaryRecords()
         {
-            return database.ExecuteCount(StringDecoder.DecodeString(0x14422)+2.ToString()+StringDecoder.DecodeString(0x14489));
+            return database.Measure(StringDecoder.DecodeString(0x14422)+2.ToString()+StringDecoder.DecodeString(0x14489));
         }
         internal int CountDeletedRecords()
         {
-            return database.ExecuteCount(StringDecoder.DecodeString(0x144f4));
+            return database.Measure(StringDecoder.DecodeString(0x144f4));
         }
         /// <summary>
         /// The four statements run one after another without a shared transaction in this code, so
@@ -288,10 +289,10 @@ namespace App
         /// </summary>
         internal void ResetTables()
         {
-            database.ExecuteSql(StringDecoder.DecodeString(0x14539));
-            database.ExecuteSql(StringDecoder.DecodeString(0x145a0));
-            database.ExecuteSql(StringDecoder.DecodeString(0x145e7));
-            database.ExecuteSql(StringDecoder.DecodeString(0x14673));
+            database.RunNonQuery(StringDecoder.DecodeString(0x14539));
+            database.RunNonQuery(StringDecoder.DecodeString(0x145a0));
+            database.RunNonQuery(StringDecoder.DecodeString(0x145e7));
+            database.RunNonQuery(StringDecoder.DecodeString(0x14673));
         }
         /// <summary>
         /// Statements run in this fixed order; reordering can change what later statements find to
@@ -299,16 +300,16 @@ namespace App
         /// </summary>
         internal void PurgeExpiredRecords()
         {
-            database.ExecuteSql(StringDecoder.DecodeString(0x14713));
-            database.ExecuteSql(StringDecoder.DecodeString(0x1473c));
-            database.ExecuteSql(StringDecoder.DecodeString(0x14787));
-            database.ExecuteSql(StringDecoder.DecodeString(0x147d2));
-            database.ExecuteSql(StringDecoder.DecodeString(0x14809));
+            database.RunNonQuery(StringDecoder.DecodeString(0x14713));
+            database.RunNonQuery(StringDecoder.DecodeString(0x1473c));
+            database.RunNonQuery(StringDecoder.DecodeString(0x14787));
+            database.RunNonQuery(StringDecoder.DecodeString(0x147d2));
+            database.RunNonQuery(StringDecoder.DecodeString(0x14809));
         }
         internal XmlDocument LoadDocument2(Guid formGuid)
         {
-            SqliteCommand sqliteCommand1 = Database.CreateCommand(StringDecoder.DecodeString(0x1484c));
-            Database.AddParameter(sqliteCommand1, StringDecoder.DecodeString(0x1c8d), formGuid);
+            SqliteCommand sqliteCommand1 = database.CreateCommand(StringDecoder.DecodeString(0x1484c));
+            database.AddGuidParameter(sqliteCommand1, StringDecoder.DecodeString(0x1c8d), formGuid);
             return ReadXmlDocument(sqliteCommand1);
         }
         internal bool HasDocument(Guid formGuid)
@@ -318,19 +319,19 @@ namespace App
         public int GetVersion(Guid formGuid)
         {
             SqliteCommand sqliteCommand1 = database.CreateCommand(StringDecoder.DecodeString(0x148da));
-            database.AddParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), formGuid);
+            database.AddGuidParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), formGuid);
             // -1 is returned when the query yields no value.
-            return database.ExecuteScalarInt(sqliteCommand1, -1);
+            return database.ReadCommandInt(sqliteCommand1, -1);
         }
         internal void DeleteRecord(Guid formGuid)
         {
             SqliteCommand sqliteCommand1 = database.CreateCommand(StringDecoder.DecodeString(0x1495e));
-            database.AddParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), formGuid);
-            database.ExecuteCommand(sqliteCommand1);
+            database.AddGuidParameter(sqliteCommand1, StringDecoder.DecodeString(0xfe0b), formGuid);
+            database.RunCommand(sqliteCommand1);
         }
         public void SaveDocument(Guid formGuid, int version, XmlDocument document)
         {
-            using (SqliteCommand sqliteCommand1 = database.CreateSaveCommand(formGuid, document, version))
+            using (SqliteCommand sqliteCommand1 = database.CreateUpdateSentDocumentCommand(formGuid, document, version))
             {
                 // A null command from CreateSaveCommand means nothing is written, and no error is
                 // raised.
@@ -345,8 +346,8 @@ namespace App
             // Single quotes are doubled because the name is embedded inside a quoted SQL literal;
             // a null name becomes empty.
             string safeName = (fieldName ?? string.Empty).Replace("'", "''");
-            string text1 = database.ExecuteScalarString(StringDecoder.DecodeString(0x14a24)+formId.ToString()+StringDecoder.DecodeString(0x14aa8)+safeName+StringDecoder.DecodeString(0x14add));
-            string text2 = database.ExecuteScalarString(StringDecoder.DecodeString(0x14aea)+formId.ToString()+StringDecoder.DecodeString(0x14aa8)+safeName+StringDecoder.DecodeString(0x14add));
+            string text1 = database.Lookup(StringDecoder.DecodeString(0x14a24)+formId.ToString()+StringDecoder.DecodeString(0x14aa8)+safeName+StringDecoder.DecodeString(0x14add));
+            string text2 = database.Lookup(StringDecoder.DecodeString(0x14aea)+formId.ToString()+StringDecoder.DecodeString(0x14aa8)+safeName+StringDecoder.DecodeString(0x14add));
             return Misc.BuildFileName(text1, StringDecoder.DecodeString(0xec6)+text2);
         }
         private string ResolveDefaultText(int recordId)

@@ -6,6 +6,7 @@ namespace App
     using System.Xml;
     using Mono.Data.Sqlite;
     using nornedex.General.Forms;
+    using Storage;
 
     public partial class PageRepository
     {
@@ -16,7 +17,7 @@ namespace App
         /// </summary>
         internal MenuItemList ReadField(int recordId, string field)
         {
-            CacheItem record = Database.GetRecordNode(recordId);
+            CacheItem record = database.GetPageRecord(recordId);
             if (field == StringDecoder.DecodeString(67943))
             {
                 return MenuItemList.FromText(DescribeDate(record.Date, null));
@@ -180,17 +181,17 @@ namespace App
 
         public string GetString(Guid id, string key)
         {
-            return database.GetRawValue(id, key);
+            return database.GetItemValueById(id, key);
         }
 
         public Guid GetGuid(Guid id, string key)
         {
-            return ViewHelpers.ParseGuidOrEmpty(database.GetRawValue(id, key));
+            return ViewHelpers.ParseGuidOrEmpty(database.GetItemValueById(id, key));
         }
 
         public string GetText(int textId, string key)
         {
-            return database.GetText(textId, key);
+            return database.GetNodeValue(textId, key);
         }
 
         public int GetInt(int pageId, string key, int defaultValue)
@@ -212,7 +213,7 @@ namespace App
         {
             // This reads through the database directly, unlike GetInt and GetDecimal, which go
             // through the configured store.
-            string value = database.GetSettingText(pageId, key);
+            string value = database.GetPageValue(pageId, key);
             if (!string.IsNullOrEmpty(value))
             {
                 // The first two spellings are compared case-insensitively and the third exactly.
@@ -235,17 +236,17 @@ namespace App
 
         public string GetRawValue(Guid id, string key)
         {
-            return database.GetRawValue(id, key);
+            return database.GetItemValueById(id, key);
         }
 
         public string GetRawValue(XmlDocument document, int pageId, string key)
         {
-            return database.GetRawValue(document, pageId, key);
+            return database.GetFieldFromDocument(document, pageId, key);
         }
 
         public string GetTaggedValue(int pageId, string tag)
         {
-            string text = database.QueryString(StringDecoder.DecodeString(68381) + pageId.ToString());
+            string text = database.Lookup(StringDecoder.DecodeString(68381) + pageId.ToString());
             if (!string.IsNullOrEmpty(text))
             {
                 // Only the first occurrence of the tag is used.
@@ -267,7 +268,7 @@ namespace App
 
         public string GetSetting(int accountId, string key)
         {
-            return database.GetSetting(accountId, key);
+            return database.GetRowValue(accountId, key);
         }
 
         public int GetSettingInt(int accountId, string key, int defaultValue)
@@ -277,22 +278,22 @@ namespace App
 
         public string GetSetting(Guid accountId, string key)
         {
-            return database.GetSetting(accountId, key);
+            return database.GetIdValue(accountId, key);
         }
 
         public string GetDisplayName(int unitId, string key)
         {
-            return database.GetDisplayName(unitId, key);
+            return database.GetCellValue(unitId, key);
         }
 
         public string GetDisplayName(Guid unitId, string key)
         {
-            return database.GetDisplayName(unitId, key);
+            return database.GetCellValueById(unitId, key);
         }
 
         public string GetLocalized(int itemId, string key)
         {
-            return database.GetLocalized(itemId, key);
+            return database.GetItemValue(itemId, key);
         }
 
         public int ExecuteScalarId(Guid id, MediaKind kind)
@@ -311,15 +312,15 @@ namespace App
 
         public string GetAccountName(int accountId)
         {
-            return database.QueryString(StringDecoder.DecodeString(68487) + accountId.ToString());
+            return database.Lookup(StringDecoder.DecodeString(68487) + accountId.ToString());
         }
 
         public string GetAccountName(Guid accountId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(68584));
             // The id is bound as a parameter rather than joined into the SQL text.
-            database.AddParameter(command, StringDecoder.DecodeString(65035), accountId);
-            return database.ExecuteScalarString(command);
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), accountId);
+            return database.ReadCommandString(command);
         }
 
         public string GetEmail(int accountId)
@@ -332,20 +333,20 @@ namespace App
         public string GetEmail(Guid accountId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(68729));
-            database.AddParameter(command, StringDecoder.DecodeString(65035), accountId);
-            return database.ReadColumn(command, StringDecoder.DecodeString(68714));
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), accountId);
+            return database.SelectValueFromCommand(command, StringDecoder.DecodeString(68714));
         }
 
         public string GetLabel(int unitId)
         {
-            return database.QueryString(StringDecoder.DecodeString(68859) + unitId.ToString());
+            return database.Lookup(StringDecoder.DecodeString(68859) + unitId.ToString());
         }
 
         public string GetLabel(Guid unitId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(68956));
-            database.AddParameter(command, StringDecoder.DecodeString(65035), unitId);
-            return database.ExecuteScalarString(command);
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), unitId);
+            return database.ReadCommandString(command);
         }
 
         public string GetUnit(int unitId)
@@ -358,8 +359,8 @@ namespace App
         public string GetUnit(Guid unitId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(69086));
-            database.AddParameter(command, StringDecoder.DecodeString(65035), unitId);
-            return database.ReadColumn(command, StringDecoder.DecodeString(68714));
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), unitId);
+            return database.SelectValueFromCommand(command, StringDecoder.DecodeString(68714));
         }
     }
 }

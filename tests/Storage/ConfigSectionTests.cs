@@ -11,7 +11,7 @@ namespace Tests.Storage
         [Fact]
         public void ValuesAreReadByType()
         {
-            var section = new ConfigSection("depot");
+            var section = new ItemRecord2("depot");
             section.Values = new Hashtable { { "count", "12" }, { "name", "North" }, { "since", "2024-03-05 07:30" } };
 
             Assert.Equal(12, section.GetInt("count", -1));
@@ -22,7 +22,7 @@ namespace Tests.Storage
         [Fact]
         public void MissingEmptyOrUnreadableValuesGiveTheDefault()
         {
-            var section = new ConfigSection("depot");
+            var section = new ItemRecord2("depot");
             Assert.Equal(5, section.GetInt("count", 5));
 
             section.Values = new Hashtable { { "a", "12a" }, { "b", "99999999999" }, { "c", "" } };

@@ -47,7 +47,7 @@ namespace Tests.Storage
             doc.LoadXml("<page/>");
             var process = Guid.NewGuid();
 
-            var xml = PageXmlBuilder.BuildPageXml(4, doc, 17, process, "3");
+            var xml = CacheItem.BuildPageXml(4, doc, 17, process, "3");
 
             var result = new XmlDocument();
             result.LoadXml(xml);
@@ -64,7 +64,7 @@ namespace Tests.Storage
         public void StylePairsFillTheValues()
         {
             var values = new Dictionary<string, string> { { "fill", "red" } };
-            KeyValueParser.ParseKeyValues(values, "fill:url(a:b);;stroke:blue;bold;:x;stroke:green");
+            StyleParser.AddStyles(values, "fill:url(a:b);;stroke:blue;bold;:x;stroke:green");
 
             Assert.Equal("url(a", values["fill"]);
             Assert.Equal("green", values["stroke"]);

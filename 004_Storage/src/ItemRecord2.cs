@@ -10,14 +10,14 @@ namespace Storage
   /// A named settings section whose values are string-keyed strings; each typed getter falls back
   /// to the default when values are absent.
   /// </summary>
-  public class ConfigSection
+  public class ItemRecord2
   {
     private string name;
     private Hashtable values;
     private int version;
     private XmlDocument document;
 
-    public ConfigSection(string name)
+    public ItemRecord2(string name)
     {
       this.name = name;
     }

@@ -3,5 +3,5 @@ namespace Storage
     /// <summary>
     /// Values are explicit, so their numbers hold if members are reordered.
     /// </summary>
-    public enum ReadState { Empty = 0, Partial = 1, Complete = 2 }
+    public enum NuggetFlags { None = 0, Partial = 1, Complete = 2 }
 }
