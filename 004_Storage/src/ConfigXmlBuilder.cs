@@ -13,7 +13,7 @@ namespace Storage
     {
       // A null section gives an empty text, so the result is just the loaded template with no
       // added attributes.
-      string text = (section != null) ? section.GetString(StringTable.ReadString(1), "") : "";
+      string text = (section != null) ? section.ReadAttribute(StringTable.ReadString(1), "") : "";
       XmlDocument xmlDocument = new XmlDocument();
       xmlDocument.LoadXml(StringTable.ReadString(38));
       StringCollection stringCollection = Storage.ConfigXmlBuilder.SplitToCollection(text, StringTable.ReadString(61), "", '\n', true);

@@ -34,7 +34,7 @@ namespace Storage
       }
     }
 
-    public Hashtable Values
+    public Hashtable Properties
     {
       get
       {
@@ -57,6 +57,13 @@ namespace Storage
         this.version = value;
       }
     }
+
+    /// <summary>
+    /// The id of the stored row the section was read from, and the path of its file.
+    /// </summary>
+    public int RecordId { get; set; }
+
+    public string FilePath { get; set; }
 
     public XmlDocument Document
     {
@@ -89,7 +96,7 @@ namespace Storage
       return defaultValue;
     }
 
-    public string GetString(string key, string defaultValue)
+    public string ReadAttribute(string key, string defaultValue)
     {
       if (this.values != null)
       {

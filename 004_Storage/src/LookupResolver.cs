@@ -116,9 +116,9 @@ namespace Storage
                 // When the configured key is absent, the last section key whose lowercase form
                 // ends with the suffix replaces it; if none match, the original key is kept and
                 // GetInt returns -1.
-                if (!section.Values.ContainsKey(typeKey))
+                if (!section.Properties.ContainsKey(typeKey))
                 {
-                    foreach (DictionaryEntry entry in section.Values)
+                    foreach (DictionaryEntry entry in section.Properties)
                     {
                         if ((entry.Key.ToString().ToLower().EndsWith(StringTable.ReadString(124))))
                         {
@@ -279,7 +279,7 @@ namespace Storage
     /// <summary>
 	/// A pair of Results returned from a query or querypreferred
 	/// </summary>
-   public class IdentifiedValue
+   public class FileEntry
     {
         private Guid id;
         private string text;
@@ -288,13 +288,13 @@ namespace Storage
         /// <summary>
         /// Index keeps its default of 0 when this constructor is used.
         /// </summary>
-        public IdentifiedValue(Guid id, string text)
+        public FileEntry(Guid id, string text)
         {
             this.id = id;
             this.text = text;
         }
 
-        public IdentifiedValue(Guid id, string text, int index)
+        public FileEntry(Guid id, string text, int index)
         {
             this.id = id;
             this.text = text;
@@ -305,11 +305,24 @@ namespace Storage
 			get{ return id;}
 			set{ id = value;}
 		}
-		public string Text
+		public string FileName
 		{
 			get{ return text;}
 			set{ text = value;}
 		}
+
+        /// <summary>
+        /// What the app's screens show and sort the file by.
+        /// </summary>
+        public string Name { get; set; }
+        public string Description { get; set; }
+        public string Category { get; set; }
+        public string Kind { get; set; }
+        public string FileType { get; set; }
+        public string FieldName { get; set; }
+        public string Value { get; set; }
+        public int FileId { get; set; }
+        public int SortOrder { get; set; }
 
         /// <summary>
         /// Removes the separator followed by the guid from the serialized value.
@@ -330,7 +343,7 @@ namespace Storage
 		}
 
     }
-    public class ExtendedValue : IdentifiedValue
+    public class ExtendedValue : FileEntry
     {
         private int priority;
         private string label;

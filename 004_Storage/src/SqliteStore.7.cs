@@ -40,10 +40,10 @@ namespace Storage
             {
                 if (reader.Read())
                 {
-                    page.ParentIndex = ToInt32(reader["Width"]);
+                    page.ParentId = ToInt32(reader["Width"]);
                     page.LastPage = ToInt32(reader["Height"]);
                     page.FirstPage = ToInt32(reader["LostClips"]);
-                    page.Modified = ToDateTime(reader["Colours"]);
+                    page.Date = ToDateTime(reader["Colours"]);
                     page.Document = ToXmlDocument(reader["Images"]);
                     page.Version = reader["ClipHeight"] == DBNull.Value ? -1 : ToInt32(reader["ClipHeight"]);
                     page.Revision = reader["ClipAdjustment"] == DBNull.Value ? -1 : ToInt32(reader["ClipAdjustment"]);
@@ -150,7 +150,7 @@ FROM Compilations
             var sql = "UPDATE SharedFiles SET Colours=@colours WHERE id=@id;";
             using (var command = CreateCommand(sql))
             {
-                AddDateTimeParameter(command, "@colours", page.Modified);
+                AddDateTimeParameter(command, "@colours", page.Date);
                 AddInt32Parameter(command, "@id", recordId);
                 command.Prepare();
                 var affected = command.ExecuteNonQuery();
@@ -205,7 +205,7 @@ FROM Compilations
             return entries;
         }
 
-        public IdentifiedValue FindNamedEntry(XmlElement element, string columnName, int value, SqlLogCallback log, bool excludeSquare)
+        public FileEntry FindNamedEntry(XmlElement element, string columnName, int value, SqlLogCallback log, bool excludeSquare)
         {
             var sql = string.Format("SELECT SharedFiles.* FROM Compilations INNER JOIN SharedFiles ON id = compilation_id WHERE {0} = {1} AND enable_replacements = 1 AND FtpSource = 0", columnName, value);
             if (excludeSquare)
@@ -245,7 +245,7 @@ FROM Compilations
                             }
                         }
 
-                        return new IdentifiedValue(id, nameCode);
+                        return new FileEntry(id, nameCode);
                     }
                 }
             }
@@ -253,7 +253,7 @@ FROM Compilations
             return null;
         }
 
-        public IdentifiedValue FindFilteredEntry(bool exclude, XmlElement element, string columnName, SqliteStore.EntryCriteria criteria, SqlLogCallback log)
+        public FileEntry FindFilteredEntry(bool exclude, XmlElement element, string columnName, SqliteStore.EntryCriteria criteria, SqlLogCallback log)
         {
             var negation = exclude ? "NOT " : "";
             var condition = exclude ? string.Format(" AND SharedFiles." + columnName + " IS NULL OR {0}", criteria.Summary) : "";
@@ -313,7 +313,7 @@ ORDER BY RANDOM() LIMIT 1, 10
                             }
                         }
 
-                        return new IdentifiedValue(id, nameCode);
+                        return new FileEntry(id, nameCode);
                     }
                 }
             }
@@ -321,17 +321,17 @@ ORDER BY RANDOM() LIMIT 1, 10
             return null;
         }
 
-        public Collection<IdentifiedValue> GetChildEntries(int setId)
+        public Collection<FileEntry> GetChildEntries(int setId)
         {
             return QueryEntries("SELECT * FROM SharedFilesVirtualSets WHERE VirtualSets_id=" + setId.ToString());
         }
 
-        public Collection<IdentifiedValue> GetChildEntriesForOwner(Guid ownerId, int setId)
+        public Collection<FileEntry> GetChildEntriesForOwner(Guid ownerId, int setId)
         {
             return QueryEntries("SELECT * FROM SharedFilesVirtualSets WHERE VirtualSets_id=" + setId.ToString() + " AND SharedFiles_id NOT IN (SELECT id FROM CompilationVirtualSets)");
         }
 
-        public Collection<IdentifiedValue> GetEntriesByName(string columnName, int value)
+        public Collection<FileEntry> GetEntriesByName(string columnName, int value)
         {
             var sql = string.Format("SELECT * FROM SharedFilesVirtualSets WHERE VirtualSets_id IN (select id FROM VirtualSets WHERE {0} AND enable_replacements = 1)", columnName);
             if (value != -1)
@@ -342,7 +342,7 @@ ORDER BY RANDOM() LIMIT 1, 10
             return QueryEntries(sql);
         }
 
-        public Collection<IdentifiedValue> QueryEntriesByName(string columnName, int value)
+        public Collection<FileEntry> QueryEntriesByName(string columnName, int value)
         {
             var sql = string.Format("SELECT * FROM SharedFilesCFGUIDs WHERE CFGUID IN (select CFGUID FROM SharedFilesCFGUIDs WHERE {0})", columnName);
             if (value != -1)
@@ -353,7 +353,7 @@ ORDER BY RANDOM() LIMIT 1, 10
             return QueryEntries(sql);
         }
 
-        public Collection<IdentifiedValue> MergeEntriesByName(string columnName, int value)
+        public Collection<FileEntry> MergeEntriesByName(string columnName, int value)
         {
             var entries = GetEntriesByName(columnName, value);
             foreach (var entry in QueryEntriesByName(columnName, value))

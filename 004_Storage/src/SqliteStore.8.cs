@@ -20,10 +20,10 @@ namespace Storage
         /// </summary>
         /// <returns>The entries.</returns>
         /// <param name="pCommandText">Command text.</param>
-        private Collection<IdentifiedValue> QueryEntries(string pCommandText)
+        private Collection<FileEntry> QueryEntries(string pCommandText)
         {
             // Create the collection of entries to return.
-            var results = new Collection<IdentifiedValue>();
+            var results = new Collection<FileEntry>();
 
             // command text
             using (var command = CreateCommand(pCommandText))
@@ -40,7 +40,7 @@ namespace Storage
                         }
 
                         // Create the record
-                        var record = new IdentifiedValue(ToGuid(dataReader[StringTable.ReadString(5830)]), (string)dataReader[StringTable.ReadString(50488)], orientation);
+                        var record = new FileEntry(ToGuid(dataReader[StringTable.ReadString(5830)]), (string)dataReader[StringTable.ReadString(50488)], orientation);
                         results.Add(record);
                     }
                 }
@@ -181,7 +181,7 @@ namespace Storage
         /// </summary>
         /// <param name="pExternalOnly">If set to <c>true</c> external only.</param>
         /// <param name="pInternalOnly">If set to <c>true</c> internal only.</param>
-        public Collection<IdentifiedValue> GetEntries(bool pExternalOnly, bool pInternalOnly)
+        public Collection<FileEntry> GetEntries(bool pExternalOnly, bool pInternalOnly)
         {
             // Create the command text based on the parameters.
             string commandText = StringTable.ReadString(54197);
@@ -215,7 +215,7 @@ namespace Storage
         /// Gets the entries that match the criteria.
         /// </summary>
         /// <returns>The entries.</returns>
-        public Collection<IdentifiedValue> GetEntriesByCriteria(EntryCriteria contract)
+        public Collection<FileEntry> GetEntriesByCriteria(EntryCriteria contract)
         {
             // Get the ids that match the criteria.
             List<int> ids = GetIdsByCriteria(contract);

@@ -83,14 +83,40 @@ namespace Storage
         {
             this.index = index;
         }
-        public int Index { get => index; set => index = value; }
-        public int ParentIndex { get => parentIndex; set => parentIndex = value; }
+        public int Id { get => index; set => index = value; }
+        public int ParentId { get => parentIndex; set => parentIndex = value; }
         public int FirstPage { get => firstPage; set => firstPage = value; }
         public int LastPage { get => lastPage; set => lastPage = value; }
-        public System.DateTime Modified { get => modified; set => modified = value; }
+        public System.DateTime Date { get => modified; set => modified = value; }
         public System.Xml.XmlDocument Document { get => document; set => document = value; }
         public int Version { get => version; set => version = value; }
         public int Revision { get => revision; set => revision = value; }
+        /// <summary>
+        /// The record's other keys, as the app's screens read them.
+        /// </summary>
+        public int PageId { get; set; }
+        public int PageXmlId { get; set; }
+        public int AccountId { get; set; }
+        public int OwnerId { get; set; }
+        public int TemplateId { get; set; }
+        public int SourceId { get; set; }
+        public int SecondaryId { get; set; }
+        public int ListId { get; set; }
+        public int ConditionListId { get; set; }
+        public int CategoryId { get; set; }
+        public int StatusId { get; set; }
+        public int AuditId { get; set; }
+        public int AuditWorkListingId { get; set; }
+        public int Key { get; set; }
+        public int Tag { get; set; }
+        public int Sequence { get; set; }
+        public int PageIndex { get; set; }
+        public System.Guid PrimaryKey { get; set; }
+        public System.Guid SecondaryKey { get; set; }
+        public System.Guid TertiaryKey { get; set; }
+        public string Code { get; set; }
+        public string Description { get; set; }
+        public System.DateTime Created { get; set; }
         /// <summary>
         /// Retrieves the stored version from the document, if defined; otherwise -1.
         /// </summary>

@@ -121,11 +121,11 @@ namespace App
                 CacheItem entry = ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(Binding.ConfigId.ToString()));
                 string sourceKind = Binding.SourceKind;
                 if (sourceKind == StringDecoder.DecodeString(106168))
-                    values = ConfiguredApplication.theApp.Store.GetPrimary(entry.PrimaryKey).Values;
+                    values = ConfiguredApplication.theApp.Store.GetPrimary(entry.PrimaryKey).Properties;
                 else if (sourceKind == StringDecoder.DecodeString(106203))
-                    values = ConfiguredApplication.theApp.Store.GetSecondary(entry.SecondaryKey).Values;
+                    values = ConfiguredApplication.theApp.Store.GetSecondary(entry.SecondaryKey).Properties;
                 else if (sourceKind == StringDecoder.DecodeString(106238))
-                    values = ConfiguredApplication.theApp.Store.GetTertiary(entry.TertiaryKey).Values;
+                    values = ConfiguredApplication.theApp.Store.GetTertiary(entry.TertiaryKey).Properties;
                 sText = ComboBoxRow.ExpandTemplate(sText, values, null);
             }
 

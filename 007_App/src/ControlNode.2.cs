@@ -387,9 +387,9 @@ namespace App
                         {
                             WorkOrderActivity2 workOrder = (WorkOrderActivity2)(object)Activity;
                             CacheItem cacheItem = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(workOrder.WorkOrderId);
-                            if (cacheItem.Xml != null)
+                            if (cacheItem.Document != null)
                             {
-                                pageElement = (XmlElement)cacheItem.Xml.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
+                                pageElement = (XmlElement)cacheItem.Document.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
                             }
                         }
                         else if (Activity is WorkOrderActivity)
@@ -397,9 +397,9 @@ namespace App
                             if (nornedex.General.Forms.ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem != null)
                             {
                                 CacheItem cacheItem = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem((int)nornedex.General.Forms.ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Id);
-                                if (cacheItem.Xml != null)
+                                if (cacheItem.Document != null)
                                 {
-                                    pageElement = (XmlElement)cacheItem.Xml.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
+                                    pageElement = (XmlElement)cacheItem.Document.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);
                                 }
                             }
                         }

@@ -22,7 +22,7 @@ namespace App
             // record holds no data or the node has no binding name.
             CacheItem targetItem = ConfiguredApplication.Instance.Store.GetCacheItem(pDataRepeaterIndex);
 
-            if (targetItem.Data != null)
+            if (targetItem.Document != null)
             {
                 string fieldName = pNode.Element.GetAttribute(StringDecoder.DecodeString(105747));
 
@@ -38,7 +38,7 @@ namespace App
                     // exact special name is handled, and it writes the record's sequence number.
                     if (!field.StartsWith(StringDecoder.DecodeString(91903)))
                     {
-                        XmlElement foundTableRow = (XmlElement)targetItem.Data.SelectSingleNode(StringDecoder.DecodeString(164082) + field);
+                        XmlElement foundTableRow = (XmlElement)targetItem.Document.SelectSingleNode(StringDecoder.DecodeString(164082) + field);
                         if (foundTableRow != null)
                         {
                             // Clearing the row's attributes first means ApplyElementText reads
@@ -168,7 +168,7 @@ namespace App
                 }
                 if (targetDataModel != null)
                 {
-                    target = targetDataModel.Data;
+                    target = targetDataModel.Document;
                 }
             }
 

@@ -212,7 +212,7 @@ namespace App
 				CacheItem cache_item=ConfiguredApplication.Instance.Store.ConfigStore.GetCacheItem(ContextId2);
 				if (cache_item!=null)
 				{
-					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Data,StringDecoder.DecodeString(109279),-1);
+					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Document,StringDecoder.DecodeString(109279),-1);
 				}
 				ConfiguredApplication.Instance.WriteCache(key_name,entry_value,expiry,pbPersist,false);
 				string backup_key=BuildBackupKey();
@@ -298,7 +298,7 @@ namespace App
 			,int piSessionNo
 			)
 		{
-			string s=CacheItem.BuildXml(piSessionNo,pdoClaimOffStatic,piDisplayTag,pnPrimaryKey,psTagName);
+			string s=CacheItem.BuildPageXml(piSessionNo,pdoClaimOffStatic,piDisplayTag,pnPrimaryKey,psTagName);
 			ConfiguredApplication.Instance.Store.SaveSession(piSessionNo,s);
 		}
 

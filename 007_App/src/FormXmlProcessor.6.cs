@@ -259,7 +259,7 @@ namespace App
 			if (item == null)
 				return Guid.Empty;
 
-			string itemKey = item.GetAttribute(StringDecoder.DecodeString(180201), "");
+			string itemKey = item.ReadAttribute(StringDecoder.DecodeString(180201), "");
 			int formId = XmlHelper.GetIntAttribute(el, StringDecoder.DecodeString(122624), -1);
 			if (string.IsNullOrEmpty(itemKey) || formId <= 0)
 				return Guid.Empty;

@@ -427,7 +427,7 @@ namespace App
                             if (!limited.Contains(pair.Key)) continue;
                         if (!showImages)
                         {
-                            ButtonEx button = CreateButton(entry.Caption,
+                            ButtonEx button = CreateButton(entry.Description,
                                                                                                        OnItemClicked,
                                                                                                        View,
                                                                                                        true);

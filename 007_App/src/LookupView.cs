@@ -78,7 +78,7 @@ namespace App
 				string format = ReadAttribute (StringDecoder.DecodeString (106388), "");
 				// The caption stays empty without a format, a record or a form layout.
 				if (!string.IsNullOrEmpty (format) && item != null && Layout != null) {
-					caption = Layout.FormatCaption (format, item.Fields, Activity, item.Document);
+					caption = Layout.FormatCaption (format, item.Properties, Activity, item.Document);
 				}
 				LabeledView.LabelText = caption;
 				return;

@@ -131,15 +131,15 @@ namespace App
                     string sourceType = this.Binding.SourceType;
                     if (sourceType == StringDecoder.DecodeString(106168))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFormData(entry.FormId).Values;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetPrimary(entry.PrimaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(106203))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordData(entry.Name).Values;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetSecondary(entry.SecondaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(106238))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetItemData(entry.ItemId).Values;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetTertiary(entry.TertiaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(88913))
                     {

@@ -136,7 +136,7 @@ namespace App
             }
             // Any other field name is used directly as an XPath over the record XML. Only the
             // first match is read.
-            XmlNode node = ((XmlNode)record.Xml).SelectSingleNode(field);
+            XmlNode node = ((XmlNode)record.Document).SelectSingleNode(field);
             if (node != null)
             {
                 return MenuItemList.FromText(node.Value);

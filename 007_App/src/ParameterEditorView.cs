@@ -292,7 +292,7 @@ namespace App
         // Puts the selected text, the record's XML (or empty) and the template id into the store
         // before InvokeEdit, which is expected to read them from there.
         nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointBase, val);
-        nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointVersion, null != record && null != record.Content ? record.Content.OuterXml : "");
+        nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointVersion, null != record && null != record.Document ? record.Document.OuterXml : "");
         if (null != this.node.Template)
         {
           nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointPath, this.node.Template.Id);

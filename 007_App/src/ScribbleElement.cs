@@ -1001,7 +1001,7 @@ namespace App
 			if(noLinkedScale == true)
 			{
 				
-				int recordSiteId = record.GetIntAttribute("SiteId", -1);
+				int recordSiteId = record.GetInt("SiteId", -1);
 				
 				if(recordSiteId <= 0)
 				{
@@ -1032,7 +1032,7 @@ namespace App
 				XmlElement aItem = aDoc.CreateElement("Option");
 				aDoc.DocumentElement.AppendChild(aItem);
 
-				string caption = record.Caption;
+				string caption = record.Name;
 				if(!string.IsNullOrEmpty(captionAttribute))
 				{
 					caption = record.ReadAttribute(captionAttribute, caption);
@@ -1098,7 +1098,7 @@ namespace App
 			
 			if(noLinkedScale == true)
 			{
-				int recordSiteId = record.GetIntAttribute("SiteId", -1);
+				int recordSiteId = record.GetInt("SiteId", -1);
 				if(recordSiteId <= 0)
 				{
 					string guidEntityCode = record.ReadAttribute("GuidEntityCode", "");
@@ -1123,7 +1123,7 @@ namespace App
 				XmlElement aItem = aDoc.CreateElement("Option");
 				aDoc.DocumentElement.AppendChild(aItem);
 				
-				string caption = record.Caption;
+				string caption = record.Name;
 				if(!string.IsNullOrEmpty(captionAttribute))
 				{
 					caption = this.ReadAttribute(captionAttribute, caption);

@@ -320,7 +320,7 @@ namespace App
 
                 using (XmlReader treeReader = XmlReader.Create(new System.IO.StringReader(
                     Layout.ResolveTemplate(placeholder.GetAttribute(StringDecoder.DecodeString(107101)),
-                    record.ItemId, Activity, record.Values)), new XmlReaderSettings()
+                    record.RecordId, Activity, record.Properties)), new XmlReaderSettings()
                     {
                         ConformanceLevel = ConformanceLevel.Fragment
                     }))

@@ -937,7 +937,7 @@ namespace App {
             string parameterNames = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157952));
             string assignmentXml = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157999));
             if (!string.IsNullOrEmpty(parameterNames) || !string.IsNullOrEmpty(assignmentXml)) {
-                if (cacheItem.Xml != null) {
+                if (cacheItem.Document != null) {
                     XmlDocument xmlDocument = ConfiguredApplication.Instance.Store.GetRecordXml(workOrderId);
                     XmlElement xmlElement;
                     if (xmlDocument == null) {
@@ -983,7 +983,7 @@ namespace App {
                                             // created record stops further elements for this name,
                                             // but an element whose key already exists returns
                                             // Guid.Empty and the search moves on.
-                                            foreach (XmlElement xmlElement5 in cacheItem.Xml.SelectNodes(StringDecoder.DecodeString(3107) + value + StringDecoder.DecodeString(158084))) {
+                                            foreach (XmlElement xmlElement5 in cacheItem.Document.SelectNodes(StringDecoder.DecodeString(3107) + value + StringDecoder.DecodeString(158084))) {
                                                 foreach (XmlAttribute xmlAttribute in xmlElement5.Attributes) {
                                                     // Any non-empty attribute other than the excluded
                                                     // value makes the element count as filled. An
@@ -1007,7 +1007,7 @@ namespace App {
                                 }
                             }
                         } else {
-                            foreach (XmlElement xmlElement6 in cacheItem.Xml.SelectNodes(StringDecoder.DecodeString(158093))) {
+                            foreach (XmlElement xmlElement6 in cacheItem.Document.SelectNodes(StringDecoder.DecodeString(158093))) {
                                 string attribute = xmlElement6.GetAttribute(parameterNames + StringDecoder.DecodeString(115655));
                                 if (!string.IsNullOrEmpty(attribute)) {
                                     int num2 = -1;
@@ -1019,8 +1019,8 @@ namespace App {
                                         // gets a record if that default is set and positive.
                                         bool flag2 = false;
                                         if (itemRecord != null) {
-                                            if (itemRecord.Attributes != null) {
-                                                foreach (DictionaryEntry dictionaryEntry in itemRecord.Attributes) {
+                                            if (itemRecord.Properties != null) {
+                                                foreach (DictionaryEntry dictionaryEntry in itemRecord.Properties) {
                                                     // Every attribute of the item record that starts
                                                     // with the prefix and holds a valid id other than -1
                                                     // produces its own assignment record. One element
@@ -1081,7 +1081,7 @@ namespace App {
                                     // The question id may be a template expanded against the
                                     // secondary item record. A result that does not parse gives
                                     // -1, and the whole question assignment is then skipped.
-                                    int questionId = ViewHelpers.ParseIntOrDefault(ComboBoxRow.ExpandTemplate(XmlHelper.ReadAttribute(questionAssignment, StringDecoder.DecodeString(158156), ""), itemRecord.Attributes, itemRecord.Xml), -1);
+                                    int questionId = ViewHelpers.ParseIntOrDefault(ComboBoxRow.ExpandTemplate(XmlHelper.ReadAttribute(questionAssignment, StringDecoder.DecodeString(158156), ""), itemRecord.Properties, itemRecord.Document), -1);
                                     if (questionId > 0) {
                                         foreach (XmlElement assignmentElement in questionAssignment.SelectNodes(StringDecoder.DecodeString(109557))) {
                                             if (assignmentElement.Name == StringDecoder.DecodeString(158196)) {
@@ -1312,7 +1312,7 @@ namespace App {
                     string text = xmlAttribute.Name.Substring(StringDecoder.DecodeString(158229).Length);
                     string attribute = assignmentElement.GetAttribute(StringDecoder.DecodeString(158848) + text, "");
                     ItemRecord2 itemRecord = ConfiguredApplication.Instance.Store.GetItemRecordById(itemId);
-                    string text2 = ComboBoxRow.ExpandTemplate(attribute, itemRecord.Attributes, sourceRecord.Xml);
+                    string text2 = ComboBoxRow.ExpandTemplate(attribute, itemRecord.Properties, sourceRecord.Document);
                     ConfiguredApplication.Instance.Store.SetRecordValue(recordGuid, xmlAttribute.Value, text2);
                 }
             }

@@ -75,7 +75,7 @@ namespace App
 					// Only attribute values containing the placeholder marker are expanded, so
 					// static attributes are left as written.
 					if (attribute.Value.IndexOf (StringDecoder.DecodeString (96932)) != -1) {
-						attribute.Value = ComboBoxRow.ExpandTemplate (attribute.Value, record.Fields, record.Document);
+						attribute.Value = ComboBoxRow.ExpandTemplate (attribute.Value, record.Properties, record.Document);
 					}
 				}
 				group.AddXml (doc);

@@ -12,10 +12,10 @@ namespace Tests.Storage
         public void ValuesAreReadByType()
         {
             var section = new ItemRecord2("depot");
-            section.Values = new Hashtable { { "count", "12" }, { "name", "North" }, { "since", "2024-03-05 07:30" } };
+            section.Properties = new Hashtable { { "count", "12" }, { "name", "North" }, { "since", "2024-03-05 07:30" } };
 
             Assert.Equal(12, section.GetInt("count", -1));
-            Assert.Equal("North", section.GetString("name", ""));
+            Assert.Equal("North", section.ReadAttribute("name", ""));
             Assert.Equal(new DateTime(2024, 3, 5, 7, 30, 0), section.GetDateTime("since", DateTime.MinValue));
         }
 
@@ -25,11 +25,11 @@ namespace Tests.Storage
             var section = new ItemRecord2("depot");
             Assert.Equal(5, section.GetInt("count", 5));
 
-            section.Values = new Hashtable { { "a", "12a" }, { "b", "99999999999" }, { "c", "" } };
+            section.Properties = new Hashtable { { "a", "12a" }, { "b", "99999999999" }, { "c", "" } };
             Assert.Equal(5, section.GetInt("a", 5));
             Assert.Equal(5, section.GetInt("b", 5));
-            Assert.Equal("x", section.GetString("c", "x"));
-            Assert.Equal("x", section.GetString("d", "x"));
+            Assert.Equal("x", section.ReadAttribute("c", "x"));
+            Assert.Equal("x", section.ReadAttribute("d", "x"));
             Assert.Equal(DateTime.MaxValue, section.GetDateTime("c", DateTime.MaxValue));
         }
 

@@ -416,7 +416,7 @@ namespace nornedex.General.Forms
                         // file entry is removed right after, so a second call finds nothing to
                         // install.
                         System.IO.File.Copy(fileContainer, runtimeFile, true);
-                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.EntryId);
+                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.Id);
                         detected = true;
                     }
                 }
