@@ -151,12 +151,12 @@ namespace Storage
                 if (!string.IsNullOrEmpty(source.Path))
                 {
                     str3 = StringTable.ReadString(0x4ac3);
-                    time = DateRanges.Offset(DateRanges.StartOfDay(DateTime.Now), source.Path);
+                    time = DateFormatter.Offset(DateFormatter.StartOfDay(DateTime.Now), source.Path);
                 }
                 if (!string.IsNullOrEmpty(source.Query))
                 {
                     str4 = StringTable.ReadString(0x4b10);
-                    time2 = DateRanges.Offset(DateRanges.EndOfDay(DateTime.Now), source.Query);
+                    time2 = DateFormatter.Offset(DateFormatter.EndOfDay(DateTime.Now), source.Query);
                 }
             }
             string str6 = ((source != null) && (source.Limit > 0)) ? (StringTable.ReadString(0x4b59) + source.Limit.ToString()) : StringTable.ReadString(0x4b80);

@@ -73,7 +73,7 @@ namespace Storage
                         summary += "Skipping one scene ";
                         // A start date is read against the start of today. Per the helper's name,
                         // a partial value is completed from that base.
-                        validFrom = DateRanges.Offset(DateRanges.StartOfDay(System.DateTime.Now), validFromText);
+                        validFrom = DateFormatter.Offset(DateFormatter.StartOfDay(System.DateTime.Now), validFromText);
                     }
                     if (!string.IsNullOrEmpty(validToText))
                     {
@@ -84,7 +84,7 @@ namespace Storage
                         summary += "Update skipped section ";
                         // An end date uses the end of today as its base, so an end given as a day
                         // covers that whole day.
-                        validTo = DateRanges.Offset(DateRanges.EndOfDay(System.DateTime.Now), validToText);
+                        validTo = DateFormatter.Offset(DateFormatter.EndOfDay(System.DateTime.Now), validToText);
                     }
                     if (!string.IsNullOrEmpty(summary))
                     {

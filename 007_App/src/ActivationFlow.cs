@@ -207,12 +207,12 @@ namespace App
             _hasDocumentOverride = false;
             int savedIndex = -1;
             ConfiguredApplication app = ConfiguredApplication.Instance;
-            int settingsId = app.Store.GetPageSettingsId(_pageId);
-            ListItemRecord item = app.Store.GetListItem(_pageId);
+            int settingsId = app.Store.GetRowCount(_pageId);
+            ListItemRecord item = app.Store.GetPageRecord(_pageId);
             if (item != null && item.Ordinal == 10)
             {
                 app.Store.RefreshListItem(_pageId);
-                item = app.Store.GetListItem(_pageId);
+                item = app.Store.GetPageRecord(_pageId);
             }
             // Storage must be prepared before either document is read from the store below.
             app.Store.PrepareStorage(Misc.GetStoragePath(app.DataDirectory), _pageId);
@@ -224,7 +224,7 @@ namespace App
             // document so the processor never shares nodes with the caller's tree.
             if (element == null)
             {
-                document = app.Store.LoadPageDocument(_pageId);
+                document = app.Store.LoadDocument(_pageId);
             }
             else
             {
@@ -240,7 +240,7 @@ namespace App
             if (savedDocument != null)
             {
                 document = savedDocument;
-                savedIndex = app.Store.GetSavedPageIndex(_pageId);
+                savedIndex = app.Store.GetVersion(_pageId);
                 _hasDocumentOverride = true;
             }
 
@@ -278,7 +278,7 @@ namespace App
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(139376) + _pageId.ToString());
             // A page without settings (-1) is ignored. The state is updated but no screen opens
             // and the lock is left as it was.
-            if (ConfiguredApplication.theApp.Store.GetPageSettingsId(_pageId) == -1)
+            if (ConfiguredApplication.theApp.Store.GetRowCount(_pageId) == -1)
                 return;
 
             int savedIndex = LoadProcessor(element);

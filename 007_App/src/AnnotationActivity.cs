@@ -130,7 +130,7 @@ namespace App
             {
                 if (checklistPopupListId == -1)
                 {
-                    string value = ConfiguredApplication.theApp.Store.GetLookupTableSetting(checkListId, StringDecoder.DecodeString(118965));
+                    string value = ConfiguredApplication.theApp.Store.GetText(checkListId, StringDecoder.DecodeString(118965));
                     if (!string.IsNullOrEmpty(value))
                     {
                         checklistPopupListId = int.Parse(value);
@@ -146,7 +146,7 @@ namespace App
             {
                 if (voidedImagesListId == -1)
                 {
-                    string value = ConfiguredApplication.theApp.Store.GetLookupTableSetting(checklistPopupListId, StringDecoder.DecodeString(118980));
+                    string value = ConfiguredApplication.theApp.Store.GetText(checklistPopupListId, StringDecoder.DecodeString(118980));
                     if (!string.IsNullOrEmpty(value))
                     {
                         voidedImagesListId = int.Parse(value);
@@ -164,7 +164,7 @@ namespace App
             get
             {
                 int popupListId = ChecklistPopupListId;
-                string value = ConfiguredApplication.theApp.Store.GetLookupTableSetting(popupListId, StringDecoder.DecodeString(118993));
+                string value = ConfiguredApplication.theApp.Store.GetText(popupListId, StringDecoder.DecodeString(118993));
                 if (!string.IsNullOrEmpty(value))
                 {
                     return int.Parse(value);
@@ -215,7 +215,7 @@ namespace App
             checklistImagesListId = ConfiguredApplication.theApp.LayeredResults.ChecklistImagesListId;
             if (checkFormMode == CompareResult.Equal)
             {
-                damageDefinitionDoc = ConfiguredApplication.theApp.Store.GetDamageDefinition(areaId);
+                damageDefinitionDoc = ConfiguredApplication.theApp.Store.LoadDocument(areaId);
                 addDamagePanel = contentLayout.FindViewById(2131230747) as LinearLayout;
                 damageTypeCombo = addDamagePanel.FindViewById(2131230792) as nornedex.Android.UI.ComboBox;
                 damageCountText = addDamagePanel.FindViewById(2131230789) as TextView;
@@ -322,7 +322,7 @@ namespace App
                     XmlElement deliveryCheckList = ConfiguredApplication.theApp.LayeredResults.DeliveryChecklistResult();
                     foreach (int entryId in entryIds)
                     {
-                        string question = ConfiguredApplication.theApp.Store.GetCheckListEntryDescription(entryId);
+                        string question = ConfiguredApplication.theApp.Store.GetRecordDescription(entryId);
                         string answer = null;
                         if (currentCheckList != null)
                         {
@@ -771,7 +771,7 @@ namespace App
         {
             for (int i = 0; i < 40; i++)
             {
-                string value = ConfiguredApplication.theApp.Store.GetLookupTableSetting(lookupTableId, StringDecoder.DecodeString(119300) + i.ToString());
+                string value = ConfiguredApplication.theApp.Store.GetText(lookupTableId, StringDecoder.DecodeString(119300) + i.ToString());
                 if (!string.IsNullOrEmpty(value))
                 {
                     int entryId = int.Parse(value);
@@ -1023,14 +1023,14 @@ namespace App
                     {
                         int entryId = entry.CheckListEntryId;
                         item.SetAttribute(StringDecoder.DecodeString(6761), entryId.ToString());
-                        item.SetAttribute(StringDecoder.DecodeString(94536), ConfiguredApplication.theApp.Store.GetCheckListEntryDescription(entryId));
+                        item.SetAttribute(StringDecoder.DecodeString(94536), ConfiguredApplication.theApp.Store.GetRecordDescription(entryId));
                         string answer = GetCheckListAnswer(entry);
                         if (answer != null)
                         {
                             item.SetAttribute(StringDecoder.DecodeString(7190), answer);
                             if (jobMode == JobMode.Amend && deliveryCheckList != null)
                             {
-                                string chargeableAnswer = ConfiguredApplication.theApp.Store.GetLookupTableSetting(entryId, StringDecoder.DecodeString(119823));
+                                string chargeableAnswer = ConfiguredApplication.theApp.Store.GetText(entryId, StringDecoder.DecodeString(119823));
                                 if (!string.IsNullOrEmpty(chargeableAnswer))
                                 {
                                     string answerLower = answer.ToLower();
@@ -1048,10 +1048,10 @@ namespace App
                                             {
                                                 if (answerLower != deliveryAnswer.ToLower())
                                                 {
-                                                    item.SetAttribute(StringDecoder.DecodeString(94580), ConfiguredApplication.theApp.Store.GetLookupTableSetting(entryId, StringDecoder.DecodeString(94580)));
-                                                    item.SetAttribute(StringDecoder.DecodeString(94734), ConfiguredApplication.theApp.Store.GetLookupTableSetting(entryId, StringDecoder.DecodeString(94734)));
-                                                    item.SetAttribute(StringDecoder.DecodeString(94713), ConfiguredApplication.theApp.Store.GetLookupTableSetting(entryId, StringDecoder.DecodeString(94713)));
-                                                    item.SetAttribute(StringDecoder.DecodeString(94755), ConfiguredApplication.theApp.Store.GetLookupTableSetting(entryId, StringDecoder.DecodeString(94755)));
+                                                    item.SetAttribute(StringDecoder.DecodeString(94580), ConfiguredApplication.theApp.Store.GetText(entryId, StringDecoder.DecodeString(94580)));
+                                                    item.SetAttribute(StringDecoder.DecodeString(94734), ConfiguredApplication.theApp.Store.GetText(entryId, StringDecoder.DecodeString(94734)));
+                                                    item.SetAttribute(StringDecoder.DecodeString(94713), ConfiguredApplication.theApp.Store.GetText(entryId, StringDecoder.DecodeString(94713)));
+                                                    item.SetAttribute(StringDecoder.DecodeString(94755), ConfiguredApplication.theApp.Store.GetText(entryId, StringDecoder.DecodeString(94755)));
                                                 }
                                             }
                                         }

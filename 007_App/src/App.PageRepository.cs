@@ -16,14 +16,14 @@ namespace App {
     public partial class PageRepository: IDocumentStore, IDocumentCache {
 		#region Records
         public EntryList FindPages(int formId, String value, ComboChangeHandler filter) {
-			SqliteCommand command = database.CreatePageCommand(formId);
+			SqliteCommand command = database.CreatePageCommand(formId, null, null);
 			EntryList result = new EntryList();
 			if (command != null) {
 				SqliteDataReader reader = command.ExecuteReader();
 				while (reader.Read()) {
 					ConfigEntry entry = new ConfigEntry(DataAccess.ToInt32(reader[StringDecoder.DecodeString(3934)]), reader[StringDecoder.DecodeString(70074)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(70074)].ToString());
-					Guid pageGuid = ConfiguredApplication.Instance.Store.GetGuidById(entry.Id);
-					if ((pageGuid == Guid.Empty) || (database.GetPageState(pageGuid) != 2)) {
+					Guid pageGuid = ConfiguredApplication.Instance.Store.GetPageGuid(entry.Id);
+					if ((pageGuid == Guid.Empty) || (database.GetValue(pageGuid) != 2)) {
 						if (String.IsNullOrEmpty(value) == false) {
 							string settingText = GetSettingText(entry.Id, StringDecoder.DecodeString(76364));
 							if (String.IsNullOrEmpty(settingText) == false) {
@@ -48,7 +48,7 @@ namespace App {
 
 		public Int32 GetNextSequence(Int32 formId) {
 			int sequence = 1;
-			using (SqliteCommand command = database.CreateSequenceCommand(formId)) {
+			using (SqliteCommand command = database.CreateLatestCommand(formId)) {
 				using (SqliteDataReader reader = command.ExecuteReader()) {
 					if (reader.Read()) {
 						int.TryParse(reader[0].ToString(), out sequence);
@@ -101,7 +101,7 @@ namespace App {
 			int index = 0;
 			while (index < formIds.Count) {
 				int formId = formIds[index];
-				using (SqliteCommand command = database.CreateSequenceCommand(formId)) {
+				using (SqliteCommand command = database.CreateLatestCommand(formId)) {
 					using (SqliteDataReader reader = command.ExecuteReader()) {
 						while (reader.Read()) {
 							int current = -1;
@@ -194,11 +194,11 @@ namespace App {
 			BindItems(comboBox, formId, null, emptyText, sorted, selectedId, host, changeHandler);
 		}
 
-		public System.Xml.XmlDocument GetPageXml(Guid id) {
+		public System.Xml.XmlDocument LoadContextBaseDocument(Guid id) {
 			return QueryXml(id, "");
 		}
 
-		public System.Xml.XmlDocument GetPageXmlByName(Guid id) {
+		public System.Xml.XmlDocument LoadResourceDocument(Guid id) {
 			return QueryXml(id, "entity");
 		}
 

@@ -118,14 +118,14 @@ namespace App
                 // An unrecognised source kind leaves this table empty, and the template is
                 // expanded against no values.
                 Hashtable values = new Hashtable();
-                CacheItem entry = ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(Binding.ConfigId.ToString()));
+                CacheItem entry = ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(int.Parse(Binding.ConfigId.ToString()));
                 string sourceKind = Binding.SourceKind;
                 if (sourceKind == StringDecoder.DecodeString(106168))
-                    values = ConfiguredApplication.theApp.Store.GetPrimary(entry.PrimaryKey).Properties;
+                    values = ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.PrimaryKey).Properties;
                 else if (sourceKind == StringDecoder.DecodeString(106203))
-                    values = ConfiguredApplication.theApp.Store.GetSecondary(entry.SecondaryKey).Properties;
+                    values = ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.SecondaryKey).Properties;
                 else if (sourceKind == StringDecoder.DecodeString(106238))
-                    values = ConfiguredApplication.theApp.Store.GetTertiary(entry.TertiaryKey).Properties;
+                    values = ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.TertiaryKey).Properties;
                 sText = ComboBoxRow.ExpandTemplate(sText, values, null);
             }
 

@@ -9,13 +9,13 @@ namespace App {
     /// </summary>
     public class CallbackEditor : SelectableItemPanel {
         
-        protected Credentials Target;
+        protected System.Net.NetworkCredential Target;
         
         public CallbackEditor(ControlNode node, XmlElement element) : 
                 base(node, element) {
         }
         
-        protected void AttachHandler(string name, Credentials target) {
+        protected void AttachHandler(string name, System.Net.NetworkCredential target) {
             // Target must be set before binding, since OnCompleted reads it and has no other
             // source.
             Target = target;

@@ -298,7 +298,7 @@ namespace App
 				// value is the entry id of the clicked item, used to look up per-entry settings in
 				// the store.
 				int value = IndexOfView(sender as Android.Views.View);
-				if (ConfiguredApplication.Instance.Store.GetEntryAttribute(value, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
+				if (ConfiguredApplication.Instance.Store.GetItemValue(value, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
 				{
 					return;
 				}

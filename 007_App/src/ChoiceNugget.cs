@@ -39,7 +39,7 @@ namespace App
 
 		private static int PassId = 384;
 
-		private static readonly EntryList ChoiceEntries = ConfiguredApplication.Instance.Store.GetEntryList(ChoiceNugget.EntryListId);
+		private static readonly EntryList ChoiceEntries = ConfiguredApplication.Instance.Store.GetEntries(ChoiceNugget.EntryListId);
 
 		private TextBoxItem partialItems;
 
@@ -484,7 +484,7 @@ namespace App
 			// The box is focused after Rebind so that it is already attached. The menu item is
 			// disabled so a second box cannot replace this one.
 			this.commentBox.Focus();
-			((MenuItem)sender).IsEnabled = false;
+			((MenuItem)sender).Enabled = false;
 		}
 
 		private void OnCollectionChanged(object sender, EventArgs e)

@@ -619,7 +619,7 @@ namespace App
 											string ImageKey = AnnotationImages.ImageKey;
 											int DocumentId = (item.Tag is int) ? (int)item.Tag : -1;
 											Guid DocumentGuid = (item.Tag is Guid) ? (Guid)item.Tag : Guid.Empty;
-											Guid ImageId = AnnotationImages.FindImageId((DocumentId > 0) ? ConfiguredApplication.Instance.Store.GetDocumentName(DocumentId) : ConfiguredApplication.Instance.Store.GetDocumentName(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
+											Guid ImageId = AnnotationImages.FindImageId((DocumentId > 0) ? ConfiguredApplication.Instance.Store.GetRecordName(DocumentId) : ConfiguredApplication.Instance.Store.GetRecordName(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
 											string ImagePath = FindImagePath(_AnnotationSource, ImageId);
 											if (!string.IsNullOrEmpty(ImagePath))
 											{
@@ -634,7 +634,7 @@ namespace App
 										int DocumentId = (item.Tag is int) ? (int)item.Tag : -1;
 										if (DocumentId != -1)
 										{
-											Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), DocumentId);
+											Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), DocumentId);
 											if (Files != null)
 											{
 												foreach (FileEntry file in Files)
@@ -855,7 +855,7 @@ namespace App
 			}
 			if (item.Tag is int)
 			{
-				return ConfiguredApplication.Instance.Store.GetDocumentGuid((int)item.Tag) != Guid.Empty;
+				return ConfiguredApplication.Instance.Store.GetPageGuid((int)item.Tag) != Guid.Empty;
 			}
 			return false;
 		}
@@ -1019,7 +1019,7 @@ namespace App
 		{
 			foreach (ConfigEntry entry in source)
 			{
-				Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Tag);
+				Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.Tag);
 				if (Files != null)
 				{
 					foreach (FileEntry file in Files)

@@ -216,12 +216,12 @@ namespace App
 				if (classeCmdGetValue.IndexOf('-') == -1)
 				{
 					int vbinteg = int.Parse(classeCmdGetValue);
-					vb_campoval = vbinteg != -1 ? ConfiguredApplication.Instance.Store.FindContextInfo(vbinteg) : null;
+					vb_campoval = vbinteg != -1 ? ConfiguredApplication.Instance.Store.GetItem(vbinteg) : null;
 				}
 				else
 				{
 					var vb_guid = new System.Guid(classeCmdGetValue);
-					vb_campoval = ConfiguredApplication.Instance.Store.FindContextInfo(vb_guid);
+					vb_campoval = ConfiguredApplication.Instance.Store.GetItem(vb_guid);
 				}
 				// The height is taken before the rebuild so a change in the number or size of rows
 				// can be detected afterwards.

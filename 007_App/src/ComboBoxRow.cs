@@ -140,7 +140,7 @@ namespace App
                         string ix22 = val.Substring(StringDecoder.DecodeString(113819).Length);
                         if (!string.IsNullOrEmpty(ix22))
                         {
-                            sb.Append(ConfiguredApplication.Instance.Store.GetUserSetting(ConfiguredApplication.Instance.CurrentUser.UserId, ix22));
+                            sb.Append(ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, ix22));
                         }
                     }
                     else
@@ -185,12 +185,12 @@ namespace App
                                 {
                                     if (val.StartsWith(StringDecoder.DecodeString(109557)))
                                     {
-                                        string tv = ConfiguredApplication.theApp.Store.GetItemDescription(cValueInt);
+                                        string tv = ConfiguredApplication.theApp.Store.GetRecordDescription(cValueInt);
                                         sb.Append(tv);
                                     }
                                     else
                                     {
-                                        string tv = ConfiguredApplication.theApp.Store.GetItemName(cValueInt);
+                                        string tv = ConfiguredApplication.theApp.Store.GetRecordName(cValueInt);
                                         sb.Append(tv);
                                     }
                                 }
@@ -251,9 +251,9 @@ namespace App
                 else if (val == StringDecoder.DecodeString(113861))
                     value = StringDecoder.DecodeString(59);
                 else if (val == StringDecoder.DecodeString(113878))
-                    value = ConfiguredApplication.Instance.Store.GetUserSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
+                    value = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
                 else if (val == StringDecoder.DecodeString(114259))
-                    value = ConfiguredApplication.Instance.Store.GetUserSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
+                    value = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
 
                 // Empty and null values are skipped, so they add nothing to the output.
                 if (!string.IsNullOrEmpty(value)) sb.Append(value);

@@ -344,7 +344,7 @@ namespace App
 					// stored list has a name equal to Subject.
 					if (Subject != null && ExpectedValue != null && int.TryParse(ExpectedValue, out listId) &&
 					    listId > 0) {
-						foreach (NamedItem item in ConfiguredApplication.Instance.Store.GetItems(listId, null)) {
+						foreach (IRecord item in ConfiguredApplication.Instance.Store.GetItems(listId, null)) {
 							if (item.GetName() == Subject) { return true; }
 						}
 					}
@@ -371,7 +371,7 @@ namespace App
 									// an unparsable link passes -1.
 									if (!string.IsNullOrEmpty(linkText)) {
 										entryId =
-											ConfiguredApplication.Instance.Store.ConfigStore.ResolveId(
+											ConfiguredApplication.Instance.Store.ConfigStore.ResolveMapping(
 												entry.Id, ViewHelpers.ParseIntOrDefault(
 													linkText, -1));
 									}

@@ -167,7 +167,7 @@ namespace App
                                                             int rowId = XmlHelper.GetIntAttribute(row, StringDecoder.DecodeString(136034), -1);
                                                             if (rowId > 0)
                                                             {
-                                                                row.SetAttribute(StringDecoder.DecodeString(7156), ConfiguredApplication.Instance.Store.GetListName(rowId));
+                                                                row.SetAttribute(StringDecoder.DecodeString(7156), ConfiguredApplication.Instance.Store.GetRecordName(rowId));
                                                                 // Column 0 is skipped for id rows and starts at 1.
                                                                 // The template branch below starts at column 0.
                                                                 for (int column = 1; column < OptionGroupControl.MaxColumns; column++)
@@ -439,7 +439,7 @@ namespace App
                                                         string lookup = "";
                                                         if (reference.StartsWith(StringDecoder.DecodeString(165113)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetFormValue(Template.Width, field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetSettingValue(Template.Width, field);
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165128)))
                                                         {
@@ -447,11 +447,11 @@ namespace App
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165141)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetUserValue(ConfiguredApplication.Instance.CurrentUser.UserId, field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, field);
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165156)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetGlobalValue(field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetValue(field);
                                                         }
                                                         ((UploadFieldBase)e).SetValue(lookup);
                                                     }

@@ -364,7 +364,7 @@ namespace App
                 ? pElement.SelectNodes(string.Format(StringDecoder.DecodeString(165312), pConditionName))
                 : pElement.SelectNodes(string.Format(StringDecoder.DecodeString(165251), pConditionName));
 
-            EntryList items = ConfiguredApplication.Instance.Store.GetEntryList(pListId);
+            EntryList items = ConfiguredApplication.Instance.Store.GetEntries(pListId);
             EntryList removeItems = new EntryList();
 
             // With no matching conditions, the store's list is returned unchanged.

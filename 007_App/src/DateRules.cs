@@ -43,7 +43,7 @@ namespace App
             }
 
             var unit = intervalFieldId > 0
-                ? ConfiguredApplication.Instance.Store.GetStringValue(intervalFieldId, StringDecoder.DecodeString(62404))
+                ? ConfiguredApplication.Instance.Store.GetItemValue(intervalFieldId, StringDecoder.DecodeString(62404))
                 : "";
             // Half-yearly and quarterly are turned into the month unit with the count multiplied,
             // e.g. a count of 2 quarters becomes 6 months.

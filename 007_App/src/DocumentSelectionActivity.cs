@@ -503,7 +503,7 @@ namespace App
                 {
                     if (this.templateId != -1)
                     {
-                        Int32 storedTemplateId = ConfiguredApplication.Instance.Store.GetTemplateId(
+                        Int32 storedTemplateId = ConfiguredApplication.Instance.Store.GetRowCount(
                             this.workGuid);
                         // A template id of 0 is swapped for the one this screen stored in the
                         // handler before the two templates are compared.

@@ -21,7 +21,7 @@ namespace App
     {
       // Both credential attributes fall back to an empty string when absent, so a Credentials
       // object is always built.
-      Credentials credentials = new Credentials( ReadAttribute( StringDecoder.DecodeString( 2259 ), "" ),
+      System.Net.NetworkCredential credentials = new System.Net.NetworkCredential( ReadAttribute( StringDecoder.DecodeString( 2259 ), "" ),
                                                  ReadAttribute( StringDecoder.DecodeString( 2290 ), "" ) );
       AttachHandler( StringDecoder.DecodeString( 130799 ), credentials );
       // The default folder path is the normalized data directory, followed by a separator and a
@@ -49,7 +49,7 @@ namespace App
     public TextSettingEditor( ControlNode node, XmlElement xe ) :
       base( node, xe )
     {
-      Credentials credentials = new Credentials( ReadAttribute( StringDecoder.DecodeString( 2259 ), "" ),
+      System.Net.NetworkCredential credentials = new System.Net.NetworkCredential( ReadAttribute( StringDecoder.DecodeString( 2259 ), "" ),
                                                  ReadAttribute( StringDecoder.DecodeString( 2290 ), "" ) );
       AttachHandler( StringDecoder.DecodeString( 130918 ), credentials );
       // Each editor gets a freshly generated name as the default text value.

@@ -16,7 +16,7 @@ namespace App
     public  class FieldRow : DocumentField
     {
         private ActionButton imageButton;
-        private Credentials dataSource;
+        private System.Net.NetworkCredential dataSource;
         private Button sideButton;
         private bool isSelected;
         private string imagePath;
@@ -84,7 +84,7 @@ namespace App
                 return imageButton.Top;
             }
        	}
-       	public Credentials DataSource
+       	public System.Net.NetworkCredential DataSource
        	{
        	    set
        	    {

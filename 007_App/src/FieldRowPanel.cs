@@ -1104,7 +1104,7 @@ namespace App
                 else if (field == StringDecoder.DecodeString(135520) || field == StringDecoder.DecodeString(135541))
                 {
                     bool alternatePrice = field == StringDecoder.DecodeString(135541);
-                    value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPrice(itemId, control.Template.Id, alternatePrice, control.DefaultSpacing);
+                    value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetAdjustedValue(itemId, control.Template.Id, alternatePrice, control.DefaultSpacing);
                     if (value != -1)
                     {
                         amount = (decimal)value / 100m;
@@ -1122,16 +1122,16 @@ namespace App
                 }
                 else if (field == StringDecoder.DecodeString(135601))
                 {
-                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemProperty(itemId, field);
+                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(itemId, field);
                     int resolvedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.ResolveItemId(itemId);
-                    string first = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemProperty(resolvedId, StringDecoder.DecodeString(135618) + nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.Username);
-                    string second = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemProperty(resolvedId, StringDecoder.DecodeString(135629));
-                    string third = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemProperty(resolvedId, StringDecoder.DecodeString(135642));
+                    string first = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135618) + nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.Username);
+                    string second = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135629));
+                    string third = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135642));
                     result = string.Format(StringDecoder.DecodeString(135655), new object[] { result, first, second, third });
                 }
                 else
                 {
-                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemProperty(itemId, field);
+                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(itemId, field);
                 }
             }
 
@@ -1249,7 +1249,7 @@ namespace App
                             // Throws on a result that is not numeric and matches neither excluded
                             // form.
                             int itemId = int.Parse(result);
-                            decimal minimum = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetMinimumAmount(itemId, this.owner.Template.Id, this.owner.DefaultSpacing);
+                            decimal minimum = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetMinimumPrice(itemId, this.owner.Template.Id, this.owner.DefaultSpacing);
                             if (ViewHelpers.ParseDecimalInCulture(amountText, decimal.Zero, null) < minimum)
                             {
                                 this.hasError = true;

@@ -179,7 +179,7 @@ namespace App
                     }
                     if (manipulationDiaForverif.WorkOrderId > 0)
                     {
-                        CacheItem rDataNode = ConfiguredApplication.Instance.Store.GetDataNode(manipulationDiaForverif.WorkOrderId);
+                        CacheItem rDataNode = ConfiguredApplication.Instance.Store.GetCacheItem(manipulationDiaForverif.WorkOrderId);
                         int nNeeded = ConfiguredApplication.Instance.MultiplicityHandler.NeedStartOfDay(rDataNode);
                         // -1 means the day start requires no particular zone. Any other value must
                         // match the chosen zone.
@@ -196,7 +196,7 @@ namespace App
                     // Only a positive day count is stored. The default of -1 and zero are skipped.
                     if (nDateDay > 0)
                     {
-                        ConfiguredApplication.theApp.Store.SaveUniqueTsCodeValue(ConfiguredApplication.theApp.KeyImport, nDateDay);
+                        ConfiguredApplication.theApp.Store.SetIntValue(ConfiguredApplication.theApp.KeyImport, nDateDay);
                     }
                     manipulationDiaForverif.SubmitResult(_nZonePhotoId, sDateBeginStop, sDateEndStop);
                 }

@@ -191,7 +191,7 @@ namespace App
                                     {
                                         int recordNumber = -1;
                                         int.TryParse(fieldValue, out recordNumber);
-                                        string identifierInfo = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordNumber, StringDecoder.DecodeString(97146));
+                                        string identifierInfo = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordNumber, StringDecoder.DecodeString(97146));
                                         if (!string.IsNullOrEmpty(identifierInfo))
                                         {
                                             string[] infoParts = identifierInfo.Split(new char[] { ':' });
@@ -267,7 +267,7 @@ namespace App
                                             int recordId = ViewHelpers.ParseIntOrDefault(fieldValue, -1);
                                             if (recordId > 0)
                                             {
-                                                fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordId, modifier);
+                                                fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordId, modifier);
                                             }
                                         }
                                     }
@@ -289,7 +289,7 @@ namespace App
                                 }
                                 else
                                 {
-                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(fieldIndex, modifier);
+                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(fieldIndex, modifier);
                                 }
                             }
                             else
@@ -601,7 +601,7 @@ namespace App
                                     if (!string.IsNullOrEmpty(reference) && reference.IndexOf(StringDecoder.DecodeString(3964)) != -1)
                                     {
                                         Guid referenceGuid = new Guid(reference);
-                                        text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(referenceGuid, fieldKey);
+                                        text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(referenceGuid, fieldKey);
                                     }
                                     else
                                     {
@@ -613,7 +613,7 @@ namespace App
                                                 int recordId = ViewHelpers.ParseIntOrDefault(referenceText, -1);
                                                 if (recordId > 0)
                                                 {
-                                                    text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordId, fieldKey);
+                                                    text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordId, fieldKey);
                                                 }
                                             }
                                         }
@@ -631,7 +631,7 @@ namespace App
                                             int recordId = ViewHelpers.ParseIntOrDefault(sourceText, -1);
                                             if (recordId > 0)
                                             {
-                                                text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordId, fieldKey);
+                                                text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordId, fieldKey);
                                             }
                                         }
                                     }
@@ -699,7 +699,7 @@ namespace App
                                 {
                                     if (token.StartsWith(StringDecoder.DecodeString(109557)))
                                     {
-                                        string title = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordTitle(number);
+                                        string title = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordName(number);
                                         result.Append(title);
                                     }
                                     else
@@ -743,7 +743,7 @@ namespace App
                     }
                     else if (token == StringDecoder.DecodeString(113878))
                     {
-                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetUserFile(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
+                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
                     }
                     else if (token == StringDecoder.DecodeString(113895))
                     {
@@ -835,7 +835,7 @@ namespace App
                     }
                     else if (token == StringDecoder.DecodeString(114259))
                     {
-                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetUserFile(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
+                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
                     }
                     if (!string.IsNullOrEmpty(value))
                     {

@@ -15,16 +15,12 @@ using nornedex.Data.DataTransfer;
 using nornedex.General.Data.Helper.ObjectFactories;
 using nornedex.Data.DataTransfer.DataSaving;
 using nornedex.Data.DataTransfer.DataGeneration;
+using App.Configuration;
 
 namespace App
 {
 	public partial class FormXmlProcessor : IPageProvider
 	{
-		/// <summary>
-		/// Gets or sets the context record.
-		/// </summary>
-		public ListItemRecord Context { get; set; }
-
 		/// <summary>
 		/// Appends the selected data rows as a formatted text table with a header line.
 		/// </summary>
@@ -79,7 +75,7 @@ namespace App
 							dataRowString += "{" + columnCounter.ToString() + ":" + columnName + "}" + "\t";
 
 							string fieldName = columns[columnCounter * 4 + 2];
-							var xmlValue = dataRow.GetChildTagText(fieldName, "");
+							var xmlValue = XmlHelper.SelectText(dataRow, fieldName);
 
 							var valueType = columns[columnCounter * 4 + 3];
 							// Empty or missing fields skip the type conversion and go into the row
@@ -98,7 +94,7 @@ namespace App
 
 									if (int.TryParse(xmlValue, out i))
 									{
-										xmlValue = ConfiguredApplication.Instance.Store.CachedLanguageLookup(i);
+										xmlValue = ConfiguredApplication.Instance.Store.GetLocalizedName(i);
 									}
 								}
 							}
@@ -175,7 +171,7 @@ namespace App
 
 							string columnName = columns[columnCounter * columnStride + 1];
 
-							var xmlValue = dataRow.GetChildTagText(columnName, "");
+							var xmlValue = XmlHelper.SelectText(dataRow, columnName);
 
 							string valueType = columns[columnCounter * columnStride + 2];
 
@@ -191,7 +187,7 @@ namespace App
 
 									if (int.TryParse(xmlValue, out i))
 									{
-										xmlValue = ConfiguredApplication.Instance.Store.CachedLanguageLookup(i);
+										xmlValue = ConfiguredApplication.Instance.Store.GetLocalizedName(i);
 									}
 								}
 							}
@@ -241,7 +237,7 @@ namespace App
 						{
 							string columnName = columns[columnCounter];
 
-							var xmlValue = dataRow.GetChildTagText(columnName, "");
+							var xmlValue = XmlHelper.SelectText(dataRow, columnName);
 
 							var returnAfterColumnData = sb.Append(string.Format("<td>{0}</td>", xmlValue));
 						}
@@ -264,7 +260,7 @@ namespace App
 		{
 			// A value that is not a positive integer, or is missing, returns the "{{NO_ACK}}"
 			// marker instead of a path.
-			var acknowledgementValue = ConfiguredApplication.Instance.Store.GetAcknowledgementValue(this.Context.SourceId, "form_seq");
+			var acknowledgementValue = ConfiguredApplication.Instance.Store.GetItemValue(this.Context.SourceId, "form_seq");
 
 			int acknowledgementId = -1;
 			if (!string.IsNullOrEmpty(acknowledgementValue))
@@ -273,7 +269,7 @@ namespace App
 				{
 					if (acknowledgementId > 0)
 					{
-						return ConfiguredApplication.Instance.Store.TransferValue(acknowledgementId, "form_prefix");
+						return ConfiguredApplication.Instance.Store.GetTaggedValue(acknowledgementId, "form_prefix");
 					}
 				}
 			}
@@ -285,7 +281,7 @@ namespace App
 		{
 			// As with the path, a missing or non-positive id falls back to a fixed default string
 			// instead of looking up the size.
-			var acknowledgementValue = ConfiguredApplication.Instance.Store.GetAcknowledgementValue(this.Context.SourceId, StringDecoder.DecodeString(63479));
+			var acknowledgementValue = ConfiguredApplication.Instance.Store.GetItemValue(this.Context.SourceId, StringDecoder.DecodeString(63479));
 
 			int acknowledgementId = -1;
 			if (!string.IsNullOrEmpty(acknowledgementValue))
@@ -294,7 +290,7 @@ namespace App
 				{
 					if (acknowledgementId > 0)
 					{
-						return ConfiguredApplication.Instance.Store.GetTableFieldDecimal(acknowledgementId, StringDecoder.DecodeString(188980), decimal.Zero).ToString();
+						return ConfiguredApplication.Instance.Store.GetDecimal(acknowledgementId, StringDecoder.DecodeString(188980), decimal.Zero).ToString();
 					}
 				}
 			}
@@ -558,22 +554,22 @@ namespace App
 
 		string IPageProvider.GetPageText(int padId)
 		{
-			return ConfiguredApplication.Instance.Store.CachedLanguageLookup(padId);
+			return ConfiguredApplication.Instance.Store.GetLocalizedName(padId);
 		}
 
 		string IPageProvider.GetPageTextByKey(int padId, string PadFieldDescription)
 		{
-			return ConfiguredApplication.Instance.Store.TransferValue(padId, PadFieldDescription);
+			return ConfiguredApplication.Instance.Store.GetTaggedValue(padId, PadFieldDescription);
 		}
 
 		string IPageProvider.GetDetailText(int padId, string PadFieldDescription)
 		{
-			return ConfiguredApplication.Instance.Store.GetAcknowledgementValue(padId, PadFieldDescription);
+			return ConfiguredApplication.Instance.Store.GetItemValue(padId, PadFieldDescription);
 		}
 
 		string IPageProvider.GetSummaryText(int languageOverride, string PadFieldDescription)
 		{
-			return ConfiguredApplication.Instance.Store.GetLanguageOverride(languageOverride, PadFieldDescription);
+			return ConfiguredApplication.Instance.Store.GetDisplayName(languageOverride, PadFieldDescription);
 		}
 
 		ListItemRecord IPageProvider.GetPageList()
@@ -614,19 +610,19 @@ namespace App
 			var padIdElement = padXML.CreateElement("form");
 			var padIdNode = padXML.AppendChild(padIdElement);
 
-			var formGuidNode = padXML.XmlAppendElementWithValue(padIdElement, "guid", this.ContextId2);
-			var staffIdNode = padXML.XmlAppendElementWithValue(padIdElement, "staffid", staffID);
+			var formGuidNode = XmlHelper.AddElement(padXML, padIdElement, "guid", this.ContextId2);
+			var staffIdNode = XmlHelper.AddElement(padXML, padIdElement, "staffid", staffID);
 
 			// A copy reason of -1 means none, and the element is left out. The copy-attachment
 			// flag is written only when it is requested.
 			if (copyReason != -1)
 			{
-				var copyIdNode = padXML.XmlAppendElementWithValue(padIdElement, "copyreason", copyReason);
+				var copyIdNode = XmlHelper.AddElement(padXML, padIdElement, "copyreason", copyReason);
 			}
 
 			if (copyAttachment)
 			{
-				var copyAttachmentFlagNode = padXML.XmlAppendElementWithValue(padIdElement, "copyattachment", StringDecoder.DecodeString(4830));
+				var copyAttachmentFlagNode = XmlHelper.AddElement(padXML, padIdElement, "copyattachment", StringDecoder.DecodeString(4830));
 			}
 
 			if (copiedPad != null && copiedPad.WorkingDocument != null)
@@ -668,7 +664,7 @@ namespace App
 			System.Xml.XmlElement element = FindElement(document, name);
 			if (element != null)
 			{
-				return element.GetChildTagText(StringDecoder.DecodeString(68316), "");
+				return XmlHelper.SelectText(element, StringDecoder.DecodeString(68316));
 			}
 
 			return "";

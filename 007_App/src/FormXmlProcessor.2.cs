@@ -343,12 +343,12 @@ namespace App
 
         public int GetSessionState()
 		{
-			return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSessionState(documentKey,MediaKind.Photo);
+			return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSessionState(documentKey,Storage.Visibility.Visible);
 		}
 
         public void CloseSession()
 		{
-			nornedex.General.Forms.ConfiguredApplication.Instance.Store.CloseSession(documentKey);
+			nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.DropDocument(documentKey);
 		}
 
         public bool ValidateAllPaths()
@@ -375,7 +375,7 @@ namespace App
         
         public void RefreshFromContext(LocationActivity activity)
         {
-            bool result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.RefreshDocument(documentKey,WorkingDocument,BackupDocument);
+            bool result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.SaveDocuments(documentKey,WorkingDocument,BackupDocument);
 
             ProcessAllNodes(activity);
         }
@@ -428,7 +428,7 @@ namespace App
                 // The entry is completed and the result shown only after every required element
                 // has processed successfully.
                 if (SaveAllNodes(activity)){
-                    ConfiguredApplication.theApp.Store.CompleteEntry(documentKey,isPartial,exportRunning,exportInitialized,isActive);
+                    ConfiguredApplication.theApp.Store.ConfigStore.SaveDocument(documentKey,isPartial,exportRunning,exportInitialized,isActive);
                     ShowSaveResult(showResult,activity);
                     return true;
                 }

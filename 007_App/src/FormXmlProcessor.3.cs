@@ -70,21 +70,21 @@ namespace App
 					nornedex.General.Utilities.Misc.ToFileName( rootNode.Description);
 
 				
-				FileSetBuilder fileSet =new FileSetBuilder();
-				FileSetBuilder languageFiles=null;
+				Files.FileList fileSet =new Files.FileList();
+				Files.FileList languageFiles=null;
 				// The attribute test ignores case and a missing attribute reads as empty, so only
 				// "true" in any case adds the shared file and language files.
 				if(element.GetAttribute("IsFlowchart","").ToLower()=="true" )
 				{
-					fileSet.Add( OpenSharedFile(folderPath, element.GetAttribute(StringDecoder.DecodeString(178114)))  );
+					fileSet.MergeFrom( OpenSharedFile(folderPath, element.GetAttribute(StringDecoder.DecodeString(178114)))  );
 
 
 					languageFiles=nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetLanguageFiles(ContextId);
-					fileSet.Add( languageFiles  );
+					fileSet.MergeFrom( languageFiles  );
 				}
 				if(element.GetAttribute("IsExample","").ToLower()=="true" )
 				{
-					fileSet.Add( FindSharedFile(folderPath)  );
+					fileSet.MergeFrom( FindSharedFile(folderPath)  );
 				}
 
 				var allowedGroupList=new System.Collections.ArrayList();
@@ -140,7 +140,7 @@ namespace App
 				// The language files are released only after CanExportFile has used the file set.
 				if((object)languageFiles!=null)
 				{
-					languageFiles.Release();
+					languageFiles.DeleteFiles();
 				}
 
 

@@ -209,7 +209,7 @@ namespace App
 			if (key_name==StringDecoder.DecodeString(178774))
 			{
 				key_name=BuildKeyName();
-				CacheItem cache_item=ConfiguredApplication.Instance.Store.ConfigStore.GetCacheItem(ContextId2);
+				CacheItem cache_item=ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(ContextId2);
 				if (cache_item!=null)
 				{
 					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Document,StringDecoder.DecodeString(109279),-1);

@@ -25,7 +25,7 @@ namespace App
                 {
                     // Keys are namespaced by the KeySearch prefix, and the stored value is the
                     // current context id.
-                    ConfiguredApplication.Instance.Store.SetKeyValue(
+                    ConfiguredApplication.Instance.Store.SetIntValue(
                         ConfiguredApplication.Instance.KeySearch + key,
                         ContextId2);
                 }
@@ -43,10 +43,10 @@ namespace App
                 {
                     // The link is cleared only while it still points at this context, so a key
                     // re-linked by another context keeps its value.
-                    if (ConfiguredApplication.Instance.Store.GetKeyValue(
+                    if (ConfiguredApplication.Instance.Store.GetIntValue(
                             ConfiguredApplication.Instance.KeySearch + key) == ContextId2)
                     {
-                        ConfiguredApplication.Instance.Store.SetKeyValue(
+                        ConfiguredApplication.Instance.Store.SetIntValue(
                             ConfiguredApplication.Instance.KeySearch + key, -1);
                     }
                 }
@@ -144,7 +144,7 @@ namespace App
             return true;
         }
     
-        private bool CanExportFile(string fileName, ArrayList files, string sourcePath, string targetPath, FileSetBuilder builder, bool overwrite)
+        private bool CanExportFile(string fileName, ArrayList files, string sourcePath, string targetPath, Files.FileList builder, bool overwrite)
         {
             return false;
         }
@@ -196,7 +196,7 @@ namespace App
             writer.WriteValue(node, isAttribute, prefix, value);
         }
 
-        public FileSetBuilder FindSharedFile(string fileName)
+        public Files.FileList FindSharedFile(string fileName)
         {
             return null;
         }
@@ -299,7 +299,7 @@ namespace App
             global::System.Collections.ObjectModel.Collection<FileEntry> entries = null;
             if (result2 > 0)
             {
-                entries = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), result2);
+                entries = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), result2);
                 if (entries != null)
                 {
                     global::System.Collections.Generic.IEnumerator<FileEntry> enumerator = entries.GetEnumerator();
@@ -338,7 +338,7 @@ namespace App
             }
             // Only the first template entry is expanded and returned; any later entries under the
             // same result id are never read.
-            entries = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), result);
+            entries = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), result);
             if (entries != null)
             {
                 foreach (FileEntry current in entries)
@@ -372,7 +372,7 @@ namespace App
             return "";
         }
 
-        public FileSetBuilder OpenSharedFile(string fileName, string mode)
+        public Files.FileList OpenSharedFile(string fileName, string mode)
         {
             return null;
         }

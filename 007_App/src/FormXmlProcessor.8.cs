@@ -49,10 +49,10 @@ namespace App
 
 			string strKind = bArithField ? StringDecoder.DecodeString(181897) : StringDecoder.DecodeString(181866);
 			string strFirstValue = bArithField
-				? ConfiguredApplication.theApp.Store.GetSecondaryValue(Context.SecondaryId, StringDecoder.DecodeString(181961))
-				: ConfiguredApplication.theApp.Store.GetSourceValue(Context.SourceId, StringDecoder.DecodeString(181938));
-			string strSecondValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSourceValue(Context.SourceId, StringDecoder.DecodeString(181972));
-			string strThirdValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSourceValue(Context.SourceId, StringDecoder.DecodeString(181995));
+				? ConfiguredApplication.theApp.Store.GetRecordValue(Context.SecondaryId, StringDecoder.DecodeString(181961))
+				: ConfiguredApplication.theApp.Store.GetSettingValue(Context.SourceId, StringDecoder.DecodeString(181938));
+			string strSecondValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSettingValue(Context.SourceId, StringDecoder.DecodeString(181972));
+			string strThirdValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSettingValue(Context.SourceId, StringDecoder.DecodeString(181995));
 
 			string strReport = strHeader;
 			strReport += StringDecoder.DecodeString(182018);
@@ -77,7 +77,7 @@ namespace App
 			strReport += string.Format(StringDecoder.DecodeString(182185), "", ReadValue(StringDecoder.DecodeString(182212), 0, -1));
 			strReport += StringDecoder.DecodeString(3888);
 
-			string strExtra = ConfiguredApplication.theApp.Store.GetSecondaryValue(Context.SecondaryId, StringDecoder.DecodeString(182227));
+			string strExtra = ConfiguredApplication.theApp.Store.GetRecordValue(Context.SecondaryId, StringDecoder.DecodeString(182227));
 			if (!string.IsNullOrEmpty(strExtra)) {
 				strReport += string.Format(StringDecoder.DecodeString(182244), strExtra);
 			}
@@ -260,9 +260,9 @@ namespace App
 		private static void DrawSegment(Bitmap bitmap, LineStyle pencil, float fStartX, float fStartY,
 									float fEndX, float fEndY) {
 			Paint paint = new Paint();
-			paint.Color = pencil.strokeColor;
-			paint.TextSize = pencil.strokeWidth;
-			paint.StrokeWidth = pencil.strokeWidth;
+			paint.Color = pencil.Color;
+			paint.TextSize = pencil.Thickness;
+			paint.StrokeWidth = pencil.Thickness;
 			paint.SetStyle(Paint.Style.Stroke);
 			using (Canvas canvas = new Canvas(bitmap)) {
 				canvas.DrawLine(fStartX, fStartY, fEndX, fEndY, paint);

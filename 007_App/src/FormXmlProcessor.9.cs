@@ -190,8 +190,8 @@ namespace App {
 							// A non-numeric item id throws here and stops the report. An empty id
 							// leaves the name and attribute blank instead of looking them up.
 							Int32 itemNumber = Int32.Parse(itemId);
-							itemName = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetItemName(itemNumber);
-							itemAttribute = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetItemAttribute(itemNumber, StringDecoder.DecodeString(135601));
+							itemName = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordName(itemNumber);
+							itemAttribute = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetItemValue(itemNumber, StringDecoder.DecodeString(135601));
 						}
 						String quantity = item.GetAttribute(StringDecoder.DecodeString(169549));
 						String extraQuantity = item.GetAttribute(StringDecoder.DecodeString(179133));

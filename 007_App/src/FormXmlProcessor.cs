@@ -73,7 +73,7 @@ namespace App {
         public FormXmlProcessor(System.Guid key) {
             documentKey = key;
             document = nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadWorkingDocument(key);
-            rootNode = SettingsDocument2.FromId(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSettingsId(key));
+            rootNode = SettingsDocument2.FromId(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRowCount(key));
         }
         
         public static char[] Delimiters = new char[] {
@@ -183,7 +183,7 @@ namespace App {
             get {
                 // -1 from the store means this document has no context. BaseDocument and
                 // LayoutDocument branch on that value.
-                return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetContextId(this.ContextId);
+                return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetIdByGuid(this.ContextId);
             }
         }
         
@@ -287,7 +287,7 @@ namespace App {
         public ListItemRecord Context {
             get {
                 if ((this.validationState == null)) {
-                    this.validationState = nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadListItemRecord(this.documentKey);
+                    this.validationState = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPageRecord(this.documentKey);
                 }
                 return this.validationState;
             }

@@ -427,14 +427,14 @@ namespace App
           List<string> keys = new List<string>();
           Dictionary<string, XmlElement> menuNodes = new Dictionary<string, XmlElement>();
           Collection<int> ids = GetMatchingIds(node);
-          MenuItemList menuItems = ConfiguredApplication.Instance.Store.GetMenuItems(source);
+          MenuItemList menuItems = ConfiguredApplication.Instance.Store.CreateMenu(source);
           if (menuItems != null)
           {
             foreach (MenuItem menuItem in menuItems)
             {
-              if (!string.IsNullOrEmpty(menuItem.Name))
+              if (!string.IsNullOrEmpty(menuItem.Text))
               {
-                AddMenuNode(node, source, menuItem.Name, menuNodes, keys, -1, tableTemplate, menuItem.Key);
+                AddMenuNode(node, source, menuItem.Text, menuNodes, keys, -1, tableTemplate, menuItem.Key);
               }
             }
           }
@@ -472,7 +472,7 @@ namespace App
             {
               foreach (ConfigEntry entry in entries)
               {
-                string childValue = Application.Store.GetEntryValue(entry.Id, StringDecoder.DecodeString(168300));
+                string childValue = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(168300));
                 int childId = -1;
                 // A failed parse leaves childId at 0, so the entry falls to the file branch.
                 int.TryParse(childValue, out childId);
@@ -485,7 +485,7 @@ namespace App
                 }
                 else
                 {
-                  Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Id);
+                  Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.Id);
                   if (files != null)
                   {
                     foreach (FileEntry file in files)
@@ -548,7 +548,7 @@ namespace App
           string titlePath = XmlHelper.ReadAttribute(node, StringDecoder.DecodeString(174434), null);
           foreach (int id in GetMatchingIds(node))
           {
-            CacheItem cacheItem = ConfiguredApplication.Instance.Store.ConfigStore.GetCacheItem(id);
+            CacheItem cacheItem = ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(id);
             int fileNumber = 1;
             Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetAttachments(id);
             if (files != null)
@@ -665,9 +665,9 @@ namespace App
     {
       foreach (int id in ids)
       {
-        foreach (MenuItem menuItem in ConfiguredApplication.Instance.Store.GetMenuItemsFor(id, source))
+        foreach (MenuItem menuItem in ConfiguredApplication.Instance.Store.ReadField(id, source))
         {
-          string name = menuItem.Name ?? "";
+          string name = menuItem.Text ?? "";
           if (!menuNodes.ContainsKey(name))
           {
             // The catch-all name gets a generic tile whose title comes from the template, with
@@ -851,14 +851,14 @@ namespace App
       {
         foreach (ConfigEntry entry in entries)
         {
-          string childValue = Application.Store.GetEntryValue(entry.Id, StringDecoder.DecodeString(168300));
+          string childValue = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(168300));
           int childId = -1;
           int.TryParse(childValue, out childId);
           // An entry that names itself as its child is skipped, because recursing on it would
           // never end.
           if (childId != entry.Id)
           {
-            string entryTitle = Application.Store.GetEntryValue(entry.Id, StringDecoder.DecodeString(147139));
+            string entryTitle = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(147139));
             if (string.IsNullOrEmpty(entryTitle))
             {
               entryTitle = entry.Name;
@@ -904,7 +904,7 @@ namespace App
             }
             else
             {
-              Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Id);
+              Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.Id);
               if (files != null)
               {
                 foreach (FileEntry file in files)

@@ -217,7 +217,7 @@ namespace App
                             {
                                 // Tag must hold text that parses as an int here, or int.Parse
                                 // throws and the build stops with the item still registered.
-                                CacheItem lSpr = ConfiguredApplication.Instance.Store.SelectParameterById(int.Parse(Tag.ToString()));
+                                CacheItem lSpr = ConfiguredApplication.Instance.Store.GetCacheItem(int.Parse(Tag.ToString()));
                                 ((ComboPreference) lElem).SetParameter((IComboHost) lElem, lSpr);
                             }
                             else if (lElem is PageCache)

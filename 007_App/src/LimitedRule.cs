@@ -29,7 +29,7 @@ namespace App
             {
                 Context = ProductCode.Code9;
                 Subject =
-                    ConfiguredApplication.Instance.Store.GetLimitText(
+                    ConfiguredApplication.Instance.Store.GetSettingValue(
                         _ownerId, key);
             }
             else

@@ -31,7 +31,7 @@ namespace App {
                 if (this.Activity is WorkOrderActivity2) {
                     int workOrderId = ((WorkOrderActivity2)this.Activity).WorkOrderId;
                     if (workOrderId > 0) {
-                        CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntry(workOrderId);
+                        CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(workOrderId);
                         if (entry != null) {
                             headerListId = entry.ListId;
                         }

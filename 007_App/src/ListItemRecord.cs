@@ -229,7 +229,7 @@ namespace App
                 var userName = token.Substring ("GUID_USER".Length);
                 if (!string.IsNullOrEmpty (userName))
                 {
-					return ConfiguredApplication.Instance.Store.GetUserGuid (ConfiguredApplication.Instance.CurrentUser.UserId, userName);
+					return ConfiguredApplication.Instance.Store.GetSetting (ConfiguredApplication.Instance.CurrentUser.UserId, userName);
                 }
             }
 

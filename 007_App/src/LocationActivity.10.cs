@@ -89,7 +89,7 @@ namespace App
 								}
 							}
 
-							linkedCollectedData = ConfiguredApplication.theApp.Store.GetCollectedData(iCollectedDataPropertyID);
+							linkedCollectedData = ConfiguredApplication.theApp.Store.FindRecordById(iCollectedDataPropertyID);
 						}
 						else if (specialsCode == StringDecoder.DecodeString(104740))
 						{
@@ -108,11 +108,11 @@ namespace App
 								}
 							}
 
-							linkedCollectedData = ConfiguredApplication.theApp.Store.GetLinkedCollectedData(iCollectedDataPropertyID);
+							linkedCollectedData = ConfiguredApplication.theApp.Store.FindRecordById(iCollectedDataPropertyID);
 						}
 						else if (specialsCode == StringDecoder.DecodeString(104765))
 						{
-							linkedCollectedData = ConfiguredApplication.theApp.Store.GetCollectedDataByViewID(ConfiguredApplication.Instance.CurrentUser.UserId);
+							linkedCollectedData = ConfiguredApplication.theApp.Store.FindRecordById(ConfiguredApplication.Instance.CurrentUser.UserId);
 						}
 
 						if (linkedCollectedData != null)

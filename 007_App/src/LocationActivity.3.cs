@@ -373,12 +373,12 @@ namespace App
                         // always-visible action items with icons. Promoted entries skip the search
                         // and overflow handling below.
                         if (this is XmlDocumentActivity || this is TabbedActivity2) {
-                            if (menuEntry.Title == StringDecoder.DecodeString(147207) || (menuEntry.Title == StringDecoder.DecodeString(129486) || menuEntry.Title == StringDecoder.DecodeString(114774))) {
-                                Android.Views.IMenuItem actionItem = menu.Add(0, index, index, new Java.Lang.String(menuEntry.Title));
+                            if (menuEntry.Text == StringDecoder.DecodeString(147207) || (menuEntry.Text == StringDecoder.DecodeString(129486) || menuEntry.Text == StringDecoder.DecodeString(114774))) {
+                                Android.Views.IMenuItem actionItem = menu.Add(0, index, index, new Java.Lang.String(menuEntry.Text));
                                 Android.Support.V4.View.MenuItemCompat.SetShowAsAction(actionItem, (int)Android.Views.ShowAsAction.Always);
-                                if (menuEntry.Title == StringDecoder.DecodeString(147207)) {
+                                if (menuEntry.Text == StringDecoder.DecodeString(147207)) {
                                     actionItem.SetIcon(17301582);
-                                } else if (menuEntry.Title == StringDecoder.DecodeString(114774)) {
+                                } else if (menuEntry.Text == StringDecoder.DecodeString(114774)) {
                                     actionItem.SetIcon(17301568);
                                 } else {
                                     actionItem.SetIcon(17301560);
@@ -390,8 +390,8 @@ namespace App
 
                         // The search entry becomes a collapsed SearchView action. Submitting a
                         // query raises OnDataReset.
-                        if (menuEntry.Title == StringDecoder.DecodeString(114602)) {
-                            Android.Views.IMenuItem searchItem = menu.Add(0, index, index, new Java.Lang.String(menuEntry.Title));
+                        if (menuEntry.Text == StringDecoder.DecodeString(114602)) {
+                            Android.Views.IMenuItem searchItem = menu.Add(0, index, index, new Java.Lang.String(menuEntry.Text));
                             Android.Support.V4.View.MenuItemCompat.SetShowAsAction(searchItem, (int)Android.Views.ShowAsAction.Always);
                             Android.Widget.SearchView searchView = new Android.Widget.SearchView(this);
                             Android.Support.V4.View.MenuItemCompat.SetActionView(searchItem, searchView);
@@ -411,7 +411,7 @@ namespace App
                                 overflowMenu.SetIcon(2131099770);
                             }
 
-                            Android.Views.IMenuItem overflowItem = overflowMenu.Add(0, index, index, new Java.Lang.String(menuEntry.Title));
+                            Android.Views.IMenuItem overflowItem = overflowMenu.Add(0, index, index, new Java.Lang.String(menuEntry.Text));
                         }
                     }
                 }

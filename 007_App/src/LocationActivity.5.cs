@@ -317,7 +317,7 @@ namespace App
 			this.effectiveActivity = this.Adapter.Menu;
 		}
 
-		private void OnCustomEvent(object sender, CustomEventArgs e)
+		private void OnCustomEvent(object sender, HandlerEventArgs e)
 		{
 		}
 		 

@@ -297,7 +297,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 
 			// Assumes this activity is an XmlDocumentActivity. Otherwise mainActivity is null and
 			// this line throws.
-			ConfiguredApplication.Instance.Store.SetLinkedObject(mainActivity.HandlerContext.ContextId, caseGUID);
+			ConfiguredApplication.Instance.Store.LinkParent(mainActivity.HandlerContext.ContextId, caseGUID);
 			ImageViewFactory.LoadImageInto(this, theButton, StringDecoder.DecodeString(148066), true);
 			}
 		}

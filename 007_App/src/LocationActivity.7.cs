@@ -69,7 +69,7 @@ namespace App {
 				// With no element, a live drawing is processed from the invoking result, asset and
 				// template instead of being applied to a popup.
 				FormXmlProcessor processor = new FormXmlProcessor (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingResultGuid);
-				processor.Context = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadContext(processor.ContextId);
+				processor.Context = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPageRecord(processor.ContextId);
 				// A positive asset id takes precedence over the guid when looking up the invoking
 				// asset.
 				ItemRecord2 asset = global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId>0 ? global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetAsset (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId) : global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetAsset (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetGuid);

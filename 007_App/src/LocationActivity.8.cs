@@ -444,7 +444,7 @@ namespace App
 													sourceDoc.AppendChild(sourceDocRoot);
 												}
 												XmlElement childIdEnt = sourceDoc.CreateElement(StringDecoder.DecodeString(63472));
-												childIdEnt.SetAttribute(StringDecoder.DecodeString(7156), nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetComponentIdVarname(compId));
+												childIdEnt.SetAttribute(StringDecoder.DecodeString(7156), nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordName(compId));
 												childIdEnt.SetAttribute(StringDecoder.DecodeString(136034), compId.ToString());
 												sourceDocRoot.AppendChild(childIdEnt);
 												needRecalcRowTotals = true;

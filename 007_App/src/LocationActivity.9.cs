@@ -52,7 +52,7 @@ namespace App
 						}
 						break;
 					case 247841:
-						string userCount = ConfiguredApplication.Instance.Store.GetUserValue(ConfiguredApplication.Instance.CurrentUser.UserId, ".count");
+						string userCount = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, ".count");
 
 						if (!string.IsNullOrEmpty(userCount))
 						{
@@ -170,7 +170,7 @@ namespace App
 													var appendedRoot = document.AppendChild(root);
 												}
 												XmlElement element = document.CreateElement("ovrd");
-												element.SetAttribute("variable", ConfiguredApplication.Instance.Store.GetVariableName(selectedId));
+												element.SetAttribute("variable", ConfiguredApplication.Instance.Store.GetRecordName(selectedId));
 												element.SetAttribute("unique_id", selectedId.ToString());
 
 												root.AppendChild(element);
@@ -196,16 +196,16 @@ namespace App
 												var appendedRoot = document.AppendChild(root);
 											}
 											XmlElement element = document.CreateElement("ovrd");
-											element.SetAttribute("variable", ConfiguredApplication.Instance.Store.GetVariableName(selectedId));
+											element.SetAttribute("variable", ConfiguredApplication.Instance.Store.GetRecordName(selectedId));
 											element.SetAttribute("unique_id", selectedId.ToString());
 
-											int displayId = ConfiguredApplication.Instance.Store.GetIntAttribute(selectedId, "display.variable.unique_id", 0);
+											int displayId = ConfiguredApplication.Instance.Store.GetItemInt(selectedId, "display.variable.unique_id", 0);
 
 											// The price comes from the display variable when one
 											// is set, and from the selected variable otherwise.
 											int priceId = (displayId > 0 ? displayId : selectedId);
 
-											decimal price = (decimal)ConfiguredApplication.Instance.Store.GetIntAttribute(priceId, "value", 0) * rate;
+											decimal price = (decimal)ConfiguredApplication.Instance.Store.GetItemInt(priceId, "value", 0) * rate;
 											// A zero "value" attribute falls back to the default
 											// price. Both are scaled by the rate and then divided
 											// by 100. For example, 1500 at a rate of 1.0 gives 15.
@@ -441,7 +441,7 @@ namespace App
 									string[] parts = format.Split(':');
 
 									string attributeName = parts[1];
-									string text = ConfiguredApplication.theApp.Store.GetAttributeText(variableId, attributeName);
+									string text = ConfiguredApplication.theApp.Store.GetItemValue(variableId, attributeName);
 									// An optional third part truncates the text. It applies only
 									// when it is between 1 and the text length, and otherwise the
 									// full text is returned.
@@ -479,7 +479,7 @@ namespace App
 							{
 								if (variableId != -1)
 								{
-									string text = ConfiguredApplication.theApp.Store.GetAttributeText(variableId, "info.variable." + infoName);
+									string text = ConfiguredApplication.theApp.Store.GetItemValue(variableId, "info.variable." + infoName);
 
 									if (parts.Length == 3)
 									{

@@ -46,13 +46,13 @@ namespace App
 				if (source == StringDecoder.DecodeString (74329)) {
 					item = ConfiguredApplication.theApp.Store.FindItem (Layout.Template.Width);
 				} else if (source == StringDecoder.DecodeString (74293)) {
-					item = ConfiguredApplication.theApp.Store.FindItemByOwner (Layout.Template.Height);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Template.Height);
 				}
 			} else if (Activity is ResultDialogActivity) {
 				if (source == StringDecoder.DecodeString (74329)) {
-					item = ConfiguredApplication.theApp.Store.FindItemByOwner (((ResultDialogActivity)Activity).Width);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (((ResultDialogActivity)Activity).Width);
 				} else if (source == StringDecoder.DecodeString (74293)) {
-					item = ConfiguredApplication.theApp.Store.FindItemByOwner (((ResultDialogActivity)Activity).Height);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (((ResultDialogActivity)Activity).Height);
 				}
 			}
 			// The linked source overrides nothing above, since its value differs from the context
@@ -65,13 +65,13 @@ namespace App
 					if (linkedComboHost != null) {
 						// Registering the link lets the store notify this field when the linked
 						// selection changes; the item is then loaded with lastSelectedId still -1.
-						ConfiguredApplication.Instance.Store.RegisterLink ((UploadFieldBase)linkedComboHost, this);
+						ConfiguredApplication.Instance.Store.RegisterDependency ((UploadFieldBase)linkedComboHost, this);
 						item = GetSelectedItem ();
 					}
 				}
 			}
 			if (source == StringDecoder.DecodeString (104782)) {
-				item = ConfiguredApplication.theApp.Store.FindUserItem (ConfiguredApplication.theApp.CurrentUser.UserId);
+				item = ConfiguredApplication.theApp.Store.FindRecordById (ConfiguredApplication.theApp.CurrentUser.UserId);
 			}
 			if (labelOnly) {
 				string caption = "";

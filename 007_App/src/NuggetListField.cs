@@ -125,21 +125,21 @@ namespace App
                 System.Collections.Hashtable values = new System.Collections.Hashtable();
                 // SourceId is parsed through its string form, so it must print as an integer or
                 // int.Parse throws.
-                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(this.Binding.SourceId.ToString()));
+                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(int.Parse(this.Binding.SourceId.ToString()));
                 if (entry != null)
                 {
                     string sourceType = this.Binding.SourceType;
                     if (sourceType == StringDecoder.DecodeString(106168))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetPrimary(entry.PrimaryKey).Properties;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.PrimaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(106203))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetSecondary(entry.SecondaryKey).Properties;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.SecondaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(106238))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetTertiary(entry.TertiaryKey).Properties;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.TertiaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(88913))
                     {

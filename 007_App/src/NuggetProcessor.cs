@@ -14,7 +14,7 @@ namespace App
 
 
       [Obsolete( "Change this to call GetStringResultForNamedNugget - it's not obsolete though, just needs rationalising" )]
-      public void SetAttributeValue( XmlNode node, bool flag, string attributeName, object value )
+      public void WriteValue( XmlNode node, bool flag, string attributeName, object value )
          {
          XmlElement nd = (XmlElement)node;
          string typename = nd.Name;
@@ -40,6 +40,10 @@ namespace App
          writer.SetValue( nd.GetAttribute( "Tag" ), content );
          }
       public void Reset()
+         {
+         }
+      // Each value goes to its own tag, so nothing stands between repeated values.
+      public void AddSeparator()
          {
          }
       }

@@ -656,7 +656,7 @@ namespace App
 
 		private void AddOptionRow(ConfigEntry entry)
 		{
-			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetText(entry.Id), ConfiguredApplication.theApp.Store.GetEntryAttribute(entry.Id, StringDecoder.DecodeString(106344)), entry.Description, null, OnOptionChecked), optionsLayout);
+			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetText(entry.Id), ConfiguredApplication.theApp.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(106344)), entry.Description, null, OnOptionChecked), optionsLayout);
 		}
 
 

@@ -172,7 +172,7 @@ namespace App
 									int tableId = XmlHelper.GetIntAttribute(rowDocument.DocumentElement, "NDP", -1);
 									if (tableId != -1)
 									{
-										int fieldType = XmlHelper.GetIntAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetFieldDefinition(tableId, fieldName), "TYPE", -1);
+										int fieldType = XmlHelper.GetIntAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetPageElement(tableId, fieldName), "TYPE", -1);
 										// The field TYPE picks sequence or custom formatting. Any
 										// other type falls through to FormatAmount.
 										if (fieldType == -6)
@@ -274,7 +274,7 @@ namespace App
 					{
 						string baseField = ReadAttribute("BASEFIELD", "");
 						XmlDocument baseDocument = processor.BaseDocument;
-						this.currentValue = ResolveValue(reference, document, baseField, baseDocument, processor.ContextId2, ConfiguredApplication.Instance.Store.GetContextDocument(processor.ContextId));
+						this.currentValue = ResolveValue(reference, document, baseField, baseDocument, processor.ContextId2, ConfiguredApplication.Instance.Store.LoadDocument(processor.ContextId));
 					}
 					if (this.currentValue is DateTime)
 					{
@@ -289,7 +289,7 @@ namespace App
 							int tableId = XmlHelper.GetIntAttribute(document.DocumentElement, "NDP", -1);
 							if (tableId != -1)
 							{
-								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetFieldDefinition(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
+								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetPageElement(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
 								{
 									namedDateTime = true;
 								}
@@ -330,7 +330,7 @@ namespace App
 										contextId = int.Parse(text);
 									}
 								}
-								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetContextInfo(contextId) : null;
+								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetItem(contextId) : null;
 								fieldLayout.Bind(this, false, contextInfo);
 							}
 						}
@@ -392,7 +392,7 @@ namespace App
 							int tableId = XmlHelper.GetIntAttribute(item.Document.DocumentElement, "NDP", -1);
 							if (tableId != -1)
 							{
-								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetFieldDefinition(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
+								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetPageElement(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
 								{
 									namedDateTime = true;
 								}
@@ -431,7 +431,7 @@ namespace App
 										contextId = int.Parse(text);
 									}
 								}
-								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetContextInfo(contextId) : null;
+								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetItem(contextId) : null;
 								fieldLayout.Bind(this, false, contextInfo);
 							}
 						}
@@ -497,7 +497,7 @@ namespace App
 								contextId = int.Parse(text);
 								if (contextId != -1)
 								{
-									return ConfiguredApplication.Instance.Store.GetContextInfo(contextId).Name;
+									return ConfiguredApplication.Instance.Store.GetItem(contextId).Name;
 								}
 							}
 						}

@@ -45,7 +45,7 @@ namespace App {
         public static App.PageImage Resolve(int connectionId, string fileName, System.Guid ownerId) {
             if (connectionId != -1) {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(63866) + connectionId.ToString());
-                System.Collections.ObjectModel.Collection<FileEntry> entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.FindEntries(StringDecoder.DecodeString(63949), connectionId);
+                System.Collections.ObjectModel.Collection<FileEntry> entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), connectionId);
                 System.Text.StringBuilder log = new System.Text.StringBuilder();
                 if (entries != null) {
                     if (entries.Count > 0) {

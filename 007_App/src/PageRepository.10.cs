@@ -16,7 +16,7 @@ namespace App
             return this.database.Measure(StringDecoder.DecodeString(85354) + id);
         }
 
-        internal XmlDocument LoadXmlById(int id)
+        internal XmlDocument LoadPopupTemplate(int id)
         {
             string xml = this.ResolveDefaultText(id);
             var document = new XmlDocument();
@@ -26,7 +26,7 @@ namespace App
 
         internal void DeleteById(int id)
         {
-            using (SqliteCommand command = this.database.CreateDeleteCommand(id))
+            using (SqliteCommand command = this.database.CreateNodeByIdCommand(id))
             {
                 command.ExecuteNonQuery();
             }
@@ -118,7 +118,7 @@ namespace App
             return false;
         }
 
-        internal XmlDocument LoadDocumentById(int id)
+        internal XmlDocument LoadLayoutDocument(int id)
         {
             return ParseXml(this.database.Lookup(StringDecoder.DecodeString(86543) + id));
         }
@@ -210,7 +210,7 @@ namespace App
 
         internal void RemoveEntry(int id)
         {
-            this.database.RemoveEntry(id);
+            this.database.RunCommand(this.database.CreateDeleteByIdCommand(id));
         }
 
         internal string ResolveCodeName(string code)
@@ -291,14 +291,14 @@ namespace App
             this.database.RunNonQuery(StringDecoder.DecodeString(88337));
         }
 
-        internal XmlDocument LoadDocumentByGuid(Guid guid)
+        internal XmlDocument LoadSavedDocument(Guid guid)
         {
             SqliteCommand command = this.database.CreateCommand(StringDecoder.DecodeString(88531));
             this.database.AddGuidParameter(command, StringDecoder.DecodeString(7309), guid);
             return ReadXmlDocument(command);
         }
 
-        internal XmlDocument BuildXmlFromRows(string name)
+        internal XmlDocument GetUploadDocument(string name)
         {
             XmlDocument document = null;
             using (SqliteCommand command = this.database.CreateCommand(StringDecoder.DecodeString(88699)))
@@ -323,7 +323,7 @@ namespace App
             return document;
         }
 
-        internal XmlDocument WrapWithMetadata(FormXmlProcessor processor, XmlElement content, string name)
+        internal XmlDocument BuildRequest(FormXmlProcessor processor, XmlElement content, string name)
         {
             var document = new XmlDocument();
             document.LoadXml(StringDecoder.DecodeString(88953));
@@ -340,7 +340,7 @@ namespace App
             return document;
         }
 
-        internal XmlDocument WrapWithMetadata(XmlElement content, string name)
+        internal XmlDocument CreateLocationDocument(XmlElement content, string name)
         {
             var document = new XmlDocument();
             document.LoadXml(StringDecoder.DecodeString(88953));
@@ -353,7 +353,7 @@ namespace App
             return document;
         }
 
-        internal XmlDocument BuildCollectionXml(Collection<int> ids, int parentId, Collection<TabNode> nodes)
+        internal XmlDocument CreateAssignmentDocument(Collection<int> ids, int parentId, Collection<TabNode> nodes)
         {
             XmlDocument document = new XmlDocument();
             XmlElement root = document.CreateElement(StringDecoder.DecodeString(89116));

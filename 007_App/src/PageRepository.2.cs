@@ -13,7 +13,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	{public ListItemRecord GetPageRecord(Guid id)
 	{ListItemRecord record=null;
 	if(id!=Guid.Empty)
-	{SqliteCommand command=database.CreateRecordCommand(id);
+	{SqliteCommand command=database.CreateSelectByIdCommand(id);
 	if(command!=null)
 	{SqliteDataReader reader=command.ExecuteReader();
 	if(reader.Read())
@@ -41,7 +41,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	public string GetScalarText(string fieldName,string key)
 	{string result="";
 	if(key!="")
-	{SqliteCommand command=database.CreateScalarCommand(fieldName,key);
+	{SqliteCommand command=database.CreateKeyedCommand(fieldName,key);
 	if(command!=null)
 	{result=(string)(command.ExecuteScalar());
 	command.Dispose();
@@ -50,7 +50,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	return result;
 	}
 	public int GetChildCount(Guid id)
-	{return database.GetChildCount(id);
+	{return database.SelectChildIds(id).Count;
 	}
 	private string BuildPath(string columnName,int id)
 	{return database.Lookup(string.Format(StringDecoder.DecodeString(69376),id,columnName,nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue));
@@ -114,7 +114,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	return "";
 	}
 	public void LoadTree(ViewHolder view,int id,EventHandler handler)
-	{SqliteCommand command=database.CreateTreeCommand(id);
+	{SqliteCommand command=database.CreateRecentCommand(id);
 	if(command!=null)
 	{SqliteDataReader reader=command.ExecuteReader();
 	while(reader.Read())
@@ -133,7 +133,7 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	command.Dispose();
 	}
 	}
-	public SettingsDocument2 LoadPageDocument(int documentId)
+	public SettingsDocument2 LoadDocument(int documentId)
 	{string xml=database.Lookup(StringDecoder.DecodeString(70307)+documentId.ToString());
 	if(xml=="")
 	{return null;
@@ -171,12 +171,12 @@ public partial class PageRepository:IDocumentStore,IDocumentCache
 	database.AddGuidParameter(command,StringDecoder.DecodeString(71403),secondKey);
 	return database.ExecuteScalarGuid(command);
 	}
-	public XmlDocument GetPageXml2(Guid pageGuid)
+	public XmlDocument LoadWorkingDocument(Guid pageGuid)
 	{SqliteCommand command=database.CreateCommand(StringDecoder.DecodeString(72711));
 	database.AddGuidParameter(command,StringDecoder.DecodeString(7309),pageGuid);
 	return ReadXmlDocument(command);
 	}	
-	public XmlDocument GetPageXmlVariant(Guid pageGuid)
+	public XmlDocument LoadBackupDocument(Guid pageGuid)
 	{SqliteCommand command=database.CreateCommand(StringDecoder.DecodeString(72838));
 	database.AddGuidParameter(command,StringDecoder.DecodeString(7309),pageGuid);
 	return ReadXmlDocument(command);

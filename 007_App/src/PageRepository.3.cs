@@ -20,7 +20,7 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 		// columns are empty.
 		int sequence = -1;
 		DateTime dateTime = DateTime.MinValue;
-		using (SqliteCommand sqliteCommand = database.GetPageCommand(id))
+		using (SqliteCommand sqliteCommand = database.CreateSelectByIdCommand(id))
 		{
 			if (sqliteCommand != null)
 			{

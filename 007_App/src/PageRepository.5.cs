@@ -31,7 +31,7 @@ namespace App
                             group.Tag.ToString(), -1);
 
                         CacheItem record =
-                            nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordNode(recordId);
+                            nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(recordId);
 
                         if (record != null)
                         {
@@ -512,12 +512,12 @@ namespace App
                         {
                             if (indexMask == StringDecoder.DecodeString(74329))
                             {
-                                CacheItem settingRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordNode(cIndex);
+                                CacheItem settingRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(cIndex);
                                 strSubstitution = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(settingRecord.TemplateId, splits[1]);
                             }
                             else if (indexMask == StringDecoder.DecodeString(74293))
                             {
-                                CacheItem displayRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordNode(cIndex);
+                                CacheItem displayRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(cIndex);
                                 strSubstitution = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetDisplayName(displayRecord.ParentId, splits[1]);
                             }
                         }
@@ -533,7 +533,7 @@ namespace App
 
                         // The command and reader are disposed by the using blocks even if parsing
                         // a row's xml throws.
-                        using (SqliteCommand cmdReferenceView = database.CreateReferenceViewCommand(ndxTemp, refValues))
+                        using (SqliteCommand cmdReferenceView = database.CreateInCommand(ndxTemp, refValues))
                         {
                             string captionValue = StringDecoder.DecodeString(74733);
                             string captionAttribute = StringDecoder.DecodeString(68714);

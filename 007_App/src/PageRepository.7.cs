@@ -76,7 +76,7 @@ namespace App
                                 // no record field to supply it.
                                 if ((classificationId > 0 && recordField == null))
                                 {
-                                    recordId = database.GetTypeIdForClassification(classificationId);
+                                    recordId = database.GetOptionalInt(classificationId);
                                 }
                             }
                         }
@@ -133,7 +133,7 @@ namespace App
                 {
                     case -4:
                         locationIds = nornedex.General.Forms.ConfiguredApplication.Instance.GetLocationIds(userId);
-                        command = database.GetGroupTypesCommand(userId, filter, includeAll, locationIds);
+                        command = database.CreateFilteredInCommand(userId, locationIds, filter, includeAll);
                         break;
 
                     case -13:
@@ -150,7 +150,7 @@ namespace App
                                 }
                                 else
                                 {
-                                    command = database.GetClassificationsByTypeCommand(recordId, filter);
+                                    command = database.CreatePageCommand(recordId, filter, null);
                                 }
                             }
                             else if ((!string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue)))
@@ -159,7 +159,7 @@ namespace App
                             }
                             else
                             {
-                                command = database.GetChildClassificationsCommand(classificationId, recordId, filter);
+                                command = database.CreateFilteredPageCommand(classificationId, recordId, filter, null);
                             }
                         }
                         break;
@@ -171,7 +171,7 @@ namespace App
                         // Guid. Otherwise command stays null and the picker is only cleared.
                         if (((recordGuid == Guid.Empty) && recordId >= 0))
                         {
-                            command = database.GetDescendantClassificationsCommand(recordId, locationIds);
+                            command = database.CreateSelectPagesByIdsCommand(recordId, locationIds);
                         }
 
                         break;
@@ -180,7 +180,7 @@ namespace App
                         {
                             locationIds = nornedex.General.Forms.ConfiguredApplication.Instance.GetLocationIds(userId);
 
-                            command = database.GetSubSpeciesTypesCommand(recordId, locationIds);
+                            command = database.CreateInCommand(recordId, locationIds);
 
                             // These list types take their text from an attribute of an XML column
                             // rather than a plain text column.
@@ -193,7 +193,7 @@ namespace App
 
                     case -6:
                         {
-                            command = database.GetSubSpeciesCommand(userId);
+                            command = database.CreateUserCommand(userId);
 
                             fromXml = true;
                             elementName = StringDecoder.DecodeString(6342);
@@ -211,7 +211,7 @@ namespace App
                         {
                             locationIds = nornedex.General.Forms.ConfiguredApplication.Instance.GetLocationIds(userId);
 
-                            command = database.GetSubSpeciesTypeListCommand(locationIds);
+                            command = database.CreateSelectByIdsCommand(locationIds);
 
                             fromXml = true;
                             elementName = StringDecoder.DecodeString(74733);
@@ -236,7 +236,7 @@ namespace App
 
                     case -12:
                     case -10:
-                        command = database.GetCoreTypesCommand(filter);
+                        command = database.CreateQuery(filter);
                         break;
 
                     // Any other listType is passed through as a classification id.
@@ -244,11 +244,11 @@ namespace App
                         {
                             if ((!string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue)))
                             {
-                                command = database.GetClassificationsByClassificationFilteredCommand(listType, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
+                                command = database.CreateCommandWithId(listType, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
                             }
                             else
                             {
-                                command = database.GetClassificationsByClassificationCommand(listType, filter);
+                                command = database.CreateCommandWithId(listType, filter);
                             }
                         }
 
@@ -428,7 +428,7 @@ namespace App
         /// Records that node must refresh when field changes. Forms without a DependentNodes map
         /// are ignored. A node is added once per field even if registered repeatedly.
         /// </summary>
-        public void RegisterNode(UploadFieldBase field, TabNode node)
+        public void RegisterDependency(UploadFieldBase field, TabNode node)
         {
             if (field.Form.DependentNodes != null)
             {
@@ -521,7 +521,7 @@ namespace App
         /// Returns the pages first and then the page infos for the list type, both filtered by
         /// rowFilter, in a single untyped collection.
         /// </summary>
-        public Collection<object> GetAllItems(int listType, ComboChangeHandler rowFilter)
+        public Collection<object> GetItems(int listType, ComboChangeHandler rowFilter)
         {
             var items = new Collection<object>();
 

@@ -20,9 +20,9 @@ namespace App
         /// Returns null, not an empty builder, when the guid has no template files. Callers must
         /// check for null before using the result.
         /// </summary>
-        public FileSetBuilder ExportPages(Guid guid)
+        public Files.FileList ExportPages(Guid guid)
         {
-            FileSetBuilder oDocumentTemplate = null;
+            Files.FileList oDocumentTemplate = null;
             using (SqliteCommand oSqliteCommand = database.CreateTemplateFilesCommand(guid))
             {
                 using (SqliteDataReader oSqliteDataReader = oSqliteCommand.ExecuteReader())
@@ -32,7 +32,7 @@ namespace App
                         // The builder is created only when the first row arrives. This is what
                         // makes an empty result come back as null.
                         if (oDocumentTemplate == null)
-                            oDocumentTemplate = new FileSetBuilder();
+                            oDocumentTemplate = new Files.FileList();
 
                         // Each blob is unpacked with its own stored extension and the repository's
                         // cryptoKey. The bytes go to disk only after they have been unpacked.
@@ -304,7 +304,7 @@ namespace App
         /// <summary>
         /// Registers that the specified creating dataset references a part.
         /// </summary>
-        internal void LinkRecords(Guid datasetGuid, Guid partGuid)
+        internal void LinkCachedPage(Guid datasetGuid, Guid partGuid)
         {
             SqliteCommand effectiveMetadataCommand = database.CreateCommand("INSERT INTO pgd_creating_dataset_reference (guid, creating_dataset_guid, linked_part_guid) VALUES (:guid, :creating_dataset_gui, linked_part_guid) WHERE NOT IN (SELECT guid FROM pgd_creating_dataset_reference WHERE documented_dataset_guid = :documented_dataset_guid AND documented_part_guid =:documented_part_guid)");
             database.AddGuidParameter(effectiveMetadataCommand, "guid", datasetGuid);

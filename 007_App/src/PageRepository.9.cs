@@ -160,7 +160,7 @@ namespace App
             return false;
         }
 
-        internal void ExportFiles(string folder, Guid formGuid)
+        internal void PrepareStorage(string folder, Guid formGuid)
         {
             // Every failure is logged and swallowed, so callers get no signal that the import
             // stopped partway.
@@ -256,7 +256,7 @@ namespace App
         {
             return database.GetPageNodesByNumber(groupId, path);
         }
-        internal CacheItem GetRecordNode(int settingId)
+        internal CacheItem GetCacheItem(int settingId)
         {
             return database.GetPageRecord(settingId);
         }
@@ -272,7 +272,7 @@ namespace App
         internal int CountPrimaryRecords()
         {
             // Prepare runs here only, before the first count of CountAllRecords.
-            database.Prepare();
+            database.PurgeStale();
             return database.Measure(StringDecoder.DecodeString(0x143d5));
         }
         internal int CountSecondaryRecords()
@@ -306,7 +306,7 @@ namespace App
             database.RunNonQuery(StringDecoder.DecodeString(0x147d2));
             database.RunNonQuery(StringDecoder.DecodeString(0x14809));
         }
-        internal XmlDocument LoadDocument2(Guid formGuid)
+        internal XmlDocument LoadDocument(Guid formGuid)
         {
             SqliteCommand sqliteCommand1 = database.CreateCommand(StringDecoder.DecodeString(0x1484c));
             database.AddGuidParameter(sqliteCommand1, StringDecoder.DecodeString(0x1c8d), formGuid);
@@ -314,7 +314,7 @@ namespace App
         }
         internal bool HasDocument(Guid formGuid)
         {
-            return database.HasDocument(formGuid);
+            return GetVersion(formGuid) != -1;
         }
         public int GetVersion(Guid formGuid)
         {

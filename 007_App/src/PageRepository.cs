@@ -42,7 +42,7 @@ namespace App
             }
             if (field == StringDecoder.DecodeString(68045))
             {
-                return MenuItemList.FromText(DateFormatter.FormatDate(record.Date)
+                return MenuItemList.FromText(nornedex.General.Utilities.Misc.ToDateString(record.Date)
                     + StringDecoder.DecodeString(3782)
                     + DescribeDate(record.Date, null)
                     + StringDecoder.DecodeString(5396)
@@ -234,7 +234,7 @@ namespace App
             return defaultValue;
         }
 
-        public string GetRawValue(Guid id, string key)
+        public string GetItemValue(Guid id, string key)
         {
             return database.GetItemValueById(id, key);
         }
@@ -291,14 +291,14 @@ namespace App
             return database.GetCellValueById(unitId, key);
         }
 
-        public string GetLocalized(int itemId, string key)
+        public string GetItemValue(int itemId, string key)
         {
             return database.GetItemValue(itemId, key);
         }
 
-        public int ExecuteScalarId(Guid id, MediaKind kind)
+        public int GetSessionState(Guid id, Visibility kind)
         {
-            SqliteCommand command = database.CreateIdCommand(id, kind);
+            SqliteCommand command = database.CreateSetVisibilityCommand(id, kind);
             // -1 signals that no command could be built for this id and kind. The command is
             // disposed after the scalar is read.
             if (command != null)

@@ -971,36 +971,36 @@ namespace App
                     if (constTypeArray.Length == 2) {
                         // If the stored value is not an integer, columnName stays null and
                         // typeOfResult falls back to the fill type.
-                        if (int.TryParse(Application.Store.GetConstantValue(constId, constTypeArray[0]), out choosedColl)) {
+                        if (int.TryParse(Application.Store.GetSettingValue(constId, constTypeArray[0]), out choosedColl)) {
                             columnName = Application.Store.GetItemValue(choosedColl, constTypeArray[1]);
                         }
                     }
                 } else {
-                    columnName = Application.Store.GetConstantValue(constId, constVal);
+                    columnName = Application.Store.GetSettingValue(constId, constVal);
                 }
                 typeOfResult = ParseId(columnName);            
 			 } else if (scope != -1 && !String.IsNullOrEmpty(scopeCol)) {
                 if (scopeCol.IndexOf(StringDecoder.DecodeString(3961)) != -1) {
                     string[] constTypeArray = scopeCol.Split('/');
                     if (constTypeArray.Length == 2) {
-                        if (int.TryParse(Application.Store.GetScopeValue(scope, constTypeArray[0]), out choosedColl)) {
+                        if (int.TryParse(Application.Store.GetSettingValue(scope, constTypeArray[0]), out choosedColl)) {
                             columnName = Application.Store.GetItemValue(choosedColl, constTypeArray[1]);
                         }
                     }
                 } else {
-                    columnName = Application.Store.GetScopeValue(scope, scopeCol);
+                    columnName = Application.Store.GetSettingValue(scope, scopeCol);
                 }
                 typeOfResult = ParseId(columnName);            
 			 } else if (scope1 != -1 && !String.IsNullOrEmpty(scope1Val)) {
                 if (scope1Val.IndexOf(StringDecoder.DecodeString(3961)) != -1) {
                     string[] constTypeArray = scope1Val.Split('/');
                     if (constTypeArray.Length == 2) {
-                        if (int.TryParse(Application.Store.GetConditionValue(scope1, constTypeArray[0]), out choosedColl)) {
+                        if (int.TryParse(Application.Store.GetSettingValue(scope1, constTypeArray[0]), out choosedColl)) {
                             columnName = Application.Store.GetItemValue(choosedColl, constTypeArray[1]);
                         }
                     }
                 } else {
-                    columnName = Application.Store.GetConditionValue(scope1, scope1Val);
+                    columnName = Application.Store.GetSettingValue(scope1, scope1Val);
                 }
                 typeOfResult = ParseId(columnName);            
             }

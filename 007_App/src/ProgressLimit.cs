@@ -49,7 +49,7 @@ namespace App
             int lMaxChars;
             // On a failed parse lMaxChars is 0 and that 0 is converted.
             bool lSuccess = int.TryParse(nMaxChars, out lMaxChars);
-            this.TotalWidth = ConfiguredApplication.Instance.ConvertId(lMaxChars);
+            this.Width = ConfiguredApplication.Instance.ConvertId(lMaxChars);
         }
 
         public bool IsPercent
@@ -64,14 +64,14 @@ namespace App
         {
             // Integer division truncates: 80% of 123 gives 9840 / 100 = 98.
             int lFontMargin = mMaxChars1 * eleMaxCharsX / 100;
-            // When the threshold is above the computed width, Exceeded is set and TotalWidth stays
+            // When the threshold is above the computed width, Exceeded is set and Width stays
             // unchanged; Exceeded is never reset to false here.
             if (mThreshold > lFontMargin)
             {
                 Exceeded = true;
                 return Exceeded;
             }
-            TotalWidth = lFontMargin;
+            Width = lFontMargin;
             return false;
         }
     }

@@ -213,13 +213,13 @@ namespace App
 			LoadItems();
 			if (isValidated)
 			{
-				if (RequestedValue != GetItemValue(0) || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFlag(RequestedValue, StringDecoder.DecodeString(166778), false))
+				if (RequestedValue != GetItemValue(0) || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntryBool(RequestedValue, StringDecoder.DecodeString(166778), false))
 				{
 					if (NumberParser.IsEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(RequestedValue)))
 					{
 						return;
 					}
-					if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetAttribute(RequestedValue, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
+					if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(RequestedValue, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
 					{
 						return;
 					}

@@ -1583,7 +1583,7 @@ namespace App
 			badge . Draw ( canvas ) ;
 					
 			var claimReference =
-				ConfiguredApplication . theApp . Store . GetClaimReference ( claimId ) ;
+				ConfiguredApplication . theApp . Store . GetRecordName ( claimId ) ;
 
 			using
 				(
@@ -1642,7 +1642,7 @@ namespace App
 				badge . Draw ( canvas ) ;
 				
 				var claimReference =
-					ConfiguredApplication . theApp . Store . GetClaimReference ( claimId ) ;
+					ConfiguredApplication . theApp . Store . GetRecordName ( claimId ) ;
 
 				using
 					(

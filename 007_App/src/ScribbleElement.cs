@@ -54,12 +54,12 @@ namespace App
 				
 				comboHost = sourceField as IComboHost;
 				if(comboHost != null)
-					ConfiguredApplication.Instance.Store.RegisterFieldLink((UploadFieldBase)comboHost, this);
+					ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)comboHost, this);
 				else if(sourceField is ConfirmEditor || sourceField is TextSettingEditor) 
 				{
 					this.backgroundImageFileName = imageSource;
 					this.comboHost = null;
-					ConfiguredApplication.Instance.Store.RegisterFieldLink((UploadFieldBase)sourceField, this);
+					ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)sourceField, this);
 				}
 			}
 			
@@ -865,7 +865,7 @@ namespace App
 			this.ReadAttribute(
 			"PhotoLinkGroupAttributeCode", "Data");
 			
-		int linkedScaleId = ConfiguredApplication.Instance.Store.GetIntAttribute(
+		int linkedScaleId = ConfiguredApplication.Instance.Store.GetItemInt(
 			this.siteId, photoLinkGroupCode, -1);
 			
 		bool noLinkedScale = linkedScaleId <= 0;
@@ -909,7 +909,7 @@ namespace App
 				return;
 		}
 
-		EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntryList(cacheId);
+		EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntries(cacheId);
 		if(cacheEntries == null || cacheEntries.Count == 0)
 		{
 			ConfiguredApplication.ShowMessage("Error: Key has no options");
@@ -919,7 +919,7 @@ namespace App
 		if(mergeOnly == false)
 			this.SubscribeToKey(this.keyScaleId);
 		
-		Guid entityGuid = ConfiguredApplication.Instance.Store.GetEntityGuid(
+		Guid entityGuid = ConfiguredApplication.Instance.Store.GetPageGuid(
 		this.pageImage.Index);
 		
 		string linkCode = ScribbleLinks.DefaultLinkCode;
@@ -943,7 +943,7 @@ namespace App
 			if(linkedGuids != null)
 			foreach(Guid linkedGuid in linkedGuids)
 			{
-				XmlDocument linkedDocument = ConfiguredApplication.Instance.Store.LoadLinkedDocument(linkedGuid);
+				XmlDocument linkedDocument = ConfiguredApplication.Instance.Store.LoadDocument(linkedGuid);
 				if(linkedDocument != null)
 				{
 					XmlAttribute linkAttribute = linkedDocument.SelectSingleNode(StringDecoder.DecodeString(102376)) as XmlAttribute;
@@ -967,7 +967,7 @@ namespace App
 		aDoc.DocumentElement.SetAttribute("Class", "", StringDecoder.DecodeString(97959));
 		
 		EntryList defaultItems = 
-			ConfiguredApplication.Instance.Store.GetEntryList(this.keyScaleId);
+			ConfiguredApplication.Instance.Store.GetEntries(this.keyScaleId);
 		this.Log("mEntityCacheDefaultItem.mItemsCollection.Count= " + defaultItems.Count.ToString());
 			
 		Dictionary<int, string> callbackCodes = new Dictionary<int, string>();
@@ -1423,13 +1423,13 @@ namespace App
 					
 				if(cacheId > 0)
 				{
-					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntryList(cacheId))
+					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntries(cacheId))
 					{
 						// Only cache entries without a link guid value build the picker.
 						if(XmlHelper.ReadAttribute(XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.AttributeId)).DocumentElement,
 							"LinkGuidValue", "") == "")
 						{
-							string defaultValue = ConfiguredApplication.Instance.Store.GetAttributeText(
+							string defaultValue = ConfiguredApplication.Instance.Store.GetItemValue(
 								entry.AttributeId, "AttributeScaleDefaultValue");
 								
 							
@@ -1997,7 +1997,7 @@ ScribbleElement element)
 			if(source is int)
 				return
 				(
-					ConfiguredApplication.Instance.Store.GetEntityGuidById((int) source) != Guid.Empty
+					ConfiguredApplication.Instance.Store.GetPageGuid((int) source) != Guid.Empty
 				);
 					
 			return (false);
@@ -2163,12 +2163,12 @@ FormXmlProcessor processor, LocationActivity activity)
 			if(templateId > 0)
 			{
 				EntryList templateEntries
-					= ConfiguredApplication.Instance.Store.GetEntryList(templateId);
+					= ConfiguredApplication.Instance.Store.GetEntries(templateId);
 					if(templateEntries != null)
 					{
 						foreach(ConfigEntry entry in templateEntries)
 						{
-							string photoLinkGroupCode = ConfiguredApplication.Instance.Store.GetAttributeText(entry.AttributeId,  "MobilePhotoLinkGroupAttributeCode");
+							string photoLinkGroupCode = ConfiguredApplication.Instance.Store.GetItemValue(entry.AttributeId,  "MobilePhotoLinkGroupAttributeCode");
 							
 						if(!string.IsNullOrEmpty(photoLinkGroupCode))
 						{
@@ -2182,7 +2182,7 @@ FormXmlProcessor processor, LocationActivity activity)
 			
 			if(cacheId > 0)
 			{
-				EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntryList(cacheId);
+				EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntries(cacheId);
 				if(cacheEntries != null)
 				{
 					bool notSelected = !extender.IsOptionSelected();
@@ -2196,7 +2196,7 @@ FormXmlProcessor processor, LocationActivity activity)
 					
 					foreach(ConfigEntry entry in cacheEntries)
 					{
-						Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFileEntries(StringDecoder.DecodeString(63949), entry.AttributeId);
+						Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.AttributeId);
 						if(files != null)
 						{
 							foreach(FileEntry file in files)

@@ -108,7 +108,7 @@ namespace App
                 {
                     Guid contactGuid = guidItem;
 
-                    int contactTableId = ConfiguredApplication.Instance.Store.GetTableIdOfRecord (contactGuid);
+                    int contactTableId = ConfiguredApplication.Instance.Store.GetRowCount (contactGuid);
                     if (contactTableId == -1)
                     {
                         lostContactGuids.Add (contactGuid);

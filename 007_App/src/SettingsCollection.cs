@@ -16,7 +16,7 @@ namespace App
             List<int> documentIds = new List<int>();
 			foreach (Guid documentGuid in documentGuids)
 			{
-				int documentId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetDocumentIndex(documentGuid);
+				int documentId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetIdByGuid(documentGuid);
 				if (-1 == documentIds.IndexOf(documentId))
 				{
 					documentIds.Add(documentId);

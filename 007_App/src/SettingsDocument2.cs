@@ -66,13 +66,13 @@ namespace App
 		/// Both unit sizes must be present, otherwise null; HasCredentials applies the same rule
 		/// without building the object.
 		/// </summary>
-		public Credentials GetCredentials()
+		public System.Net.NetworkCredential GetCredentials()
 		{
 			string xUnits = this.ReadAttribute("IwXUnits");
 			string yUnits = this.ReadAttribute("IwYUnits");
 			if (!string.IsNullOrEmpty(xUnits) && !string.IsNullOrEmpty(yUnits))
 			{
-				return new Credentials(xUnits, yUnits);
+				return new System.Net.NetworkCredential(xUnits, yUnits);
 			}
 			return null;
 		}

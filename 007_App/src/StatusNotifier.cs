@@ -201,7 +201,7 @@ namespace App {
       CacheItem item=ConfiguredApplication.Instance.Store.GetCacheItem(pageId);
       // An item whose index is -1 has no settings, so the result is an empty string.
       if (item.Index!=- 1) {
-        SettingsDocument2 settings=ConfiguredApplication.Instance.Store.GetSettingsDocument(item.Index);
+        SettingsDocument2 settings=ConfiguredApplication.Instance.Store.LoadDocument(item.Index);
         if (settings!=null) {
           for (int field=1; field < 7; field++) {
             XmlNode fieldNode=settings.SelectSingleNode(StringDecoder.DecodeString(129151)+field.ToString());
@@ -232,13 +232,13 @@ namespace App {
                 fieldText=Misc.ToDisplayText(item.Created);
                 break;
                 case 2:
-                fieldText=ConfiguredApplication.Instance.Store.GetCategoryName(item.CategoryId);
+                fieldText=ConfiguredApplication.Instance.Store.GetRecordName(item.CategoryId);
                 break;
                 case 3:
-                fieldText=ConfiguredApplication.Instance.Store.GetStatusName(item.StatusId);
+                fieldText=ConfiguredApplication.Instance.Store.GetRecordName(item.StatusId);
                 break;
                 case 4:
-                fieldText=ConfiguredApplication.Instance.Store.GetSettingsTitle(item.Index);
+                fieldText=ConfiguredApplication.Instance.Store.GetRecordName(item.Index);
                 break;
               }
             }

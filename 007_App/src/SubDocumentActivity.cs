@@ -158,7 +158,7 @@ namespace App
 				}
 				// The sub-document is discarded by context id before the Refunded result is
 				// returned, so the parent form receives the cancel after the data is already gone.
-				App.Store.Comment(m_contextInformation.ContextId, false, DisplayMode2.All);
+				App.Store.UpdateDocumentState(m_contextInformation.ContextId, false, DisplayMode2.All);
 				Preferences = new TypedResult(PaymentStatus.Refunded);
 				ViewHelpers.FinishActivity(this);
 			}

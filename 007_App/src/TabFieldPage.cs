@@ -201,7 +201,7 @@ namespace App
             {
                 if (entry.TextInput == source)
                 {
-                    string key = ((MenuItem)sender).ItemKey;
+                    string key = ((MenuItem)sender).Key;
                     // Only the first matching configuration node is applied, then the handler
                     // returns.
                     foreach (XmlElement node in Document.SelectNodes(string.Format(StringDecoder.DecodeString(93056), key)))
@@ -216,7 +216,7 @@ namespace App
     
         public void OnNodeActivated(object sender, EventArgs e)
         {
-            string key = ((MenuItem)sender).ItemKey;
+            string key = ((MenuItem)sender).Key;
             // Unlike OnEntrySelected, every matching node is applied in turn.
             foreach (XmlElement node in Document.SelectNodes(string.Format(StringDecoder.DecodeString(93181), key)))
             {

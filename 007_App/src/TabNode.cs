@@ -421,7 +421,7 @@ namespace App
 				EventHandler clickHandler = handler;
 				if (clickHandler == null)
 				{
-					clickHandler = new EventHandler(ViewHolder.DefaultClick);
+					clickHandler = new EventHandler(ViewHolder.HandleNoOp);
 				}
 				foreach (XmlNode item in nodes)
 				{
@@ -504,12 +504,12 @@ namespace App
 							int mapping = ViewHelpers.ParseIntOrDefault(parts[2], -1);
 							if (mapping != -1)
 							{
-								id = ConfiguredApplication.Instance.Store.ConfigStore.MapId(id, mapping);
+								id = ConfiguredApplication.Instance.Store.ConfigStore.ResolveMapping(id, mapping);
 							}
 						}
 						if (!string.IsNullOrEmpty(field))
 						{
-							return ConfiguredApplication.Instance.Store.GetFieldValue(id, field);
+							return ConfiguredApplication.Instance.Store.GetRecordValue(id, field);
 						}
 						// With an empty field, the possibly mapped int id itself is returned.
 						return id;
@@ -519,7 +519,7 @@ namespace App
 					{
 						if (!string.IsNullOrEmpty(field))
 						{
-							return ConfiguredApplication.Instance.Store.GetFieldValue((Guid)value, field);
+							return ConfiguredApplication.Instance.Store.GetRecordValue((Guid)value, field);
 						}
 						return value;
 					}

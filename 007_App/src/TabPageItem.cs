@@ -138,11 +138,11 @@ namespace App
 			{
 				if (activity.PagesByIndex.ContainsKey(tabIndex))
 					activity.PagesByIndex.Remove(tabIndex);
-				activity.PagesByIndex.Add(tabIndex, ConfiguredApplication.Instance.Store.ConfigStore.ReloadEntries(StringDecoder.DecodeString(63949), tabIndex));
+				activity.PagesByIndex.Add(tabIndex, ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), tabIndex));
 			}
 			else if (!activity.PagesByIndex.ContainsKey(tabIndex))
 			{
-				activity.PagesByIndex.Add(tabIndex, ConfiguredApplication.Instance.Store.ConfigStore.GetEntries(StringDecoder.DecodeString(63949), tabIndex));
+				activity.PagesByIndex.Add(tabIndex, ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), tabIndex));
 			}
 			entries = activity.PagesByIndex[tabIndex];
 			if (entries != null)

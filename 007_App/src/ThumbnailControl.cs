@@ -45,7 +45,7 @@ namespace App
                     caption += StringDecoder.DecodeString(207610);
                 }
                 captions.Add(caption);
-                int pageId = (int)ConfiguredApplication.Instance.Store.ConfigStore.ReadLong(
+                int pageId = (int)ConfiguredApplication.Instance.Store.ConfigStore.ReadLongSetting(
                     StringDecoder.DecodeString(207629) + item.Id.ToString() + StringDecoder.DecodeString(65349), -1L);
                 ids.Add(pageId);
                 Navigator.Navigate(ConfiguredApplication.Instance.AppState, (Android.App.Activity)Activity, new LocationSubscriber(ApplyAction), captions, ids, 0);

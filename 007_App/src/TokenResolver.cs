@@ -101,11 +101,11 @@ namespace App
                 // -1 means no numeric id was given, so the Guid lookup is used instead.
                 if (parentId != -1)
                 {
-                    Subject = ConfiguredApplication.Instance.Store.GetParentValue(parentId, expression);
+                    Subject = ConfiguredApplication.Instance.Store.GetRecordValue(parentId, expression);
                 }
                 else
                 {
-                    Subject = ConfiguredApplication.Instance.Store.GetParentValue(parentGuid, expression);
+                    Subject = ConfiguredApplication.Instance.Store.GetRecordValue(parentGuid, expression);
                 }
             }
             else if (conditionType == StringDecoder.DecodeString(62572))
@@ -123,7 +123,7 @@ namespace App
             else if (conditionType == StringDecoder.DecodeString(62712))
             {
                 Context = ProductCode.Code37;
-                Subject = ConfiguredApplication.Instance.Store.GetUserValue(ConfiguredApplication.Instance.CurrentUser.UserId, expression);
+                Subject = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, expression);
             }
             else if (conditionType == StringDecoder.DecodeString(62766) || conditionType == StringDecoder.DecodeString(62835) || conditionType == StringDecoder.DecodeString(62840) || conditionType == StringDecoder.DecodeString(62883))
             {
@@ -212,7 +212,7 @@ namespace App
                         int n = -1;
                         if (int.TryParse(fieldValue, out n))
                         {
-                            Subject = ConfiguredApplication.Instance.Store.GetListText(n);
+                            Subject = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                         }
                     }
                 }
@@ -413,7 +413,7 @@ namespace App
                                     int secondId = ViewHelpers.ParseIntOrDefault(parts[2], -1);
                                     if (secondId != -1)
                                     {
-                                        id = ConfiguredApplication.Instance.Store.ConfigStore.ResolveId(id, secondId);
+                                        id = ConfiguredApplication.Instance.Store.ConfigStore.ResolveMapping(id, secondId);
                                     }
                                 }
 
@@ -505,7 +505,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                         }
@@ -560,7 +560,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                         }
@@ -613,7 +613,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                             else
@@ -660,7 +660,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                             else
@@ -831,7 +831,7 @@ namespace App
             {
                 Context = ProductCode.Code55;
                 // This branch needs a processor with a Context, unlike the others.
-                Subject = DateFormatter.Format(processor.Context.Timestamp);
+                Subject = Misc.FormatDateTime(processor.Context.Timestamp);
             }
             else if (conditionType == StringDecoder.DecodeString(62922))
             {
@@ -859,7 +859,7 @@ namespace App
                         // With no form id from the processor, the form id is read from a field of
                         // the stored record.
                         int recordKey = ConfiguredApplication.Instance.Store.FindRecordId(recordId.ToString());
-                        formId = ViewHelpers.ParseIntOrDefault(ConfiguredApplication.Instance.Store.GetRecordField(recordKey, StringDecoder.DecodeString(63562)), -1);
+                        formId = ViewHelpers.ParseIntOrDefault(ConfiguredApplication.Instance.Store.GetRecordValue(recordKey, StringDecoder.DecodeString(63562)), -1);
                     }
 
                     if (formId > 0)

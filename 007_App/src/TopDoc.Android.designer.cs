@@ -216,7 +216,7 @@ namespace App
 		{
 			base.OnPause ();
 			if (!IsSubDocMode) {
-				global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.Host.CurrentTab);
+				global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.Host.CurrentTab);
 				global::nornedex.General.Forms.ConfiguredApplication.theApp.SelectedIds = Bridge.GetSelectedIds ();
 			}
 		}
@@ -246,7 +246,7 @@ namespace App
 		private void OnTabChanged (object sender, global::Android.Widget.TabHost.TabChangeEventArgs e)
 		{
 			PersistDocument ();
-			global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.Host.CurrentTab);
+			global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.Host.CurrentTab);
 			FormSection thisTop = CurrentTabPage;
 			if (thisTop != null) {
 				bool firstCollapseNeeded = true;

@@ -73,7 +73,7 @@ namespace App
 				// least one entry. Its caption comes from the first entry.
 				if (entryListId > 0)
 				{
-					EntryList entries = ConfiguredApplication.Instance.Store.GetEntryList(entryListId);
+					EntryList entries = ConfiguredApplication.Instance.Store.GetEntries(entryListId);
 					if (entries != null && entries.Count > 0)
 					{
 						this.checkItem = new TabPageItem(Activity, View, (View)null, StringDecoder.DecodeString(108708), entries[0].Caption, new EventHandler(OnCheckItemClick));

@@ -24,10 +24,10 @@ namespace App
 			{
 				string keyName = processor.BuildKeyName();
 				int level = -1;
-				App.CacheItem cacheItem = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Find(processor.ContextId2);
+				App.CacheItem cacheItem = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(processor.ContextId2);
 				if (cacheItem != null)
 				{
-					level = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetInt(cacheItem.Id, App.StringDecoder.DecodeString(109279), -1);
+					level = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageInt(cacheItem.Id, App.StringDecoder.DecodeString(109279), -1);
 				}
 				string cachedValue = global::nornedex.General.Forms.ConfiguredApplication.Instance.ReadCache(keyName, level);
 				foreach (string part in global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(App.StringDecoder.DecodeString(60289) + keyName).Split(new string[] { App.StringDecoder.DecodeString(3888) }, global::System.StringSplitOptions.RemoveEmptyEntries))

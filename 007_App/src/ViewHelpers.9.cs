@@ -615,7 +615,7 @@ namespace App
                     }
                     // Runs only once the entries are rebuilt, so the comparison sees the
                     // regenerated categories.
-                    ConfiguredApplication.Instance.Store.CompareXmlDocuments(processor.ContextId, processor.WorkingDocument, processor.BackupDocument);
+                    ConfiguredApplication.Instance.Store.SaveDocuments(processor.ContextId, processor.WorkingDocument, processor.BackupDocument);
                 }
             }
         }

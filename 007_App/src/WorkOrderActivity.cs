@@ -667,7 +667,7 @@ namespace App {
                 int linkId = XmlHelper.GetIntAttribute(binding.Element, StringDecoder.DecodeString(157142), -1);
                 if (linkId != -1) {
                     foreach (var selectedId in selectedIds) {
-                        ConfiguredApplication.Instance.Store.LinkRecord(selectedId, linkId);
+                        ConfiguredApplication.Instance.Store.HasLink(selectedId, linkId);
                     }
                 }
 
@@ -861,9 +861,9 @@ namespace App {
                             ConfiguredApplication.ShowMessage(
                                 StringDecoder.DecodeString(157664) +
                                 StringDecoder.DecodeString(5396) +
-                                ConfiguredApplication.Instance.Store.GetSourceName(activeItem.SourceId) +
+                                ConfiguredApplication.Instance.Store.GetRecordName(activeItem.SourceId) +
                                 StringDecoder.DecodeString(132699) +
-                                ConfiguredApplication.Instance.Store.GetSecondaryName(activeItem.SecondaryId) +
+                                ConfiguredApplication.Instance.Store.GetRecordName(activeItem.SecondaryId) +
                                 StringDecoder.DecodeString(132699) +
                                 ConfiguredApplication.Instance.Store.GetDescription(activeItem.Description, null));
                             return;
@@ -905,7 +905,7 @@ namespace App {
         /// the import setting is reset, the assignment XML is synced, and processing begins.
         /// </summary>
         private void StartWorkOrder(Int32 workOrderId) {
-            CacheItem item = ConfiguredApplication.Instance.Store.ConfigStore.GetCacheItem(workOrderId);
+            CacheItem item = ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(workOrderId);
             String rule = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(item.Key, StringDecoder.DecodeString(157854));
             if (!string.IsNullOrEmpty(rule)) {
                 ConfiguredRule configuredRule = new ConfiguredRule(rule, item);
@@ -938,7 +938,7 @@ namespace App {
             string assignmentXml = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157999));
             if (!string.IsNullOrEmpty(parameterNames) || !string.IsNullOrEmpty(assignmentXml)) {
                 if (cacheItem.Document != null) {
-                    XmlDocument xmlDocument = ConfiguredApplication.Instance.Store.GetRecordXml(workOrderId);
+                    XmlDocument xmlDocument = ConfiguredApplication.Instance.Store.GetPageXmlById(workOrderId);
                     XmlElement xmlElement;
                     if (xmlDocument == null) {
                         xmlDocument = new XmlDocument();
@@ -1012,7 +1012,7 @@ namespace App {
                                 if (!string.IsNullOrEmpty(attribute)) {
                                     int num2 = -1;
                                     if (int.TryParse(attribute, out num2) && num2 != -1) {
-                                        ItemRecord2 itemRecord = ConfiguredApplication.Instance.Store.GetItemRecordById(num2);
+                                        ItemRecord2 itemRecord = ConfiguredApplication.Instance.Store.FindRecordById(num2);
                                         // flag2 records whether the item record supplied at least
                                         // one usable id. When none does, the per-order default id
                                         // below is used instead, so every matching element still
@@ -1064,7 +1064,7 @@ namespace App {
                             // The stored copy is read again here. Its entries are used only to
                             // skip items that already appear in it, while new links go into
                             // xmlDocument.
-                            XmlDocument storedDocument = ConfiguredApplication.Instance.Store.GetRecordXml(workOrderId);
+                            XmlDocument storedDocument = ConfiguredApplication.Instance.Store.GetPageXmlById(workOrderId);
 
                             XmlDocument xmlDocument2 = new XmlDocument();
                             try {
@@ -1123,7 +1123,7 @@ namespace App {
                                                                 XmlElement link = xmlElement2.SelectSingleNode(string.Format(StringDecoder.DecodeString(158330), excludedKey)) as XmlElement;
                                                                 if (link != null) {
                                                                     Guid linkedId = XmlHelper.GetGuidAttribute(link, StringDecoder.DecodeString(103872));
-                                                                    if (ConfiguredApplication.Instance.Store.GetRecordOwnerId(linkedId) == targetId) {
+                                                                    if (ConfiguredApplication.Instance.Store.GetRowCount(linkedId) == targetId) {
                                                                         foreach (XmlAttribute conditionAttribute in assignmentElement.SelectNodes(StringDecoder.DecodeString(158390))) {
                                                                             string suffix = conditionAttribute.Name.Substring(StringDecoder.DecodeString(158463).Length);
                                                                             if (!string.IsNullOrEmpty(suffix)) {
@@ -1188,14 +1188,14 @@ namespace App {
                                                                 // kept if its owner matches the target. Otherwise it
                                                                 // is queued for deletion and the entry is recreated.
                                                                 if (existingAssignmentGuids.IndexOf(linkedId) != -1) {
-                                                                    if (ConfiguredApplication.Instance.Store.GetRecordOwnerId(linkedId) == targetId) {
+                                                                    if (ConfiguredApplication.Instance.Store.GetRowCount(linkedId) == targetId) {
                                                                         keptAssignmentGuids.Add(linkedId);
                                                                     } else {
                                                                         replacedGuids.Add(linkedId);
                                                                         pendingEntries.Add(entry);
                                                                     }
                                                                 } else {
-                                                                    ItemRecord2 entryRecord = ConfiguredApplication.Instance.Store.GetItemRecordById(entry.Tag);
+                                                                    ItemRecord2 entryRecord = ConfiguredApplication.Instance.Store.FindRecordById(entry.Tag);
                                                                     string primaryId = entryRecord.ReadAttribute(StringDecoder.DecodeString(158687), "");
                                                                     string secondaryId = entryRecord.ReadAttribute(StringDecoder.DecodeString(158704), "");
                                                                     if (!string.IsNullOrEmpty(primaryId)) {
@@ -1311,7 +1311,7 @@ namespace App {
                 if (!string.IsNullOrEmpty(xmlAttribute.Value)) {
                     string text = xmlAttribute.Name.Substring(StringDecoder.DecodeString(158229).Length);
                     string attribute = assignmentElement.GetAttribute(StringDecoder.DecodeString(158848) + text, "");
-                    ItemRecord2 itemRecord = ConfiguredApplication.Instance.Store.GetItemRecordById(itemId);
+                    ItemRecord2 itemRecord = ConfiguredApplication.Instance.Store.FindRecordById(itemId);
                     string text2 = ComboBoxRow.ExpandTemplate(attribute, itemRecord.Properties, sourceRecord.Document);
                     ConfiguredApplication.Instance.Store.SetRecordValue(recordGuid, xmlAttribute.Value, text2);
                 }
@@ -1347,7 +1347,7 @@ namespace App {
                                     int num2 = -1;
                                     string text3 = XmlHelper.ReadAttribute(xmlElement2, StringDecoder.DecodeString(158976), "");
                                     string text4 = XmlHelper.ReadAttribute(xmlElement2, StringDecoder.DecodeString(159023), "");
-                                    ListItemRecord listItem = ConfiguredApplication.Instance.Store.GetListItemRecord(recordGuid);
+                                    ListItemRecord listItem = ConfiguredApplication.Instance.Store.GetPageRecord(recordGuid);
                                     if (!string.IsNullOrEmpty(text4)) {
                                         num2 = ConfiguredApplication.Instance.Store.FindSecondaryIndex(listItem.SecondaryId, text4, -1);
                                     } else if (!string.IsNullOrEmpty(text3)) {

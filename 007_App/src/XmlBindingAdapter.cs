@@ -19,7 +19,7 @@ namespace App
  }
 
         [Obsolete("Change this to call GetStringResultForNamedNugget - it's not obsolete though, just needs rationalising")]
-        public void ApplyXmlValue(XmlNode node, bool valueOnly, string name, object source) {
+        public void WriteValue(XmlNode node, bool valueOnly, string name, object source) {
 	 XmlElement element = (XmlElement)node;
 	 string elementName = node.Name;
 
@@ -68,6 +68,10 @@ namespace App
 	 }
 
 	 formElement.ProcessValueChange(value);
+ }
+
+        // Each value is handed to the element as it comes, so nothing stands between repeated values.
+        public void AddSeparator() {
  }
 
         public void Refresh() {

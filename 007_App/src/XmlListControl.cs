@@ -54,9 +54,9 @@ namespace App
 		{
 			listView.Items.Clear ();
 			foreach (object entry in items) {
-				NamedItem named = (NamedItem)entry;
+				IRecord named = (IRecord)entry;
 				ItemGroup group = new ItemGroup ();
-				group.Tag = named.GetKey ();
+				group.Tag = named.GetValue ();
 				XmlDocument doc = new XmlDocument ();
 				// Clearing the resolver keeps template loading from fetching external DTDs or
 				// entities.
@@ -69,7 +69,7 @@ namespace App
 					doc.LoadXml (defaultTemplate);
 				}
 				// Config entries are looked up by Tag and all other entries by Key; any other
-				// NamedItem type throws on the cast.
+				// IRecord type throws on the cast.
 				ItemRecord2 record = named is ConfigEntry ? ConfiguredApplication.Instance.Store.GetItem (((ConfigEntry)named).Tag) : ConfiguredApplication.Instance.Store.GetItem (((ChildEntry)named).Key);
 				foreach (XmlAttribute attribute in doc.SelectNodes (StringDecoder.DecodeString (106431))) {
 					// Only attribute values containing the placeholder marker are expanded, so

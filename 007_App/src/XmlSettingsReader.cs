@@ -28,13 +28,13 @@ namespace App {
       String userName=element.GetAttribute(StringDecoder.DecodeString(2259));
       String password=element.GetAttribute(StringDecoder.DecodeString(2290));
       if (!string.IsNullOrEmpty(userName) && !string.IsNullOrEmpty(password)) {
-        Credentials credentials=new Credentials(userName,password);
+        System.Net.NetworkCredential credentials=new System.Net.NetworkCredential(userName,password);
         // Credentials read from XML are registered with a null target.
         PermissionChecker.Register(credentials,null);
       }
     }
 
-    public static void Register(Credentials credentials, string target) {
+    public static void Register(System.Net.NetworkCredential credentials, string target) {
       PermissionChecker.Register(credentials,target);
     }
 

@@ -117,8 +117,8 @@ namespace App
         void AddItem(MenuItem menuItem, System.String menuItemString, System.EventHandler handler, SwitchState state)
         {
             menuItem = new MenuItem();
-            menuItem.menuItemExpression = menuItemString;
-            menuItem.ItemClickedHandler += handler;
+            menuItem.Text = menuItemString;
+            menuItem.Click += handler;
             Menu.m_menuItems.Add(menuItem);
         }
         void InitCommonItems(bool includeBackup, LocationActivity activity)
@@ -159,44 +159,44 @@ namespace App
         /// </summary>
         void InitUserItem()
         {
-            UserItem.menuItemExpression = transfConfigurationStr;
+            UserItem.Text = transfConfigurationStr;
             AppendItem(UserItem, backupConfigurationStr, new System.EventHandler(EnableSaving));
             AppendItem(UserItem, StringDecoder.DecodeString(3964), null);
             Menu.m_menuItems.Add(UserItem);
         }
         void InitAdditionalFile()
         {
-            additionalFilePanel.menuItemExpression = additionalFileStr;
+            additionalFilePanel.Text = additionalFileStr;
             Menu.m_menuItems.Add(additionalFilePanel);
         }
         void InitAdditionalQrcode()
         {
-            additionalQrcodePanel.menuItemExpression = additionalQrcodeStr;
-            additionalQrcodePanel.ItemClickedHandler += new System.EventHandler(additionalQrcodePanel_Click);
+            additionalQrcodePanel.Text = additionalQrcodeStr;
+            additionalQrcodePanel.Click += new System.EventHandler(additionalQrcodePanel_Click);
             Menu.m_menuItems.Add(additionalQrcodePanel);
         }
         void InitConfigExit()
         {
-            configExitPanel.menuItemExpression = IRConfigConfigExitStr;
-            configExitPanel.ItemClickedHandler += new System.EventHandler(configExitPanel_Click);
+            configExitPanel.Text = IRConfigConfigExitStr;
+            configExitPanel.Click += new System.EventHandler(configExitPanel_Click);
             Menu.m_menuItems.Add(configExitPanel);
         }
         void InitConfigSave()
         {
-            configSavePanel.menuItemExpression = IRConfigConfigSaveStr;
-            configSavePanel.ItemClickedHandler += new System.EventHandler(configSavePanel_Click);
+            configSavePanel.Text = IRConfigConfigSaveStr;
+            configSavePanel.Click += new System.EventHandler(configSavePanel_Click);
             Menu.m_menuItems.Add(configSavePanel);
         }
         void InitLoadFiles()
         {
-            loadFilesPanel.menuItemExpression = StringDecoder.DecodeString(138620);
-            loadFilesPanel.ItemClickedHandler += new System.EventHandler(loadFilesPanel_Click);
+            loadFilesPanel.Text = StringDecoder.DecodeString(138620);
+            loadFilesPanel.Click += new System.EventHandler(loadFilesPanel_Click);
             Menu.m_menuItems.Add(loadFilesPanel);
         }
         void InitAdditionalQrcodeScan()
         {
             additionalQrcodeScan = new MenuItem();
-            additionalQrcodeScan.menuItemExpression = additionalQrcodeScanStr;
+            additionalQrcodeScan.Text = additionalQrcodeScanStr;
             Menu.m_menuItems.Add(additionalQrcodeScan);
         }
         /// <summary>
@@ -210,10 +210,10 @@ namespace App
                 if (Menu.m_menuItems != null)
                 {
                     MenuItem menuItemInfo = new MenuItem();
-                    menuItemInfo.menuItemExpression = menuItemString;
+                    menuItemInfo.Text = menuItemString;
                     if (handler != null)
                     {
-                        menuItemInfo.ItemClickedHandler += handler;
+                        menuItemInfo.Click += handler;
                     }
                     Menu.m_menuItems.Add(menuItemInfo);
                 }
@@ -232,12 +232,12 @@ namespace App
         public static void AppendItem(MenuItem parentMenuItemInfo, System.String menuItemString, System.EventHandler handler)
         {
             MenuItem menuItemInfo = new MenuItem();
-            menuItemInfo.menuItemExpression = menuItemString;
+            menuItemInfo.Text = menuItemString;
             if (handler != null)
             {
-                menuItemInfo.ItemClickedHandler += handler;
+                menuItemInfo.Click += handler;
             }
-            parentMenuItemInfo.m_menuItems.Add(menuItemInfo);
+            parentMenuItemInfo.Items.Add(menuItemInfo);
         }
         void cancel_Click(System.Object sender, System.EventArgs e)
         {

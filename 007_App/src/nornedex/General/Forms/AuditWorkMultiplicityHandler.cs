@@ -164,7 +164,7 @@ namespace nornedex.General.Forms
       }
 
       ViewHelpers.DoNothingFirst();
-      m_workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(workOrderId);
+      m_workOrder = ConfiguredApplication.Instance.Store.GetCacheItem(workOrderId);
       // A template id of -1 ends the run here with a No result and without touching the next
       // action. AreFinishedWithWorkOrder uses the same test to decide that the work order is
       // finished.
@@ -642,7 +642,7 @@ namespace nornedex.General.Forms
           if (m_subDocHandler.State == ActivationFlow.ActivationState.Loading)
           {
             m_nextAction = NextActionEnum.WORK_ORDER_CONTINUE_SELECT;
-            CacheItem audiwork = ConfiguredApplication.Instance.Store.GetAuditWork(m_workOrderId);
+            CacheItem audiwork = ConfiguredApplication.Instance.Store.GetCacheItem(m_workOrderId);
             if (audiwork.AuditWorkListingId > 0)
             {
               ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Single Doc: is not multi");
@@ -720,7 +720,7 @@ namespace nornedex.General.Forms
     /// </summary>
     private bool AreFinishedWithWorkOrder()
     {
-      m_workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(m_workOrderId);
+      m_workOrder = ConfiguredApplication.Instance.Store.GetCacheItem(m_workOrderId);
       return (m_workOrder.TemplateId == -1);
     }
 

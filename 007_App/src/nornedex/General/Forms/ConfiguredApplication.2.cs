@@ -147,7 +147,7 @@ namespace nornedex.General.Forms {
             StringWriter sw = new StringWriter();
             XmlSerializer xs = new XmlSerializer(typeof(InvokingNuggetDetails));
             xs.Serialize(sw, invokingNuggetDetails);
-            Store.PutValue(detailsKey, sw.ToString());
+            Store.SetValue(detailsKey, sw.ToString());
         }
 
         /// <summary>

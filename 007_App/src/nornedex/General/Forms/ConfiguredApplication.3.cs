@@ -400,7 +400,7 @@ namespace nornedex.General.Forms
 
 		public Guid GetNewGuid(int pageId, List<Guid> existingGuids)
 		{
-			CacheItem pageItem = Store.Database.GetRecordNode(pageId);
+			CacheItem pageItem = Store.ConfigStore.GetPageRecord(pageId);
 			bool createPage = true;
 			Guid newGuid = Guid.Empty;
 			if (existingGuids != null)

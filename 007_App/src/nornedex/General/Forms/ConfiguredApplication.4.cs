@@ -468,7 +468,7 @@ namespace nornedex.General.Forms
 			Collection<int> locationIds = null;
 			if (theApp.CurrentUser.UserLocationFilterEnabled)
 			{
-				int locationId = Store.Database.GetLocationId(userId);
+				int locationId = Store.ConfigStore.GetSetting(userId);
 				if (locationId > 0)
 				{
 					if (locationIds == null)
@@ -477,7 +477,7 @@ namespace nornedex.General.Forms
 					}
 					locationIds.Add(locationId);
 				}
-				int groupId = Store.GetIntOrDefault(userId, StringDecoder.DecodeString(5287), -1);
+				int groupId = Store.GetSettingInt(userId, StringDecoder.DecodeString(5287), -1);
 				if (groupId > 0)
 				{
 					EntryList entries = Store.GetEntries(groupId);

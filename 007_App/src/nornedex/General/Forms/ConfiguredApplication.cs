@@ -401,7 +401,7 @@ namespace nornedex.General.Forms
         /// </summary>
         public bool InstallDownloadedUpdate()
         {
-            Collection<FileEntry> theApps = Store.Database.GetFileEntries(StringDecoder.DecodeString(3212), -1);
+            Collection<FileEntry> theApps = Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(3212), -1);
             bool detected = false;
             string fileContainer = null;
             string runtimeFile = GetApkPath();
@@ -416,7 +416,7 @@ namespace nornedex.General.Forms
                         // file entry is removed right after, so a second call finds nothing to
                         // install.
                         System.IO.File.Copy(fileContainer, runtimeFile, true);
-                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.Id);
+                        Store.ConfigStore.DeleteFile(Misc.GetStoragePath(DataDirectory), entry.Id);
                         detected = true;
                     }
                 }

@@ -208,7 +208,7 @@ public class LayeredAnnotationCache
       }
       String dripId = deliveryReportId.Value;
       // The Guid constructor throws if the stored id is not in a Guid format.
-      XmlDocument deliveryRes = ConfiguredApplication.Instance.Store.DatastoreDocument(new Guid(dripId));
+      XmlDocument deliveryRes = ConfiguredApplication.Instance.Store.LoadDocument(new Guid(dripId));
       // The override is only used when the datastore returned no document for this id. A stored
       // document always takes priority.
       if (!String.IsNullOrEmpty(demoResOverride))
@@ -587,7 +587,7 @@ public class LayeredAnnotationCache
     {
       // Item definitions come from the zone type's annotations in the store, not from the
       // annotation definition document.
-      XmlDocument result = ConfiguredApplication.theApp.Store.ZoneTypeAnnotations(zoneTypeId);
+      XmlDocument result = ConfiguredApplication.theApp.Store.LoadDocument(zoneTypeId);
       if (result != null)
       {
         return result.SelectSingleNode(String.Format("*/Layer/Annotation[@annotationTypeId={0}]", annotationId)) as XmlElement;
@@ -651,7 +651,7 @@ public class LayeredAnnotationCache
         XmlNode addedNode = costPoint.AppendChild(areaResult);
         // Store
         areaResult.SetAttribute(XmlConstants.TAG_ZONE_TYPE_ID, oneArea.Id.ToString());
-        areaResult.SetAttribute(XmlConstants.TAG_DESCRIPTION, ConfiguredApplication.theApp.Store.ListEntryValue(oneArea.Id));
+        areaResult.SetAttribute(XmlConstants.TAG_DESCRIPTION, ConfiguredApplication.theApp.Store.GetPageNameById(oneArea.Id));
         if (oneArea.IsExempt)
         {
           // Exempt lines are given no totals at all, only the no-excess flag and descriptions
@@ -819,7 +819,7 @@ public class LayeredAnnotationCache
       // fails and leaves vatRate at zero.
       if (listEntryId != -1)
       {
-        String stdVatRate = ConfiguredApplication.theApp.Store.ListEntryValue(listEntryId);
+        String stdVatRate = ConfiguredApplication.theApp.Store.GetPageNameById(listEntryId);
         if(!String.IsNullOrEmpty(stdVatRate)) {
           ViewHelpers.TryParseDecimal(stdVatRate, out vatRate, null);
         }
