@@ -58,13 +58,6 @@ namespace Storage
       }
     }
 
-    /// <summary>
-    /// The id of the stored row the section was read from, and the path of its file.
-    /// </summary>
-    public int RecordId { get; set; }
-
-    public string FilePath { get; set; }
-
     public XmlDocument Document
     {
       get
@@ -76,6 +69,10 @@ namespace Storage
         this.document = value;
       }
     }
+
+    public int RecordId { get; set; }
+
+    public string FilePath { get; set; }
 
     public int GetInt(string key, int defaultValue)
     {

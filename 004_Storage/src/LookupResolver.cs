@@ -13,7 +13,7 @@ using Android.Net;
 
 namespace Storage
 {
-    public class LookupResolver
+    public class AnnotationImages
     {
         public static string PrimaryTag = StringTable.ReadString(135);
         public static string SecondaryTag = StringTable.ReadString(146);
@@ -21,21 +21,21 @@ namespace Storage
 				///<summary>
         /// Traverses the doc children, return a hashtable of their guids
         ///</summary>
-        public static  OrderedSection BuildResolution(IndexedEntryCollection  entries,string keyName,IDocumentCache identitySource)
+        public static  OrderedSection BuildResolution(EntryList  entries,string keyName,IDocumentCache identitySource)
         {
             // Keys are record labels plus the two flag names, each mapped to a guid; insertion
             // order is kept.
             OrderedDictionary guidsByKey = new OrderedDictionary();
             Guid defaultGuid = Guid.Empty;
-            foreach (IndexedEntry rowData in entries)
+            foreach (ConfigEntry rowData in entries)
             {
-                Guid guidResult = identitySource.GetPageGuid(rowData.Index);
+                Guid guidResult = identitySource.GetPageGuid(rowData.Id);
                 // Records whose guid is Guid.Empty are skipped entirely and never become the
                 // default.
                 if (guidResult != Guid.Empty)
                 {
-                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(rowData.Index));
-                    string label = XmlHelper.GetStringAttribute(doc.DocumentElement, keyName, "");
+                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(rowData.Id));
+                    string label = XmlHelper.ReadAttribute(doc.DocumentElement, keyName, "");
                     if (!string.IsNullOrEmpty(label))
                     {
                         // The first record to claim a label wins; later records with the same
@@ -155,7 +155,7 @@ namespace Storage
             {
                 if (!keysByType.ContainsKey(typeId))
                 {
-                    string key = XmlHelper.GetStringAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(typeId)).DocumentElement, keyName, "");
+                    string key = XmlHelper.ReadAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(typeId)).DocumentElement, keyName, "");
                     // An empty label is cached too, so a type without a label is read only once
                     // and later resolves to the primary guid.
                     keysByType.Add(typeId, key);
@@ -227,7 +227,7 @@ namespace Storage
         /// </summary>
         public static string ExtractSecondSegment(XmlElement element)
         {
-            string label = XmlHelper.GetStringAttribute(element, StringTable.ReadString(216), "");
+            string label = XmlHelper.ReadAttribute(element, StringTable.ReadString(216), "");
             if (!string.IsNullOrEmpty(label))
             {
                 if (!string.IsNullOrEmpty(label))
@@ -279,7 +279,7 @@ namespace Storage
     /// <summary>
 	/// A pair of Results returned from a query or querypreferred
 	/// </summary>
-   public class FileEntry
+   public class IdentifiedValue
     {
         private Guid id;
         private string text;
@@ -288,13 +288,13 @@ namespace Storage
         /// <summary>
         /// Index keeps its default of 0 when this constructor is used.
         /// </summary>
-        public FileEntry(Guid id, string text)
+        public IdentifiedValue(Guid id, string text)
         {
             this.id = id;
             this.text = text;
         }
 
-        public FileEntry(Guid id, string text, int index)
+        public IdentifiedValue(Guid id, string text, int index)
         {
             this.id = id;
             this.text = text;
@@ -305,24 +305,12 @@ namespace Storage
 			get{ return id;}
 			set{ id = value;}
 		}
-		public string FileName
+		public string Text
 		{
 			get{ return text;}
 			set{ text = value;}
 		}
 
-        /// <summary>
-        /// What the app's screens show and sort the file by.
-        /// </summary>
-        public string Name { get; set; }
-        public string Description { get; set; }
-        public string Category { get; set; }
-        public string Kind { get; set; }
-        public string FileType { get; set; }
-        public string FieldName { get; set; }
-        public string Value { get; set; }
-        public int FileId { get; set; }
-        public int SortOrder { get; set; }
 
         /// <summary>
         /// Removes the separator followed by the guid from the serialized value.
@@ -343,7 +331,7 @@ namespace Storage
 		}
 
     }
-    public class ExtendedValue : FileEntry
+    public class ExtendedValue : IdentifiedValue
     {
         private int priority;
         private string label;
@@ -372,14 +360,14 @@ namespace Storage
     }
     #region Login Stuff
 
-	public class RequestContext
+	public class ContextInfo
     {
         private string firstValue;
         private string secondValue;
         private string thirdValue;
         private string fourthValue;
         private Hashtable entries;
-        public RequestContext(string firstValue, string secondValue,
+        public ContextInfo(string firstValue, string secondValue,
             string thirdValue, string fourthValue)
         {
             this.firstValue = firstValue;
@@ -391,12 +379,12 @@ namespace Storage
         /// <summary>
         /// The other values and Entries stay null until set.
         /// </summary>
-        public RequestContext(string firstValue)
+        public ContextInfo(string firstValue)
         {
             this.firstValue = firstValue;
         }
 
-        public RequestContext()
+        public ContextInfo()
         {
         }
         #region Property Definitions

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Xml;
 using nornedex.General.Utilities;
 using App.Configuration;
+using App.Files;
 
 namespace Storage
 {
@@ -18,7 +19,7 @@ namespace Storage
             return command;
         }
 
-        public Guid InsertObject(int parentId, Guid ownerId, string name, string value, RequestContext context, Hashtable attributes)
+        public Guid InsertObject(int parentId, Guid ownerId, string name, string value, ContextInfo context, Hashtable attributes)
         {
             var id = Guid.NewGuid();
             using (var command = CreateUpsertCommand(id, parentId, ownerId, name, value, context, attributes))
@@ -40,10 +41,10 @@ namespace Storage
             {
                 if (reader.Read())
                 {
-                    page.ParentId = ToInt32(reader["Width"]);
+                    page.ParentIndex = ToInt32(reader["Width"]);
                     page.LastPage = ToInt32(reader["Height"]);
                     page.FirstPage = ToInt32(reader["LostClips"]);
-                    page.Date = ToDateTime(reader["Colours"]);
+                    page.Modified = ToDateTime(reader["Colours"]);
                     page.Document = ToXmlDocument(reader["Images"]);
                     page.Version = reader["ClipHeight"] == DBNull.Value ? -1 : ToInt32(reader["ClipHeight"]);
                     page.Revision = reader["ClipAdjustment"] == DBNull.Value ? -1 : ToInt32(reader["ClipAdjustment"]);
@@ -150,7 +151,7 @@ FROM Compilations
             var sql = "UPDATE SharedFiles SET Colours=@colours WHERE id=@id;";
             using (var command = CreateCommand(sql))
             {
-                AddDateTimeParameter(command, "@colours", page.Date);
+                AddDateTimeParameter(command, "@colours", page.Modified);
                 AddInt32Parameter(command, "@id", recordId);
                 command.Prepare();
                 var affected = command.ExecuteNonQuery();
@@ -205,7 +206,7 @@ FROM Compilations
             return entries;
         }
 
-        public FileEntry FindNamedEntry(XmlElement element, string columnName, int value, SqlLogCallback log, bool excludeSquare)
+        public IdentifiedValue FindNamedEntry(XmlElement element, string columnName, int value, SqlLogCallback log, bool excludeSquare)
         {
             var sql = string.Format("SELECT SharedFiles.* FROM Compilations INNER JOIN SharedFiles ON id = compilation_id WHERE {0} = {1} AND enable_replacements = 1 AND FtpSource = 0", columnName, value);
             if (excludeSquare)
@@ -238,14 +239,14 @@ FROM Compilations
 
                         if (columnName == "VirtualSet")
                         {
-                            var compilationId = XmlHelper.GetStringAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
+                            var compilationId = XmlHelper.ReadAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
                             if (!string.IsNullOrEmpty(compilationId) && nameCode.Contains(compilationId))
                             {
                                 continue;
                             }
                         }
 
-                        return new FileEntry(id, nameCode);
+                        return new IdentifiedValue(id, nameCode);
                     }
                 }
             }
@@ -253,7 +254,7 @@ FROM Compilations
             return null;
         }
 
-        public FileEntry FindFilteredEntry(bool exclude, XmlElement element, string columnName, SqliteStore.EntryCriteria criteria, SqlLogCallback log)
+        public IdentifiedValue FindFilteredEntry(bool exclude, XmlElement element, string columnName, SqliteStore.EntryCriteria criteria, SqlLogCallback log)
         {
             var negation = exclude ? "NOT " : "";
             var condition = exclude ? string.Format(" AND SharedFiles." + columnName + " IS NULL OR {0}", criteria.Summary) : "";
@@ -305,7 +306,7 @@ ORDER BY RANDOM() LIMIT 1, 10
 
                             if (name == "VirtualSet")
                             {
-                                var compilationId = XmlHelper.GetStringAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
+                                var compilationId = XmlHelper.ReadAttribute(element == null ? null : (XmlElement)element.SelectSingleNode("Attributes"), "Compilation_id", "");
                                 if (!string.IsNullOrEmpty(compilationId) && nameCode.Contains(compilationId))
                                 {
                                     continue;
@@ -313,7 +314,7 @@ ORDER BY RANDOM() LIMIT 1, 10
                             }
                         }
 
-                        return new FileEntry(id, nameCode);
+                        return new IdentifiedValue(id, nameCode);
                     }
                 }
             }

@@ -6,6 +6,7 @@ using System.IO;
 using System.Xml;
 using nornedex.General.Utilities;
 using Mono.Data.Sqlite;
+using App.Files;
 
 
 namespace Storage
@@ -40,7 +41,7 @@ namespace Storage
                         }
 
                         // Create the record
-                        var record = new FileEntry(ToGuid(dataReader[StringTable.ReadString(5830)]), (string)dataReader[StringTable.ReadString(50488)], orientation);
+                        var record = new FileEntry((string)dataReader[StringTable.ReadString(50488)], null) { Id = ToGuid(dataReader[StringTable.ReadString(5830)]), Index = orientation };
                         results.Add(record);
                     }
                 }
@@ -54,7 +55,7 @@ namespace Storage
         /// <returns>The guid of the new entry.</returns>
         /// <param name="pSegmentID">Segment ID.</param>
         /// <param name="pImageData">Entry data.</param>
-        public Guid InsertEntry(int pSegmentID, RequestContext pImageData)
+        public Guid InsertEntry(int pSegmentID, ContextInfo pImageData)
         {
             // Create the guid and command.
             var guid = Guid.NewGuid();
@@ -80,7 +81,7 @@ namespace Storage
         /// <param name="pImageData">Entry data.</param>
         private SqliteCommand BuildInsertCommand(
           Guid pImageGuid, int pSegmentID,
-          RequestContext pImageData)
+          ContextInfo pImageData)
         {
             // Create the SQL command.
             var command = CreateCommand(StringTable.ReadString(53356));

@@ -4,6 +4,8 @@ using Android.Text;
 using Android.Views;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -204,7 +206,7 @@ namespace App
                                         string s = XmlHelper.ReadAttribute(lookForLatestDate, StringDecoder.DecodeString(138346), "");
                                         if (!string.IsNullOrEmpty(s))
                                         {
-                                            DateTime d = Misc.GetDateFromString(s);
+                                            DateTime d = Misc.ParseDate(s);
                                             if (d > latestDate)
                                             {
                                                 latestDate = d;
@@ -376,7 +378,7 @@ namespace App
                     // remaining conditions are skipped.
                     foreach (XmlNode conditionNode in conditionNodes)
                     {
-                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Value);
+                        TokenResolver condition = new TokenResolver(conditionNode.Value, item.Name);
                         if (!condition.Evaluate())
                         {
                             removeItems.Add(item);

@@ -84,7 +84,7 @@ namespace App
 							{
 								if (valueType == "TEXT")
 								{
-									xmlValue = Misc.MarkStringAsLiteral(Misc.RemoveDoubleQuotes(xmlValue));
+									xmlValue = Misc.WrapInQuotes(Misc.RemoveDoubleQuotes(xmlValue));
 								}
 								else if (valueType == "INT")
 								{
@@ -179,7 +179,7 @@ namespace App
 							{
 								if (valueType == "TEXT")
 								{
-									xmlValue = Misc.MarkStringAsLiteral(Misc.RemoveDoubleQuotes(xmlValue));
+									xmlValue = Misc.WrapInQuotes(Misc.RemoveDoubleQuotes(xmlValue));
 								}
 								else if (valueType == "INT")
 								{

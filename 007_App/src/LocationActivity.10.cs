@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Android.Locations;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {
@@ -137,7 +138,7 @@ namespace App
 							{
 								foreach (ConfigEntry CDProperty in ConfiguredApplication.theApp.Store.GetCollectedDataPropertiesByPropertyListID(propertyID))
 								{
-									int iIndex = ConfiguredApplication.theApp.Store.GetFormPropertyIndex(CDProperty.PropertyItemID, specialsPieces[3], -1);
+									int iIndex = ConfiguredApplication.theApp.Store.GetFormPropertyIndex(CDProperty.Id, specialsPieces[3], -1);
 									if (values.IndexOf(iIndex) == -1)
 									{
 										values.Add(iIndex);

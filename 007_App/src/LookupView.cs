@@ -3,6 +3,7 @@ using System.Xml;
 using Android.Content;
 using Android.Views;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {

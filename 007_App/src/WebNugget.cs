@@ -5,6 +5,7 @@ using Android.App;
 using Android.Webkit;
 using Android.Content;
 using nornedex.General.Utilities;
+using Storage;
 
 namespace App
 {

@@ -1,6 +1,8 @@
 using System;
 using System.Text;
 using App;
+using App.Configuration;
+using Storage;
 
 namespace nornedex.General.Forms
 {
@@ -102,7 +104,7 @@ namespace nornedex.General.Forms
         /// </summary>
         public string GetConfigString(string xPathQuery, string attName, string defaultValue)
         {
-            return XmlHelper.GetStringAttribute(this.SelectConfigElement(xPathQuery), attName, defaultValue);
+            return XmlHelper.ReadAttribute(this.SelectConfigElement(xPathQuery), attName, defaultValue);
         }
         public bool GetConfigBool(string xPathQuery, string attName, bool defaultValue)
         {
@@ -164,7 +166,7 @@ namespace nornedex.General.Forms
             // The processor's whole document is nested inside a throwaway element named by
             // keyName, so the stored entry carries its own access stamp alongside the content.
             ae.InnerXml = processor.WorkingDocument.OuterXml;
-            ae.SetAttribute("lastAccessTime", nornedex.General.Utilities.Misc.ConvertDateTimeStringToISO8601(DateTime.Now));
+            ae.SetAttribute("lastAccessTime", nornedex.General.Utilities.Misc.FormatTimestamp(DateTime.Now));
             ReplaceEntry(hash, key, ae);
         }
         public void ReplaceEntry(System.Collections.Hashtable hash, object key, object val)
