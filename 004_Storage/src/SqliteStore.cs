@@ -116,7 +116,7 @@ namespace Storage
 		/// Method used for debuging purposes
 		/// </summary>
 		/// <param name="pMessage">Message to log</param>
-		private  void LogInfo(string pMessage)
+		public void LogInfo(string pMessage)
 		{
 			int x = Android.Util.Log.Info(StringTable.ReadString(297), pMessage);
 		}

@@ -405,7 +405,7 @@ namespace App
             if (result.Kind != default(ScoringStage) && result.Kind != ScoringStage.Stage2)
             {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(139753) + _pageId.ToString());
-                ConfiguredApplication.Instance.Store.ClosePage(pageId, false, LogLevel.Released);
+                ConfiguredApplication.Instance.Store.UpdateDocumentState(pageId, false, DisplayMode2.Released);
                 return;
             }
 
@@ -413,7 +413,7 @@ namespace App
             processor.WorkingDocument = result.Value as XmlDocument;
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(140011) + _isCached.ToString());
             // The page is closed before linking, so the cached link points at the closed page.
-            ConfiguredApplication.Instance.Store.ClosePage(pageId, _isCached, LogLevel.Released);
+            ConfiguredApplication.Instance.Store.UpdateDocumentState(pageId, _isCached, DisplayMode2.Released);
 
             if (_isCached)
             {
@@ -465,8 +465,8 @@ namespace App
                     }
                     else if (_abandonOnCancel && _pageChanged)
                     {
-                        ConfiguredApplication.Instance.SetNuggetState(_pageId, LogLevel.Discarded);
-                        ConfiguredApplication.Instance.Store.ClosePage(_pageId, false, LogLevel.Discarded);
+                        ConfiguredApplication.Instance.SetNuggetState(_pageId, DisplayMode2.Discarded);
+                        ConfiguredApplication.Instance.Store.UpdateDocumentState(_pageId, false, DisplayMode2.Discarded);
                         _state = ActivationState.Abandoned;
                     }
                     else if (_processor != null && _processor.ChildCount == 1 && _processor.Configuration.IsFeatured())
@@ -476,19 +476,19 @@ namespace App
                     }
                     else
                     {
-                        ConfiguredApplication.Instance.SetNuggetState(_pageId, LogLevel.Cancelled);
+                        ConfiguredApplication.Instance.SetNuggetState(_pageId, DisplayMode2.Cancelled);
                         _state = ActivationState.Abandoned;
                     }
                 }
                 else if (_outcome.Kind == ScoringStage.Stage7)
                 {
                     _state = ActivationState.Failed;
-                    ConfiguredApplication.Instance.SetNuggetState(_pageId, LogLevel.Failed);
+                    ConfiguredApplication.Instance.SetNuggetState(_pageId, DisplayMode2.Failed);
                 }
                 else if (_outcome.Kind == ScoringStage.Stage3 || _outcome.Kind == ScoringStage.Stage4)
                 {
                     _state = ActivationState.Prompting;
-                    ConfiguredApplication.Instance.SetNuggetState(_pageId, LogLevel.Interrupted);
+                    ConfiguredApplication.Instance.SetNuggetState(_pageId, DisplayMode2.Interrupted);
                 }
                 else if (ApplyResult(_outcome))
                 {
@@ -499,7 +499,7 @@ namespace App
                     else
                         _state = ActivationState.Loading;
 
-                    ConfiguredApplication.Instance.SetNuggetState(_pageId, LogLevel.Saved);
+                    ConfiguredApplication.Instance.SetNuggetState(_pageId, DisplayMode2.Saved);
                 }
                 else
                 {
@@ -535,7 +535,7 @@ namespace App
                             _state = ActivationState.Completed;
                         }
                     }
-                    ConfiguredApplication.Instance.SetNuggetState(_pageId, LogLevel.Completed);
+                    ConfiguredApplication.Instance.SetNuggetState(_pageId, DisplayMode2.Completed);
                 }
 
                 Log(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(140366) + _state.ToString());
@@ -578,7 +578,7 @@ namespace App
             ConfiguredApplication app = ConfiguredApplication.Instance;
             // A marker attribute on the page definition blocks the TrySave paths, but not a save
             // of an existing record.
-            if (app.Store.GetAttributeValue(app.Store.GetPageInfo(_processor.ContextId2).Definition, StringDecoder.DecodeString(112747)) == StringDecoder.DecodeString(9280))
+            if (app.Store.GetRecordValue(_processor.ContextId2, StringDecoder.DecodeString(112747)) == StringDecoder.DecodeString(9280))
                 skipSave = true;
 
             if (result.Kind == ScoringStage.Stage2)

@@ -390,7 +390,7 @@ namespace App
             // the button and id are removed at the same index, so the two lists stay aligned.
             if (selectedImageId != -1L)
             {
-                ConfiguredApplication.theApp.Store.Images.Delete(selectedImageId);
+                ConfiguredApplication.theApp.Store.ConfigStore.DeleteCachedFile(selectedImageId);
                 int index = imageIds.IndexOf(selectedImageId);
                 if (index != -1)
                 {
@@ -426,7 +426,7 @@ namespace App
                 ImageView imageView = imagePanel.FindViewById(2131230863) as ImageView;
                 if (imageView != null && imageId != -1L)
                 {
-                    imageView.SetImageBitmap(ViewHelpers.DecodeSampledBitmap(ConfiguredApplication.theApp.Store.GetImageData(imageId), 400, 400));
+                    imageView.SetImageBitmap(ViewHelpers.DecodeSampledBitmap(ConfiguredApplication.theApp.Store.ReadFileBytes(imageId), 400, 400));
                 }
             }
         }

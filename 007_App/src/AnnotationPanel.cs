@@ -88,7 +88,7 @@ namespace App {
 
                 // A job with an empty value for this field is stopped here, before any records are
                 // copied or a screen is started.
-                if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.Store.LookupJobField(performCount, StringDecoder.DecodeString(120157)))){
+                if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordValue(performCount, StringDecoder.DecodeString(120157)))){
                     Activity.ShowMessage(StringDecoder.DecodeString(132891));
                     return;
 				}
@@ -351,7 +351,7 @@ namespace App {
 			}
 
 			bool layered = false;
-			using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateFormNameCommand(key)) {
+			using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateSelectByIdCommand(key)) {
 				using (Mono.Data.Sqlite.SqliteDataReader reader = command.ExecuteReader()) {
 					while (reader.Read()) {
 						string applicationFormNameWithskey = reader[StringDecoder.DecodeString(109328)] != System.DBNull.Value ? (string)reader[StringDecoder.DecodeString(109328)] : "";

@@ -76,7 +76,7 @@ namespace App
                 {
                     CategoryField field = fields.Current;
                     // field.Value must be non-null or ToString throws.
-                    ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, this.isSettingEnabled, nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFieldLabel(field.Id), nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldSetting(field.Id, StringDecoder.DecodeString(106344)), field.Value.ToString(), field.Units, null), this.MainView);
+                    ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, this.isSettingEnabled, nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordName(field.Id), nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSettingValue(field.Id, StringDecoder.DecodeString(106344)), field.Value.ToString(), field.Units, null), this.MainView);
                 }
             }
             finally

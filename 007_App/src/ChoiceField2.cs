@@ -445,7 +445,7 @@ namespace App
 							int entryId = -1;
 							if (int.TryParse(value, out entryId) && entryId > 0)
 							{
-								if (page.Text == ConfiguredApplication.Instance.Store.GetEntryText(entryId))
+								if (page.Text == ConfiguredApplication.Instance.Store.GetPageNameById(entryId))
 								{
 									page.IsEnabled = true;
 									selected = true;
@@ -587,7 +587,7 @@ namespace App
 
 				// Fields are cleared only when no item filled anything and the store holds no text
 				// for the source.
-				if (isDynamic && !filled && NumberParser.IsEmpty(ConfiguredApplication.theApp.Store.GetEntryText(sourceId)))
+				if (isDynamic && !filled && NumberParser.IsEmpty(ConfiguredApplication.theApp.Store.GetPageNameById(sourceId)))
 				{
 					FillDependentFields(null, true);
 				}
@@ -653,7 +653,7 @@ namespace App
 					// instead.
 					if (currentSource == -1)
 					{
-						currentSource = Application.Store.GetId(StringDecoder.DecodeString(166841));
+						currentSource = Application.Store.ConfigStore.GetCountByName(StringDecoder.DecodeString(166841));
 					}
 
 					if (comboSource == currentSource)

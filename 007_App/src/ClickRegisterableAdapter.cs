@@ -503,7 +503,7 @@ namespace App
 										if (XmlHelper.GetBoolAttribute(CellNode, StringDecoder.DecodeString(141010), false))
 										{
 											Guid ReferenceId = Guid.Empty;
-											List<Guid> References = ConfiguredApplication.Instance.Store.ConfigStore.FindDocuments(int.Parse(item.Tag.ToString()), TemplateId);
+											List<Guid> References = ConfiguredApplication.Instance.Store.ConfigStore.SelectIds(int.Parse(item.Tag.ToString()), TemplateId);
 											if ((References != null) && (References.Count > 0))
 											{
 												ReferenceId = References[0];
@@ -622,7 +622,7 @@ namespace App
 											string ImageKey = AnnotationImages.SecondaryTag;
 											int DocumentId = (item.Tag is int) ? (int)item.Tag : -1;
 											Guid DocumentGuid = (item.Tag is Guid) ? (Guid)item.Tag : Guid.Empty;
-											Guid ImageId = AnnotationImages.ResolveCachedGuid((DocumentId > 0) ? ConfiguredApplication.Instance.Store.GetRecordName(DocumentId) : ConfiguredApplication.Instance.Store.GetRecordName(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
+											Guid ImageId = AnnotationImages.ResolveCachedGuid((DocumentId > 0) ? ConfiguredApplication.Instance.Store.FindRecordById(DocumentId) : ConfiguredApplication.Instance.Store.FindRecordByGuid(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
 											string ImagePath = FindImagePath(_AnnotationSource, ImageId);
 											if (!string.IsNullOrEmpty(ImagePath))
 											{
@@ -839,7 +839,7 @@ namespace App
 				{
 					return;
 				}
-				ConfiguredApplication.Instance.Store.DeleteItem(_PendingDelete, 2, StringDecoder.DecodeString(104053));
+				ConfiguredApplication.Instance.Store.SetTemplateFlag(_PendingDelete, 2, StringDecoder.DecodeString(104053));
 				_GridView.Items.Remove(_PendingDelete);
 				_PendingDelete = null;
 				RefreshAdapter();
@@ -1669,7 +1669,7 @@ namespace App
 			// must be an int here, or the cast throws.
 			if (!(_GridView.Items[position] is SortableItem))
 			{
-				ConfiguredApplication.Instance.Store.UpdateTitle((int)_GridView.Items[position].Tag, NewTitle);
+				ConfiguredApplication.Instance.Store.UpdateName((int)_GridView.Items[position].Tag, NewTitle);
 			}
 			_GridView.Items[position].Title = NewTitle;
 			if (position != NewPosition)
@@ -1696,7 +1696,7 @@ namespace App
 			ViewHelpers.LogInfo(string.Format(StringDecoder.DecodeString(142093), OldTitle, NewTitle));
 			if (!(_GridView.Items[position] is SortableItem))
 			{
-				ConfiguredApplication.Instance.Store.UpdateTitle((int)_GridView.Items[position].Tag, NewTitle);
+				ConfiguredApplication.Instance.Store.UpdateName((int)_GridView.Items[position].Tag, NewTitle);
 			}
 			_GridView.Items[position].Title = NewTitle;
 			if (position != NewPosition)

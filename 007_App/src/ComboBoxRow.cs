@@ -325,14 +325,14 @@ namespace App
                     // An unparseable id gives -1, which leaves the item null, so the caption is
                     // cleared without any lookup.
                     if (bIsA)
-                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.theApp.Store.GetAsset(sComboValueAsInt) : null;
+                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.theApp.Store.FindRecordById(sComboValueAsInt) : null;
                     else
-                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.Instance.Store.FindItem(sComboValueAsInt) : null;
+                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.Instance.Store.FindRecordById(sComboValueAsInt) : null;
                 }
                 else
                 {
                     Guid sComboValueAsGuid = new Guid(sComboValue);
-                    zcurrentitem = ConfiguredApplication.Instance.Store.FindItem(sComboValueAsGuid);
+                    zcurrentitem = ConfiguredApplication.Instance.Store.FindRecordByGuid(sComboValueAsGuid);
                 }
             }
             // The height is taken before rebinding; a row that has never been laid out (height 0)

@@ -321,7 +321,7 @@ namespace App
 
         public SqliteCommand CreateCommand()
         {
-            return Instance.Store.ConfigStore.CreateCommand(comboBox.ListIdInUse);
+            return Instance.Store.ConfigStore.CreateFilteredCommand(comboBox.ListIdInUse);
         }
 
         #region Xml conversion

@@ -377,7 +377,7 @@ namespace App
 													linkText, -1));
 									}
 
-									if (ConfiguredApplication.Instance.Store.GetValue(
+									if (ConfiguredApplication.Instance.Store.GetItemValue(
 											entryId, valueName) == Subject) { return true; }
 								}
 							}

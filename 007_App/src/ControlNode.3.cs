@@ -286,7 +286,7 @@ namespace App
                                             }
                                             else if (reference == StringDecoder.DecodeString(165025))
                                             {
-                                                ((UploadFieldBase)e).SetValue(ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.EndpointBase));
+                                                ((UploadFieldBase)e).SetValue(ConfiguredApplication.theApp.Store.GetValue(ConfiguredApplication.theApp.EndpointBase));
                                             }
                                             else if (reference.StartsWith(StringDecoder.DecodeString(165052)))
                                             {
@@ -501,7 +501,7 @@ namespace App
                                             // the control is read from them and overrides the
                                             // element's default. Template expansion then does not
                                             // run.
-                                            string settings = ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.EndpointVersion);
+                                            string settings = ConfiguredApplication.theApp.Store.GetValue(ConfiguredApplication.theApp.EndpointVersion);
                                             if (!string.IsNullOrEmpty(settings))
                                             {
                                                 XmlDocument settingsDocument = new XmlDocument();

@@ -162,11 +162,11 @@ namespace App
                 // null.
                 if (int.TryParse(targetRecordId.ToString(), out targetId))
                 {
-                    targetDataModel = ConfiguredApplication.Instance.Store.GetDataModel(targetId);
+                    targetDataModel = ConfiguredApplication.Instance.Store.FindRecordById(targetId);
                 }
                 else if (Guid.TryParse(targetRecordId.ToString(), out targetGuid))
                 {
-                    targetDataModel = ConfiguredApplication.Instance.Store.GetDataModel(targetGuid);
+                    targetDataModel = ConfiguredApplication.Instance.Store.FindRecordByGuid(targetGuid);
                 }
                 if (targetDataModel != null)
                 {
@@ -317,14 +317,14 @@ namespace App
                                 }
                                 else
                                 {
-                                    return ConfiguredApplication.Instance.Store.GetAttributeFromNodeSet(valueAsInt, suffixTest[pRowRepeaterIndex]);
+                                    return ConfiguredApplication.Instance.Store.GetRecordValue(valueAsInt, suffixTest[pRowRepeaterIndex]);
                                 }
                             }
                             else
                             {
                                 // With no row name for this row, the dialog control reference is
                                 // used as the attribute name.
-                                return ConfiguredApplication.Instance.Store.GetAttributeFromNodeSet(valueAsInt, pDialogControlReference);
+                                return ConfiguredApplication.Instance.Store.GetRecordValue(valueAsInt, pDialogControlReference);
                             }
                         }
                     }
@@ -443,7 +443,7 @@ namespace App
             }
             else
             {
-                string storedValue = ConfiguredApplication.Instance.Store.LookupValue(Template.Key, pKey);
+                string storedValue = ConfiguredApplication.Instance.Store.GetSettingValue(Template.Key, pKey);
                 // An empty stored value leaves the node's current value untouched.
                 if (!string.IsNullOrEmpty(storedValue))
                 {

@@ -26,7 +26,7 @@ namespace App
             if (!skipStatus)
             {
                 var status =
-                    ConfiguredApplication.Instance.Store.GetIntValue(ownerId,
+                    ConfiguredApplication.Instance.Store.GetSettingInt(ownerId,
                         key + StringDecoder.DecodeString(62385), -1);
                 // A missing status reads as -1 and is treated like 594804, so the interval checks
                 // run. 594805 always blocks and 594806 also falls through. Any other saved status

@@ -345,7 +345,7 @@ namespace App
                 {
                     // When only the secondary id is known, the primary is taken as its parent in
                     // the config store, so a later lookup cannot disagree with it.
-                    primary = ConfiguredApplication.Instance.Store.ConfigStore.GetParentId(secondary);
+                    primary = ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(secondary);
                 }
             }
             Int32 template = this.templateId;

@@ -332,7 +332,7 @@ namespace App
                             XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(control);
                             // List id -6 means the per-user list, filled for the current user
                             // rather than by list id.
-                            SqliteCommand command = listId == -6 ? nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId) : nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateCommand(listId);
+                            SqliteCommand command = listId == -6 ? nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId) : nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateFilteredCommand(listId);
                             this.cells[i] = ViewHelpers.CreateXmlView((TabNode)control, command, optionsXml, DrawFlags.Standard, listId);
                             comboBox = ((ComboBoxWithButtons)this.cells[i]).ComboBox;
 
@@ -788,7 +788,7 @@ namespace App
                     ConfigEntry entry = (ConfigEntry)selected;
                     if (entry.Id != -1)
                     {
-                        int itemId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.ResolveItemId(entry.Id);
+                        int itemId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(entry.Id);
                         // previousId is a raw entry id and itemId is a resolved one, so they only
                         // compare equal when resolution leaves the id unchanged.
                         if (previousId != itemId && this.questionTargets != null)
@@ -1125,7 +1125,7 @@ namespace App
                 else if (field == StringDecoder.DecodeString(135601))
                 {
                     result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(itemId, field);
-                    int resolvedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.ResolveItemId(itemId);
+                    int resolvedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(itemId);
                     string first = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135618) + nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.Username);
                     string second = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135629));
                     string third = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135642));

@@ -53,7 +53,7 @@ namespace App
                 {
                     _md_cbPhotoZone = ViewHelpers.CreateComboBoxFromContext(AppHost.CurrentActivity);
                     ViewHelpers.ConfigureTab(_md_cbPhotoZone, parent);
-                    ConfiguredApplication.Instance.Store.SetComboBoxAdapter(_md_cbPhotoZone, -2, null, false,
+                    ConfiguredApplication.Instance.Store.FillComboBox(_md_cbPhotoZone, -2, null, false,
                         ComboBoxOptions.None);
                 }
             }
@@ -63,7 +63,7 @@ namespace App
             {
                 _md_cbTradingObjectPhoto = ViewHelpers.CreateComboBoxFromContext(AppHost.CurrentActivity);
                 ViewHelpers.ConfigureTab(_md_cbTradingObjectPhoto, parent);
-                ConfiguredApplication.Instance.Store.SetComboBoxAdapter(_md_cbTradingObjectPhoto, -6);
+                ConfiguredApplication.Instance.Store.FillComboBox(_md_cbTradingObjectPhoto, -6);
                 ViewHelpers.SetSize((View)_md_cbTradingObjectPhoto, _md_cbTradingObjectPhoto.Width, _md_cbTradingObjectPhoto.Height);
             }
             // A caller's handler replaces Ok_Click on the button. NotifyChanged still calls
@@ -171,7 +171,7 @@ namespace App
                     {
                         if (manipulationDiaForverif.WorkOrderId > 0)
                         {
-                            if (ConfiguredApplication.Instance.Store.HasZoneRestriction(manipulationDiaForverif.WorkOrderId, _nZonePhotoId))
+                            if (ConfiguredApplication.Instance.Store.HasRelation(manipulationDiaForverif.WorkOrderId, _nZonePhotoId))
                             {
                                 ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(137747));
                                 return;

@@ -266,11 +266,11 @@ namespace App
                 if (!string.IsNullOrEmpty(sourceValue.ToString()))
                 {
                     if (int.TryParse(sourceValue.ToString(), out recordId))
-                        record = ConfiguredApplication.Instance.Store.GetAsset(recordId);
+                        record = ConfiguredApplication.Instance.Store.FindRecordById(recordId);
                     else if (!string.IsNullOrEmpty(sourceValue.ToString()))
                     {
                         if (Guid.TryParse(sourceValue.ToString(), out recordGuid))
-                            record = ConfiguredApplication.Instance.Store.GetAsset(recordGuid);
+                            record = ConfiguredApplication.Instance.Store.FindRecordByGuid(recordGuid);
                     }
                 }
 

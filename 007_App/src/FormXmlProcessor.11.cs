@@ -141,7 +141,7 @@ namespace App
                             {
                                 if (!string.IsNullOrEmpty(fieldValue))
                                 {
-                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveIdentifier(fieldValue);
+                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolvePage(fieldValue);
                                 }
                             }
                             if (!string.IsNullOrEmpty(fieldValue))
@@ -180,7 +180,7 @@ namespace App
                                     }
                                     // The identifier is percent-escaped with Uri.EscapeDataString
                                     // so it can be placed inside the link text.
-                                    string escapedIdentifier = Uri.EscapeDataString(nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveIdentifier(fieldValue));
+                                    string escapedIdentifier = Uri.EscapeDataString(nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolvePage(fieldValue));
                                     Guid recordGuid = Guid.Empty;
                                     // Base64 of a Guid's 16 bytes is 24 characters ending in "==".
                                     // Trimming the padding leaves 22 characters.
@@ -218,7 +218,7 @@ namespace App
                                             // the value is tried as a Guid.
                                             if (recordNumber > 0)
                                             {
-                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordByNumber(recordNumber.ToString());
+                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(recordNumber.ToString());
                                                 // If the lookup finds no record (index 0 or below),
                                                 // fieldValue keeps the raw field text.
                                                 if (recordIndex > 0)
@@ -228,7 +228,7 @@ namespace App
                                             }
                                             else if (Guid.TryParse(fieldValue, out recordGuid))
                                             {
-                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordByGuid(recordGuid.ToString());
+                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetIdByGuid(recordGuid);
                                                 if (recordIndex > 0)
                                                 {
                                                     fieldValue = string.Format(StringDecoder.DecodeString(187786), prefix, linkType, "", recordIndex, recordGuid.ToString(), escapedIdentifier);
@@ -711,7 +711,7 @@ namespace App
                                 }
                                 else if (entry.StartsWith(StringDecoder.DecodeString(69831)))
                                 {
-                                    result.Append(nornedex.General.Forms.ConfiguredApplication.theApp.Store.ResolveIdentifier(entry));
+                                    result.Append(nornedex.General.Forms.ConfiguredApplication.theApp.Store.ResolvePage(entry));
                                 }
                             }
                         }

@@ -594,7 +594,7 @@ namespace App
 			// this document key and record index.
 			this.LoadSession();
 
-			application.Store.SaveData(this.documentKey, ImportSource.Saved, true, this.recordIndex);
+			application.Store.ImportDocument(this.documentKey, ImportSource.Saved, true, this.recordIndex);
 		}
 
 		/// <summary>
@@ -634,7 +634,7 @@ namespace App
 				XmlNode dataNode = padIdElement.AppendChild(dataElement);
 			}
 
-			var handledPadGuid = ConfiguredApplication.Instance.Store.HandleInsertGUID(padXML, ConfiguredApplication.Instance.UserId);
+			var handledPadGuid = ConfiguredApplication.Instance.Store.UpdateDocument(padXML, ConfiguredApplication.Instance.UserId);
 		}
 
 		/// <summary>

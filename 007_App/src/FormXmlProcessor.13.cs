@@ -25,7 +25,7 @@ namespace App
             // Loads the whole stored settings document on every call, so a loop of reads parses
             // the same XML again each time.
             var settingsXml = nornedex.General.Forms.ConfiguredApplication.Instance
-                .Store.GetSetting(
+                .Store.GetValue(
                     nornedex.General.Forms.ConfiguredApplication.Instance.KeyHelp);
             System.Xml.XmlDocument settingsDocument = null;
             // On a null or empty stored value the document stays null and the lookup below gets
@@ -108,11 +108,11 @@ namespace App
             if (live)
                 return
                     nornedex.General.Forms.ConfiguredApplication.Instance
-                        .Store.ConfigStore.LoadRecords(
+                        .Store.ConfigStore.MergeEntriesByName(
                             recordType, ownerId);
             return
                 nornedex.General.Forms.ConfiguredApplication.Instance.Store.
-                    ConfigStore.LoadStoredRecords(recordType,
+                    ConfigStore.GetEntriesByName(recordType,
                         ownerId);
         }
         /// <summary>
@@ -147,13 +147,13 @@ namespace App
         {
             return
                 nornedex.General.Forms.ConfiguredApplication.Instance.Store.
-                    ConfigStore.LoadRecords(recordType,
+                    ConfigStore.MergeEntriesByName(recordType,
                         ownerId);
         }
 
         internal void ResetSession()
         {
-            nornedex.General.Forms.ConfiguredApplication.theApp.Store.ResetSession(
+            nornedex.General.Forms.ConfiguredApplication.theApp.Store.ConfigStore.DropDocument(
                 ContextId);
         }
 

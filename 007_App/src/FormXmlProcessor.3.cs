@@ -80,7 +80,7 @@ namespace App
 					fileSet.MergeFrom( OpenSharedFile(folderPath, element.GetAttribute(StringDecoder.DecodeString(178114)))  );
 
 
-					languageFiles=nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetLanguageFiles(ContextId);
+					languageFiles=nornedex.General.Forms.ConfiguredApplication.Instance.Store.ExportPages(ContextId);
 					fileSet.MergeFrom( languageFiles  );
 				}
 				if(element.GetAttribute("IsExample","").ToLower()=="true" )
@@ -175,7 +175,7 @@ namespace App
 				int flowchartIdLoad = -1;
 				if(flowchartIdRead != -1 )
 				{
-					int mappedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetMappedPageId(flowchartIdRead);
+					int mappedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(flowchartIdRead);
 					// Both -1 and 0 count as "no mapping", so the store's answer replaces the read
 					// ID only when it is a real ID.
 					if(mappedId != -1 && mappedId != 0 )
@@ -208,7 +208,7 @@ namespace App
 							if(ContextId2 != -1 )
 							{
 								nornedex.General.Forms.ConfiguredApplication.theApp.Store.ConfigStore.
-									Log("Set flowchartid in dataflow "+flowchartIdLoad.ToString()+": Already exit when load. id = "+ContextId2.ToString());
+									LogInfo("Set flowchartid in dataflow "+flowchartIdLoad.ToString()+": Already exit when load. id = "+ContextId2.ToString());
 							}
 						}
 					}
@@ -300,10 +300,10 @@ namespace App
 				{
 
 					var configEntry = nornedex.General.Forms.ConfiguredApplication.theApp.Store.
-						GetConfigEntry(ContextId2);
+						GetCacheItem(ContextId2);
 					if( configEntry != null )
 					{
-						if(force || nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.
+						if(force || nornedex.General.Forms.ConfiguredApplication.Instance.Store.
 							IsEntryCurrent(configEntry,Configuration.Index)  )
 						{
 

@@ -43,7 +43,7 @@ namespace App
 										Hashtable attrs=new Hashtable();
 										attrs.Add(StringDecoder.DecodeString(178686),item_tag.ToString());
 										Guid item_guid=ConfiguredApplication.Instance.CreateEntryKey(poControlParent,Context.SourceId,doc_tag,Context.SecondaryId,now,Context.PrimaryKey,Context.SecondaryKey,ContextId2);
-										ConfiguredApplication.theApp.Store.CreateProcessor(item_guid,poDone,this,display_value,false,attrs,poControlParent);
+										ConfiguredApplication.theApp.Store.LoadProcessor(item_guid,poDone,this,display_value,false,attrs,poControlParent);
 									}
 								}
 							}
@@ -72,7 +72,7 @@ namespace App
 									Hashtable attrs=new Hashtable();
 									attrs.Add(StringDecoder.DecodeString(178686),item_tag);
 									Guid item_guid=ConfiguredApplication.Instance.CreateEntryKey(poControlParent,Context.SourceId,doc_tag,Context.SecondaryId,now,Context.PrimaryKey,Context.SecondaryKey,ContextId2);
-									ConfiguredApplication.theApp.Store.CreateProcessor(item_guid,poDone,this,display_value,false,attrs,poControlParent);
+									ConfiguredApplication.theApp.Store.LoadProcessor(item_guid,poDone,this,display_value,false,attrs,poControlParent);
 								}
 							}
 						}
@@ -140,7 +140,7 @@ namespace App
 												// static flag set, which also saves a snapshot
 												// document for that entry.
 												Guid entry_guid=ResolveKey(poDone,doc_tag,true);
-												ConfiguredApplication.theApp.Store.CreateProcessor(entry_guid,poDone,this,display_value,false,attrs,poControlParent);
+												ConfiguredApplication.theApp.Store.LoadProcessor(entry_guid,poDone,this,display_value,false,attrs,poControlParent);
 												// Without ContextId2 the last entry processed wins:
 												// entryId and isCached are overwritten on every pass
 												// of the loop.
@@ -214,7 +214,7 @@ namespace App
 				CacheItem cache_item=ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(ContextId2);
 				if (cache_item!=null)
 				{
-					expiry=ConfiguredApplication.Instance.Store.ConfigStore.ReadInt(cache_item.Document,StringDecoder.DecodeString(109279),-1);
+					expiry=XmlHelper.GetIntAttribute(cache_item.Document.DocumentElement,StringDecoder.DecodeString(109279),-1);
 				}
 				ConfiguredApplication.Instance.WriteCache(key_name,entry_value,expiry,pbPersist,false);
 				string backup_key=BuildBackupKey();

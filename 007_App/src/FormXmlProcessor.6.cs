@@ -257,7 +257,7 @@ namespace App
 			if (itemId <= 0)
 				return Guid.Empty;
 
-			ItemRecord2 item = ConfiguredApplication.Instance.Store.GetItem(itemId);
+			ItemRecord2 item = ConfiguredApplication.Instance.Store.FindRecordById(itemId);
 			if (item == null)
 				return Guid.Empty;
 
@@ -285,7 +285,7 @@ namespace App
 			{
 				root.SetAttribute(StringDecoder.DecodeString(180348), title);
 			}
-			return ConfiguredApplication.Instance.Store.InsertRecord(doc, ConfiguredApplication.Instance.UserId);
+			return ConfiguredApplication.Instance.Store.SaveDocument(doc, ConfiguredApplication.Instance.UserId);
 		}
 
 		/// <summary>
@@ -324,7 +324,7 @@ namespace App
 							}
 						}
 					}
-					ConfiguredApplication.Instance.Store.UpdateRecord(entryId, processor.WorkingDocument, null);
+					ConfiguredApplication.Instance.Store.SaveDocuments(entryId, processor.WorkingDocument, null);
 				}
 			}
 			else if (processor != null)
@@ -333,7 +333,7 @@ namespace App
 				{
 					processor.SetChildValue(StringDecoder.DecodeString(104715), ConfiguredApplication.theApp.InvokingNugget.InvokingAssetLocation.ToString());
 					SetLocationAttributes(maa, processor, values);
-					ConfiguredApplication.Instance.Store.UpdateRecord(entryId, processor.WorkingDocument, null);
+					ConfiguredApplication.Instance.Store.SaveDocuments(entryId, processor.WorkingDocument, null);
 				}
 			}
 			return entryId;
@@ -367,7 +367,7 @@ namespace App
 			// still written below.
 			if (assetLocation != -1)
 			{
-				locationElement.SetAttribute(StringDecoder.DecodeString(100377), ConfiguredApplication.Instance.Store.GetParentLocation(ConfiguredApplication.Instance.InvokingNugget.InvokingAssetLocation).ToString());
+				locationElement.SetAttribute(StringDecoder.DecodeString(100377), ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(ConfiguredApplication.Instance.InvokingNugget.InvokingAssetLocation).ToString());
 			}
 			locationElement.SetAttribute(StringDecoder.DecodeString(100420), x.ToString());
 			locationElement.SetAttribute(StringDecoder.DecodeString(100439), y.ToString());

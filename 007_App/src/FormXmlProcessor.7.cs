@@ -73,12 +73,12 @@ namespace App
         public bool BindPageIndex(XmlElement element, LocationActivity activity)
         {
             int value = -1;
-            int functionalRowId = ConfiguredApplication.Instance.Store.GetFunctionalRowId();
+            int functionalRowId = ConfiguredApplication.Instance.Store.GetLastId();
             // Without a functional row (id zero or below) no page index is bound and the step
             // fails.
             if (functionalRowId > 0)
             {
-                value = ConfiguredApplication.Instance.Store.GetPageIndex(functionalRowId);
+                value = ConfiguredApplication.Instance.Store.GetScalarById(functionalRowId);
                 ItemBase item = EvaluateScript(element, activity, -101, value);
                 // The flag triggers a second lookup keyed by the first result's identifier.
                 if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(180408), false))

@@ -222,7 +222,7 @@ namespace App {
                     else {
                         this.cachedDocument = nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadResourceDocument(this.documentKey);
                         if ((this.cachedDocument == null)) {
-                            string xml = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting((nornedex.General.Forms.ConfiguredApplication.Instance.KeyHelp + this.Configuration.Index.ToString()));
+                            string xml = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue((nornedex.General.Forms.ConfiguredApplication.Instance.KeyHelp + this.Configuration.Index.ToString()));
                             if ((string.IsNullOrEmpty(xml) == false)) {
                                 this.cachedDocument = new XmlDocument();
                                 this.cachedDocument.XmlResolver = null;
@@ -378,7 +378,7 @@ namespace App {
                         // A record number other than -1 expands into one check per stored config
                         // entry. Each check gets that entry's value and index, so a single element
                         // can yield several results.
-                        foreach (ConfigEntry ac in nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetConfigEntries(recNum)) {
+                        foreach (ConfigEntry ac in nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(recNum)) {
                             DelimitedList tempRetVal2 = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, ac.Name, ac.Id);
                             if ((tempRetVal2.IsQuoted == false)) {
                                 retVal.IsQuoted = false;

@@ -59,7 +59,7 @@ namespace App
 
     public void ResetIndex(bool themeChanged)
     {
-      browserType_ = ConfiguredApplication.Instance.Store.GetCurrentPageIndex();
+      browserType_ = ConfiguredApplication.Instance.Store.GetCounter();
       RenderPage(browserType_, themeChanged);
     }
 
@@ -198,7 +198,7 @@ namespace App
                     switch (direction)
                     {
                       case Direction.None:
-                        countCommand = ConfiguredApplication.Instance.Store.CreateListCommand(null);
+                        countCommand = ConfiguredApplication.Instance.Store.ConfigStore.CreateSelectByIdsCommand(null);
                         break;
                       case Direction.Ascending:
                         {
@@ -210,7 +210,7 @@ namespace App
                         break;
                       case Direction.Both:
                       case Direction.Random:
-                        countCommand = ConfiguredApplication.Instance.Store.CreateActivityCommand();
+                        countCommand = ConfiguredApplication.Instance.Store.ConfigStore.CreateCountCommand();
                         // Activity counts use their own row filter, which then takes precedence
                         // over the id filter below.
                         rowFilter = new ComboChangeHandler(WorkOrderActivity.IsRowActive);
@@ -234,7 +234,7 @@ namespace App
                     }
                     else if (countCommand != null)
                     {
-                      count = ConfiguredApplication.Instance.Store.CountRows(countCommand, rowFilter);
+                      count = ConfiguredApplication.Instance.Store.CountMatchingRows(countCommand, rowFilter);
                     }
                   }
                 }
@@ -244,7 +244,7 @@ namespace App
                 // This badge image always shows a badge, even when its count is zero.
                 if (badgeImage == StringDecoder.DecodeString(173140))
                 {
-                  count = Application.Store.GetBadgeCount();
+                  count = Application.Store.GetPendingCount();
                   forceBadge = true;
                 }
                 if (count > 0 || forceBadge)
@@ -318,12 +318,12 @@ namespace App
       if (browserType_ == 0)
       {
         RemoveGeneratedNodes(root);
-        List<int> tableIds = ConfiguredApplication.Instance.Store.GetTableIds();
+        List<int> tableIds = ConfiguredApplication.Instance.Store.GetAllIds();
         Dictionary<int, int> priorities = new Dictionary<int, int>();
         foreach (int tableId in tableIds)
         {
           // Tables without a priority setting get 100000.
-          priorities.Add(tableId, ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(tableId, StringDecoder.DecodeString(173639), 100000));
+          priorities.Add(tableId, ConfiguredApplication.Instance.Store.ConfigStore.GetPageInt(tableId, StringDecoder.DecodeString(173639), 100000));
         }
         LookupComparer priorityComparer = new LookupComparer(tableIds, priorities);
         // Sorted by priority and then reversed. Each new table node is inserted right after the
@@ -522,12 +522,12 @@ namespace App
               string entryName = XmlHelper.ReadAttribute(node, StringDecoder.DecodeString(174388), "");
               if (!string.IsNullOrEmpty(entryName))
               {
-                entryId = ConfiguredApplication.Instance.Store.FindEntryId(entryName);
+                entryId = ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(entryName);
                 level = XmlHelper.GetIntAttribute(node, StringDecoder.DecodeString(151595), level);
               }
               else
               {
-                entryId = ConfiguredApplication.Instance.Store.GetRootEntryId();
+                entryId = ConfiguredApplication.Instance.Store.GetMinId();
               }
             }
             if (entryId > 0)
@@ -553,7 +553,7 @@ namespace App
           {
             CacheItem cacheItem = ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(id);
             int fileNumber = 1;
-            Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetAttachments(id);
+            Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetChildEntries(id);
             if (files != null)
             {
               foreach (FileEntry file in files)
@@ -600,7 +600,7 @@ namespace App
             bool includeAll = XmlHelper.GetBoolAttribute(node, StringDecoder.DecodeString(147139), false);
             // Unless includeAll is set, an extra condition is inserted into the query.
             string query = string.Format(StringDecoder.DecodeString(174507), !includeAll ? StringDecoder.DecodeString(174608) : "");
-            EntryList entries = ConfiguredApplication.Instance.Store.QueryEntries(StringDecoder.DecodeString(174615), query);
+            EntryList entries = ConfiguredApplication.Instance.Store.SearchPages(StringDecoder.DecodeString(174615), query);
             // Level -1 creates no list tiles and only the default range tile, because AddListNodes
             // needs at least 30000.
             int level = XmlHelper.GetIntAttribute(node, StringDecoder.DecodeString(151595), -1);
@@ -934,7 +934,7 @@ namespace App
       {
         foreach (ConfigEntry entry in entries)
         {
-          string entryTitle = Application.Store.GetEntryText(entry.Id, StringDecoder.DecodeString(174979));
+          string entryTitle = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(174979));
           if (string.IsNullOrEmpty(entryTitle))
           {
             entryTitle = entry.Name;
@@ -1065,7 +1065,7 @@ namespace App
       XmlHelper.AppendElement(document, entryNode, StringDecoder.DecodeString(366), label);
       // Entries without children open directly. Entries with children get an extra setting for the
       // kind used on browsable tiles.
-      if (!ConfiguredApplication.theApp.Store.HasChildren(entryId))
+      if (!ConfiguredApplication.theApp.Store.HasEntry(entryId))
       {
         XmlHelper.AppendElement(document, entryNode, StringDecoder.DecodeString(150308), StringDecoder.DecodeString(151714));
       }
@@ -1092,7 +1092,7 @@ namespace App
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(153719), StringDecoder.DecodeString(9280));
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(175870), entryId);
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(175945), StringDecoder.DecodeString(176000));
-      XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(176007), ConfiguredApplication.Instance.Store.GetChildCount(entryId));
+      XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(176007), ConfiguredApplication.Instance.Store.GetChildPages(entryId).Count);
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(176086), showAll.ToString());
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(173077), subtitle);
       return listNode;

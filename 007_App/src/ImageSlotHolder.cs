@@ -36,7 +36,7 @@ namespace App
 			{
 				if (0 < imageId)
 				{
-					byte[] imageData = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetImageData(imageId);
+					byte[] imageData = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ReadFileBytes(imageId);
 					Android.Views.View parentView = button.Parent as Android.Views.View;
 					App.ImageViewFactory.DecodeAndSetImage(button, imageData, width, height, parentView);
 				}

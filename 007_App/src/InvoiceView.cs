@@ -325,10 +325,10 @@ namespace App
 			// items add no VAT.
 			if (detailId > 0)
 			{
-				int wd = ConfiguredApplication.Instance.Store.GetIntParameter(detailId, StringDecoder.DecodeString(137388), -1);
+				int wd = ConfiguredApplication.Instance.Store.GetItemInt(detailId, StringDecoder.DecodeString(137388), -1);
 				if (wd > 0)
 				{
-					result = ConfiguredApplication.Instance.Store.GetDecimalParameter(wd, StringDecoder.DecodeString(137001), 0);
+					result = ConfiguredApplication.Instance.Store.GetDecimalAttribute(wd, StringDecoder.DecodeString(137001), 0);
 				}
 
 			}

@@ -59,7 +59,7 @@ namespace App
                 {
                     // Registers this control as dependent on the combo field, so a change of
                     // selection there can reach this view.
-                    ConfiguredApplication.Instance.Store.RegisterDependency(comboSource, this);
+                    ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)comboSource, this);
                 }
             }
             showImages = GetBoolAttribute(StringDecoder.DecodeString(135051), false);
@@ -300,7 +300,7 @@ namespace App
                                 foreach (FileEntry entry in
                                     ConfiguredApplication.Instance
                                     .Store
-                                    .ConfigStore.GetFilesByKey(fileKey,
+                                    .GetFilesByKey(fileKey,
                                                                                                     workOrder.
                                                                                                         PrimaryKey))
                                     entries.Add(entry, false);
@@ -310,7 +310,7 @@ namespace App
                                 foreach (FileEntry entry in
                                     ConfiguredApplication.Instance
                                     .Store
-                                    .ConfigStore.GetFilesByKey(fileKey,
+                                    .GetFilesByKey(fileKey,
                                                                                                     workOrder.
                                                                                                         SecondaryKey))
                                     entries.Add(entry, false);
@@ -333,7 +333,7 @@ namespace App
                             foreach (FileEntry linkedEntry in
                                 ConfiguredApplication
                                     .Instance.Store
-                                    .ConfigStore.GetLinkedFiles(fileKey, (int)lastSelectedId))
+                                    .ConfigStore.MergeEntriesByName(fileKey, (int)lastSelectedId))
                             {
                                 // Same single overflow row as for document activities, but with
                                 // the unscaled bitmap and no click handler on the label.

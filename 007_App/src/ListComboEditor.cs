@@ -40,11 +40,11 @@ namespace App {
                 } else {
                     headerListId = Template.ListId;
                 }
-                nornedex.General.Forms.ConfiguredApplication.Instance.Store.PopulateList(FieldPanel.Selector, listId, null, null, false, -1, true, headerListId, null, Source);
+                nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadItems(FieldPanel.Selector, listId, null, null, false, -1, true, headerListId, null, Source);
                 // A third attribute adds the header items and a create-new choice after the list
                 // is filled.
                 if (GetBoolAttribute(StringDecoder.DecodeString(94958), false)) {
-                    Application.Store.AddHeaderItems(FieldPanel.Selector, headerListId);
+                    Application.Store.FillComboBox(FieldPanel.Selector, headerListId);
                     FieldPanel.Selector.AddCreateNewOption(Template.ListId, -103);
                 }
             }

@@ -137,9 +137,9 @@ namespace App
             {
                 if (secondaryId != -1)
                 {
-                    return ConfiguredApplication.Instance.Store.GetLoginName (secondaryId);
+                    return ConfiguredApplication.Instance.Store.GetRecordName (secondaryId);
                 }
-                return ConfiguredApplication.Instance.Store.GetLoginName (secondaryKey);
+                return ConfiguredApplication.Instance.Store.GetRecordName (secondaryKey);
             }
         }
 
@@ -149,9 +149,9 @@ namespace App
             {
                 if (secondaryId != -1)
                 {
-                    return ConfiguredApplication.Instance.Store.GetLoginTableName (SecondaryId);
+                    return ConfiguredApplication.Instance.Store.GetRecordName (SecondaryId);
                 }
-                return ConfiguredApplication.Instance.Store.GetLoginTableName (secondaryKey);
+                return ConfiguredApplication.Instance.Store.GetRecordName (secondaryKey);
             }
         }
 
@@ -161,9 +161,9 @@ namespace App
             {
                 if (sourceId != -1)
                 {
-                    return ConfiguredApplication.Instance.Store.GetTableName (SourceId);
+                    return ConfiguredApplication.Instance.Store.GetRecordName (SourceId);
                 }
-                return ConfiguredApplication.Instance.Store.GetTableName (primaryKey);
+                return ConfiguredApplication.Instance.Store.GetRecordName (primaryKey);
             }
         }
 
@@ -211,7 +211,7 @@ namespace App
                 if (!string.IsNullOrEmpty (refGuidValue))
                 {
 					// Parent lookup uses SecondaryId, while the child lookup below uses SourceId.
-					return ConfiguredApplication.Instance.Store.GetParentGuid (SecondaryId, refGuidValue);
+					return ConfiguredApplication.Instance.Store.GetRecordValue (SecondaryId, refGuidValue);
                 }
             }
 
@@ -220,7 +220,7 @@ namespace App
                 var refGuidValue = token.Substring ("ChildGUID".Length);
                 if (!string.IsNullOrEmpty (refGuidValue))
                 {
-					return ConfiguredApplication.Instance.Store.GetChildGuid (SourceId, refGuidValue);
+					return ConfiguredApplication.Instance.Store.GetRecordValue (SourceId, refGuidValue);
                 }
             }
 
@@ -243,7 +243,7 @@ namespace App
         /// </summary>
         public string ResolveTemplate(string template)
         {
-            var ct = ConfiguredApplication.Instance.Store.GetSetting ("AppContactsTableId", template);
+            var ct = ConfiguredApplication.Instance.Store.GetValue ("AppContactsTableId", template);
 
             string str = null;
             switch (ct)

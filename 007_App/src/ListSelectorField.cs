@@ -86,7 +86,7 @@ namespace App
             int parentId = this.Activity.ParseInt(StringDecoder.DecodeString(75099));
             Collection<int> locationIds = Application.GetLocationIds(
                      Application.CurrentUser.UserId);
-            return Application.Store.Commands.CreateLocationCommand(parentId, locationIds);
+            return Application.Store.ConfigStore.CreateInCommand(parentId, locationIds);
         }
 
         private SqliteCommand CreateTemplateCommand()
@@ -113,11 +113,11 @@ namespace App
             // Any negative id is normalised to -1 before the call.
             if (num >= 0)
             {
-                return Application.Store.Commands.CreateTemplateItemsCommand(num, locationIds);
+                return Application.Store.ConfigStore.CreateSelectPagesByIdsCommand(num, locationIds);
             }
             else
             {
-                return Application.Store.Commands.CreateTemplateItemsCommand(-1, locationIds);
+                return Application.Store.ConfigStore.CreateSelectPagesByIdsCommand(-1, locationIds);
             }
         }
 
@@ -127,17 +127,17 @@ namespace App
             Collection<int> locationIds = Application.GetLocationIds(userId);
             string filter = this.ReadAttribute(StringDecoder.DecodeString(93455), "");
             bool hide_private = this.GetBoolAttribute(StringDecoder.DecodeString(93499), false);
-            return Application.Store.Commands.CreateFilteredCommand(userId, locationIds, filter, hide_private);
+            return Application.Store.ConfigStore.CreateFilteredInCommand(userId, locationIds, filter, hide_private);
         }
 
         public SqliteCommand CreateListCommand()
         {
-            return Application.Store.Commands.CreateListCommand(this.Owner.ComboBox.ListIdInUse);
+            return Application.Store.ConfigStore.CreateFilteredCommand(this.Owner.ComboBox.ListIdInUse);
         }
 
         public SqliteCommand CreateUserCommand()
         {
-            return Application.Store.Commands.CreateUserCommand(
+            return Application.Store.ConfigStore.CreateUserCommand(
                 Application.CurrentUser.UserId);
         }
 
@@ -166,11 +166,11 @@ namespace App
                     // get template text.
                     if (this.Name == StringDecoder.DecodeString(74733))
                     {
-                        record = ConfiguredApplication.theApp.Store.FindItemAsset(entry.Id);
+                        record = ConfiguredApplication.theApp.Store.FindRecordById(entry.Id);
                     }
                     else if (this.Name == StringDecoder.DecodeString(75099))
                     {
-                        record = ConfiguredApplication.theApp.Store.FindLocationAsset(entry.Id);
+                        record = ConfiguredApplication.theApp.Store.FindRecordById(entry.Id);
                     }
 
                     if (record != null)

@@ -44,7 +44,7 @@ namespace App
         Collection<int> locationIds = ConfiguredApplication.Instance.GetLocationIds( Application.CurrentUser.UserId );
         // A negative id means no query, so the binding receives null.
         if (id >= 0)
-          return Application.Store.Lists.CreateListCommand( id, locationIds );
+          return Application.Store.ConfigStore.CreateInCommand( id, locationIds );
       }
       return null;
     }
@@ -114,7 +114,7 @@ namespace App
         string value = GetValue();
         if (!string.IsNullOrEmpty( value ))
         {
-          string text = Application.Store.LookupValue( value );
+          string text = Application.Store.GetValue( value );
           decimal amount;
           if (ViewHelpers.TryParseDecimal( text, out amount, null ))
             return amount;

@@ -136,9 +136,9 @@ namespace App
 							}
 							else
 							{
-								foreach (ConfigEntry CDProperty in ConfiguredApplication.theApp.Store.GetCollectedDataPropertiesByPropertyListID(propertyID))
+								foreach (ConfigEntry CDProperty in ConfiguredApplication.theApp.Store.GetEntries(propertyID))
 								{
-									int iIndex = ConfiguredApplication.theApp.Store.GetFormPropertyIndex(CDProperty.Id, specialsPieces[3], -1);
+									int iIndex = ConfiguredApplication.theApp.Store.GetItemInt(CDProperty.Id, specialsPieces[3], -1);
 									if (values.IndexOf(iIndex) == -1)
 									{
 										values.Add(iIndex);
@@ -173,7 +173,7 @@ namespace App
 				{
 					string[] ar = piece.Split(':');
 					string propertyName = ar[1];
-					string result = ConfiguredApplication.theApp.Store.GetPropertyDisplayFromSelectedPrecinctLayoutObject(
+					string result = ConfiguredApplication.theApp.Store.GetSetting(
 						ConfiguredApplication.Instance.CurrentUser.UserId, propertyName);
 					if (string.IsNullOrEmpty(result))
 					{
@@ -221,7 +221,7 @@ namespace App
 		{
 			if (!CachedPages.ContainsKey(listId))
 			{
-				CachedPages.Add(listId, ConfiguredApplication.Instance.Store.GetCollectedDataPropertiesByPropertyListID(listId));
+				CachedPages.Add(listId, ConfiguredApplication.Instance.Store.GetEntries(listId));
 			}
 			foreach (ConfigEntry entry in CachedPages[listId])
 			{

@@ -285,7 +285,7 @@ namespace App
                 }
             }
 
-            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetChildEntries(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1), null);
+            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindPageInfos(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1), null);
             if (childEntries != null) {
                 foreach (ChildEntry childEntry in childEntries) {
                     if (!string.IsNullOrEmpty(childEntry.Name)) {

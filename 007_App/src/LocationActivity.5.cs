@@ -345,7 +345,7 @@ namespace App
 			if (this is LocationTabActivity)
 			{
 				// A tabbed location screen also resets the stored import key to -1 on leaving.
-				ConfiguredApplication.theApp.Store.SetValue(ConfiguredApplication.theApp.KeyImport, -1);
+				ConfiguredApplication.theApp.Store.SetIntValue(ConfiguredApplication.theApp.KeyImport, -1);
 			}
 			ConfiguredApplication.theApp.ClearSecondaryDocuments();
 			ViewHelpers.FinishCanceled(this);

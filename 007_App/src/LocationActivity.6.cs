@@ -32,7 +32,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			}
 		if (!ConfiguredApplication.Instance.IsEnabled)
 			{
-			int nNoticeCount = ConfiguredApplication.Instance.Store.getNoticeCount();
+			int nNoticeCount = ConfiguredApplication.Instance.Store.CountUnique();
 			// With a count of 1 the singular resources are used and the plural suffix argument is
 			// an empty string. Any other count uses the plural resources.
 			if (nNoticeCount > 0)

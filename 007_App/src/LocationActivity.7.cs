@@ -74,7 +74,7 @@ namespace App {
 				processor.Context = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPageRecord(processor.ContextId);
 				// A positive asset id takes precedence over the guid when looking up the invoking
 				// asset.
-				ItemRecord2 asset = global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId>0 ? global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetAsset (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId) : global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetAsset (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetGuid);
+				ItemRecord2 asset = global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId>0 ? global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordById (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetId) : global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordByGuid (global::nornedex.General.Forms.ConfiguredApplication.theApp.InvokingNugget.InvokingAssetGuid);
 				int tempExpansionCodeID = -1;
 				int tempExpansionCodeListID = -1;
 				if (asset!=null) {
@@ -145,7 +145,7 @@ namespace App {
 								// With nothing pending the label stays empty and the row is shown
 								// as inactive.
 								if (global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPendingCount ()>0) {
-									labelText = string.Format (global::nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString (2131427438), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPendingForms (), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPendingFiles (), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPendingSize ());
+									labelText = string.Format (global::nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString (2131427438), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountPrimaryRecords (), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountSecondaryRecords (), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountRows ());
 									hasPending=true;
 								}
 								if (created==true) {
@@ -154,8 +154,8 @@ namespace App {
 									this.Results [i].SetLabel (labelText, hasPending);
 								}
 							} else if (templatetype == StringDecoder.DecodeString (148407)) {
-								string lastdate = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyLogout);
-								string curDate = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyRegister);
+								string lastdate = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyLogout);
+								string curDate = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyRegister);
 								string dateText = null;
 								bool bSave = false;
 								// The save action is enabled only when the logout date is today
@@ -177,7 +177,7 @@ namespace App {
 									dateText = StringDecoder.DecodeString (148554);
 								}
 								if (bSave==false) {
-									string validationdate = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyProfile);
+									string validationdate = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyProfile);
 									if (string.IsNullOrEmpty (validationdate) || validationdate!=nornedex.General.Utilities.Misc.FormatDate (DateTime.Now)) {
 										if (curDate!=nornedex.General.Utilities.Misc.FormatDate (DateTime.Now)) {
 											result=true;
@@ -193,7 +193,7 @@ namespace App {
 								// exactly one row has just been appended at this position.
 								this.Results [i].SetEnabled (bSave);
 							} else if (templatetype == StringDecoder.DecodeString (148470)) {
-								string signature = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyLogin);
+								string signature = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyLogin);
 								if (string.IsNullOrEmpty (signature)==false) {
 									labelText = string.Format (XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), (string)null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), (object)signature);
 								}
@@ -238,8 +238,8 @@ namespace App {
 		/// 30 April gives the in-sync message.
 		/// </summary>
 		private void AddNamedEntry (ControlNode node, int index, string dateKey, string changeKey, string format, bool isNew, System.Xml.XmlElement element) {
-			var dateValue = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting (dateKey);
-			var changeValue = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting (changeKey);
+			var dateValue = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue (dateKey);
+			var changeValue = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue (changeKey);
 			bool isOutOfSync = false;
 			bool isValid = false;
 			string date = null;

@@ -306,7 +306,7 @@ namespace App
 									// This expects the form "prefix:name" and throws if no ':' is
 									// present.
 									string fillInControlName = nodeAttributeNameOnContext.Split(':')[1];
-									return nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetAccumulatedFieldValuesFromAllInstances(fillInLayoutIndex, fillInControlName, 0);
+									return nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetItemInt(fillInLayoutIndex, fillInControlName, 0);
 								}
 								return 0;
 							}

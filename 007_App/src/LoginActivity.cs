@@ -149,7 +149,7 @@ namespace App
 			int userId = HashedStore.SaveHashed ( App, configuredUserName, configuredPassword );
 			if ( userId == -1 )
 			{
-				if ( ConfiguredApplication.Instance.Store.GetUserCount ( ) < 1 )
+				if ( ConfiguredApplication.Instance.Store.GetTotalCount ( ) < 1 )
 				{
 					App.SignInOffline ( configuredUserName, configuredPassword );
 					// This config flag skips the confirmation dialog and opens the start form at
@@ -431,7 +431,7 @@ namespace App
 			{
 				if ( !ConfiguredApplication.Instance.Store.HasEntry ( entryIds [ i ] ) )
 				{
-					ConfiguredApplication.Instance.Store.AddEntry ( entryIds [ i ], captions [ i ], -14, i, i );
+					ConfiguredApplication.Instance.Store.UpdateRecord ( entryIds [ i ], captions [ i ], -14, i, i );
 				}
 			}
 
@@ -518,7 +518,7 @@ namespace App
 				if ( lastUser != GetUserName ( ) )
 				{
 					string message;
-					if ( ConfiguredApplication.Instance.Store.GetUnsentCount ( ) > 0 )
+					if ( ConfiguredApplication.Instance.Store.GetPendingCount ( ) > 0 )
 					{
 						message = ConfiguredApplication.Instance.GetResourceString ( 2131427445 );
 					}
@@ -606,7 +606,7 @@ namespace App
 			{
 				// The first account on an empty device is signed in offline. The dialog text says
 				// whether a new account was created or credentials were accepted.
-				if ( ConfiguredApplication.Instance.Store.GetUserCount ( ) < 1 )
+				if ( ConfiguredApplication.Instance.Store.GetTotalCount ( ) < 1 )
 				{
 					App.SignInOffline ( userName, password );
 					string message = !registrationMode || !IsNewAccountMode ( ) ? ConfiguredApplication.Instance.GetResourceString ( 2131427566 ) : StringDecoder.DecodeString ( 155765 );
@@ -634,7 +634,7 @@ namespace App
 
 		private void OnSwitchUserConfirmed ( object sender, DialogClickEventArgs e )
 		{
-			ConfiguredApplication.Instance.Store.ClearUserData ( );
+			ConfiguredApplication.Instance.Store.ResetData ( );
 			TryLogin ( );
 		}
 
@@ -667,7 +667,7 @@ namespace App
 				{
 					message += StringDecoder.DecodeString ( 155977 );
 					ConfiguredApplication.Instance.CloseSession ( );
-					ConfiguredApplication.Instance.Store.ClearActivation ( );
+					ConfiguredApplication.Instance.Store.ResetTables ( );
 					File.Create ( Path.Combine ( Misc.GetCurrentDirectory ( ), StringDecoder.DecodeString ( 156000 ) ) ).Dispose ( );
 					needsActivation = false;
 					ConfiguredApplication.Instance.ResetDatabase ( );
@@ -695,7 +695,7 @@ namespace App
 		{
 			App.SignIn ( userId, GetUserName ( ), GetPassword ( ) );
 			App.EnsureSession ( );
-			if ( ConfiguredApplication.Instance.Store.GetQueuedCount ( ) > 0 )
+			if ( ConfiguredApplication.Instance.Store.GetPendingCount ( ) > 0 )
 			{
 				ActivationService.SendQueued ( App.AppState );
 			}
@@ -725,7 +725,7 @@ namespace App
 			ConfiguredApplication.theApp.StoredIntSetting = userNameField.MainView.MeasuredHeight;
 			ConfiguredApplication.theApp.ScaleFactor = ( ( TextView ) userNameField.MainView ).TextSize;
 			Intent intent = ViewHelpers.CreateSettingsIntent ( this, target );
-			ConfiguredApplication.Instance.Store.SetPageIndex ( 0 );
+			ConfiguredApplication.Instance.Store.SetCounter ( 0 );
 			// Request code 2 is not handled by HandleResult. Only code 8, from OpenForm, is.
 			StartActivityForResult ( intent, 2 );
 		}
@@ -800,7 +800,7 @@ namespace App
 
 			// The form returned without any user being stored, so there is nothing to sign in
 			// with.
-			if ( ConfiguredApplication.Instance.Store.GetUserCount ( ) == 0 )
+			if ( ConfiguredApplication.Instance.Store.GetTotalCount ( ) == 0 )
 			{
 				ShowDialog ( ConfiguredApplication.Instance.GetResourceString ( 2131427542 ) );
 				return;

@@ -45,7 +45,7 @@ namespace App
 			// no layout.
 			if (Layout != null) {
 				if (source == StringDecoder.DecodeString (74329)) {
-					item = ConfiguredApplication.theApp.Store.FindItem (Layout.Template.Width);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Template.Width);
 				} else if (source == StringDecoder.DecodeString (74293)) {
 					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Template.Height);
 				}

@@ -374,7 +374,7 @@ namespace App
                                         if (int.TryParse(listIdText, out listId) && listId != -1)
                                         {
                                             combo.GetComboBox().ListIdInUse = listId;
-                                            Application.Store.FillList((ComboBox)combo.GetComboBox(), listId);
+                                            Application.Store.FillComboBox((ComboBox)combo.GetComboBox(), listId);
                                             entry = ViewHelpers.ParseTarget(string.Format(StringDecoder.DecodeString(206593), typeText, itemValue), target);
                                             if (entry.Id != Guid.Empty)
                                             {

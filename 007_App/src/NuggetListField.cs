@@ -144,7 +144,7 @@ namespace App
                     }
                     else if (sourceType == StringDecoder.DecodeString(88913))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetCacheValues(entry);
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.ReadAttributes(entry);
                     }
                     // An unrecognised source type still expands, but against an empty table.
                     title = ComboBoxRow.ExpandTemplate(title, values, null);

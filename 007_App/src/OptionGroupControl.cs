@@ -99,7 +99,7 @@ namespace App
 			{
 				if (Name == StringDecoder.DecodeString(96999))
 				{
-					if (ConfiguredApplication.theApp.Store.HasEntries(ComboBoxOptions.Items) == true)
+					if (ConfiguredApplication.theApp.Store.HasEntry(ComboBoxOptions.Items) == true)
 					{
 						optionsLayout = new LinearLayout(Activity);
 						ViewHelpers.ConfigureTab(optionsLayout, MainView as HostViewBase);
@@ -658,7 +658,7 @@ namespace App
 
 		private void AddOptionRow(ConfigEntry entry)
 		{
-			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetText(entry.Id), ConfiguredApplication.theApp.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(106344)), entry.Name, null, OnOptionChecked), optionsLayout);
+			ViewHelpers.ConfigureTab(ViewHelpers.CreateRowLayout(this, showDetails, ConfiguredApplication.theApp.Store.GetPageNameById(entry.Id), ConfiguredApplication.theApp.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(106344)), entry.Name, null, OnOptionChecked), optionsLayout);
 		}
 
 
@@ -1644,7 +1644,7 @@ namespace App
 
 									if (value > 0)
 									{
-										filterValue = ConfiguredApplication.Instance.Store.GetText(value);
+										filterValue = ConfiguredApplication.Instance.Store.GetPageNameById(value);
 									}
 								}
 							}
@@ -1974,7 +1974,7 @@ namespace App
 				}
 				else if (string.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(158976), "")) == false)
 				{
-					result = ParseId(Application.Store.GetOption(ComboBoxOptions.Settings, ReadAttribute(StringDecoder.DecodeString(158976), "")));
+					result = ParseId(Application.Store.GetSettingValue(ComboBoxOptions.Settings, ReadAttribute(StringDecoder.DecodeString(158976), "")));
 				}
 
 				if (result != -1)
@@ -2329,7 +2329,7 @@ namespace App
 		{
 			if (permissionChecked == false)
 			{
-				hasPermission = (ConfiguredApplication.Instance.Store.GetOption(ComboBoxOptions.Settings, StringDecoder.DecodeString(170484)) == StringDecoder.DecodeString(62437));
+				hasPermission = (ConfiguredApplication.Instance.Store.GetSettingValue(ComboBoxOptions.Settings, StringDecoder.DecodeString(170484)) == StringDecoder.DecodeString(62437));
 
 				permissionChecked = true;
 			}

@@ -353,7 +353,7 @@ namespace App
 								{
 									if (int.TryParse(refNode.Value, out recordId))
 									{
-										record = ConfiguredApplication.theApp.Store.GetItemRecord(recordId);
+										record = ConfiguredApplication.theApp.Store.FindRecordById(recordId);
 									}
 								}
 								comboBox.Initialize(this, false, record, -1, DrawFlags.None);
@@ -449,7 +449,7 @@ namespace App
 								{
 									if (int.TryParse(refNode.Value, out recordId))
 									{
-										record = ConfiguredApplication.theApp.Store.GetItemRecord(recordId);
+										record = ConfiguredApplication.theApp.Store.FindRecordById(recordId);
 									}
 								}
 								comboBox.Initialize(this, false, record, -1, DrawFlags.None);

@@ -141,7 +141,7 @@ namespace App {
                 if (!string.IsNullOrEmpty(fileName)) {
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(64157) + fileName);
                     // The query is keyed by ownerId. Load always passes an empty Guid.
-                    using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateFileQuery(ownerId, fileName, 0, -1)) {
+                    using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateSaveCommand(ownerId, fileName, 0, -1)) {
                         using (Mono.Data.Sqlite.SqliteDataReader reader = command.ExecuteReader()) {
                             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(64244));
                             // Only the first row is used. The image path is the store directory

@@ -25,7 +25,7 @@ namespace App
 			int height = defaultSize;
 			Collection<long> knownIds = registry.GetIds();
 			long pageId = -1;
-			using (Mono.Data.Sqlite.SqliteCommand command = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreatePageCommand(ownerId, category, level, groupId))
+			using (Mono.Data.Sqlite.SqliteCommand command = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateSaveCommand(ownerId, category, level, groupId))
 			{
 				using (Mono.Data.Sqlite.SqliteDataReader reader = command.ExecuteReader())
 				{

@@ -44,7 +44,7 @@ namespace App
                             if (XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74262), true))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetEntries(StringDecoder.DecodeString(74293), record.ParentIndex);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.MergeEntriesByName(StringDecoder.DecodeString(74293), record.ParentIndex);
                                 if (entries != null)
                                 {
                                     foreach (FileEntry entry in entries)
@@ -57,7 +57,7 @@ namespace App
                             if (XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74298), true))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetEntries(StringDecoder.DecodeString(74329), record.TemplateId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.MergeEntriesByName(StringDecoder.DecodeString(74329), record.TemplateId);
                                 if (entries != null)
                                 {
                                     foreach (FileEntry entry in entries)
@@ -76,7 +76,7 @@ namespace App
                                 || XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74373), false))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetEntriesForRecord(recordId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetChildEntries(recordId);
 
                                 if (entries != null)
                                 {

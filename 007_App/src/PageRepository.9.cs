@@ -262,7 +262,7 @@ namespace App
         {
             return database.GetPageRecord(settingId);
         }
-        internal int CountAllRecords()
+        internal int GetPendingCount()
         {
             // The total is the sum of the three separate counts; each runs its own query, so the
             // sum is not a single consistent snapshot.

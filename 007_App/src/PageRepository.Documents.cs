@@ -98,5 +98,152 @@ namespace App
                 database.DropDocument(documentGuid);
             }
         }
+
+        /// <summary>
+        /// Stores the text as the document of the record; false when the store kept nothing.
+        /// </summary>
+        public bool ImportDocument(Guid documentGuid, string xml, string source)
+        {
+            XmlDocument document = new XmlDocument();
+            document.XmlResolver = null;
+            document.LoadXml(xml);
+            return SaveDocuments(documentGuid, document, null);
+        }
+
+        /// <summary>
+        /// Takes the document of the record from the source named (the stored record, its saved
+        /// copy or its form) as its working document. A document that is not kept loses its
+        /// stored copy afterwards.
+        /// </summary>
+        public bool ImportDocument(Guid documentGuid, ImportSource source, bool keep, int index)
+        {
+            XmlDocument document;
+            switch (source)
+            {
+                case ImportSource.Saved:
+                    document = LoadSavedDocument(documentGuid);
+                    break;
+                case ImportSource.Form:
+                    document = LoadWorkingDocument(documentGuid);
+                    break;
+                default:
+                    document = LoadDocument(documentGuid);
+                    break;
+            }
+            if (document == null)
+            {
+                return false;
+            }
+            bool saved = SaveDocuments(documentGuid, document, null);
+            if (!keep)
+            {
+                database.DropDocument(documentGuid);
+            }
+            return saved;
+        }
+
+        public bool ImportDocument(Guid documentGuid, ImportSource source, bool keep, int index, bool refresh)
+        {
+            bool imported = ImportDocument(documentGuid, source, keep, index);
+            if (refresh)
+            {
+                ResolveRecord(documentGuid, DisplayMode2.Focused);
+            }
+            return imported;
+        }
+
+        /// <summary>
+        /// Brings the saved state of the document back; 1 when there was one, else 0.
+        /// </summary>
+        public int LoadSession(Guid documentGuid)
+        {
+            return ImportDocument(documentGuid, ImportSource.Saved, true, -1) ? 1 : 0;
+        }
+
+        /// <summary>
+        /// Keeps the version data of a session under its number.
+        /// </summary>
+        public void SaveSession(int sessionNo, string xml)
+        {
+            SetValue("Session" + sessionNo.ToString(), xml);
+        }
+
+        /// <summary>
+        /// Writes the page's row again from what is stored, so its list item shows the current
+        /// state.
+        /// </summary>
+        public void RefreshListItem(Guid pageGuid)
+        {
+            ResolveRecord(pageGuid, DisplayMode2.Focused);
+        }
+
+        /// <summary>
+        /// The repository keeps nothing between calls; every value is read from the store when
+        /// asked, so there is nothing to reload.
+        /// </summary>
+        public void Reload()
+        {
+        }
+
+        /// <summary>
+        /// Opens the form of the entry, sets the values given and processes the element on it.
+        /// </summary>
+        public FormXmlProcessor LoadProcessor(Guid entryGuid, XmlElement element, FormXmlProcessor parent, string displayValue, bool force, System.Collections.Hashtable values, LocationActivity activity)
+        {
+            if (entryGuid == Guid.Empty)
+            {
+                return null;
+            }
+            FormXmlProcessor processor = new FormXmlProcessor(entryGuid);
+            if (values != null)
+            {
+                foreach (System.Collections.DictionaryEntry value in values)
+                {
+                    processor.SetChildValue(value.Key.ToString(), value.Value == null ? "" : value.Value.ToString());
+                }
+            }
+            processor.ProcessElement(element, force, activity, false);
+            return processor;
+        }
+
+        /// <summary>
+        /// Stores the document of the record with the id, beside its previous version.
+        /// </summary>
+        public bool StoreDocument(int recordId, XmlDocument document, XmlDocument previousDocument)
+        {
+            return SaveDocuments(GetPageGuid(recordId), document, previousDocument);
+        }
+
+        /// <summary>
+        /// Sets a value of the record the list item stands for.
+        /// </summary>
+        public void SetValue(ListItemRecord record, string key, string value)
+        {
+            SetRecordValue(record.PrimaryKey, key, value);
+        }
+
+        /// <summary>
+        /// Whether the flowchart is among the pages the context's dataflow lists.
+        /// </summary>
+        public bool IsInDataflow(int contextId, int flowchartId)
+        {
+            return SelectPageIdsFor(contextId, "flowchartid").Contains(flowchartId);
+        }
+
+        /// <summary>
+        /// Whether the linked page has been acknowledged past the number its embedding started at.
+        /// </summary>
+        public bool CheckEmbedForReady(int linkedPageId, int startAcknowledgementNumber)
+        {
+            return GetItemInt(linkedPageId, "currackno", -1) > startAcknowledgementNumber;
+        }
+
+        /// <summary>
+        /// Whether the stored entry is at the version the form is at.
+        /// </summary>
+        public bool IsEntryCurrent(CacheItem entry, int version)
+        {
+            return entry != null && entry.Version == version;
+        }
     }
 }

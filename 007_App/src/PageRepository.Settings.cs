@@ -27,6 +27,12 @@ namespace App
             return database.GetSetting(key);
         }
 
+        public string GetValue(string key, string defaultValue)
+        {
+            string value = GetValue(key);
+            return string.IsNullOrEmpty(value) ? defaultValue : value;
+        }
+
         public void SetValue(string key, string value)
         {
             database.SaveSetting(key, value ?? "");
@@ -97,6 +103,171 @@ namespace App
         public string GetTableSetting(int tableId, string key)
         {
             return database.GetSlotValue(tableId, key);
+        }
+
+        /// <summary>
+        /// The id kept for the user who signed in last.
+        /// </summary>
+        public int GetCurrentUserKey()
+        {
+            return GetIntValue(StringDecoder.DecodeString(6630));
+        }
+
+        /// <summary>
+        /// The text stored as the translation of the given text, or the text itself.
+        /// </summary>
+        public string Translate(string text)
+        {
+            string translated = GetValue(text);
+            return string.IsNullOrEmpty(translated) ? text : translated;
+        }
+
+        /// <summary>
+        /// An answer in the form numbers are compared in: trimmed, with a decimal comma read as a
+        /// point.
+        /// </summary>
+        public string NormalizeAnswerValue(string value)
+        {
+            return value.Trim().Replace(',', '.');
+        }
+
+        /// <summary>
+        /// An amount kept in hundredths, shown with two decimals.
+        /// </summary>
+        public object FormatAmount(int amount)
+        {
+            return (amount / 100m).ToString("0.00", System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        public object FormatSequenceValue(int number)
+        {
+            return number.ToString(System.Globalization.CultureInfo.CurrentCulture);
+        }
+
+        /// <summary>
+        /// A value of a custom list is shown as the name of its entry.
+        /// </summary>
+        public object FormatCustomValue(int value)
+        {
+            return GetPageNameById(value);
+        }
+
+        /// <summary>
+        /// The flags as a string of bits, lowest flag last.
+        /// </summary>
+        public object FormatFlags(int flags)
+        {
+            return Convert.ToString(flags, 2);
+        }
+
+        /// <summary>
+        /// The forms of a name that texts use (as a phrase, with the definite article, plural and
+        /// singular) are kept per field; a form that is not kept is the name itself.
+        /// </summary>
+        public string FormatPhrase(string name, string field)
+        {
+            return ReadNameForm(name, field, "Phrase");
+        }
+
+        public string FormatDefinite(string name, string field)
+        {
+            return ReadNameForm(name, field, "Definite");
+        }
+
+        public string FormatPlural(string name, string field)
+        {
+            return ReadNameForm(name, field, "Plural");
+        }
+
+        public string FormatSingular(string name, string field)
+        {
+            return ReadNameForm(name, field, "Singular");
+        }
+
+        private string ReadNameForm(string name, string field, string form)
+        {
+            string text = GetValue(field + "." + form + "." + name);
+            return string.IsNullOrEmpty(text) ? name : text;
+        }
+
+        public string GetPayloadSource()
+        {
+            return GetValue("PayloadSource");
+        }
+
+        /// <summary>
+        /// The licence holder and serial number as the licence set them, for display only.
+        /// </summary>
+        public string GetLicenseeName()
+        {
+            return GetValue("LicenseeName");
+        }
+
+        public string GetLicenseeCompany()
+        {
+            return GetValue("LicenseeCompany");
+        }
+
+        public string GetSerialNumber()
+        {
+            return GetValue("SerialNumber");
+        }
+
+        public int GetDisplayMode()
+        {
+            return GetIntValue("DisplayMode");
+        }
+
+        /// <summary>
+        /// The numeric value of an item (its "value" attribute), 0 when it has none.
+        /// </summary>
+        public int GetItemValue(int itemId)
+        {
+            return GetItemInt(itemId, "value", 0);
+        }
+
+        public decimal GetDefaultPrice(int priceId)
+        {
+            return GetDecimalAttribute(priceId, "value", 0m);
+        }
+
+        /// <summary>
+        /// The name of the record whose code is given.
+        /// </summary>
+        public string GetItemNameByCode(string code)
+        {
+            return GetRecordName(database.GetCountByName(code));
+        }
+
+        /// <summary>
+        /// Puts the texts of a menu in the app's language and lets each pick go to the handler.
+        /// </summary>
+        public void TranslateMenu(ViewHolder holder, int position, EventHandler handler)
+        {
+            if (holder.Items != null)
+            {
+                foreach (MenuItem item in holder.Items)
+                {
+                    item.Text = Translate(item.Text);
+                    item.Click += handler;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The categories of the settings page of the form with the name.
+        /// </summary>
+        public CategoryList GetCategories(string formName)
+        {
+            return LoadCategoryList(database.GetCountByName(formName));
+        }
+
+        /// <summary>
+        /// The name of a form, in the app's language when asked for the localized one.
+        /// </summary>
+        public string GetFormName(Guid formGuid, bool localized)
+        {
+            return localized ? Translate(GetRecordName(formGuid)) : GetRecordName(formGuid);
         }
     }
 }

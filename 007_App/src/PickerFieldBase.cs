@@ -150,7 +150,7 @@ namespace App
                                 // becomes a suffix. With fewer than three parts the suffix is
                                 // empty, and column[1] must still exist or indexing throws.
                                 string suffix = column.Length > 2 ? StringDecoder.DecodeString(4050) + column[2] : "";
-                                int columnListId = ConfiguredApplication.Instance.Store.LookupColumnId(Layout.Context.ListId, column[0], -1);
+                                int columnListId = ConfiguredApplication.Instance.Store.GetItemInt(Layout.Context.ListId, column[0], -1);
                                 spec = String.Format(StringDecoder.DecodeString(167178), parts[0], parts[1], parts[2], columnListId, column[1], suffix);
                             }
                         }
@@ -816,7 +816,7 @@ namespace App
 			} else if (fillType == StringDecoder.DecodeString(168230)) {
 				storageType = -11;
         	} else {
-                storageType = ConfiguredApplication.Instance.Store.GetListId(fillType);
+                storageType = ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(fillType);
             }
             return storageType;
 		}
@@ -879,7 +879,7 @@ namespace App
                     // A list id of -1 falls back first to the endpoint's list and then to the
                     // parent document's context.
                     if (choosedColl == -1) {
-                        choosedColl = ConfiguredApplication.theApp.Store.GetEndpointListId(ConfiguredApplication.theApp.EndpointPath);
+                        choosedColl = ConfiguredApplication.theApp.Store.ConfigStore.GetCountByName(ConfiguredApplication.theApp.EndpointPath);
                     }
                     if (choosedColl == -1) {
                         FormXmlProcessor processor = Layout != null
@@ -899,10 +899,10 @@ namespace App
                             ? Template.ConditionListId
                             : cacheItem.ConditionListId;
                         if (choosedColl == -1) {
-                            int endpointListId = ConfiguredApplication.theApp.Store.GetEndpointListId(ConfiguredApplication.theApp.EndpointPath);
+                            int endpointListId = ConfiguredApplication.theApp.Store.ConfigStore.GetCountByName(ConfiguredApplication.theApp.EndpointPath);
                             // Only a positive endpoint list id is used to look up its parent list.
                             if (endpointListId > 0) {
-                                choosedColl = ConfiguredApplication.theApp.Store.GetParentListId(endpointListId);
+                                choosedColl = ConfiguredApplication.theApp.Store.ConfigStore.GetIntSetting(endpointListId);
                             }
                         }
                         if (choosedColl == -1) {
@@ -1033,7 +1033,7 @@ namespace App
                     : ComboBoxRow.ExpandTemplate(
                         ReadAttribute(StringDecoder.DecodeString(93455), ""), null, null);
 
-                Application.Store.FillHierarchyCombo((nornedex.Android.UI.ComboBox) comboBox, typeOfResult, 
+                Application.Store.BindItems((nornedex.Android.UI.ComboBox) comboBox, typeOfResult, 
                     new ParameterResolver(Context.FindNodeByKey), 
                     defVal, addCode, defValKey, Source);
 
@@ -1045,10 +1045,10 @@ namespace App
                                 || Application.IsDefaultUser)) {
                     object choosedOne = null;
                     if (constId != -1) {
-                        Application.Store.SelectItem((nornedex.Android.UI.ComboBox) comboBox, constId);
+                        Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, constId);
                         choosedOne = constId;
                     } else if (defValKey != -1) {
-                        Application.Store.SelectItem((nornedex.Android.UI.ComboBox) comboBox, defValKey);
+                        Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, defValKey);
                         choosedOne = defValKey;
                     } else {
                         UploadFieldBase myParent = (UploadFieldBase)(object)Context.FindNodeByKey(StringDecoder.DecodeString(75099));
@@ -1057,11 +1057,11 @@ namespace App
                             if (!String.IsNullOrEmpty(parentVal)) {
                                 if (parentVal.StartsWith(StringDecoder.DecodeString(69831))) {
                                     Guid guidParentVal = new Guid(parentVal);
-                                    Application.Store.SelectItem((nornedex.Android.UI.ComboBox) comboBox, guidParentVal);
+                                    Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, guidParentVal);
                                     choosedOne = guidParentVal;
                                 } else {
                                     int intParentVal = int.Parse(parentVal);
-                                    Application.Store.SelectItem((nornedex.Android.UI.ComboBox) comboBox, intParentVal);
+                                    Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, intParentVal);
                                     choosedOne = intParentVal;
                                 }
                             }
@@ -1152,7 +1152,7 @@ namespace App
                         ReadAttribute(StringDecoder.DecodeString(93455), ""), null, null);
 				// The flat combo is filled once here, and again below with create-new options or
 				// the user list, depending on the attributes and the list id.
-				Application.Store.FillCombo((nornedex.Android.UI.ComboBox) comboBox, typeOfResult, 
+				Application.Store.FillComboBox((nornedex.Android.UI.ComboBox) comboBox, typeOfResult, 
 				    defVal, addCode, -1, mainParent, Source);
 
                 if (GetBoolAttribute(StringDecoder.DecodeString(94958), false) 
@@ -1165,9 +1165,9 @@ namespace App
                         }
                     }
                 } else if (typeOfResult == -4) {
-                    Application.Store.FillUserList(comboBox);
+                    Application.Store.LoadRootItems(comboBox);
                 } else if (typeOfResult != -6 && typeOfResult != -11) {
-                    Application.Store.AppendListItems(comboBox, typeOfResult, Source);
+                    Application.Store.LoadChildren(comboBox, typeOfResult, Source);
                 }
             
                 if (condSubFilteringKey != -1) {
@@ -1192,15 +1192,15 @@ namespace App
 		/// </summary>
 		public void AddCreateNewOption(int listId, ComboBoxEx comboBox) {
 		    if (listId == -4) {
-                Application.Store.FillUserList(comboBox);
+                Application.Store.LoadRootItems(comboBox);
                 int defValKey = -1;
                 int key = ConfiguredApplication.Instance.Store.GetCurrentUserKey();
                 if (key > 0) {
-                    defValKey = ConfiguredApplication.Instance.Store.GetParentListId(key);
+                    defValKey = ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(key);
                 }
                 comboBox.AddCreateNewOption(GetIntAttribute(StringDecoder.DecodeString(168501), defValKey), -101);
             } else if (listId != -6 && listId != -11) {
-                Application.Store.AppendListItems(comboBox, listId, null);
+                Application.Store.LoadChildren(comboBox, listId, null);
                 comboBox.AddCreateNewOption(listId, -100);
             }
         }
@@ -1278,7 +1278,7 @@ namespace App
             // list name.
             int numCols = host.HandlerContext.Configuration.GetInt(StringDecoder.DecodeString(130937));
             if (numCols == -1) {
-                numCols = Application.Store.GetListId(StringDecoder.DecodeString(166841));
+                numCols = Application.Store.ConfigStore.GetCountByName(StringDecoder.DecodeString(166841));
             }
             int numRows = host.HandlerContext.Configuration.GetInt(StringDecoder.DecodeString(130966));
             string captionName = host.HandlerContext.Configuration.GetString(StringDecoder.DecodeString(117146));

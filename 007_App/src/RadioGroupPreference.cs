@@ -127,7 +127,7 @@ namespace App
 			// With no request (-1), SavedValue keeps its old value instead of being cleared.
 			if (RequestedValue != -1)
 			{
-				SavedValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveId(RequestedValue);
+				SavedValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(RequestedValue);
 			}
 			// The result is true when the resolved id moved, or when the requested index differs
 			// from the one before it.
@@ -215,7 +215,7 @@ namespace App
 			{
 				if (RequestedValue != GetItemValue(0) || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntryBool(RequestedValue, StringDecoder.DecodeString(166778), false))
 				{
-					if (NumberParser.IsEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(RequestedValue)))
+					if (NumberParser.IsEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPageNameById(RequestedValue)))
 					{
 						return;
 					}

@@ -146,7 +146,7 @@ namespace App
 					68316 ) , "" ) ;
 			
 			var definitionIdText =
-				ConfiguredApplication . theApp . Store . GetClaimAttribute
+				ConfiguredApplication . theApp . Store.GetRecordValue
 					( claimId ,
 							StringDecoder . DecodeString ( 120157 ) ) ;
 				
@@ -820,7 +820,7 @@ namespace App
 			var baseFilePath =
 				Misc . CombinePath (
 					ConfiguredApplication . Instance . DataDirectory  ,
-						ConfiguredApplication . theApp . Store . GetLayerFilePath
+						ConfiguredApplication . theApp . Store.ResolveText
 							(
 								annotationDefinitionId , layer . Name
 							) ) ;
@@ -828,7 +828,7 @@ namespace App
 			var overlayFilePath =
 				Misc . CombinePath (
 					ConfiguredApplication . Instance . DataDirectory  ,
-						ConfiguredApplication . theApp . Store . GetLayerFilePath
+						ConfiguredApplication . theApp . Store.ResolveText
 							(
 								annotationDefinitionId , layer . Description
 							) ) ;

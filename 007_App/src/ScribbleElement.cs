@@ -885,7 +885,7 @@ namespace App
 			
 			// A linked scale wins. Otherwise the scale comes from the key attribute's item record.
 			this.keyScaleId = noLinkedScale == false ? linkedScaleId
-				: ConfiguredApplication.Instance.Store.GetItemRecord(
+				: ConfiguredApplication.Instance.Store.FindRecordById(
 					keyAttributeId).ScaleId;
 		}
 		else
@@ -940,7 +940,7 @@ namespace App
 		if(this.Layout != null)
 		{
 			List<Guid> linkedGuids
-			 = ConfiguredApplication.Instance.Store.GetLinkedGuids(
+			 = ConfiguredApplication.Instance.Store.ListChildIds(
 			this.Layout.ContextId2);
 			
 			if(linkedGuids != null)
@@ -997,7 +997,7 @@ namespace App
 		
 			
 			ItemRecord2 record = 
-				ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id);
+				ConfiguredApplication.Instance.Store.FindRecordById(entry.Id);
 				
 			// Without a linked scale, a record must belong to this page's site. The site id falls
 			// back to a match between the record's entity guid and the page entity guid.
@@ -1081,7 +1081,7 @@ namespace App
 		}
 		
 		Collection<ChildEntry> dependentChoices =
-		ConfiguredApplication.Instance.Store.GetDependentChoices(
+		ConfiguredApplication.Instance.Store.FindPageInfos(
 		
 		this.keyScaleId, null);
 		this.Log("mEntityCacheScribbleLinkDependentOptionAttributes.mItemsCollection.Count= " + dependentChoices.Count.ToString());
@@ -1097,7 +1097,7 @@ namespace App
 			}
 		
 			ItemRecord2 record = 
-				ConfiguredApplication.Instance.Store.GetItemRecord(choice.Id);
+				ConfiguredApplication.Instance.Store.FindRecordByGuid(choice.Id);
 			
 			if(noLinkedScale == true)
 			{
@@ -1421,7 +1421,7 @@ namespace App
 					= ConfiguredApplication.Instance.Store.GetCacheItem(this.Layout.ContextId2);
 					
 				int cacheId = 
-					ConfiguredApplication.Instance.Store.ConfigStore.GetIntValue(cacheItem.Element, 
+					XmlHelper.GetIntAttribute(cacheItem.Element, 
 					"CacheDefaultData", -1);
 					
 				if(cacheId > 0)
@@ -1429,7 +1429,7 @@ namespace App
 					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntries(cacheId))
 					{
 						// Only cache entries without a link guid value build the picker.
-						if(XmlHelper.ReadAttribute(XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id)).DocumentElement,
+						if(XmlHelper.ReadAttribute(XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.FindRecordById(entry.Id)).DocumentElement,
 							"LinkGuidValue", "") == "")
 						{
 							string defaultValue = ConfiguredApplication.Instance.Store.GetItemValue(
@@ -1723,8 +1723,8 @@ namespace App
 				{
 					optionElement.SetAttribute("JazzCode", (attributeId > 0) ? attributeId.ToString() : attributeGuid.ToString());
 					int dataSource = (attributeId > 0) ?
-						ConfiguredApplication.Instance.Store.FindDataSourceById(attributeId.ToString())
-						: ConfiguredApplication.Instance.Store.FindDataSourceByGuid(attributeGuid.ToString());
+						ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(attributeId.ToString())
+						: ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(attributeGuid.ToString());
 						
 					optionElement.SetAttribute("NamedDataSource", dataSource.ToString());
 				}
@@ -1911,7 +1911,7 @@ ScribbleElement element)
 									// Without a dash, the next sequence for the parent code is
 									// appended with the same padding. For example, FCAdj with
 									// parent P and sequence 12 gives "P0012".
-									int sequence = ConfiguredApplication.Instance.Store.GetNextSequence(
+									int sequence = ConfiguredApplication.Instance.Store.NextFreeNumber(
 										parentCode,
 										scaleId);
 									code = parentCode;
@@ -1938,7 +1938,7 @@ ScribbleElement element)
 							// match.
 							if(createdGuid == Guid.Empty)
 							{
-								createdGuid = ConfiguredApplication.Instance.Store.CreateEntity(scaleId, code, values, null, NuggetFlags.None);
+								createdGuid = ConfiguredApplication.Instance.Store.SaveEntry(scaleId, code, values, null, NuggetFlags.None);
 							}
 						}
 						
@@ -2217,7 +2217,7 @@ FormXmlProcessor processor, LocationActivity activity)
 										// extender. Otherwise both stay false.
 										if(notSelected)
 										{
-											XmlDocument recordDocument = XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id));
+											XmlDocument recordDocument = XmlDocumentLoader.ToXmlDocument(ConfiguredApplication.Instance.Store.FindRecordById(entry.Id));
 											firstFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, StringDecoder.DecodeString(105573), false);
 											fcAimFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, "FCAim", false);
 										}

@@ -305,7 +305,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     {
       // The record is deleted from the store before the rows are touched, so the rebuild in Reload
       // lists only what remains.
-      Application.Store.Records.Delete(pendingRecIDForDeletion);
+      Application.Store.ConfigStore.DeleteCachedFile(pendingRecIDForDeletion);
 
       // The item and id collections are kept parallel, so one index removes both the row view and
       // its id. This assumes the pending id is still in ItemIds; a missing id gives -1 and

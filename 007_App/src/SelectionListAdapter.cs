@@ -50,7 +50,7 @@ namespace App
         {
             // A fresh command is built on every reload, so each load uses the current table state
             // rather than one captured at construction.
-            this.command = Application.Store.CreateTableCommand (tableId);
+            this.command = Application.Store.ConfigStore.CreateLookupCommand (tableId, null);
 
             PopulateSelection( selectedGuids);
 
@@ -83,13 +83,13 @@ namespace App
 
             string firstNameRoot = string.Format ("Handle{0}", SchemaConstants.SettingText08);
             string lastNameRoot = string.Format ("Handle{0}", SchemaConstants.SettingText09);
-            int linkedTableId = ConfiguredApplication.Instance.Store.GetTable (tableId).LinkedTableId;
+            int linkedTableId = ConfiguredApplication.Instance.Store.GetCacheItem (tableId).LinkedTableId;
 
 
 
             
-            var firstNameNodes = ConfiguredApplication.Instance.Store.SelectFieldNodes(linkedTableId, firstNameRoot);
-            var lastNameNodes = ConfiguredApplication.Instance.Store.SelectFieldNodes(linkedTableId, lastNameRoot);
+            var firstNameNodes = ConfiguredApplication.Instance.Store.GetSettingNodes(linkedTableId, firstNameRoot);
+            var lastNameNodes = ConfiguredApplication.Instance.Store.GetSettingNodes(linkedTableId, lastNameRoot);
 
 
 
@@ -135,8 +135,8 @@ namespace App
             foreach (int badTableId in tableIds)
             {
                 {
-                    firstNameNodes  = ConfiguredApplication.Instance.Store.SelectTableFieldNodes (badTableId, firstNameRoot);
-                    lastNameNodes = ConfiguredApplication.Instance.Store.SelectTableFieldNodes (badTableId, lastNameRoot);
+                    firstNameNodes  = ConfiguredApplication.Instance.Store.GetNodesByGroup (badTableId, firstNameRoot);
+                    lastNameNodes = ConfiguredApplication.Instance.Store.GetNodesByGroup (badTableId, lastNameRoot);
 
                     cellEls = WorkOrderActivity.MergeRepeatedNodes (cellEls, firstNameNodes, SchemaConstants.SettingText08, $"Cell{badTableId}", lastNameNodes, SchemaConstants.SettingText09, 0, contactsEl);
 
@@ -185,7 +185,7 @@ namespace App
 
             listView.SetCells (cellEls);
 
-            Application.Store.LoadItemGroups (listView.Items, this.command, cellEls, null, StringDecoder.DecodeString (3100), null, null, null, listView.Limits, null, null);
+            Application.Store.PopulateRows (listView.Items, this.command, cellEls, null, StringDecoder.DecodeString (3100), null, null, null, listView.Limits, null, null);
 
 
 

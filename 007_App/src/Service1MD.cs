@@ -91,14 +91,14 @@ namespace App
                     return;
                 }
 
-                string SecondsAsDateTimeInternal = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.AppName);
+                string SecondsAsDateTimeInternal = ConfiguredApplication.Instance.Store.GetValue(ConfiguredApplication.AppName);
 
                 // The first check that finds pending records only records the current time. Delays
                 // count from then, so no notification goes out on this tick, and the timer's own
                 // period keeps it running.
                 if (string.IsNullOrEmpty(SecondsAsDateTimeInternal))
                 {
-                    ConfiguredApplication.Instance.Store.SetSetting(ConfiguredApplication.AppName, System.DateTime.Now.SecondsAsDateTime());
+                    ConfiguredApplication.Instance.Store.SetValue(ConfiguredApplication.AppName, System.DateTime.Now.SecondsAsDateTime());
 
                     return;
                 }

@@ -108,7 +108,7 @@ namespace App
                             // blank display name; non-numeric values are looked up as -1.
                             if (string.IsNullOrEmpty(value)
                                 || (value == StringDecoder.DecodeString(2701) && isPrimary)
-                                || (isPrimary && string.IsNullOrEmpty(ConfiguredApplication.theApp.Store.GetDisplayName(ViewHelpers.ParseIntOrDefault(value, -1)).Trim())))
+                                || (isPrimary && string.IsNullOrEmpty(ConfiguredApplication.theApp.Store.GetRecordName(ViewHelpers.ParseIntOrDefault(value, -1)).Trim())))
                             {
                                 // The heading line is written once, before the first missing
                                 // field, so the message lists every missing field under one
@@ -361,7 +361,7 @@ namespace App
                     if (_tree.GetTag(button) != null)
                     {
                         long id = (long)_tree.GetTag(button);
-                        ConfiguredApplication.Instance.Store.ConfigStore.Export(id);
+                        ConfiguredApplication.Instance.Store.ConfigStore.SaveRecord((int)id);
                     }
                 }
             }

@@ -544,7 +544,7 @@ namespace App
 				}
 				if (kind == StringDecoder.DecodeString(63949))
 				{
-					return ConfiguredApplication.Instance.Store.ConfigStore.GetRecords(kind, (int)resolved);
+					return ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(kind, (int)resolved);
 				}
 			}
 			// An empty collection is returned, never null.
@@ -559,11 +559,11 @@ namespace App
 			{
 				if (resolved is int)
 				{
-					return ConfiguredApplication.Instance.Store.GetItem((int)resolved);
+					return ConfiguredApplication.Instance.Store.FindRecordById((int)resolved);
 				}
 				if (resolved is Guid)
 				{
-					return ConfiguredApplication.Instance.Store.GetItem((Guid)resolved);
+					return ConfiguredApplication.Instance.Store.FindRecordByGuid((Guid)resolved);
 				}
 			}
 			return null;

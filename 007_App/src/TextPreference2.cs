@@ -31,7 +31,7 @@ namespace App
 					else if (Activity is WorkOrderActivity2)
 					{
 						WorkOrderActivity2 workOrder = (WorkOrderActivity2)Activity;
-						CacheItem item = ConfiguredApplication.Instance.Store.FindItem(workOrder.WorkOrderId);
+						CacheItem item = ConfiguredApplication.Instance.Store.GetCacheItem(workOrder.WorkOrderId);
 						text = new ListItemRecord() { SourceId = item.SourceId, SecondaryId = item.SecondaryId }.ResolveTemplate(template);
 					}
 

@@ -187,7 +187,7 @@ namespace App
                 ids.Add(owner.Layout.Template.ParentTemplateId);
                 foreach (int childId in ConfiguredApplication.Instance.Store.ConfigStore.GetChildIds(templateId))
                 {
-                    foreach (ConfigEntry entry in ConfiguredApplication.Instance.Store.GetItems(childId))
+                    foreach (ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntries(childId))
                     {
                         captions.Add(StringDecoder.DecodeString(207492));
                         ids.Add(entry.Id);

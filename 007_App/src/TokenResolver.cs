@@ -859,7 +859,7 @@ namespace App
                     {
                         // With no form id from the processor, the form id is read from a field of
                         // the stored record.
-                        int recordKey = ConfiguredApplication.Instance.Store.FindRecordId(recordId.ToString());
+                        int recordKey = ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(recordId.ToString());
                         formId = ViewHelpers.ParseIntOrDefault(ConfiguredApplication.Instance.Store.GetRecordValue(recordKey, StringDecoder.DecodeString(63562)), -1);
                     }
 

@@ -85,7 +85,7 @@ namespace App
 
 			SetContentView (Loader.Host);
 
-			int selectedTab = global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout);
+			int selectedTab = global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetIntValue (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout);
 			if (selectedTab != -1) {
 				if (selectedTab < Loader.TabSpecs.Count)
 					Loader.Host.CurrentTab = selectedTab;

@@ -24,7 +24,7 @@ namespace App
 			if (processor != null)
 			{
 				string backupKey = processor.BuildBackupKey();
-				foreach (string part in global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(App.StringDecoder.DecodeString(60289) + backupKey).Split(new string[] { App.StringDecoder.DecodeString(3888) }, global::System.StringSplitOptions.RemoveEmptyEntries))
+				foreach (string part in global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(App.StringDecoder.DecodeString(60289) + backupKey).Split(new string[] { App.StringDecoder.DecodeString(3888) }, global::System.StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (!string.IsNullOrEmpty(part))
 					{

@@ -315,7 +315,7 @@ namespace App
             int iListID = ((XmlDocumentActivity)MyForm.Host).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130937));
             if (iListID != -1)
             {
-                ConfiguredApplication.theApp.Store.FillComboBox((nornedex.Android.UI.ComboBox)ratioBar, iListID, null, null, false, -1, false, null, null);
+                ConfiguredApplication.theApp.Store.BindItems((nornedex.Android.UI.ComboBox)ratioBar, iListID, null, null, false, -1, false, null, null);
             }
             ratioBar.ListIdInUse = iListID;
             ViewHelpers.LinkViews(ratioBar, cb);
@@ -353,7 +353,7 @@ namespace App
                             // A missing list id falls back to -1, which is passed to FillComboBox
                             // as is.
                             int iComboListID = XmlHelper.GetIntAttribute(rel, StringDecoder.DecodeString(96558), -1);
-                            ConfiguredApplication.theApp.Store.FillComboBox((nornedex.Android.UI.ComboBox)thisView, iComboListID, null, null, false, -1, false, null, null);
+                            ConfiguredApplication.theApp.Store.BindItems((nornedex.Android.UI.ComboBox)thisView, iComboListID, null, null, false, -1, false, null, null);
                             ((ComboBoxEx)thisView).ListIdInUse = iComboListID;
                         }
                         // Attribute views are linked to the list selector, not to the checkbox,

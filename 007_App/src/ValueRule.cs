@@ -25,7 +25,7 @@ namespace App
                 // Context is not assigned on this branch, so it keeps whatever SetFromParts or the
                 // base left. The looked-up value is turned into text with ToString.
                 Subject =
-                    ConfiguredApplication.Instance.Store.LookupValue(key).ToString();
+                    ConfiguredApplication.Instance.Store.GetValue(key).ToString();
             }
             else
             {

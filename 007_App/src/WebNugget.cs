@@ -169,7 +169,7 @@ namespace App
 
             if (xmlReq != null)
             {
-                Guid callId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.QueueRequest(
+                Guid callId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.SaveDocument(
                     xmlReq, nornedex.General.Forms.ConfiguredApplication.Instance.UserId);
                 Navigator.SendRequest(
                     nornedex.General.Forms.ConfiguredApplication.Instance.AppState,

@@ -93,7 +93,7 @@ namespace App {
                     rowInclusion = new ComboChangeHandler(IsRowIncluded);
                 }
             } else if (currentMode == Direction.Both || currentMode == Direction.Random) {
-                listCommand = App.Store.GetPendingCommand();
+                listCommand = App.Store.ConfigStore.CreateMaintenanceCommand();
                 rowFilter = new ComboChangeHandler(IsRowActive);
                 itemChanged = new ItemChangedHandler(OnItemSelected);
                 keyColumn = StringDecoder.DecodeString(3100);
@@ -159,14 +159,14 @@ namespace App {
             String labelPattern = String.Format(StringDecoder.DecodeString(89187), labelPrefix);
             // Group settings are merged first and section settings second, so section values
             // overwrite group values on the same row.
-            foreach (Int32 groupId in ConfiguredApplication.Instance.Store.GetGroupIds()) {
-                XmlNodeList values = ConfiguredApplication.Instance.Store.GetGroupNodes(groupId, valuePattern);
-                XmlNodeList labels = ConfiguredApplication.Instance.Store.GetGroupNodes(groupId, labelPattern);
+            foreach (Int32 groupId in ConfiguredApplication.Instance.Store.GetPendingIds()) {
+                XmlNodeList values = ConfiguredApplication.Instance.Store.GetNodesByGroup(groupId, valuePattern);
+                XmlNodeList labels = ConfiguredApplication.Instance.Store.GetNodesByGroup(groupId, labelPattern);
                 rows = MergeRepeatedNodes(rows, values, valuePrefix, String.Format(StringDecoder.DecodeString(138198), groupId), labels, labelPrefix, offset, rowsParent);
             }
-            foreach (Int32 sectionId in ConfiguredApplication.Instance.Store.GetSectionIds()) {
-                XmlNodeList values = ConfiguredApplication.Instance.Store.GetSectionNodes(sectionId, valuePattern);
-                XmlNodeList labels = ConfiguredApplication.Instance.Store.GetSectionNodes(sectionId, labelPattern);
+            foreach (Int32 sectionId in ConfiguredApplication.Instance.Store.GetAllIds()) {
+                XmlNodeList values = ConfiguredApplication.Instance.Store.GetSettingNodes(sectionId, valuePattern);
+                XmlNodeList labels = ConfiguredApplication.Instance.Store.GetSettingNodes(sectionId, labelPattern);
                 rows = MergeRepeatedNodes(rows, values, valuePrefix, String.Format(StringDecoder.DecodeString(138223), sectionId), labels, labelPrefix, offset, rowsParent);
             }
 
@@ -270,7 +270,7 @@ namespace App {
                         if (document.SelectSingleNode(StringDecoder.DecodeString(156749)) != null) {
                             ((XmlElement)document.SelectSingleNode(StringDecoder.DecodeString(156749))).SetAttribute(StringDecoder.DecodeString(145648), coordinates);
                         }
-                        ConfiguredApplication.Instance.Store.SaveLocationDocument(document, ConfiguredApplication.Instance.UserId);
+                        ConfiguredApplication.Instance.Store.SaveDocument(document, ConfiguredApplication.Instance.UserId);
                         Navigator.Synchronize(ConfiguredApplication.Instance.AppState, this, new LocationSubscriber(HandleWebMessage));
                     }
                 }
@@ -623,7 +623,7 @@ namespace App {
             if (!string.IsNullOrEmpty(itemList.AdapterLabel)) {
                 XmlDocument xmlDocument = ConfiguredApplication.Instance.Store.GetUploadDocument(itemList.AdapterLabel);
                 if (xmlDocument != null) {
-                    ConfiguredApplication.Instance.Store.StoreDocument(xmlDocument, ConfiguredApplication.Instance.UserId);
+                    ConfiguredApplication.Instance.Store.SaveDocument(xmlDocument, ConfiguredApplication.Instance.UserId);
                     Navigator.Synchronize(ConfiguredApplication.Instance.AppState);
                     Toast.MakeText(this, StringDecoder.DecodeString(157011), ToastLength.Short).Show();
                 }
@@ -662,7 +662,7 @@ namespace App {
             }
             XmlDocument document = ConfiguredApplication.Instance.Store.CreateAssignmentDocument(selectedIds, targetId, filterControls);
             if (document != null) {
-                ConfiguredApplication.Instance.Store.StoreDocument(document, ConfiguredApplication.Instance.UserId);
+                ConfiguredApplication.Instance.Store.SaveDocument(document, ConfiguredApplication.Instance.UserId);
                 Navigator.Synchronize(ConfiguredApplication.Instance.AppState);
                 Toast.MakeText(this, StringDecoder.DecodeString(157011), ToastLength.Short).Show();
                 // Linking runs only after the document was stored.
@@ -718,7 +718,7 @@ namespace App {
                         foreach (ItemGroup item in itemList.Items) {
                             if (!(item is SortableItem)) {
                                 Guid itemGuid = ViewHelpers.ParseGuidOrEmpty(item.Tag.ToString());
-                                ConfiguredApplication.theApp.Store.ProcessForm(itemGuid, element, null, null, processAll, null, this);
+                                ConfiguredApplication.theApp.Store.LoadProcessor(itemGuid, element, null, null, processAll, null, this);
                             }
                         }
                         RefreshView(null, null);
@@ -746,7 +746,7 @@ namespace App {
             if (mode == Direction.Both) {
                 ConfiguredApplication.Instance.Store.ToggleSelection(selectedId);
             } else {
-                linkedIds = ConfiguredApplication.Instance.Store.GetLinkedIds(selectedId);
+                linkedIds = ConfiguredApplication.Instance.Store.GetRelatedIds(selectedId);
             }
             if (linkedIds != null) {
                 foreach (ItemGroup item in itemList.Items) {
@@ -856,7 +856,7 @@ namespace App {
                 String searchKey = XmlHelper.ReadAttribute(ConfigSource.SelectElement(StringDecoder.DecodeString(157622)), StringDecoder.DecodeString(157647), "");
                 if (!String.IsNullOrEmpty(searchKey)) {
                     Int32 id = (Int32)item.Tag;
-                    Int32 activeId = ConfiguredApplication.Instance.Store.GetSettingInt(ConfiguredApplication.Instance.KeySearch + searchKey);
+                    Int32 activeId = ConfiguredApplication.Instance.Store.GetIntValue(ConfiguredApplication.Instance.KeySearch + searchKey);
                     if (activeId > 0 && activeId != id) {
                         CacheItem activeItem = ConfiguredApplication.Instance.Store.GetCacheItem(activeId);
                         if (activeItem.SourceId > 0) {
@@ -908,15 +908,15 @@ namespace App {
         /// </summary>
         private void StartWorkOrder(Int32 workOrderId) {
             CacheItem item = ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(workOrderId);
-            String rule = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(item.Key, StringDecoder.DecodeString(157854));
+            String rule = ConfiguredApplication.Instance.Store.GetSetting(item.Key, StringDecoder.DecodeString(157854));
             if (!string.IsNullOrEmpty(rule)) {
                 ConfiguredRule configuredRule = new ConfiguredRule(rule, item);
                 if (configuredRule.Evaluate()) {
-                    ConfiguredApplication.ShowMessage(ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(item.Key, StringDecoder.DecodeString(157905)));
+                    ConfiguredApplication.ShowMessage(ConfiguredApplication.Instance.Store.GetSetting(item.Key, StringDecoder.DecodeString(157905)));
                     return;
                 }
             }
-            ConfiguredApplication.theApp.Store.SetSetting(ConfiguredApplication.theApp.KeyImport, -1);
+            ConfiguredApplication.theApp.Store.SetIntValue(ConfiguredApplication.theApp.KeyImport, -1);
             SyncRecordXml(workOrderId, item);
             ConfiguredApplication.theApp.MultiplicityHandler.Initialise();
             ConfiguredApplication.theApp.MultiplicityHandler.Process(workOrderId, this, AutoAdvance);
@@ -936,8 +936,8 @@ namespace App {
         /// whether earlier assignments are re-linked.
         /// </summary>
         public static void SyncRecordXml(Int32 workOrderId, CacheItem cacheItem) {
-            string parameterNames = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157952));
-            string assignmentXml = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157999));
+            string parameterNames = ConfiguredApplication.Instance.Store.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157952));
+            string assignmentXml = ConfiguredApplication.Instance.Store.GetSetting(cacheItem.Key, StringDecoder.DecodeString(157999));
             if (!string.IsNullOrEmpty(parameterNames) || !string.IsNullOrEmpty(assignmentXml)) {
                 if (cacheItem.Document != null) {
                     XmlDocument xmlDocument = ConfiguredApplication.Instance.Store.GetPageXmlById(workOrderId);
@@ -1041,7 +1041,7 @@ namespace App {
                                             }
                                         }
                                         if (!flag2) {
-                                            string defaultId = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(cacheItem.Key, StringDecoder.DecodeString(158104));
+                                            string defaultId = ConfiguredApplication.Instance.Store.GetSetting(cacheItem.Key, StringDecoder.DecodeString(158104));
                                             if (!string.IsNullOrEmpty(defaultId)) {
                                                 int num4 = -1;
                                                 if (int.TryParse(defaultId, out num4) && num4 > 0) {
@@ -1071,7 +1071,7 @@ namespace App {
                             XmlDocument xmlDocument2 = new XmlDocument();
                             try {
                                 xmlDocument2.LoadXml(assignmentXml);
-                                List<Guid> existingAssignmentGuids = ConfiguredApplication.Instance.Store.GetAssignmentIds(workOrderId);
+                                List<Guid> existingAssignmentGuids = ConfiguredApplication.Instance.Store.ListChildIds(workOrderId);
                                 // This is set from the last re-assignment element processed. When
                                 // true, existing assignment records that were not confirmed into
                                 // keptAssignmentGuids are deleted after the loop.
@@ -1079,7 +1079,7 @@ namespace App {
                                 var keptAssignmentGuids = new Collection<Guid>();
 
                                 foreach (XmlElement questionAssignment in xmlDocument2.SelectNodes(StringDecoder.DecodeString(158143))) {
-                                    ItemRecord2 itemRecord = ConfiguredApplication.theApp.Store.GetItemRecord(cacheItem.SecondaryId);
+                                    ItemRecord2 itemRecord = ConfiguredApplication.theApp.Store.FindRecordById(cacheItem.SecondaryId);
                                     // The question id may be a template expanded against the
                                     // secondary item record. A result that does not parse gives
                                     // -1, and the whole question assignment is then skipped.
@@ -1261,7 +1261,7 @@ namespace App {
 
                         // Saved even when the assignment pass failed, so links from the first pass
                         // are kept.
-                        ConfiguredApplication.Instance.Store.SaveRecordXml(cacheItem.Tag, xmlDocument.OuterXml);
+                        ConfiguredApplication.Instance.Store.SaveText(cacheItem.Tag, xmlDocument.OuterXml);
                     }
                 }
             }
@@ -1351,12 +1351,12 @@ namespace App {
                                     string text4 = XmlHelper.ReadAttribute(xmlElement2, StringDecoder.DecodeString(159023), "");
                                     ListItemRecord listItem = ConfiguredApplication.Instance.Store.GetPageRecord(recordGuid);
                                     if (!string.IsNullOrEmpty(text4)) {
-                                        num2 = ConfiguredApplication.Instance.Store.FindSecondaryIndex(listItem.SecondaryId, text4, -1);
+                                        num2 = ConfiguredApplication.Instance.Store.GetItemInt(listItem.SecondaryId, text4, -1);
                                     } else if (!string.IsNullOrEmpty(text3)) {
-                                        num2 = ConfiguredApplication.Instance.Store.FindSourceIndex(listItem.SourceId, text3, -1);
+                                        num2 = ConfiguredApplication.Instance.Store.GetItemInt(listItem.SourceId, text3, -1);
                                     }
                                     if (num2 > 0) {
-                                        text2 = ConfiguredApplication.Instance.Store.ConfigStore.GetValue(num, num2).ToString();
+                                        text2 = ConfiguredApplication.Instance.Store.ConfigStore.ResolveMapping(num, num2).ToString();
                                     }
                                 }
                             }

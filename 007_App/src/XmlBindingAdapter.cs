@@ -55,7 +55,7 @@ namespace App
 	 if ((!string.IsNullOrEmpty(value))) {
 		 if (elementName == StringDecoder.DecodeString(62) || elementName == StringDecoder.DecodeString(73)) {
 			 // Convert.ToInt32 throws if a value reaching this branch is not numeric text.
-			 value = ConfiguredApplication.Instance.Store.GetText(Convert.ToInt32(value));
+			 value = ConfiguredApplication.Instance.Store.GetPageNameById(Convert.ToInt32(value));
 		 } else if (elementName == StringDecoder.DecodeString(231)) {
 			 value = Misc.WrapInQuotes(Misc.AttributeToXmlString(value));
 		 }

@@ -164,11 +164,11 @@ namespace App
 					// After three reminders for a form the hint toast is no longer shown; the
 					// counter is stored per form id.
 					int iMaxReminders = 3;
-					int iCount = ConfiguredApplication.Instance.Store.GetCounter(sKey);
+					int iCount = ConfiguredApplication.Instance.Store.GetIntValue(sKey);
 					if (iCount < iMaxReminders)
 					{
 						Toast.MakeText(this, StringDecoder.DecodeString(114808), ToastLength.Short).Show();
-						ConfiguredApplication.Instance.Store.SetCounter(sKey, iCount + 1);
+						ConfiguredApplication.Instance.Store.SetIntValue(sKey, iCount + 1);
 					}
 				}
 			}
@@ -631,7 +631,7 @@ namespace App
 							if (xList.SelectSingleNode(StringDecoder.DecodeString(115679) + sValue + StringDecoder.DecodeString(2861)) == null)
 							{
 								XmlHelper.AppendElementWithAttribute(xDocument, xList, StringDecoder.DecodeString(3934), StringDecoder.DecodeString(103872), sValue);
-								ConfiguredApplication.Instance.Store.SaveDocument(DocumentHandler.ContextId2, xDocument.OuterXml);
+								ConfiguredApplication.Instance.Store.SaveText(DocumentHandler.ContextId2, xDocument.OuterXml);
 							}
 						}
 					}
@@ -1129,7 +1129,7 @@ namespace App
 			{
 				sPrefix = HandlerContext.ExpandTemplate(sTemplate, null, this, null);
 			}
-			int iNumber = ConfiguredApplication.Instance.Store.NextSequenceNumber(sPrefix, cCombo.GetComboBox().ListIdInUse);
+			int iNumber = ConfiguredApplication.Instance.Store.NextFreeNumber(sPrefix, cCombo.GetComboBox().ListIdInUse);
 			string sEntry = sPrefix;
 			// The first format adds one pad character below 10; the second adds up to three, for
 			// example 7 gets three and 42 gets two.

@@ -323,9 +323,9 @@ namespace App
             // previous one is shown.
             AutoResetEvent loadedSignal = new AutoResetEvent(false);
             System.String storagePath = nornedex.General.Utilities.Misc.GetStoragePath(ConfiguredApplication.Instance.DataDirectory);
-            Collection<FileEntry> images = ConfiguredApplication.Instance.Store.ConfigStore.GetPendingFiles(ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6351), false), ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6412), false));
+            Collection<FileEntry> images = ConfiguredApplication.Instance.Store.ConfigStore.GetEntries(ConfiguredApplication.theApp.Store.GetBool(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6351), false), ConfiguredApplication.theApp.Store.GetBool(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6412), false));
             SqliteStore.EntryCriteria session = new SqliteStore.EntryCriteria(ConfiguredApplication.Instance.ConfigDocument.Document.SelectSingleNode(StringDecoder.DecodeString(6303)) as XmlElement, ConfiguredApplication.Instance.CurrentUser.UserId);
-            Collection<FileEntry> icons = ConfiguredApplication.Instance.Store.ConfigStore.GetUserFiles(session);
+            Collection<FileEntry> icons = ConfiguredApplication.Instance.Store.ConfigStore.GetEntriesByCriteria(session);
             if (images != null)
             {
                 foreach (FileEntry attachment in images)

@@ -241,12 +241,12 @@ namespace nornedex.General.Forms
         }
       }
 
-      string auditWorkChosenState = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.AuditWorkChosenState);
+      string auditWorkChosenState = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.AuditWorkChosenState);
       // Under a multiplicity restriction, the category, the chosen state and the chaining option
       // can each force a manual choice by returning Guid.Empty.
       if (App.Store.HasDocMultiplicityRestriction(templateId))
       {
-        string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
+        string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
         if (!string.IsNullOrEmpty(multiplicityTypeCategory))
         {
           if (multiplicityTypeCategory.ToLower() == (StringDecoder.DecodeString(2359)))
@@ -280,7 +280,7 @@ namespace nornedex.General.Forms
       // several, the guid ReInitialiseWorkGuids may have set is used, which can be Guid.Empty.
       if (m_workGuids == null || m_workGuids.Count == 0)
       {
-        string multiplicityState = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityState);
+        string multiplicityState = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityState);
         if (!string.IsNullOrEmpty(multiplicityState))
         {
           if (multiplicityState.ToLower() == (StringDecoder.DecodeString(2359)))
@@ -365,7 +365,7 @@ namespace nornedex.General.Forms
             // DateTime.Parse throws on text it cannot read, and int.Parse below throws if the
             // template id property is not numeric.
             DateTime sod = DateTime.Parse(xmlnode.Value);
-            int hours = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValueInt(workOrder.AuditWorkListingId, AuditWorkListingPropertiesEnum.StartOfDayCalcHours, -1);
+            int hours = ConfiguredApplication.Instance.Store.GetPropertyValueInt(workOrder.AuditWorkListingId, AuditWorkListingPropertiesEnum.StartOfDayCalcHours, -1);
             if (hours == -1)
             {
               if (sod.Date == DateTime.Now.Date)
@@ -526,7 +526,7 @@ namespace nornedex.General.Forms
               }
               if (m_workOrder != null)
               {
-                if (ConfiguredApplication.Instance.Store.ConfigStore.IsSubDocMultipleAllowed(m_workOrder, completionCode))
+                if (ConfiguredApplication.Instance.Store.IsSubDocMultipleAllowed(m_workOrder, completionCode))
                 {
                   if (m_workGuids != null)
                   {
@@ -646,10 +646,10 @@ namespace nornedex.General.Forms
             if (audiwork.AuditWorkListingId > 0)
             {
               ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Single Doc: is not multi");
-              if (!ConfiguredApplication.Instance.Store.ConfigStore.IsSubDocMultipleAllowed(audiwork, complCode))
+              if (!ConfiguredApplication.Instance.Store.IsSubDocMultipleAllowed(audiwork, complCode))
               {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Single Doc: subdocs are not supposed to be multiple");
-                string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(audiwork.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
+                string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(audiwork.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
                 if (!string.IsNullOrEmpty(multiplicityTypeCategory))
                 {
                   if (multiplicityTypeCategory.ToLower() == (StringDecoder.DecodeString(2359)))

@@ -619,7 +619,7 @@ namespace nornedex.General.Forms
             int old = m_score;
                 if (listEntryId != -1)
             {
-                m_score = ConfiguredApplication.Instance.Store.GetListScore(listEntryId);
+                m_score = ConfiguredApplication.Instance.Store.ConfigStore.GetSetting(listEntryId);
             }
             return !(old == m_score);
         }

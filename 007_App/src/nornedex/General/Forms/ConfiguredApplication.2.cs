@@ -421,7 +421,7 @@ namespace nornedex.General.Forms {
             // The database file is sent first with an explicit name and no extension stripping, so
             // it takes the "name" branch of SendFileEmail rather than the file-name branch.
             String temp = SendFileEmail(server, userName, password, path, false, managerUniqueKey, StringDecoder.DecodeString(3927), "", 0, "");
-            using (SqliteCommand findUploadableFilesCommand = Instance.Store.ConfigStore.GetPendingFilesCommand()) {
+            using (SqliteCommand findUploadableFilesCommand = Instance.Store.ConfigStore.CreateSelectAllCommand()) {
                 using (SqliteDataReader findUploadableFilesCommandReader = findUploadableFilesCommand.ExecuteReader()) {
                     // Each pending row is resolved against the data directory and uploaded under
                     // the same managerUniqueKey, so the server can group this batch with the

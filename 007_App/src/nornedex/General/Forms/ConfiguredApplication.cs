@@ -295,7 +295,7 @@ namespace nornedex.General.Forms
             {
                 // Returns null, not an empty string, whenever there is no invoking popup, its
                 // document cannot be loaded or no node matches, so callers must check for null.
-                XmlDocument doc = theApp.Store.LoadDocument2(InvokingNugget.GuidInvokingPopup);
+                XmlDocument doc = theApp.Store.LoadDocument(InvokingNugget.GuidInvokingPopup);
                 if (doc != null)
                 {
                     // The query is split on ':' into an element name and an optional attribute

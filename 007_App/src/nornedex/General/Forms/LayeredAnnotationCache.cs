@@ -103,7 +103,7 @@ public class LayeredAnnotationCache
       // document is returned. That document may be null.
       if (definitionId != m_annotationDefinitionId)
       {
-        String layeredAnnotationDefinition = ConfiguredApplication.Instance.Store.LayeredAnnotationDefinition(definitionId, XmlStructure.ROOT_DATASTORE_VEHICLE_INSPECTION_DEFINITION);
+        String layeredAnnotationDefinition = ConfiguredApplication.Instance.Store.GetSettingValue(definitionId, XmlStructure.ROOT_DATASTORE_VEHICLE_INSPECTION_DEFINITION);
         // An empty or missing definition string leaves the previous definition in place.
         if (!String.IsNullOrEmpty(layeredAnnotationDefinition))
         {

@@ -51,7 +51,7 @@ namespace nornedex.General.Forms
             }
             if (xmlReq != null)
             {
-                Guid callId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.QueueRequest(
+                Guid callId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.SaveDocument(
                     xmlReq, nornedex.General.Forms.ConfiguredApplication.Instance.UserId);
 
 #pragma warning disable 612
