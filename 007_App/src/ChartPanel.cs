@@ -35,7 +35,7 @@ namespace App {
         /// A height of -1 fixes only the width and leaves the view to choose its height.
         /// </summary>
         public ChartPanel(ControlNode node, XmlElement element, int width, int height): base(node, element, ViewHelpers.CreateXmlView(node, element, width, height), false) {
-            RegisterView(MainView);
+            setWidgetSize(MainView);
             SignatureView signatureView = (SignatureView) MainView;
             if (height == -1) {
                 signatureView.SetWidth(width);
@@ -220,14 +220,14 @@ namespace App {
             if (hasPosition) {
                 int top = y;
                 if (PrefixView != null) {
-                    ViewHelpers.SetPosition(PrefixView, Layout.Margin, y);
-                    top = PrefixView.Bottom + Layout.Margin;
+                    ViewHelpers.SetPosition(PrefixView, App.Layout.Margin, y);
+                    top = PrefixView.Bottom + App.Layout.Margin;
                 }
 
                 ViewHelpers.SetPosition(MainView, 0, top);
             }
             else {
-                LayoutControls(y, PrefixView, MainView, width, true, false, true);
+                arrangeCaptionedWidget(y, PrefixView, MainView, width, true, false, true);
             }
         }
 

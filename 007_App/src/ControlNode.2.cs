@@ -92,7 +92,7 @@ namespace App
                     {
                         Collection<string> keys = new Collection<string>();
                         keys.Add(StringDecoder.DecodeString(152987));
-                        OwnerForm.RegisterKeys(keys);
+                        OwnerForm.AddFilterValues(keys);
                     }
                 }
                 else if (name == StringDecoder.DecodeString(122043) || name == StringDecoder.DecodeString(162821))
@@ -144,7 +144,7 @@ namespace App
                         listId = int.Parse(listIdText);
                         // The id -14 is always treated as a radio group, whatever the store
                         // reports.
-                        isRadioGroup = ApplicationConfig.XmlStore.IsRadioGroup(listId) || listId == -14;
+                        isRadioGroup = nornedex.General.Forms.ConfiguredApplication.Instance.Store.IsRadioGroup(listId) || listId == -14;
                     }
                     ToggleMode mode = ToggleMode.On;
                     if (xmlElement.GetAttribute(StringDecoder.DecodeString(124904), "") == StringDecoder.DecodeString(2359))
@@ -180,13 +180,13 @@ namespace App
                                     int width = (int)mode == 0 ? 140 : metrics.WidthPixels / 2;
                                     float cornerSize = 24f;
                                     string imagePath = nornedex.General.Utilities.Misc.CombinePath(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(92795) + entry.Id.ToString() + StringDecoder.DecodeString(92786));
-                                    using (Bitmap selectedBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Name, View, new Color(2130968633), width, scaledSize, true, new Color(2130968632), textSize, cornerSize))
+                                    using (Bitmap selectedBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Name, View, new Color((int)View.Resources.GetColor(2130968633)), width, scaledSize, true, new Color((int)View.Resources.GetColor(2130968632)), textSize, cornerSize))
                                     {
                                         nornedex.General.Utilities.FileHelper.DeleteFile(imagePath);
                                         ViewHelpers.SaveBitmap(selectedBitmap, imagePath);
                                     }
                                     imagePath = nornedex.General.Utilities.Misc.CombinePath(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(155398) + entry.Id.ToString() + StringDecoder.DecodeString(92786));
-                                    using (Bitmap plainBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Name, View, new Color(2130968633), width, scaledSize, true, Color.White, textSize, cornerSize))
+                                    using (Bitmap plainBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Name, View, new Color((int)View.Resources.GetColor(2130968633)), width, scaledSize, true, Color.White, textSize, cornerSize))
                                     {
                                         nornedex.General.Utilities.FileHelper.DeleteFile(imagePath);
                                         ViewHelpers.SaveBitmap(plainBitmap, imagePath);
@@ -244,7 +244,7 @@ namespace App
                     // The cast assumes both branches produce a PageLinkItem or a subclass of it;
                     // the child keys are registered with the owner form so they are tracked there.
                     Collection<string> childKeys = ((PageLinkItem)e).GetChildKeys();
-                    OwnerForm.RegisterKeys(childKeys);
+                    OwnerForm.AddFilterValues(childKeys);
                 }
                 else if (name == StringDecoder.DecodeString(231))
                 {
@@ -277,7 +277,7 @@ namespace App
                         imageWidth = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(142633), 0);
                         if (imageWidth <= 0)
                         {
-                            imageWidth = (int)(ViewHelpers.GetWidth(Context) - 2 * LayoutMetrics.GetMargin() * 0.85);
+                            imageWidth = (int)(ViewHelpers.GetWidth(Context) - 2 * App.Layout.Margin * 0.85);
                         }
                         int maxWidth = XmlHelper.GetIntAttribute(xmlElement, StringDecoder.DecodeString(142616), 0);
                         if (maxWidth > 0 && XmlHelper.GetBoolAttribute(xmlElement, StringDecoder.DecodeString(142654), false))
@@ -505,7 +505,7 @@ namespace App
                 {
                     // Value changes are forwarded to the owner form's handler.
                     e = new ValueEditor(this, xmlElement);
-                    ((ValueEditor)e).Changed += new EventHandler(OwnerForm.OnValueChanged);
+                    ((ValueEditor)e).Changed += new EventHandler(OwnerForm.OnLoaded);
                 }
                 else if (name == StringDecoder.DecodeString(162210))
                 {
@@ -544,7 +544,7 @@ namespace App
                     e = new ComboOptionControl(this, xmlElement);
                     Collection<string> keys = new Collection<string>();
                     keys.Add(xmlElement.GetAttribute(StringDecoder.DecodeString(63451), ""));
-                    OwnerForm.RegisterKeys(keys);
+                    OwnerForm.AddFilterValues(keys);
                 }
                 else if (name == StringDecoder.DecodeString(163456) || name == StringDecoder.DecodeString(163613))
                 {
@@ -591,7 +591,7 @@ namespace App
                     e = new ComboBoxPreference(this, xmlElement);
                     Collection<string> keys = new Collection<string>();
                     keys.Add(xmlElement.GetAttribute(StringDecoder.DecodeString(63451), ""));
-                    OwnerForm.RegisterKeys(keys);
+                    OwnerForm.AddFilterValues(keys);
                 }
                 else if (name == StringDecoder.DecodeString(163654))
                 {
@@ -677,10 +677,10 @@ namespace App
             // keep the style attribute exactly as written in the form description.
             if (e != null && (Activity is XmlDocumentActivity || Activity is WorkOrderActivity2))
             {
-                if (e.Node.IsContainer)
+                if (e.Item.IsContainer)
                 {
                     string styleClass = e.Element.GetAttribute(StringDecoder.DecodeString(694));
-                    var gravity = e.Node.ResolvedGravity;
+                    var gravity = e.Item.ResolvedGravity;
                     if (gravity == MenuItem2.Account)
                     {
                         styleClass += StringDecoder.DecodeString(164341);
@@ -793,7 +793,7 @@ namespace App
             // otherwise the existing layout is kept.
             if (e is PickerFieldBase && Activity is XmlDocumentActivity)
             {
-                var gravity = e.Node.ResolvedGravity;
+                var gravity = e.Item.ResolvedGravity;
                 if (gravity == MenuItem2.View
                     || gravity == MenuItem2.Table
                     || gravity == MenuItem2.Format
@@ -809,7 +809,7 @@ namespace App
                         // Compares the two objects by reference, so the stack is only built while
                         // the field still sits directly in the node view and has not already been
                         // moved.
-                        if ((object)e.Node.View == (object)io.MainView.Parent)
+                        if ((object)e.Item.View == (object)io.MainView.Parent)
                         {
                             if (!e.GetBoolAttribute(StringDecoder.DecodeString(96537), false))
                             {
@@ -821,8 +821,8 @@ namespace App
                                     io.MainView
                                 }, new float[]
                                 {
-                                    h.TextRatio,
-                                    h.OtherRatio
+                                    h.Left,
+                                    h.Width
                                 });
                             }
                         }

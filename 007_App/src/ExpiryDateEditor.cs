@@ -27,7 +27,7 @@ namespace App
 		void OnValueChanged (object sender, EventArgs e)
 		{
 			// Every change of the picker starts the form's run action for this field.
-			OwnerForm.ActivateRun (this, -1);
+			OwnerForm.NotifyChanged (this, -1);
 		}
 
 		public bool RequirePastDate {
@@ -47,7 +47,7 @@ namespace App
 		public override void LayoutItem(int row, int column)
 		{
 			var option = GetBoolAttribute(StringDecoder.DecodeString(96537), false);
-			PlaceViews(row, PrefixView, MainView, column, option);
+			arrangeCaptionedWidget(row, PrefixView, MainView, column, option);
 		}
 
 		public override void OnBindComplete()

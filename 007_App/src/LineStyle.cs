@@ -1,21 +1,25 @@
 using System;
+using Android.Graphics;
 
 namespace App
 {
     /// <summary>
-    /// The colour and thickness of the pen that signatures, borders and strokes are drawn with.
+    /// A pen: the colour and thickness that lines and borders are drawn with.
     /// </summary>
     public class LineStyle : IDisposable
     {
-        public LineStyle(Android.Graphics.Color color, float thickness = 1f)
+        public Color Color;
+        public float Thickness;
+
+        public LineStyle(Color color) : this(color, 1f)
+        {
+        }
+
+        public LineStyle(Color color, float thickness)
         {
             Color = color;
             Thickness = thickness;
         }
-
-        public Android.Graphics.Color Color { get; private set; }
-
-        public float Thickness { get; private set; }
 
         public void Dispose()
         {

@@ -96,14 +96,14 @@ public class RangedIntegerEditor : PickerFieldBase, IAmountHolder, IIndexed
 		} else {
 			// The old value goes out with the change notice, and only then is the current one
 			// stored; an error skips both.
-			OwnerForm.NotifyValueChanged(this,previousValue);
+			OwnerForm.NotifyChanged(this,previousValue);
 			previousValue=GetIntValue();
 		}
 	}
 		
 	public void Bind(XmlNode element,String attributeName,EventHandler eventhandler)
 	{
-		if (element!=null) Bind(element,attributeName,base.MainView,eventhandler,null);
+		if (element!=null) addMenuItems(element,attributeName,base.MainView,eventhandler,null);
 	}
 
 	public int Index

@@ -24,12 +24,12 @@ namespace App
 
         internal static nornedex.General.Forms.SecondaryNuggetLabel CreateSecondaryLabel(ConfigurableNode node, AlertLevel level)
         {
-            return new nornedex.General.Forms.SecondaryNuggetLabel((Android.Content.Context)node.OwnerForm.HostActivity, level);
+            return new nornedex.General.Forms.SecondaryNuggetLabel((Android.Content.Context)node.OwnerForm.Host, level);
         }
 
         internal static FieldLayout CreateCheckableLabel(ConfigurableNode node, bool isChecked, System.Xml.XmlElement element)
         {
-            return new FieldLayout(node.OwnerForm.HostActivity, isChecked, element);
+            return new FieldLayout(node.OwnerForm.Host, isChecked, element);
         }
 
         internal static Dimensions CreateViewSize(Android.Views.View view)
@@ -39,15 +39,12 @@ namespace App
 
         internal static Android.Views.View CreateVerticalLayout(ControlNode node)
         {
-            return new ComboBoxRow(node.OwnerForm.HostActivity) { Orientation = Android.Widget.Orientation.Vertical };
+            return new ComboBoxRow(node.OwnerForm.Host) { Orientation = Android.Widget.Orientation.Vertical };
         }
 
-        /// <summary>
-        /// The view is always disabled, whatever value is passed.
-        /// </summary>
         internal static void DisableTextBox(nornedex.Android.UI.TextBox textBox, bool value)
         {
-            ((Android.Views.View)textBox).Enabled = false;
+            ((Android.Views.View)textBox).Enabled = !value;
         }
 
         internal static void ApplyTextBoxState(nornedex.Android.UI.TextBox textBox, bool state)
@@ -317,7 +314,7 @@ namespace App
         /// null, a fresh default is returned and nothing is cached, so separate calls get separate
         /// instances.
         /// </summary>
-        internal static StyleValue GetStyleValue(LocationActivity activity)
+        internal static Annotation.ItemInfo GetStyleValue(LocationActivity activity)
         {
             if (activity != null)
             {
@@ -329,37 +326,57 @@ namespace App
                     }
                     else
                     {
-                        StyleValue style = new StyleValue(StringDecoder.DecodeString(65227), 10f, StyleUnit.Regular);
+                        Annotation.ItemInfo style = new Annotation.ItemInfo(StringDecoder.DecodeString(65227), 10f, Annotation.ItemStyle.Default);
                         activity.EntriesByKey.Add(StringDecoder.DecodeString(65227), style);
                         return style;
                     }
                 }
             }
-            return new StyleValue(StringDecoder.DecodeString(65227), 10f, StyleUnit.Regular);
+            return new Annotation.ItemInfo(StringDecoder.DecodeString(65227), 10f, Annotation.ItemStyle.Default);
         }
 
         /// <summary>
         /// The view argument is ignored; this always returns a new default style instance.
         /// </summary>
-        internal static StyleValue GetStyleValue(Android.Views.View view)
+        internal static Annotation.ItemInfo GetStyleValue(Android.Views.View view)
         {
-            return new StyleValue(StringDecoder.DecodeString(65227), 10f, StyleUnit.Regular);
+            return new Annotation.ItemInfo(StringDecoder.DecodeString(65227), 10f, Annotation.ItemStyle.Default);
         }
 
-        internal static void ApplyStyle(Android.Views.View view, string fontName, float fontSize, StyleUnit fontStyle)
+        /// <summary>
+        /// Sets the font of a text view: the named family, bold when the style says so, and the
+        /// size in density-independent pixels when the style says so, else in scaled pixels.
+        /// Views without text are left as they are.
+        /// </summary>
+        internal static void ApplyStyle(Android.Views.View view, string fontName, float fontSize, Annotation.ItemStyle fontStyle)
+        {
+            Android.Widget.TextView textView = view as Android.Widget.TextView;
+            if (textView != null)
+            {
+                Android.Graphics.TypefaceStyle typefaceStyle = (fontStyle & Annotation.ItemStyle.Bold) == Annotation.ItemStyle.Bold ? Android.Graphics.TypefaceStyle.Bold : Android.Graphics.TypefaceStyle.Normal;
+                textView.SetTypeface(Android.Graphics.Typeface.Create(fontName, typefaceStyle), typefaceStyle);
+                textView.SetTextSize((fontStyle & Annotation.ItemStyle.Dip) == Annotation.ItemStyle.Dip ? Android.Util.ComplexUnitType.Dip : Android.Util.ComplexUnitType.Sp, fontSize);
+            }
+        }
+
+        internal static void ApplyStyle(Android.Views.View view, StyleSheet styleSheet, Annotation.ItemStyle fontStyle)
         {
         }
 
-        internal static void ApplyStyle(Android.Views.View view, StyleSheet styleSheet, StyleUnit fontStyle)
+        internal static void ApplyStyle(ActivityBase activity, StyleSheet styleSheet, Annotation.ItemStyle fontStyle)
         {
         }
 
-        internal static void ApplyStyle(ActivityBase activity, StyleSheet styleSheet, StyleUnit fontStyle)
+        /// <summary>
+        /// Replaces the activity's default style, the one GetStyleValue returns for it.
+        /// </summary>
+        internal static void ApplyStyle(ActivityBase activity, string fontName, float fontSize, Annotation.ItemStyle fontStyle)
         {
-        }
-
-        internal static void ApplyStyle(ActivityBase activity, string fontName, float fontSize, StyleUnit fontStyle)
-        {
+            LocationActivity host = activity as LocationActivity;
+            if (host != null && host.EntriesByKey != null)
+            {
+                host.EntriesByKey[StringDecoder.DecodeString(65227)] = CreateStyleValue(fontName, fontSize, fontStyle);
+            }
         }
 
         public static void ClearViewLayout(Android.Views.View view)
@@ -370,9 +387,9 @@ namespace App
         {
         }
 
-        internal static StyleValue CreateStyleValue(string fontName, float fontSize, StyleUnit fontStyle)
+        internal static Annotation.ItemInfo CreateStyleValue(string fontName, float fontSize, Annotation.ItemStyle fontStyle)
         {
-            return new StyleValue(fontName, fontSize, fontStyle);
+            return new Annotation.ItemInfo(fontName, fontSize, fontStyle);
         }
 
         internal static void ClearButton(nornedex.Android.UI.ButtonEx button)
@@ -428,7 +445,7 @@ namespace App
         {
             if (!string.IsNullOrEmpty(text))
             {
-                nornedex.Android.UI.LinkLabel label = InflateLinkLabel(tab.OwnerForm.HostActivity);
+                nornedex.Android.UI.LinkLabel label = InflateLinkLabel(tab.OwnerForm.Host);
                 ConfigureTab(label, parent);
                 Android.Text.SpannableString underlined = new Android.Text.SpannableString(text);
                 // InclusiveInclusive means text inserted at either edge of the span is also
@@ -477,7 +494,7 @@ namespace App
 
         public static TimePickerView CreateContextMenu(ControlNode node)
         {
-            return new TimePickerView(node.OwnerForm.HostActivity);
+            return new TimePickerView(node.OwnerForm.Host);
         }
     }
 }
