@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using nornedex.General.Utilities;
 
 namespace Storage
@@ -76,6 +77,51 @@ namespace Storage
                 default:
                     return date.AddDays(count);
             }
+        }
+
+        /// <summary>
+        /// A date read from text as a day index (days from the same fixed start as WeekIndex).
+        /// </summary>
+        public static int ParseDate(string text)
+        {
+            return (int)(Misc.ParseDate(text).Date - DateTime.MinValue).TotalDays;
+        }
+
+        /// <summary>
+        /// The date and time as ISO 8601 text, e.g. 2024-03-01T00:00:00.
+        /// </summary>
+        public static string ConvertDateTimeStringToISO8601(DateTime date)
+        {
+            return date.ToString("yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture);
+        }
+
+        // Times of day picked in the forms are indexed by their minute of the day: "08:30" is 510.
+
+        public static int ToIndex(string time)
+        {
+            return (int)TimeSpan.Parse(time, CultureInfo.InvariantCulture).TotalMinutes;
+        }
+
+        public static string Format(int minuteOfDay)
+        {
+            return TimeSpan.FromMinutes(minuteOfDay).ToString(@"hh\:mm", CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// The time of day in hours, e.g. 8.5 for 08:30; 0 for no time (-1).
+        /// </summary>
+        public static decimal ToDecimal(int minuteOfDay)
+        {
+            return minuteOfDay < 0 ? 0m : minuteOfDay / 60m;
+        }
+
+        /// <summary>
+        /// A running time given in seconds, as hours, minutes and seconds: 3725 is "1:02:05".
+        /// </summary>
+        public static string cf3e3ca3c6d000ee36be196cb249b06d2(int seconds)
+        {
+            TimeSpan elapsed = TimeSpan.FromSeconds(seconds);
+            return ((int)elapsed.TotalHours).ToString(CultureInfo.InvariantCulture) + elapsed.ToString(@"\:mm\:ss", CultureInfo.InvariantCulture);
         }
 
         /// <summary>

@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using Android.Content;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using Storage;
 
 namespace App
 {

@@ -102,7 +102,7 @@ namespace App {
 				}
 
 				// The bool flag tells the detail screen whether delivery records were copied.
-				Application.StartDetailActivity(Activity, "", performCount, Layout.Key, Name, CountPreviousSiblings(), Root.Level, withDeliveryRecords);
+				Application.StartDetailActivity(Activity, "", performCount, Layout.ContextId, Name, CountPreviousSiblings(), Root.Level, withDeliveryRecords);
 
 				return;
 			}
@@ -140,7 +140,7 @@ namespace App {
 			nornedex.General.Forms.ConfiguredApplication.theApp.LayeredResults.InitialiseLayeredAnnotationResult(element, Layout.FindElement(StringDecoder.DecodeString(133142)), Layout.FindElement(StringDecoder.DecodeString(119763)),
 			                                                                                                       Layout.FindElement(StringDecoder.DecodeString(133179)), Layout.FindElement(StringDecoder.DecodeString(133220)),
 			                                                                                                       Layout.FindElement(StringDecoder.DecodeString(133265)), Layout.FindElement(StringDecoder.DecodeString(133300)),
-			                                                                                                       Layout.Settings.Mode, Layout.FindElement(StringDecoder.DecodeString(133329)), backColor, Layout.FindElement(StringDecoder.DecodeString(133344)));
+			                                                                                                       Layout.Configuration.Index, Layout.FindElement(StringDecoder.DecodeString(133329)), backColor, Layout.FindElement(StringDecoder.DecodeString(133344)));
 
 			RedrawCostSummary(); //repaint cost
 

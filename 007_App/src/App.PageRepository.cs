@@ -250,7 +250,7 @@ namespace App {
 					guids.Add(ConfiguredApplication.Instance.Store.CreatePage(recordId));
 				}
 				foreach (Guid guid in guids) {
-					Import(guid, ImportSource.Full);
+					ImportDocument(guid, ImportSource.Full, true, -1);
 				}
 			}
 		}

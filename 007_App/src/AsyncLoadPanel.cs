@@ -31,11 +31,11 @@ namespace App
         /// </summary>
         private void LoadCategories(Android.Widget.LinearLayout panel)
         {
-            string setting = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetSetting(this.Template.Name, StringDecoder.DecodeString(106299));
+            string setting = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetSettingValue(this.Template.SourceId, StringDecoder.DecodeString(106299));
             // Any of three setting values switches the rows into the enabled mode passed to
             // CreateRowLayout.
             this.isSettingEnabled = ((setting == StringDecoder.DecodeString(106314)) || (setting == StringDecoder.DecodeString(4833)) || (setting == StringDecoder.DecodeString(4830)));
-            this.categories = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetCategories(this.Layout.Context.Name);
+            this.categories = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetCategories(this.Layout.Context.PrimaryName);
             // An auto-reset event resets after each WaitOne, so one event can gate every
             // iteration.
             System.Threading.AutoResetEvent waitEvent = new System.Threading.AutoResetEvent(false);

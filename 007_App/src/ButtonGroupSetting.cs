@@ -37,7 +37,7 @@ namespace App
             this.RemoveAllItems();
             this.itemKeys = new Collection<string>();
             string xpath = this.ReadAttribute(StringDecoder.DecodeString(105747), "");
-            System.Xml.XmlNodeList xmlNodeList = ((XmlDocumentActivity)this.Activity).HandlerContext.SelectNodes(xpath);
+            System.Xml.XmlNodeList xmlNodeList = ((XmlDocumentActivity)this.Activity).HandlerContext.SelectNodesByPath(xpath);
             if (xmlNodeList != null)
             {
                 foreach (XmlElement xmlElement in xmlNodeList)

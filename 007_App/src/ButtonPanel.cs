@@ -657,9 +657,9 @@ namespace App
 
         public void RefreshFromSession()
         {
-            if (ConfiguredApplication.theApp.Callback.myFetchedData != null)
+            if (ConfiguredApplication.theApp.Callback.Value != null)
             {
-                FormXmlProcessor processor = (FormXmlProcessor)ConfiguredApplication.theApp.Callback.myFetchedData;
+                FormXmlProcessor processor = (FormXmlProcessor)ConfiguredApplication.theApp.Callback.Value;
                 // This relies on _ButtonPressed still holding the index from the click that
                 // started the activity.
                 ControlItem item = Items[_ButtonPressed];

@@ -648,7 +648,7 @@ namespace App
 				else if (node is ComboPreference && combo == null)
 				{
 					int comboSource = ((ComboPreference)node).GetIntAttribute(StringDecoder.DecodeString(96558), -1);
-					int currentSource = ((XmlDocumentActivity)Activity).HandlerContext.Values.GetInt(StringDecoder.DecodeString(130937));
+					int currentSource = ((XmlDocumentActivity)Activity).HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130937));
 					// -1 means the handler context holds no source, so a fixed store id is used
 					// instead.
 					if (currentSource == -1)

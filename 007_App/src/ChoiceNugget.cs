@@ -660,7 +660,7 @@ namespace App
 		/// </summary>
 		private TextPair CheckAnnotations(ViewItemCollection collection)
 		{
-			if (((XmlDocumentActivity)this.Activity).HandlerContext.Settings.IsSet(StringDecoder.DecodeString(131059)))
+			if (((XmlDocumentActivity)this.Activity).HandlerContext.Configuration.IsFlagSet(StringDecoder.DecodeString(131059)))
 			{
 				using (IEnumerator<ValueEditor2> enumerator = collection.GetEnumerator())
 				{

@@ -556,7 +556,7 @@ namespace App
 											// the refresh.
 											StateElement.SetAttribute(StringDecoder.DecodeString(75158), StringDecoder.DecodeString(9280));
 											item.Enabled = false;
-											ConfiguredApplication.Instance.Store.SaveDocumentXml(DocumentId, StartDocument.OuterXml);
+											ConfiguredApplication.Instance.Store.SaveText(DocumentId, StartDocument.OuterXml);
 											if (_form.Context is WorkOrderActivity)
 											{
 												RestoreSortState(position);
@@ -661,7 +661,7 @@ namespace App
 										// view produced for this cell.
 										View StyledView = RowViews[RowViews.Count - 1];
 										Dictionary<string, string> Styles = new Dictionary<string, string>();
-										StyleParser.Parse(Styles, Style);
+										StyleParser.AddStyles(Styles, Style);
 										ControlNode.LayoutMargins Margins = new ControlNode.LayoutMargins(100F, 0F);
 										_form.Item.ApplyStyles(StyledView, Styles, "", Margins);
 									}
@@ -958,7 +958,7 @@ namespace App
 			// The document is reparsed from its root element, which drops everything outside that
 			// element before it is stored.
 			processor.WorkingDocument.InnerXml = processor.WorkingDocument.DocumentElement.OuterXml;
-			ConfiguredApplication.Instance.Store.StoreDocument(DocumentId, processor.WorkingDocument, null);
+			ConfiguredApplication.Instance.Store.SaveDocuments(DocumentId, processor.WorkingDocument, null);
 		}
 
 		private View AddSelectionView(LinearLayout layout, ItemGroup.SelectionEntry entry, int position, bool AsCheckBox)

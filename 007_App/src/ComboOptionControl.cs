@@ -344,7 +344,7 @@ namespace App
                                                 int id = -1;
                                                 if ((int.TryParse(fieldValue, out id)))
                                                 {
-                                                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(id, columnName);
+                                                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(id, columnName);
                                                 }
 
                                             }
@@ -399,7 +399,7 @@ namespace App
                                     // An item matches only when every filter value is equal to its
                                     // database column. A null result from the filter never equals
                                     // a string column value, so that item is rejected.
-                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(item.Id, pair.Key) != pair.Value))
+                                    if ((nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(item.Id, pair.Key) != pair.Value))
                                     {
                                         matches = false;
                                         break;
@@ -650,7 +650,7 @@ namespace App
                 {
                     // When several items match the search key, the last one wins. With no match
                     // the caption is cleared.
-                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldValue(((ConfigEntry)item).Id, StringDecoder.DecodeString(97146)) == searchKey)
+                    if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(((ConfigEntry)item).Id, StringDecoder.DecodeString(97146)) == searchKey)
                     {
                         index = ViewHelpers.GetItems(Inner.ComboEditor).IndexOf(item);
                         caption = ((ConfigEntry)item).Name;
@@ -693,7 +693,7 @@ namespace App
                 string value = GetValue();
                 if ((!string.IsNullOrEmpty(value)))
                 {
-                    string amountText = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveAmount(value);
+                    string amountText = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValueText(value);
                     decimal amount;
                     if (ViewHelpers.TryParseDecimal(amountText, out amount, null))
                     {

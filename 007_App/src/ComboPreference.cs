@@ -165,7 +165,7 @@ namespace App
 				string v = GetValue();
 				if (!String.IsNullOrEmpty(v))
 				{
-					string lookup = ConfiguredApplication.Instance.Store.LookupFromResult(v);
+					string lookup = ConfiguredApplication.Instance.Store.GetValueText(v);
 					decimal n;
 					if (ViewHelpers.TryParseDecimal(lookup, out n, null))
 					{

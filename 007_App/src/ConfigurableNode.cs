@@ -253,7 +253,7 @@ namespace App
                 // Gravity is inherited: the nearest ancestor with a gravity other than None wins,
                 // and File is the fallback when none has one.
                 for (ConfigurableNode node = this; node != null; node = node.parent)
-                    if (node.gravity != MenuItem2.None)
+                    if (node.gravity != MenuItem2.File)
                         return node.gravity;
                 return MenuItem2.File;
             }

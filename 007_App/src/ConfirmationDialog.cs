@@ -44,9 +44,9 @@ namespace App
             // provider is available; otherwise the field starts unbound.
             if (DocumentActivity != null)
             {
-                if (DocumentActivity.HandlerContext.DataProvider.IsAvailable)
+                if (DocumentActivity.HandlerContext.Configuration.HasCredentials)
                 {
-                    fieldRow.DataSource = DocumentActivity.HandlerContext.DataProvider.GetDataSource();
+                    fieldRow.DataSource = DocumentActivity.HandlerContext.Configuration.GetCredentials();
                 }
             }
 
@@ -80,7 +80,7 @@ namespace App
                 return;
             }
 
-            Preferences.Stage = ScoringStage.Stage0;
+            Preferences.Kind = ScoringStage.Stage0;
 
             fieldRow.ResetBackground();
 

@@ -398,7 +398,7 @@ namespace App
                         {
                             if (nornedex.General.Forms.ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem != null)
                             {
-                                CacheItem cacheItem = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem((int)nornedex.General.Forms.ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Id);
+                                CacheItem cacheItem = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem((int)nornedex.General.Forms.ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Tag);
                                 if (cacheItem.Document != null)
                                 {
                                     pageElement = (XmlElement)cacheItem.Document.SelectSingleNode(StringDecoder.DecodeString(164082) + pageName);

@@ -363,7 +363,7 @@ namespace App
                                                         // control's existing value unchanged.
                                                         if (matched)
                                                         {
-                                                            ((UploadFieldBase)e).SetValue(DateFormatter.FormatDate(date));
+                                                            ((UploadFieldBase)e).SetValue(nornedex.General.Utilities.Misc.FormatDate(date));
                                                         }
                                                     }
                                                 }
@@ -406,7 +406,7 @@ namespace App
                                                 // picks the entry that matches this repetition, and
                                                 // no value is set when the list is shorter than that
                                                 // index.
-                                                int defaultId = Template != null ? Template.Height : -1;
+                                                int defaultId = Template != null ? Template.SecondaryId : -1;
                                                 EntryList entries = CreateItemList(ParseAttributeInt(Element, defaultId), Element);
                                                 ConfigEntry entry = index < entries.Count ? entries[index] : null;
                                                 if (entry != null)
@@ -441,11 +441,11 @@ namespace App
                                                         string lookup = "";
                                                         if (reference.StartsWith(StringDecoder.DecodeString(165113)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetSettingValue(Template.Width, field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetSettingValue(Template.SourceId, field);
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165128)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetRecordValue(Template.Height, field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetRecordValue(Template.SecondaryId, field);
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165141)))
                                                         {

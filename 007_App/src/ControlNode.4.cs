@@ -443,7 +443,7 @@ namespace App
             }
             else
             {
-                string storedValue = ConfiguredApplication.Instance.Store.GetSettingValue(Template.Key, pKey);
+                string storedValue = ConfiguredApplication.Instance.Store.GetSettingValue(Template.SourceId, pKey);
                 // An empty stored value leaves the node's current value untouched.
                 if (!string.IsNullOrEmpty(storedValue))
                 {

@@ -114,7 +114,7 @@ namespace App
         }
         public ButtonGrid AddButtonElement(XmlElement node, EventHandler click, object tag)
         {
-            return AddButtonElement(node, click, tag, SwitchState.Default);
+            return AddButtonElement(node, click, tag, SwitchState.Off);
         }
         public ButtonGrid AddButtonElement(XmlElement node, EventHandler[] handlers)
         {

@@ -1,6 +1,7 @@
 using System;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using Storage;
 
 namespace App
 {

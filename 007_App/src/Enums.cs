@@ -198,6 +198,7 @@ namespace App
     {
         Info = 0,
         Notice = 1,
+        None = 2,
         Warning = 3,
         Severe = 4,
         Critical = 5,
@@ -248,6 +249,10 @@ namespace App
         Share = 12,
         Settings = 13,
         Account = 14,
+        Expanded = 15,
+        Collapsed = 16,
+        Selected = 17,
+        Focused = 18,
     }
 
     public enum PaymentStatus : int

@@ -1004,7 +1004,7 @@ namespace App
                         }
 
                         nornedex.General.Forms.ConfiguredApplication.theApp.SetInvokingNuggetSource((UploadFieldBase)this.owner, this.activeButton);
-                        nornedex.General.Forms.ConfiguredApplication.Instance.CreateRecord(this.owner.Activity, sequence, true, node, this.nodeGuid, Tier.Tier3, this.owner.Layout.ParentGuid);
+                        nornedex.General.Forms.ConfiguredApplication.Instance.CreateRecord(this.owner.Activity, sequence, true, node, this.nodeGuid, Tier.Tier3, this.owner.Layout.ContextId);
                     }
                 }
             }
@@ -1106,7 +1106,7 @@ namespace App
                 else if (field == StringDecoder.DecodeString(135520) || field == StringDecoder.DecodeString(135541))
                 {
                     bool alternatePrice = field == StringDecoder.DecodeString(135541);
-                    value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetAdjustedValue(itemId, control.Template.Id, alternatePrice, control.DefaultSpacing);
+                    value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetAdjustedValue(itemId, control.Template.SourceId, alternatePrice, control.DefaultSpacing);
                     if (value != -1)
                     {
                         amount = (decimal)value / 100m;
@@ -1251,7 +1251,7 @@ namespace App
                             // Throws on a result that is not numeric and matches neither excluded
                             // form.
                             int itemId = int.Parse(result);
-                            decimal minimum = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetMinimumPrice(itemId, this.owner.Template.Id, this.owner.DefaultSpacing);
+                            decimal minimum = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetMinimumPrice(itemId, this.owner.Template.SourceId, this.owner.DefaultSpacing);
                             if (ViewHelpers.ParseDecimalInCulture(amountText, decimal.Zero, null) < minimum)
                             {
                                 this.hasError = true;

@@ -152,7 +152,7 @@ namespace App
 				{
 					
 					long fileSize = ((System.IO.FileInfo)info).Length;
-					holder.BindWithDetails(info.Name, 2131099762, nornedex.General.Utilities.Misc.FormatMegabytes(fileSize), DateFormatter.FormatDateTime(info.LastWriteTime));
+					holder.BindWithDetails(info.Name, 2131099762, nornedex.General.Utilities.Misc.FormatMegabytes(fileSize), nornedex.General.Utilities.Misc.FormatDateTime(info.LastWriteTime));
 				}
 				ViewHelpers.ConfigureTab(rowView, this);
 				rowView.Click += (sender, e) =>

@@ -90,7 +90,7 @@ namespace App
                 holder.BindWithDetails(fsi.Name,
                                     2131099762,
                                     Misc.FormatMegabytes(fileSize),
-                                    DateFormatter.FriendlyFormat(fsi.LastWriteTime));
+                                    Misc.FormatShortDateAndTime(fsi.LastWriteTime));
             }
             return view;
         }

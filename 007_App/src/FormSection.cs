@@ -371,7 +371,7 @@ namespace App
             var styles = new Dictionary<string, string>();
             var style = XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(694));
             if (!string.IsNullOrEmpty(style))
-                StyleParser.ParseInto(styles, style);
+                StyleParser.AddStyles(styles, style);
 
             var listId = GetItemListId(element);
             EntryList items = null;
@@ -990,7 +990,7 @@ namespace App
             Arrange();
             string stylePath = Activity.ResolveAssetPath(SchemaConstants.SettingText05);
             var styles = new Dictionary<string, string>();
-            StyleParser.ParseInto(styles, stylePath);
+            StyleParser.AddStyles(styles, stylePath);
             // A background colour, if one is set, is applied to the whole container tree.
             // ParseColor throws on text it cannot read.
             if (styles.ContainsKey(StringDecoder.DecodeString(114922)))
@@ -1373,7 +1373,7 @@ namespace App
                 }
 
             }
-            if (Layout.Configuration.IsCompactMode() == true)
+            if (Layout.Configuration.IsHidden() == true)
             {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(162347));
                 return false;

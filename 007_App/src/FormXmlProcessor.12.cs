@@ -75,7 +75,7 @@ namespace App
 							dataRowString += "{" + columnCounter.ToString() + ":" + columnName + "}" + "\t";
 
 							string fieldName = columns[columnCounter * 4 + 2];
-							var xmlValue = XmlHelper.SelectText(dataRow, fieldName);
+							var xmlValue = XmlHelper.GetNodeText(dataRow, fieldName);
 
 							var valueType = columns[columnCounter * 4 + 3];
 							// Empty or missing fields skip the type conversion and go into the row
@@ -171,7 +171,7 @@ namespace App
 
 							string columnName = columns[columnCounter * columnStride + 1];
 
-							var xmlValue = XmlHelper.SelectText(dataRow, columnName);
+							var xmlValue = XmlHelper.GetNodeText(dataRow, columnName);
 
 							string valueType = columns[columnCounter * columnStride + 2];
 
@@ -237,7 +237,7 @@ namespace App
 						{
 							string columnName = columns[columnCounter];
 
-							var xmlValue = XmlHelper.SelectText(dataRow, columnName);
+							var xmlValue = XmlHelper.GetNodeText(dataRow, columnName);
 
 							var returnAfterColumnData = sb.Append(string.Format("<td>{0}</td>", xmlValue));
 						}
@@ -610,19 +610,19 @@ namespace App
 			var padIdElement = padXML.CreateElement("form");
 			var padIdNode = padXML.AppendChild(padIdElement);
 
-			var formGuidNode = XmlHelper.AddElement(padXML, padIdElement, "guid", this.ContextId2);
-			var staffIdNode = XmlHelper.AddElement(padXML, padIdElement, "staffid", staffID);
+			var formGuidNode = XmlHelper.AppendElement(padXML, padIdElement, "guid", this.ContextId2);
+			var staffIdNode = XmlHelper.AppendElement(padXML, padIdElement, "staffid", staffID);
 
 			// A copy reason of -1 means none, and the element is left out. The copy-attachment
 			// flag is written only when it is requested.
 			if (copyReason != -1)
 			{
-				var copyIdNode = XmlHelper.AddElement(padXML, padIdElement, "copyreason", copyReason);
+				var copyIdNode = XmlHelper.AppendElement(padXML, padIdElement, "copyreason", copyReason);
 			}
 
 			if (copyAttachment)
 			{
-				var copyAttachmentFlagNode = XmlHelper.AddElement(padXML, padIdElement, "copyattachment", StringDecoder.DecodeString(4830));
+				var copyAttachmentFlagNode = XmlHelper.AppendElement(padXML, padIdElement, "copyattachment", StringDecoder.DecodeString(4830));
 			}
 
 			if (copiedPad != null && copiedPad.WorkingDocument != null)
@@ -664,7 +664,7 @@ namespace App
 			System.Xml.XmlElement element = FindElement(document, name);
 			if (element != null)
 			{
-				return XmlHelper.SelectText(element, StringDecoder.DecodeString(68316));
+				return XmlHelper.GetNodeText(element, StringDecoder.DecodeString(68316));
 			}
 
 			return "";

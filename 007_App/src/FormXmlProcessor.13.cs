@@ -14,9 +14,9 @@ namespace App
     {
         public enum SectionStatus
         {
-            Pending = 1,
-            Active = 2,
-            Completed = 3
+            Empty = 1,
+            Invalid = 2,
+            Valid = 3
         }
 
 
@@ -228,7 +228,7 @@ namespace App
                     {
                         var removed = element.ParentNode.RemoveChild(element);
                         nornedex.General.Forms.ConfiguredApplication.Instance.Store
-                            .RemoveEntry(ContextId, name, recordId);
+                            .RemoveEntry(recordId);
                     }
                 }
             }

@@ -416,7 +416,7 @@ namespace App
                     allElementssFilled = false;
                 }else{
                     XmlNode settingNode = Configuration.SelectSingleNode(SchemaConstants.SettingText01 + StringDecoder.DecodeString(177845) );
-                    if (settingNode != null && IsTrueValue(settingNode.Value)){
+                    if (settingNode != null && nornedex.General.Utilities.Misc.ToBool(settingNode.Value)){
                         allElementssFilled = true;
                     }else if (!allowIncomplete){
                         allElementssFilled = false;

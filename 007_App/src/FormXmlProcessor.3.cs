@@ -169,6 +169,14 @@ namespace App
 				}
 				return true;
 			}
+			/// <summary>
+			/// Whether the form's settings name the 5.11 version attribute, under which its
+			/// elements then carry their flowchart id.
+			/// </summary>
+			private bool UsesVersionAttribute()
+			{
+				return rootNode != null && rootNode.ReadAttribute("Version5.11") != null;
+			}
 			private bool ProcessItemElement(System.Xml.XmlElement element,bool force,LocationActivity activity)
 			{
 				var flowchartIdRead = GetPageId();

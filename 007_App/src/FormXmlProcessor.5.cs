@@ -12,6 +12,7 @@ using Calculations;
 using System.Data.Common;
 using Mono.Data.Sqlite;
 using App.Configuration;
+using Storage;
 
 namespace App
 {

@@ -69,7 +69,7 @@ namespace App
 				el
 			);
 			Result2 saacres = ConfiguredApplication.Instance.RunOperation(saacr);
-			if (saacres.Kind == ScoringStage.Ok)
+			if (saacres.Kind == ScoringStage.Stage2)
 			{
 				// The result array is read by the same index as xl, so it must hold at least as
 				// many entries as labels offered; a shorter array throws here.

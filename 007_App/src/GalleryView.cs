@@ -725,7 +725,7 @@ namespace App
         }
         else if (source.StartsWith(StringDecoder.DecodeString(68303)))
         {
-          XmlDocument document = ConfiguredApplication.Instance.Store.GetDocument(id);
+          XmlDocument document = ConfiguredApplication.Instance.Store.GetPageXmlById(id);
           if (document != null)
           {
             // Sources of this form must contain a colon. The field after the first colon names the

@@ -273,13 +273,13 @@ namespace App
                 // the text passed in.
                 if (XmlHelper.GetBoolAttribute(xmlElement, StringDecoder.DecodeString(146976), false))
                 {
-                    if (Layout.Variables != null)
+                    if (Layout.WorkingDocument != null)
                     {
-                        if (Layout.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)) != null)
+                        if (Layout.WorkingDocument.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)) != null)
                         {
-                            if (!string.IsNullOrEmpty(Layout.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)).Value))
+                            if (!string.IsNullOrEmpty(Layout.WorkingDocument.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)).Value))
                             {
-                                sText = Layout.Variables.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)).Value;
+                                sText = Layout.WorkingDocument.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(172377)).Value;
                             }
                         }
                     }

@@ -145,7 +145,7 @@ namespace App
             // Every file sent in one run carries the same tag taken from the clock ticks, so the
             // whole run can be grouped as one batch; a new click starts a new tag.
             batchTag = DateTime.Now.Ticks.ToString();
-            foreach (FileEntry item in ConfiguredApplication.Instance.Store.ConfigStore.GetPendingItems())
+            foreach (FileEntry item in ConfiguredApplication.Instance.Store.ConfigStore.GetEntries(false, false))
             {
                 // The optional filter keeps only pending files whose name contains it, ignoring
                 // case. Null or empty sends every pending item.
@@ -247,11 +247,11 @@ namespace App
                     if (Activity is XmlDocumentActivity)
                     {
                         foreach (FileEntry fileEntry in
-                            ((XmlDocumentActivity)Activity).HandlerContext.GetFiles(
+                            ((XmlDocumentActivity)Activity).HandlerContext.GetRecords(
                                 fileKey))
                             entries.Add(fileEntry, false);
                         foreach (FileEntry entry in
-                            ((XmlDocumentActivity)Activity).HandlerContext.GetFiles(fileKey,
+                            ((XmlDocumentActivity)Activity).HandlerContext.GetRecords(fileKey,
                                                                                                                                                                   false))
                         {
                             FileEntry linkedEntry = entry;

@@ -167,7 +167,32 @@ namespace App
             }
         }
 
+        // The stored row carries only the ids, keys, time, state and order above. What a form
+        // adds around its record (the lists its pickers fill from, the dialog range, the upload
+        // folders, whether rebuilding keeps attributes) is set on the record by whoever opens the
+        // form; until then the ids are -1 (none), the folders empty and Options false.
 
+        /// <summary>The list the form's pickers fill from; -1 for none.</summary>
+        public int ListId { get; set; } = -1;
+
+        /// <summary>The list of conditions the form's pickers filter by; -1 for none.</summary>
+        public int ConditionListId { get; set; } = -1;
+
+        /// <summary>The list a field takes when its element names none; -1 for none.</summary>
+        public int DefaultListId { get; set; } = -1;
+
+        /// <summary>Whether the page is rebuilt keeping the attributes of its old element.</summary>
+        public bool Options { get; set; }
+
+        /// <summary>First and last index a dialog of the form offers; -1 for no bound.</summary>
+        public int StartIndex { get; set; } = -1;
+
+        public int EndIndex { get; set; } = -1;
+
+        /// <summary>Folder and subfolder uploads of the form go to, under the app's title.</summary>
+        public string Folder { get; set; } = "";
+
+        public string SubFolder { get; set; } = "";
 
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace App
 			int listId = GetIntAttribute(attributeName, -1);
 			if (listId != -1)
 			{
-				nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox(ComboBox, listId, null, null, false, -1, false, null, null);
+				nornedex.General.Forms.ConfiguredApplication.Instance.Store.BindItems(ComboBox, listId, null, null, false, -1, false, null, null);
 			}
 			ComboBox.ListIdInUse = listId;
 		}

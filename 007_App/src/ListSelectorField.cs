@@ -99,7 +99,7 @@ namespace App
             {
                 if (this.Owner.ComboBox.ListIdInUse == -15)
                 {
-                    num = ((XmlDocumentActivity)this.Activity).HandlerContext.Template.Id;
+                    num = ((XmlDocumentActivity)this.Activity).HandlerContext.Context.SourceId;
                 }
                 else if (this.Owner.ComboBox.ListIdInUse == -3)
                 {

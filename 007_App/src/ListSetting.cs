@@ -11,6 +11,7 @@ using nornedex.General.BLL;
 using nornedex.General.Text;
 using nornedex.Android.Graphics;
 using Android.Graphics;
+using Storage;
 namespace App
 {
 	/// <summary>

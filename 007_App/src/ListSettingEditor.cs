@@ -37,7 +37,7 @@ namespace App
         // List -15 takes its id from the activity's template; list -3 parses it from the activity.
         // A failed parse leaves id at 0, which still passes the id check below.
         if ((Activity is XmlDocumentActivity) && (binding.ComboBox.ListIdInUse == -15))
-          id = ((XmlDocumentActivity)Activity).HandlerContext.Template.Id;
+          id = ((XmlDocumentActivity)Activity).HandlerContext.Context.SourceId;
         else if ((Activity is XmlDocumentActivity) && (binding.ComboBox.ListIdInUse == -3))
           int.TryParse( Activity.Extract( StringDecoder.DecodeString( 75099 ) ), out id );
 

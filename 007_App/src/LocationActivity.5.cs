@@ -340,7 +340,7 @@ namespace App
 			this.Preferences.Value = null;
 			if (this is XmlDocumentActivity)
 			{
-				ConfiguredApplication.Instance.ReleaseByOwner((this as XmlDocumentActivity).HandlerContext.DocumentGuid);
+				ConfiguredApplication.Instance.ReleaseByOwner((this as XmlDocumentActivity).HandlerContext.ContextId);
 			}
 			if (this is LocationTabActivity)
 			{
@@ -386,7 +386,7 @@ namespace App
 				if (ConfiguredApplication.theApp.MultiplicityHandler == null || (ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler == null || ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Mode != Tier.Tier5))
 				{
 					string basemsg = "";
-					int deletedsubdocs = (this as XmlDocumentActivity).HandlerContext.CountDeletedSubdocs();
+					int deletedsubdocs = ConfiguredApplication.Instance.Store.CountDeletedRecords();
 					if (deletedsubdocs > 0)
 					{
 						basemsg = ConfiguredApplication.Instance.GetResourceString(2131427443);
@@ -455,8 +455,8 @@ namespace App
 		{
 			if (this is XmlDocumentActivity)
 			{
-				(this as XmlDocumentActivity).HandlerContext.ContinueFinishup();
-				(this as XmlDocumentActivity).HandlerContext.RemoveDeletedSubDocInstances();
+				(this as XmlDocumentActivity).HandlerContext.ResetSession();
+				ConfiguredApplication.Instance.Store.PurgeExpiredRecords();
 				// Assumes the multiplicity handlers exist here, which the Tier5 check above does
 				// not guarantee.
 				ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Reset();

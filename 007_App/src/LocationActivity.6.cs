@@ -26,7 +26,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			XmlDocumentActivity mainActivity = (XmlDocumentActivity)(object)this;
 			if (mainActivity.HandlerContext != null)
 				{
-				if (mainActivity.HandlerContext.Configuration.isGPSTurnedOn())
+				if (mainActivity.HandlerContext.Configuration.RequiresLocation())
 					SetActiveState(true);
 				}
 			}

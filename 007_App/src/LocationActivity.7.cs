@@ -275,7 +275,7 @@ namespace App {
 		internal string ResolveAssetPath (string controlName) {
 			string value = null;
 			if (this is XmlDocumentActivity) {
-				value = ((XmlDocumentActivity)this).HandlerContext.Configuration.GetAssetPath (controlName);
+				value = ((XmlDocumentActivity)this).HandlerContext.Configuration.ReadAttribute (controlName);
 			} else {
 				value = this.SelectValue (StringDecoder.DecodeString (62265)+controlName);
 			}

@@ -45,9 +45,9 @@ namespace App
 			// no layout.
 			if (Layout != null) {
 				if (source == StringDecoder.DecodeString (74329)) {
-					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Template.Width);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Context.SourceId);
 				} else if (source == StringDecoder.DecodeString (74293)) {
-					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Template.Height);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Context.SecondaryId);
 				}
 			} else if (Activity is ResultDialogActivity) {
 				if (source == StringDecoder.DecodeString (74329)) {
@@ -79,7 +79,7 @@ namespace App
 				string format = ReadAttribute (StringDecoder.DecodeString (106388), "");
 				// The caption stays empty without a format, a record or a form layout.
 				if (!string.IsNullOrEmpty (format) && item != null && Layout != null) {
-					caption = Layout.FormatCaption (format, item.Properties, Activity, item.Document);
+					caption = Layout.ExpandTemplate (format, item.Properties, Activity, item.Document);
 				}
 				LabeledView.LabelText = caption;
 				return;

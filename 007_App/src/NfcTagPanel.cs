@@ -427,7 +427,7 @@ namespace App
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(206945) + text);
                 // The configured value may contain placeholders, which are resolved against the
                 // current form before it is compared or written.
-                text = this.Layout.ResolveText(text, null, this.Activity, null);
+                text = this.Layout.ExpandTemplate(text, null, this.Activity, null);
                 if (!CrossNFC.Current.IsWritingTagSupported)
                 {
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(206982));

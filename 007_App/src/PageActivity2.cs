@@ -182,7 +182,7 @@ namespace App
                 bool saved = processor.TrySave(false, formId == lastId, (LocationActivity)this);
             }
 
-            this.Preferences.Stage = ScoringStage.Stage0;
+            this.Preferences.Kind = ScoringStage.Stage0;
             ViewHelpers.FinishActivity((LocationActivity)this);
         }
 

@@ -372,7 +372,7 @@ namespace App
 					}
 					else
 					{
-						itemId = (int)ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Id;
+						itemId = (int)ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Tag;
 					}
 					CacheItem item = ConfiguredApplication.Instance.Store.GetCacheItem(itemId);
 					int dotIndex = reference.IndexOf(".");
@@ -499,7 +499,7 @@ namespace App
 								contextId = int.Parse(text);
 								if (contextId != -1)
 								{
-									return ConfiguredApplication.Instance.Store.GetItem(contextId).Name;
+									return ConfiguredApplication.Instance.Store.GetItem(contextId).FirstValue;
 								}
 							}
 						}
@@ -541,18 +541,18 @@ namespace App
 				{
 					caption.SetWidth(width - 2 * App.Layout.Margin);
 				}
-				this.PlaceViews(position, this.PrefixView, this.MainView, width, true);
+				this.arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, true);
 			}
 			else
 			{
 				// Views are placed once so MainView.Left is known. The caption is then widened to
 				// fill the rest of the row, and the views are placed again with that width.
-				this.PlaceViews(position, this.PrefixView, this.MainView, width, false);
+				this.arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, false);
 				if (this.MainView is HostView)
 				{
 					((HostView)this.MainView).SetWidth(width - this.MainView.Left);
 				}
-				this.PlaceViews(position, this.PrefixView, this.MainView, width, false);
+				this.arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, false);
 			}
 		}
 

@@ -259,7 +259,7 @@ namespace App
             return "";
         }
 
-        internal bool IsFlagSet(int id)
+        internal bool IsRadioGroup(int id)
         {
             return (this.database.Measure(StringDecoder.DecodeString(78380) + id) == 1);
         }
@@ -330,8 +330,8 @@ namespace App
             document.LoadXml(StringDecoder.DecodeString(88953));
             document.DocumentElement.SetAttribute(StringDecoder.DecodeString(88990), name);
             document.DocumentElement.SetAttribute(StringDecoder.DecodeString(89043), processor.ContextId2.ToString());
-            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69216), processor.Context.FormId.ToString());
-            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69237), processor.Context.VersionId.ToString());
+            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69216), processor.Context.SourceId.ToString());
+            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69237), processor.Context.SecondaryId.ToString());
             XmlNode contentNode = document.CreateNode(XmlNodeType.Element, StringDecoder.DecodeString(89066), "");
             contentNode.InnerXml = content.OuterXml;
             XmlNode workingNode = document.CreateNode(XmlNodeType.Element, StringDecoder.DecodeString(89087), "");

@@ -66,7 +66,7 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 		}
 		// The setting is looked up for the current user with a default of false, so a missing
 		// setting means nothing is written.
-		if (ParseBoolValue(Convert.ToInt32(ConfiguredApplication.Instance.UserId), StringDecoder.DecodeString(73003), false))
+		if (GetBool(Convert.ToInt32(ConfiguredApplication.Instance.UserId), StringDecoder.DecodeString(73003), false))
 		{
 			// An existing page only has its text, date and mode updated. The other ids stay as
 			// they are stored.

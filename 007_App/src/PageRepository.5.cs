@@ -496,7 +496,7 @@ namespace App
                         }
                         else
                         {
-                            strSubstitution = GetStringSetting(ndxTemp, subValue);
+                            strSubstitution = GetSettingText(ndxTemp, subValue);
                         }
                     }
                 }
@@ -609,7 +609,7 @@ namespace App
                             }
                             else
                             {
-                                strSubstitution = GetLocalized(ndxTemp, subValue);
+                                strSubstitution = GetItemValue(ndxTemp, subValue);
                             }
                         }
                     }

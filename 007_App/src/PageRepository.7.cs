@@ -421,7 +421,7 @@ namespace App
 
         void RegisterNodeForCombo(UploadFieldBase field, global::nornedex.Android.UI.ComboBox comboBox)
         {
-            RegisterNode(field, ((nornedex.General.Forms.ComboBoxEx)(comboBox)).OwningNugget);
+            RegisterDependency(field, ((nornedex.General.Forms.ComboBoxEx)(comboBox)).OwningNugget);
         }
 
         /// <summary>

@@ -207,14 +207,6 @@ namespace App
         }
 
         /// <summary>
-        /// Stores the document of the record with the id, beside its previous version.
-        /// </summary>
-        public bool StoreDocument(int recordId, XmlDocument document, XmlDocument previousDocument)
-        {
-            return SaveDocuments(GetPageGuid(recordId), document, previousDocument);
-        }
-
-        /// <summary>
         /// Sets a value of the record the list item stands for.
         /// </summary>
         public void SetValue(ListItemRecord record, string key, string value)

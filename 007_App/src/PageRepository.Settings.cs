@@ -226,6 +226,25 @@ namespace App
             return GetItemInt(itemId, "value", 0);
         }
 
+        /// <summary>
+        /// The value of the list entry a picker holds (its id, or its Guid as text); empty when
+        /// the text names no entry.
+        /// </summary>
+        public string GetValueText(string entry)
+        {
+            int entryId;
+            if (int.TryParse(entry, out entryId))
+            {
+                return GetItemValue(entryId, "value");
+            }
+            Guid entryGuid;
+            if (Guid.TryParse(entry, out entryGuid))
+            {
+                return GetItemValue(entryGuid, "value");
+            }
+            return "";
+        }
+
         public decimal GetDefaultPrice(int priceId)
         {
             return GetDecimalAttribute(priceId, "value", 0m);

@@ -43,7 +43,7 @@ namespace App
             }
             if (field == StringDecoder.DecodeString(68045))
             {
-                return MenuItemList.FromText(nornedex.General.Utilities.Misc.ToDateString(record.Modified)
+                return MenuItemList.FromText(nornedex.General.Utilities.Misc.FormatDate(record.Modified)
                     + StringDecoder.DecodeString(3782)
                     + DescribeDate(record.Modified, null)
                     + StringDecoder.DecodeString(5396)
@@ -87,7 +87,7 @@ namespace App
 
                 // -1 means the page has no folder setting. The fallback title is then used with
                 // code 510 instead of 500, so callers can tell the two cases apart by code.
-                int folderId = GetIntSetting(record.PageId, StringDecoder.DecodeString(68155), -1);
+                int folderId = GetInt(record.PageId, StringDecoder.DecodeString(68155), -1);
                 string title = "";
                 int code = 500;
                 if (folderId == -1)

@@ -297,7 +297,7 @@ namespace App
         nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointVersion, null != record && null != record.Document ? record.Document.OuterXml : "");
         if (null != this.node.Template)
         {
-          nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointPath, this.node.Template.Id);
+          nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointPath, this.node.Template.SourceId);
         }
 
         // -200 is passed together with the configured edit target id.
@@ -563,7 +563,7 @@ namespace App
 
       if (null != this.node.Template)
       {
-        nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointPath, this.node.Template.Id);
+        nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointPath, this.node.Template.SourceId);
       }
 
       this.isUpdating = true;

@@ -1276,14 +1276,14 @@ namespace App
 	        Android.Graphics.Color tvBackgroundColor = ViewHelpers.GetAccentColor(MainView);
             // A configured value of -1 falls back to the id that the store returns for a fixed
             // list name.
-            int numCols = host.HandlerContext.Configuration.GetInt(StringDecoder.DecodeString(130937));
+            int numCols = host.HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130937));
             if (numCols == -1) {
                 numCols = Application.Store.ConfigStore.GetCountByName(StringDecoder.DecodeString(166841));
             }
-            int numRows = host.HandlerContext.Configuration.GetInt(StringDecoder.DecodeString(130966));
-            string captionName = host.HandlerContext.Configuration.GetString(StringDecoder.DecodeString(117146));
-            string textBlankHintOut = host.HandlerContext.Configuration.GetString(StringDecoder.DecodeString(117185));
-            string textBlankHintIn = host.HandlerContext.Configuration.GetString(StringDecoder.DecodeString(117228));
+            int numRows = host.HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130966));
+            string captionName = host.HandlerContext.Configuration.ReadAttribute(StringDecoder.DecodeString(117146));
+            string textBlankHintOut = host.HandlerContext.Configuration.ReadAttribute(StringDecoder.DecodeString(117185));
+            string textBlankHintIn = host.HandlerContext.Configuration.ReadAttribute(StringDecoder.DecodeString(117228));
 	        int nDataStorageType = host.ParseInt(StringDecoder.DecodeString(104715));
 
 			Collection<int> defaultMarkersFromScriptCollection = null;

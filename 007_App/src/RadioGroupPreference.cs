@@ -201,7 +201,7 @@ namespace App
 		{
 			if (HasItems)
 			{
-				if (Layout.Settings.AskBeforeReload())
+				if (Layout.Configuration.AskBeforeReload())
 				{
 					nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427421), Activity.Title, DialogButtons.YesNo, DialogFlags.Question, DialogOptions.Button2, new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick), new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick));
 					// The reload then continues in OnReloadDialogClick, which runs for both dialog

@@ -886,7 +886,7 @@ namespace App
 			// A linked scale wins. Otherwise the scale comes from the key attribute's item record.
 			this.keyScaleId = noLinkedScale == false ? linkedScaleId
 				: ConfiguredApplication.Instance.Store.FindRecordById(
-					keyAttributeId).ScaleId;
+					keyAttributeId).GetInt("ScaleId", -1);
 		}
 		else
 		{

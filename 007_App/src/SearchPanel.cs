@@ -63,7 +63,7 @@ namespace App
                 {
                     if (resultGrid.SelectedPosition < resultGrid.Items.Count)
                     {
-                        var rowId = (int)this.resultGrid.Items[this.resultGrid.SelectedPosition].RowId;
+                        var rowId = (int)this.resultGrid.Items[this.resultGrid.SelectedPosition].Tag;
                         if (rowId != -1)
                         {
                             SelectedId = rowId;
@@ -118,7 +118,7 @@ namespace App
             this.command.CommandText = string.Format(this.commandTemplate, this.searchBox.Text.Replace("'", "''"));
             this.command.Prepare();
             ViewHelpers.LogInfo(StringDecoder.DecodeString(138052) + this.command.CommandText);
-            ConfiguredApplication.Instance.Store.LoadItems(
+            ConfiguredApplication.Instance.Store.PopulateRows(
             resultGrid.Items,
             this.command,
             columnNodes,

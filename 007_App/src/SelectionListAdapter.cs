@@ -83,7 +83,7 @@ namespace App
 
             string firstNameRoot = string.Format ("Handle{0}", SchemaConstants.SettingText08);
             string lastNameRoot = string.Format ("Handle{0}", SchemaConstants.SettingText09);
-            int linkedTableId = ConfiguredApplication.Instance.Store.GetCacheItem (tableId).LinkedTableId;
+            int linkedTableId = ConfiguredApplication.Instance.Store.GetCacheItem (tableId).ParentIndex;
 
 
 

@@ -47,7 +47,7 @@ namespace App
 		/// Missing integers come back as -1 and missing flags as false; a present but non-numeric
 		/// value makes ReadInt throw.
 		/// </summary>
-		public ImageCompressor GetLayout()
+		public ImageCompressor GetImageCompressor()
 		{
 			return new ImageCompressor(
 				this.ReadInt("IwPromptID"),
@@ -298,6 +298,39 @@ namespace App
 				return false;
 			}
 			return setting.ToLower() == "true";
+		}
+
+		/// <summary>
+		/// The name of the form these settings belong to (the page they were loaded from by
+		/// FromId); empty when they were not loaded by id.
+		/// </summary>
+		public string FormName
+		{
+			get
+			{
+				return index > 0 ? nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPageNameById(index) : "";
+			}
+		}
+
+		// The three flags below have no parameter among those read above; they are read under
+		// parameter names of their own, so a form without them gets false.
+
+		/// <summary>Whether the form records where it is filled in (it then needs location access).</summary>
+		public bool RequiresLocation()
+		{
+			return IsFlagSet("IwRequiresLocation");
+		}
+
+		/// <summary>Whether the form is shown in its restricted (custom) colour scheme.</summary>
+		public bool IsRestricted()
+		{
+			return IsFlagSet("IwRestricted");
+		}
+
+		/// <summary>Whether the user is asked before a list of the form is reloaded.</summary>
+		public bool AskBeforeReload()
+		{
+			return IsFlagSet("IwAskBeforeReload");
 		}
 
 		/// <summary>

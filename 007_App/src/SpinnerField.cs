@@ -8,6 +8,7 @@ using Android.Widget;
 
 using nornedex.Android.UI;
 using nornedex.General.Forms;
+using Storage;
 
 namespace App
 {

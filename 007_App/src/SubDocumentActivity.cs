@@ -6,6 +6,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using App.Configuration;
+using Storage;
 
 namespace App
 {
@@ -154,7 +155,7 @@ namespace App
 					if (m_contextInformation.WorkingDocument != null)
 					{
 						msg = msg + "\n\r" + ((System.Xml.XmlNode)m_contextInformation.WorkingDocument).OuterXml;
-						msg = msg + "\n\r" + m_contextInformation.Configuration.ContextKey.ToString() + " " + m_contextInformation.Configuration.ContextValue;
+						msg = msg + "\n\r" + m_contextInformation.Configuration.Index.ToString() + " " + m_contextInformation.Configuration.FormName;
 					}
 				}
 				// The sub-document is discarded by context id before the Refunded result is
@@ -198,9 +199,9 @@ namespace App
 				else
 				{
 					FormXmlProcessor.SectionStatus state = m_contextInformation.GetStatus();
-					if (state != FormXmlProcessor.SectionStatus.Full)
+					if (state != FormXmlProcessor.SectionStatus.Valid)
 					{
-						if (((state == FormXmlProcessor.SectionStatus.Top) || (state == FormXmlProcessor.SectionStatus.Page)))
+						if (((state == FormXmlProcessor.SectionStatus.Empty) || (state == FormXmlProcessor.SectionStatus.Invalid)))
 						{
 							text = nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427392);
 							isMmi = true;

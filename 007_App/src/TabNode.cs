@@ -106,7 +106,7 @@ namespace App
 					if (title.IndexOf("#") != -1){
 						XmlDocumentActivity activity = Activity as XmlDocumentActivity;
 						if (activity != null){
-							title = activity.HandlerContext.ResolveText(title, null, activity, null);
+							title = activity.HandlerContext.ExpandTemplate(title, null, activity, null);
 						}
 					}
 					

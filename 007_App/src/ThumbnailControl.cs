@@ -192,13 +192,13 @@ namespace App
                 Collection<int> ids = new Collection<int>();
                 // The list holds the -1 entry, the template, its parent template, then one entry
                 // per item of every child template, in that order.
-                int templateId = owner.Layout.Template.TemplateId;
+                int templateId = owner.Layout.Context.SourceId;
                 captions.Add(StringDecoder.DecodeString(124784));
                 ids.Add(-1);
                 captions.Add(StringDecoder.DecodeString(207370));
                 ids.Add(templateId);
                 captions.Add(StringDecoder.DecodeString(207431));
-                ids.Add(owner.Layout.Template.ParentTemplateId);
+                ids.Add(owner.Layout.Context.SecondaryId);
                 foreach (int childId in ConfiguredApplication.Instance.Store.ConfigStore.GetChildIds(templateId))
                 {
                     foreach (ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntries(childId))

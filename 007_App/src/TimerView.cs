@@ -2,6 +2,7 @@ using Android.Content;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
+using Storage;
 
 namespace App
 {

@@ -55,10 +55,10 @@ namespace App
 				string value = words.Length > 1 ? words[1] : "";
 				// A null processor gives -1 ids and empty Guids. Parent and item lookups then use
 				// the Guid overloads with Guid.Empty.
-				int parentId = processor == null ? -1 : processor.Context.ParentId;
-				int itemId = processor == null ? -1 : processor.Context.ItemId;
-				Guid parentGuid = processor == null ? Guid.Empty : processor.Context.ParentGuid;
-				Guid itemGuid = processor == null ? Guid.Empty : processor.Context.ItemGuid;
+				int parentId = processor == null ? -1 : processor.Context.SecondaryId;
+				int itemId = processor == null ? -1 : processor.Context.SourceId;
+				Guid parentGuid = processor == null ? Guid.Empty : processor.Context.SecondaryKey;
+				Guid itemGuid = processor == null ? Guid.Empty : processor.Context.PrimaryKey;
 				Initialize(src, value, parentId, itemId, parentGuid, itemGuid, activity, processor, index, groupIndex, -1, Guid.Empty);
 			}
 			
@@ -854,7 +854,7 @@ namespace App
                 string setting = ConfiguredApplication.Instance.Store.GetRecordValue(recordId, prefix + StringDecoder.DecodeString(63551));
                 if (lowerBound == -1)
                 {
-                    int formId = processor != null && processor.Context != null ? processor.Context.ItemId : -1;
+                    int formId = processor != null && processor.Context != null ? processor.Context.SourceId : -1;
                     if (formId <= 0)
                     {
                         // With no form id from the processor, the form id is read from a field of

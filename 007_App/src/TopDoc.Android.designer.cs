@@ -95,7 +95,7 @@ namespace App
 			ApplyPreferences ();
 			string documentAttributes = ResolveAssetPath (SchemaConstants.SettingText05);
 			global::System.Collections.Generic.Dictionary<string, string> dictAttributes = new global::System.Collections.Generic.Dictionary<string, string> ();
-			AttributeParser.Parse (dictAttributes, documentAttributes);
+			StyleParser.AddStyles (dictAttributes, documentAttributes);
 
 			if (dictAttributes.ContainsKey (StringDecoder.DecodeString (114922))) {
 				string tabBackgroundAsString = dictAttributes [StringDecoder.DecodeString (114922)];
@@ -138,8 +138,8 @@ namespace App
 			string attributes = ResolveAssetPath (SchemaConstants.SettingText05);
 			string value = XmlHelper.ReadAttribute (elemTabOrNext, SchemaConstants.SettingText05, "");
 			global::System.Collections.Generic.Dictionary<string, string> dictAttribs = new global::System.Collections.Generic.Dictionary<string, string> ();
-			AttributeParser.Parse (dictAttribs, attributes);
-			AttributeParser.Parse (dictAttribs, value);
+			StyleParser.AddStyles (dictAttribs, attributes);
+			StyleParser.AddStyles (dictAttribs, value);
 			string tabBackgroundAsString = null;
 			string indicatorBackgroundAsString = null;
 			if (dictAttribs.ContainsKey (StringDecoder.DecodeString (114922))) {

@@ -70,7 +70,7 @@ namespace App
 			// path, then confirm-start, in that order.
 			if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(108634), false))
 			{
-				int entryListId = Layout.Current.GetInt(StringDecoder.DecodeString(108667));
+				int entryListId = Layout.Configuration.ReadInt(StringDecoder.DecodeString(108667));
 				// The check item exists only when the bound id is positive and the list has at
 				// least one entry. Its caption comes from the first entry.
 				if (entryListId > 0)
@@ -245,7 +245,7 @@ namespace App
 					{
 						string value = nextField.GetValue();
 						ViewHelpers.LogInfo(StringDecoder.DecodeString(107632) + value);
-						string summary = documentActivity.HandlerContext.LookupDisplayText(nextField.Name, value);
+						string summary = documentActivity.HandlerContext.FormatValue2(nextField.Name, value);
 						// The wrapping text is added only around a non-empty summary, so an empty
 						// lookup leaves the plain caption.
 						if (!string.IsNullOrEmpty(summary))
@@ -466,7 +466,7 @@ namespace App
 				if (field != null)
 				{
 					XmlDocumentActivity documentActivity = Activity as XmlDocumentActivity;
-					string text = documentActivity != null ? documentActivity.HandlerContext.ResolveText(value, null, documentActivity, null) : value;
+					string text = documentActivity != null ? documentActivity.HandlerContext.ExpandTemplate(value, null, documentActivity, null) : value;
 					if (field is RadioGroupPreference radioGroup)
 					{
 						radioGroup.SelectValue(text);

@@ -25,7 +25,7 @@ namespace App
 			{
 				string keyName = processor.BuildKeyName();
 				int level = -1;
-				App.CacheItem cacheItem = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(processor.ContextId2);
+				CacheItem cacheItem = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(processor.ContextId2);
 				if (cacheItem != null)
 				{
 					level = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageInt(cacheItem.Index, App.StringDecoder.DecodeString(109279), -1);

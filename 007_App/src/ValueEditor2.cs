@@ -27,7 +27,7 @@ namespace App
             this.MyForm = F;
             this.entry = entry;
             recursiveControl =
-                ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.IsFlagSet(StringDecoder.DecodeString(131059));
+                ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Configuration.IsFlagSet(StringDecoder.DecodeString(131059));
             cb = ViewHelpers.CreateCheckBox(MyForm.Activity);
             cb.Text = "";
             ViewHelpers.SetMinimumWidth(cb, Layout.CheckBoxWidth);
@@ -312,14 +312,14 @@ namespace App
             // The list selector is always built, even when no list id is configured; ListIdInUse
             // then holds -1 and the selector stays unfilled.
             ratioBar = ViewHelpers.CreateComboBoxWithFlag(MyForm.Activity, true);
-            int iListID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130937));
+            int iListID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130937));
             if (iListID != -1)
             {
                 ConfiguredApplication.theApp.Store.BindItems((nornedex.Android.UI.ComboBox)ratioBar, iListID, null, null, false, -1, false, null, null);
             }
             ratioBar.ListIdInUse = iListID;
             ViewHelpers.LinkViews(ratioBar, cb);
-            int iSettingsID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130966));
+            int iSettingsID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130966));
             // Attribute fields come only from a settings document with a positive id that can be
             // loaded; otherwise views stays null.
             if (iSettingsID > 0)

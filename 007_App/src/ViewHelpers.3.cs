@@ -235,7 +235,7 @@ namespace App
 			}
 			// Only horizontal mode sets full width and a 10 px bottom margin. Other modes keep the
 			// defaults of the created layout.
-			if (mode == ToggleMode.Horizontal) {
+			if (mode == ToggleMode.Off) {
 				e.Orientation = Android.Widget.Orientation.Horizontal;
 				e.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
 				if (e.LayoutParameters is LinearLayout.LayoutParams) {

@@ -246,9 +246,9 @@ namespace App
             {
                 //Get html URL from Details section if present
                 if (Layout != null)
-                    if (Layout.Details != null)
-                        if (Layout.Details.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(106996)) != null)
-                            value = Layout.Details.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(106996)).Value;
+                    if (Layout.BaseDocument != null)
+                        if (Layout.BaseDocument.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(106996)) != null)
+                            value = Layout.BaseDocument.SelectSingleNode(StringDecoder.DecodeString(3107) + Name + StringDecoder.DecodeString(106996)).Value;
 
                 content = value;
                 webView.LoadData(content, StringDecoder.DecodeString(106587), null);
@@ -320,8 +320,8 @@ namespace App
                 XmlElement parentElement = placeholder.ParentNode as XmlElement;
 
                 using (XmlReader treeReader = XmlReader.Create(new System.IO.StringReader(
-                    Layout.ResolveTemplate(placeholder.GetAttribute(StringDecoder.DecodeString(107101)),
-                    record.RecordId, Activity, record.Properties)), new XmlReaderSettings()
+                    Layout.ExpandTemplate(placeholder.GetAttribute(StringDecoder.DecodeString(107101)),
+                    record.Properties, Activity, record.Document)), new XmlReaderSettings()
                     {
                         ConformanceLevel = ConformanceLevel.Fragment
                     }))

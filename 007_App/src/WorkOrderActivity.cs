@@ -921,7 +921,7 @@ namespace App {
             ConfiguredApplication.theApp.MultiplicityHandler.Initialise();
             ConfiguredApplication.theApp.MultiplicityHandler.Process(workOrderId, this, AutoAdvance);
             if (ConfiguredApplication.theApp.MultiplicityHandler.InError) {
-                string message = ConfiguredApplication.theApp.MultiplicityHandler.LastOutcome.Message as string;
+                string message = ConfiguredApplication.theApp.MultiplicityHandler.LastOutcome.Value as string;
                 if (!string.IsNullOrEmpty(message)) {
                     ConfiguredApplication.ShowMessage(message);
                 }

@@ -22,6 +22,7 @@ using Plugin.NFC;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
 using App.Configuration;
+using Storage;
 
 #endregion
 
@@ -159,7 +160,7 @@ namespace App
 				Adapter.AddAction(StringDecoder.DecodeString(114774), new EventHandler(HandleRefresh));
 				if ((HandlerContext != null) && (HandlerContext.Configuration != null))
 				{
-					int iFormId = HandlerContext.Configuration.FormId;
+					int iFormId = HandlerContext.Configuration.Index;
 					string sKey = StringDecoder.DecodeString(114783) + iFormId.ToString();
 					// After three reminders for a form the hint toast is no longer shown; the
 					// counter is stored per form id.
@@ -277,7 +278,7 @@ namespace App
 			// instead of taking the current context.
 			SetCurrentProjectElement(bundle != null);
 
-			bool bItsOk = ConfiguredApplication.theApp.ValidatePages(this, HandlerContext.Configuration.FormId, null);
+			bool bItsOk = ConfiguredApplication.theApp.ValidatePages(this, HandlerContext.Configuration.Index, null);
 
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(114943));
 			// NFC is set up before location access is checked, so tags can be handled even if the
@@ -348,7 +349,7 @@ namespace App
 			    ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler == null ||
 			    ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Tier != Tier.Tier5)
 			{
-				if (!HandlerContext.Configuration.CanExitWithoutPrompt())
+				if (!HandlerContext.Configuration.IsIndexable())
 				{
 					new AlertDialog.Builder(this)
 						.SetMessage(ConfiguredApplication.Instance.GetResourceString(2131427500))
@@ -438,7 +439,7 @@ namespace App
 						if (DocumentHandler.ReadNodeValue(-1, sName, 0) != null)
 						{
 							// The loop stops at the first field with a value.
-							state = new ItemFilter(DocumentHandler.Configuration.TabFilter);
+							state = new ItemFilter(DocumentHandler.Configuration.PageValues);
 							return;
 						}
 					}
@@ -563,7 +564,7 @@ namespace App
 						{
 							sMessage = ConfiguredApplication.Instance.GetResourceString(2131427510);
 						}
-						else if (!DocumentHandler.IsComplete(PageName))
+						else if (!DocumentHandler.EmbedElementReady(PageName))
 						{
 							sMessage = ConfiguredApplication.Instance.GetResourceString(2131427511);
 						}
@@ -959,7 +960,7 @@ namespace App
 
 		public void LoadStateFor(TabNode cNode)
 		{
-			ApplyState(cNode, DocumentHandler.Configuration.TabFilter);
+			ApplyState(cNode, DocumentHandler.Configuration.PageValues);
 		}
 
 		/// <summary>
@@ -1025,7 +1026,7 @@ namespace App
 			PrepareXmlDocument();
 			if (HandlerContext.WorkingDocument != null)
 			{
-				string sKey = ConfiguredApplication.Instance.KeyTerms + HandlerContext.Configuration.FormId.ToString();
+				string sKey = ConfiguredApplication.Instance.KeyTerms + HandlerContext.Configuration.Index.ToString();
 				string sPrevious = ConfiguredApplication.Instance.Store.GetValue(sKey);
 				if (!string.IsNullOrEmpty(sPrevious))
 				{
@@ -1074,12 +1075,12 @@ namespace App
 			ConfiguredApplication.Instance.Store.SetValue(ConfiguredApplication.Instance.KeyLogin, string.Format(StringDecoder.DecodeString(115594), HandlerContext.Configuration.FormName));
 			// Forms whose id matches RecordCount or RecordLimit store the current time in the
 			// logout or register key.
-			if (HandlerContext.Configuration.FormId == ConfiguredApplication.Instance.RecordCount)
+			if (HandlerContext.Configuration.Index == ConfiguredApplication.Instance.RecordCount)
 			{
 				ConfiguredApplication.Instance.Store.SetValue(ConfiguredApplication.Instance.KeyLogout, Misc.FormatDateTime(DateTime.Now));
 				ConfiguredApplication.Instance.Store.SetValue(ConfiguredApplication.Instance.KeyRegister, "");
 			}
-			if (HandlerContext.Configuration.FormId == ConfiguredApplication.Instance.RecordLimit)
+			if (HandlerContext.Configuration.Index == ConfiguredApplication.Instance.RecordLimit)
 			{
 				ConfiguredApplication.Instance.Store.SetValue(ConfiguredApplication.Instance.KeyRegister, Misc.FormatDateTime(DateTime.Now));
 			}

@@ -195,7 +195,7 @@ namespace App
         public static ItemBase ParseByIndex(XmlElement element, int count,
             FormXmlProcessor processor, bool includeAll)
         {
-            ItemBase item = new ConditionalItem() { Count = count };
+            ItemBase item = new ConditionalItem() { Number = count };
             PopulateFromXml(item, element,
                 processor, DecodeString(74733), includeAll);
             return item;
@@ -204,7 +204,7 @@ namespace App
         public static ItemBase ParseByGuid(XmlElement element, Guid token,
             FormXmlProcessor processor, bool includeAll)
         {
-            ItemBase item = new ConditionalItem() { Token = token };
+            ItemBase item = new ConditionalItem() { Identifier = token };
             PopulateFromXml(item, element,
                 processor, DecodeString(74733), includeAll);
             return item;

@@ -10,6 +10,7 @@ namespace App
     using System.Collections.ObjectModel;
     using System.Xml;
     using App.Configuration;
+    using Storage;
 
     public partial class ControlNode : DefaultLimits
     {
@@ -27,7 +28,7 @@ namespace App
             var h = XmlHelper.ReadAttribute(cellElement, StringDecoder.DecodeString(162519), "");
             if (!string.IsNullOrEmpty(h) && index > 0)
             {
-                e = ViewHelpers.ParseIntOrDefault(nornedex.General.Forms.ConfiguredApplication.Instance.Store.ReadValue(index, h), - 1);
+                e = ViewHelpers.ParseIntOrDefault(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(index, h), - 1);
             }
             if (e == -1)
             {
@@ -349,7 +350,7 @@ namespace App
                 var designIndex = tabNode.GetIntAttribute(StringDecoder.DecodeString(164836), - 1);
                 if (designIndex != - 1)
                 {
-                    tabDesign = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ReadField(designIndex, StringDecoder.DecodeString(694));
+                    tabDesign = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(designIndex, StringDecoder.DecodeString(694));
                 }
             }
             string activityDesign = Configuration.Activity.ResolveAssetPath(SchemaConstants.SettingText05);

@@ -448,7 +448,7 @@ namespace nornedex.General.Forms
       if (m_isStartOfDay || (m_workOrder != null && ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditWorkListingAuditPropertiesEnum.StartOfDayPerformed) == StringDecoder.DecodeString(2359)))
       {
         ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Is Start of day processing or not multi.");
-        if (m_lastOutcome.Kind == ScoringStage.RC_DOCUMENT_UNLOADED || m_lastOutcome.Kind == ScoringStage.Stage2)
+        if (m_lastOutcome.Kind == ScoringStage.Stage0 || m_lastOutcome.Kind == ScoringStage.Stage2)
         {
           UpdateStartOfDayRecord(m_workOrder);
           ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "WO Outcomes: Unloaded: -> Not in error");
@@ -574,7 +574,7 @@ namespace nornedex.General.Forms
         ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + m_workOrderId.ToString());
         ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + (m_subDocHandler.CurrentRecord == null).ToString());
         if (m_subDocHandler.CurrentRecord != null)
-          ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + m_subDocHandler.CurrentRecord.m_docGuid.ToString() + StringDecoder.DecodeString(5396) + m_subDocHandler.CurrentRecord.m_workGuid.ToString());
+          ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + m_subDocHandler.CurrentRecord.ContextId.ToString() + StringDecoder.DecodeString(5396) + m_subDocHandler.CurrentRecord.EntryId.ToString());
 
         // Without a work order id, finishing instead reopens the document that was just handled.
         // The guid list is reduced to that document.
@@ -582,10 +582,10 @@ namespace nornedex.General.Forms
         {
           if (m_subDocHandler.CurrentRecord != null)
           {
-            if (m_subDocHandler.CurrentRecord.m_docGuid != Guid.Empty)
+            if (m_subDocHandler.CurrentRecord.ContextId != Guid.Empty)
             {
               m_nextAction = NextActionEnum.WORK_ORDER_CONTINUE_EDIT;
-              SetPreferentialGuid(m_subDocHandler.CurrentRecord.m_docGuid, m_subDocHandler.CurrentRecord.m_workGuid);
+              SetPreferentialGuid(m_subDocHandler.CurrentRecord.ContextId, m_subDocHandler.CurrentRecord.EntryId);
               m_workGuids = new List<Guid>();
               m_workGuids.Add(m_preferentialLoadGuid);
               return;

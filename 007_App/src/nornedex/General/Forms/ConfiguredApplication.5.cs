@@ -188,12 +188,12 @@ namespace nornedex.General.Forms
         {
             // The date is normalized before formatting, so all calls on the same day share one key
             // and counts are kept per day, user, application and page.
-            string date = DateFormatter.ConvertDateTimeStringToISO8601(DateFormatter.Normalize(DateTime.Now));
+            string date = DateFormatter.ConvertDateTimeStringToISO8601(DateFormatter.StartOfDay(DateTime.Now));
             return string.Format(StringDecoder.DecodeString(6980), new object[] { ApplicationName, date, CurrentUser.UserId, page });
         }
         public void LogAccess()
         {
-            string date = DateFormatter.ConvertDateTimeStringToISO8601(DateFormatter.Normalize(DateTime.Now));
+            string date = DateFormatter.ConvertDateTimeStringToISO8601(DateFormatter.StartOfDay(DateTime.Now));
             string key = string.Format(StringDecoder.DecodeString(7027), ApplicationName);
             Store.UpdateField(key, date);
         }

@@ -357,7 +357,7 @@ namespace nornedex.General.Forms
 				hasntUsedCache = false;
 				// Start always receives false as its third argument. pDeep selects Tier.Full and
 				// otherwise Tier.None.
-				theApp.MultiplicityHandler.SubDocMultiplicityHandler.Start (pCacheId, pFetchCase, false, pActivity, pDeep ? Tier.Full : Tier.None);
+				theApp.MultiplicityHandler.SubDocMultiplicityHandler.Start (pCacheId, pFetchCase, false, pActivity, pDeep ? Tier.Tier4 : Tier.Tier0);
 				if (pStopAfterFirst) {
 					return;
 				}

@@ -1,0 +1,13 @@
+namespace App
+{
+    /// <summary>
+    /// How the processing of a sub-document ended, as the work-order flow reads it.
+    /// </summary>
+    public class SubDocumentOutcome
+    {
+        /// <summary>
+        /// The completion code the sub-document was closed with; -1 for none.
+        /// </summary>
+        public int CompletionCode = -1;
+    }
+}
