@@ -4,13 +4,10 @@ using Android.Graphics;
 using System;
 using System.Xml;
 using nornedex.General.Forms;
-using nornedex.Data.SQLite;
-using nornedex.Utilities.Forms;
-using nornedex.Utilities;
-using nornedex.Calculations.Forms;
 using App.Configuration;
 using nornedex.Android;
 using nornedex.Android.UI;
+using Annotation;
 
 namespace App
 {

@@ -221,14 +221,14 @@ namespace App
 				case ErrorCode.Error12:
 				case ErrorCode.Error13:
 				case ErrorCode.Error14:
-					// Subject goes through DecimalParser and ExpectedValue through
+					// Subject goes through ItemParser and ExpectedValue through
 					// decimal.TryParse, so both must parse before any comparison happens. An empty
 					// or unparsable side returns false for all four operators.
 					if (!string.IsNullOrEmpty(Subject) && !string.IsNullOrEmpty(ExpectedValue)) {
 						var subjectNumber = decimal.MinusOne;
 						var expectedNumber = decimal.MinusOne;
 
-						if (DecimalParser.TryParseDecimal(Subject, out subjectNumber)) {
+						if (ItemParser.TryParseDecimal(Subject, out subjectNumber)) {
 							if (decimal.TryParse(ExpectedValue, out expectedNumber)) {
 								switch (Operator) {
 									case ErrorCode.Error11:

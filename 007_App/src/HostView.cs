@@ -6,6 +6,7 @@ using Android.Widget;
 using Android.Text;
 using Android.Views;
 using Android.OS;
+using Annotation;
 
 namespace App
 {
@@ -86,7 +87,7 @@ namespace App
 		{
 			int measuredWidth = width;
 			int measuredHeight = height;
-			Annotation.FloatSize metrics = TextMeasurer.Measure(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
+			FloatSize metrics = Annotation.TextMeasurer.MeasureTextView(ViewHelpers.PassView(this), this, ViewHelpers.GetViewText(this));
 			if (measuredWidth == -1)
 			{
 				measuredWidth = (int)(metrics.Width + ExtraPadding);

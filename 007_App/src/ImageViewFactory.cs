@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using Android.Graphics;
 using Android.Views;
+using Annotation;
 namespace App {
 	public class ImageViewFactory {
 			public static int DefaultThumbnailWidth = 128;
@@ -111,11 +112,11 @@ namespace App {
             ViewHelpers.DoNothingSecond();
         }
 
-        public static void NudgeRight(object sender, TouchPoint args) {
+        public static void NudgeRight(object sender, IntPoint args) {
             MoveViewBy(sender, 1);
         }
 
-        public static void NudgeLeft(object sender, TouchPoint args) {
+        public static void NudgeLeft(object sender, IntPoint args) {
             MoveViewBy(sender, -1);
         }
 
@@ -466,7 +467,7 @@ namespace App {
                     h.Label,
                     v,
                     Annotation.ItemStyle.Bold);
-                TextSize ao = TextMeasurer.Measure(
+                FloatSize ao = Annotation.TextMeasurer.MeasureOnCanvas(
                     canvas,
                     text,
                     w);
@@ -486,7 +487,7 @@ namespace App {
                             bold ?
                                 Annotation.ItemStyle.Bold :
                                 Annotation.ItemStyle.Default);
-                        ao = TextMeasurer.Measure(
+                        ao = Annotation.TextMeasurer.MeasureOnCanvas(
                             canvas,
                             text,
                             w);

@@ -14,6 +14,7 @@ using System.Xml;
 using View = Android.Views.View;
 using App.Configuration;
 using Storage;
+using Annotation;
 
 
 namespace App

@@ -6,6 +6,7 @@ using Mono.Data.Sqlite;
 using System;
 using System.Collections;
 using System.Xml;
+using Annotation;
 
 
 namespace App{

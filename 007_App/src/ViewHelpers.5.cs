@@ -1,5 +1,6 @@
 using App.Configuration;
 using Storage;
+using Annotation;
 namespace App {
     using global::Android.Views;
     using global::nornedex.Android.UI;
@@ -141,7 +142,7 @@ namespace App {
         /// goes through the colon-tag rules above.
         /// </summary>
         internal static void ConfigureComboBox(nornedex.Android.UI.ComboBox comboBox, DrawFlags addType, string current) {
-            comboBox.SetAdapter(addType, current, new ItemLabelResolver(ResolveItemLabel));
+            comboBox.SetAdapter(addType, current, new ValueLookup(ResolveItemLabel));
         }
 
         /// <summary>
@@ -194,11 +195,11 @@ namespace App {
         }
 
         public static int GetCurrentTab(ItemHolder holder) {
-            return holder.TabHost.CurrentTab;
+            return holder.TabHostView.CurrentTab;
         }
 
         public static void SetCurrentTab(ItemHolder holder, int index) {
-            holder.TabHost.CurrentTab = index;
+            holder.TabHostView.CurrentTab = index;
         }
 
         public static void ClearItems(nornedex.Android.UI.ComboBox comboBox) {
@@ -295,9 +296,9 @@ namespace App {
         /// The bounds location is used as the text origin, which for Canvas.DrawText is the left
         /// end of the baseline, not the top-left corner.
         /// </summary>
-        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, Annotation.ItemInfo textStyle, NullValue colorStyle, LabelBounds bounds) {
+        internal static void DrawLabel(Android.Graphics.Canvas canvas, string text, Annotation.ItemInfo textStyle, NullValue colorStyle, BoundsF bounds) {
 
-            DrawLabel(canvas, text, textStyle, colorStyle, bounds.Location.X, bounds.Location.Y);
+            DrawLabel(canvas, text, textStyle, colorStyle, bounds.Origin.X, bounds.Origin.Y);
         }
 
         internal static void DrawLine(Android.Graphics.Canvas canvas, LineStyle line, int x1, int y1, int x2, int y2) {

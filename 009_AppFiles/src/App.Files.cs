@@ -270,6 +270,8 @@ namespace App.Files
         public string FieldName { get; set; }
         public int SortOrder { get; set; }
         public int Index { get; set; }
+        public int SourceId { get; set; }
+        public int RecordId { get; set; }
     }
     public class ValueFilter
     {

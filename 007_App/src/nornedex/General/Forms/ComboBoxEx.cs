@@ -487,14 +487,14 @@ namespace nornedex.General.Forms
 
             float highest = 0;
 
-            TextMeasurer measurer = TextMeasurer.Create(combo);
+            Annotation.TextMeasurer measurer = Annotation.TextMeasurer.ForView(combo);
 
             int addedWidth = nugget.ScaleWidth(App.Layout.ComboBoxExtraWidth);
 
             foreach (var item in ViewHelpers.GetItems(combo))
             {
 
-                float nextWidth = measurer.Measure(item.ToString(), combo).TotalWidth;
+                float nextWidth = measurer.Measure(item.ToString(), combo).Width;
 
                 if (nextWidth > highest)
                 {
