@@ -29,12 +29,12 @@ namespace Storage
             Guid defaultGuid = Guid.Empty;
             foreach (ConfigEntry rowData in entries)
             {
-                Guid guidResult = identitySource.GetGuid(rowData.Id);
+                Guid guidResult = identitySource.GetPageGuid(rowData.Id);
                 // Records whose guid is Guid.Empty are skipped entirely and never become the
                 // default.
                 if (guidResult != Guid.Empty)
                 {
-                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(rowData.Id));
+                    XmlDocument doc = ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(rowData.Id));
                     string label = XmlHelper.ReadAttribute(doc.DocumentElement, keyName, "");
                     if (!string.IsNullOrEmpty(label))
                     {
@@ -155,7 +155,7 @@ namespace Storage
             {
                 if (!keysByType.ContainsKey(typeId))
                 {
-                    string key = XmlHelper.ReadAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.GetHandle(typeId)).DocumentElement, keyName, "");
+                    string key = XmlHelper.ReadAttribute(ConfigXmlBuilder.BuildXmlDocument(identitySource.FindRecordById(typeId)).DocumentElement, keyName, "");
                     // An empty label is cached too, so a type without a label is read only once
                     // and later resolves to the primary guid.
                     keysByType.Add(typeId, key);
@@ -310,6 +310,7 @@ namespace Storage
 			get{ return text;}
 			set{ text = value;}
 		}
+
 
         /// <summary>
         /// Removes the separator followed by the guid from the serialized value.

@@ -151,12 +151,12 @@ namespace Storage
                 if (!string.IsNullOrEmpty(source.Path))
                 {
                     str3 = StringTable.ReadString(0x4ac3);
-                    time = DateRanges.Offset(DateRanges.StartOfDay(DateTime.Now), source.Path);
+                    time = DateFormatter.Offset(DateFormatter.StartOfDay(DateTime.Now), source.Path);
                 }
                 if (!string.IsNullOrEmpty(source.Query))
                 {
                     str4 = StringTable.ReadString(0x4b10);
-                    time2 = DateRanges.Offset(DateRanges.EndOfDay(DateTime.Now), source.Query);
+                    time2 = DateFormatter.Offset(DateFormatter.EndOfDay(DateTime.Now), source.Query);
                 }
             }
             string str6 = ((source != null) && (source.Limit > 0)) ? (StringTable.ReadString(0x4b59) + source.Limit.ToString()) : StringTable.ReadString(0x4b80);
@@ -238,7 +238,7 @@ namespace Storage
             return command;
         }
 
-        public SqliteCommand CreateInsertEventCommand(Guid recordKey, string message, DateTime eventTime, SqlResultCode resultCode)
+        public SqliteCommand CreateInsertEventCommand(Guid recordKey, string message, DateTime eventTime, DisplayMode2 resultCode)
         {
             SqliteCommand command = this.CreateCommand(StringTable.ReadString(0x6821));
             this.AddTextParameter(command, StringTable.ReadString(0x6975), (message == null) ? "" : message);
@@ -249,7 +249,7 @@ namespace Storage
             return command;
         }
 
-        public SqliteCommand CreateUpdateEventCommand(Guid recordKey, int parentId, int orderIndex, int typeId, DateTime timestamp, int sourceId, string message, DateTime eventTime, SqlResultCode resultCode)
+        public SqliteCommand CreateUpdateEventCommand(Guid recordKey, int parentId, int orderIndex, int typeId, DateTime timestamp, int sourceId, string message, DateTime eventTime, DisplayMode2 resultCode)
         {
             SqliteCommand command = this.CreateCommand(StringTable.ReadString(0x69c2));
             this.AddGuidParameter(command, StringTable.ReadString(0x64c6), recordKey);

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Xml;
 using nornedex.General.Utilities;
 using App.Configuration;
+using App.Files;
 
 namespace Storage
 {
@@ -321,17 +322,17 @@ ORDER BY RANDOM() LIMIT 1, 10
             return null;
         }
 
-        public Collection<IdentifiedValue> GetChildEntries(int setId)
+        public Collection<FileEntry> GetChildEntries(int setId)
         {
             return QueryEntries("SELECT * FROM SharedFilesVirtualSets WHERE VirtualSets_id=" + setId.ToString());
         }
 
-        public Collection<IdentifiedValue> GetChildEntriesForOwner(Guid ownerId, int setId)
+        public Collection<FileEntry> GetChildEntriesForOwner(Guid ownerId, int setId)
         {
             return QueryEntries("SELECT * FROM SharedFilesVirtualSets WHERE VirtualSets_id=" + setId.ToString() + " AND SharedFiles_id NOT IN (SELECT id FROM CompilationVirtualSets)");
         }
 
-        public Collection<IdentifiedValue> GetEntriesByName(string columnName, int value)
+        public Collection<FileEntry> GetEntriesByName(string columnName, int value)
         {
             var sql = string.Format("SELECT * FROM SharedFilesVirtualSets WHERE VirtualSets_id IN (select id FROM VirtualSets WHERE {0} AND enable_replacements = 1)", columnName);
             if (value != -1)
@@ -342,7 +343,7 @@ ORDER BY RANDOM() LIMIT 1, 10
             return QueryEntries(sql);
         }
 
-        public Collection<IdentifiedValue> QueryEntriesByName(string columnName, int value)
+        public Collection<FileEntry> QueryEntriesByName(string columnName, int value)
         {
             var sql = string.Format("SELECT * FROM SharedFilesCFGUIDs WHERE CFGUID IN (select CFGUID FROM SharedFilesCFGUIDs WHERE {0})", columnName);
             if (value != -1)
@@ -353,7 +354,7 @@ ORDER BY RANDOM() LIMIT 1, 10
             return QueryEntries(sql);
         }
 
-        public Collection<IdentifiedValue> MergeEntriesByName(string columnName, int value)
+        public Collection<FileEntry> MergeEntriesByName(string columnName, int value)
         {
             var entries = GetEntriesByName(columnName, value);
             foreach (var entry in QueryEntriesByName(columnName, value))

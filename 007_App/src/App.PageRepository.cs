@@ -16,14 +16,14 @@ namespace App {
     public partial class PageRepository: IDocumentStore, IDocumentCache {
 		#region Records
         public EntryList FindPages(int formId, String value, ComboChangeHandler filter) {
-			SqliteCommand command = database.CreatePageCommand(formId);
+			SqliteCommand command = database.CreatePageCommand(formId, null, null);
 			EntryList result = new EntryList();
 			if (command != null) {
 				SqliteDataReader reader = command.ExecuteReader();
 				while (reader.Read()) {
 					ConfigEntry entry = new ConfigEntry(SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]), reader[StringDecoder.DecodeString(70074)] == DBNull.Value ? "" : reader[StringDecoder.DecodeString(70074)].ToString());
-					Guid pageGuid = ConfiguredApplication.Instance.Store.GetGuidById(entry.Id);
-					if ((pageGuid == Guid.Empty) || (Database.GetPageState(pageGuid) != 2)) {
+					Guid pageGuid = ConfiguredApplication.Instance.Store.GetPageGuid(entry.Id);
+					if ((pageGuid == Guid.Empty) || (database.GetValue(pageGuid) != 2)) {
 						if (String.IsNullOrEmpty(value) == false) {
 							string settingText = GetSettingText(entry.Id, StringDecoder.DecodeString(76364));
 							if (String.IsNullOrEmpty(settingText) == false) {
@@ -48,7 +48,7 @@ namespace App {
 
 		public Int32 GetNextSequence(Int32 formId) {
 			int sequence = 1;
-			using (SqliteCommand command = database.CreateSequenceCommand(formId)) {
+			using (SqliteCommand command = database.CreateLatestCommand(formId)) {
 				using (SqliteDataReader reader = command.ExecuteReader()) {
 					if (reader.Read()) {
 						int.TryParse(reader[0].ToString(), out sequence);
@@ -101,7 +101,7 @@ namespace App {
 			int index = 0;
 			while (index < formIds.Count) {
 				int formId = formIds[index];
-				using (SqliteCommand command = database.CreateSequenceCommand(formId)) {
+				using (SqliteCommand command = database.CreateLatestCommand(formId)) {
 					using (SqliteDataReader reader = command.ExecuteReader()) {
 						while (reader.Read()) {
 							int current = -1;
@@ -119,7 +119,7 @@ namespace App {
 
 		public Collection<ChildEntry> FindPageInfos(Int32 formId, ComboChangeHandler filter) {
 			SqliteCommand command = database.CreateCommand("SELECT `CATEGORY_NR`, `CATEGORY_NAME` FROM `INFORMATIONPANELCATEGORIES` WHERE `FORM_ID` =  " + formId.ToString() + " ORDER BY `CATEGORY_NAME`");
-			database.AddParameter(command, "@TYPE", 2);
+			database.AddInt32Parameter(command, "@TYPE", 2);
 			Collection<ChildEntry> result = new Collection<ChildEntry>();
 			if (command != null) {
 				SqliteDataReader reader = command.ExecuteReader();
@@ -166,7 +166,7 @@ namespace App {
 		}
 
 		public bool PageExists(int pageId) {
-			return database.ExecuteNonQuery(string.Format("INSERT INTO `CONTROL_TYPES` (`CONTROL_TYPE_NR`) VALUES ({0});", pageId)) > 0;
+			return database.RunNonQuery(string.Format("INSERT INTO `CONTROL_TYPES` (`CONTROL_TYPE_NR`) VALUES ({0});", pageId)) > 0;
 		}
 
 		public EntryList GetChildPages(int pageId) {
@@ -194,22 +194,22 @@ namespace App {
 			BindItems(comboBox, formId, null, emptyText, sorted, selectedId, host, changeHandler);
 		}
 
-		public System.Xml.XmlDocument GetPageXml(Guid id) {
+		public System.Xml.XmlDocument LoadContextBaseDocument(Guid id) {
 			return QueryXml(id, "");
 		}
 
-		public System.Xml.XmlDocument GetPageXmlByName(Guid id) {
+		public System.Xml.XmlDocument LoadResourceDocument(Guid id) {
 			return QueryXml(id, "entity");
 		}
 
 		public System.Xml.XmlDocument GetPageXmlById(Int32 recordId) {
-			return ParseXml(database.ExecuteText("/case/data" + recordId.ToString()));
+			return ParseXml(database.Lookup("/case/data" + recordId.ToString()));
 		}
 
         private System.Xml.XmlDocument QueryXml(Guid id, String column) {
 			SqliteCommand command = database.CreateCommand(string.Format("SELECT {0} AS DATA FROM `CategoryData` WHERE `CATEGORYDATA_NR` = @CATEGORYID;", column));
 			database.AddGuidParameter(command, "@CATEGORYID", id);
-			return ParseXml(database.ExecuteScalarText(command));
+			return ParseXml(database.ReadCommandString(command));
 		}
 
 		private System.Xml.XmlDocument ParseXml(String xml) {
@@ -226,7 +226,7 @@ namespace App {
 		public void DeletePagesByFilter(string sql) {
 			using (SqliteCommand command = database.CreateCommand(sql)) {
 				if (command != null) {
-					database.AddParameter(command, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
+					database.AddInt32Parameter(command, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
 					using (SqliteDataReader reader = command.ExecuteReader()) {
 						Int32 ordinal = FindColumnOrdinal(reader);
 						ArrayList recordIds	= new ArrayList();
@@ -250,47 +250,47 @@ namespace App {
 					guids.Add(ConfiguredApplication.Instance.Store.CreatePage(recordId));
 				}
 				foreach (Guid guid in guids) {
-					Import(guid, ImportSource.Full);
+					ImportDocument(guid, ImportSource.Full, true, -1);
 				}
 			}
 		}
 
 		public bool HasLink(int layoutId, int formId) {
-			return database.ExecuteNonQuery("INSERT INTO `FORM_LAYOUT` (`FORM_NR`,`FORM_LAYOUT_NR`) VALUES (" + layoutId.ToString() + ", " + formId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `FORM_LAYOUT` (`FORM_NR`,`FORM_LAYOUT_NR`) VALUES (" + layoutId.ToString() + ", " + formId.ToString()) > 0;
 		}
 
 		public bool HasRelation(int panelId, int controlId) {
-			return database.ExecuteNonQuery("INSERT INTO `INFORMATIONPANEL` (`INFORMATIONPANEL_NR`,`CONTROL_NR`) VALUES (" + panelId.ToString() + ", " + controlId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `INFORMATIONPANEL` (`INFORMATIONPANEL_NR`,`CONTROL_NR`) VALUES (" + panelId.ToString() + ", " + controlId.ToString()) > 0;
 		}
 
 		public bool HasRelationOrLink(int pageId, int panelId, int controlId) {
 			if (HasRelation(panelId, controlId)) {
 				return(true);
 			}
-			return database.ExecuteNonQuery("INSERT INTO `RECORDDATA` (`RECORDDATA_NR`,`RECORD_NR`,`CONTROL_NR`) VALUES (" + pageId.ToString() + ", " + controlId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `RECORDDATA` (`RECORDDATA_NR`,`RECORD_NR`,`CONTROL_NR`) VALUES (" + pageId.ToString() + ", " + controlId.ToString()) > 0;
 		}
 
 		public int CountByName(String controlId) {
-			return database.ExecuteNonQuery("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES (" + controlId + ", -1);", -1);
+			return database.ReadInt("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES (" + controlId + ", -1);", -1);
 		}
 
 		public void UpdateName(Int32 recordId, String name) {
-			database.UpdateName(recordId, name);
+			database.UpdateTitle(recordId, name);
 		}
 
 		public void UpdateLink(Int32 recordId, int controlId, String name) {
-			database.UpdateLink(recordId, controlId, name);
+			database.UpdateSlotValue(recordId, controlId, name);
 		}
 
 		public void UpdateNameByGuid(Guid guid, String name) {
-			database.UpdateNameByGuid(guid, name);
+			database.SetPageContent(guid, name);
 		}
 
 		public void RenamePage(string controlId, int id) {
 			string sql = string.Format("DELETE FROM TABLES_ASSIGNMENTS WHERE CONTROL_ID = {0};", controlId);
-			database.ExecuteText(sql);
+			database.RunNonQuery(sql);
 			sql = string.Format("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES({0},{1});", controlId, id);
-			database.ExecuteText(sql);
+			database.RunNonQuery(sql);
 		}
 		#endregion
 	}

@@ -122,14 +122,14 @@ namespace App
                 // An unrecognised source kind leaves this table empty, and the template is
                 // expanded against no values.
                 Hashtable values = new Hashtable();
-                CacheItem entry = ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(Binding.ConfigId.ToString()));
+                CacheItem entry = ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(int.Parse(Binding.ConfigId.ToString()));
                 string sourceKind = Binding.SourceKind;
                 if (sourceKind == StringDecoder.DecodeString(106168))
-                    values = ConfiguredApplication.theApp.Store.GetPrimary(entry.PrimaryKey).Values;
+                    values = ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.PrimaryKey).Properties;
                 else if (sourceKind == StringDecoder.DecodeString(106203))
-                    values = ConfiguredApplication.theApp.Store.GetSecondary(entry.SecondaryKey).Values;
+                    values = ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.SecondaryKey).Properties;
                 else if (sourceKind == StringDecoder.DecodeString(106238))
-                    values = ConfiguredApplication.theApp.Store.GetTertiary(entry.TertiaryKey).Values;
+                    values = ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.TertiaryKey).Properties;
                 sText = ComboBoxRow.ExpandTemplate(sText, values, null);
             }
 
@@ -658,9 +658,9 @@ namespace App
 
         public void RefreshFromSession()
         {
-            if (ConfiguredApplication.theApp.Callback.myFetchedData != null)
+            if (ConfiguredApplication.theApp.Callback.Value != null)
             {
-                FormXmlProcessor processor = (FormXmlProcessor)ConfiguredApplication.theApp.Callback.myFetchedData;
+                FormXmlProcessor processor = (FormXmlProcessor)ConfiguredApplication.theApp.Callback.Value;
                 // This relies on _ButtonPressed still holding the index from the click that
                 // started the activity.
                 ControlItem item = Items[_ButtonPressed];

@@ -300,7 +300,7 @@ namespace App
 				// value is the entry id of the clicked item, used to look up per-entry settings in
 				// the store.
 				int value = IndexOfView(sender as Android.Views.View);
-				if (ConfiguredApplication.Instance.Store.GetEntryAttribute(value, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
+				if (ConfiguredApplication.Instance.Store.GetItemValue(value, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
 				{
 					return;
 				}
@@ -445,7 +445,7 @@ namespace App
 							int entryId = -1;
 							if (int.TryParse(value, out entryId) && entryId > 0)
 							{
-								if (page.Text == ConfiguredApplication.Instance.Store.GetEntryText(entryId))
+								if (page.Text == ConfiguredApplication.Instance.Store.GetPageNameById(entryId))
 								{
 									page.IsEnabled = true;
 									selected = true;
@@ -587,7 +587,7 @@ namespace App
 
 				// Fields are cleared only when no item filled anything and the store holds no text
 				// for the source.
-				if (isDynamic && !filled && string.IsNullOrEmpty(ConfiguredApplication.theApp.Store.GetEntryText(sourceId)))
+				if (isDynamic && !filled && string.IsNullOrEmpty(ConfiguredApplication.theApp.Store.GetPageNameById(sourceId)))
 				{
 					FillDependentFields(null, true);
 				}
@@ -648,12 +648,12 @@ namespace App
 				else if (node is ComboPreference && combo == null)
 				{
 					int comboSource = ((ComboPreference)node).GetIntAttribute(StringDecoder.DecodeString(96558), -1);
-					int currentSource = ((XmlDocumentActivity)Activity).HandlerContext.Values.GetInt(StringDecoder.DecodeString(130937));
+					int currentSource = ((XmlDocumentActivity)Activity).HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130937));
 					// -1 means the handler context holds no source, so a fixed store id is used
 					// instead.
 					if (currentSource == -1)
 					{
-						currentSource = Application.Store.GetId(StringDecoder.DecodeString(166841));
+						currentSource = Application.Store.ConfigStore.GetCountByName(StringDecoder.DecodeString(166841));
 					}
 
 					if (comboSource == currentSource)

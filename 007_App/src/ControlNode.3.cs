@@ -169,7 +169,7 @@ namespace App
                                                             int rowId = XmlHelper.GetIntAttribute(row, StringDecoder.DecodeString(136034), -1);
                                                             if (rowId > 0)
                                                             {
-                                                                row.SetAttribute(StringDecoder.DecodeString(7156), ConfiguredApplication.Instance.Store.GetListName(rowId));
+                                                                row.SetAttribute(StringDecoder.DecodeString(7156), ConfiguredApplication.Instance.Store.GetRecordName(rowId));
                                                                 // Column 0 is skipped for id rows and starts at 1.
                                                                 // The template branch below starts at column 0.
                                                                 for (int column = 1; column < OptionGroupControl.MaxColumns; column++)
@@ -286,7 +286,7 @@ namespace App
                                             }
                                             else if (reference == StringDecoder.DecodeString(165025))
                                             {
-                                                ((UploadFieldBase)e).SetValue(ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.EndpointBase));
+                                                ((UploadFieldBase)e).SetValue(ConfiguredApplication.theApp.Store.GetValue(ConfiguredApplication.theApp.EndpointBase));
                                             }
                                             else if (reference.StartsWith(StringDecoder.DecodeString(165052)))
                                             {
@@ -363,7 +363,7 @@ namespace App
                                                         // control's existing value unchanged.
                                                         if (matched)
                                                         {
-                                                            ((UploadFieldBase)e).SetValue(DateFormatter.FormatDate(date));
+                                                            ((UploadFieldBase)e).SetValue(nornedex.General.Utilities.Misc.FormatDate(date));
                                                         }
                                                     }
                                                 }
@@ -406,7 +406,7 @@ namespace App
                                                 // picks the entry that matches this repetition, and
                                                 // no value is set when the list is shorter than that
                                                 // index.
-                                                int defaultId = Template != null ? Template.Height : -1;
+                                                int defaultId = Template != null ? Template.SecondaryId : -1;
                                                 EntryList entries = CreateItemList(ParseAttributeInt(Element, defaultId), Element);
                                                 ConfigEntry entry = index < entries.Count ? entries[index] : null;
                                                 if (entry != null)
@@ -441,19 +441,19 @@ namespace App
                                                         string lookup = "";
                                                         if (reference.StartsWith(StringDecoder.DecodeString(165113)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetFormValue(Template.Width, field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetSettingValue(Template.SourceId, field);
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165128)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetRecordValue(Template.Height, field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetRecordValue(Template.SecondaryId, field);
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165141)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetUserValue(ConfiguredApplication.Instance.CurrentUser.UserId, field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, field);
                                                         }
                                                         else if (reference.StartsWith(StringDecoder.DecodeString(165156)))
                                                         {
-                                                            lookup = ConfiguredApplication.Instance.Store.GetGlobalValue(field);
+                                                            lookup = ConfiguredApplication.Instance.Store.GetValue(field);
                                                         }
                                                         ((UploadFieldBase)e).SetValue(lookup);
                                                     }
@@ -501,7 +501,7 @@ namespace App
                                             // the control is read from them and overrides the
                                             // element's default. Template expansion then does not
                                             // run.
-                                            string settings = ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.EndpointVersion);
+                                            string settings = ConfiguredApplication.theApp.Store.GetValue(ConfiguredApplication.theApp.EndpointVersion);
                                             if (!string.IsNullOrEmpty(settings))
                                             {
                                                 XmlDocument settingsDocument = new XmlDocument();

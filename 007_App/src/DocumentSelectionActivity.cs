@@ -336,7 +336,7 @@ namespace App
                 {
                     // When only the secondary id is known, the primary is taken as its parent in
                     // the config store, so a later lookup cannot disagree with it.
-                    primary = ConfiguredApplication.Instance.Store.ConfigStore.GetParentId(secondary);
+                    primary = ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(secondary);
                 }
             }
             Int32 template = this.templateId;
@@ -494,7 +494,7 @@ namespace App
                 {
                     if (this.templateId != -1)
                     {
-                        Int32 storedTemplateId = ConfiguredApplication.Instance.Store.GetTemplateId(
+                        Int32 storedTemplateId = ConfiguredApplication.Instance.Store.GetRowCount(
                             this.workGuid);
                         // A template id of 0 is swapped for the one this screen stored in the
                         // handler before the two templates are compared.

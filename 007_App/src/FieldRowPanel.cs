@@ -333,7 +333,7 @@ namespace App
                             XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(control);
                             // List id -6 means the per-user list, filled for the current user
                             // rather than by list id.
-                            SqliteCommand command = listId == -6 ? nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId) : nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateCommand(listId);
+                            SqliteCommand command = listId == -6 ? nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId) : nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateFilteredCommand(listId);
                             this.cells[i] = ViewHelpers.CreateXmlView((TabNode)control, command, optionsXml, DrawFlags.Standard, listId);
                             comboBox = ((ComboBoxWithButtons)this.cells[i]).ComboBox;
 
@@ -789,7 +789,7 @@ namespace App
                     ConfigEntry entry = (ConfigEntry)selected;
                     if (entry.Id != -1)
                     {
-                        int itemId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.ResolveItemId(entry.Id);
+                        int itemId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(entry.Id);
                         // previousId is a raw entry id and itemId is a resolved one, so they only
                         // compare equal when resolution leaves the id unchanged.
                         if (previousId != itemId && this.questionTargets != null)
@@ -1005,7 +1005,7 @@ namespace App
                         }
 
                         nornedex.General.Forms.ConfiguredApplication.theApp.SetInvokingNuggetSource((UploadFieldBase)this.owner, this.activeButton);
-                        nornedex.General.Forms.ConfiguredApplication.Instance.CreateRecord(this.owner.Activity, sequence, true, node, this.nodeGuid, Tier.Tier3, this.owner.Layout.ParentGuid);
+                        nornedex.General.Forms.ConfiguredApplication.Instance.CreateRecord(this.owner.Activity, sequence, true, node, this.nodeGuid, Tier.Tier3, this.owner.Layout.ContextId);
                     }
                 }
             }
@@ -1107,7 +1107,7 @@ namespace App
                 else if (field == StringDecoder.DecodeString(135520) || field == StringDecoder.DecodeString(135541))
                 {
                     bool alternatePrice = field == StringDecoder.DecodeString(135541);
-                    value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPrice(itemId, control.Template.Id, alternatePrice, control.DefaultSpacing);
+                    value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetAdjustedValue(itemId, control.Template.SourceId, alternatePrice, control.DefaultSpacing);
                     if (value != -1)
                     {
                         amount = (decimal)value / 100m;
@@ -1125,16 +1125,16 @@ namespace App
                 }
                 else if (field == StringDecoder.DecodeString(135601))
                 {
-                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemProperty(itemId, field);
-                    int resolvedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.ResolveItemId(itemId);
-                    string first = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemProperty(resolvedId, StringDecoder.DecodeString(135618) + nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.Username);
-                    string second = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemProperty(resolvedId, StringDecoder.DecodeString(135629));
-                    string third = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemProperty(resolvedId, StringDecoder.DecodeString(135642));
+                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(itemId, field);
+                    int resolvedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(itemId);
+                    string first = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135618) + nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.Username);
+                    string second = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135629));
+                    string third = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetItemValue(resolvedId, StringDecoder.DecodeString(135642));
                     result = string.Format(StringDecoder.DecodeString(135655), new object[] { result, first, second, third });
                 }
                 else
                 {
-                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemProperty(itemId, field);
+                    result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(itemId, field);
                 }
             }
 
@@ -1252,7 +1252,7 @@ namespace App
                             // Throws on a result that is not numeric and matches neither excluded
                             // form.
                             int itemId = int.Parse(result);
-                            decimal minimum = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetMinimumAmount(itemId, this.owner.Template.Id, this.owner.DefaultSpacing);
+                            decimal minimum = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetMinimumPrice(itemId, this.owner.Template.SourceId, this.owner.DefaultSpacing);
                             if (ViewHelpers.ParseDecimalInCulture(amountText, decimal.Zero, null) < minimum)
                             {
                                 this.hasError = true;

@@ -141,7 +141,7 @@ namespace App
                             {
                                 if (!string.IsNullOrEmpty(fieldValue))
                                 {
-                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveIdentifier(fieldValue);
+                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolvePage(fieldValue);
                                 }
                             }
                             if (!string.IsNullOrEmpty(fieldValue))
@@ -180,7 +180,7 @@ namespace App
                                     }
                                     // The identifier is percent-escaped with Uri.EscapeDataString
                                     // so it can be placed inside the link text.
-                                    string escapedIdentifier = Uri.EscapeDataString(nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveIdentifier(fieldValue));
+                                    string escapedIdentifier = Uri.EscapeDataString(nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolvePage(fieldValue));
                                     Guid recordGuid = Guid.Empty;
                                     // Base64 of a Guid's 16 bytes is 24 characters ending in "==".
                                     // Trimming the padding leaves 22 characters.
@@ -192,7 +192,7 @@ namespace App
                                     {
                                         int recordNumber = -1;
                                         int.TryParse(fieldValue, out recordNumber);
-                                        string identifierInfo = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordNumber, StringDecoder.DecodeString(97146));
+                                        string identifierInfo = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordNumber, StringDecoder.DecodeString(97146));
                                         if (!string.IsNullOrEmpty(identifierInfo))
                                         {
                                             string[] infoParts = identifierInfo.Split(new char[] { ':' });
@@ -218,7 +218,7 @@ namespace App
                                             // the value is tried as a Guid.
                                             if (recordNumber > 0)
                                             {
-                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordByNumber(recordNumber.ToString());
+                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(recordNumber.ToString());
                                                 // If the lookup finds no record (index 0 or below),
                                                 // fieldValue keeps the raw field text.
                                                 if (recordIndex > 0)
@@ -228,7 +228,7 @@ namespace App
                                             }
                                             else if (Guid.TryParse(fieldValue, out recordGuid))
                                             {
-                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindRecordByGuid(recordGuid.ToString());
+                                                recordIndex = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetIdByGuid(recordGuid);
                                                 if (recordIndex > 0)
                                                 {
                                                     fieldValue = string.Format(StringDecoder.DecodeString(187786), prefix, linkType, "", recordIndex, recordGuid.ToString(), escapedIdentifier);
@@ -268,7 +268,7 @@ namespace App
                                             int recordId = ViewHelpers.ParseIntOrDefault(fieldValue, -1);
                                             if (recordId > 0)
                                             {
-                                                fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordId, modifier);
+                                                fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordId, modifier);
                                             }
                                         }
                                     }
@@ -290,7 +290,7 @@ namespace App
                                 }
                                 else
                                 {
-                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(fieldIndex, modifier);
+                                    fieldValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(fieldIndex, modifier);
                                 }
                             }
                             else
@@ -602,7 +602,7 @@ namespace App
                                     if (!string.IsNullOrEmpty(reference) && reference.IndexOf(StringDecoder.DecodeString(3964)) != -1)
                                     {
                                         Guid referenceGuid = new Guid(reference);
-                                        text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(referenceGuid, fieldKey);
+                                        text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(referenceGuid, fieldKey);
                                     }
                                     else
                                     {
@@ -614,7 +614,7 @@ namespace App
                                                 int recordId = ViewHelpers.ParseIntOrDefault(referenceText, -1);
                                                 if (recordId > 0)
                                                 {
-                                                    text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordId, fieldKey);
+                                                    text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordId, fieldKey);
                                                 }
                                             }
                                         }
@@ -632,7 +632,7 @@ namespace App
                                             int recordId = ViewHelpers.ParseIntOrDefault(sourceText, -1);
                                             if (recordId > 0)
                                             {
-                                                text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFieldText(recordId, fieldKey);
+                                                text = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordValue(recordId, fieldKey);
                                             }
                                         }
                                     }
@@ -700,7 +700,7 @@ namespace App
                                 {
                                     if (token.StartsWith(StringDecoder.DecodeString(109557)))
                                     {
-                                        string title = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordTitle(number);
+                                        string title = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordName(number);
                                         result.Append(title);
                                     }
                                     else
@@ -711,7 +711,7 @@ namespace App
                                 }
                                 else if (entry.StartsWith(StringDecoder.DecodeString(69831)))
                                 {
-                                    result.Append(nornedex.General.Forms.ConfiguredApplication.theApp.Store.ResolveIdentifier(entry));
+                                    result.Append(nornedex.General.Forms.ConfiguredApplication.theApp.Store.ResolvePage(entry));
                                 }
                             }
                         }
@@ -744,7 +744,7 @@ namespace App
                     }
                     else if (token == StringDecoder.DecodeString(113878))
                     {
-                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetUserFile(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
+                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
                     }
                     else if (token == StringDecoder.DecodeString(113895))
                     {
@@ -836,7 +836,7 @@ namespace App
                     }
                     else if (token == StringDecoder.DecodeString(114259))
                     {
-                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetUserFile(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
+                        value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
                     }
                     if (!string.IsNullOrEmpty(value))
                     {

@@ -335,12 +335,12 @@ namespace App
 
         public int GetSessionState()
 		{
-			return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSessionState(documentKey,MediaKind.Photo);
+			return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSessionState(documentKey,Storage.Visibility.Visible);
 		}
 
         public void CloseSession()
 		{
-			nornedex.General.Forms.ConfiguredApplication.Instance.Store.CloseSession(documentKey);
+			nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.DropDocument(documentKey);
 		}
 
         public bool ValidateAllPaths()
@@ -367,7 +367,7 @@ namespace App
         
         public void RefreshFromContext(LocationActivity activity)
         {
-            bool result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.RefreshDocument(documentKey,WorkingDocument,BackupDocument);
+            bool result = nornedex.General.Forms.ConfiguredApplication.Instance.Store.SaveDocuments(documentKey,WorkingDocument,BackupDocument);
 
             ProcessAllNodes(activity);
         }
@@ -408,7 +408,7 @@ namespace App
                     allElementssFilled = false;
                 }else{
                     XmlNode settingNode = Configuration.SelectSingleNode(SchemaConstants.SettingText01 + StringDecoder.DecodeString(177845) );
-                    if (settingNode != null && IsTrueValue(settingNode.Value)){
+                    if (settingNode != null && nornedex.General.Utilities.Misc.ToBool(settingNode.Value)){
                         allElementssFilled = true;
                     }else if (!allowIncomplete){
                         allElementssFilled = false;
@@ -420,7 +420,7 @@ namespace App
                 // The entry is completed and the result shown only after every required element
                 // has processed successfully.
                 if (SaveAllNodes(activity)){
-                    ConfiguredApplication.theApp.Store.CompleteEntry(documentKey,isPartial,exportRunning,exportInitialized,isActive);
+                    ConfiguredApplication.theApp.Store.ConfigStore.SaveDocument(documentKey,isPartial,exportRunning,exportInitialized,isActive);
                     ShowSaveResult(showResult,activity);
                     return true;
                 }

@@ -71,21 +71,21 @@ namespace App
 					nornedex.General.Utilities.Misc.ToFileName( rootNode.Description);
 
 				
-				FileSetBuilder fileSet =new FileSetBuilder();
-				FileSetBuilder languageFiles=null;
+				Files.FileList fileSet =new Files.FileList();
+				Files.FileList languageFiles=null;
 				// The attribute test ignores case and a missing attribute reads as empty, so only
 				// "true" in any case adds the shared file and language files.
 				if(element.GetAttribute("IsFlowchart","").ToLower()=="true" )
 				{
-					fileSet.Add( OpenSharedFile(folderPath, element.GetAttribute(StringDecoder.DecodeString(178114)))  );
+					fileSet.MergeFrom( OpenSharedFile(folderPath, element.GetAttribute(StringDecoder.DecodeString(178114)))  );
 
 
-					languageFiles=nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetLanguageFiles(ContextId);
-					fileSet.Add( languageFiles  );
+					languageFiles=nornedex.General.Forms.ConfiguredApplication.Instance.Store.ExportPages(ContextId);
+					fileSet.MergeFrom( languageFiles  );
 				}
 				if(element.GetAttribute("IsExample","").ToLower()=="true" )
 				{
-					fileSet.Add( FindSharedFile(folderPath)  );
+					fileSet.MergeFrom( FindSharedFile(folderPath)  );
 				}
 
 				var allowedGroupList=new System.Collections.ArrayList();
@@ -141,7 +141,7 @@ namespace App
 				// The language files are released only after CanExportFile has used the file set.
 				if((object)languageFiles!=null)
 				{
-					languageFiles.Release();
+					languageFiles.DeleteFiles();
 				}
 
 
@@ -169,13 +169,21 @@ namespace App
 				}
 				return true;
 			}
+			/// <summary>
+			/// Whether the form's settings name the 5.11 version attribute, under which its
+			/// elements then carry their flowchart id.
+			/// </summary>
+			private bool UsesVersionAttribute()
+			{
+				return rootNode != null && rootNode.ReadAttribute("Version5.11") != null;
+			}
 			private bool ProcessItemElement(System.Xml.XmlElement element,bool force,LocationActivity activity)
 			{
 				var flowchartIdRead = GetPageId();
 				int flowchartIdLoad = -1;
 				if(flowchartIdRead != -1 )
 				{
-					int mappedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetMappedPageId(flowchartIdRead);
+					int mappedId = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(flowchartIdRead);
 					// Both -1 and 0 count as "no mapping", so the store's answer replaces the read
 					// ID only when it is a real ID.
 					if(mappedId != -1 && mappedId != 0 )
@@ -208,7 +216,7 @@ namespace App
 							if(ContextId2 != -1 )
 							{
 								nornedex.General.Forms.ConfiguredApplication.theApp.Store.ConfigStore.
-									Log("Set flowchartid in dataflow "+flowchartIdLoad.ToString()+": Already exit when load. id = "+ContextId2.ToString());
+									LogInfo("Set flowchartid in dataflow "+flowchartIdLoad.ToString()+": Already exit when load. id = "+ContextId2.ToString());
 							}
 						}
 					}
@@ -300,10 +308,10 @@ namespace App
 				{
 
 					var configEntry = nornedex.General.Forms.ConfiguredApplication.theApp.Store.
-						GetConfigEntry(ContextId2);
+						GetCacheItem(ContextId2);
 					if( configEntry != null )
 					{
-						if(force || nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.
+						if(force || nornedex.General.Forms.ConfiguredApplication.Instance.Store.
 							IsEntryCurrent(configEntry,Configuration.Index)  )
 						{
 

@@ -27,7 +27,7 @@ namespace App
                 {
                     // Keys are namespaced by the KeySearch prefix, and the stored value is the
                     // current context id.
-                    ConfiguredApplication.Instance.Store.SetKeyValue(
+                    ConfiguredApplication.Instance.Store.SetIntValue(
                         ConfiguredApplication.Instance.KeySearch + key,
                         ContextId2);
                 }
@@ -45,10 +45,10 @@ namespace App
                 {
                     // The link is cleared only while it still points at this context, so a key
                     // re-linked by another context keeps its value.
-                    if (ConfiguredApplication.Instance.Store.GetKeyValue(
+                    if (ConfiguredApplication.Instance.Store.GetIntValue(
                             ConfiguredApplication.Instance.KeySearch + key) == ContextId2)
                     {
-                        ConfiguredApplication.Instance.Store.SetKeyValue(
+                        ConfiguredApplication.Instance.Store.SetIntValue(
                             ConfiguredApplication.Instance.KeySearch + key, -1);
                     }
                 }
@@ -73,12 +73,12 @@ namespace App
         public bool BindPageIndex(XmlElement element, LocationActivity activity)
         {
             int value = -1;
-            int functionalRowId = ConfiguredApplication.Instance.Store.GetFunctionalRowId();
+            int functionalRowId = ConfiguredApplication.Instance.Store.GetLastId();
             // Without a functional row (id zero or below) no page index is bound and the step
             // fails.
             if (functionalRowId > 0)
             {
-                value = ConfiguredApplication.Instance.Store.GetPageIndex(functionalRowId);
+                value = ConfiguredApplication.Instance.Store.GetScalarById(functionalRowId);
                 ItemBase item = EvaluateScript(element, activity, -101, value);
                 // The flag triggers a second lookup keyed by the first result's identifier.
                 if (XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(180408), false))
@@ -146,7 +146,7 @@ namespace App
             return true;
         }
     
-        private bool CanExportFile(string fileName, ArrayList files, string sourcePath, string targetPath, FileSetBuilder builder, bool overwrite)
+        private bool CanExportFile(string fileName, ArrayList files, string sourcePath, string targetPath, Files.FileList builder, bool overwrite)
         {
             return false;
         }
@@ -198,7 +198,7 @@ namespace App
             writer.WriteValue(node, isAttribute, prefix, value);
         }
 
-        public FileSetBuilder FindSharedFile(string fileName)
+        public Files.FileList FindSharedFile(string fileName)
         {
             return null;
         }
@@ -301,7 +301,7 @@ namespace App
             global::System.Collections.ObjectModel.Collection<FileEntry> entries = null;
             if (result2 > 0)
             {
-                entries = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), result2);
+                entries = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), result2);
                 if (entries != null)
                 {
                     global::System.Collections.Generic.IEnumerator<FileEntry> enumerator = entries.GetEnumerator();
@@ -340,7 +340,7 @@ namespace App
             }
             // Only the first template entry is expanded and returned; any later entries under the
             // same result id are never read.
-            entries = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), result);
+            entries = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), result);
             if (entries != null)
             {
                 foreach (FileEntry current in entries)
@@ -374,7 +374,7 @@ namespace App
             return "";
         }
 
-        public FileSetBuilder OpenSharedFile(string fileName, string mode)
+        public Files.FileList OpenSharedFile(string fileName, string mode)
         {
             return null;
         }

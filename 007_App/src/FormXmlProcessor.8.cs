@@ -48,10 +48,10 @@ namespace App
 
 			string strKind = bArithField ? StringDecoder.DecodeString(181897) : StringDecoder.DecodeString(181866);
 			string strFirstValue = bArithField
-				? ConfiguredApplication.theApp.Store.GetSecondaryValue(Context.SecondaryId, StringDecoder.DecodeString(181961))
-				: ConfiguredApplication.theApp.Store.GetSourceValue(Context.SourceId, StringDecoder.DecodeString(181938));
-			string strSecondValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSourceValue(Context.SourceId, StringDecoder.DecodeString(181972));
-			string strThirdValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSourceValue(Context.SourceId, StringDecoder.DecodeString(181995));
+				? ConfiguredApplication.theApp.Store.GetRecordValue(Context.SecondaryId, StringDecoder.DecodeString(181961))
+				: ConfiguredApplication.theApp.Store.GetSettingValue(Context.SourceId, StringDecoder.DecodeString(181938));
+			string strSecondValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSettingValue(Context.SourceId, StringDecoder.DecodeString(181972));
+			string strThirdValue = bArithField ? "" : ConfiguredApplication.theApp.Store.GetSettingValue(Context.SourceId, StringDecoder.DecodeString(181995));
 
 			string strReport = strHeader;
 			strReport += StringDecoder.DecodeString(182018);
@@ -76,7 +76,7 @@ namespace App
 			strReport += string.Format(StringDecoder.DecodeString(182185), "", ReadValue(StringDecoder.DecodeString(182212), 0, -1));
 			strReport += StringDecoder.DecodeString(3888);
 
-			string strExtra = ConfiguredApplication.theApp.Store.GetSecondaryValue(Context.SecondaryId, StringDecoder.DecodeString(182227));
+			string strExtra = ConfiguredApplication.theApp.Store.GetRecordValue(Context.SecondaryId, StringDecoder.DecodeString(182227));
 			if (!string.IsNullOrEmpty(strExtra)) {
 				strReport += string.Format(StringDecoder.DecodeString(182244), strExtra);
 			}

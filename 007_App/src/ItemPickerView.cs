@@ -57,7 +57,7 @@ namespace App
                 {
                     // Registers this control as dependent on the combo field, so a change of
                     // selection there can reach this view.
-                    ConfiguredApplication.Instance.Store.RegisterDependency(comboSource, this);
+                    ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)comboSource, this);
                 }
             }
             showImages = GetBoolAttribute(StringDecoder.DecodeString(135051), false);
@@ -143,7 +143,7 @@ namespace App
             // Every file sent in one run carries the same tag taken from the clock ticks, so the
             // whole run can be grouped as one batch; a new click starts a new tag.
             batchTag = DateTime.Now.Ticks.ToString();
-            foreach (FileEntry item in ConfiguredApplication.Instance.Store.ConfigStore.GetPendingItems())
+            foreach (FileEntry item in ConfiguredApplication.Instance.Store.ConfigStore.GetEntries(false, false))
             {
                 // The optional filter keeps only pending files whose name contains it, ignoring
                 // case. Null or empty sends every pending item.
@@ -245,11 +245,11 @@ namespace App
                     if (Activity is XmlDocumentActivity)
                     {
                         foreach (FileEntry fileEntry in
-                            ((XmlDocumentActivity)Activity).HandlerContext.GetFiles(
+                            ((XmlDocumentActivity)Activity).HandlerContext.GetRecords(
                                 fileKey))
                             entries.Add(fileEntry, false);
                         foreach (FileEntry entry in
-                            ((XmlDocumentActivity)Activity).HandlerContext.GetFiles(fileKey,
+                            ((XmlDocumentActivity)Activity).HandlerContext.GetRecords(fileKey,
                                                                                                                                                                   false))
                         {
                             FileEntry linkedEntry = entry;
@@ -298,7 +298,7 @@ namespace App
                                 foreach (FileEntry entry in
                                     ConfiguredApplication.Instance
                                     .Store
-                                    .ConfigStore.GetFilesByKey(fileKey,
+                                    .GetFilesByKey(fileKey,
                                                                                                     workOrder.
                                                                                                         PrimaryKey))
                                     entries.Add(entry, false);
@@ -308,7 +308,7 @@ namespace App
                                 foreach (FileEntry entry in
                                     ConfiguredApplication.Instance
                                     .Store
-                                    .ConfigStore.GetFilesByKey(fileKey,
+                                    .GetFilesByKey(fileKey,
                                                                                                     workOrder.
                                                                                                         SecondaryKey))
                                     entries.Add(entry, false);
@@ -331,7 +331,7 @@ namespace App
                             foreach (FileEntry linkedEntry in
                                 ConfiguredApplication
                                     .Instance.Store
-                                    .ConfigStore.GetLinkedFiles(fileKey, (int)lastSelectedId))
+                                    .ConfigStore.MergeEntriesByName(fileKey, (int)lastSelectedId))
                             {
                                 // Same single overflow row as for document activities, but with
                                 // the unscaled bitmap and no click handler on the label.
@@ -427,7 +427,7 @@ namespace App
                             if (!limited.Contains(pair.Key)) continue;
                         if (!showImages)
                         {
-                            ButtonEx button = CreateButton(entry.Caption,
+                            ButtonEx button = CreateButton(entry.Description,
                                                                                                        OnItemClicked,
                                                                                                        View,
                                                                                                        true);

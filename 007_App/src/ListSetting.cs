@@ -6,6 +6,7 @@ using App;
 using nornedex.Android.UI;
 using nornedex.General.Forms;
 using Android.Graphics;
+using Storage;
 namespace App
 {
 	/// <summary>

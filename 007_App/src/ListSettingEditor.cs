@@ -38,14 +38,14 @@ namespace App
         // List -15 takes its id from the activity's template; list -3 parses it from the activity.
         // A failed parse leaves id at 0, which still passes the id check below.
         if ((Activity is XmlDocumentActivity) && (binding.ComboBox.ListIdInUse == -15))
-          id = ((XmlDocumentActivity)Activity).HandlerContext.Template.Id;
+          id = ((XmlDocumentActivity)Activity).HandlerContext.Context.SourceId;
         else if ((Activity is XmlDocumentActivity) && (binding.ComboBox.ListIdInUse == -3))
           int.TryParse( Activity.Extract( StringDecoder.DecodeString( 75099 ) ), out id );
 
         Collection<int> locationIds = ConfiguredApplication.Instance.GetLocationIds( Application.CurrentUser.UserId );
         // A negative id means no query, so the binding receives null.
         if (id >= 0)
-          return Application.Store.Lists.CreateListCommand( id, locationIds );
+          return Application.Store.ConfigStore.CreateInCommand( id, locationIds );
       }
       return null;
     }
@@ -115,7 +115,7 @@ namespace App
         string value = GetValue();
         if (!string.IsNullOrEmpty( value ))
         {
-          string text = Application.Store.LookupValue( value );
+          string text = Application.Store.GetValue( value );
           decimal amount;
           if (ViewHelpers.TryParseDecimal( text, out amount, null ))
             return amount;

@@ -91,7 +91,7 @@ namespace App
 								}
 							}
 
-							linkedCollectedData = ConfiguredApplication.theApp.Store.GetCollectedData(iCollectedDataPropertyID);
+							linkedCollectedData = ConfiguredApplication.theApp.Store.FindRecordById(iCollectedDataPropertyID);
 						}
 						else if (specialsCode == StringDecoder.DecodeString(104740))
 						{
@@ -110,11 +110,11 @@ namespace App
 								}
 							}
 
-							linkedCollectedData = ConfiguredApplication.theApp.Store.GetLinkedCollectedData(iCollectedDataPropertyID);
+							linkedCollectedData = ConfiguredApplication.theApp.Store.FindRecordById(iCollectedDataPropertyID);
 						}
 						else if (specialsCode == StringDecoder.DecodeString(104765))
 						{
-							linkedCollectedData = ConfiguredApplication.theApp.Store.GetCollectedDataByViewID(ConfiguredApplication.Instance.CurrentUser.UserId);
+							linkedCollectedData = ConfiguredApplication.theApp.Store.FindRecordById(ConfiguredApplication.Instance.CurrentUser.UserId);
 						}
 
 						if (linkedCollectedData != null)
@@ -137,9 +137,9 @@ namespace App
 							}
 							else
 							{
-								foreach (ConfigEntry CDProperty in ConfiguredApplication.theApp.Store.GetCollectedDataPropertiesByPropertyListID(propertyID))
+								foreach (ConfigEntry CDProperty in ConfiguredApplication.theApp.Store.GetEntries(propertyID))
 								{
-									int iIndex = ConfiguredApplication.theApp.Store.GetFormPropertyIndex(CDProperty.Id, specialsPieces[3], -1);
+									int iIndex = ConfiguredApplication.theApp.Store.GetItemInt(CDProperty.Id, specialsPieces[3], -1);
 									if (values.IndexOf(iIndex) == -1)
 									{
 										values.Add(iIndex);
@@ -174,7 +174,7 @@ namespace App
 				{
 					string[] ar = piece.Split(':');
 					string propertyName = ar[1];
-					string result = ConfiguredApplication.theApp.Store.GetPropertyDisplayFromSelectedPrecinctLayoutObject(
+					string result = ConfiguredApplication.theApp.Store.GetSetting(
 						ConfiguredApplication.Instance.CurrentUser.UserId, propertyName);
 					if (string.IsNullOrEmpty(result))
 					{
@@ -222,7 +222,7 @@ namespace App
 		{
 			if (!CachedPages.ContainsKey(listId))
 			{
-				CachedPages.Add(listId, ConfiguredApplication.Instance.Store.GetCollectedDataPropertiesByPropertyListID(listId));
+				CachedPages.Add(listId, ConfiguredApplication.Instance.Store.GetEntries(listId));
 			}
 			foreach (ConfigEntry entry in CachedPages[listId])
 			{

@@ -308,7 +308,7 @@ namespace App
 									// This expects the form "prefix:name" and throws if no ':' is
 									// present.
 									string fillInControlName = nodeAttributeNameOnContext.Split(':')[1];
-									return nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetAccumulatedFieldValuesFromAllInstances(fillInLayoutIndex, fillInControlName, 0);
+									return nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetItemInt(fillInLayoutIndex, fillInControlName, 0);
 								}
 								return 0;
 							}
@@ -446,7 +446,7 @@ namespace App
 													sourceDoc.AppendChild(sourceDocRoot);
 												}
 												XmlElement childIdEnt = sourceDoc.CreateElement(StringDecoder.DecodeString(63472));
-												childIdEnt.SetAttribute(StringDecoder.DecodeString(7156), nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetComponentIdVarname(compId));
+												childIdEnt.SetAttribute(StringDecoder.DecodeString(7156), nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordName(compId));
 												childIdEnt.SetAttribute(StringDecoder.DecodeString(136034), compId.ToString());
 												sourceDocRoot.AppendChild(childIdEnt);
 												needRecalcRowTotals = true;

@@ -126,25 +126,25 @@ namespace App
                 System.Collections.Hashtable values = new System.Collections.Hashtable();
                 // SourceId is parsed through its string form, so it must print as an integer or
                 // int.Parse throws.
-                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetEntry(int.Parse(this.Binding.ConfigId.ToString()));
+                CacheItem entry = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(int.Parse(this.Binding.ConfigId.ToString()));
                 if (entry != null)
                 {
                     string sourceType = this.Binding.SourceKind;
                     if (sourceType == StringDecoder.DecodeString(106168))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFormData(entry.FormId).Values;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.PrimaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(106203))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordData(entry.Name).Values;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.SecondaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(106238))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetItemData(entry.ItemId).Values;
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.FindRecordByGuid(entry.TertiaryKey).Properties;
                     }
                     else if (sourceType == StringDecoder.DecodeString(88913))
                     {
-                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetCacheValues(entry);
+                        values = nornedex.General.Forms.ConfiguredApplication.theApp.Store.ReadAttributes(entry);
                     }
                     // An unrecognised source type still expands, but against an empty table.
                     title = ComboBoxRow.ExpandTemplate(title, values, null);

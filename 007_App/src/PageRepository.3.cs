@@ -20,7 +20,7 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 		// columns are empty.
 		int sequence = -1;
 		DateTime dateTime = DateTime.MinValue;
-		using (SqliteCommand sqliteCommand = database.GetPageCommand(id))
+		using (SqliteCommand sqliteCommand = database.CreateSelectByIdCommand(id))
 		{
 			if (sqliteCommand != null)
 			{
@@ -66,15 +66,15 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 		}
 		// The setting is looked up for the current user with a default of false, so a missing
 		// setting means nothing is written.
-		if (ParseBoolValue(Convert.ToInt32(ConfiguredApplication.Instance.UserId), StringDecoder.DecodeString(73003), false))
+		if (GetBool(Convert.ToInt32(ConfiguredApplication.Instance.UserId), StringDecoder.DecodeString(73003), false))
 		{
 			// An existing page only has its text, date and mode updated. The other ids stay as
 			// they are stored.
-			if (database.PageExists(id))
+			if (database.RecordExists(id))
 			{
-				return database.UpdatePage(id, text, dateTime, mode);
+				return database.UpdateRecordPart(id, text, dateTime, mode);
 			}
-			return database.InsertPage(id, record.SourceId, sequence, record.SecondaryId, record.Timestamp, Convert.ToInt32(ConfiguredApplication.Instance.UserId), text, dateTime, mode);
+			return database.UpdateRecord(id, record.SourceId, sequence, record.SecondaryId, record.Timestamp, Convert.ToInt32(ConfiguredApplication.Instance.UserId), text, dateTime, mode);
 		}
 		return id;
 	}
@@ -141,7 +141,7 @@ public partial class PageRepository : IDocumentStore, IDocumentCache
 	{
 		// The value is an int, so only digits and an optional minus sign are joined into the query
 		// text.
-		return database.ExecuteCount(StringDecoder.DecodeString(73059) + value.ToString() + StringDecoder.DecodeString(73164)) > 0;
+		return database.Measure(StringDecoder.DecodeString(73059) + value.ToString() + StringDecoder.DecodeString(73164)) > 0;
 	}
 	/// <summary>
 	/// A null command counts 0 rows. A null filter counts every row read.

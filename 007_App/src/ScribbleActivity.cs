@@ -145,7 +145,7 @@ namespace App
 					68316 ) , "" ) ;
 			
 			var definitionIdText =
-				ConfiguredApplication . theApp . Store . GetClaimAttribute
+				ConfiguredApplication . theApp . Store.GetRecordValue
 					( claimId ,
 							StringDecoder . DecodeString ( 120157 ) ) ;
 				
@@ -819,7 +819,7 @@ namespace App
 			var baseFilePath =
 				Misc . CombinePath (
 					ConfiguredApplication . Instance . DataDirectory  ,
-						ConfiguredApplication . theApp . Store . GetLayerFilePath
+						ConfiguredApplication . theApp . Store.ResolveText
 							(
 								annotationDefinitionId , layer . Name
 							) ) ;
@@ -827,7 +827,7 @@ namespace App
 			var overlayFilePath =
 				Misc . CombinePath (
 					ConfiguredApplication . Instance . DataDirectory  ,
-						ConfiguredApplication . theApp . Store . GetLayerFilePath
+						ConfiguredApplication . theApp . Store.ResolveText
 							(
 								annotationDefinitionId , layer . Description
 							) ) ;
@@ -1583,7 +1583,7 @@ namespace App
 			badge . Draw ( canvas ) ;
 					
 			var claimReference =
-				ConfiguredApplication . theApp . Store . GetClaimReference ( claimId ) ;
+				ConfiguredApplication . theApp . Store . GetRecordName ( claimId ) ;
 
 			using
 				(
@@ -1642,7 +1642,7 @@ namespace App
 				badge . Draw ( canvas ) ;
 				
 				var claimReference =
-					ConfiguredApplication . theApp . Store . GetClaimReference ( claimId ) ;
+					ConfiguredApplication . theApp . Store . GetRecordName ( claimId ) ;
 
 				using
 					(

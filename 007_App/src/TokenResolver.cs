@@ -55,10 +55,10 @@ namespace App
 				string value = words.Length > 1 ? words[1] : "";
 				// A null processor gives -1 ids and empty Guids. Parent and item lookups then use
 				// the Guid overloads with Guid.Empty.
-				int parentId = processor == null ? -1 : processor.Context.ParentId;
-				int itemId = processor == null ? -1 : processor.Context.ItemId;
-				Guid parentGuid = processor == null ? Guid.Empty : processor.Context.ParentGuid;
-				Guid itemGuid = processor == null ? Guid.Empty : processor.Context.ItemGuid;
+				int parentId = processor == null ? -1 : processor.Context.SecondaryId;
+				int itemId = processor == null ? -1 : processor.Context.SourceId;
+				Guid parentGuid = processor == null ? Guid.Empty : processor.Context.SecondaryKey;
+				Guid itemGuid = processor == null ? Guid.Empty : processor.Context.PrimaryKey;
 				Initialize(src, value, parentId, itemId, parentGuid, itemGuid, activity, processor, index, groupIndex, -1, Guid.Empty);
 			}
 			
@@ -102,11 +102,11 @@ namespace App
                 // -1 means no numeric id was given, so the Guid lookup is used instead.
                 if (parentId != -1)
                 {
-                    Subject = ConfiguredApplication.Instance.Store.GetParentValue(parentId, expression);
+                    Subject = ConfiguredApplication.Instance.Store.GetRecordValue(parentId, expression);
                 }
                 else
                 {
-                    Subject = ConfiguredApplication.Instance.Store.GetParentValue(parentGuid, expression);
+                    Subject = ConfiguredApplication.Instance.Store.GetRecordValue(parentGuid, expression);
                 }
             }
             else if (conditionType == StringDecoder.DecodeString(62572))
@@ -124,7 +124,7 @@ namespace App
             else if (conditionType == StringDecoder.DecodeString(62712))
             {
                 Context = ProductCode.Code37;
-                Subject = ConfiguredApplication.Instance.Store.GetUserValue(ConfiguredApplication.Instance.CurrentUser.UserId, expression);
+                Subject = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, expression);
             }
             else if (conditionType == StringDecoder.DecodeString(62766) || conditionType == StringDecoder.DecodeString(62835) || conditionType == StringDecoder.DecodeString(62840) || conditionType == StringDecoder.DecodeString(62883))
             {
@@ -213,7 +213,7 @@ namespace App
                         int n = -1;
                         if (int.TryParse(fieldValue, out n))
                         {
-                            Subject = ConfiguredApplication.Instance.Store.GetListText(n);
+                            Subject = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                         }
                     }
                 }
@@ -414,7 +414,7 @@ namespace App
                                     int secondId = ViewHelpers.ParseIntOrDefault(parts[2], -1);
                                     if (secondId != -1)
                                     {
-                                        id = ConfiguredApplication.Instance.Store.ConfigStore.ResolveId(id, secondId);
+                                        id = ConfiguredApplication.Instance.Store.ConfigStore.ResolveMapping(id, secondId);
                                     }
                                 }
 
@@ -506,7 +506,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                         }
@@ -561,7 +561,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                         }
@@ -614,7 +614,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                             else
@@ -661,7 +661,7 @@ namespace App
                                 int n = -1;
                                 if (int.TryParse(fieldValue, out n))
                                 {
-                                    text = ConfiguredApplication.Instance.Store.GetListText(n);
+                                    text = ConfiguredApplication.Instance.Store.GetPageNameById(n);
                                 }
                             }
                             else
@@ -832,7 +832,7 @@ namespace App
             {
                 Context = ProductCode.Code55;
                 // This branch needs a processor with a Context, unlike the others.
-                Subject = DateFormatter.Format(processor.Context.Timestamp);
+                Subject = Misc.FormatDateTime(processor.Context.Timestamp);
             }
             else if (conditionType == StringDecoder.DecodeString(62922))
             {
@@ -854,13 +854,13 @@ namespace App
                 string setting = ConfiguredApplication.Instance.Store.GetRecordValue(recordId, prefix + StringDecoder.DecodeString(63551));
                 if (lowerBound == -1)
                 {
-                    int formId = processor != null && processor.Context != null ? processor.Context.ItemId : -1;
+                    int formId = processor != null && processor.Context != null ? processor.Context.SourceId : -1;
                     if (formId <= 0)
                     {
                         // With no form id from the processor, the form id is read from a field of
                         // the stored record.
-                        int recordKey = ConfiguredApplication.Instance.Store.FindRecordId(recordId.ToString());
-                        formId = ViewHelpers.ParseIntOrDefault(ConfiguredApplication.Instance.Store.GetRecordField(recordKey, StringDecoder.DecodeString(63562)), -1);
+                        int recordKey = ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(recordId.ToString());
+                        formId = ViewHelpers.ParseIntOrDefault(ConfiguredApplication.Instance.Store.GetRecordValue(recordKey, StringDecoder.DecodeString(63562)), -1);
                     }
 
                     if (formId > 0)

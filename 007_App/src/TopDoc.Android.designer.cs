@@ -86,7 +86,7 @@ namespace App
 
 			SetContentView (Loader.TabHostView);
 
-			int selectedTab = global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout);
+			int selectedTab = global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetIntValue (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout);
 			if (selectedTab != -1) {
 				if (selectedTab < Loader.TabSpecs.Count)
 					Loader.TabHostView.CurrentTab = selectedTab;
@@ -96,7 +96,7 @@ namespace App
 			ApplyPreferences ();
 			string documentAttributes = ResolveAssetPath (SchemaConstants.SettingText05);
 			global::System.Collections.Generic.Dictionary<string, string> dictAttributes = new global::System.Collections.Generic.Dictionary<string, string> ();
-			AttributeParser.Parse (dictAttributes, documentAttributes);
+			StyleParser.AddStyles (dictAttributes, documentAttributes);
 
 			if (dictAttributes.ContainsKey (StringDecoder.DecodeString (114922))) {
 				string tabBackgroundAsString = dictAttributes [StringDecoder.DecodeString (114922)];
@@ -139,8 +139,8 @@ namespace App
 			string attributes = ResolveAssetPath (SchemaConstants.SettingText05);
 			string value = XmlHelper.ReadAttribute (elemTabOrNext, SchemaConstants.SettingText05, "");
 			global::System.Collections.Generic.Dictionary<string, string> dictAttribs = new global::System.Collections.Generic.Dictionary<string, string> ();
-			AttributeParser.Parse (dictAttribs, attributes);
-			AttributeParser.Parse (dictAttribs, value);
+			StyleParser.AddStyles (dictAttribs, attributes);
+			StyleParser.AddStyles (dictAttribs, value);
 			string tabBackgroundAsString = null;
 			string indicatorBackgroundAsString = null;
 			if (dictAttribs.ContainsKey (StringDecoder.DecodeString (114922))) {
@@ -219,7 +219,7 @@ namespace App
 		{
 			base.OnPause ();
 			if (!IsSubDocMode) {
-				global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.TabHostView.CurrentTab);
+				global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.TabHostView.CurrentTab);
 				global::nornedex.General.Forms.ConfiguredApplication.theApp.SelectedIds = Bridge.GetSelectedIds ();
 			}
 		}
@@ -249,7 +249,7 @@ namespace App
 		private void OnTabChanged (object sender, global::Android.Widget.TabHost.TabChangeEventArgs e)
 		{
 			PersistDocument ();
-			global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetInt (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.TabHostView.CurrentTab);
+			global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.TabHostView.CurrentTab);
 			FormSection thisTop = CurrentTabPage;
 			if (thisTop != null) {
 				bool firstCollapseNeeded = true;

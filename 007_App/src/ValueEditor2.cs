@@ -28,7 +28,7 @@ namespace App
             this.MyForm = F;
             this.entry = entry;
             recursiveControl =
-                ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.IsFlagSet(StringDecoder.DecodeString(131059));
+                ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Configuration.IsFlagSet(StringDecoder.DecodeString(131059));
             cb = ViewHelpers.CreateCheckBox(MyForm.Activity);
             cb.Text = "";
             ViewHelpers.SetMinimumWidth(cb, Layout.CheckBoxWidth);
@@ -313,14 +313,14 @@ namespace App
             // The list selector is always built, even when no list id is configured; ListIdInUse
             // then holds -1 and the selector stays unfilled.
             ratioBar = ViewHelpers.CreateComboBoxWithFlag(MyForm.Activity, true);
-            int iListID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130937));
+            int iListID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130937));
             if (iListID != -1)
             {
-                ConfiguredApplication.theApp.Store.FillComboBox((nornedex.Android.UI.ComboBox)ratioBar, iListID, null, null, false, -1, false, null, null);
+                ConfiguredApplication.theApp.Store.BindItems((nornedex.Android.UI.ComboBox)ratioBar, iListID, null, null, false, -1, false, null, null);
             }
             ratioBar.ListIdInUse = iListID;
             ViewHelpers.LinkViews(ratioBar, cb);
-            int iSettingsID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Settings.ReadInt(StringDecoder.DecodeString(130966));
+            int iSettingsID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130966));
             // Attribute fields come only from a settings document with a positive id that can be
             // loaded; otherwise views stays null.
             if (iSettingsID > 0)
@@ -354,7 +354,7 @@ namespace App
                             // A missing list id falls back to -1, which is passed to FillComboBox
                             // as is.
                             int iComboListID = XmlHelper.GetIntAttribute(rel, StringDecoder.DecodeString(96558), -1);
-                            ConfiguredApplication.theApp.Store.FillComboBox((nornedex.Android.UI.ComboBox)thisView, iComboListID, null, null, false, -1, false, null, null);
+                            ConfiguredApplication.theApp.Store.BindItems((nornedex.Android.UI.ComboBox)thisView, iComboListID, null, null, false, -1, false, null, null);
                             ((ComboBoxEx)thisView).ListIdInUse = iComboListID;
                         }
                         // Attribute views are linked to the list selector, not to the checkbox,
