@@ -19,9 +19,9 @@ namespace Storage
     /// <summary>
     /// Some additional generic mutator methods for dictionarys
     /// </summary>
-    public class KeyValueParser
+    public class StyleParser
     {
-        public KeyValueParser()
+        public StyleParser()
         {
         }
         /// <summary>
@@ -29,7 +29,7 @@ namespace Storage
         /// </summary>
         /// <param name="values"></param>
         /// <param name="text"></param>
-        public static void ParseKeyValues(System.Collections.Generic.Dictionary<string, string> values, string text)
+        public static void AddStyles(System.Collections.Generic.Dictionary<string, string> values, string text)
         {
             if (!string.IsNullOrEmpty(text))
             {
@@ -116,6 +116,8 @@ namespace Storage
         public int Tag { get; set; }
         public int TemplateId { get; set; }
         public System.Guid TertiaryKey { get; set; }
+        public int PageIndex { get; set; }
+        public System.DateTime Created { get; set; }
         /// <summary>
         /// Retrieves the stored version from the document, if defined; otherwise -1.
         /// </summary>

@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using Android.Content;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using Storage;
 
 namespace App
 {
@@ -207,12 +208,12 @@ namespace App
             _hasDocumentOverride = false;
             int savedIndex = -1;
             ConfiguredApplication app = ConfiguredApplication.Instance;
-            int settingsId = app.Store.GetPageSettingsId(_pageId);
-            ListItemRecord item = app.Store.GetListItem(_pageId);
+            int settingsId = app.Store.GetRowCount(_pageId);
+            ListItemRecord item = app.Store.GetPageRecord(_pageId);
             if (item != null && item.Ordinal == 10)
             {
                 app.Store.RefreshListItem(_pageId);
-                item = app.Store.GetListItem(_pageId);
+                item = app.Store.GetPageRecord(_pageId);
             }
             // Storage must be prepared before either document is read from the store below.
             app.Store.PrepareStorage(Misc.GetStoragePath(app.DataDirectory), _pageId);
@@ -224,7 +225,7 @@ namespace App
             // document so the processor never shares nodes with the caller's tree.
             if (element == null)
             {
-                document = app.Store.LoadPageDocument(_pageId);
+                document = app.Store.LoadDocument(_pageId);
             }
             else
             {
@@ -240,7 +241,7 @@ namespace App
             if (savedDocument != null)
             {
                 document = savedDocument;
-                savedIndex = app.Store.GetSavedPageIndex(_pageId);
+                savedIndex = app.Store.GetVersion(_pageId);
                 _hasDocumentOverride = true;
             }
 
@@ -278,7 +279,7 @@ namespace App
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(139376) + _pageId.ToString());
             // A page without settings (-1) is ignored. The state is updated but no screen opens
             // and the lock is left as it was.
-            if (ConfiguredApplication.theApp.Store.GetPageSettingsId(_pageId) == -1)
+            if (ConfiguredApplication.theApp.Store.GetRowCount(_pageId) == -1)
                 return;
 
             int savedIndex = LoadProcessor(element);
@@ -405,7 +406,7 @@ namespace App
             if (result.Kind != default(ScoringStage) && result.Kind != ScoringStage.Stage2)
             {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(139753) + _pageId.ToString());
-                ConfiguredApplication.Instance.Store.ClosePage(pageId, false, DisplayMode2.Released);
+                ConfiguredApplication.Instance.Store.UpdateDocumentState(pageId, false, DisplayMode2.Released);
                 return;
             }
 
@@ -413,7 +414,7 @@ namespace App
             processor.WorkingDocument = result.Value as XmlDocument;
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(140011) + _isCached.ToString());
             // The page is closed before linking, so the cached link points at the closed page.
-            ConfiguredApplication.Instance.Store.ClosePage(pageId, _isCached, DisplayMode2.Released);
+            ConfiguredApplication.Instance.Store.UpdateDocumentState(pageId, _isCached, DisplayMode2.Released);
 
             if (_isCached)
             {
@@ -466,7 +467,7 @@ namespace App
                     else if (_abandonOnCancel && _pageChanged)
                     {
                         ConfiguredApplication.Instance.SetNuggetState(_pageId, DisplayMode2.Discarded);
-                        ConfiguredApplication.Instance.Store.ClosePage(_pageId, false, DisplayMode2.Discarded);
+                        ConfiguredApplication.Instance.Store.UpdateDocumentState(_pageId, false, DisplayMode2.Discarded);
                         _state = ActivationState.Abandoned;
                     }
                     else if (_processor != null && _processor.ChildCount == 1 && _processor.Configuration.IsFeatured())
@@ -578,7 +579,7 @@ namespace App
             ConfiguredApplication app = ConfiguredApplication.Instance;
             // A marker attribute on the page definition blocks the TrySave paths, but not a save
             // of an existing record.
-            if (app.Store.GetAttributeValue(app.Store.GetPageInfo(_processor.ContextId2).Definition, StringDecoder.DecodeString(112747)) == StringDecoder.DecodeString(9280))
+            if (app.Store.GetRecordValue(_processor.ContextId2, StringDecoder.DecodeString(112747)) == StringDecoder.DecodeString(9280))
                 skipSave = true;
 
             if (result.Kind == ScoringStage.Stage2)

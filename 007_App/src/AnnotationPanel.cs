@@ -89,7 +89,7 @@ namespace App {
 
                 // A job with an empty value for this field is stopped here, before any records are
                 // copied or a screen is started.
-                if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.Store.LookupJobField(performCount, StringDecoder.DecodeString(120157)))){
+                if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordValue(performCount, StringDecoder.DecodeString(120157)))){
                     Activity.ShowDialog(StringDecoder.DecodeString(132891));
                     return;
 				}
@@ -103,7 +103,7 @@ namespace App {
 				}
 
 				// The bool flag tells the detail screen whether delivery records were copied.
-				Application.StartDetailActivity(Activity, "", performCount, Layout.Key, Name, CountPreviousSiblings(), Root.Level, withDeliveryRecords);
+				Application.StartDetailActivity(Activity, "", performCount, Layout.ContextId, Name, CountPreviousSiblings(), Root.Level, withDeliveryRecords);
 
 				return;
 			}
@@ -141,7 +141,7 @@ namespace App {
 			nornedex.General.Forms.ConfiguredApplication.theApp.LayeredResults.InitialiseLayeredAnnotationResult(element, Layout.FindElement(StringDecoder.DecodeString(133142)), Layout.FindElement(StringDecoder.DecodeString(119763)),
 			                                                                                                       Layout.FindElement(StringDecoder.DecodeString(133179)), Layout.FindElement(StringDecoder.DecodeString(133220)),
 			                                                                                                       Layout.FindElement(StringDecoder.DecodeString(133265)), Layout.FindElement(StringDecoder.DecodeString(133300)),
-			                                                                                                       Layout.Settings.Mode, Layout.FindElement(StringDecoder.DecodeString(133329)), backColor, Layout.FindElement(StringDecoder.DecodeString(133344)));
+			                                                                                                       Layout.Configuration.Index, Layout.FindElement(StringDecoder.DecodeString(133329)), backColor, Layout.FindElement(StringDecoder.DecodeString(133344)));
 
 			RedrawCostSummary(); //repaint cost
 
@@ -352,7 +352,7 @@ namespace App {
 			}
 
 			bool layered = false;
-			using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateFormNameCommand(key)) {
+			using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateSelectByIdCommand(key)) {
 				using (Mono.Data.Sqlite.SqliteDataReader reader = command.ExecuteReader()) {
 					while (reader.Read()) {
 						string applicationFormNameWithskey = reader[StringDecoder.DecodeString(109328)] != System.DBNull.Value ? (string)reader[StringDecoder.DecodeString(109328)] : "";

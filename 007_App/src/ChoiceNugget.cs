@@ -40,7 +40,7 @@ namespace App
 
 		private static int PassId = 384;
 
-		private static readonly EntryList ChoiceEntries = ConfiguredApplication.Instance.Store.GetEntryList(ChoiceNugget.EntryListId);
+		private static readonly EntryList ChoiceEntries = ConfiguredApplication.Instance.Store.GetEntries(ChoiceNugget.EntryListId);
 
 		private TextBoxItem partialItems;
 
@@ -485,7 +485,7 @@ namespace App
 			// The box is focused after Rebind so that it is already attached. The menu item is
 			// disabled so a second box cannot replace this one.
 			this.commentBox.Focus();
-			((MenuItem)sender).IsEnabled = false;
+			((MenuItem)sender).Enabled = false;
 		}
 
 		private void OnCollectionChanged(object sender, EventArgs e)
@@ -660,7 +660,7 @@ namespace App
 		/// </summary>
 		private TextPair CheckAnnotations(ViewItemCollection collection)
 		{
-			if (((XmlDocumentActivity)this.Activity).HandlerContext.Settings.IsSet(StringDecoder.DecodeString(131059)))
+			if (((XmlDocumentActivity)this.Activity).HandlerContext.Configuration.IsFlagSet(StringDecoder.DecodeString(131059)))
 			{
 				using (IEnumerator<ValueEditor2> enumerator = collection.GetEnumerator())
 				{

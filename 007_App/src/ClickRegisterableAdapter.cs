@@ -505,7 +505,7 @@ namespace App
 										if (XmlHelper.GetBoolAttribute(CellNode, StringDecoder.DecodeString(141010), false))
 										{
 											Guid ReferenceId = Guid.Empty;
-											List<Guid> References = ConfiguredApplication.Instance.Store.ConfigStore.FindDocuments(int.Parse(item.Tag.ToString()), TemplateId);
+											List<Guid> References = ConfiguredApplication.Instance.Store.ConfigStore.SelectIds(int.Parse(item.Tag.ToString()), TemplateId);
 											if ((References != null) && (References.Count > 0))
 											{
 												ReferenceId = References[0];
@@ -558,7 +558,7 @@ namespace App
 											// the refresh.
 											StateElement.SetAttribute(StringDecoder.DecodeString(75158), StringDecoder.DecodeString(9280));
 											item.Enabled = false;
-											ConfiguredApplication.Instance.Store.SaveDocumentXml(DocumentId, StartDocument.OuterXml);
+											ConfiguredApplication.Instance.Store.SaveText(DocumentId, StartDocument.OuterXml);
 											if (_form.Context is WorkOrderActivity)
 											{
 												RestoreSortState(position);
@@ -624,7 +624,7 @@ namespace App
 											string ImageKey = AnnotationImages.SecondaryTag;
 											int DocumentId = (item.Tag is int) ? (int)item.Tag : -1;
 											Guid DocumentGuid = (item.Tag is Guid) ? (Guid)item.Tag : Guid.Empty;
-											Guid ImageId = AnnotationImages.ResolveCachedGuid((DocumentId > 0) ? ConfiguredApplication.Instance.Store.GetDocumentName(DocumentId) : ConfiguredApplication.Instance.Store.GetDocumentName(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
+											Guid ImageId = AnnotationImages.ResolveCachedGuid((DocumentId > 0) ? ConfiguredApplication.Instance.Store.FindRecordById(DocumentId) : ConfiguredApplication.Instance.Store.FindRecordByGuid(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
 											string ImagePath = FindImagePath(_AnnotationSource, ImageId);
 											if (!string.IsNullOrEmpty(ImagePath))
 											{
@@ -639,7 +639,7 @@ namespace App
 										int DocumentId = (item.Tag is int) ? (int)item.Tag : -1;
 										if (DocumentId != -1)
 										{
-											Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), DocumentId);
+											Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), DocumentId);
 											if (Files != null)
 											{
 												foreach (FileEntry file in Files)
@@ -663,7 +663,7 @@ namespace App
 										// view produced for this cell.
 										View StyledView = RowViews[RowViews.Count - 1];
 										Dictionary<string, string> Styles = new Dictionary<string, string>();
-										StyleParser.Parse(Styles, Style);
+										StyleParser.AddStyles(Styles, Style);
 										ControlNode.LayoutMargins Margins = new ControlNode.LayoutMargins(100F, 0F);
 										_form.Item.ApplyStyles(StyledView, Styles, "", Margins);
 									}
@@ -841,7 +841,7 @@ namespace App
 				{
 					return;
 				}
-				ConfiguredApplication.Instance.Store.DeleteItem(_PendingDelete, 2, StringDecoder.DecodeString(104053));
+				ConfiguredApplication.Instance.Store.SetTemplateFlag(_PendingDelete, 2, StringDecoder.DecodeString(104053));
 				_GridView.Items.Remove(_PendingDelete);
 				_PendingDelete = null;
 				RefreshAdapter();
@@ -860,7 +860,7 @@ namespace App
 			}
 			if (item.Tag is int)
 			{
-				return ConfiguredApplication.Instance.Store.GetDocumentGuid((int)item.Tag) != Guid.Empty;
+				return ConfiguredApplication.Instance.Store.GetPageGuid((int)item.Tag) != Guid.Empty;
 			}
 			return false;
 		}
@@ -960,7 +960,7 @@ namespace App
 			// The document is reparsed from its root element, which drops everything outside that
 			// element before it is stored.
 			processor.WorkingDocument.InnerXml = processor.WorkingDocument.DocumentElement.OuterXml;
-			ConfiguredApplication.Instance.Store.StoreDocument(DocumentId, processor.WorkingDocument, null);
+			ConfiguredApplication.Instance.Store.SaveDocuments(DocumentId, processor.WorkingDocument, null);
 		}
 
 		private View AddSelectionView(LinearLayout layout, ItemGroup.SelectionEntry entry, int position, bool AsCheckBox)
@@ -1024,7 +1024,7 @@ namespace App
 		{
 			foreach (ConfigEntry entry in source)
 			{
-				Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Id);
+				Collection<FileEntry> Files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.Id);
 				if (Files != null)
 				{
 					foreach (FileEntry file in Files)
@@ -1671,7 +1671,7 @@ namespace App
 			// must be an int here, or the cast throws.
 			if (!(_GridView.Items[position] is SortableItem))
 			{
-				ConfiguredApplication.Instance.Store.UpdateTitle((int)_GridView.Items[position].Tag, NewTitle);
+				ConfiguredApplication.Instance.Store.UpdateName((int)_GridView.Items[position].Tag, NewTitle);
 			}
 			_GridView.Items[position].Title = NewTitle;
 			if (position != NewPosition)
@@ -1698,7 +1698,7 @@ namespace App
 			ViewHelpers.LogInfo(string.Format(StringDecoder.DecodeString(142093), OldTitle, NewTitle));
 			if (!(_GridView.Items[position] is SortableItem))
 			{
-				ConfiguredApplication.Instance.Store.UpdateTitle((int)_GridView.Items[position].Tag, NewTitle);
+				ConfiguredApplication.Instance.Store.UpdateName((int)_GridView.Items[position].Tag, NewTitle);
 			}
 			_GridView.Items[position].Title = NewTitle;
 			if (position != NewPosition)

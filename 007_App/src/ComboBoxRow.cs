@@ -142,7 +142,7 @@ namespace App
                         string ix22 = val.Substring(StringDecoder.DecodeString(113819).Length);
                         if (!string.IsNullOrEmpty(ix22))
                         {
-                            sb.Append(ConfiguredApplication.Instance.Store.GetUserSetting(ConfiguredApplication.Instance.CurrentUser.UserId, ix22));
+                            sb.Append(ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, ix22));
                         }
                     }
                     else
@@ -187,12 +187,12 @@ namespace App
                                 {
                                     if (val.StartsWith(StringDecoder.DecodeString(109557)))
                                     {
-                                        string tv = ConfiguredApplication.theApp.Store.GetItemDescription(cValueInt);
+                                        string tv = ConfiguredApplication.theApp.Store.GetRecordDescription(cValueInt);
                                         sb.Append(tv);
                                     }
                                     else
                                     {
-                                        string tv = ConfiguredApplication.theApp.Store.GetItemName(cValueInt);
+                                        string tv = ConfiguredApplication.theApp.Store.GetRecordName(cValueInt);
                                         sb.Append(tv);
                                     }
                                 }
@@ -253,9 +253,9 @@ namespace App
                 else if (val == StringDecoder.DecodeString(113861))
                     value = StringDecoder.DecodeString(59);
                 else if (val == StringDecoder.DecodeString(113878))
-                    value = ConfiguredApplication.Instance.Store.GetUserSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
+                    value = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114291));
                 else if (val == StringDecoder.DecodeString(114259))
-                    value = ConfiguredApplication.Instance.Store.GetUserSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
+                    value = ConfiguredApplication.Instance.Store.GetSetting(ConfiguredApplication.Instance.CurrentUser.UserId, StringDecoder.DecodeString(114308));
 
                 // Empty and null values are skipped, so they add nothing to the output.
                 if (!string.IsNullOrEmpty(value)) sb.Append(value);
@@ -326,14 +326,14 @@ namespace App
                     // An unparseable id gives -1, which leaves the item null, so the caption is
                     // cleared without any lookup.
                     if (bIsA)
-                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.theApp.Store.GetAsset(sComboValueAsInt) : null;
+                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.theApp.Store.FindRecordById(sComboValueAsInt) : null;
                     else
-                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.Instance.Store.FindItem(sComboValueAsInt) : null;
+                        zcurrentitem = sComboValueAsInt != -1 ? ConfiguredApplication.Instance.Store.FindRecordById(sComboValueAsInt) : null;
                 }
                 else
                 {
                     Guid sComboValueAsGuid = new Guid(sComboValue);
-                    zcurrentitem = ConfiguredApplication.Instance.Store.FindItem(sComboValueAsGuid);
+                    zcurrentitem = ConfiguredApplication.Instance.Store.FindRecordByGuid(sComboValueAsGuid);
                 }
             }
             // The height is taken before rebinding; a row that has never been laid out (height 0)

@@ -44,9 +44,9 @@ namespace App
             // provider is available; otherwise the field starts unbound.
             if (DocumentActivity != null)
             {
-                if (DocumentActivity.HandlerContext.DataProvider.IsAvailable)
+                if (DocumentActivity.HandlerContext.Configuration.HasCredentials)
                 {
-                    fieldRow.DataSource = DocumentActivity.HandlerContext.DataProvider.GetDataSource();
+                    fieldRow.DataSource = DocumentActivity.HandlerContext.Configuration.GetCredentials();
                 }
             }
 

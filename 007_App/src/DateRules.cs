@@ -1,6 +1,7 @@
 using System;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
+using Storage;
 
 namespace App
 {
@@ -26,7 +27,7 @@ namespace App
             if (!skipStatus)
             {
                 var status =
-                    ConfiguredApplication.Instance.Store.GetIntValue(ownerId,
+                    ConfiguredApplication.Instance.Store.GetSettingInt(ownerId,
                         key + StringDecoder.DecodeString(62385), -1);
                 // A missing status reads as -1 and is treated like 594804, so the interval checks
                 // run. 594805 always blocks and 594806 also falls through. Any other saved status
@@ -43,7 +44,7 @@ namespace App
             }
 
             var unit = intervalFieldId > 0
-                ? ConfiguredApplication.Instance.Store.GetStringValue(intervalFieldId, StringDecoder.DecodeString(62404))
+                ? ConfiguredApplication.Instance.Store.GetItemValue(intervalFieldId, StringDecoder.DecodeString(62404))
                 : "";
             // Half-yearly and quarterly are turned into the month unit with the count multiplied,
             // e.g. a count of 2 quarters becomes 6 months.

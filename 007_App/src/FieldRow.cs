@@ -13,7 +13,7 @@ namespace App
     public  class FieldRow : DocumentField
     {
         private ActionButton imageButton;
-        private Credentials dataSource;
+        private System.Net.NetworkCredential dataSource;
         private Button sideButton;
         private bool isSelected;
         private string imagePath;
@@ -81,7 +81,7 @@ namespace App
                 return imageButton.Top;
             }
        	}
-       	public Credentials DataSource
+       	public System.Net.NetworkCredential DataSource
        	{
        	    set
        	    {

@@ -259,11 +259,11 @@ namespace App
                 if (!string.IsNullOrEmpty(sourceValue.ToString()))
                 {
                     if (int.TryParse(sourceValue.ToString(), out recordId))
-                        record = ConfiguredApplication.Instance.Store.GetAsset(recordId);
+                        record = ConfiguredApplication.Instance.Store.FindRecordById(recordId);
                     else if (!string.IsNullOrEmpty(sourceValue.ToString()))
                     {
                         if (Guid.TryParse(sourceValue.ToString(), out recordGuid))
-                            record = ConfiguredApplication.Instance.Store.GetAsset(recordGuid);
+                            record = ConfiguredApplication.Instance.Store.FindRecordByGuid(recordGuid);
                     }
                 }
 
@@ -364,7 +364,7 @@ namespace App
             var styles = new Dictionary<string, string>();
             var style = XmlHelper.ReadAttribute(element, StringDecoder.DecodeString(694));
             if (!string.IsNullOrEmpty(style))
-                StyleParser.ParseInto(styles, style);
+                StyleParser.AddStyles(styles, style);
 
             var listId = GetItemListId(element);
             EntryList items = null;
@@ -983,7 +983,7 @@ namespace App
             Arrange();
             string stylePath = Activity.ResolveAssetPath(SchemaConstants.SettingText05);
             var styles = new Dictionary<string, string>();
-            StyleParser.ParseInto(styles, stylePath);
+            StyleParser.AddStyles(styles, stylePath);
             // A background colour, if one is set, is applied to the whole container tree.
             // ParseColor throws on text it cannot read.
             if (styles.ContainsKey(StringDecoder.DecodeString(114922)))
@@ -1366,7 +1366,7 @@ namespace App
                 }
 
             }
-            if (Layout.Configuration.IsCompactMode() == true)
+            if (Layout.Configuration.IsHidden() == true)
             {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(162347));
                 return false;

@@ -11,9 +11,9 @@ namespace App
     {
         public enum SectionStatus
         {
-            Pending = 1,
-            Active = 2,
-            Completed = 3
+            Empty = 1,
+            Invalid = 2,
+            Valid = 3
         }
 
 
@@ -22,7 +22,7 @@ namespace App
             // Loads the whole stored settings document on every call, so a loop of reads parses
             // the same XML again each time.
             var settingsXml = nornedex.General.Forms.ConfiguredApplication.Instance
-                .Store.GetSetting(
+                .Store.GetValue(
                     nornedex.General.Forms.ConfiguredApplication.Instance.KeyHelp);
             System.Xml.XmlDocument settingsDocument = null;
             // On a null or empty stored value the document stays null and the lookup below gets
@@ -105,11 +105,11 @@ namespace App
             if (live)
                 return
                     nornedex.General.Forms.ConfiguredApplication.Instance
-                        .Store.ConfigStore.LoadRecords(
+                        .Store.ConfigStore.MergeEntriesByName(
                             recordType, ownerId);
             return
                 nornedex.General.Forms.ConfiguredApplication.Instance.Store.
-                    ConfigStore.LoadStoredRecords(recordType,
+                    ConfigStore.GetEntriesByName(recordType,
                         ownerId);
         }
         /// <summary>
@@ -144,13 +144,13 @@ namespace App
         {
             return
                 nornedex.General.Forms.ConfiguredApplication.Instance.Store.
-                    ConfigStore.LoadRecords(recordType,
+                    ConfigStore.MergeEntriesByName(recordType,
                         ownerId);
         }
 
         internal void ResetSession()
         {
-            nornedex.General.Forms.ConfiguredApplication.theApp.Store.ResetSession(
+            nornedex.General.Forms.ConfiguredApplication.theApp.Store.ConfigStore.DropDocument(
                 ContextId);
         }
 
@@ -225,7 +225,7 @@ namespace App
                     {
                         var removed = element.ParentNode.RemoveChild(element);
                         nornedex.General.Forms.ConfiguredApplication.Instance.Store
-                            .RemoveEntry(ContextId, name, recordId);
+                            .RemoveEntry(recordId);
                     }
                 }
             }

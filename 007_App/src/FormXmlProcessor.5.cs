@@ -8,6 +8,7 @@ using System.Text;
 using System.Data.Common;
 using Mono.Data.Sqlite;
 using App.Configuration;
+using Storage;
 
 namespace App
 {

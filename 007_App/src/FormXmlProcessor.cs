@@ -73,7 +73,7 @@ namespace App {
         public FormXmlProcessor(System.Guid key) {
             documentKey = key;
             document = nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadWorkingDocument(key);
-            rootNode = SettingsDocument2.FromId(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSettingsId(key));
+            rootNode = SettingsDocument2.FromId(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRowCount(key));
         }
         
         public static char[] Delimiters = new char[] {
@@ -183,7 +183,7 @@ namespace App {
             get {
                 // -1 from the store means this document has no context. BaseDocument and
                 // LayoutDocument branch on that value.
-                return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetContextId(this.ContextId);
+                return nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetIdByGuid(this.ContextId);
             }
         }
         
@@ -220,7 +220,7 @@ namespace App {
                     else {
                         this.cachedDocument = nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadResourceDocument(this.documentKey);
                         if ((this.cachedDocument == null)) {
-                            string xml = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting((nornedex.General.Forms.ConfiguredApplication.Instance.KeyHelp + this.Configuration.Index.ToString()));
+                            string xml = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue((nornedex.General.Forms.ConfiguredApplication.Instance.KeyHelp + this.Configuration.Index.ToString()));
                             if ((string.IsNullOrEmpty(xml) == false)) {
                                 this.cachedDocument = new XmlDocument();
                                 this.cachedDocument.XmlResolver = null;
@@ -287,7 +287,7 @@ namespace App {
         public ListItemRecord Context {
             get {
                 if ((this.validationState == null)) {
-                    this.validationState = nornedex.General.Forms.ConfiguredApplication.Instance.Store.LoadListItemRecord(this.documentKey);
+                    this.validationState = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPageRecord(this.documentKey);
                 }
                 return this.validationState;
             }
@@ -376,7 +376,7 @@ namespace App {
                         // A record number other than -1 expands into one check per stored config
                         // entry. Each check gets that entry's value and index, so a single element
                         // can yield several results.
-                        foreach (ConfigEntry ac in nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetConfigEntries(recNum)) {
+                        foreach (ConfigEntry ac in nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(recNum)) {
                             DelimitedList tempRetVal2 = this.BuildValidationResult(myElem, checkRequired, tab, collectAll, ac.Name, ac.Id);
                             if ((tempRetVal2.IsQuoted == false)) {
                                 retVal.IsQuoted = false;

@@ -60,7 +60,7 @@ namespace App
 
     public void ResetIndex(bool themeChanged)
     {
-      browserType_ = ConfiguredApplication.Instance.Store.GetCurrentPageIndex();
+      browserType_ = ConfiguredApplication.Instance.Store.GetCounter();
       RenderPage(browserType_, themeChanged);
     }
 
@@ -199,7 +199,7 @@ namespace App
                     switch (direction)
                     {
                       case Direction.None:
-                        countCommand = ConfiguredApplication.Instance.Store.CreateListCommand(null);
+                        countCommand = ConfiguredApplication.Instance.Store.ConfigStore.CreateSelectByIdsCommand(null);
                         break;
                       case Direction.Ascending:
                         {
@@ -211,7 +211,7 @@ namespace App
                         break;
                       case Direction.Both:
                       case Direction.Random:
-                        countCommand = ConfiguredApplication.Instance.Store.CreateActivityCommand();
+                        countCommand = ConfiguredApplication.Instance.Store.ConfigStore.CreateCountCommand();
                         // Activity counts use their own row filter, which then takes precedence
                         // over the id filter below.
                         rowFilter = new ComboChangeHandler(WorkOrderActivity.IsRowActive);
@@ -235,7 +235,7 @@ namespace App
                     }
                     else if (countCommand != null)
                     {
-                      count = ConfiguredApplication.Instance.Store.CountRows(countCommand, rowFilter);
+                      count = ConfiguredApplication.Instance.Store.CountMatchingRows(countCommand, rowFilter);
                     }
                   }
                 }
@@ -245,7 +245,7 @@ namespace App
                 // This badge image always shows a badge, even when its count is zero.
                 if (badgeImage == StringDecoder.DecodeString(173140))
                 {
-                  count = Application.Store.GetBadgeCount();
+                  count = Application.Store.GetPendingCount();
                   forceBadge = true;
                 }
                 if (count > 0 || forceBadge)
@@ -319,12 +319,12 @@ namespace App
       if (browserType_ == 0)
       {
         RemoveGeneratedNodes(root);
-        List<int> tableIds = ConfiguredApplication.Instance.Store.GetTableIds();
+        List<int> tableIds = ConfiguredApplication.Instance.Store.GetAllIds();
         Dictionary<int, int> priorities = new Dictionary<int, int>();
         foreach (int tableId in tableIds)
         {
           // Tables without a priority setting get 100000.
-          priorities.Add(tableId, ConfiguredApplication.Instance.Store.ConfigStore.GetIntSetting(tableId, StringDecoder.DecodeString(173639), 100000));
+          priorities.Add(tableId, ConfiguredApplication.Instance.Store.ConfigStore.GetPageInt(tableId, StringDecoder.DecodeString(173639), 100000));
         }
         LookupComparer priorityComparer = new LookupComparer(tableIds, priorities);
         // Sorted by priority and then reversed. Each new table node is inserted right after the
@@ -431,14 +431,14 @@ namespace App
           List<string> keys = new List<string>();
           Dictionary<string, XmlElement> menuNodes = new Dictionary<string, XmlElement>();
           Collection<int> ids = GetMatchingIds(node);
-          MenuItemList menuItems = ConfiguredApplication.Instance.Store.GetMenuItems(source);
+          MenuItemList menuItems = ConfiguredApplication.Instance.Store.CreateMenu(source);
           if (menuItems != null)
           {
             foreach (MenuItem menuItem in menuItems)
             {
-              if (!string.IsNullOrEmpty(menuItem.Name))
+              if (!string.IsNullOrEmpty(menuItem.Text))
               {
-                AddMenuNode(node, source, menuItem.Name, menuNodes, keys, -1, tableTemplate, menuItem.Key);
+                AddMenuNode(node, source, menuItem.Text, menuNodes, keys, -1, tableTemplate, menuItem.Key);
               }
             }
           }
@@ -476,7 +476,7 @@ namespace App
             {
               foreach (ConfigEntry entry in entries)
               {
-                string childValue = Application.Store.GetEntryValue(entry.Id, StringDecoder.DecodeString(168300));
+                string childValue = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(168300));
                 int childId = -1;
                 // A failed parse leaves childId at 0, so the entry falls to the file branch.
                 int.TryParse(childValue, out childId);
@@ -489,7 +489,7 @@ namespace App
                 }
                 else
                 {
-                  Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Id);
+                  Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.Id);
                   if (files != null)
                   {
                     foreach (FileEntry file in files)
@@ -523,12 +523,12 @@ namespace App
               string entryName = XmlHelper.ReadAttribute(node, StringDecoder.DecodeString(174388), "");
               if (!string.IsNullOrEmpty(entryName))
               {
-                entryId = ConfiguredApplication.Instance.Store.FindEntryId(entryName);
+                entryId = ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(entryName);
                 level = XmlHelper.GetIntAttribute(node, StringDecoder.DecodeString(151595), level);
               }
               else
               {
-                entryId = ConfiguredApplication.Instance.Store.GetRootEntryId();
+                entryId = ConfiguredApplication.Instance.Store.GetMinId();
               }
             }
             if (entryId > 0)
@@ -552,9 +552,9 @@ namespace App
           string titlePath = XmlHelper.ReadAttribute(node, StringDecoder.DecodeString(174434), null);
           foreach (int id in GetMatchingIds(node))
           {
-            CacheItem cacheItem = ConfiguredApplication.Instance.Store.ConfigStore.GetCacheItem(id);
+            CacheItem cacheItem = ConfiguredApplication.Instance.Store.ConfigStore.GetPageRecord(id);
             int fileNumber = 1;
-            Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetAttachments(id);
+            Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetChildEntries(id);
             if (files != null)
             {
               foreach (FileEntry file in files)
@@ -601,7 +601,7 @@ namespace App
             bool includeAll = XmlHelper.GetBoolAttribute(node, StringDecoder.DecodeString(147139), false);
             // Unless includeAll is set, an extra condition is inserted into the query.
             string query = string.Format(StringDecoder.DecodeString(174507), !includeAll ? StringDecoder.DecodeString(174608) : "");
-            EntryList entries = ConfiguredApplication.Instance.Store.QueryEntries(StringDecoder.DecodeString(174615), query);
+            EntryList entries = ConfiguredApplication.Instance.Store.SearchPages(StringDecoder.DecodeString(174615), query);
             // Level -1 creates no list tiles and only the default range tile, because AddListNodes
             // needs at least 30000.
             int level = XmlHelper.GetIntAttribute(node, StringDecoder.DecodeString(151595), -1);
@@ -669,9 +669,9 @@ namespace App
     {
       foreach (int id in ids)
       {
-        foreach (MenuItem menuItem in ConfiguredApplication.Instance.Store.GetMenuItemsFor(id, source))
+        foreach (MenuItem menuItem in ConfiguredApplication.Instance.Store.ReadField(id, source))
         {
-          string name = menuItem.Name ?? "";
+          string name = menuItem.Text ?? "";
           if (!menuNodes.ContainsKey(name))
           {
             // The catch-all name gets a generic tile whose title comes from the template, with
@@ -726,7 +726,7 @@ namespace App
         }
         else if (source.StartsWith(StringDecoder.DecodeString(68303)))
         {
-          XmlDocument document = ConfiguredApplication.Instance.Store.GetDocument(id);
+          XmlDocument document = ConfiguredApplication.Instance.Store.GetPageXmlById(id);
           if (document != null)
           {
             // Sources of this form must contain a colon. The field after the first colon names the
@@ -855,14 +855,14 @@ namespace App
       {
         foreach (ConfigEntry entry in entries)
         {
-          string childValue = Application.Store.GetEntryValue(entry.Id, StringDecoder.DecodeString(168300));
+          string childValue = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(168300));
           int childId = -1;
           int.TryParse(childValue, out childId);
           // An entry that names itself as its child is skipped, because recursing on it would
           // never end.
           if (childId != entry.Id)
           {
-            string entryTitle = Application.Store.GetEntryValue(entry.Id, StringDecoder.DecodeString(147139));
+            string entryTitle = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(147139));
             if (string.IsNullOrEmpty(entryTitle))
             {
               entryTitle = entry.Name;
@@ -908,7 +908,7 @@ namespace App
             }
             else
             {
-              Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFiles(StringDecoder.DecodeString(63949), entry.Id);
+              Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.Id);
               if (files != null)
               {
                 foreach (FileEntry file in files)
@@ -935,7 +935,7 @@ namespace App
       {
         foreach (ConfigEntry entry in entries)
         {
-          string entryTitle = Application.Store.GetEntryText(entry.Id, StringDecoder.DecodeString(174979));
+          string entryTitle = Application.Store.GetItemValue(entry.Id, StringDecoder.DecodeString(174979));
           if (string.IsNullOrEmpty(entryTitle))
           {
             entryTitle = entry.Name;
@@ -1066,7 +1066,7 @@ namespace App
       XmlHelper.AppendElement(document, entryNode, StringDecoder.DecodeString(366), label);
       // Entries without children open directly. Entries with children get an extra setting for the
       // kind used on browsable tiles.
-      if (!ConfiguredApplication.theApp.Store.HasChildren(entryId))
+      if (!ConfiguredApplication.theApp.Store.HasEntry(entryId))
       {
         XmlHelper.AppendElement(document, entryNode, StringDecoder.DecodeString(150308), StringDecoder.DecodeString(151714));
       }
@@ -1093,7 +1093,7 @@ namespace App
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(153719), StringDecoder.DecodeString(9280));
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(175870), entryId);
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(175945), StringDecoder.DecodeString(176000));
-      XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(176007), ConfiguredApplication.Instance.Store.GetChildCount(entryId));
+      XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(176007), ConfiguredApplication.Instance.Store.GetChildPages(entryId).Count);
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(176086), showAll.ToString());
       XmlHelper.AppendElement(document, listNode, StringDecoder.DecodeString(173077), subtitle);
       return listNode;

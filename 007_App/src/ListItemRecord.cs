@@ -137,9 +137,9 @@ namespace App
             {
                 if (secondaryId != -1)
                 {
-                    return ConfiguredApplication.Instance.Store.GetLoginName (secondaryId);
+                    return ConfiguredApplication.Instance.Store.GetRecordName (secondaryId);
                 }
-                return ConfiguredApplication.Instance.Store.GetLoginName (secondaryKey);
+                return ConfiguredApplication.Instance.Store.GetRecordName (secondaryKey);
             }
         }
 
@@ -149,9 +149,9 @@ namespace App
             {
                 if (secondaryId != -1)
                 {
-                    return ConfiguredApplication.Instance.Store.GetLoginTableName (SecondaryId);
+                    return ConfiguredApplication.Instance.Store.GetRecordName (SecondaryId);
                 }
-                return ConfiguredApplication.Instance.Store.GetLoginTableName (secondaryKey);
+                return ConfiguredApplication.Instance.Store.GetRecordName (secondaryKey);
             }
         }
 
@@ -161,13 +161,38 @@ namespace App
             {
                 if (sourceId != -1)
                 {
-                    return ConfiguredApplication.Instance.Store.GetTableName (SourceId);
+                    return ConfiguredApplication.Instance.Store.GetRecordName (SourceId);
                 }
-                return ConfiguredApplication.Instance.Store.GetTableName (primaryKey);
+                return ConfiguredApplication.Instance.Store.GetRecordName (primaryKey);
             }
         }
 
+        // The stored row carries only the ids, keys, time, state and order above. What a form
+        // adds around its record (the lists its pickers fill from, the dialog range, the upload
+        // folders, whether rebuilding keeps attributes) is set on the record by whoever opens the
+        // form; until then the ids are -1 (none), the folders empty and Options false.
 
+        /// <summary>The list the form's pickers fill from; -1 for none.</summary>
+        public int ListId { get; set; } = -1;
+
+        /// <summary>The list of conditions the form's pickers filter by; -1 for none.</summary>
+        public int ConditionListId { get; set; } = -1;
+
+        /// <summary>The list a field takes when its element names none; -1 for none.</summary>
+        public int DefaultListId { get; set; } = -1;
+
+        /// <summary>Whether the page is rebuilt keeping the attributes of its old element.</summary>
+        public bool Options { get; set; }
+
+        /// <summary>First and last index a dialog of the form offers; -1 for no bound.</summary>
+        public int StartIndex { get; set; } = -1;
+
+        public int EndIndex { get; set; } = -1;
+
+        /// <summary>Folder and subfolder uploads of the form go to, under the app's title.</summary>
+        public string Folder { get; set; } = "";
+
+        public string SubFolder { get; set; } = "";
 
 
         /// <summary>
@@ -211,7 +236,7 @@ namespace App
                 if (!string.IsNullOrEmpty (refGuidValue))
                 {
 					// Parent lookup uses SecondaryId, while the child lookup below uses SourceId.
-					return ConfiguredApplication.Instance.Store.GetParentGuid (SecondaryId, refGuidValue);
+					return ConfiguredApplication.Instance.Store.GetRecordValue (SecondaryId, refGuidValue);
                 }
             }
 
@@ -220,7 +245,7 @@ namespace App
                 var refGuidValue = token.Substring ("ChildGUID".Length);
                 if (!string.IsNullOrEmpty (refGuidValue))
                 {
-					return ConfiguredApplication.Instance.Store.GetChildGuid (SourceId, refGuidValue);
+					return ConfiguredApplication.Instance.Store.GetRecordValue (SourceId, refGuidValue);
                 }
             }
 
@@ -229,7 +254,7 @@ namespace App
                 var userName = token.Substring ("GUID_USER".Length);
                 if (!string.IsNullOrEmpty (userName))
                 {
-					return ConfiguredApplication.Instance.Store.GetUserGuid (ConfiguredApplication.Instance.CurrentUser.UserId, userName);
+					return ConfiguredApplication.Instance.Store.GetSetting (ConfiguredApplication.Instance.CurrentUser.UserId, userName);
                 }
             }
 
@@ -243,7 +268,7 @@ namespace App
         /// </summary>
         public string ResolveTemplate(string template)
         {
-            var ct = ConfiguredApplication.Instance.Store.GetSetting ("AppContactsTableId", template);
+            var ct = ConfiguredApplication.Instance.Store.GetValue ("AppContactsTableId", template);
 
             string str = null;
             switch (ct)

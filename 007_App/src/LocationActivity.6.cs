@@ -27,13 +27,13 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			XmlDocumentActivity mainActivity = (XmlDocumentActivity)(object)this;
 			if (mainActivity.HandlerContext != null)
 				{
-				if (mainActivity.HandlerContext.Configuration.isGPSTurnedOn())
+				if (mainActivity.HandlerContext.Configuration.RequiresLocation())
 					SetActiveState(true);
 				}
 			}
 		if (!ConfiguredApplication.Instance.IsEnabled)
 			{
-			int nNoticeCount = ConfiguredApplication.Instance.Store.getNoticeCount();
+			int nNoticeCount = ConfiguredApplication.Instance.Store.CountUnique();
 			// With a count of 1 the singular resources are used and the plural suffix argument is
 			// an empty string. Any other count uses the plural resources.
 			if (nNoticeCount > 0)
@@ -299,7 +299,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 
 			// Assumes this activity is an XmlDocumentActivity. Otherwise mainActivity is null and
 			// this line throws.
-			ConfiguredApplication.Instance.Store.SetLinkedObject(mainActivity.HandlerContext.ContextId, caseGUID);
+			ConfiguredApplication.Instance.Store.LinkParent(mainActivity.HandlerContext.ContextId, caseGUID);
 			ImageViewFactory.LoadImageInto(this, theButton, StringDecoder.DecodeString(148066), true);
 			}
 		}

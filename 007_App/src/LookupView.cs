@@ -46,15 +46,15 @@ namespace App
 			// no layout.
 			if (Layout != null) {
 				if (source == StringDecoder.DecodeString (74329)) {
-					item = ConfiguredApplication.theApp.Store.FindItem (Layout.Template.Width);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Context.SourceId);
 				} else if (source == StringDecoder.DecodeString (74293)) {
-					item = ConfiguredApplication.theApp.Store.FindItemByOwner (Layout.Template.Height);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (Layout.Context.SecondaryId);
 				}
 			} else if (Activity is ResultDialogActivity) {
 				if (source == StringDecoder.DecodeString (74329)) {
-					item = ConfiguredApplication.theApp.Store.FindItemByOwner (((ResultDialogActivity)Activity).Width);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (((ResultDialogActivity)Activity).Width);
 				} else if (source == StringDecoder.DecodeString (74293)) {
-					item = ConfiguredApplication.theApp.Store.FindItemByOwner (((ResultDialogActivity)Activity).Height);
+					item = ConfiguredApplication.theApp.Store.FindRecordById (((ResultDialogActivity)Activity).Height);
 				}
 			}
 			// The linked source overrides nothing above, since its value differs from the context
@@ -67,20 +67,20 @@ namespace App
 					if (linkedComboHost != null) {
 						// Registering the link lets the store notify this field when the linked
 						// selection changes; the item is then loaded with lastSelectedId still -1.
-						ConfiguredApplication.Instance.Store.RegisterLink ((UploadFieldBase)linkedComboHost, this);
+						ConfiguredApplication.Instance.Store.RegisterDependency ((UploadFieldBase)linkedComboHost, this);
 						item = GetSelectedItem ();
 					}
 				}
 			}
 			if (source == StringDecoder.DecodeString (104782)) {
-				item = ConfiguredApplication.theApp.Store.FindUserItem (ConfiguredApplication.theApp.CurrentUser.UserId);
+				item = ConfiguredApplication.theApp.Store.FindRecordById (ConfiguredApplication.theApp.CurrentUser.UserId);
 			}
 			if (labelOnly) {
 				string caption = "";
 				string format = ReadAttribute (StringDecoder.DecodeString (106388), "");
 				// The caption stays empty without a format, a record or a form layout.
 				if (!string.IsNullOrEmpty (format) && item != null && Layout != null) {
-					caption = Layout.FormatCaption (format, item.Properties, Activity, item.Document);
+					caption = Layout.ExpandTemplate (format, item.Properties, Activity, item.Document);
 				}
 				LabeledView.LabelText = caption;
 				return;

@@ -370,7 +370,7 @@ namespace App
                                         if (int.TryParse(listIdText, out listId) && listId != -1)
                                         {
                                             combo.GetComboBox().ListIdInUse = listId;
-                                            Application.Store.FillList((ComboBox)combo.GetComboBox(), listId);
+                                            Application.Store.FillComboBox((ComboBox)combo.GetComboBox(), listId);
                                             entry = ViewHelpers.ParseTarget(string.Format(StringDecoder.DecodeString(206593), typeText, itemValue), target);
                                             if (entry.Id != Guid.Empty)
                                             {
@@ -423,7 +423,7 @@ namespace App
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(206945) + text);
                 // The configured value may contain placeholders, which are resolved against the
                 // current form before it is compared or written.
-                text = this.Layout.ResolveText(text, null, this.Activity, null);
+                text = this.Layout.ExpandTemplate(text, null, this.Activity, null);
                 if (!CrossNFC.Current.IsWritingTagSupported)
                 {
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(206982));

@@ -175,7 +175,7 @@ namespace App
 									int tableId = XmlHelper.GetIntAttribute(rowDocument.DocumentElement, "NDP", -1);
 									if (tableId != -1)
 									{
-										int fieldType = XmlHelper.GetIntAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetFieldDefinition(tableId, fieldName), "TYPE", -1);
+										int fieldType = XmlHelper.GetIntAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetPageElement(tableId, fieldName), "TYPE", -1);
 										// The field TYPE picks sequence or custom formatting. Any
 										// other type falls through to FormatAmount.
 										if (fieldType == -6)
@@ -277,7 +277,7 @@ namespace App
 					{
 						string baseField = ReadAttribute("BASEFIELD", "");
 						XmlDocument baseDocument = processor.BaseDocument;
-						this.currentValue = ResolveValue(reference, document, baseField, baseDocument, processor.ContextId2, ConfiguredApplication.Instance.Store.GetContextDocument(processor.ContextId));
+						this.currentValue = ResolveValue(reference, document, baseField, baseDocument, processor.ContextId2, ConfiguredApplication.Instance.Store.LoadDocument(processor.ContextId));
 					}
 					if (this.currentValue is DateTime)
 					{
@@ -292,7 +292,7 @@ namespace App
 							int tableId = XmlHelper.GetIntAttribute(document.DocumentElement, "NDP", -1);
 							if (tableId != -1)
 							{
-								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetFieldDefinition(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
+								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetPageElement(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
 								{
 									namedDateTime = true;
 								}
@@ -333,7 +333,7 @@ namespace App
 										contextId = int.Parse(text);
 									}
 								}
-								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetContextInfo(contextId) : null;
+								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetItem(contextId) : null;
 								fieldLayout.Bind(this, false, contextInfo);
 							}
 						}
@@ -354,7 +354,7 @@ namespace App
 								{
 									if (int.TryParse(refNode.Value, out recordId))
 									{
-										record = ConfiguredApplication.theApp.Store.GetItemRecord(recordId);
+										record = ConfiguredApplication.theApp.Store.FindRecordById(recordId);
 									}
 								}
 								comboBox.Initialize(this, false, record, -1, DrawFlags.None);
@@ -373,7 +373,7 @@ namespace App
 					}
 					else
 					{
-						itemId = (int)ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Id;
+						itemId = (int)ConfiguredApplication.Instance.InvokingNugget.InvokingOwnerDrawnListItem.Tag;
 					}
 					CacheItem item = ConfiguredApplication.Instance.Store.GetCacheItem(itemId);
 					int dotIndex = reference.IndexOf(".");
@@ -395,7 +395,7 @@ namespace App
 							int tableId = XmlHelper.GetIntAttribute(item.Document.DocumentElement, "NDP", -1);
 							if (tableId != -1)
 							{
-								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetFieldDefinition(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
+								if (XmlHelper.ReadAttribute(ConfiguredApplication.Instance.Store.ConfigStore.GetPageElement(tableId, fieldName), "TABLE", "NAMEDDATETIMES") == "1")
 								{
 									namedDateTime = true;
 								}
@@ -434,7 +434,7 @@ namespace App
 										contextId = int.Parse(text);
 									}
 								}
-								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetContextInfo(contextId) : null;
+								ContextInfo contextInfo = contextId != -1 ? ConfiguredApplication.Instance.Store.GetItem(contextId) : null;
 								fieldLayout.Bind(this, false, contextInfo);
 							}
 						}
@@ -450,7 +450,7 @@ namespace App
 								{
 									if (int.TryParse(refNode.Value, out recordId))
 									{
-										record = ConfiguredApplication.theApp.Store.GetItemRecord(recordId);
+										record = ConfiguredApplication.theApp.Store.FindRecordById(recordId);
 									}
 								}
 								comboBox.Initialize(this, false, record, -1, DrawFlags.None);
@@ -500,7 +500,7 @@ namespace App
 								contextId = int.Parse(text);
 								if (contextId != -1)
 								{
-									return ConfiguredApplication.Instance.Store.GetContextInfo(contextId).Name;
+									return ConfiguredApplication.Instance.Store.GetItem(contextId).FirstValue;
 								}
 							}
 						}
@@ -542,18 +542,18 @@ namespace App
 				{
 					caption.SetWidth(width - 2 * App.Layout.Margin);
 				}
-				this.PlaceViews(position, this.PrefixView, this.MainView, width, true);
+				this.arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, true);
 			}
 			else
 			{
 				// Views are placed once so MainView.Left is known. The caption is then widened to
 				// fill the rest of the row, and the views are placed again with that width.
-				this.PlaceViews(position, this.PrefixView, this.MainView, width, false);
+				this.arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, false);
 				if (this.MainView is HostView)
 				{
 					((HostView)this.MainView).SetWidth(width - this.MainView.Left);
 				}
-				this.PlaceViews(position, this.PrefixView, this.MainView, width, false);
+				this.arrangeCaptionedWidget(position, this.PrefixView, this.MainView, width, false);
 			}
 		}
 

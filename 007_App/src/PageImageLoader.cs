@@ -48,7 +48,7 @@ namespace App {
         public static App.PageImage Resolve(int connectionId, string fileName, System.Guid ownerId) {
             if (connectionId != -1) {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(63866) + connectionId.ToString());
-                System.Collections.ObjectModel.Collection<FileEntry> entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.FindEntries(StringDecoder.DecodeString(63949), connectionId);
+                System.Collections.ObjectModel.Collection<FileEntry> entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), connectionId);
                 System.Text.StringBuilder log = new System.Text.StringBuilder();
                 if (entries != null) {
                     if (entries.Count > 0) {
@@ -141,7 +141,7 @@ namespace App {
                 if (!string.IsNullOrEmpty(fileName)) {
                     ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(64157) + fileName);
                     // The query is keyed by ownerId. Load always passes an empty Guid.
-                    using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateFileQuery(ownerId, fileName, 0, -1)) {
+                    using (Mono.Data.Sqlite.SqliteCommand command = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateSaveCommand(ownerId, fileName, 0, -1)) {
                         using (Mono.Data.Sqlite.SqliteDataReader reader = command.ExecuteReader()) {
                             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(64244));
                             // Only the first row is used. The image path is the store directory

@@ -14,10 +14,10 @@ namespace App
     {
         internal int GetScalarById(int id)
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(85354) + id);
+            return this.database.Measure(StringDecoder.DecodeString(85354) + id);
         }
 
-        internal XmlDocument LoadXmlById(int id)
+        internal XmlDocument LoadPopupTemplate(int id)
         {
             string xml = this.ResolveDefaultText(id);
             var document = new XmlDocument();
@@ -27,27 +27,27 @@ namespace App
 
         internal void DeleteById(int id)
         {
-            using (SqliteCommand command = this.database.CreateDeleteCommand(id))
+            using (SqliteCommand command = this.database.CreateNodeByIdCommand(id))
             {
                 command.ExecuteNonQuery();
             }
-            this.database.ExecuteSql(StringDecoder.DecodeString(85449));
+            this.database.RunNonQuery(StringDecoder.DecodeString(85449));
         }
 
         internal void UpdateField(string fieldName, string fieldValue)
         {
             string sql = string.Format(StringDecoder.DecodeString(85627), fieldName, fieldValue);
-            this.database.ExecuteSql(sql);
+            this.database.RunNonQuery(sql);
         }
 
         internal void ResetData()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(85789));
+            this.database.RunNonQuery(StringDecoder.DecodeString(85789));
         }
 
         internal void DropTables()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(85802));
+            this.database.RunNonQuery(StringDecoder.DecodeString(85802));
         }
 
         internal string ReadLinesJoined()
@@ -81,7 +81,7 @@ namespace App
                     if (clearExisting)
                     {
                         ViewHelpers.LogInfo(StringDecoder.DecodeString(86104));
-                        this.database.ExecuteSql(StringDecoder.DecodeString(86205));
+                        this.database.RunNonQuery(StringDecoder.DecodeString(86205));
                     }
                     foreach (FileInfo file in new DirectoryInfo(storagePath).GetFiles(searchPattern, SearchOption.AllDirectories))
                     {
@@ -95,7 +95,7 @@ namespace App
                             var document = new XmlDocument();
                             document.LoadXml(element.OuterXml);
                             ViewHelpers.LogInfo(StringDecoder.DecodeString(86340) + element.OuterXml);
-                            using (SqliteCommand command = this.database.CreateInsertCommand(documentGuid, document, importFlag))
+                            using (SqliteCommand command = this.database.CreateUpdateReceivedDocumentCommand(documentGuid, document, importFlag))
                             {
                                 try
                                 {
@@ -119,14 +119,14 @@ namespace App
             return false;
         }
 
-        internal XmlDocument LoadDocumentById(int id)
+        internal XmlDocument LoadLayoutDocument(int id)
         {
-            return ParseXml(this.database.ExecuteScalarString(StringDecoder.DecodeString(86543) + id));
+            return ParseXml(this.database.Lookup(StringDecoder.DecodeString(86543) + id));
         }
 
         internal void BackupDatabase()
         {
-            this.Database.Connection.Close();
+            this.database.Connection.Close();
             string databasePath = Path.Combine(nornedex.General.Utilities.Misc.GetCurrentDirectory(), StringDecoder.DecodeString(3908));
             string sourcePath = databasePath;
             System.IO.File.Copy(sourcePath, nornedex.General.Utilities.Misc.BuildTimestampedPath(sourcePath));
@@ -171,7 +171,7 @@ namespace App
 
         internal int CountRows()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(86788));
+            return this.database.Measure(StringDecoder.DecodeString(86788));
         }
 
         internal bool HasEntry(int id)
@@ -181,37 +181,37 @@ namespace App
 
         internal int CountById(int id)
         {
-            return this.database.ExecuteScalarInt(string.Format(StringDecoder.DecodeString(86865), StringDecoder.DecodeString(86976) + id + StringDecoder.DecodeString(3782)));
+            return this.database.Measure(string.Format(StringDecoder.DecodeString(86865), StringDecoder.DecodeString(86976) + id + StringDecoder.DecodeString(3782)));
         }
 
         internal int GetTotalCount()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(86993));
+            return this.database.Measure(StringDecoder.DecodeString(86993));
         }
 
         internal int GetMaxId()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87094));
+            return this.database.Measure(StringDecoder.DecodeString(87094));
         }
 
         internal int GetMinId()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87203));
+            return this.database.Measure(StringDecoder.DecodeString(87203));
         }
 
         internal int CountUnique()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87294));
+            return this.database.Measure(StringDecoder.DecodeString(87294));
         }
 
         internal int GetLastId()
         {
-            return this.database.ExecuteScalarInt(StringDecoder.DecodeString(87375));
+            return this.database.Measure(StringDecoder.DecodeString(87375));
         }
 
         internal void RemoveEntry(int id)
         {
-            this.database.RemoveEntry(id);
+            this.database.RunCommand(this.database.CreateDeleteByIdCommand(id));
         }
 
         internal string ResolveCodeName(string code)
@@ -254,52 +254,52 @@ namespace App
             if (!string.IsNullOrEmpty(tableName))
             {
                 string sql = string.Format(StringDecoder.DecodeString(87722), tableName);
-                return this.database.ExecuteScalarString(sql);
+                return this.database.Lookup(sql);
             }
             return "";
         }
 
-        internal bool IsFlagSet(int id)
+        internal bool IsRadioGroup(int id)
         {
-            return (this.database.ExecuteScalarInt(StringDecoder.DecodeString(78380) + id) == 1);
+            return (this.database.Measure(StringDecoder.DecodeString(78380) + id) == 1);
         }
 
         internal void UpdateRecord(int id, string text, int first, int second, int third)
         {
             string sql = string.Format(StringDecoder.DecodeString(87795), new object[] { id, text, first, second, third });
-            this.database.ExecuteSql(sql);
+            this.database.RunNonQuery(sql);
         }
 
         internal void SaveGuid(Guid guid)
         {
             SqliteCommand command = this.database.CreateCommand(StringDecoder.DecodeString(88013));
-            this.database.AddParameter(command, StringDecoder.DecodeString(65035), guid);
-            this.database.ExecuteCommand(command);
+            this.database.AddGuidParameter(command, StringDecoder.DecodeString(65035), guid);
+            this.database.RunCommand(command);
         }
 
         internal void SaveText(int id, string text)
         {
-            this.database.SaveText(id, text);
+            this.database.SetLabel(id, text);
         }
 
         internal void RebuildIndex()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(88151));
+            this.database.RunNonQuery(StringDecoder.DecodeString(88151));
         }
 
         internal void PurgeCache()
         {
-            this.database.ExecuteSql(StringDecoder.DecodeString(88337));
+            this.database.RunNonQuery(StringDecoder.DecodeString(88337));
         }
 
-        internal XmlDocument LoadDocumentByGuid(Guid guid)
+        internal XmlDocument LoadSavedDocument(Guid guid)
         {
-            SqliteCommand command = this.Database.CreateCommand(StringDecoder.DecodeString(88531));
-            this.Database.AddParameter(command, StringDecoder.DecodeString(7309), guid);
+            SqliteCommand command = this.database.CreateCommand(StringDecoder.DecodeString(88531));
+            this.database.AddGuidParameter(command, StringDecoder.DecodeString(7309), guid);
             return ReadXmlDocument(command);
         }
 
-        internal XmlDocument BuildXmlFromRows(string name)
+        internal XmlDocument GetUploadDocument(string name)
         {
             XmlDocument document = null;
             using (SqliteCommand command = this.database.CreateCommand(StringDecoder.DecodeString(88699)))
@@ -324,14 +324,14 @@ namespace App
             return document;
         }
 
-        internal XmlDocument WrapWithMetadata(FormXmlProcessor processor, XmlElement content, string name)
+        internal XmlDocument BuildRequest(FormXmlProcessor processor, XmlElement content, string name)
         {
             var document = new XmlDocument();
             document.LoadXml(StringDecoder.DecodeString(88953));
             document.DocumentElement.SetAttribute(StringDecoder.DecodeString(88990), name);
             document.DocumentElement.SetAttribute(StringDecoder.DecodeString(89043), processor.ContextId2.ToString());
-            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69216), processor.Context.FormId.ToString());
-            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69237), processor.Context.VersionId.ToString());
+            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69216), processor.Context.SourceId.ToString());
+            document.DocumentElement.SetAttribute(StringDecoder.DecodeString(69237), processor.Context.SecondaryId.ToString());
             XmlNode contentNode = document.CreateNode(XmlNodeType.Element, StringDecoder.DecodeString(89066), "");
             contentNode.InnerXml = content.OuterXml;
             XmlNode workingNode = document.CreateNode(XmlNodeType.Element, StringDecoder.DecodeString(89087), "");
@@ -341,7 +341,7 @@ namespace App
             return document;
         }
 
-        internal XmlDocument WrapWithMetadata(XmlElement content, string name)
+        internal XmlDocument CreateLocationDocument(XmlElement content, string name)
         {
             var document = new XmlDocument();
             document.LoadXml(StringDecoder.DecodeString(88953));
@@ -354,7 +354,7 @@ namespace App
             return document;
         }
 
-        internal XmlDocument BuildCollectionXml(Collection<int> ids, int parentId, Collection<TabNode> nodes)
+        internal XmlDocument CreateAssignmentDocument(Collection<int> ids, int parentId, Collection<TabNode> nodes)
         {
             XmlDocument document = new XmlDocument();
             XmlElement root = document.CreateElement(StringDecoder.DecodeString(89116));

@@ -33,7 +33,7 @@ namespace App
                             group.Tag.ToString(), -1);
 
                         CacheItem record =
-                            nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordNode(recordId);
+                            nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(recordId);
 
                         if (record != null)
                         {
@@ -44,7 +44,7 @@ namespace App
                             if (XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74262), true))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntries(StringDecoder.DecodeString(74293), record.ParentIndex);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.MergeEntriesByName(StringDecoder.DecodeString(74293), record.ParentIndex);
                                 if (entries != null)
                                 {
                                     foreach (FileEntry entry in entries)
@@ -57,7 +57,7 @@ namespace App
                             if (XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74298), true))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntries(StringDecoder.DecodeString(74329), record.TemplateId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.MergeEntriesByName(StringDecoder.DecodeString(74329), record.TemplateId);
                                 if (entries != null)
                                 {
                                     foreach (FileEntry entry in entries)
@@ -76,7 +76,7 @@ namespace App
                                 || XmlHelper.GetBoolAttribute(config, StringDecoder.DecodeString(74373), false))
                             {
                                 System.Collections.ObjectModel.Collection<FileEntry> entries
-                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.Database.GetEntriesForRecord(recordId);
+                                    = nornedex.General.Forms.ConfiguredApplication.Instance.Store.database.GetChildEntries(recordId);
 
                                 if (entries != null)
                                 {
@@ -496,7 +496,7 @@ namespace App
                         }
                         else
                         {
-                            strSubstitution = GetStringSetting(ndxTemp, subValue);
+                            strSubstitution = GetSettingText(ndxTemp, subValue);
                         }
                     }
                 }
@@ -514,12 +514,12 @@ namespace App
                         {
                             if (indexMask == StringDecoder.DecodeString(74329))
                             {
-                                CacheItem settingRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordNode(cIndex);
+                                CacheItem settingRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(cIndex);
                                 strSubstitution = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetSetting(settingRecord.TemplateId, splits[1]);
                             }
                             else if (indexMask == StringDecoder.DecodeString(74293))
                             {
-                                CacheItem displayRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetRecordNode(cIndex);
+                                CacheItem displayRecord = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetCacheItem(cIndex);
                                 strSubstitution = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetDisplayName(displayRecord.ParentIndex, splits[1]);
                             }
                         }
@@ -535,7 +535,7 @@ namespace App
 
                         // The command and reader are disposed by the using blocks even if parsing
                         // a row's xml throws.
-                        using (SqliteCommand cmdReferenceView = database.CreateReferenceViewCommand(ndxTemp, refValues))
+                        using (SqliteCommand cmdReferenceView = database.CreateInCommand(ndxTemp, refValues))
                         {
                             string captionValue = StringDecoder.DecodeString(74733);
                             string captionAttribute = StringDecoder.DecodeString(68714);
@@ -609,7 +609,7 @@ namespace App
                             }
                             else
                             {
-                                strSubstitution = GetLocalized(ndxTemp, subValue);
+                                strSubstitution = GetItemValue(ndxTemp, subValue);
                             }
                         }
                     }

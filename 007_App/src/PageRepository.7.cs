@@ -42,8 +42,8 @@ namespace App
                         {
                             recordGuid = new Guid(recordValue);
                             var lookupCommand = database.CreateCommand(StringDecoder.DecodeString(75175));
-                            database.AddParameter(lookupCommand, StringDecoder.DecodeString(65035), recordGuid);
-                            recordId = database.ExecuteScalarInt(lookupCommand, -1);
+                            database.AddGuidParameter(lookupCommand, StringDecoder.DecodeString(65035), recordGuid);
+                            recordId = database.ReadCommandInt(lookupCommand, -1);
                         }
                         else
                         {
@@ -75,7 +75,7 @@ namespace App
                                 // no record field to supply it.
                                 if ((classificationId > 0 && recordField == null))
                                 {
-                                    recordId = database.GetTypeIdForClassification(classificationId);
+                                    recordId = database.GetOptionalInt(classificationId);
                                 }
                             }
                         }
@@ -132,7 +132,7 @@ namespace App
                 {
                     case -4:
                         locationIds = nornedex.General.Forms.ConfiguredApplication.Instance.GetLocationIds(userId);
-                        command = database.GetGroupTypesCommand(userId, filter, includeAll, locationIds);
+                        command = database.CreateFilteredInCommand(userId, locationIds, filter, includeAll);
                         break;
 
                     case -13:
@@ -145,20 +145,20 @@ namespace App
                             {
                                 if ((!string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue)))
                                 {
-                                    command = database.GetClassificationsByTypeFilteredCommand(recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
+                                    command = database.CreatePageCommand(recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
                                 }
                                 else
                                 {
-                                    command = database.GetClassificationsByTypeCommand(recordId, filter);
+                                    command = database.CreatePageCommand(recordId, filter, null);
                                 }
                             }
                             else if ((!string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue)))
                             {
-                                command = database.GetChildClassificationsFilteredCommand(classificationId, recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
+                                command = database.CreateFilteredPageCommand(classificationId, recordId, filter, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
                             }
                             else
                             {
-                                command = database.GetChildClassificationsCommand(classificationId, recordId, filter);
+                                command = database.CreateFilteredPageCommand(classificationId, recordId, filter, null);
                             }
                         }
                         break;
@@ -170,7 +170,7 @@ namespace App
                         // Guid. Otherwise command stays null and the picker is only cleared.
                         if (((recordGuid == Guid.Empty) && recordId >= 0))
                         {
-                            command = database.GetDescendantClassificationsCommand(recordId, locationIds);
+                            command = database.CreateSelectPagesByIdsCommand(recordId, locationIds);
                         }
 
                         break;
@@ -179,7 +179,7 @@ namespace App
                         {
                             locationIds = nornedex.General.Forms.ConfiguredApplication.Instance.GetLocationIds(userId);
 
-                            command = database.GetSubSpeciesTypesCommand(recordId, locationIds);
+                            command = database.CreateInCommand(recordId, locationIds);
 
                             // These list types take their text from an attribute of an XML column
                             // rather than a plain text column.
@@ -192,7 +192,7 @@ namespace App
 
                     case -6:
                         {
-                            command = database.GetSubSpeciesCommand(userId);
+                            command = database.CreateUserCommand(userId);
 
                             fromXml = true;
                             elementName = StringDecoder.DecodeString(6342);
@@ -210,7 +210,7 @@ namespace App
                         {
                             locationIds = nornedex.General.Forms.ConfiguredApplication.Instance.GetLocationIds(userId);
 
-                            command = database.GetSubSpeciesTypeListCommand(locationIds);
+                            command = database.CreateSelectByIdsCommand(locationIds);
 
                             fromXml = true;
                             elementName = StringDecoder.DecodeString(74733);
@@ -222,20 +222,20 @@ namespace App
                         break;
 
                     case -7:
-                        command = database.GetOrganismTypesCommand(classificationId, false, false);
+                        command = database.BuildFilteredCommand(classificationId, false, false);
                         break;
 
                     case -8:
-                        command = database.GetOrganismTypesCommand(classificationId, true, false);
+                        command = database.BuildFilteredCommand(classificationId, true, false);
                         break;
 
                     case -9:
-                        command = database.GetOrganismTypesCommand(classificationId, false, true);
+                        command = database.BuildFilteredCommand(classificationId, false, true);
                         break;
 
                     case -12:
                     case -10:
-                        command = database.GetCoreTypesCommand(filter);
+                        command = database.CreateQuery(filter);
                         break;
 
                     // Any other listType is passed through as a classification id.
@@ -243,11 +243,11 @@ namespace App
                         {
                             if ((!string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue)))
                             {
-                                command = database.GetClassificationsByClassificationFilteredCommand(listType, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
+                                command = database.CreateCommandWithId(listType, nornedex.General.Forms.ConfiguredApplication.theApp.AppSettingValue);
                             }
                             else
                             {
-                                command = database.GetClassificationsByClassificationCommand(listType, filter);
+                                command = database.CreateCommandWithId(listType, filter);
                             }
                         }
 
@@ -420,14 +420,14 @@ namespace App
 
         void RegisterNodeForCombo(UploadFieldBase field, global::nornedex.Android.UI.ComboBox comboBox)
         {
-            RegisterNode(field, ((nornedex.General.Forms.ComboBoxEx)(comboBox)).OwningNugget);
+            RegisterDependency(field, ((nornedex.General.Forms.ComboBoxEx)(comboBox)).OwningNugget);
         }
 
         /// <summary>
         /// Records that node must refresh when field changes. Forms without a DependentNodes map
         /// are ignored. A node is added once per field even if registered repeatedly.
         /// </summary>
-        public void RegisterNode(UploadFieldBase field, TabNode node)
+        public void RegisterDependency(UploadFieldBase field, TabNode node)
         {
             if (field.Form.DependentNodes != null)
             {
@@ -479,7 +479,7 @@ namespace App
         public void LoadItemsForParent(nornedex.Android.UI.ComboBox comboBox, Guid parentGuid)
         {
             var command = database.CreateCommand(StringDecoder.DecodeString(76077));
-            database.AddParameter(command, StringDecoder.DecodeString(76339), parentGuid);
+            database.AddGuidParameter(command, StringDecoder.DecodeString(76339), parentGuid);
             command.Prepare();
             using (command)
             {
@@ -520,7 +520,7 @@ namespace App
         /// Returns the pages first and then the page infos for the list type, both filtered by
         /// rowFilter, in a single untyped collection.
         /// </summary>
-        public Collection<object> GetAllItems(int listType, ComboChangeHandler rowFilter)
+        public Collection<object> GetItems(int listType, ComboChangeHandler rowFilter)
         {
             var items = new Collection<object>();
 

@@ -18,7 +18,7 @@ namespace App
         /// </summary>
         internal MenuItemList ReadField(int recordId, string field)
         {
-            CacheItem record = Database.GetRecordNode(recordId);
+            CacheItem record = database.GetPageRecord(recordId);
             if (field == StringDecoder.DecodeString(67943))
             {
                 return MenuItemList.FromText(DescribeDate(record.Modified, null));
@@ -43,7 +43,7 @@ namespace App
             }
             if (field == StringDecoder.DecodeString(68045))
             {
-                return MenuItemList.FromText(DateFormatter.FormatDate(record.Modified)
+                return MenuItemList.FromText(nornedex.General.Utilities.Misc.FormatDate(record.Modified)
                     + StringDecoder.DecodeString(3782)
                     + DescribeDate(record.Modified, null)
                     + StringDecoder.DecodeString(5396)
@@ -87,7 +87,7 @@ namespace App
 
                 // -1 means the page has no folder setting. The fallback title is then used with
                 // code 510 instead of 500, so callers can tell the two cases apart by code.
-                int folderId = GetIntSetting(record.PageId, StringDecoder.DecodeString(68155), -1);
+                int folderId = GetInt(record.PageId, StringDecoder.DecodeString(68155), -1);
                 string title = "";
                 int code = 500;
                 if (folderId == -1)
@@ -182,17 +182,17 @@ namespace App
 
         public string GetString(Guid id, string key)
         {
-            return database.GetRawValue(id, key);
+            return database.GetItemValueById(id, key);
         }
 
         public Guid GetGuid(Guid id, string key)
         {
-            return ViewHelpers.ParseGuidOrEmpty(database.GetRawValue(id, key));
+            return ViewHelpers.ParseGuidOrEmpty(database.GetItemValueById(id, key));
         }
 
         public string GetText(int textId, string key)
         {
-            return database.GetText(textId, key);
+            return database.GetNodeValue(textId, key);
         }
 
         public int GetInt(int pageId, string key, int defaultValue)
@@ -214,7 +214,7 @@ namespace App
         {
             // This reads through the database directly, unlike GetInt and GetDecimal, which go
             // through the configured store.
-            string value = database.GetSettingText(pageId, key);
+            string value = database.GetPageValue(pageId, key);
             if (!string.IsNullOrEmpty(value))
             {
                 // The first two spellings are compared case-insensitively and the third exactly.
@@ -235,19 +235,19 @@ namespace App
             return defaultValue;
         }
 
-        public string GetRawValue(Guid id, string key)
+        public string GetItemValue(Guid id, string key)
         {
-            return database.GetRawValue(id, key);
+            return database.GetItemValueById(id, key);
         }
 
         public string GetRawValue(XmlDocument document, int pageId, string key)
         {
-            return database.GetRawValue(document, pageId, key);
+            return database.GetFieldFromDocument(document, pageId, key);
         }
 
         public string GetTaggedValue(int pageId, string tag)
         {
-            string text = database.QueryString(StringDecoder.DecodeString(68381) + pageId.ToString());
+            string text = database.Lookup(StringDecoder.DecodeString(68381) + pageId.ToString());
             if (!string.IsNullOrEmpty(text))
             {
                 // Only the first occurrence of the tag is used.
@@ -269,7 +269,7 @@ namespace App
 
         public string GetSetting(int accountId, string key)
         {
-            return database.GetSetting(accountId, key);
+            return database.GetRowValue(accountId, key);
         }
 
         public int GetSettingInt(int accountId, string key, int defaultValue)
@@ -279,27 +279,27 @@ namespace App
 
         public string GetSetting(Guid accountId, string key)
         {
-            return database.GetSetting(accountId, key);
+            return database.GetIdValue(accountId, key);
         }
 
         public string GetDisplayName(int unitId, string key)
         {
-            return database.GetDisplayName(unitId, key);
+            return database.GetCellValue(unitId, key);
         }
 
         public string GetDisplayName(Guid unitId, string key)
         {
-            return database.GetDisplayName(unitId, key);
+            return database.GetCellValueById(unitId, key);
         }
 
-        public string GetLocalized(int itemId, string key)
+        public string GetItemValue(int itemId, string key)
         {
-            return database.GetLocalized(itemId, key);
+            return database.GetItemValue(itemId, key);
         }
 
-        public int ExecuteScalarId(Guid id, MediaKind kind)
+        public int GetSessionState(Guid id, Visibility kind)
         {
-            SqliteCommand command = database.CreateIdCommand(id, kind);
+            SqliteCommand command = database.CreateSetVisibilityCommand(id, kind);
             // -1 signals that no command could be built for this id and kind. The command is
             // disposed after the scalar is read.
             if (command != null)
@@ -313,15 +313,15 @@ namespace App
 
         public string GetAccountName(int accountId)
         {
-            return database.QueryString(StringDecoder.DecodeString(68487) + accountId.ToString());
+            return database.Lookup(StringDecoder.DecodeString(68487) + accountId.ToString());
         }
 
         public string GetAccountName(Guid accountId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(68584));
             // The id is bound as a parameter rather than joined into the SQL text.
-            database.AddParameter(command, StringDecoder.DecodeString(65035), accountId);
-            return database.ExecuteScalarString(command);
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), accountId);
+            return database.ReadCommandString(command);
         }
 
         public string GetEmail(int accountId)
@@ -334,20 +334,20 @@ namespace App
         public string GetEmail(Guid accountId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(68729));
-            database.AddParameter(command, StringDecoder.DecodeString(65035), accountId);
-            return database.ReadColumn(command, StringDecoder.DecodeString(68714));
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), accountId);
+            return database.SelectValueFromCommand(command, StringDecoder.DecodeString(68714));
         }
 
         public string GetLabel(int unitId)
         {
-            return database.QueryString(StringDecoder.DecodeString(68859) + unitId.ToString());
+            return database.Lookup(StringDecoder.DecodeString(68859) + unitId.ToString());
         }
 
         public string GetLabel(Guid unitId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(68956));
-            database.AddParameter(command, StringDecoder.DecodeString(65035), unitId);
-            return database.ExecuteScalarString(command);
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), unitId);
+            return database.ReadCommandString(command);
         }
 
         public string GetUnit(int unitId)
@@ -360,8 +360,8 @@ namespace App
         public string GetUnit(Guid unitId)
         {
             SqliteCommand command = database.CreateCommand(StringDecoder.DecodeString(69086));
-            database.AddParameter(command, StringDecoder.DecodeString(65035), unitId);
-            return database.ReadColumn(command, StringDecoder.DecodeString(68714));
+            database.AddGuidParameter(command, StringDecoder.DecodeString(65035), unitId);
+            return database.SelectValueFromCommand(command, StringDecoder.DecodeString(68714));
         }
     }
 }

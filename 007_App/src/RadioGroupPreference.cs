@@ -127,7 +127,7 @@ namespace App
 			// With no request (-1), SavedValue keeps its old value instead of being cleared.
 			if (RequestedValue != -1)
 			{
-				SavedValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ResolveId(RequestedValue);
+				SavedValue = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.Identity(RequestedValue);
 			}
 			// The result is true when the resolved id moved, or when the requested index differs
 			// from the one before it.
@@ -201,7 +201,7 @@ namespace App
 		{
 			if (HasItems)
 			{
-				if (Layout.Settings.AskBeforeReload())
+				if (Layout.Configuration.AskBeforeReload())
 				{
 					nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427421), Activity.Title, DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button2, new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick), new EventHandler<Android.Content.DialogClickEventArgs>(OnReloadDialogClick));
 					// The reload then continues in OnReloadDialogClick, which runs for both dialog
@@ -213,13 +213,13 @@ namespace App
 			LoadItems();
 			if (isValidated)
 			{
-				if (RequestedValue != GetItemValue(0) || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetFlag(RequestedValue, StringDecoder.DecodeString(166778), false))
+				if (RequestedValue != GetItemValue(0) || nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntryBool(RequestedValue, StringDecoder.DecodeString(166778), false))
 				{
-					if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(RequestedValue)))
+					if (string.IsNullOrEmpty(nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPageNameById(RequestedValue)))
 					{
 						return;
 					}
-					if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetAttribute(RequestedValue, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
+					if (nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(RequestedValue, StringDecoder.DecodeString(166709)) == StringDecoder.DecodeString(2359))
 					{
 						return;
 					}

@@ -59,12 +59,12 @@ namespace App
 				
 				comboHost = sourceField as IComboHost;
 				if(comboHost != null)
-					ConfiguredApplication.Instance.Store.RegisterFieldLink((UploadFieldBase)comboHost, this);
+					ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)comboHost, this);
 				else if(sourceField is ConfirmEditor || sourceField is TextSettingEditor) 
 				{
 					this.backgroundImageFileName = imageSource;
 					this.comboHost = null;
-					ConfiguredApplication.Instance.Store.RegisterFieldLink((UploadFieldBase)sourceField, this);
+					ConfiguredApplication.Instance.Store.RegisterDependency((UploadFieldBase)sourceField, this);
 				}
 			}
 			
@@ -870,7 +870,7 @@ namespace App
 			this.ReadAttribute(
 			"PhotoLinkGroupAttributeCode", "Data");
 			
-		int linkedScaleId = ConfiguredApplication.Instance.Store.GetIntAttribute(
+		int linkedScaleId = ConfiguredApplication.Instance.Store.GetItemInt(
 			this.siteId, photoLinkGroupCode, -1);
 			
 		bool noLinkedScale = linkedScaleId <= 0;
@@ -887,8 +887,8 @@ namespace App
 			
 			// A linked scale wins. Otherwise the scale comes from the key attribute's item record.
 			this.keyScaleId = noLinkedScale == false ? linkedScaleId
-				: ConfiguredApplication.Instance.Store.GetItemRecord(
-					keyAttributeId).ScaleId;
+				: ConfiguredApplication.Instance.Store.FindRecordById(
+					keyAttributeId).GetInt("ScaleId", -1);
 		}
 		else
 		{
@@ -914,7 +914,7 @@ namespace App
 				return;
 		}
 
-		EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntryList(cacheId);
+		EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntries(cacheId);
 		if(cacheEntries == null || cacheEntries.Count == 0)
 		{
 			ConfiguredApplication.ShowMessage("Error: Key has no options");
@@ -924,7 +924,7 @@ namespace App
 		if(mergeOnly == false)
 			this.SubscribeToKey(this.keyScaleId);
 		
-		Guid entityGuid = ConfiguredApplication.Instance.Store.GetEntityGuid(
+		Guid entityGuid = ConfiguredApplication.Instance.Store.GetPageGuid(
 		this.pageImage.Index);
 		
 		string linkCode = ScribbleLinks.DefaultLinkCode;
@@ -942,13 +942,13 @@ namespace App
 		if(this.Layout != null)
 		{
 			List<Guid> linkedGuids
-			 = ConfiguredApplication.Instance.Store.GetLinkedGuids(
+			 = ConfiguredApplication.Instance.Store.ListChildIds(
 			this.Layout.ContextId2);
 			
 			if(linkedGuids != null)
 			foreach(Guid linkedGuid in linkedGuids)
 			{
-				XmlDocument linkedDocument = ConfiguredApplication.Instance.Store.LoadLinkedDocument(linkedGuid);
+				XmlDocument linkedDocument = ConfiguredApplication.Instance.Store.LoadDocument(linkedGuid);
 				if(linkedDocument != null)
 				{
 					XmlAttribute linkAttribute = linkedDocument.SelectSingleNode(StringDecoder.DecodeString(102376)) as XmlAttribute;
@@ -972,7 +972,7 @@ namespace App
 		aDoc.DocumentElement.SetAttribute("Class", "", StringDecoder.DecodeString(97959));
 		
 		EntryList defaultItems = 
-			ConfiguredApplication.Instance.Store.GetEntryList(this.keyScaleId);
+			ConfiguredApplication.Instance.Store.GetEntries(this.keyScaleId);
 		this.Log("mEntityCacheDefaultItem.mItemsCollection.Count= " + defaultItems.Count.ToString());
 			
 		Dictionary<int, string> callbackCodes = new Dictionary<int, string>();
@@ -999,7 +999,7 @@ namespace App
 		
 			
 			ItemRecord2 record = 
-				ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id);
+				ConfiguredApplication.Instance.Store.FindRecordById(entry.Id);
 				
 			// Without a linked scale, a record must belong to this page's site. The site id falls
 			// back to a match between the record's entity guid and the page entity guid.
@@ -1083,7 +1083,7 @@ namespace App
 		}
 		
 		Collection<ChildEntry> dependentChoices =
-		ConfiguredApplication.Instance.Store.GetDependentChoices(
+		ConfiguredApplication.Instance.Store.FindPageInfos(
 		
 		this.keyScaleId, null);
 		this.Log("mEntityCacheScribbleLinkDependentOptionAttributes.mItemsCollection.Count= " + dependentChoices.Count.ToString());
@@ -1099,7 +1099,7 @@ namespace App
 			}
 		
 			ItemRecord2 record = 
-				ConfiguredApplication.Instance.Store.GetItemRecord(choice.Id);
+				ConfiguredApplication.Instance.Store.FindRecordByGuid(choice.Id);
 			
 			if(noLinkedScale == true)
 			{
@@ -1423,18 +1423,18 @@ namespace App
 					= ConfiguredApplication.Instance.Store.GetCacheItem(this.Layout.ContextId2);
 					
 				int cacheId = 
-					ConfiguredApplication.Instance.Store.ConfigStore.GetIntValue(cacheItem.Element, 
+					XmlHelper.GetIntAttribute(cacheItem.Element, 
 					"CacheDefaultData", -1);
 					
 				if(cacheId > 0)
 				{
-					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntryList(cacheId))
+					foreach(ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntries(cacheId))
 					{
 						// Only cache entries without a link guid value build the picker.
-						if(XmlHelper.ReadAttribute(Storage.SqliteStore.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id)).DocumentElement,
+						if(XmlHelper.ReadAttribute(Storage.ConfigXmlBuilder.BuildXmlDocument(ConfiguredApplication.Instance.Store.FindRecordById(entry.Id)).DocumentElement,
 							"LinkGuidValue", "") == "")
 						{
-							string defaultValue = ConfiguredApplication.Instance.Store.GetAttributeText(
+							string defaultValue = ConfiguredApplication.Instance.Store.GetItemValue(
 								entry.Id, "AttributeScaleDefaultValue");
 								
 							
@@ -1725,8 +1725,8 @@ namespace App
 				{
 					optionElement.SetAttribute("JazzCode", (attributeId > 0) ? attributeId.ToString() : attributeGuid.ToString());
 					int dataSource = (attributeId > 0) ?
-						ConfiguredApplication.Instance.Store.FindDataSourceById(attributeId.ToString())
-						: ConfiguredApplication.Instance.Store.FindDataSourceByGuid(attributeGuid.ToString());
+						ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(attributeId.ToString())
+						: ConfiguredApplication.Instance.Store.ConfigStore.GetCountByName(attributeGuid.ToString());
 						
 					optionElement.SetAttribute("NamedDataSource", dataSource.ToString());
 				}
@@ -1913,7 +1913,7 @@ ScribbleElement element)
 									// Without a dash, the next sequence for the parent code is
 									// appended with the same padding. For example, FCAdj with
 									// parent P and sequence 12 gives "P0012".
-									int sequence = ConfiguredApplication.Instance.Store.GetNextSequence(
+									int sequence = ConfiguredApplication.Instance.Store.NextFreeNumber(
 										parentCode,
 										scaleId);
 									code = parentCode;
@@ -1940,7 +1940,7 @@ ScribbleElement element)
 							// match.
 							if(createdGuid == Guid.Empty)
 							{
-								createdGuid = ConfiguredApplication.Instance.Store.CreateEntity(scaleId, code, values, null, NuggetFlags.None);
+								createdGuid = ConfiguredApplication.Instance.Store.SaveEntry(scaleId, code, values, null, NuggetFlags.None);
 							}
 						}
 						
@@ -2002,7 +2002,7 @@ ScribbleElement element)
 			if(source is int)
 				return
 				(
-					ConfiguredApplication.Instance.Store.GetEntityGuidById((int) source) != Guid.Empty
+					ConfiguredApplication.Instance.Store.GetPageGuid((int) source) != Guid.Empty
 				);
 					
 			return (false);
@@ -2168,12 +2168,12 @@ FormXmlProcessor processor, LocationActivity activity)
 			if(templateId > 0)
 			{
 				EntryList templateEntries
-					= ConfiguredApplication.Instance.Store.GetEntryList(templateId);
+					= ConfiguredApplication.Instance.Store.GetEntries(templateId);
 					if(templateEntries != null)
 					{
 						foreach(ConfigEntry entry in templateEntries)
 						{
-							string photoLinkGroupCode = ConfiguredApplication.Instance.Store.GetAttributeText(entry.Id,  "MobilePhotoLinkGroupAttributeCode");
+							string photoLinkGroupCode = ConfiguredApplication.Instance.Store.GetItemValue(entry.Id,  "MobilePhotoLinkGroupAttributeCode");
 							
 						if(!string.IsNullOrEmpty(photoLinkGroupCode))
 						{
@@ -2187,7 +2187,7 @@ FormXmlProcessor processor, LocationActivity activity)
 			
 			if(cacheId > 0)
 			{
-				EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntryList(cacheId);
+				EntryList cacheEntries = ConfiguredApplication.Instance.Store.GetEntries(cacheId);
 				if(cacheEntries != null)
 				{
 					bool notSelected = !extender.HasPendingMeasure();
@@ -2201,7 +2201,7 @@ FormXmlProcessor processor, LocationActivity activity)
 					
 					foreach(ConfigEntry entry in cacheEntries)
 					{
-						Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.GetFileEntries(StringDecoder.DecodeString(63949), entry.Id);
+						Collection<FileEntry> files = ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(63949), entry.Id);
 						if(files != null)
 						{
 							foreach(FileEntry file in files)
@@ -2219,7 +2219,7 @@ FormXmlProcessor processor, LocationActivity activity)
 										// extender. Otherwise both stay false.
 										if(notSelected)
 										{
-											XmlDocument recordDocument = Storage.SqliteStore.ToXmlDocument(ConfiguredApplication.Instance.Store.GetItemRecord(entry.Id));
+											XmlDocument recordDocument = Storage.ConfigXmlBuilder.BuildXmlDocument(ConfiguredApplication.Instance.Store.FindRecordById(entry.Id));
 											firstFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, StringDecoder.DecodeString(105573), false);
 											fcAimFlag = XmlHelper.GetBoolAttribute(recordDocument.DocumentElement, "FCAim", false);
 										}

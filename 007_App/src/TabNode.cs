@@ -107,7 +107,7 @@ namespace App
 					if (title.IndexOf("#") != -1){
 						XmlDocumentActivity activity = Activity as XmlDocumentActivity;
 						if (activity != null){
-							title = activity.HandlerContext.ResolveText(title, null, activity, null);
+							title = activity.HandlerContext.ExpandTemplate(title, null, activity, null);
 						}
 					}
 					
@@ -441,7 +441,7 @@ namespace App
 				EventHandler clickHandler = handler;
 				if (clickHandler == null)
 				{
-					clickHandler = new EventHandler(ViewHolder.DefaultClick);
+					clickHandler = new EventHandler(ViewHolder.HandleNoOp);
 				}
 				foreach (XmlNode item in nodes)
 				{
@@ -524,12 +524,12 @@ namespace App
 							int mapping = ViewHelpers.ParseIntOrDefault(parts[2], -1);
 							if (mapping != -1)
 							{
-								id = ConfiguredApplication.Instance.Store.ConfigStore.MapId(id, mapping);
+								id = ConfiguredApplication.Instance.Store.ConfigStore.ResolveMapping(id, mapping);
 							}
 						}
 						if (!string.IsNullOrEmpty(field))
 						{
-							return ConfiguredApplication.Instance.Store.GetFieldValue(id, field);
+							return ConfiguredApplication.Instance.Store.GetRecordValue(id, field);
 						}
 						// With an empty field, the possibly mapped int id itself is returned.
 						return id;
@@ -539,7 +539,7 @@ namespace App
 					{
 						if (!string.IsNullOrEmpty(field))
 						{
-							return ConfiguredApplication.Instance.Store.GetFieldValue((Guid)value, field);
+							return ConfiguredApplication.Instance.Store.GetRecordValue((Guid)value, field);
 						}
 						return value;
 					}
@@ -561,7 +561,7 @@ namespace App
 				}
 				if (kind == StringDecoder.DecodeString(63949))
 				{
-					return ConfiguredApplication.Instance.Store.ConfigStore.GetRecords(kind, (int)resolved);
+					return ConfiguredApplication.Instance.Store.ConfigStore.MergeEntriesByName(kind, (int)resolved);
 				}
 			}
 			// An empty collection is returned, never null.
@@ -576,11 +576,11 @@ namespace App
 			{
 				if (resolved is int)
 				{
-					return ConfiguredApplication.Instance.Store.GetItem((int)resolved);
+					return ConfiguredApplication.Instance.Store.FindRecordById((int)resolved);
 				}
 				if (resolved is Guid)
 				{
-					return ConfiguredApplication.Instance.Store.GetItem((Guid)resolved);
+					return ConfiguredApplication.Instance.Store.FindRecordByGuid((Guid)resolved);
 				}
 			}
 			return null;

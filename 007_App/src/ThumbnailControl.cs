@@ -60,7 +60,7 @@ namespace App
                     caption += StringDecoder.DecodeString(207610);
                 }
                 captions.Add(caption);
-                int pageId = (int)ConfiguredApplication.Instance.Store.ConfigStore.ReadLong(
+                int pageId = (int)ConfiguredApplication.Instance.Store.ConfigStore.ReadLongSetting(
                     StringDecoder.DecodeString(207629) + item.Id.ToString() + StringDecoder.DecodeString(65349), -1L);
                 ids.Add(pageId);
                 Navigator.Export(ConfiguredApplication.Instance.AppState, (Android.App.Activity)Activity, new SyncUpdateHandler(ApplyAction), captions, ids, 0);
@@ -191,16 +191,16 @@ namespace App
                 Collection<int> ids = new Collection<int>();
                 // The list holds the -1 entry, the template, its parent template, then one entry
                 // per item of every child template, in that order.
-                int templateId = owner.Layout.Template.TemplateId;
+                int templateId = owner.Layout.Context.SourceId;
                 captions.Add(StringDecoder.DecodeString(124784));
                 ids.Add(-1);
                 captions.Add(StringDecoder.DecodeString(207370));
                 ids.Add(templateId);
                 captions.Add(StringDecoder.DecodeString(207431));
-                ids.Add(owner.Layout.Template.ParentTemplateId);
+                ids.Add(owner.Layout.Context.SecondaryId);
                 foreach (int childId in ConfiguredApplication.Instance.Store.ConfigStore.GetChildIds(templateId))
                 {
-                    foreach (ConfigEntry entry in ConfiguredApplication.Instance.Store.GetItems(childId))
+                    foreach (ConfigEntry entry in ConfiguredApplication.Instance.Store.GetEntries(childId))
                     {
                         captions.Add(StringDecoder.DecodeString(207492));
                         ids.Add(entry.Id);

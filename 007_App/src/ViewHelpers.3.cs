@@ -235,7 +235,7 @@ namespace App
 			}
 			// Only horizontal mode sets full width and a 10 px bottom margin. Other modes keep the
 			// defaults of the created layout.
-			if (mode == ToggleMode.Horizontal) {
+			if (mode == ToggleMode.Off) {
 				e.Orientation = Android.Widget.Orientation.Horizontal;
 				e.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.MatchParent, LinearLayout.LayoutParams.WrapContent);
 				if (e.LayoutParameters is LinearLayout.LayoutParams) {
@@ -304,7 +304,7 @@ namespace App
 				// box and shows a pair of image toggles.
 				if (imageSetId != -1) {
 					ViewHelpers.SetViewVisible(w, false);
-					AnnotationImageSet d = ConfiguredApplication.Instance.Store.GetAnnotationImageSet(imageSetId);
+					AnnotationImageSet d = ConfiguredApplication.Instance.Store.GetEntries(imageSetId);
 					var yesItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119913), ConfigEntry.IndexOfNameIgnoreCase(d, StringDecoder.DecodeString(119913)), modeChanged);
 					var noItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119920), ConfigEntry.IndexOfNameIgnoreCase(d, StringDecoder.DecodeString(119920)), modeChanged);
 					e.ImageModeYes = yesItem;

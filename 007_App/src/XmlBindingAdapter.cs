@@ -19,7 +19,7 @@ namespace App
  }
 
         [Obsolete("Change this to call GetStringResultForNamedNugget - it's not obsolete though, just needs rationalising")]
-        public void ApplyXmlValue(XmlNode node, bool valueOnly, string name, object source) {
+        public void WriteValue(XmlNode node, bool valueOnly, string name, object source) {
 	 XmlElement element = (XmlElement)node;
 	 string elementName = node.Name;
 
@@ -55,7 +55,7 @@ namespace App
 	 if ((!string.IsNullOrEmpty(value))) {
 		 if (elementName == StringDecoder.DecodeString(62) || elementName == StringDecoder.DecodeString(73)) {
 			 // Convert.ToInt32 throws if a value reaching this branch is not numeric text.
-			 value = ConfiguredApplication.Instance.Store.GetText(Convert.ToInt32(value));
+			 value = ConfiguredApplication.Instance.Store.GetPageNameById(Convert.ToInt32(value));
 		 } else if (elementName == StringDecoder.DecodeString(231)) {
 			 value = Misc.WrapInQuotes(Misc.AttributeToXmlString(value));
 		 }
@@ -68,6 +68,10 @@ namespace App
 	 }
 
 	 formElement.ProcessValueChange(value);
+ }
+
+        // Each value is handed to the element as it comes, so nothing stands between repeated values.
+        public void AddSeparator() {
  }
 
         public void Refresh() {

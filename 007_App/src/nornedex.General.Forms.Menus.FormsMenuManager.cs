@@ -120,8 +120,8 @@ namespace App
         void AddItem(MenuItem menuItem, System.String menuItemString, System.EventHandler handler, SwitchState state)
         {
             menuItem = new MenuItem();
-            menuItem.menuItemExpression = menuItemString;
-            menuItem.ItemClickedHandler += handler;
+            menuItem.Text = menuItemString;
+            menuItem.Click += handler;
             Menu.m_menuItems.Add(menuItem);
         }
         void InitCommonItems(bool includeBackup, LocationActivity activity)
@@ -162,44 +162,44 @@ namespace App
         /// </summary>
         void InitUserItem()
         {
-            UserItem.menuItemExpression = transfConfigurationStr;
+            UserItem.Text = transfConfigurationStr;
             AppendItem(UserItem, backupConfigurationStr, new System.EventHandler(EnableSaving));
             AppendItem(UserItem, StringDecoder.DecodeString(3964), null);
             Menu.m_menuItems.Add(UserItem);
         }
         void InitAdditionalFile()
         {
-            additionalFilePanel.menuItemExpression = additionalFileStr;
+            additionalFilePanel.Text = additionalFileStr;
             Menu.m_menuItems.Add(additionalFilePanel);
         }
         void InitAdditionalQrcode()
         {
-            additionalQrcodePanel.menuItemExpression = additionalQrcodeStr;
-            additionalQrcodePanel.ItemClickedHandler += new System.EventHandler(additionalQrcodePanel_Click);
+            additionalQrcodePanel.Text = additionalQrcodeStr;
+            additionalQrcodePanel.Click += new System.EventHandler(additionalQrcodePanel_Click);
             Menu.m_menuItems.Add(additionalQrcodePanel);
         }
         void InitConfigExit()
         {
-            configExitPanel.menuItemExpression = IRConfigConfigExitStr;
-            configExitPanel.ItemClickedHandler += new System.EventHandler(configExitPanel_Click);
+            configExitPanel.Text = IRConfigConfigExitStr;
+            configExitPanel.Click += new System.EventHandler(configExitPanel_Click);
             Menu.m_menuItems.Add(configExitPanel);
         }
         void InitConfigSave()
         {
-            configSavePanel.menuItemExpression = IRConfigConfigSaveStr;
-            configSavePanel.ItemClickedHandler += new System.EventHandler(configSavePanel_Click);
+            configSavePanel.Text = IRConfigConfigSaveStr;
+            configSavePanel.Click += new System.EventHandler(configSavePanel_Click);
             Menu.m_menuItems.Add(configSavePanel);
         }
         void InitLoadFiles()
         {
-            loadFilesPanel.menuItemExpression = StringDecoder.DecodeString(138620);
-            loadFilesPanel.ItemClickedHandler += new System.EventHandler(loadFilesPanel_Click);
+            loadFilesPanel.Text = StringDecoder.DecodeString(138620);
+            loadFilesPanel.Click += new System.EventHandler(loadFilesPanel_Click);
             Menu.m_menuItems.Add(loadFilesPanel);
         }
         void InitAdditionalQrcodeScan()
         {
             additionalQrcodeScan = new MenuItem();
-            additionalQrcodeScan.menuItemExpression = additionalQrcodeScanStr;
+            additionalQrcodeScan.Text = additionalQrcodeScanStr;
             Menu.m_menuItems.Add(additionalQrcodeScan);
         }
         /// <summary>
@@ -213,10 +213,10 @@ namespace App
                 if (Menu.m_menuItems != null)
                 {
                     MenuItem menuItemInfo = new MenuItem();
-                    menuItemInfo.menuItemExpression = menuItemString;
+                    menuItemInfo.Text = menuItemString;
                     if (handler != null)
                     {
-                        menuItemInfo.ItemClickedHandler += handler;
+                        menuItemInfo.Click += handler;
                     }
                     Menu.m_menuItems.Add(menuItemInfo);
                 }
@@ -235,12 +235,12 @@ namespace App
         public static void AppendItem(MenuItem parentMenuItemInfo, System.String menuItemString, System.EventHandler handler)
         {
             MenuItem menuItemInfo = new MenuItem();
-            menuItemInfo.menuItemExpression = menuItemString;
+            menuItemInfo.Text = menuItemString;
             if (handler != null)
             {
-                menuItemInfo.ItemClickedHandler += handler;
+                menuItemInfo.Click += handler;
             }
-            parentMenuItemInfo.m_menuItems.Add(menuItemInfo);
+            parentMenuItemInfo.Items.Add(menuItemInfo);
         }
         void cancel_Click(System.Object sender, System.EventArgs e)
         {
@@ -323,9 +323,9 @@ namespace App
             // previous one is shown.
             AutoResetEvent loadedSignal = new AutoResetEvent(false);
             System.String storagePath = nornedex.General.Utilities.Misc.GetStoragePath(ConfiguredApplication.Instance.DataDirectory);
-            Collection<FileEntry> images = ConfiguredApplication.Instance.Store.ConfigStore.GetPendingFiles(ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6351), false), ConfiguredApplication.theApp.Store.GetSetting(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6412), false));
+            Collection<FileEntry> images = ConfiguredApplication.Instance.Store.ConfigStore.GetEntries(ConfiguredApplication.theApp.Store.GetBool(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6351), false), ConfiguredApplication.theApp.Store.GetBool(ConfiguredApplication.theApp.CurrentUser.UserId, StringDecoder.DecodeString(6412), false));
             SqliteStore.EntryCriteria session = new SqliteStore.EntryCriteria(ConfiguredApplication.Instance.ConfigDocument.Document.SelectSingleNode(StringDecoder.DecodeString(6303)) as XmlElement, ConfiguredApplication.Instance.CurrentUser.UserId);
-            Collection<FileEntry> icons = ConfiguredApplication.Instance.Store.ConfigStore.GetUserFiles(session);
+            Collection<FileEntry> icons = ConfiguredApplication.Instance.Store.ConfigStore.GetEntriesByCriteria(session);
             if (images != null)
             {
                 foreach (FileEntry attachment in images)

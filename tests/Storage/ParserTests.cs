@@ -64,7 +64,7 @@ namespace Tests.Storage
         public void StylePairsFillTheValues()
         {
             var values = new Dictionary<string, string> { { "fill", "red" } };
-            KeyValueParser.ParseKeyValues(values, "fill:url(a:b);;stroke:blue;bold;:x;stroke:green");
+            StyleParser.AddStyles(values, "fill:url(a:b);;stroke:blue;bold;:x;stroke:green");
 
             Assert.Equal("url(a", values["fill"]);
             Assert.Equal("green", values["stroke"]);

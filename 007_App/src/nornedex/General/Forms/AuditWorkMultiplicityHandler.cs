@@ -157,7 +157,7 @@ namespace nornedex.General.Forms
       }
 
       ViewHelpers.DoNothingFirst();
-      m_workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(workOrderId);
+      m_workOrder = ConfiguredApplication.Instance.Store.GetCacheItem(workOrderId);
       // A template id of -1 ends the run here with a No result and without touching the next
       // action. AreFinishedWithWorkOrder uses the same test to decide that the work order is
       // finished.
@@ -234,12 +234,12 @@ namespace nornedex.General.Forms
         }
       }
 
-      string auditWorkChosenState = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.AuditWorkChosenState);
+      string auditWorkChosenState = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.AuditWorkChosenState);
       // Under a multiplicity restriction, the category, the chosen state and the chaining option
       // can each force a manual choice by returning Guid.Empty.
       if (App.Store.HasDocMultiplicityRestriction(templateId))
       {
-        string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
+        string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
         if (!string.IsNullOrEmpty(multiplicityTypeCategory))
         {
           if (multiplicityTypeCategory.ToLower() == (StringDecoder.DecodeString(2359)))
@@ -273,7 +273,7 @@ namespace nornedex.General.Forms
       // several, the guid ReInitialiseWorkGuids may have set is used, which can be Guid.Empty.
       if (m_workGuids == null || m_workGuids.Count == 0)
       {
-        string multiplicityState = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityState);
+        string multiplicityState = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditPropertiesEnum.MultiplicityState);
         if (!string.IsNullOrEmpty(multiplicityState))
         {
           if (multiplicityState.ToLower() == (StringDecoder.DecodeString(2359)))
@@ -358,7 +358,7 @@ namespace nornedex.General.Forms
             // DateTime.Parse throws on text it cannot read, and int.Parse below throws if the
             // template id property is not numeric.
             DateTime sod = DateTime.Parse(xmlnode.Value);
-            int hours = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValueInt(workOrder.AuditWorkListingId, AuditWorkListingPropertiesEnum.StartOfDayCalcHours, -1);
+            int hours = ConfiguredApplication.Instance.Store.GetPropertyValueInt(workOrder.AuditWorkListingId, AuditWorkListingPropertiesEnum.StartOfDayCalcHours, -1);
             if (hours == -1)
             {
               if (sod.Date == DateTime.Now.Date)
@@ -519,7 +519,7 @@ namespace nornedex.General.Forms
               }
               if (m_workOrder != null)
               {
-                if (ConfiguredApplication.Instance.Store.ConfigStore.IsSubDocMultipleAllowed(m_workOrder, completionCode))
+                if (ConfiguredApplication.Instance.Store.IsSubDocMultipleAllowed(m_workOrder, completionCode))
                 {
                   if (m_workGuids != null)
                   {
@@ -567,7 +567,7 @@ namespace nornedex.General.Forms
         ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + m_workOrderId.ToString());
         ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + (m_subDocHandler.CurrentRecord == null).ToString());
         if (m_subDocHandler.CurrentRecord != null)
-          ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + m_subDocHandler.CurrentRecord.m_docGuid.ToString() + StringDecoder.DecodeString(5396) + m_subDocHandler.CurrentRecord.m_workGuid.ToString());
+          ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Finished with WorkOrder:" + m_subDocHandler.CurrentRecord.ContextId.ToString() + StringDecoder.DecodeString(5396) + m_subDocHandler.CurrentRecord.EntryId.ToString());
 
         // Without a work order id, finishing instead reopens the document that was just handled.
         // The guid list is reduced to that document.
@@ -575,10 +575,10 @@ namespace nornedex.General.Forms
         {
           if (m_subDocHandler.CurrentRecord != null)
           {
-            if (m_subDocHandler.CurrentRecord.m_docGuid != Guid.Empty)
+            if (m_subDocHandler.CurrentRecord.ContextId != Guid.Empty)
             {
               m_nextAction = NextActionEnum.WORK_ORDER_CONTINUE_EDIT;
-              SetPreferentialGuid(m_subDocHandler.CurrentRecord.m_docGuid, m_subDocHandler.CurrentRecord.m_workGuid);
+              SetPreferentialGuid(m_subDocHandler.CurrentRecord.ContextId, m_subDocHandler.CurrentRecord.EntryId);
               m_workGuids = new List<Guid>();
               m_workGuids.Add(m_preferentialLoadGuid);
               return;
@@ -635,14 +635,14 @@ namespace nornedex.General.Forms
           if (m_subDocHandler.State == ActivationFlow.ActivationState.Loading)
           {
             m_nextAction = NextActionEnum.WORK_ORDER_CONTINUE_SELECT;
-            CacheItem audiwork = ConfiguredApplication.Instance.Store.GetAuditWork(m_workOrderId);
+            CacheItem audiwork = ConfiguredApplication.Instance.Store.GetCacheItem(m_workOrderId);
             if (audiwork.AuditWorkListingId > 0)
             {
               ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Single Doc: is not multi");
-              if (!ConfiguredApplication.Instance.Store.ConfigStore.IsSubDocMultipleAllowed(audiwork, complCode))
+              if (!ConfiguredApplication.Instance.Store.IsSubDocMultipleAllowed(audiwork, complCode))
               {
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Single Doc: subdocs are not supposed to be multiple");
-                string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.ConfigStore.GetPropertyValue(audiwork.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
+                string multiplicityTypeCategory = ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(audiwork.AuditWorkListingId, AuditPropertiesEnum.MultiplicityTypeCategory);
                 if (!string.IsNullOrEmpty(multiplicityTypeCategory))
                 {
                   if (multiplicityTypeCategory.ToLower() == (StringDecoder.DecodeString(2359)))
@@ -713,7 +713,7 @@ namespace nornedex.General.Forms
     /// </summary>
     private bool AreFinishedWithWorkOrder()
     {
-      m_workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(m_workOrderId);
+      m_workOrder = ConfiguredApplication.Instance.Store.GetCacheItem(m_workOrderId);
       return (m_workOrder.TemplateId == -1);
     }
 

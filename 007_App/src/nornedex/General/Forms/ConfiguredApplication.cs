@@ -291,7 +291,7 @@ namespace nornedex.General.Forms
             {
                 // Returns null, not an empty string, whenever there is no invoking popup, its
                 // document cannot be loaded or no node matches, so callers must check for null.
-                XmlDocument doc = theApp.Store.LoadDocument2(InvokingNugget.GuidInvokingPopup);
+                XmlDocument doc = theApp.Store.LoadDocument(InvokingNugget.GuidInvokingPopup);
                 if (doc != null)
                 {
                     // The query is split on ':' into an element name and an optional attribute
@@ -400,7 +400,7 @@ namespace nornedex.General.Forms
         /// </summary>
         public bool InstallDownloadedUpdate()
         {
-            Collection<FileEntry> theApps = Store.Database.GetFileEntries(StringDecoder.DecodeString(3212), -1);
+            Collection<FileEntry> theApps = Store.ConfigStore.MergeEntriesByName(StringDecoder.DecodeString(3212), -1);
             bool detected = false;
             string fileContainer = null;
             string runtimeFile = GetApkPath();
@@ -415,7 +415,7 @@ namespace nornedex.General.Forms
                         // file entry is removed right after, so a second call finds nothing to
                         // install.
                         System.IO.File.Copy(fileContainer, runtimeFile, true);
-                        Store.Database.RemoveFileEntry(Misc.GetStoragePath(DataDirectory), entry.Id);
+                        Store.ConfigStore.DeleteFile(Misc.GetStoragePath(DataDirectory), entry.Id);
                         detected = true;
                     }
                 }
