@@ -462,9 +462,9 @@ namespace App
 						}
 					}
 				}
-				if (this.bitmapCache != null)
+				if (base.bitmapCache != null)
 				{
-					foreach (KeyValuePair<int, Bitmap> a in this.bitmapCache)
+					foreach (KeyValuePair<int, Bitmap> a in base.bitmapCache)
 					{
 						ActivityBase.RecycleBitmap(a.Value);
 					}

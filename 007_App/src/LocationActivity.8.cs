@@ -10,6 +10,7 @@ using Android.OS;
 using nornedex.General.Forms;
 using Annotation;
 using Transfers;
+using Storage;
 
 namespace App
 {
@@ -228,7 +229,7 @@ namespace App
 					XmlElement el = o as XmlElement;
 					if (el != null)
 					{
-						result = NumberParser.IntParse(el.GetAttribute(StringDecoder.DecodeString(67932), ""));
+						result = ValueParser.ParseInt(el.GetAttribute(StringDecoder.DecodeString(67932), ""));
 					}
 				}
 				else if (alreadyLooked > 0)
@@ -266,7 +267,7 @@ namespace App
 					XmlElement el = o as XmlElement;
 					if (el != null)
 					{
-						result = NumberParser.DecimalParse(el.GetAttribute(StringDecoder.DecodeString(67932), ""));
+						result = ValueParser.ParseDecimal(el.GetAttribute(StringDecoder.DecodeString(67932), ""));
 					}
 				}
 				else if (alreadyLooked > 0)

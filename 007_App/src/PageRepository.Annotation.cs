@@ -52,17 +52,15 @@ namespace App
         }
 
         /// <summary>
-        /// The value of the attribute on the root of a document given as text.
+        /// The value of the attribute on the root of the stored document with this id.
         /// </summary>
-        public string GetFieldValueAsXMLLocal(string xml, string key)
+        public string GetFieldValueAsXMLLocal(Guid documentId, string key)
         {
-            if (string.IsNullOrEmpty(xml))
+            XmlDocument document = LoadDocument(documentId);
+            if (document == null)
             {
                 return "";
             }
-            XmlDocument document = new XmlDocument();
-            document.XmlResolver = null;
-            document.LoadXml(xml);
             return ReadRootAttribute(document, key);
         }
 
