@@ -84,7 +84,7 @@ namespace App
 								// -1 for the lookup below.
 								try
 								{
-									iCollectedDataPropertyID = (localLayout as XmlDocumentActivity).HandlerContext.Dialog.Height;
+									iCollectedDataPropertyID = (localLayout as XmlDocumentActivity).HandlerContext.Context.SecondaryId;
 								}
 								catch (System.Exception)
 								{
@@ -103,7 +103,7 @@ namespace App
 							{
 								try
 								{
-									iCollectedDataPropertyID = (localLayout as XmlDocumentActivity).HandlerContext.Dialog.Width;
+									iCollectedDataPropertyID = (localLayout as XmlDocumentActivity).HandlerContext.Context.SourceId;
 								}
 								catch (System.Exception)
 								{

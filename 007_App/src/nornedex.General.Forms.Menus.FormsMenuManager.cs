@@ -349,7 +349,7 @@ namespace App
                         }
                         // The entry is marked deleted even when the file was already missing, so
                         // an entry with no file on disk is still cleared from the pending list.
-                        ConfiguredApplication.Instance.Store.ConfigStore.MarkDeleted(attachment.Id, true);
+                        ConfiguredApplication.Instance.Store.ConfigStore.DeleteRecord(attachment.Id);
                         SetStatusText(container, statusText);
                         loadedSignal.Set();
                     });
@@ -382,7 +382,7 @@ namespace App
                         {
                             nornedex.General.Utilities.FileHelper.DeleteFile(filePath);
                         }
-                        ConfiguredApplication.Instance.Store.ConfigStore.MarkDeleted(attachment.Id, true);
+                        ConfiguredApplication.Instance.Store.ConfigStore.DeleteRecord(attachment.Id);
                         SetStatusText(container, statusText);
                         iconSignal.Set();
                     });
