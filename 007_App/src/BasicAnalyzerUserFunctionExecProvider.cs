@@ -37,7 +37,7 @@ namespace App
  }
 
         public int GetOrder() {
-	 return field.FindSiblingIndex();
+	 return field.CountPreviousSiblings();
  }
 }
 
@@ -110,10 +110,10 @@ namespace App
     public class SourcedChoice
     {
         private ScoreSelector callback;
-        private ChoiceSource source;
+        private PercentageCalculatorBase source;
         private UploadFieldBase field;
 
-        public SourcedChoice(ScoreSelector selector, ChoiceSource valueSource, UploadFieldBase uploadField) {
+        public SourcedChoice(ScoreSelector selector, PercentageCalculatorBase valueSource, UploadFieldBase uploadField) {
 	 callback = selector;
 	 source = valueSource;
 	 field = uploadField;
@@ -138,7 +138,7 @@ namespace App
  }
 
         public int GetOrder() {
-	 return field.FindSiblingIndex();
+	 return field.CountPreviousSiblings();
  }
 }
 

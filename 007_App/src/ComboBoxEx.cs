@@ -273,7 +273,7 @@ namespace App
 			
 			if (!string.IsNullOrEmpty(field.LabelText))
 			{
-				DialogHelper.OpenLink(
+				App.Files.FileActions.ShareFile(
 					field.Context,
 					field.LabelText
 				);
@@ -291,7 +291,7 @@ namespace App
 					// An empty label text is still passed on to the browser here, unlike the open
 					// action, which skips it.
 					string zlink = ((LabeledField)c.Parent).LabelText;
-					DialogHelper.ShowBrowser(this.Context, zlink, "");
+					App.Files.FileActions.ShareFile(this.Context, zlink);
 				}
 			}
 		}

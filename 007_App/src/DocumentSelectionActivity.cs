@@ -18,6 +18,7 @@ using Android.OS;
 using nornedex.General;
 using nornedex.General.Forms;
 using nornedex.Android.UI;
+using App.Files;
 namespace App
 {
     /// <summary>

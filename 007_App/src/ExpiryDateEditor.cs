@@ -15,7 +15,7 @@ namespace App
 			var picker = (MonthYearPicker)MainView;
 			picker.Bind (this);
 			// To help later to verify and validate textbox expiration date control.
-			RegisterForValidation (MainView);
+			setWidgetSize (MainView);
 			picker.ValueChanged += OnValueChanged;
 		}
 

@@ -73,10 +73,10 @@ namespace App
 
             if (!string.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(105747), "")))
             {
-                int iIndex = PreferenceManager.Children.IndexOf(this);
+                int iIndex = Item.Children.IndexOf(this);
                 if (iIndex > 1)
                 {
-                    OptionGroupControl optionGroup = PreferenceManager.Children[iIndex - 1] as OptionGroupControl;
+                    OptionGroupControl optionGroup = Item.Children[iIndex - 1] as OptionGroupControl;
                     if (optionGroup != null)
                     {
                         int expectedCount = optionGroup.GetIntTotal(StringDecoder.DecodeString(95167));
@@ -152,10 +152,10 @@ namespace App
         {
             if (!string.IsNullOrEmpty(ReadAttribute(StringDecoder.DecodeString(105747), "")))
             {
-                int iIndex = PreferenceManager.Children.IndexOf(this);
+                int iIndex = Item.Children.IndexOf(this);
                 if (iIndex > 1)
                 {
-                    OptionGroupControl optionGroup = PreferenceManager.Children[iIndex - 1] as OptionGroupControl;
+                    OptionGroupControl optionGroup = Item.Children[iIndex - 1] as OptionGroupControl;
                     if (optionGroup != null)
                     {
                         string valueText = GetValue();
@@ -205,10 +205,10 @@ namespace App
 
         public override void LayoutItem(int top, int width)
         {
-            ((HostView)(object)MainView).SetDimensions(-1, -1);
-            this.ArrangeViews(top, PrefixView, MainView, width, false);
-            ((HostView)(object)MainView).SetMaxWidth(width - MainView.Left);
-            this.ArrangeViews(top, PrefixView, MainView, width, false);
+            ((HostView)(object)MainView).SetMeasuredSize(-1, -1);
+            this.arrangeCaptionedWidget(top, PrefixView, MainView, width, false);
+            ((HostView)(object)MainView).AnimateToHeight(width - MainView.Left);
+            this.arrangeCaptionedWidget(top, PrefixView, MainView, width, false);
         }
     }
 
@@ -224,7 +224,7 @@ namespace App
         {
             ViewHelpers.SetViewText(MainView, "");
             ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.LabelWidth), ScaleHeight(App.Layout.LabelHeight));
-            RegisterView(MainView);
+            setWidgetSize(MainView);
             _canOperateOnContactFilter = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
             _canOperateOnCompletenessFilter = GetBoolAttribute(StringDecoder.DecodeString(106006), false);
             _prefix = StringDecoder.DecodeString(74750) + ReadAttribute(StringDecoder.DecodeString(106029), "") + StringDecoder.DecodeString(74750);
@@ -278,7 +278,7 @@ namespace App
 
             if (_canOperateOnContactFilter)
             {
-                if (node == PreferenceManager)
+                if (node == Item)
                 {
                     return true;
                 }
@@ -286,7 +286,7 @@ namespace App
 
             if (_canOperateOnCompletenessFilter)
             {
-                if (node.Configuration == PreferenceManager.Configuration)
+                if (node.Configuration == Item.Configuration)
                 {
                     return true;
                 }
@@ -319,7 +319,7 @@ namespace App
             : base(_component, _xe, ViewHelpers.WrapViewContext(_component), true)
         {
             ((SeekBarRow)(object)MainView).Bind(this);
-            RegisterView(MainView);
+            setWidgetSize(MainView);
         }
 
         public override void SetValue(string value)

@@ -56,7 +56,7 @@ namespace App
 		/// </summary>
 		private void OnWorkOrdersClicked(object sender, EventArgs e)
 		{
-			Intent intent = ViewHelpers.CreateQueryIntent(this, configName, null, Direction.None, null, null, default(SqliteParameterSet), null, null, false, null);
+			Intent intent = ViewHelpers.CreateQueryIntent(this, configName, null, Direction.None, null, null, default(Storage.CacheMode), null, null, false, null);
 			StartActivity(intent);
 		}
 	}

@@ -77,7 +77,7 @@ namespace App
             // A null tab yields an empty table rather than null.
             if (tab != null)
             {
-                ControlNode control = tab.CurrentControl;
+                ControlNode control = tab.Item;
                 string tableName = control.Name;
                 // j starts at -1 and counts same-named siblings, so after the loop it is the
                 // zero-based index of the last match; with three matches j ends at 2.

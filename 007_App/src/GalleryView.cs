@@ -86,7 +86,7 @@ namespace App
       // A per-page column attribute overrides the layout default. Its name is the base name with
       // the page number appended, for example page 2 reads the base name plus "2".
       int columns = XmlHelper.GetIntAttribute(layoutElement, StringDecoder.DecodeString(173060) + browserType_.ToString(), defaultColumns);
-      view.SetColumnCount(parent.Context, columns);
+      view.ConfigureColumns(parent.Context, columns);
       ViewHelpers.RefreshAdapter(view);
 
       BitmapSet images = new BitmapSet();
@@ -156,7 +156,7 @@ namespace App
                   {
                     Direction direction = Direction.None;
                     SqliteCommand customCommand = null;
-                    SqliteParameterSet parameterSet = ParameterSets.FromElement(item as XmlElement);
+                    CacheMode parameterSet = KindParser.ParseKind(item as XmlElement);
                     bool includeArchived = XmlHelper.GetBoolAttribute(tableElement, StringDecoder.DecodeString(93499), false);
                     if (settings.Count > 1)
                     {
@@ -203,10 +203,10 @@ namespace App
                         break;
                       case Direction.Ascending:
                         {
-                          CommandOptions options = new CommandOptions(tableElement);
+                          ParsedSource options = new ParsedSource(tableElement);
                           // The custom command wins when one was built. Otherwise a generic query
                           // over the element's parameter set is created.
-                          countCommand = customCommand ?? ConfiguredApplication.Instance.Store.CreateQueryCommand(StringDecoder.DecodeString(156839), parameterSet, includeArchived, options);
+                          countCommand = customCommand ?? ConfiguredApplication.Instance.Store.ConfigStore.CreateSearchCommand(ConfiguredApplication.Instance.UserId, StringDecoder.DecodeString(156839), parameterSet, includeArchived, options);
                         }
                         break;
                       case Direction.Both:
@@ -445,7 +445,7 @@ namespace App
           AddMenuNodesForIds(ids, node, tableTemplate, menuNodes, keys, source);
           // Keys are sorted and then reversed because each node is inserted directly after the
           // source node. Keys a, b, c are inserted as c, b, a, which leaves a, b, c on screen.
-          keys = StringListSorter.Sort(keys);
+          keys = NaturalSorter.SortNaturally(keys);
           keys.Reverse();
           foreach (string key in keys)
           {
@@ -792,7 +792,7 @@ namespace App
       int tableId = XmlHelper.GetIntAttribute(node, StringDecoder.DecodeString(127797), -1);
       if (tableId != -1)
       {
-        filter = new IdFilter(tableId, FilterMode.None);
+        filter = new IdFilter(tableId, App.Files.SwitchState.Off);
       }
       else
       {
@@ -802,8 +802,8 @@ namespace App
           filter = new IdFilter(filterNode);
         }
       }
-      CommandOptions options = new CommandOptions(node);
-      using (SqliteCommand command = ConfiguredApplication.Instance.Store.CreateQueryCommand(StringDecoder.DecodeString(156839), ParameterSets.FromElement(node), XmlHelper.GetBoolAttribute(node, StringDecoder.DecodeString(93499), false), options))
+      ParsedSource options = new ParsedSource(node);
+      using (SqliteCommand command = ConfiguredApplication.Instance.Store.ConfigStore.CreateSearchCommand(ConfiguredApplication.Instance.UserId, StringDecoder.DecodeString(156839), KindParser.ParseKind(node), XmlHelper.GetBoolAttribute(node, StringDecoder.DecodeString(93499), false), options))
       {
         using (SqliteDataReader reader = command.ExecuteReader())
         {

@@ -369,7 +369,7 @@ namespace App {
                 width,
                 height,
                 bold,
-                Alignment.Default,
+                Color.Transparent,
                 0f, 
                 0f);
         }

@@ -58,7 +58,7 @@ namespace App
             // If the label already sits inside a group, the whole group is placed in the tab so
             // the label keeps its wrapper.
             if (ViewHelpers.FindParentViewGroup(linkLabel) !=
-                EmptyMarker.Instance)
+                null)
             {
                 ViewHelpers.ConfigureTab(ViewHelpers.FindParentViewGroup(
                     linkLabel) as Android.Views.View, parent);

@@ -28,7 +28,7 @@ namespace App
 			ViewHelpers.SetSize(this.MainView, this.ScaleWidth(App.Layout.ItemWidth), this.ScaleHeight(App.Layout.ItemHeight));
 			IValueSource dialogHost = this.Activity as IValueSource;
 			IResultDocument settingsProvider = this.Activity as IResultDocument;
-			this.selectionDialog = new MinuteDifferenceValue(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.FindSiblingIndex(), Configuration.Level);
+			this.selectionDialog = new MinuteDifferenceValue(settingsProvider, dialogHost.Int, this.ReadAttribute(StringDecoder.DecodeString(134843), ""), this.ReadAttribute(StringDecoder.DecodeString(134882), ""), this.CountPreviousSiblings(), Root.Level);
 			this.setWidgetSize(this.MainView);
 			ViewHelpers.ClearViewLayout(this.MainView);
 			this.Activity.Root.AddSourcedChoice(new ScoreSelector(this.OnSelectionChanged), this.selectionDialog, this);

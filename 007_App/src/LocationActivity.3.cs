@@ -86,7 +86,7 @@ namespace App
                                 if (canceledField != null) {
                                     // Continues only when the invoking field has a non-empty value
                                     // for this property.
-                                    if (!string.IsNullOrEmpty(canceledField.GetProperty(StringDecoder.DecodeString(94874), ""))) {
+                                    if (!string.IsNullOrEmpty(canceledField.ReadAttribute(StringDecoder.DecodeString(94874), ""))) {
                                         Proceed();
                                     }
                                 } else {
@@ -247,7 +247,7 @@ namespace App
             // ContextTarget and IsInputFocused are stored on the instance because
             // AddContextMenuItems reads them, so they must be set before the calls below.
             ContextTarget = FindNodeForView(v);
-            IsInputFocused = ContextTarget != null && XmlHelper.GetBoolAttribute(ContextTarget.Node, StringDecoder.DecodeString(146976), false);
+            IsInputFocused = ContextTarget != null && XmlHelper.GetBoolAttribute(ContextTarget.Element, StringDecoder.DecodeString(146976), false);
             if (ContextTarget != null) {
                 ActiveTextBox = v as nornedex.Android.UI.TextBox;
                 if (ActiveTextBox != null) {
@@ -268,7 +268,7 @@ namespace App
             int order = startOrder;
             // A missing attribute gives -1 as the list id. The entry and child lookups both use
             // this same id.
-            EntryList entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1));
+            EntryList entries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries(XmlHelper.GetIntAttribute(ContextTarget.Element, attributeName, -1));
             if (entries != null) {
                 foreach (ConfigEntry entry in entries) {
                     // Entries with empty text are skipped and do not use up an order slot.
@@ -286,7 +286,7 @@ namespace App
                 }
             }
 
-            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindPageInfos(XmlHelper.GetIntAttribute(ContextTarget.Node, attributeName, -1), null);
+            System.Collections.ObjectModel.Collection<ChildEntry> childEntries = nornedex.General.Forms.ConfiguredApplication.Instance.Store.FindPageInfos(XmlHelper.GetIntAttribute(ContextTarget.Element, attributeName, -1), null);
             if (childEntries != null) {
                 foreach (ChildEntry childEntry in childEntries) {
                     if (!string.IsNullOrEmpty(childEntry.Name)) {

@@ -397,7 +397,7 @@ namespace App
 						UpdateRowsForNode(d, false);
 						if (clearAddedBorders)
 						{
-							ControlNode madSuper = d.OwnerControl;
+							ControlNode madSuper = d.Item;
 							// The position of the owning control among its configuration's
 							// children decides which pending entry stands for that configuration.
 							int thisPosition = madSuper.Configuration.Children.IndexOf(madSuper);

@@ -206,7 +206,7 @@ namespace App
 					   {
 					      if (node.Name == pagename)
 					      {
-					         if (node.FindSiblingIndex() == pageinst)
+					         if (node.CountPreviousSiblings() == pageinst)
 					         {
 					            return node;
 					         }

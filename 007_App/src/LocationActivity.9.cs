@@ -404,7 +404,7 @@ namespace App
 				// Only the "dibs.error" field is repositioned after its value changes.
 				if (dibs_error != null)
 				{
-					dibs_error.Configuration.Reposition((TabNode)dibs_error);
+					dibs_error.Root.Reposition((TabNode)dibs_error);
 				}
 
 				// Both error fields are always updated, whichever key was asked for. Only the

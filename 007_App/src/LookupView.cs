@@ -195,7 +195,7 @@ namespace App
 		{
 			// No dialog is shown for an empty caption.
 			if (!string.IsNullOrEmpty (field.LabelText)) {
-				DialogHelper.ShowInfo (((View)field).Context, field.LabelText);
+				Annotation.Dialogs.ShowAlert (((View)field).Context, field.LabelText, "");
 			}
 		}
 
@@ -205,7 +205,7 @@ namespace App
 			if (view != null) {
 				if (view.Parent != null) {
 					string text = ((LabeledField)view.Parent).LabelText;
-					DialogHelper.ShowDetails ((Context)ConfiguredApplication.Instance.Context, text, "");
+					Annotation.Dialogs.ShowAlert ((Context)ConfiguredApplication.Instance.Context, text, "");
 				}
 			}
 		}

@@ -574,7 +574,7 @@ namespace App
             {
 				// When the first button sits inside a parent group, that group is configured once
 				// in place of each button.
-				if( ViewHelpers.FindParentViewGroup(this.buttons[0]) != EmptyMarker.None )
+				if( ViewHelpers.FindParentViewGroup(this.buttons[0]) != null )
 				{
 					ViewHelpers.ConfigureTab(ViewHelpers.FindParentViewGroup(this.buttons[0]), view);
                     return;

@@ -151,7 +151,7 @@ namespace App
                     message = ComboBoxRow.ExpandTemplate(message, values, null);
                 }
             }
-            DialogHelper.ShowDialog(this.Activity, title, message);
+            Annotation.Dialogs.ShowAlert(this.Activity, message, title);
         }
         /// <summary>
         /// Builds a status element in a new standalone document, recording the completed flag as

@@ -84,7 +84,7 @@ namespace App{
         /// as no value.
         /// </summary>
         private void OnOkClicked(object sender, EventArgs e) {
-            if ((this.Bridge.Validate() == false)) {
+            if ((this.Bridge.ValidateAll() == false)) {
                 return;
             }
             // On a missing value the screen shows a message, moves focus to that editor and stays

@@ -520,7 +520,7 @@ namespace App
 			if (caption != null)
 			{
 				// Clears the caption's size so the sizes set below are measured from scratch.
-				caption.ResetSize(-1, -1);
+				caption.SetMeasuredSize(-1, -1);
 			}
 			// Expanding views span the width minus a margin on each side. For example, width 300
 			// and margin 10 give 280.

@@ -499,7 +499,7 @@ namespace App
 		/// A choice with the same callback replaces the earlier one and moves to the end of the
 		/// list.
 		/// </summary>
-		internal void AddSourcedChoice(ScoreSelector selector, ChoiceSource source, UploadFieldBase field)
+		internal void AddSourcedChoice(ScoreSelector selector, PercentageCalculatorBase source, UploadFieldBase field)
 		{
 			SourcedChoice choice = new SourcedChoice(selector, source, field);
 			if(sourcedChoices == null)

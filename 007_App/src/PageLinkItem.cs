@@ -41,8 +41,8 @@ namespace App
 					displayFormat = settings.FormatText(displayFormat);
 				}
 			}
-			node = ItemParser.CreateItem(settings, xmlElement, dialogHost, FindSiblingIndex(), Configuration.Level, validator, option);
-			AttachView(MainView);
+			node = ItemParser.CreateItem(settings, xmlElement, dialogHost, CountPreviousSiblings(), Root.Level, validator, option);
+			setWidgetSize(MainView);
 			ViewHelpers.ClearViewLayout(MainView);
 			PageLayout pageLayout = (PageLayout) ((FormSection) parent.Parent).Parent;
 			// Link nodes get no score or dependency handler, so only non-link nodes are refreshed
@@ -51,11 +51,11 @@ namespace App
 			{
 				if (node is ScoreSetting)
 				{
-					Activity.Root.RegisterScore(new ScoreSelector(ApplyLinkState), (ScoreSetting) node, this);
+					Activity.Root.AddListener(new ScoreSelector(ApplyLinkState), true, node, this);
 				}
 				else
 				{
-					pageLayout.AddListener(new ScoreSelector(ApplyLinkState), node.GetOptions(), node, (TabNode) this);
+					pageLayout.AddListener(new ScoreSelector(ApplyLinkState), false, node, (TabNode) this);
 				}
 			}
 			// With the link option on, the field takes half the normal width and shares a row with
@@ -91,7 +91,7 @@ namespace App
 				ItemParser.ApplyRange(node, false, false, -1, -1);
 				updated = true;
 			}
-			else if ((!matchContainer && !matchSection) || (source.PreferenceManager == PreferenceManager || (matchSection && source.Configuration == Configuration)))
+			else if ((!matchContainer && !matchSection) || (source.Item == Item || (matchSection && source.Root == Root)))
 			{
 				previousText = ItemParser.GetTextValue(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
 				Boolean isList = source is ListSetting;
@@ -166,7 +166,7 @@ namespace App
 		public override void LayoutItem(Int32 top, Int32 width)
 		{
 			((HostView) MainView).SetMeasuredSize(-1, -1);
-			LayoutRow(top, PrefixView, MainView, width, false, true);
+			arrangeCaptionedWidget(top, PrefixView, MainView, width, false, true);
 			RealignLabel(false);
 			if (linkLabel != null)
 			{

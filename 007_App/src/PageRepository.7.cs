@@ -429,10 +429,10 @@ namespace App
         /// </summary>
         public void RegisterDependency(UploadFieldBase field, TabNode node)
         {
-            if (field.Form.DependentNodes != null)
+            if (field.Activity.ChildrenByParent != null)
             {
                 Collection<TabNode> nodes = null;
-                if (!(field.Form.DependentNodes.TryGetValue((TabNode)(field), out nodes)))
+                if (!(field.Activity.ChildrenByParent.TryGetValue((TabNode)(field), out nodes)))
                 {
                     nodes = new Collection<TabNode>();
                 }
@@ -443,7 +443,7 @@ namespace App
                 }
 
                 // Written back every time because a new collection is not yet stored in the map.
-                field.Form.DependentNodes[(TabNode)(field)] = nodes;
+                field.Activity.ChildrenByParent[(TabNode)(field)] = nodes;
             }
         }
 

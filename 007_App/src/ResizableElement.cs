@@ -5,13 +5,13 @@ namespace App
 	using System.Xml;
 	public class ResizableElement : PickerFieldBase
 	{
-		private LayoutState _state;
+		private ClockValue _state;
 		private bool _sameContainerOnly;
 		public ResizableElement(ControlNode node, XmlElement element) : base(node, element, ViewHelpers.CreateSecondaryLabel(node, AlertLevel.Severe), false)
 		{
 			ViewHelpers.SetViewText(MainView, "");
 			ViewHelpers.SetSize(MainView, ScaleWidth(App.Layout.ResultWidth), ScaleHeight(App.Layout.ResultHeight));
-			_state = new LayoutState();
+			_state = new ClockValue();
 			setWidgetSize(MainView);
 			((PageLayout)((FormSection)node.Parent).Parent).AddListener(new ScoreChangedHandler(OnItemChanged));
 			_sameContainerOnly = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
@@ -23,7 +23,7 @@ namespace App
 			// items sharing this field's container do.
 			if (!_sameContainerOnly || nugget.Item == Item) 
 			{
-				this._state.UpdateScore(((RadioGroupPreference)nugget).Index, selection, nugget.Points, total);
+				this._state.Shift(((RadioGroupPreference)nugget).Index, selection, nugget.Points, total);
 				ViewHelpers.SetViewText(MainView, ((PercentageCalculatorBase)_state).GetInputText());
 				this.RealignLabel((bool) true);
 				return;
@@ -40,9 +40,9 @@ namespace App
 		{
 			XmlElement h = base.BuildXml(document);
 			// All three state numbers are written so they can be restored alongside the form XML.
-			h.SetAttribute(StringDecoder.DecodeString(67932), _state.Index.ToString());
-			h.SetAttribute(StringDecoder.DecodeString(131333), _state.Points.ToString());
-			h.SetAttribute(StringDecoder.DecodeString(132569), _state.Total.ToString());
+			h.SetAttribute(StringDecoder.DecodeString(67932), _state.Minutes.ToString());
+			h.SetAttribute(StringDecoder.DecodeString(131333), _state.Seconds.ToString());
+			h.SetAttribute(StringDecoder.DecodeString(132569), _state.TotalSeconds.ToString());
 			return h;
 		}
 		

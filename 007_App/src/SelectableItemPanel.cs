@@ -426,7 +426,7 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
     if (Layout != null)
     {
       PageListBuilder.LoadPages(this, Layout.ContextId, Name, CountPreviousSiblings(), new System.EventHandler(onDeleteRow_click),
-                                new ControlValueHandler(SetTag), MainView, Container, Root.RepeatListItemId, itemWidth, null);
+                                new ControlValueHandler(SetTag), MainView, Container, Root.Level, itemWidth, null);
       return;
     }
 

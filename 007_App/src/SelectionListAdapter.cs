@@ -176,16 +176,16 @@ namespace App
                     // handed to the list view.
                     cellEls = contactsEl.SelectNodes ("Cell");
 
-                    listView.Limits.Add (new ProgressLimit ("Lost Contacts", "Cell", "Contacts"));
+                    listView.Columns.Add (new ProgressLimit ("Lost Contacts", "Cell", "Contacts"));
                 }
 
 
                 this.lostContactsAdded = true;
             }
 
-            listView.SetCells (cellEls);
+            listView.Reload (cellEls);
 
-            Application.Store.PopulateRows (listView.Items, this.command, cellEls, null, StringDecoder.DecodeString (3100), null, null, null, listView.Limits, null, null);
+            Application.Store.PopulateRows (listView.Items, this.command, cellEls, null, StringDecoder.DecodeString (3100), null, null, null, listView.Columns, null, null);
 
 
 

@@ -581,7 +581,7 @@ namespace App
             }
             else
             {
-                NullValue theButtonPaint = new NullValue(Alignment.Background);
+                NullValue theButtonPaint = new NullValue(Color.White);
                 ViewHelpers.DrawBorder(_drawingCanvas, theButtonPaint, 0, 0, m_cachedWidth, m_cachedHeight);
                 LineStyle theBorderStyle = new LineStyle(Color.Black, 2f);
                 Rect borderRect = new Rect(0, 0, m_cachedWidth, m_cachedHeight);
@@ -592,7 +592,7 @@ namespace App
                     // Shows the configured prompt on a filled surface and the post-draw comment
                     // otherwise.
                     string thePromptString = performFill ? promptText : ConfiguredApplication.Instance.GetResourceString(Resource.String.msgSignaturePostDrawComment);
-                    using (NullValue thePromptPaint = new NullValue(Alignment.Prompt))
+                    using (NullValue thePromptPaint = new NullValue(Color.LightGray))
                     {
                         Annotation.ItemInfo controlStyle = ViewHelpers.GetStyleValue(this);
                         float fSize = ConfiguredApplication.theApp.ScaleFactor * 2f;

@@ -135,7 +135,7 @@ namespace App
 			return intent;
 		}
 
-		internal static Intent CreateQueryIntent(Context context, string name, SqliteCommand command, Direction direction, XmlElement element, string text, SqliteParameterSet parameterSet, string text2, string text3, bool flag, XmlElement element2)
+		internal static Intent CreateQueryIntent(Context context, string name, SqliteCommand command, Direction direction, XmlElement element, string text, Storage.CacheMode parameterSet, string text2, string text3, bool flag, XmlElement element2)
 		{
 			ConfiguredApplication.CollectGarbage();
 			Intent intent = new Intent(context, typeof(WorkOrderActivity));

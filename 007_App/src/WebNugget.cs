@@ -127,7 +127,7 @@ namespace App
             {
 
                 string controlName = getLookupTable();
-                IComboHost comboHost = Activity.FindField(controlName, CountPreviousSiblings(), EmptyMarker.Value) as IComboHost;
+                IComboHost comboHost = Activity.FindField(controlName, CountPreviousSiblings(), -1) as IComboHost;
                 object selectedId = comboHost == null ? (object)-1 : (object)comboHost.GetComboBox().SelectedIdOrGuid();
                 if (!string.IsNullOrEmpty(controlName) && comboHost != null)
                 {

@@ -20,6 +20,7 @@ using nornedex.General.Forms;
 using App.Configuration;
 using Storage;
 using Transfers;
+using App.Files;
 
 namespace App {
     [Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
@@ -30,7 +31,7 @@ namespace App {
         private IdFilter idFilter;
         private String sortOrder;
         private String keyColumn;
-        private SqliteParameterSet parameterSet;
+        private CacheMode parameterSet;
         private Boolean includeClosed;
         private Guid recordId = Guid.Empty;
         private String recordIdKey = StringDecoder.DecodeString(143976);
@@ -43,7 +44,7 @@ namespace App {
         private Collection<TabNode> filterControls;
         private Boolean controlsEnabled = false;
 
-        public WorkOrderActivity(String title, Direction mode, SqliteCommand command, IdFilter idFilter, String sortOrder, SqliteParameterSet parameterSet, String filterKey, String filterValue, Boolean includeClosed, XmlElement settings) : base(title) {
+        public WorkOrderActivity(String title, Direction mode, SqliteCommand command, IdFilter idFilter, String sortOrder, CacheMode parameterSet, String filterKey, String filterValue, Boolean includeClosed, XmlElement settings) : base(title) {
             this.mode = mode;
             this.idFilter = idFilter;
             this.command = command;
@@ -433,11 +434,11 @@ namespace App {
                 }
             }
 
-            CommandOptions options = new CommandOptions(settings);
+            ParsedSource options = new ParsedSource(settings);
             if (command != null) {
                 return command;
             }
-            return App.Store.GetRecordCommand(sortOrder, parameterSet, includeClosed, options);
+            return App.Store.ConfigStore.CreateSearchCommand(App.UserId, sortOrder, parameterSet, includeClosed, options);
         }
 
         /// <summary>
@@ -539,7 +540,7 @@ namespace App {
                 sortOrder = parameters[StringDecoder.DecodeString(128085)] as String;
                 // The parameter is stored boxed as Int32, so it must be unboxed as int before the
                 // enum cast.
-                parameterSet = (SqliteParameterSet)(Int32)parameters[StringDecoder.DecodeString(128100)];
+                parameterSet = (CacheMode)(Int32)parameters[StringDecoder.DecodeString(128100)];
                 filterKey = parameters[StringDecoder.DecodeString(128135)] as String;
                 filterValue = parameters[StringDecoder.DecodeString(128160)] as String;
                 includeClosed = (Boolean)parameters[StringDecoder.DecodeString(93499)];
@@ -779,7 +780,7 @@ namespace App {
         private bool MatchesFilter(SqliteDataReader reader) {
             if (idFilter != null) {
                 Int32 id = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(66353)]);
-                return idFilter.Contains(id);
+                return idFilter.Matches(id);
             }
             return true;
         }

@@ -1299,7 +1299,7 @@ namespace App
 			}
 			// An entry counts when at least one node matches the name, level and index of the
 			// field.
-			return xBackup.SelectNodes(string.Format(StringDecoder.DecodeString(116564), cField.Name, cField.Section.Level, cField.GetIndex())).Count >= 1;
+			return xBackup.SelectNodes(string.Format(StringDecoder.DecodeString(116564), cField.Name, cField.Root.Level, cField.CountPreviousSiblings())).Count >= 1;
 		}
 
 		/// <summary>
@@ -1310,8 +1310,8 @@ namespace App
 			// This needs a backup document to exist already.
 			XmlDocument xBackup = DocumentHandler.BackupDocument;
 			XmlElement xEntry = XmlHelper.AppendElementWithAttribute(xBackup, xBackup.DocumentElement, StringDecoder.DecodeString(6257), StringDecoder.DecodeString(116663), cField.Name);
-			xEntry.SetAttribute(StringDecoder.DecodeString(116668), cField.Section.Level.ToString());
-			xEntry.SetAttribute("rw", cField.GetIndex().ToString());
+			xEntry.SetAttribute(StringDecoder.DecodeString(116668), cField.Root.Level.ToString());
+			xEntry.SetAttribute("rw", cField.CountPreviousSiblings().ToString());
 		}
 
 		internal void ForwardConfirm(object sender, DialogClickEventArgs e)

@@ -90,7 +90,7 @@ namespace App
 
 		public void SetSelection (int index)
 		{
-			listView.SelectedIndex = index;
+			listView.SelectedPosition = index;
 		}
 
 		public Collection<ItemGroup> Items {

@@ -436,7 +436,7 @@ namespace App
 			// Keeps the text as first shown, so it can be restored after later changes.
 			label.OriginalText = ViewHelpers.GetViewText(label);
 			ViewHelpers.ConfigureTab(label, choiceField.MainView);
-			label.SetPadding(-1, -1);
+			label.SetMeasuredSize(-1, -1);
 		}
 
 		public HostView Label

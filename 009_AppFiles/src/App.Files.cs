@@ -273,11 +273,11 @@ namespace App.Files
         public int SourceId { get; set; }
         public int RecordId { get; set; }
     }
-    public class ValueFilter
+    public class IdFilter
     {
         SwitchState mode;
         Hashtable entries;
-        public ValueFilter(XmlNode node)
+        public IdFilter(XmlNode node)
         {
             // The "include" attribute must exist, or this line throws. "exclusive" gives Off, and
             // any other value gives On.
@@ -297,20 +297,20 @@ namespace App.Files
                     }
                 }
             }
-            // With no usable ids, -1 is added, so BuildExpression still has one alternative and
+            // With no usable ids, -1 is added, so Serialize still has one alternative and
             // the table is never empty.
             if (entries.Count == 0)
             {
                 entries.Add(-1, "");
             }
         }
-        public ValueFilter(int id, SwitchState mode)
+        public IdFilter(int id, SwitchState mode)
         {
             this.mode = mode;
             entries = new Hashtable();
             entries.Add(id, id.ToString());
         }
-        public ValueFilter(SwitchState mode)
+        public IdFilter(SwitchState mode)
         {
             this.mode = mode;
         }
@@ -328,7 +328,7 @@ namespace App.Files
         /// Example: On with ids 3 and 7 gives "^(?:3|7)". Off gives "(?:3|7)" with no anchor.
         /// Hashtable order is not fixed, so the alternatives may come out in any order.
         /// </summary>
-        public string BuildExpression()
+        public string Serialize()
         {
             StringBuilder builder = new StringBuilder();
             if (mode == SwitchState.On)
@@ -371,19 +371,19 @@ namespace App.Files
         /// <summary>
         /// Returns null when there is no "include" attribute and EmptyTileId is absent or -1.
         /// </summary>
-        public static ValueFilter FromXml(XmlElement element, XmlNode filterNode)
+        public static IdFilter FromElement(XmlElement element, XmlNode filterNode)
         {
-            ValueFilter result = null;
+            IdFilter result = null;
             if (filterNode != null && filterNode.Attributes["include"] != null)
             {
-                result = new ValueFilter(filterNode);
+                result = new IdFilter(filterNode);
             }
             else
             {
                 int emptyTileId = ReadIntValue(element, "EmptyTileId");
                 if (emptyTileId != -1)
                 {
-                    result = new ValueFilter(emptyTileId, SwitchState.Off);
+                    result = new IdFilter(emptyTileId, SwitchState.Off);
                 }
                 else
                 {

@@ -450,6 +450,12 @@ namespace Android.Views
             child.Parent = this;
         }
 
+        public void AddView(View child, int index, LayoutParams layoutParams)
+        {
+            child.LayoutParameters = layoutParams;
+            AddView(child, index);
+        }
+
         public void RemoveView(View view)
         {
             if (children.Remove(view))

@@ -93,7 +93,7 @@ namespace Android.Widget
         public Android.Text.InputTypes InputType { get; set; }
         public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
         public GravityFlags Gravity { get; set; } = GravityFlags.Top | GravityFlags.Left;
-        public Typeface Typeface { get; private set; }
+        public Typeface Typeface { get; set; }
         public float TextSize { get; private set; } = 14;
         public Android.Text.TextPaint Paint { get; } = new Android.Text.TextPaint();
 
@@ -129,6 +129,10 @@ namespace Android.Widget
         public void SetSingleLine(bool singleLine)
         {
         }
+
+        public int MinLines { get; private set; } = -1;
+
+        public void SetMinLines(int minLines) => MinLines = minLines;
     }
 
     public class EditText : TextView
@@ -140,6 +144,9 @@ namespace Android.Widget
         public EditText(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
+
+        /// <summary>The caret; no user moves it here, so it stays at the start.</summary>
+        public int SelectionStart { get; private set; }
     }
 
     public class Button : TextView
@@ -675,6 +682,20 @@ namespace Android.Widget
         public void InvalidateViews()
         {
         }
+
+        /// <summary>The row whose laid-out child holds the point, or -1.</summary>
+        public int PointToPosition(int x, int y)
+        {
+            for (int i = 0; i < ChildCount; i++)
+            {
+                View child = GetChildAt(i);
+                if (x >= child.Left && x < child.Right && y >= child.Top && y < child.Bottom)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
     }
 
     public enum StretchMode
@@ -706,6 +727,10 @@ namespace Android.Widget
         public void SetVerticalSpacing(int verticalSpacing) => this.verticalSpacing = verticalSpacing;
 
         public void SetHorizontalSpacing(int horizontalSpacing) => this.horizontalSpacing = horizontalSpacing;
+
+        public int ColumnWidth { get; private set; }
+
+        public void SetColumnWidth(int columnWidth) => ColumnWidth = columnWidth;
     }
 
     public class ListView : AbsListView
@@ -886,6 +911,8 @@ namespace Android.Widget
         public int Year { get; private set; }
         public int Month { get; private set; }
         public int DayOfMonth { get; private set; }
+        public bool SpinnersShown { get; set; } = true;
+        public bool CalendarViewShown { get; set; } = true;
 
         public void UpdateDate(int year, int month, int dayOfMonth)
         {

@@ -578,7 +578,7 @@ namespace nornedex.General.Forms
             if (m_subDocHandler.CurrentRecord.ContextId != Guid.Empty)
             {
               m_nextAction = NextActionEnum.WORK_ORDER_CONTINUE_EDIT;
-              SetPreferentialGuid(m_subDocHandler.CurrentRecord.ContextId, m_subDocHandler.CurrentRecord.EntryId);
+              SetPreferentialGuid(m_subDocHandler.CurrentRecord.ContextId);
               m_workGuids = new List<Guid>();
               m_workGuids.Add(m_preferentialLoadGuid);
               return;

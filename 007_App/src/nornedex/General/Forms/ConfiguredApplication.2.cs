@@ -350,16 +350,16 @@ namespace nornedex.General.Forms {
             // from the same field keeps the earlier "previous" entry instead of replacing it with
             // itself.
             if (InvokingNugget != null) {
-                if (InvokingNugget.InvokingNuggetUniqueName != sourceField.UniqueName
-                        || InvokingNugget.InvokingNuggetInstanceNum != sourceField.GetInstanceNum()
-                        || InvokingNugget.InvokingPageRepeatListItemId != sourceField.ListItem.PageRepeatListItemId) {
+                if (InvokingNugget.InvokingNuggetUniqueName != sourceField.Name
+                        || InvokingNugget.InvokingNuggetInstanceNum != sourceField.CountPreviousSiblings()
+                        || InvokingNugget.InvokingPageRepeatListItemId != sourceField.Root.Level) {
                     SavePreviousInvokingNugget();
                 }
             }
-            ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(3785) + sourceField.UniqueName);
-            InvokingNugget.InvokingNuggetUniqueName = sourceField.UniqueName;
-            InvokingNugget.InvokingNuggetInstanceNum = sourceField.GetInstanceNum();
-            InvokingNugget.InvokingPageRepeatListItemId = sourceField.ListItem.PageRepeatListItemId;
+            ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(3785) + sourceField.Name);
+            InvokingNugget.InvokingNuggetUniqueName = sourceField.Name;
+            InvokingNugget.InvokingNuggetInstanceNum = sourceField.CountPreviousSiblings();
+            InvokingNugget.InvokingPageRepeatListItemId = sourceField.Root.Level;
             // Combo values are set only when a combo is passed, so an invoke from a button keeps
             // the combo values from earlier.
             if (sourceComboBoxEx != null) {

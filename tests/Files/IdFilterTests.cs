@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Files
 {
-    public class ValueFilterTests
+    public class IdFilterTests
     {
         static XmlElement Element(string xml)
         {
@@ -19,7 +19,7 @@ namespace Tests.Files
         {
             var doc = new XmlDocument();
             doc.LoadXml("<Filter include='exclusive'><TileMapping id='3'/><TileMapping id='7'/></Filter>");
-            var filter = ValueFilter.FromXml(null, doc.DocumentElement);
+            var filter = IdFilter.FromElement(null, doc.DocumentElement);
 
             Assert.True(filter.Matches(7));
             Assert.False(filter.Matches(5));
@@ -28,36 +28,36 @@ namespace Tests.Files
         [Fact]
         public void OtherIncludeValuesBlockListedIdsBehindAnAnchoredExpression()
         {
-            var filter = ValueFilter.FromXml(null, Element("<Filter include='all'><TileMapping id='3'/><TileMapping id='3'/></Filter>"));
+            var filter = IdFilter.FromElement(null, Element("<Filter include='all'><TileMapping id='3'/><TileMapping id='3'/></Filter>"));
 
             Assert.False(filter.Matches(3));
             Assert.True(filter.Matches(4));
-            Assert.Equal("^(?:3)", filter.BuildExpression());
+            Assert.Equal("^(?:3)", filter.Serialize());
         }
 
         [Fact]
         public void FilterWithoutIdsHoldsMinusOne()
         {
-            var filter = new ValueFilter(Element("<Filter include='exclusive'><TileMapping/></Filter>"));
+            var filter = new IdFilter(Element("<Filter include='exclusive'><TileMapping/></Filter>"));
 
-            Assert.Equal("(?:-1)", filter.BuildExpression());
+            Assert.Equal("(?:-1)", filter.Serialize());
             Assert.True(filter.Matches(-1));
         }
 
         [Fact]
         public void NonNumericIdThrows()
         {
-            Assert.Throws<FormatException>(() => new ValueFilter(Element("<Filter include='exclusive'><TileMapping id='x'/></Filter>")));
+            Assert.Throws<FormatException>(() => new IdFilter(Element("<Filter include='exclusive'><TileMapping id='x'/></Filter>")));
         }
 
         [Fact]
         public void WithoutIncludeTheEmptyTileIdIsTheOnlyIdPassed()
         {
-            var filter = ValueFilter.FromXml(Element("<Cfg><EmptyTileId>4</EmptyTileId></Cfg>"), Element("<Filter/>"));
+            var filter = IdFilter.FromElement(Element("<Cfg><EmptyTileId>4</EmptyTileId></Cfg>"), Element("<Filter/>"));
 
             Assert.True(filter.Matches(4));
             Assert.False(filter.Matches(3));
-            Assert.Null(ValueFilter.FromXml(Element("<Cfg/>"), null));
+            Assert.Null(IdFilter.FromElement(Element("<Cfg/>"), null));
         }
 
         [Theory]
@@ -65,7 +65,7 @@ namespace Tests.Files
         [InlineData("<Cfg><EmptyTileId>four</EmptyTileId></Cfg>")]
         public void ReadIntValueGivesMinusOneForAnAttributeChildOrText(string xml)
         {
-            Assert.Equal(-1, ValueFilter.ReadIntValue(Element(xml), "EmptyTileId"));
+            Assert.Equal(-1, IdFilter.ReadIntValue(Element(xml), "EmptyTileId"));
         }
     }
 }
