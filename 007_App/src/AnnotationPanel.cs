@@ -103,7 +103,7 @@ namespace App {
 				}
 
 				// The bool flag tells the detail screen whether delivery records were copied.
-				Application.StartDetailActivity(Activity, "", performCount, Layout.ContextId, Name, CountPreviousSiblings(), Root.Level, withDeliveryRecords);
+				Application.StartDetailActivity(Activity, "", performCount, Layout.ContextId.ToString(), Name, CountPreviousSiblings(), Root.Level, withDeliveryRecords);
 
 				return;
 			}

@@ -51,7 +51,7 @@ namespace App
             bool optionFlag = XmlHelper.GetBoolAttribute((XmlElement)element.SelectSingleNode(optionPath), StringDecoder.DecodeString(156655), false);
             string optionText = XmlHelper.ReadAttribute((XmlElement)element.SelectSingleNode(optionPath), StringDecoder.DecodeString(88874), "");
             listView = ViewHelpers.CreateCell(node, ScaleHeight(cellHeight), ScaleHeight(headerHeight), cellElement, this, optionFlag, optionText, checkable);
-            ViewHelpers.AddViewToContainer((View)listView, parent.View);
+            ViewHelpers.ConfigureTab((View)listView, parent.View);
             if (itemClick != null)
             {
                 ViewHelpers.BindItemClick(listView, itemClick);
@@ -171,7 +171,7 @@ namespace App
                 // ClickRegisterableAdapter instances.
                 if (adapter is ClickRegisterableAdapter)
                 {
-                    ((ClickRegisterableAdapter)adapter).BeginReload();
+                    ((ClickRegisterableAdapter)adapter).ResetColumnWeights();
                 }
                 // Detaching and reattaching the same adapter forces the list to rebuild every row;
                 // each detach and attach requests its own layout pass.
@@ -181,7 +181,7 @@ namespace App
                 listView.RequestLayout();
                 if (adapter is ClickRegisterableAdapter)
                 {
-                    ((ClickRegisterableAdapter)listView.Adapter).EndReload();
+                    ((ClickRegisterableAdapter)listView.Adapter).RefreshAdapter();
                 }
             }
         }
@@ -301,7 +301,7 @@ namespace App
         public int LoadItems(string filterText)
         {
             XmlNodeList columnNodes = xmlElement.SelectNodes(StringDecoder.DecodeString(138023));
-            Application.Store.FillItems(listView.Items, command, columnNodes, sourceHandler, filterText, null, (XmlElement)xmlElement.SelectSingleNode(AppendSuffix(StringDecoder.DecodeString(176345))), (XmlElement)xmlElement.SelectSingleNode(StringDecoder.DecodeString(176370)), listView.Columns, null, filterHandler);
+            Application.Store.PopulateRows(listView.Items, command, columnNodes, sourceHandler, filterText, null, (XmlElement)xmlElement.SelectSingleNode(AppendSuffix(StringDecoder.DecodeString(176345))), (XmlElement)xmlElement.SelectSingleNode(StringDecoder.DecodeString(176370)), listView.Columns, null, filterHandler);
             // Visibility is recomputed after filling, since the number of groups decides whether
             // the search bar shows.
             UpdateSearchVisibility();

@@ -116,6 +116,36 @@ namespace App
 			}
 		}
 
+		/// <summary>
+		/// True when the list has entries and every one is checked; headers (SortableItem) are
+		/// not entries.
+		/// </summary>
+		public bool AllChecked
+		{
+			get
+			{
+				bool any = false;
+				foreach (ItemGroup item in _GridView.Items)
+				{
+					if (!(item is SortableItem))
+					{
+						if (!item.Checked)
+						{
+							return false;
+						}
+						any = true;
+					}
+				}
+				return any;
+			}
+		}
+
+		/// <summary>
+		/// Select-all mode, which the work order list toggles once every entry is checked; its
+		/// list clicks are ignored while it is on.
+		/// </summary>
+		public bool SelectAllEnabled { get; set; }
+
 		public override Java.Lang.Object GetItem(int position)
 		{
 			return null;

@@ -45,7 +45,7 @@ namespace App
             node = tabNode;
             // A null options XML selects a plain combo box; otherwise an XML-backed view is built
             // whose command depends on whether rowId is -6 (current user) or a concrete row id.
-            if (createCombo) { XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(tabNode); if (optionsXml == null) host = ViewHelpers.CreateComboBox((Android.App.Activity)tabNode.OwnerForm.Host, mode); else host = ViewHelpers.CreateXmlView(tabNode, rowId == -6 ? ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(ConfiguredApplication.Instance.CurrentUser.UserId) : ConfiguredApplication.Instance.Store.ConfigStore.CreateCommand(rowId), optionsXml, mode, rowId); ViewHelpers.BindItemSelected((nornedex.Android.UI.ComboBox)host.GetComboBoxEx(), OnComboItemSelected); ViewHelpers.ConfigureTab(host.MainControl(), (View)this); }
+            if (createCombo) { XmlElement optionsXml = ComboBoxWithButtons.BuildOptionsXml(tabNode); if (optionsXml == null) host = ViewHelpers.CreateComboBox((Android.App.Activity)tabNode.OwnerForm.Host, mode); else host = ViewHelpers.CreateXmlView(tabNode, rowId == -6 ? ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(ConfiguredApplication.Instance.CurrentUser.UserId) : ConfiguredApplication.Instance.Store.ConfigStore.CreateIdCommand(rowId), optionsXml, mode, rowId); ViewHelpers.BindItemSelected((nornedex.Android.UI.ComboBox)host.GetComboBoxEx(), OnComboItemSelected); ViewHelpers.ConfigureTab(host.MainControl(), (View)this); }
             // BindValue runs before the editor is created, so styles are applied to the editor
             // only on later rebinds.
             BindValue(item);

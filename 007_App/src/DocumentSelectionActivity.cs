@@ -179,7 +179,7 @@ namespace App
                 ) as ListSelectorField;
                 if (btnPrev != null)
                 {
-                    btnPrev.Owner.Bind(this, true);
+                    btnPrev.Owner.SetAddMode(this, true);
                 }
                 ListSelectorField btnNext = this.FindField
                 (
@@ -187,7 +187,7 @@ namespace App
                 ) as ListSelectorField;
                 if (btnNext != null)
                 {
-                    btnNext.Owner.Bind(this, false);
+                    btnNext.Owner.SetAddMode(this, false);
                 }
             }
             // Outside location mode, selection is driven by the caption button; in location mode
@@ -209,7 +209,7 @@ namespace App
             }
             if (this.Request != null)
             {
-                this.Request.Start();
+                this.Request.LayoutButtons();
             }
             // Arrange and Refresh run after every field is bound so the drawer shows their final
             // state.
@@ -293,7 +293,7 @@ namespace App
         }
         private void OnComboItemSelected (System.Object sender,EventArgs e)
         {
-            Root.SelectSection(Root.Children[0] as FormSection);
+            Root.RefreshAll(Root.Children[0] as FormSection);
             TabNode selectionNode =
             this.FindField
             (
@@ -407,7 +407,7 @@ namespace App
             UploadFieldBase selectionField = this.FindField("c24524d5de50cefda5ec471380c5e1062") as UploadFieldBase;
             if (selectionField != null)
             {
-                Root.SelectSection(Root.Children[0] as FormSection);
+                Root.RefreshAll(Root.Children[0] as FormSection);
                 if (selectionField is ComboOptionControl)
                 {
                     ((ComboOptionControl)selectionField).ValidateSelection();

@@ -22,7 +22,7 @@ namespace App
             : base(_component, _xe, ViewHelpers.CreateFromHostWithFlag(_component.Activity, both), false)
         {
             _cb = (ParameterEditorView)(object)MainView;
-            _cb.Bind(this, true);
+            _cb.SetCard(this, true);
             ViewHelpers.ConfigureTab(_cb, View);
             _bBoth = both;
         }

@@ -978,7 +978,7 @@ namespace App
                     }
                 }
             }
-            Activity.Root.NotifySectionShown(this);
+            Activity.Root.NotifyTargetChanged(this);
 
             Arrange();
             string stylePath = Activity.ResolveAssetPath(SchemaConstants.SettingText05);

@@ -154,7 +154,7 @@ namespace App
 								ExifWriter xmpmetadata = new ExifWriter(filePath);
 								// Metadata is copied from the original onto the rotated file so
 								// the rotation step does not lose it.
-								xmpmetadata.CopyMetadataTo(rotatedPath,StringDecoder.DecodeString(91788),StringDecoder.DecodeString(4830));								
+								xmpmetadata.CopyTo(rotatedPath,StringDecoder.DecodeString(91788),StringDecoder.DecodeString(4830));								
 								// From here on the rotated copy is the file that gets GPS tags, is
 								// read, stored and optionally deleted; the original path is kept
 								// so it can be deleted only after a successful store.

@@ -25,8 +25,8 @@ namespace App
         {
             // Column count defaults to 1 when the attribute is absent.
             int columns = XmlHelper.GetIntAttribute(element, StringDecoder.DecodeString(173045), 1);
-            view = ViewHelpers.CreateIndexedPicker(node.OwnerForm.TabHost, columns, this);
-            ViewHelpers.AddViewToContainer((View)view, parent.View);
+            view = ViewHelpers.CreateIndexedPicker(node.OwnerForm.Host, columns, this);
+            ViewHelpers.ConfigureTab((View)view, parent.View);
         }
 
         public override void LayoutItem(int top, int width)

@@ -12,6 +12,6 @@ namespace App
     /// </summary>
     public interface IPageRenderer
     {
-        void Render(RenderTarget target, IPageProvider provider, PageRenderHandler handler, IAttributeWriter writer, int pageRepeatListId);
+        void Render(Android.Views.ViewGroup target, IPageProvider provider, PageRenderHandler handler, IAttributeWriter writer, int pageRepeatListId);
     }
 }

@@ -194,7 +194,7 @@ namespace App
 
 				// Rows are cleared before reloading so that rows from an earlier calculation do
 				// not stay on screen. LoadFromXml adds rows back as needed.
-				rows.Reset();
+				rows.DisposeAll();
 				LoadFromXml(returnValue, true);
 
 				LayoutItem(Height, MainView.Width + 2 * App.Layout.Margin);
@@ -617,9 +617,9 @@ namespace App
 			// re-positioned on every layout.
 			if (totalLabel.Parent != MainView)
 			{
-				ViewHelpers.AddViewToContainer(netLabel, MainView);
-				ViewHelpers.AddViewToContainer(vatLabel, MainView);
-				ViewHelpers.AddViewToContainer(totalLabel, MainView);
+				ViewHelpers.ConfigureTab(netLabel, MainView);
+				ViewHelpers.ConfigureTab(vatLabel, MainView);
+				ViewHelpers.ConfigureTab(totalLabel, MainView);
 			}
 			int left = ScaleWidth(App.Layout.LabelWidth);
 			int top = ScaleHeight(App.Layout.LabelHeight);

@@ -203,14 +203,14 @@ namespace App
                     {
                         // Child count before any element is built, so only the views added by this
                         // build are moved onto the item afterwards.
-                        int lCount = ViewHelpers.GetChildCount((LinearLayout)nLayout.mMasterLayout.mContentLayout.mAttLayout);
+                        int lCount = ViewHelpers.GetChildCount((LinearLayout)nLayout.Item.View);
 
                         // The item is registered for the duration of the build and cleared again
                         // only when a layout is found, so elements created here can reach it.
                         ConfiguredApplication.Instance.SetInvokingOwnerDrawnListItem(this);
                         foreach (XmlElement lXmlElem in lNode.SelectNodes("LayoutElement"))
                         {
-                            TabNode lElem = nLayout.mMasterLayout.GetFormElement(lXmlElem);
+                            TabNode lElem = nLayout.Item.CreateControls(lXmlElem, -1, false, 0);
 
                             Items.Add(lElem);
 
@@ -223,7 +223,7 @@ namespace App
                             }
                             else if (lElem is PageCache)
                             {
-                                nLayout.mMasterLayout.AddCafFormsElement(lElem, nColorChoice, 0, false);
+                                nLayout.Item.ApplyXmlBinding(lElem, nColorChoice, 0, false);
                             }
 
                             // An empty upload field takes its notDeveloped value as the default,
@@ -239,7 +239,7 @@ namespace App
                             {
                                 ((ButtonPanel) lElem).SetValue("");
                             }
-                            lElem.GetMasterElement(this);
+                            lElem.setOwner(this);
                         }
 
                         // get the view list
@@ -249,11 +249,11 @@ namespace App
                         // The parent shrinks by one on each removal, so index count always points
                         // at the next unmoved view; the loop ends once the child count falls back
                         // to its value before the build.
-                        while (count < ViewHelpers.GetChildCount((LinearLayout)nLayout.mContentLayout.mAttLayout))
+                        while (count < ViewHelpers.GetChildCount((LinearLayout)nLayout.Item.View))
                         {
-                            views.Add(ViewHelpers.GetChildView((LinearLayout)nLayout.mContentLayout.mAttLayout, count));
+                            views.Add(ViewHelpers.GetChildView((LinearLayout)nLayout.Item.View, count));
 
-                            ViewHelpers.RemoveFromParent(ViewHelpers.GetChildView((LinearLayout)nLayout.mContentLayout.mAttLayout, count));
+                            ViewHelpers.RemoveFromParent(ViewHelpers.GetChildView((LinearLayout)nLayout.Item.View, count));
 
                             // These two steps cancel out, leaving count unchanged; the loop
                             // advances only through the removal above.

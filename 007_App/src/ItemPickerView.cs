@@ -203,7 +203,7 @@ namespace App
                         false,
                         batchTag,
                         "",
-                        item.SourceId,
+                        item.SourceId.ToString(),
                         item.RecordId,
                         ((FileEntry)item).Id.ToString());
             return "";

@@ -159,7 +159,7 @@ namespace App
 					string result = "";
 					if (localLayout != null)
 					{
-						result = ConfiguredApplication.theApp.Store.GetPropertyDisplayFromRelatedLayoutObject(
+						result = ConfiguredApplication.theApp.Store.GetSettingText(
 						localLayout.GetPageCount(), propertyName);
 					}
 					// The third segment is the fallback text when the lookup gives nothing or
@@ -189,7 +189,7 @@ namespace App
 					string result = "";
 					if (localLayout != null)
 					{
-						result = ConfiguredApplication.theApp.Store.GetPropertyDisplayFromRelatedSettings(
+						result = ConfiguredApplication.theApp.Store.GetSettingValue(
 						localLayout.GetInstanceCount(), propertyName);
 					}
 					if (string.IsNullOrEmpty(result))

@@ -217,7 +217,7 @@ namespace App
 					return false;
 				}
 			}
-			return PermissionChecker.FileExists(this, path);
+			return global::App.Files.FileActions.ShareFile(this, path);
 		}
 
 		protected void OnAccessPermissionDialogClick(Object sender, DialogClickEventArgs e)

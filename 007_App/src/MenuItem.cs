@@ -97,5 +97,20 @@ namespace App
             list.Add(new MenuItem(text, MenuItemKind.Plain, "", "", ""));
             return list;
         }
+
+        /// <summary>
+        /// The position of the first entry with the text, or -1.
+        /// </summary>
+        public int IndexOfButton(string text)
+        {
+            for (int i = 0; i < Count; i++)
+            {
+                if (Items[i].Text == text)
+                {
+                    return i;
+                }
+            }
+            return -1;
+        }
     }
 }

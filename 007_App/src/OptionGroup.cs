@@ -237,7 +237,7 @@ namespace App
         {
             // When the "xreadFromQ" setting is 1, the button whose text matches is checked and
             // that text is applied as the answer.
-            if (ConfiguredApplication.Instance.Store.GetInt("xreadFromQ") == 1)
+            if (ConfiguredApplication.Instance.Store.GetIntValue("xreadFromQ") == 1)
             {
                 string e = "val()";
                 foreach (RadioButton v in itemList)

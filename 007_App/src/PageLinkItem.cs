@@ -71,7 +71,7 @@ namespace App
 			}
 			// The match flags are read only for choice and list nodes and stay false for all
 			// others.
-			if (node is ChoiceElement || node is ListElement)
+			if (node.GetType().Name == "ListSetting") // 003's ListSetting builds both; 007's own ListSetting hides its name
 			{
 				matchContainer = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
 				matchSection = GetBoolAttribute(StringDecoder.DecodeString(106006), false);

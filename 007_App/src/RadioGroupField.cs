@@ -46,7 +46,7 @@ namespace App
 			if (listId != -1)
 			{
 				RefreshLayout();
-				Activity.FillList(itemList, listId);
+				Activity.AppendPageItems(itemList, listId);
 			}
 		}
 

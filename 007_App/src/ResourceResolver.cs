@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace App
 {
-    public class ResourceResolver : ISortKey
+    public class ResourceResolver : Storage.ITextTransformer
     {
         public ResourceResolver(string template)
             : base()
@@ -17,7 +17,7 @@ namespace App
         /// calls. The key must parse as a Guid, or the Guid constructor throws before anything is
         /// cached.
         /// </summary>
-        public string Resolve(string key)
+        public string Normalize(string key)
         {
             if (!this.cache.ContainsKey(key))
             {

@@ -154,7 +154,7 @@ namespace App
 			ScribbleElement.LoadStatus status = this.LoadBackgroundImage(zoomLevel);
 				
 				if(notify)
-					this.Root.NotifyChanged(this);
+					this.Root.Reposition(this);
 				
 				
 				// Reload leaves the element marked modified, so the next call or BuildXml treats
@@ -927,15 +927,15 @@ namespace App
 		Guid entityGuid = ConfiguredApplication.Instance.Store.GetPageGuid(
 		this.pageImage.Index);
 		
-		string linkCode = ScribbleLinks.DefaultLinkCode;
+		string linkCode = AnnotationImages.PrimaryTag;
 		
-		LinkContext linkContext  
-			= ScribbleLinks.BuildLinkContext(cacheEntries,
+		OrderedSection linkContext  
+			= AnnotationImages.BuildResolution(cacheEntries,
 				linkCode, (IDocumentCache)ConfiguredApplication.Instance.Store);
-		OrderedDictionary linkOptions = linkContext.Options;
+		OrderedDictionary linkOptions = linkContext.Entries;
 		// Without a link guid no markers are built, and nothing is removed or merged beyond the
 		// early removal.
-		if(linkContext.LinkGuid == Guid.Empty)
+		if(linkContext.Key == Guid.Empty)
 			return;
 		
 		Collection<string> linkedCodes = new Collection<string>();
@@ -965,7 +965,7 @@ namespace App
 		}
 		
 		string captionAttribute = this.ReadAttribute(
-				"LinkKeyGoesOnAttributeValue", ScribbleLinks.DefaultLinkAttribute);
+				"LinkKeyGoesOnAttributeValue", AnnotationImages.SecondaryTag);
 		
 		XmlDocument aDoc = new XmlDocument();
 		aDoc.LoadXml("<ScribbleLinkOption KeyDependent=\"1\" />");
@@ -1061,7 +1061,7 @@ namespace App
 					aItem.SetAttribute("JazzCode", "89F8F4B0-447B-3851-A95B-2236107040CD");
 				}
 				
-				Guid callbackGuid = ScribbleLinks.RegisterCallback(
+				Guid callbackGuid = AnnotationImages.ResolveCachedGuid(
 					record,
 					entry.Id,
 					Guid.Empty,
@@ -1150,7 +1150,7 @@ namespace App
 					aItem.SetAttribute("JazzCode", "89F8F4B0-447B-3851-A95B-2236107040CD");
 				}
 				
-				Guid callbackGuid = ScribbleLinks.RegisterCallback(
+				Guid callbackGuid = AnnotationImages.ResolveCachedGuid(
 					record,
 					-1,
 					choice.Id,

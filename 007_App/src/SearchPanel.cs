@@ -140,7 +140,7 @@ namespace App
                 var adapter = this.resultGrid.Adapter;
                 if (adapter is ClickRegisterableAdapter)
                 {
-                    ((ClickRegisterableAdapter)adapter).RegisterClicks();
+                    ((ClickRegisterableAdapter)adapter).ResetColumnWeights();
 
                 }
                 ((BaseAdapter)adapter).NotifyDataSetChanged();

@@ -97,11 +97,11 @@ namespace App
                 // period keeps it running.
                 if (string.IsNullOrEmpty(SecondsAsDateTimeInternal))
                 {
-                    ConfiguredApplication.Instance.Store.SetValue(ConfiguredApplication.AppName, System.DateTime.Now.SecondsAsDateTime());
+                    ConfiguredApplication.Instance.Store.SetValue(ConfiguredApplication.AppName, TimeHelper.formatDateTimeExacterCanon(System.DateTime.Now));
 
                     return;
                 }
-                DateTime storedTime = SecondsAsDateTimeInternal.DateTimeParseISO();
+                DateTime storedTime = Misc.ParseDate(SecondsAsDateTimeInternal);
 
                 string title = ConfiguredApplication.Instance.LocalizedTitle
                  + StringDecoder.DecodeString(8908)

@@ -228,7 +228,7 @@ namespace App
 			SetMMIConfig(isMmi, isError, m_contextInformation.HasEntries);
 			if (Request != null)
 			{
-				Request.UpdateContext();
+				Request.LayoutButtons();
 			}
 			// The button's configured data source and its on-screen text are both updated, so a
 			// later rebuild from the XML shows the same label.
@@ -360,7 +360,7 @@ namespace App
 
 		private void OnShowEntriesClick(object sender, EventArgs e)
 		{
-			nornedex.General.Forms.ConfiguredApplication.ShowMessage(m_contextInformation.ReadChildren().GetSummary());
+			nornedex.General.Forms.ConfiguredApplication.ShowMessage(m_contextInformation.ReadChildren().Serialize());
 		}
 
 		private void OnShowSettingsClick(object sender, EventArgs e)

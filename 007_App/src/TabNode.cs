@@ -453,7 +453,7 @@ namespace App
 					{
 						// The id attribute takes precedence over textAttribute and the fallback
 						// attribute; a non-numeric id throws.
-						text = ConfiguredApplication.Instance.Store.GetText(Convert.ToInt32(textId));
+						text = ConfiguredApplication.Instance.Store.GetLocalizedName(Convert.ToInt32(textId));
 					}
 					else if (!string.IsNullOrEmpty(textAttribute) && element.HasAttribute(textAttribute))
 					{

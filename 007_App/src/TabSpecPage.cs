@@ -42,7 +42,7 @@ namespace App
 			var node = FindElement(StringDecoder.DecodeString(301));
 			node.SetAttribute(StringDecoder.DecodeString(63451), StringDecoder.DecodeString(92874));
 			// The root view width is passed for both size arguments.
-			contentCache = Host.CreateScribble(node, ViewHelpers.GetWidth(Host.Owner.RootView), ViewHelpers.GetWidth(Host.Owner.RootView), li, false);
+			contentCache = Host.AddNumericField(node, ViewHelpers.GetWidth(Host.View), ViewHelpers.GetWidth(Host.View), li, false);
 		}
 	}
 }

@@ -57,9 +57,9 @@ namespace App
 		/// <summary>
 		/// The key a page's entry rows are bound under; it is the control's own id.
 		/// </summary>
-		public static string GetControlKey(string controlId, bool isList)
+		public static string GetControlKey(int controlId, bool isList)
 		{
-			return controlId;
+			return controlId.ToString();
 		}
 
 		/// <summary>

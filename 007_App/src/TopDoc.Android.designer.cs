@@ -61,7 +61,7 @@ namespace App
 				foreach (ControlNode control in section.Children)
 				foreach (TabNode node in control.Children) {
 						if (node is ButtonPanel) {
-							Bridge.SetNodeState (node, 0);
+							Bridge.NotifyChanged (node, 0);
 						}
 					}
 			}
@@ -220,7 +220,7 @@ namespace App
 			base.OnPause ();
 			if (!IsSubDocMode) {
 				global::nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetIntValue (global::nornedex.General.Forms.ConfiguredApplication.theApp.KeyAbout, Loader.TabHostView.CurrentTab);
-				global::nornedex.General.Forms.ConfiguredApplication.theApp.SelectedIds = Bridge.GetSelectedIds ();
+				global::nornedex.General.Forms.ConfiguredApplication.theApp.SelectedIds = Bridge.GetDirtyIndices ();
 			}
 		}
 

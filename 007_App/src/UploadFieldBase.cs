@@ -107,7 +107,7 @@ namespace App
                     }
                 }
 
-                ar.SavePhoto(Name, filePath, isCopy, CountPreviousSiblings(), fileType, Root.ImageQuality, compressor, Activity, keepOriginal, recipient, is3rdPartyApp);
+                ar.SavePhoto(Name, filePath, isCopy, CountPreviousSiblings(), fileType, Root.Level, compressor, Activity, keepOriginal, recipient, is3rdPartyApp);
 
                 ViewHelpers.LogInfo(StringDecoder.DecodeString(126424), StringDecoder.DecodeString(159697));
 

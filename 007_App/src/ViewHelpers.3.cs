@@ -304,7 +304,7 @@ namespace App
 				// box and shows a pair of image toggles.
 				if (imageSetId != -1) {
 					ViewHelpers.SetViewVisible(w, false);
-					AnnotationImageSet d = ConfiguredApplication.Instance.Store.GetEntries(imageSetId);
+					EntryList d = ConfiguredApplication.Instance.Store.GetEntries(imageSetId);
 					var yesItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119913), ConfigEntry.IndexOfNameIgnoreCase(d, StringDecoder.DecodeString(119913)), modeChanged);
 					var noItem = new TabPageItem(activity, e, v, StringDecoder.DecodeString(119920), ConfigEntry.IndexOfNameIgnoreCase(d, StringDecoder.DecodeString(119920)), modeChanged);
 					e.ImageModeYes = yesItem;

@@ -402,7 +402,7 @@ namespace App {
                 control.SetEnabledState(controlsEnabled);
             }
             if (Results != null) {
-                Results[0].Toolbar.SetItemEnabled(0, controlsEnabled);
+                Results[0].Renderer.SetItemSelected(0, controlsEnabled);
             }
             if (itemList != null) {
                 itemList.SetAllSelected(addSelectAll);
@@ -769,7 +769,7 @@ namespace App {
             }
 
             int id = SqliteStore.ToInt32(reader[StringDecoder.DecodeString(3934)]);
-            return (ConfiguredApplication.Instance.Store.GetOptionGrid(id, filterKey).IndexOfButton(filterValue) != -1);
+            return (ConfiguredApplication.Instance.Store.ReadField(id, filterKey).IndexOfButton(filterValue) != -1);
         }
 
         public static bool IsRowActive(SqliteDataReader reader) {

@@ -46,7 +46,7 @@ namespace App
 		public void ConfirmStart()
 		{
 			AuditWorkMultiplicityHandler handler = ConfiguredApplication.theApp.MultiplicityHandler;
-			CacheItem workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(WorkOrderId);
+			CacheItem workOrder = ConfiguredApplication.Instance.Store.GetCacheItem(WorkOrderId);
 			Preferences.Kind = ScoringStage.Stage2;
 			Preferences.Value = ConfiguredApplication.theApp.GetNewGuid(workOrder.AuditId, handler.WorkGuids);
 			ViewHelpers.FinishActivity(this);
@@ -58,7 +58,7 @@ namespace App
 		/// </summary>
 		public void SubmitResult(int templateId, string dateBegin, string dateEnd)
 		{
-			CacheItem workOrder = ConfiguredApplication.Instance.Store.GetAuditWork(WorkOrderId);
+			CacheItem workOrder = ConfiguredApplication.Instance.Store.GetCacheItem(WorkOrderId);
 			Preferences.Kind = ScoringStage.Stage2;
 			Preferences.Value = ConfiguredApplication.theApp.GetNewGuid(workOrder.AuditId, templateId);
 			ViewHelpers.FinishActivity(this);

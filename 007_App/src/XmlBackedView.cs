@@ -40,7 +40,7 @@ ViewHelpers.DisableViewTree(NativeView);
 public override void LayoutItem(int top,int width){
 // This centered left is kept unless the stretch attribute is set, which replaces it with the
 // margin.
-int left=GetCenteredLeft(NativeView,width,width);
+int left=getCaptionLeft(NativeView,width,width);
 // Forms377: set sub-view width to parent's width less margins (not centered) if statically sized.
 if(GetBoolAttribute(StringDecoder.DecodeString(107904),false)){
 // Forms377: size to fit within margins...

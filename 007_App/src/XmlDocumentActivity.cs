@@ -147,7 +147,7 @@ namespace App
 		public void ToggleAndRefresh()
 		{
 			IsUpdating = !IsUpdating;
-			Root.Redraw(null, 0);
+			Root.NotifyChanged(null, 0);
 		}
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace App
 		{
 			if (ConfigSource.Document.SelectNodes(StringDecoder.DecodeString(114761)).Count > 0)
 			{
-				Adapter.AddAction(StringDecoder.DecodeString(114774), new EventHandler(HandleRefresh));
+				Adapter.AddMenuItem(StringDecoder.DecodeString(114774), new EventHandler(HandleRefresh));
 				if ((HandlerContext != null) && (HandlerContext.Configuration != null))
 				{
 					int iFormId = HandlerContext.Configuration.Index;
@@ -232,7 +232,7 @@ namespace App
 
 			string sSettings = ResolveAssetPath(SchemaConstants.SettingText05);
 			pageDisplayerParameters = new Dictionary<string, string>();
-			SettingsParser.Parse(pageDisplayerParameters, sSettings);
+			StyleParser.AddStyles(pageDisplayerParameters, sSettings);
 			// The background colour is only applied when the settings hold a non-empty value for
 			// this key; ParseColor throws if the value is not a valid colour.
 			if (pageDisplayerParameters.ContainsKey(StringDecoder.DecodeString(114922)))

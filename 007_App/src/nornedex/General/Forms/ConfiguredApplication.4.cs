@@ -437,7 +437,7 @@ namespace nornedex.General.Forms
 
 		public int ConvertId(int id)
 		{
-			return activeForm.Root.ConvertId(id);
+			return activeForm.Root.ScaleWidth(id);
 		}
 
 		public void DisableLocationFilter()

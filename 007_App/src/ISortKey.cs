@@ -1,9 +1,0 @@
-namespace App
-{
-    /// <summary>
-    /// The base of the key sources that order lists of ids.
-    /// </summary>
-    public class ISortKey
-    {
-    }
-}
