@@ -51,6 +51,11 @@ namespace App
                 CreateHorizontalStack(Items, 2);
         }
 
+        /// <summary>
+        /// The record whose values the panel's texts are expanded against, when it is bound to one.
+        /// </summary>
+        public RecordBinding Binding { get; set; }
+
         public bool AllowNext
         {
             get { return _AlignToCenter; }

@@ -300,7 +300,7 @@ namespace App
 			if (formId <= 0)
 				return Guid.Empty;
 
-			Guid entryId = ConfiguredApplication.Instance.FindEntryId(contextId, formId);
+			Guid entryId = ConfiguredApplication.Instance.Store.FindPageId(contextId, formId);
 			FormXmlProcessor processor = ConfiguredApplication.theApp.Store.LoadProcessor(entryId, el, this, (string)null, false, values, maa);
 			if (processor != null && scribble != null)
 			{

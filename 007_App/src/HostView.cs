@@ -65,6 +65,11 @@ namespace App
 			Log.Info(StringDecoder.DecodeString(160039), message);
 		}
 
+		/// <summary>
+		/// Whether the text was changed by the user; set back after the code sets the text itself.
+		/// </summary>
+		public bool IsModified { get; set; }
+
 		public bool IsHighlighted
 		{
 			get

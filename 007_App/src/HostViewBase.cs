@@ -11,5 +11,10 @@ namespace App
         public HostViewBase(Context context) : base(context)
         {
         }
+
+        /// <summary>
+        /// Whether the content scrolls into view on its own; the tab bar turns it off.
+        /// </summary>
+        public bool AutoScroll { get; set; } = true;
     }
 }

@@ -813,7 +813,7 @@ namespace App
 			// values are stored only when a user id was found.
 			if ( linkedAccountId > 0 && !string.IsNullOrEmpty ( linkedAccountName ) && !string.IsNullOrEmpty ( linkedAccountToken ) )
 			{
-				userId = HashedStore.ReadIntSetting ( App, linkedAccountToken, linkedAccountId );
+				userId = App.Store.GetSettingInt ( linkedAccountId, linkedAccountToken, -1 );
 				if ( userId != -1 )
 				{
 					ConfiguredApplication.Instance.Store.SetIntValue ( StringDecoder.DecodeString ( 6630 ), userId );
