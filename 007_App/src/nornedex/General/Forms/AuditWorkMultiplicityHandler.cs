@@ -441,7 +441,7 @@ namespace nornedex.General.Forms
       if (m_isStartOfDay || (m_workOrder != null && ConfiguredApplication.Instance.Store.GetAuditWorkListingPropertyValue(m_workOrder.AuditWorkListingId, AuditWorkListingAuditPropertiesEnum.StartOfDayPerformed) == StringDecoder.DecodeString(2359)))
       {
         ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "Is Start of day processing or not multi.");
-        if (m_lastOutcome.Kind == ScoringStage.Stage1 || m_lastOutcome.Kind == ScoringStage.Stage2)
+        if (m_lastOutcome.Kind == ScoringStage.Stage0 || m_lastOutcome.Kind == ScoringStage.Stage2)
         {
           UpdateStartOfDayRecord(m_workOrder);
           ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), "WO Outcomes: Unloaded: -> Not in error");
