@@ -2,9 +2,11 @@
 
 Usage: AndroidResources.py RESOURCES MANIFEST FRAMEWORK_APK NAMESPACE WORK_DIR OUTPUT
 
-Resources/ is copied to WORK_DIR/res with lower-case file names (aapt takes no capitals in them) and the references
-to those files put in lower case; Debian's aapt gives each resource its id (the ids pinned in values/public.xml keep
-theirs) and lists them in R.txt; the Resource class takes them with the original case of the file names.
+RESOURCES is the part's Resources/ folder; an app adds its libraries' folders after it, separated by ';', and its
+Resource class holds theirs too. Each folder is copied under WORK_DIR with lower-case file names (aapt takes no
+capitals in them) and the references to those files put in lower case; Debian's aapt gives each resource its id (the
+ids pinned in values/public.xml keep theirs) and lists them in R.txt; the Resource class takes them with the original
+case of the file names.
 """
 import os
 import re
@@ -20,40 +22,44 @@ CLASSES = {"anim": "Animation", "animator": "Animator", "array": "Array", "attr"
 
 
 def main(resources, manifest, framework, namespace, work, output):
-    res = os.path.join(work, "res")
+    folders = [f for f in resources.split(";") if f]
     gen = os.path.join(work, "gen")
     shutil.rmtree(work, ignore_errors=True)
     os.makedirs(gen)
     # (type, lower-case name) -> original name, for every resource that is a file
     names = {}
-    for folder in sorted(os.listdir(resources)):
-        if folder == "values" or folder.startswith("values-"):
-            continue
-        for file in os.listdir(os.path.join(resources, folder)):
-            name = file.split(".")[0]
-            names[(folder.split("-")[0], name.lower())] = name
+    for resources in folders:
+        for folder in sorted(os.listdir(resources)):
+            if folder.split("-")[0] != "values":
+                for file in os.listdir(os.path.join(resources, folder)):
+                    name = file.split(".")[0]
+                    names[(folder.split("-")[0], name.lower())] = name
 
     def lower(match):
         key = (match.group(2), match.group(3).lower())
         return match.group(0)[:match.start(3) - match.start(0)] + (key[1] if key in names else match.group(3))
 
-    for folder in sorted(os.listdir(resources)):
-        os.makedirs(os.path.join(res, folder))
-        for file in os.listdir(os.path.join(resources, folder)):
-            source = os.path.join(resources, folder, file)
-            target = os.path.join(res, folder, file if folder.startswith("values") else file.lower())
-            if file.endswith(".xml"):
-                with open(source, encoding="utf-8") as f:
-                    text = f.read()
-                text = re.sub(r'(@\+?)(\w+)/([\w.]+)', lower, text)
-                text = re.sub(r'(<public\s+type="(\w+)"\s+name=")([\w.]+)', lower, text)
-                with open(target, "w", encoding="utf-8") as f:
-                    f.write(text)
-            else:
-                shutil.copyfile(source, target)
+    command = ["aapt", "package", "-f", "-m", "-M", manifest, "-I", framework, "-J", gen, "--output-text-symbols", gen,
+               "--auto-add-overlay"]
+    for index, resources in enumerate(folders):
+        res = os.path.join(work, "res%d" % index)
+        command += ["-S", res]
+        for folder in sorted(os.listdir(resources)):
+            os.makedirs(os.path.join(res, folder))
+            for file in os.listdir(os.path.join(resources, folder)):
+                source = os.path.join(resources, folder, file)
+                target = os.path.join(res, folder, file if folder.startswith("values") else file.lower())
+                if file.endswith(".xml"):
+                    with open(source, encoding="utf-8") as f:
+                        text = f.read()
+                    text = re.sub(r'(@\+?)(\w+)/([\w.]+)', lower, text)
+                    text = re.sub(r'(<public\s+type="(\w+)"\s+name=")([\w.]+)', lower, text)
+                    with open(target, "w", encoding="utf-8") as f:
+                        f.write(text)
+                else:
+                    shutil.copyfile(source, target)
 
-    subprocess.run(["aapt", "package", "-f", "-m", "-M", manifest, "-S", res, "-I", framework, "-J", gen,
-                    "--output-text-symbols", gen], check=True)
+    subprocess.run(command, check=True)
 
     classes = {}
     with open(os.path.join(gen, "R.txt"), encoding="utf-8") as f:

@@ -451,10 +451,10 @@ namespace Android.Content.Res
     /// </summary>
     public class Resources : Java.Lang.Object
     {
-        /// <summary>The stand-in holds no string resources: every id is missing, as on Android.</summary>
+        /// <summary>The text of a string resource; an id with none throws, as on Android.</summary>
         public virtual string GetString(int id)
         {
-            throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
+            return Value("string", id) ?? throw new NotFoundException("String resource ID #0x" + id.ToString("x"));
         }
 
         public class NotFoundException : Exception
@@ -470,10 +470,10 @@ namespace Android.Content.Res
 
         public void UpdateConfiguration(Configuration config, DisplayMetrics metrics) => Configuration = config;
 
-        /// <summary>The stand-in holds no colour values yet: every id is missing, as on Android for an unknown id.</summary>
+        /// <summary>The value of a colour resource; an id with none throws, as on Android.</summary>
         public virtual Android.Graphics.Color GetColor(int id)
         {
-            throw new NotFoundException("Color resource ID #0x" + id.ToString("x"));
+            return Android.Graphics.Color.ParseColor(Value("color", id) ?? throw new NotFoundException("Color resource ID #0x" + id.ToString("x")));
         }
 
         /// <summary>The image of a drawable resource; an id with no file throws, as on Android.</summary>
@@ -501,7 +501,7 @@ namespace Android.Content.Res
                     {
                         foreach (FieldInfo field in nested.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => f.IsLiteral && f.FieldType == typeof(int)))
                         {
-                            yield return (assembly, nested.Name.ToLowerInvariant(), field.Name, (int)field.GetRawConstantValue());
+                            yield return (assembly, nested.Name == "Animation" ? "anim" : nested.Name.ToLowerInvariant(), field.Name, (int)field.GetRawConstantValue());
                         }
                     }
                 }
@@ -512,6 +512,32 @@ namespace Android.Content.Res
         internal static int FindId(string type, string name)
         {
             return Entries().FirstOrDefault(e => e.type == type && e.name == name).id;
+        }
+
+        /// <summary>
+        /// The text of a value resource (a string, a colour): its element in the values files embedded with a
+        /// Resource class that holds the id, null when there is none.
+        /// </summary>
+        static string Value(string type, int id)
+        {
+            foreach (var entry in Entries().Where(e => e.id == id && e.type == type))
+            {
+                foreach (string file in entry.assembly.GetManifestResourceNames().Where(n => n.Replace('\\', '/').StartsWith("Resources/values/")))
+                {
+                    System.Xml.XmlDocument values = new System.Xml.XmlDocument();
+                    using (Stream stream = entry.assembly.GetManifestResourceStream(file))
+                    {
+                        values.Load(stream);
+                    }
+                    if (values.DocumentElement.SelectSingleNode(type + "[@name='" + entry.name + "']") is System.Xml.XmlElement element)
+                    {
+                        // As aapt reads it, a text in double quotes keeps its spaces and loses the quotes.
+                        string text = element.InnerText;
+                        return text.Length > 1 && text.StartsWith("\"") && text.EndsWith("\"") ? text.Substring(1, text.Length - 2) : text;
+                    }
+                }
+            }
+            return null;
         }
 
         /// <summary>The file of a resource id, null when there is none.</summary>
