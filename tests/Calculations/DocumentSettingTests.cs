@@ -1,6 +1,8 @@
+extern alias calc;
 using System.Collections.Generic;
 using App;
 using Xunit;
+using ListSetting = calc::App.ListSetting;
 
 namespace Tests.Calculations
 {
