@@ -1,6 +1,5 @@
 using System;
 using System.Collections;
-using System.Xml;
 using App;
 
 namespace nornedex.General.Forms
@@ -178,25 +177,14 @@ namespace nornedex.General.Forms
         }
 
         /// <summary>
-        /// Run when a page opens: counts it for today (WorkOrderActivity lets a list open only once
-        /// its page has been counted) and rebuilds the pages element of the configuration, from
-        /// which RecordCount and RecordLimit read. The page may always open.
+        /// Run when a page opens: counts it for today, as WorkOrderActivity lets a list open only
+        /// once its page has been counted (GetPageCount). The page may always open.
         /// </summary>
         public bool ValidatePages(LocationActivity activity, int pageId, ScribbleElement source)
         {
             if (pageId > 0)
             {
                 IncrementPageCount(pageId);
-            }
-            XmlNode pages = ConfigDocument.Document.SelectSingleNode("//xList");
-            XmlElement rebuilt = BuildPagesElement();
-            if (pages != null)
-            {
-                pages.ParentNode.ReplaceChild(rebuilt, pages);
-            }
-            else
-            {
-                ConfigDocument.Document.DocumentElement.AppendChild(rebuilt);
             }
             return true;
         }
