@@ -14,11 +14,12 @@ using nornedex.General.Forms;
 using System.Collections;
 using System.Collections.Generic;
 using Storage;
+using Transfers;
 
 namespace App {
   /// <summary>
-  /// Collects page changes while the app runs and, when the app becomes visible again after
-  /// changes, posts one notification listing them.
+  /// Collects the page changes a sync applies and, when the sync ends well after changes, posts
+  /// one notification listing them.
   /// </summary>
   public class StatusNotifier : IDisposable {
 
@@ -74,22 +75,22 @@ namespace App {
       closing=true;
     }
 
-    public void OnPageChanged(object sender, PageChangedArgs e) {
+    public void OnPageChanged(object sender, TransferInfoEventArgs e) {
       ViewHelpers.LogInfo(StringDecoder.DecodeString(3232),StringDecoder.DecodeString(129084));
       hasChanges=true;
       // One action records the page text and cancels a pending entry for the same page; every
       // other action queues the page id.
-      if (e.Action==StringDecoder.DecodeString(129109)) {
+      if (e.Label==StringDecoder.DecodeString(129109)) {
         if (changedPages==null) {
           changedPages=new Hashtable();
         }
         // Text is built only once per page, so the notification shows it as it was at that moment,
         // not as it is later.
-        if (changedPages[e.PageId]==null) {
-          changedPages.Add(e.PageId,BuildPageText(e.PageId));
+        if (changedPages[e.Index]==null) {
+          changedPages.Add(e.Index,BuildPageText(e.Index));
         }
         if (pendingPageIds!=null) {
-          int index=pendingPageIds.IndexOf(e.PageId);
+          int index=pendingPageIds.IndexOf(e.Index);
           if (index!=- 1) {
             pendingPageIds.RemoveAt(index);
             // An id found and removed here was pending; the return has no further effect because
@@ -102,18 +103,18 @@ namespace App {
         if (pendingPageIds==null) {
           pendingPageIds=new List<int>();
         }
-        if (pendingPageIds.IndexOf(e.PageId)==- 1) {
-          pendingPageIds.Add(e.PageId);
+        if (pendingPageIds.IndexOf(e.Index)==- 1) {
+          pendingPageIds.Add(e.Index);
         }
       }
     }
 
     /// <summary>
-    /// Changes are only reported on becoming visible; hiding resets the flag so the next visible
-    /// period needs fresh changes.
+    /// Changes are only reported when a sync ends well; a failed sync resets the flag so the next
+    /// sync needs fresh changes.
     /// </summary>
-    public void OnVisibilityChanged(object sender, VisibilityChangedArgs e) {
-      if (e.IsVisible) {
+    public void OnVisibilityChanged(object sender, TransferStatusEventArgs e) {
+      if (e.Succeeded) {
         if (hasChanges) {
           ShowNotification();
         }

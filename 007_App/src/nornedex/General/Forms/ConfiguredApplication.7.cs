@@ -44,7 +44,8 @@ namespace nornedex.General.Forms
 		/// <summary>
 		/// Closes any open sync session and opens one for the given credentials. It posts to the
 		/// first configured address and falls back to the second; -1 asks the server for all rows
-		/// in one batch.
+		/// in one batch. The status notifier (Handlers) hears each page row the sync applies and
+		/// the end of each sync.
 		/// </summary>
 		public void BeginSession(string userName, string password)
 		{
@@ -53,7 +54,7 @@ namespace nornedex.General.Forms
 			string primary = addresses.Count > 0 ? (string)addresses[0] : null;
 			string secondary = addresses.Count > 1 ? (string)addresses[1] : null;
 			authSession = new Transfers.TransferController(primary, secondary, Store.ConfigStore, Store.ConfigStore, false, null, null, InstanceMutex, ConfigMutex, null, ResponseSignal,
-				null, null, userName, password, null, AppVersion, AppResources, DataDirectory, null, null, null, -1);
+				Handlers.OnPageChanged, Handlers.OnVisibilityChanged, userName, password, null, AppVersion, AppResources, DataDirectory, null, null, null, -1);
 		}
 
 		/// <summary>
