@@ -19,7 +19,7 @@ namespace App
     /// notification after configured delays.
     /// </summary>
     [Service(Exported = true)]
-    public class ReminderService : Android.App.Service
+    public class ReminderService : Android.App.Service, ILocationListener
     {
         private IBinder binder;
         private System.Threading.Timer reminderTimer;
@@ -187,14 +187,37 @@ namespace App
             return this.binder;
         }
         /// <summary>
-        /// Builds a Criteria with no accuracy or power requirement. It is called once a client
-        /// connects.
+        /// Builds a Criteria with no accuracy or power requirement and listens to the best provider
+        /// that meets it; its fixes and status reach the clients through the events. It is called
+        /// once a client connects.
         /// </summary>
         public void ConfigureCriteria()
         {
             Criteria xc = new Criteria();
             xc.Accuracy = Accuracy.NoRequirement;
             xc.PowerRequirement = Power.NoRequirement;
+            LocationManager manager = (LocationManager)GetSystemService(LocationService);
+            manager.RequestLocationUpdates(manager.GetBestProvider(xc, true), 0, 0, this);
+        }
+
+        public void OnLocationChanged(Location location)
+        {
+            LocationChanged(this, new LocationChangedEventArgs(location));
+        }
+
+        public void OnProviderDisabled(string provider)
+        {
+            ProviderDisabled(this, new ProviderDisabledEventArgs(provider));
+        }
+
+        public void OnProviderEnabled(string provider)
+        {
+            ProviderEnabled(this, new ProviderEnabledEventArgs(provider));
+        }
+
+        public void OnStatusChanged(string provider, Availability status, Bundle extras)
+        {
+            StatusChanged(this, new StatusChangedEventArgs(provider, status, extras));
         }
 
         public override void OnDestroy()

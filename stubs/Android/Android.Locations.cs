@@ -138,7 +138,7 @@ namespace Android.Locations
 
     /// <summary>
     /// The device's location providers: the stand-in device has a "gps" and a "network" provider, both enabled, and
-    /// no fix yet, so no last location is known and no listener is called.
+    /// no fix yet, so no last location is known and no listener is called until a test fix is given.
     /// </summary>
     public class LocationManager : Java.Lang.Object
     {
@@ -148,6 +148,21 @@ namespace Android.Locations
         public IList<string> GetProviders(bool enabledOnly) => new List<string>(providers);
 
         public bool IsProviderEnabled(string provider) => providers.Contains(provider);
+
+        /// <summary>Both providers meet any criteria here: the first enabled one.</summary>
+        public string GetBestProvider(Criteria criteria, bool enabledOnly) => providers[0];
+
+        /// <summary>A fix given to the provider, as a test provider takes one: each listener of that provider hears it.</summary>
+        public void SetTestProviderLocation(string provider, Location loc)
+        {
+            foreach (KeyValuePair<ILocationListener, string> listener in new List<KeyValuePair<ILocationListener, string>>(listeners))
+            {
+                if (listener.Value == provider)
+                {
+                    listener.Key.OnLocationChanged(loc);
+                }
+            }
+        }
 
         public Location GetLastKnownLocation(string provider) => null;
 
