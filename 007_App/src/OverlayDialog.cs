@@ -42,8 +42,9 @@ namespace App
         public string BottomText { get; set; }
 
         /// <summary>
-        /// The scan ends when the screen closes: confirming gives every code read, cancelling the
-        /// preset it started with.
+        /// The scan ends when the screen closes: when the codes asked for are read, or when the
+        /// user leaves it, confirming with every code read, cancelling with the preset it started
+        /// with. The default kind takes the scanner's plain options.
         /// </summary>
         public Task<ScanStore> ScanAsync(ChoiceKind kind, int numUniqueScans, ScanStore preset, bool pureCode128, string existingResult, List<string> existingResults)
         {
@@ -51,10 +52,13 @@ namespace App
             Action<ScanStore> finished = null;
             finished = delegate (ScanStore store)
             {
+                ScannerActivity.ScanSucceeded -= finished;
                 ScannerActivity.ScanFinished -= finished;
                 done.TrySetResult(store);
             };
+            ScannerActivity.ScanSucceeded += finished;
             ScannerActivity.ScanFinished += finished;
+            ScannerActivity.ScanningOptions = new ScanOptions();
             ScannerActivity.UseCustomView = UseCustomOverlay;
             ScannerActivity.TopText = TopText;
             ScannerActivity.BottomText = BottomText;
