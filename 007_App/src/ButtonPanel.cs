@@ -388,6 +388,11 @@ namespace App
                             ViewHelpers.FinishActivity(Activity);
                             break;
                         }
+                    case Rank.Rank7:
+                        {
+                            ConfiguredApplication.ShowMessage(ConfiguredApplication.Instance.GetResourceString(2131427398), Activity.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.Button2, new EventHandler<DialogClickEventArgs>(OnClearConfirmed));
+                            break;
+                        }
                     case Rank.Rank10:
                         {
                             activity.ConfirmExit(null, null, null);
