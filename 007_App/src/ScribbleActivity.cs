@@ -164,6 +164,13 @@ namespace App
 			panelEditor =
 				controlNode . AddImageElement ( bodyElement ) ;
 
+			// The close button, as the result popup has it, hands the annotation back to the
+			// caller.
+			var closeElement =
+				GetConfigElement ( StringDecoder . DecodeString ( 90966 ) ) ;
+			closeElement . SetAttribute ( StringDecoder . DecodeString ( 68316 ) , StringDecoder . DecodeString ( 90979 ) ) ;
+			controlNode . AddButtonElement ( closeElement , new EventHandler ( OnCloseClick ) ) ;
+
 			annotationView =
 				LayoutInflater . From ( this ) . Inflate ( 2131361843 , ContentContainer , false )
 					as LinearLayout ;
