@@ -31,6 +31,8 @@ namespace App
 			{
 				configName = parameters[StringDecoder.DecodeString(128226)] as string;
 			}
+			// The home menu: the app object's own entries (user, files, QR code, exit, save, load).
+			Initialize(nornedex.General.Forms.ConfiguredApplication.Instance);
 			ContentHost = CreateTabBar();
 			FormSection section = Bridge.AddChild((global::Android.Views.View)ContentHost, (System.Xml.XmlElement)null);
 			section.AddChild(MenuItem2.Edit);
