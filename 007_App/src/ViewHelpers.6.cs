@@ -231,6 +231,7 @@ namespace App
 
 		public static void AttachDateChanged( nornedex.Android.UI.DateTimePicker picker, EventHandler handler )
 		{
+			picker.DateChanged += delegate( object sender, Android.Widget.DatePicker.DateChangedEventArgs e ) { handler( sender, e ); };
 		}
 
 		public static void BindDateTimeClick( nornedex.Android.UI.DateTimePicker picker, EventHandler handler )

@@ -914,11 +914,23 @@ namespace Android.Widget
         public bool SpinnersShown { get; set; } = true;
         public bool CalendarViewShown { get; set; } = true;
 
+        /// <summary>Raised when the date set differs from the one shown, as the picker's date-changed listener hears it.</summary>
+        public event EventHandler<DateChangedEventArgs> DateChanged;
+
         public void UpdateDate(int year, int month, int dayOfMonth)
         {
+            bool changed = year != Year || month != Month || dayOfMonth != DayOfMonth;
             Year = year;
             Month = month;
             DayOfMonth = dayOfMonth;
+            if (changed)
+            {
+                DateChanged?.Invoke(this, new DateChangedEventArgs());
+            }
+        }
+
+        public class DateChangedEventArgs : EventArgs
+        {
         }
     }
 }
