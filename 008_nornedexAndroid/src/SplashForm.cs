@@ -103,7 +103,7 @@ namespace nornedex.Android
             {
                 // Any failure while starting the login screen is swallowed, so the splash still
                 // finishes after this returns.
-                nornedex.General.Forms.ConfiguredApplication.theApp.StartWithLogin(this, "login.xml");
+                nornedex.General.Forms.ConfiguredApplication.theApp.StartWithLogin("login.xml", DATABASE_NAME, null, nornedex.General.Forms.ConfiguredApplication.theApp.DataDirectory, this);
             }
             catch (Exception)
             {

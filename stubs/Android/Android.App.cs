@@ -1,6 +1,8 @@
 // Stand-in for the Android platform (Mono.Android): only the types and members the project calls, state kept in fields.
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -48,7 +50,8 @@ namespace Android.App
 
     /// <summary>
     /// A screen. Its state lies in fields: the intent that started it, the result it sets, whether it is finishing,
-    /// its content view and managed dialogs. No host runs the lifecycle yet: the On... methods are there to be called.
+    /// its content view and managed dialogs. One that an ActivityHost created is run by it (see there); one created
+    /// with new has no host: starting another does nothing, and RunOnUiThread runs the action at once.
     /// </summary>
     public class Activity : ContextThemeWrapper
     {
@@ -70,17 +73,19 @@ namespace Android.App
         public bool IsFinishing { get; private set; }
         public View CurrentFocus => window.CurrentFocus;
 
-        // The result that Finish hands back to the activity that started this one, and the intents this one has
-        // started with their request codes (-1 for StartActivity), in order.
-        Result resultCode = Result.Canceled;
-        Intent resultData;
-        readonly List<(Intent intent, int requestCode)> started = new List<(Intent, int)>();
+        // The result that Finish hands back to the activity that started this one; the host that runs this one, and
+        // the activity that started it for a result with its request code (-1 for none).
+        internal Result resultCode = Result.Canceled;
+        internal Intent resultData;
+        internal ActivityHost host;
+        internal Activity caller;
+        internal int requestCode = -1;
         readonly HashSet<View> contextMenuViews = new HashSet<View>();
         bool visible = true;
 
-        public override void StartActivity(Intent intent) => started.Add((intent, -1));
+        public override void StartActivity(Intent intent) => host?.Start(this, intent, -1);
 
-        public virtual void StartActivityForResult(Intent intent, int requestCode) => started.Add((intent, requestCode));
+        public virtual void StartActivityForResult(Intent intent, int requestCode) => host?.Start(this, intent, requestCode);
 
         public void SetResult(Result resultCode) => SetResult(resultCode, null);
 
@@ -94,10 +99,17 @@ namespace Android.App
 
         public void RegisterForContextMenu(View view) => contextMenuViews.Add(view);
 
-        /// <summary>There is no UI thread here: the action runs at once on the calling thread.</summary>
+        /// <summary>Runs the action on the host's UI thread: at once when called there or when there is no host, else posted.</summary>
         public void RunOnUiThread(System.Action action)
         {
-            action();
+            if (host == null)
+            {
+                action();
+            }
+            else
+            {
+                host.Post(action, false);
+            }
         }
 
         public bool RequestWindowFeature(WindowFeatures featureId) => true;
@@ -106,7 +118,15 @@ namespace Android.App
 
         public virtual void SetContentView(View view) => window.SetContentView(view);
 
-        public virtual void Finish() => IsFinishing = true;
+        /// <summary>The host ends the activity on its UI thread; a second call does nothing, as on Android.</summary>
+        public virtual void Finish()
+        {
+            if (!IsFinishing)
+            {
+                IsFinishing = true;
+                host?.End(this);
+            }
+        }
 
         public void OverridePendingTransition(int enterAnim, int exitAnim)
         {
@@ -142,11 +162,11 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnCreate(Bundle savedInstanceState)
+        protected internal virtual void OnCreate(Bundle savedInstanceState)
         {
         }
 
-        protected virtual void OnStart()
+        protected internal virtual void OnStart()
         {
         }
 
@@ -154,19 +174,19 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnResume()
+        protected internal virtual void OnResume()
         {
         }
 
-        protected virtual void OnPause()
+        protected internal virtual void OnPause()
         {
         }
 
-        protected virtual void OnStop()
+        protected internal virtual void OnStop()
         {
         }
 
-        protected virtual void OnDestroy()
+        protected internal virtual void OnDestroy()
         {
         }
 
@@ -178,7 +198,7 @@ namespace Android.App
         {
         }
 
-        protected virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
+        protected internal virtual void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
         }
 
@@ -211,6 +231,118 @@ namespace Android.App
         public virtual bool OnTouchEvent(MotionEvent e) => false;
 
         public virtual bool OnKeyDown(Keycode keyCode, KeyEvent e) => false;
+    }
+
+    /// <summary>
+    /// The stand-in's host: the system's part for the app's activities. The thread that launches the first one is the UI
+    /// thread, and Loop runs there what is posted to it: the creation of an activity started with its class named in the
+    /// intent (OnCreate, OnStart, OnResume), the end of one that finishes (OnPause, the result handed to the activity that
+    /// started it for one and is not finishing, OnStop, OnDestroy), and what RunOnUiThread posts from another thread.
+    /// Loop returns when the app has nothing more to do: nothing is posted, no work waits on the thread pool, and none
+    /// of the work that the app queued from the UI thread (and that work queued in turn) runs any more; the work is
+    /// known by the execution context that it carries from there. Started lists what was started and the results
+    /// handed back, in order.
+    /// </summary>
+    public sealed class ActivityHost
+    {
+        readonly BlockingCollection<System.Action> posted = new BlockingCollection<System.Action>();
+        readonly AsyncLocal<object> appContext;
+        Thread uiThread;
+        int working;
+
+        public ActivityHost()
+        {
+            // Called on each thread that takes the UI thread's context up or puts it down.
+            appContext = new AsyncLocal<object>(change =>
+            {
+                if (change.ThreadContextChanged && Thread.CurrentThread != uiThread)
+                {
+                    Interlocked.Add(ref working, change.CurrentValue != null ? 1 : -1);
+                }
+            });
+        }
+
+        public List<string> Started { get; } = new List<string>();
+
+        /// <summary>Creates the activity of that class on this thread, which becomes the UI thread, as the launcher starts one.</summary>
+        public Activity Launch(Type activityType)
+        {
+            uiThread = Thread.CurrentThread;
+            appContext.Value = this;
+            return Create(new Intent(Application.Context, activityType), null, -1);
+        }
+
+        public void Loop()
+        {
+            while (true)
+            {
+                if (posted.TryTake(out System.Action action, 20))
+                {
+                    action();
+                }
+                else if (ThreadPool.PendingWorkItemCount == 0 && Volatile.Read(ref working) == 0 && posted.Count == 0)
+                {
+                    return;
+                }
+            }
+        }
+
+        internal void Post(System.Action action, bool always)
+        {
+            if (!always && Thread.CurrentThread == uiThread)
+            {
+                action();
+            }
+            else
+            {
+                posted.Add(action);
+            }
+        }
+
+        void Record(string line)
+        {
+            lock (Started)
+            {
+                Started.Add(line);
+            }
+        }
+
+        internal void Start(Activity starter, Intent intent, int requestCode)
+        {
+            Record(starter.GetType().Name + " started " + (intent.Component?.ClassName ?? intent.Action) + (requestCode < 0 ? "" : " for request " + requestCode));
+            if (intent.Component?.Type != null && typeof(Activity).IsAssignableFrom(intent.Component.Type))
+            {
+                Post(() => Create(intent, starter, requestCode), true);
+            }
+        }
+
+        Activity Create(Intent intent, Activity caller, int requestCode)
+        {
+            Activity activity = (Activity)Activator.CreateInstance(intent.Component.Type);
+            activity.Intent = intent;
+            activity.host = this;
+            activity.caller = requestCode < 0 ? null : caller;
+            activity.requestCode = requestCode;
+            activity.OnCreate(null);
+            activity.OnStart();
+            activity.OnResume();
+            return activity;
+        }
+
+        internal void End(Activity activity)
+        {
+            Post(() =>
+            {
+                activity.OnPause();
+                if (activity.caller != null && !activity.caller.IsFinishing)
+                {
+                    Record(activity.GetType().Name + " gave " + activity.caller.GetType().Name + " result " + activity.resultCode + " for request " + activity.requestCode);
+                    activity.caller.OnActivityResult(activity.requestCode, activity.resultCode, activity.resultData);
+                }
+                activity.OnStop();
+                activity.OnDestroy();
+            }, true);
+        }
     }
 
     /// <summary>The app's process-wide context.</summary>

@@ -21,15 +21,6 @@ namespace nornedex.General.Forms
 		}
 
 		/// <summary>
-		/// The launcher's start: the login screen from the given configuration, with the data
-		/// directory kept as it is.
-		/// </summary>
-		public void StartWithLogin(Activity startActivity, string configFile)
-		{
-			StartWithLogin(configFile, null, null, DataDirectory, startActivity);
-		}
-
-		/// <summary>
 		/// Opens the sync session with the signed-in user's credentials when none is open.
 		/// </summary>
 		public void EnsureSession()
