@@ -108,7 +108,7 @@ namespace Android.App
             }
             else
             {
-                host.Post(action, false);
+                host.RunOnUiThread(action);
             }
         }
 
@@ -287,9 +287,9 @@ namespace Android.App
             }
         }
 
-        internal void Post(System.Action action, bool always)
+        internal void RunOnUiThread(System.Action action)
         {
-            if (!always && Thread.CurrentThread == uiThread)
+            if (Thread.CurrentThread == uiThread)
             {
                 action();
             }
@@ -312,7 +312,7 @@ namespace Android.App
             Record(starter.GetType().Name + " started " + (intent.Component?.ClassName ?? intent.Action) + (requestCode < 0 ? "" : " for request " + requestCode));
             if (intent.Component?.Type != null && typeof(Activity).IsAssignableFrom(intent.Component.Type))
             {
-                Post(() => Create(intent, starter, requestCode), true);
+                posted.Add(() => Create(intent, starter, requestCode));
             }
         }
 
@@ -331,7 +331,7 @@ namespace Android.App
 
         internal void End(Activity activity)
         {
-            Post(() =>
+            posted.Add(() =>
             {
                 activity.OnPause();
                 if (activity.caller != null && !activity.caller.IsFinishing)
@@ -341,7 +341,7 @@ namespace Android.App
                 }
                 activity.OnStop();
                 activity.OnDestroy();
-            }, true);
+            });
         }
     }
 
