@@ -500,12 +500,12 @@ namespace App
 
 		private static Android.Graphics.Color MakeColor(int alpha, float lightness)
 		{
-			return new Android.Graphics.Color(alpha, Convert.ToInt32(lightness * 255f), Convert.ToInt32(lightness * 255f), Convert.ToInt32(lightness * 255f));
+			return new Android.Graphics.Color(Convert.ToInt32(lightness * 255f), Convert.ToInt32(lightness * 255f), Convert.ToInt32(lightness * 255f), alpha);
 		}
 
 		private static Android.Graphics.Color MakeColor(int alpha, int red, int green, int blue)
 		{
-			return new Android.Graphics.Color(alpha, red, green, blue);
+			return new Android.Graphics.Color(red, green, blue, alpha);
 		}
 
 		/// <summary>
