@@ -21,7 +21,6 @@ namespace Transfers
 		UnknownServerError,
 		AccessDeniedError,
 		Succeeded,
-		Completed,
 		Failed,
 		Aborted,
 		Cancelled,

@@ -242,7 +242,7 @@ namespace App
 				((TextView)titleView).Text = message;
 				// Success shows one icon; cancelled, pending, denied and unavailable leave the
 				// current icon unchanged; any other state shows a second icon.
-				if (status.Status == ColumnKind.Succeeded)
+				if (status.Status == ColumnKind.Exited)
 				{
 					ViewHelpers.SetBitmapImage(imageView, BitmapFactory.DecodeFile(System.IO.Path.Combine(nornedex.General.Utilities.Misc.GetImagesDirectory(), StringDecoder.DecodeString(143993)), new BitmapFactory.Options()));
 				}
@@ -266,7 +266,7 @@ namespace App
 		{
 			try
 			{
-				if (status.Status == ColumnKind.Succeeded)
+				if (status.Status == ColumnKind.Exited)
 				{
 					// Only a WorkOrderActivity refreshes its form and shows the toast; on other
 					// screens a success does nothing here.

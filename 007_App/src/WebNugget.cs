@@ -191,7 +191,7 @@ namespace App
         {
             try
             {
-                if (args.Status == ColumnKind.Completed)
+                if (args.Status == ColumnKind.Exited)
                 {
                     if (!string.IsNullOrEmpty(response))
                     {
@@ -210,7 +210,7 @@ namespace App
                         }
                     }
                 }
-                else if (args.Status == ColumnKind.Failed)
+                else if (args.IsFailed || args.IsPending)
                 {
                     //Report error
                     requestPending = false;
@@ -219,7 +219,7 @@ namespace App
                     statusText.Text = StringDecoder.DecodeString(106617);
                 }
                 else
-                if (args.Status == ColumnKind.Aborted)
+                if (args.Status == ColumnKind.Deleted)
                 {
                     //Report error
                     requestPending = false;

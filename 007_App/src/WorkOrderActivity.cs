@@ -305,7 +305,7 @@ namespace App {
         /// </summary>
         public void HandleWebMessage(String message, UiCallbackDispatcher status) {
             try {
-                if (status.Status == ColumnKind.Completed) {
+                if (status.Status == ColumnKind.Exited) {
                     if (message.StartsWith(StringDecoder.DecodeString(106606))) {
                         String xml = message.Replace(StringDecoder.DecodeString(106606), "");
                         XmlDocument document = new XmlDocument();
