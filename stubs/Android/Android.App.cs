@@ -45,7 +45,6 @@ namespace Android.App
     {
         Canceled = 0,
         Ok = -1,
-        FirstUser = 1,
     }
 
     /// <summary>
@@ -368,15 +367,12 @@ namespace Android.App
 
     public enum StartCommandResult
     {
-        NotSticky = 2,
         Sticky = 1,
     }
 
     [Flags]
     public enum StartCommandFlags
     {
-        Redelivery = 1,
-        Retry = 2,
     }
 
     public class Dialog : Java.Lang.Object

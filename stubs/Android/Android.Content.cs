@@ -219,7 +219,6 @@ namespace Android.Content
     public enum DialogButtonType
     {
         Positive = -1,
-        Negative = -2,
         Neutral = -3,
     }
 

@@ -660,7 +660,6 @@ namespace Android.Graphics
     [System.Flags]
     public enum PaintFlags
     {
-        AntiAlias = 1,
     }
 
     /// <summary>Holds the paint's settings. There are no fonts here, so text has no extent.</summary>

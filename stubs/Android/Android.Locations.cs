@@ -7,14 +7,10 @@ namespace Android.Locations
 {
     public enum Availability
     {
-        OutOfService = 0,
-        TemporarilyUnavailable = 1,
-        Available = 2,
     }
 
     public enum Format
     {
-        Degrees = 0,
         Minutes = 1,
         Seconds = 2,
     }

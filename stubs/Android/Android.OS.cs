@@ -59,12 +59,9 @@ namespace Android.OS
         Froyo = 8,
         Gingerbread = 9,
         Honeycomb = 11,
-        Lollipop = 21,
         M = 23,
         N = 24,
-        O = 26,
         P = 28,
-        Q = 29,
         R = 30,
     }
 

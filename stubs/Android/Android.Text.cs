@@ -53,7 +53,6 @@ namespace Android.Text
     [Flags]
     public enum SpanTypes
     {
-        InclusiveExclusive = 17,
         InclusiveInclusive = 18,
         ExclusiveExclusive = 33,
         ExclusiveInclusive = 34,

@@ -30,7 +30,6 @@ namespace Android.Views
 
     public enum LayerType
     {
-        None = 0,
         Software = 1,
         Hardware = 2,
     }
@@ -51,14 +50,11 @@ namespace Android.Views
     public enum DescendantFocusability
     {
         BeforeDescendants = 0x20000,
-        AfterDescendants = 0x40000,
         BlockDescendants = 0x60000,
     }
 
     public enum ShowAsAction
     {
-        Never = 0,
-        IfRoom = 1,
         Always = 2,
     }
 
@@ -125,8 +121,6 @@ namespace Android.Views
     public enum MeasureSpecMode
     {
         Unspecified = 0,
-        Exactly = 0x40000000,
-        AtMost = unchecked((int)0x80000000),
     }
 
     /// <summary>A view's state and its place in the tree. No layout pass runs here: views lie at (0, 0) with no size.</summary>

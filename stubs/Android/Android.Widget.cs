@@ -53,7 +53,6 @@ namespace Android.Widget
         {
             Normal = 0,
             Spannable = 1,
-            Editable = 2,
         }
 
         Java.Lang.ICharSequence text = new Java.Lang.String("");
@@ -700,8 +699,6 @@ namespace Android.Widget
 
     public enum StretchMode
     {
-        NoStretch = 0,
-        StretchSpacing = 1,
         StretchColumnWidth = 2,
         SpacingWidthUniform = 3,
     }

@@ -7,14 +7,7 @@ namespace Plugin.NFC
 {
     public enum NFCNdefTypeFormat
     {
-        Empty = 0,
         WellKnown = 1,
-        Mime = 2,
-        Uri = 3,
-        External = 4,
-        Unknown = 5,
-        Unchanged = 6,
-        Reserved = 7,
     }
 
     /// <summary>One NDEF record; the text it carries is its payload read as UTF-8.</summary>
