@@ -263,10 +263,6 @@ namespace Android.Graphics
             Bottom = bottom;
         }
 
-        public RectF(Rect r) : this(r.Left, r.Top, r.Right, r.Bottom)
-        {
-        }
-
         public RectF(RectF r) : this(r.Left, r.Top, r.Right, r.Bottom)
         {
         }
@@ -482,8 +478,6 @@ namespace Android.Graphics
                 return null;
             }
         }
-
-        public static Bitmap DecodeByteArray(byte[] data, int offset, int length) => DecodeByteArray(data, offset, length, null);
 
         public static Bitmap DecodeByteArray(byte[] data, int offset, int length, Options opts)
         {

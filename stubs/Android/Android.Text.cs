@@ -64,7 +64,6 @@ namespace Android.Text
         int GetSpanStart(Java.Lang.Object tag);
         int GetSpanEnd(Java.Lang.Object tag);
         SpanTypes GetSpanFlags(Java.Lang.Object tag);
-        int NextSpanTransition(int start, int limit, Class type);
     }
 
     public interface ISpannable : ISpanned

@@ -177,10 +177,6 @@ namespace Android.Widget
         {
         }
 
-        public CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
-
         public event EventHandler<CheckedChangeEventArgs> CheckedChange;
 
         /// <summary>A change raises CheckedChange.</summary>
@@ -205,10 +201,6 @@ namespace Android.Widget
     public class CheckBox : CompoundButton
     {
         public CheckBox(Context context) : base(context)
-        {
-        }
-
-        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs)
         {
         }
     }
@@ -374,10 +366,6 @@ namespace Android.Widget
         public ScrollView(Context context) : base(context)
         {
         }
-
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
-        }
     }
 
     /// <summary>The row of tab indicators.</summary>
@@ -504,7 +492,6 @@ namespace Android.Widget
     public interface IAdapter : Android.Runtime.IJavaObject
     {
         int Count { get; }
-        Java.Lang.Object GetItem(int position);
         long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }

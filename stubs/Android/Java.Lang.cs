@@ -18,7 +18,6 @@ namespace Android.Runtime
 {
     public interface IJavaObject : IDisposable, Java.Interop.IJavaPeerable
     {
-        IntPtr Handle { get; }
     }
 
     [AttributeUsage(AttributeTargets.All, AllowMultiple = false)]
@@ -94,8 +93,6 @@ namespace Java.Lang
 {
     public class Object : Android.Runtime.IJavaObject
     {
-        public IntPtr Handle { get; protected set; }
-
         public virtual void Dispose()
         {
         }
