@@ -102,34 +102,21 @@ namespace Android.Locations
     {
         public ProviderDisabledEventArgs(string provider)
         {
-            Provider = provider;
         }
-
-        public string Provider { get; }
     }
 
     public class ProviderEnabledEventArgs : EventArgs
     {
         public ProviderEnabledEventArgs(string provider)
         {
-            Provider = provider;
         }
-
-        public string Provider { get; }
     }
 
     public class StatusChangedEventArgs : EventArgs
     {
         public StatusChangedEventArgs(string provider, Availability status, Bundle extras)
         {
-            Provider = provider;
-            Status = status;
-            Extras = extras;
         }
-
-        public string Provider { get; }
-        public Availability Status { get; }
-        public Bundle Extras { get; }
     }
 
     /// <summary>

@@ -104,9 +104,8 @@ namespace Android.Widget
             {
                 filtered = filter.FilterFormatted(filtered, 0, filtered.Length(), none, 0, 0) ?? filtered;
             }
-            int before = this.text.Length();
             this.text = filtered;
-            TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs(filtered, 0, before, filtered.Length()));
+            TextChanged?.Invoke(this, new Android.Text.TextChangedEventArgs());
         }
 
         public Android.Text.IInputFilter[] GetFilters() => filters;
@@ -416,12 +415,6 @@ namespace Android.Widget
 
         public class TabChangeEventArgs : EventArgs
         {
-            public TabChangeEventArgs(string tabId)
-            {
-                TabId = tabId;
-            }
-
-            public string TabId { get; }
         }
 
         readonly System.Collections.Generic.List<TabSpec> tabs = new System.Collections.Generic.List<TabSpec>();
@@ -467,7 +460,7 @@ namespace Android.Widget
                         tabs[i].Content.Visibility = i == value ? ViewStates.Visible : ViewStates.Gone;
                     }
                 }
-                TabChanged?.Invoke(this, new TabChangeEventArgs(spec.Tag));
+                TabChanged?.Invoke(this, new TabChangeEventArgs());
             }
         }
 
@@ -492,7 +485,6 @@ namespace Android.Widget
     public interface IAdapter : Android.Runtime.IJavaObject
     {
         int Count { get; }
-        long GetItemId(int position);
         View GetView(int position, View convertView, ViewGroup parent);
     }
 
@@ -559,39 +551,16 @@ namespace Android.Widget
         public void Add(T item) => Items.Add(item);
     }
 
-    /// <summary>A view whose children come from an adapter; it raises ItemClick and ItemSelected.</summary>
+    /// <summary>A view whose children come from an adapter; it raises ItemSelected. No row is clicked here, so ItemClick is not raised.</summary>
     public abstract class AdapterView : ViewGroup
     {
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
 
         public class ItemSelectedEventArgs : EventArgs
         {
-            public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id)
-            {
-                Parent = parent;
-                View = view;
-                Position = position;
-                Id = id;
-            }
-
-            public AdapterView Parent { get; }
-            public View View { get; }
-            public int Position { get; }
-            public long Id { get; }
         }
 
         protected AdapterView(Context context) : base(context)
@@ -617,7 +586,7 @@ namespace Android.Widget
                 SelectedItemPosition = position;
                 if (position >= 0 && RawAdapter != null && position < RawAdapter.Count)
                 {
-                    ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, RawAdapter.GetItemId(position)));
+                    ItemSelected?.Invoke(this, new ItemSelectedEventArgs());
                 }
             }
         }
@@ -750,31 +719,15 @@ namespace Android.Widget
         }
     }
 
-    /// <summary>A query box; what is typed into it raises QueryTextChange, and its submit QueryTextSubmit.</summary>
+    /// <summary>A query box; nothing is typed into it here, so QueryTextChange and QueryTextSubmit are not raised.</summary>
     public class SearchView : LinearLayout
     {
         public class QueryTextChangeEventArgs : EventArgs
         {
-            public QueryTextChangeEventArgs(bool handled, string newText)
-            {
-                Handled = handled;
-                NewText = newText;
-            }
-
-            public bool Handled { get; set; }
-            public string NewText { get; }
         }
 
         public class QueryTextSubmitEventArgs : EventArgs
         {
-            public QueryTextSubmitEventArgs(bool handled, string query)
-            {
-                Handled = handled;
-                Query = query;
-            }
-
-            public bool Handled { get; set; }
-            public string Query { get; }
         }
 
         string queryHint;
@@ -825,16 +778,6 @@ namespace Android.Widget
     {
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
-            {
-                SeekBar = seekBar;
-                Progress = progress;
-                FromUser = fromUser;
-            }
-
-            public SeekBar SeekBar { get; }
-            public int Progress { get; }
-            public bool FromUser { get; }
         }
 
         public SeekBar(Context context) : base(context)
@@ -856,7 +799,7 @@ namespace Android.Widget
                 base.Progress = value;
                 if (base.Progress != before)
                 {
-                    ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, base.Progress, false));
+                    ProgressChanged?.Invoke(this, new ProgressChangedEventArgs());
                 }
             }
         }

@@ -54,27 +54,13 @@ namespace Android.Runtime
 
     public class RaiseThrowableEventArgs : EventArgs
     {
-        public RaiseThrowableEventArgs(Exception exception)
-        {
-            Exception = exception;
-        }
-
         public Exception Exception { get; }
-        public bool Handled { get; set; }
     }
 
     public static class AndroidEnvironment
     {
-        /// <summary>Raised with an exception that nothing caught on the UI thread, before the app would end.</summary>
+        /// <summary>Raised with an exception that nothing caught on the UI thread; the stand-in's host raises it for none.</summary>
         public static event EventHandler<RaiseThrowableEventArgs> UnhandledExceptionRaiser;
-
-        /// <summary>Hands the exception to the handlers; true when one of them handled it.</summary>
-        public static bool RaiseThrowable(Exception exception)
-        {
-            RaiseThrowableEventArgs e = new RaiseThrowableEventArgs(exception);
-            UnhandledExceptionRaiser?.Invoke(null, e);
-            return e.Handled;
-        }
     }
 
     public static class JNIEnv
