@@ -32,10 +32,8 @@ namespace Android.App
     {
         public IntentFilterAttribute(string[] actions)
         {
-            Actions = actions;
         }
 
-        public string[] Actions { get; }
         public string[] Categories { get; set; }
         public string DataMimeType { get; set; }
         public int Priority { get; set; }

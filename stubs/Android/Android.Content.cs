@@ -22,7 +22,6 @@ namespace Android.Content
     {
         public ComponentName(string packageName, string className)
         {
-            PackageName = packageName;
             ClassName = className;
         }
 
@@ -31,7 +30,6 @@ namespace Android.Content
             Type = type;
         }
 
-        public string PackageName { get; }
         public string ClassName { get; }
 
         /// <summary>The class in this process, when the component is one of the app's own.</summary>
@@ -589,7 +587,6 @@ namespace Android.Content.PM
 
     public class PermissionInfo : Java.Lang.Object
     {
-        public string Name { get; set; }
     }
 
     public class ActivityInfo : Java.Lang.Object
@@ -648,7 +645,7 @@ namespace Android.Content.PM
             {
                 throw new NameNotFoundException(name);
             }
-            return new PermissionInfo { Name = name };
+            return new PermissionInfo();
         }
 
         public class NameNotFoundException : Exception

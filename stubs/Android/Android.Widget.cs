@@ -61,6 +61,7 @@ namespace Android.Widget
         int width;
         int height;
         bool selectAllOnFocus;
+        int minLines = -1;
 
         public TextView(Context context) : base(context)
         {
@@ -128,9 +129,7 @@ namespace Android.Widget
         {
         }
 
-        public int MinLines { get; private set; } = -1;
-
-        public void SetMinLines(int minLines) => MinLines = minLines;
+        public void SetMinLines(int minLines) => this.minLines = minLines;
     }
 
     public class EditText : TextView
@@ -520,13 +519,6 @@ namespace Android.Widget
     {
         protected readonly System.Collections.ArrayList Items = new System.Collections.ArrayList();
 
-        protected ArrayAdapter(Context context)
-        {
-            Context = context;
-        }
-
-        public Context Context { get; }
-
         public override int Count => Items.Count;
 
         public override Java.Lang.Object GetItem(int position) => Items[position] as Java.Lang.Object;
@@ -538,7 +530,7 @@ namespace Android.Widget
 
     public abstract class ArrayAdapter<T> : ArrayAdapter
     {
-        protected ArrayAdapter(Context context, int textViewResourceId, System.Collections.Generic.IList<T> objects) : base(context)
+        protected ArrayAdapter(Context context, int textViewResourceId, System.Collections.Generic.IList<T> objects)
         {
             foreach (T item in objects ?? new T[0])
             {
@@ -668,6 +660,7 @@ namespace Android.Widget
         int numColumns = 1;
         int verticalSpacing;
         int horizontalSpacing;
+        int columnWidth;
 
         public StretchMode StretchMode { get; set; } = StretchMode.StretchColumnWidth;
 
@@ -681,9 +674,7 @@ namespace Android.Widget
 
         public void SetHorizontalSpacing(int horizontalSpacing) => this.horizontalSpacing = horizontalSpacing;
 
-        public int ColumnWidth { get; private set; }
-
-        public void SetColumnWidth(int columnWidth) => ColumnWidth = columnWidth;
+        public void SetColumnWidth(int columnWidth) => this.columnWidth = columnWidth;
     }
 
     public class ListView : AbsListView

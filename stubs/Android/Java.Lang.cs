@@ -36,19 +36,12 @@ namespace Android.Runtime
     {
         public RegisterAttribute(string name)
         {
-            Name = name;
         }
 
         public RegisterAttribute(string name, string signature, string connector)
         {
-            Name = name;
-            Signature = signature;
-            Connector = connector;
         }
 
-        public string Name { get; }
-        public string Signature { get; }
-        public string Connector { get; }
         public bool DoNotGenerateAcw { get; set; }
     }
 
