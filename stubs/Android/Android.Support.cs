@@ -9,10 +9,7 @@ namespace Android.Support.V4.Content
             return Android.Net.Uri.Parse("content://" + authority + "/" + System.IO.Path.GetFileName(file.Path));
         }
     }
-}
 
-namespace Android.Support.V4.Content
-{
     public static class ContextCompat
     {
         /// <summary>The stand-in device grants every permission the app asks for.</summary>

@@ -427,11 +427,7 @@ namespace Android.Views
 
         public virtual void AddView(View child) => AddView(child, -1);
 
-        public void AddView(View child, LayoutParams layoutParams)
-        {
-            child.LayoutParameters = layoutParams;
-            AddView(child, -1);
-        }
+        public void AddView(View child, LayoutParams layoutParams) => AddView(child, -1, layoutParams);
 
         /// <summary>Index -1 adds at the end. A view that already has a parent is refused, as on Android.</summary>
         public virtual void AddView(View child, int index)
