@@ -57,8 +57,6 @@ namespace Java.IO
             System.IO.File.Create(name).Dispose();
             return new File(name);
         }
-
-        public override string ToString() => path;
     }
 
     /// <summary>An open file.</summary>
