@@ -99,11 +99,8 @@ namespace Storage
         public int ConditionListId { get; set; }
         public string Description { get; set; }
         public System.Xml.XmlElement Element { get; set; }
-        public int FormId { get; set; }
-        public int ItemId { get; set; }
         public int Key { get; set; }
         public int ListId { get; set; }
-        public string Name { get; set; }
         public int OwnerId { get; set; }
         public int PageId { get; set; }
         public int PageXmlId { get; set; }
@@ -116,8 +113,6 @@ namespace Storage
         public int Tag { get; set; }
         public int TemplateId { get; set; }
         public System.Guid TertiaryKey { get; set; }
-        public int PageIndex { get; set; }
-        public System.DateTime Created { get; set; }
         /// <summary>
         /// Retrieves the stored version from the document, if defined; otherwise -1.
         /// </summary>

@@ -264,7 +264,6 @@ namespace App.Files
         public string Path { get { return path; } }
         public Guid Id { get; set; }
         public string Description { get; set; }
-        public string Caption { get; set; }
         public string Category { get; set; }
         public string Kind { get; set; }
         public string FieldName { get; set; }
