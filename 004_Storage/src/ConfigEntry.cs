@@ -37,7 +37,7 @@ namespace Storage
     }
 
     /// <summary>
-    /// Orders by name; a null sorts first, and any object that is not an ConfigEntry compares as
+    /// Orders by name; a null sorts first, and any object that is not a ConfigEntry compares as
     /// equal.
     /// </summary>
     int IComparable.CompareTo(object other)

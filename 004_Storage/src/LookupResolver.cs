@@ -311,7 +311,6 @@ namespace Storage
 			set{ text = value;}
 		}
 
-
         /// <summary>
         /// Removes the separator followed by the guid from the serialized value.
         /// </summary>
