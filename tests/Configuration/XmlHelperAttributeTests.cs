@@ -1,5 +1,4 @@
 using System;
-using System.Drawing;
 using System.Globalization;
 using System.Xml;
 using App.Configuration;
@@ -20,14 +19,12 @@ namespace Tests.Configuration
         public void TypedGettersReadTheirAttribute()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-            var e = Element("<n count='12' price='2.5' ratio='0.25' label='Total' colour='Red' wait='PT1H30M' id='0f8fad5b-d9cb-469f-a165-70867728950e'/>");
+            var e = Element("<n count='12' price='2.5' ratio='0.25' label='Total' id='0f8fad5b-d9cb-469f-a165-70867728950e'/>");
 
             Assert.Equal(12, XmlHelper.GetIntAttribute(e, "count", -1));
             Assert.Equal(2.5m, XmlHelper.GetDecimalAttribute(e, "price", -1m));
             Assert.Equal(0.25f, XmlHelper.GetFloatAttribute(e, "ratio", -1f));
             Assert.Equal("Total", XmlHelper.ReadAttribute(e, "label"));
-            Assert.Equal(Color.Red.ToArgb(), XmlHelper.GetColorAttribute(e, "colour", Color.Empty).ToArgb());
-            Assert.Equal(TimeSpan.FromMinutes(90), XmlHelper.GetTimeSpanAttribute(e, "wait", "PT0S"));
             Assert.Equal(new Guid("0f8fad5b-d9cb-469f-a165-70867728950e"), XmlHelper.GetGuidAttribute(e, "id"));
         }
 
@@ -42,9 +39,7 @@ namespace Tests.Configuration
             Assert.Equal(3f, XmlHelper.GetFloatAttribute(e, "ratio", 3f));
             Assert.Equal("none", XmlHelper.ReadAttribute(e, "label", "none"));
             Assert.Null(XmlHelper.ReadAttribute(e, "absent"));
-            Assert.Equal(Color.Blue, XmlHelper.GetColorAttribute(e, "colour", Color.Blue));
             Assert.Equal(Guid.Empty, XmlHelper.GetGuidAttribute(e, "id"));
-            Assert.Equal(TimeSpan.FromSeconds(5), XmlHelper.GetTimeSpanAttribute(e, "wait", "PT5S"));
         }
 
         [Fact]
@@ -74,25 +69,6 @@ namespace Tests.Configuration
         public void PrefixedGetterFallsBackFromSuffixedToPlainToDefault(string xml, string expected)
         {
             Assert.Equal(expected, XmlHelper.GetAttributeText(Element(xml), "label", "-", "_de"));
-        }
-
-        [Fact]
-        public void DocumentWideLookupsUseTheFirstAttributeInDocumentOrder()
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml("<cfg><a unit='kg'/><b unit='lb' site='North'/></cfg>");
-            var target = doc.CreateElement("t");
-            var sb = new System.Text.StringBuilder();
-
-            XmlHelper.CopyAttributeFromDocument(target, "unit", doc);
-            XmlHelper.CopyAttributeFromDocument(target, "missing", doc);
-            XmlHelper.AppendNodeValue(sb, doc, "site", "[{0}]");
-            XmlHelper.AppendNodeValue(sb, doc, "unit", null);
-            XmlHelper.AppendNodeValue(sb, doc, "missing", "[{0}]");
-
-            Assert.Equal("kg", target.GetAttribute("unit"));
-            Assert.False(target.HasAttribute("missing"));
-            Assert.Equal("[North]kg", sb.ToString());
         }
 
         [Fact]

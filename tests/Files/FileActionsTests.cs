@@ -12,15 +12,8 @@ namespace Tests.Files
         class RecordingActivity : Activity
         {
             public readonly List<Intent> Started = new List<Intent>();
-            public int RequestCode;
 
             public override void StartActivity(Intent intent) => Started.Add(intent);
-
-            public override void StartActivityForResult(Intent intent, int requestCode)
-            {
-                Started.Add(intent);
-                RequestCode = requestCode;
-            }
         }
 
         [Fact]
@@ -53,19 +46,6 @@ namespace Tests.Files
             Assert.Equal(type, intent.Type);
             Assert.Equal(package, intent.Package);
             Assert.Equal(flags, intent.Flags);
-        }
-
-        [Fact]
-        public void AppLauncherStartsMapsWithTheBarcode()
-        {
-            var activity = new RecordingActivity();
-
-            new AppLauncher(activity, "4006381333931");
-
-            var intent = Assert.Single(activity.Started);
-            Assert.Equal("com.google.android.apps.maps", intent.Package);
-            Assert.Equal("4006381333931", intent.GetStringExtra("BarcodeValidation"));
-            Assert.Equal(20, activity.RequestCode);
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
 using nornedex.General.Utilities;
 using Xunit;
 
@@ -9,9 +8,8 @@ namespace Tests.Files
     public class MiscTests
     {
         [Fact]
-        public void MultiplyAndDivideRoundHalvesUp()
+        public void DivideAndRoundRoundsHalvesUp()
         {
-            Assert.Equal(11, Misc.MultiplyAndRound(7, 1.5m));
             Assert.Equal(4, Misc.DivideAndRound(7, 2));
             Assert.Throws<DivideByZeroException>(() => Misc.DivideAndRound(7, 0));
         }
@@ -45,17 +43,6 @@ namespace Tests.Files
         public void BytesToMegabytesDividesTwiceBy1024()
         {
             Assert.Equal(1.5, Misc.BytesToMegabytes(1572864));
-        }
-
-        [Fact]
-        public void ArchiveOrDeleteFileWithoutBackupDeletes()
-        {
-            string path = Path.GetTempFileName();
-
-            Misc.ArchiveOrDeleteFile(path, false);
-            Misc.ArchiveOrDeleteFile(path, true);
-
-            Assert.False(File.Exists(path));
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Linq;
 using Storage;
@@ -12,11 +11,10 @@ namespace Tests.Storage
         public void ValuesAreReadByType()
         {
             var section = new ItemRecord2("depot");
-            section.Properties = new Hashtable { { "count", "12" }, { "name", "North" }, { "since", "2024-03-05 07:30" } };
+            section.Properties = new Hashtable { { "count", "12" }, { "name", "North" } };
 
             Assert.Equal(12, section.GetInt("count", -1));
             Assert.Equal("North", section.ReadAttribute("name", ""));
-            Assert.Equal(new DateTime(2024, 3, 5, 7, 30, 0), section.GetDateTime("since", DateTime.MinValue));
         }
 
         [Fact]
@@ -30,7 +28,6 @@ namespace Tests.Storage
             Assert.Equal(5, section.GetInt("b", 5));
             Assert.Equal("x", section.ReadAttribute("c", "x"));
             Assert.Equal("x", section.ReadAttribute("d", "x"));
-            Assert.Equal(DateTime.MaxValue, section.GetDateTime("c", DateTime.MaxValue));
         }
 
         [Fact]

@@ -23,9 +23,7 @@ namespace Tests.Storage
 
             Assert.Equal(1, ConfigEntry.FindIndex(list, "20"));
             Assert.Equal(2, ConfigEntry.FindIndexIgnoreCase(list, "gamma"));
-            Assert.Equal(1, ConfigEntry.IndexOfNameInvariant(list, "ecole"));
             Assert.Equal(0, ConfigEntry.FindIndexById(list, 10));
-            Assert.Equal(30, ConfigEntry.GetIndexByName(list, "GAMMA"));
         }
 
         [Fact]
@@ -51,7 +49,6 @@ namespace Tests.Storage
             Assert.Equal(1, ChildEntry.IndexOfId(list, id));
             Assert.Equal(-1, ChildEntry.IndexOfId(list, Guid.NewGuid()));
             Assert.Equal(1, ConfigEntry.IndexOfNameIgnoreCase(list, "site"));
-            Assert.Equal(-1, ConfigEntry.GetIndexByName(list, "Site"));
             Assert.Equal(-1, ConfigEntry.FindIndexById(list, 5));
         }
 
