@@ -3,18 +3,12 @@ using System.Globalization;
 using System.Xml;
 using App.Configuration;
 using Xunit;
+using static Tests.XmlText;
 
 namespace Tests.Configuration
 {
     public class XmlHelperAttributeTests
     {
-        static XmlElement Element(string xml)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
-        }
-
         [Fact]
         public void TypedGettersReadTheirAttribute()
         {

@@ -1,25 +1,16 @@
 using System;
-using System.Xml;
 using App.Files;
 using Xunit;
+using static Tests.XmlText;
 
 namespace Tests.Files
 {
     public class IdFilterTests
     {
-        static XmlElement Element(string xml)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
-        }
-
         [Fact]
         public void ExclusiveFilterPassesOnlyListedIds()
         {
-            var doc = new XmlDocument();
-            doc.LoadXml("<Filter include='exclusive'><TileMapping id='3'/><TileMapping id='7'/></Filter>");
-            var filter = IdFilter.FromElement(null, doc.DocumentElement);
+            var filter = IdFilter.FromElement(null, Element("<Filter include='exclusive'><TileMapping id='3'/><TileMapping id='7'/></Filter>"));
 
             Assert.True(filter.Matches(7));
             Assert.False(filter.Matches(5));

@@ -1,19 +1,12 @@
 using System;
-using System.Xml;
 using Storage;
 using Xunit;
+using static Tests.XmlText;
 
 namespace Tests.Storage
 {
     public class EntryCriteriaTests
     {
-        private static XmlElement Element(string xml)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
-        }
-
         [Fact]
         public void DayCountsAreTakenFromToday()
         {

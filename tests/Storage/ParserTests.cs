@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.Xml;
 using Storage;
 using Xunit;
+using static Tests.XmlText;
 
 namespace Tests.Storage
 {
     public class ParserTests
     {
-        private static XmlElement Element(string xml)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
-        }
-
         [Fact]
         public void SourceIsReadFromTheElementAndItsHeader()
         {
