@@ -8,7 +8,8 @@ namespace Sqlite2
 {
 	/// <summary>
 	/// The command and parameter helpers of the store that the sync client's command sets build
-	/// their commands on. Each Add form only declares the parameter; the rows fill in the values.
+	/// their commands on. An Add form only declares the parameter, for the rows to fill in, but
+	/// AddParameterWithValue, AddNullParameter and AddDateParameter with a date set its value.
 	/// </summary>
 	public static class CommandFactory
 	{
