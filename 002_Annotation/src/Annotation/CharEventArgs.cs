@@ -1,5 +1,6 @@
 using System;
 using Android.Content;
+using Android.Database;
 using Android.OS;
 using Android.Util;
 using Android.Views;

@@ -1,4 +1,6 @@
 using Android.Content;
+using Android.Database;
+using Android.Media;
 using Android.Net;
 using Android.OS;
 using Android.Util;

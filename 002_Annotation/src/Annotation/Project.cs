@@ -1,6 +1,7 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
+using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;

@@ -1,4 +1,5 @@
 using Android.Content;
+using Android.Database;
 using Android.Net;
 using Android.OS;
 using Android.Util;

@@ -1,6 +1,7 @@
 using System;
 
 using Android.Content;
+using Android.Database;
 using Android.Net;
 using Android.OS;
 using Android.Util;

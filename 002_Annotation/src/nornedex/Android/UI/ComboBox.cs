@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 
 using Android.App;
 using Android.Content;
+using Android.Database;
 using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.OS;
