@@ -14,7 +14,6 @@ using System.Xml;
 using View = Android.Views.View;
 using App.Configuration;
 using Storage;
-using Annotation;
 
 
 namespace App
