@@ -191,8 +191,7 @@ namespace App
     }
 
     /// <summary>
-    /// The numbers skip 2, so a cast from 2 yields an unnamed level; comparisons by size still
-    /// order Notice below Warning.
+    /// Levels run from 0 to 5 with no gaps; comparisons by size order Notice below Warning.
     /// </summary>
     public enum AlertLevel : int
     {
