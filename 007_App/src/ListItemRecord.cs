@@ -169,8 +169,8 @@ namespace App
 
         // The stored row carries only the ids, keys, time, state and order above. What a form
         // adds around its record (the lists its pickers fill from, the dialog range, the upload
-        // folders, whether rebuilding keeps attributes) is set on the record by whoever opens the
-        // form; until then the ids are -1 (none), the folders empty and Options false.
+        // folders, whether rebuilding keeps attributes) has no column there and nothing sets it,
+        // so the ids read -1 (none), the folders empty and Options false.
 
         /// <summary>The list the form's pickers fill from; -1 for none.</summary>
         public int ListId { get; set; } = -1;
