@@ -104,8 +104,7 @@ namespace App
 }
 
     /// <summary>
-    /// Like ListChoice, except that the values come through a cast of ChoiceSource to
-    /// PercentageCalculatorBase. The cast fails at run time if the source does not implement that interface.
+    /// Like ListChoice, for the choices PageLayout.AddSourcedChoice adds.
     /// </summary>
     public class SourcedChoice
     {
@@ -130,7 +129,7 @@ namespace App
  }
 
         public Collection<string> GetValues() {
-	 return ((PercentageCalculatorBase)source).GetOptions();
+	 return source.GetOptions();
  }
 
         public string GetLabel() {
