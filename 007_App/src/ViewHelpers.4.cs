@@ -43,9 +43,12 @@ namespace App
             return new ComboBoxRow(node.OwnerForm.Host) { Orientation = Android.Widget.Orientation.Vertical };
         }
 
+        /// <summary>
+        /// The view is always disabled, whatever value is passed.
+        /// </summary>
         internal static void DisableTextBox(nornedex.Android.UI.TextBox textBox, bool value)
         {
-            ((Android.Views.View)textBox).Enabled = !value;
+            ((Android.Views.View)textBox).Enabled = false;
         }
 
         internal static void ApplyTextBoxState(nornedex.Android.UI.TextBox textBox, bool state)
