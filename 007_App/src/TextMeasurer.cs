@@ -52,7 +52,7 @@ namespace App
       /// Unlike the instance Measure, height here is the tight glyph bounds of this text, not a
       /// view height. The text must not be null.
       /// </summary>
-      internal static TextSize Measure( Canvas canvas, string text, Annotation.ItemInfo style )
+      internal static TextSize Measure( Canvas canvas, string text, StyleValue style )
          {
          Paint textPaint = ViewHelpers.CreateTextPaint( style );
 
