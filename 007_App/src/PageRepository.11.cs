@@ -12,7 +12,6 @@ using Android.App;
 using Storage;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;
-using Storage;
 using App.Configuration;
 using App.Files;
 

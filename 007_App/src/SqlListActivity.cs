@@ -6,7 +6,6 @@ using Mono.Data.Sqlite;
 using System;
 using System.Collections;
 using System.Xml;
-using Annotation;
 
 
 namespace App{

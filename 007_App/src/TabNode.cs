@@ -8,7 +8,6 @@ using nornedex.Android.UI;
 using App.Configuration;
 using App.Files;
 using Storage;
-using Annotation;
 
 namespace App
 {

@@ -1,4 +1,3 @@
-using System;
 using Android.App;
 using Android.Content.PM;
 using Android.Runtime;

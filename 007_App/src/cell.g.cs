@@ -4,7 +4,6 @@ namespace App
     using Android.Util;
     using Android.Views;
     using Android.Widget;
-    using static nornedex.General.Forms.ConfiguredApplication;
     using System;
     using System.Collections.Generic;
     using System.Collections.ObjectModel;
