@@ -1,11 +1,10 @@
 namespace nornedex.General.Forms
 {
     /// <summary>
-    /// The sync server's address as the configuration gives it (ConfiguredApplication.Endpoint).
-    /// Written from that caller.
+    /// The sync server endpoint the configuration names (ConfiguredApplication.Endpoint, which
+    /// nothing reads). Written from that caller.
     /// </summary>
     public class ServerEndpoint
     {
-        public string Address { get; protected set; }
     }
 }

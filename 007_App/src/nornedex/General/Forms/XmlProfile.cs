@@ -3,13 +3,12 @@ using System.Xml;
 namespace nornedex.General.Forms
 {
     /// <summary>
-    /// A server endpoint read from its configuration element, whose text is the address.
+    /// A server endpoint given by its configuration element.
     /// </summary>
     public class XmlProfile : ServerEndpoint
     {
         public XmlProfile(XmlElement element)
         {
-            Address = element.InnerText.Trim();
         }
     }
 }
