@@ -187,9 +187,10 @@ namespace App
             return this.binder;
         }
         /// <summary>
-        /// Builds a Criteria with no accuracy or power requirement and listens to the best provider
-        /// that meets it; its fixes and status reach the clients through the events. It is called
-        /// once a client connects.
+        /// Builds a Criteria with no accuracy or power requirement. It is called once a client
+        /// connects.
+        /// It then listens to the best provider that meets the criteria; the provider's fixes and
+        /// status reach the clients through the events.
         /// </summary>
         public void ConfigureCriteria()
         {

@@ -51,7 +51,7 @@ namespace App
         private bool presetInkArea = true;
         /// <summary>
         /// Holds one IntPoint[] per finished stroke. RefreshLayout and StartX/StartY rely on every
-        /// element being a IntPoint[].
+        /// element being an IntPoint[].
         /// </summary>
         private System.Collections.ArrayList _sigSet = new System.Collections.ArrayList();
         private System.Collections.ArrayList _currentLine = new System.Collections.ArrayList();

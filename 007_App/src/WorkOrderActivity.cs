@@ -1428,8 +1428,8 @@ namespace App {
 
         /// <summary>
         /// Request 12 is the selection screen started by OnCompleted, and it closes this screen.
-        /// Codes 6, 7 and 9 treat the record as closed; the work chosen on 9 goes to the handler
-        /// first.
+        /// Codes 6, 7 and 9 treat the record as closed.
+        /// The work chosen on 9 goes to the audit-work handler first.
         /// </summary>
         private void HandleActivityResult(Int32 requestCode) {
             if (requestCode == 9) {
