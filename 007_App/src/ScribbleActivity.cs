@@ -145,7 +145,7 @@ namespace App
 					68316 ) , "" ) ;
 			
 			var definitionIdText =
-				ConfiguredApplication . theApp . Store.GetRecordValue
+				ConfiguredApplication . theApp . Store . GetRecordValue
 					( claimId ,
 							StringDecoder . DecodeString ( 120157 ) ) ;
 				
@@ -826,7 +826,7 @@ namespace App
 			var baseFilePath =
 				Misc . CombinePath (
 					ConfiguredApplication . Instance . DataDirectory  ,
-						ConfiguredApplication . theApp . Store.ResolveText
+						ConfiguredApplication . theApp . Store . ResolveText
 							(
 								annotationDefinitionId , layer . Name
 							) ) ;
@@ -834,7 +834,7 @@ namespace App
 			var overlayFilePath =
 				Misc . CombinePath (
 					ConfiguredApplication . Instance . DataDirectory  ,
-						ConfiguredApplication . theApp . Store.ResolveText
+						ConfiguredApplication . theApp . Store . ResolveText
 							(
 								annotationDefinitionId , layer . Description
 							) ) ;
@@ -1606,7 +1606,7 @@ namespace App
 						ItemStyle . Bold ) ;
 
 				var textSize =
-					Annotation.TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
+					Annotation . TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
 
 				// The text is centred in the badge. Its x is left + (badgeWidth - textWidth) / 2.
 				// Its baseline y is top + badgeHeight - (badgeHeight - textHeight) / 2, so a 60
@@ -1666,7 +1666,7 @@ namespace App
 									ItemStyle . Bold ) ;
 
 					var textSize =
-						Annotation.TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
+						Annotation . TextMeasurer . MeasureOnCanvas ( canvas , claimReference , textStyle ) ;
 					
 					ViewHelpers .
 						DrawLabel (
