@@ -356,7 +356,7 @@ namespace App
 				if (source != null && docElement != null)
 				{
 					string sourceFigure =
-						nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetFieldValueAsXMLLocal(docElement.GetDocumentId(),
+						nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordValue(docElement.GetDocumentId(),
 						StringDecoder.DecodeString(149254));
 					if (!string.IsNullOrEmpty(sourceFigure))
 					{

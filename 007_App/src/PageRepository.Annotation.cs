@@ -52,19 +52,6 @@ namespace App
         }
 
         /// <summary>
-        /// The value of the attribute on the root of the stored document with this id.
-        /// </summary>
-        public string GetFieldValueAsXMLLocal(Guid documentId, string key)
-        {
-            XmlDocument document = LoadDocument(documentId);
-            if (document == null)
-            {
-                return "";
-            }
-            return ReadRootAttribute(document, key);
-        }
-
-        /// <summary>
         /// The names of the collected data properties, joined by the list separator.
         /// </summary>
         public object T_CDPValues(int propertyId)
