@@ -7,6 +7,7 @@ using System.Xml;
 using System.Xml.XPath;
 using System.Text;
 using UtilitiesMD;
+using Android.Database;
 using App.Configuration;
 using Android.Util;
 using Android.Net;

@@ -8,6 +8,7 @@ using IDataReader = Mono.Data.Sqlite.SqliteDataReader;
 using IParameter = Mono.Data.Sqlite.SqliteParameter;
 
 using Android.Content;
+using Android.Database;
 using nornedex.General.DataTransfer;
 
 namespace Transfers
