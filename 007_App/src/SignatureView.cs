@@ -231,10 +231,9 @@ namespace App
                     FormLayout itsParent = _findParentLayout(this);
                     if ((itsParent != null))
                     {
-                        // The parent form is flagged as changed while the pen is down and
-                        // unflagged on lift. Code that relies on ChangesWereMade after a completed
-                        // stroke gets false.
-                        itsParent.ChangesWereMade = true;
+                        // The parent form stops scrolling while the pen is down and scrolls
+                        // again on lift, so the stroke is not taken as a scroll.
+                        itsParent.TouchLocked = true;
                     }
                 }
                 else if (e.Action == MotionEventActions.Up)
@@ -243,7 +242,7 @@ namespace App
                     FormLayout itsParent = _findParentLayout(this);
                     if ((itsParent != null))
                     {
-                        itsParent.ChangesWereMade = false;
+                        itsParent.TouchLocked = false;
                     }
                 }
                 else if (e.Action == MotionEventActions.Move)

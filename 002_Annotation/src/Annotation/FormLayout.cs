@@ -9,11 +9,11 @@ namespace Annotation
 	/// <summary>
 	/// ScrollView whose scrolling can be switched off at runtime by setting TouchLocked.
 	/// </summary>
-	public class LockableScrollView : ScrollView
+	public class FormLayout : ScrollView
 	{
 		private bool touchLocked;
 
-		public LockableScrollView(Context context) : base(context)
+		public FormLayout(Context context) : base(context)
 		{
 		}
 

@@ -1772,12 +1772,12 @@ namespace nornedex.Android.UI {
 			return delta;
 		}
 
-		private static LockableScrollView ParentScrollView(View view) {
+		private static FormLayout ParentScrollView(View view) {
 			{
 				IViewParent parentOrAncestor = view.Parent;
 				while (parentOrAncestor != null) {
-					if (parentOrAncestor is LockableScrollView) {
-						return (LockableScrollView) parentOrAncestor;
+					if (parentOrAncestor is FormLayout) {
+						return (FormLayout) parentOrAncestor;
 					}
 					parentOrAncestor = parentOrAncestor.Parent;
 				}
