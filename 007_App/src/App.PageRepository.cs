@@ -256,18 +256,18 @@ namespace App {
 		}
 
 		public bool HasLink(int layoutId, int formId) {
-			return database.RunNonQuery("INSERT INTO `FORM_LAYOUT` (`FORM_NR`,`FORM_LAYOUT_NR`) VALUES (" + layoutId.ToString() + ", " + formId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `FORM_LAYOUT` (`FORM_NR`,`FORM_LAYOUT_NR`) VALUES (" + layoutId.ToString() + ", " + formId.ToString() + ")") > 0;
 		}
 
 		public bool HasRelation(int panelId, int controlId) {
-			return database.RunNonQuery("INSERT INTO `INFORMATIONPANEL` (`INFORMATIONPANEL_NR`,`CONTROL_NR`) VALUES (" + panelId.ToString() + ", " + controlId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `INFORMATIONPANEL` (`INFORMATIONPANEL_NR`,`CONTROL_NR`) VALUES (" + panelId.ToString() + ", " + controlId.ToString() + ")") > 0;
 		}
 
 		public bool HasRelationOrLink(int pageId, int panelId, int controlId) {
 			if (HasRelation(panelId, controlId)) {
 				return(true);
 			}
-			return database.RunNonQuery("INSERT INTO `RECORDDATA` (`RECORDDATA_NR`,`RECORD_NR`,`CONTROL_NR`) VALUES (" + pageId.ToString() + ", " + controlId.ToString()) > 0;
+			return database.RunNonQuery("INSERT INTO `RECORDDATA` (`RECORDDATA_NR`,`RECORD_NR`,`CONTROL_NR`) VALUES (" + pageId.ToString() + ", " + controlId.ToString() + ")") > 0;
 		}
 
 		public int CountByName(String controlId) {
