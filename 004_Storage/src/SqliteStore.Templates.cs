@@ -110,6 +110,29 @@ namespace Storage
 		}
 
 		/// <summary>
+		/// The stored bytes of the first row the statement reads (its first blob column), or null
+		/// when it reads no row.
+		/// </summary>
+		public byte[] ExecuteBytes(string pStatement)
+		{
+			using (SqliteCommand command = CreateCommand(pStatement))
+			using (SqliteDataReader reader = command.ExecuteReader())
+			{
+				if (reader.Read())
+				{
+					for (int i = 0; i < reader.FieldCount; i++)
+					{
+						if (reader[i] is byte[])
+						{
+							return (byte[])reader[i];
+						}
+					}
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
 		/// Reads the extension and packed data of each stored file of the document's parts.
 		/// </summary>
 		public SqliteCommand CreateTemplateFilesCommand(Guid documentGuid)

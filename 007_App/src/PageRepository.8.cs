@@ -325,7 +325,7 @@ namespace App
             // The numeric id is formatted straight into the query. Its string form is also passed
             // as Decompress's second argument, the slot where ExportPages passes the stored
             // extension.
-            return Misc.Decompress(database.QueryBytes(string.Format("SELECT extension, data FROM pgd_template_part_binary_attribute_value WHERE guid = {0}", attributeValue)), attributeValue.ToString(), cryptoKey);
+            return Misc.Decompress(database.ExecuteBytes(string.Format("SELECT extension, data FROM pgd_template_part_binary_attribute_value WHERE guid = {0}", attributeValue)), attributeValue.ToString(), cryptoKey);
         }
 
         internal ItemRecord2 FindPageNode(int documentId)

@@ -279,10 +279,14 @@ public class Misc
 
 	/// <summary>
 	/// Unpacks a stored blob. The blobs are gzip streams; the extension and key that callers pass
-	/// along name the stored file and are not needed to inflate it.
+	/// along name the stored file and are not needed to inflate it. No blob (null) unpacks to none.
 	/// </summary>
 	public static byte[] Decompress(byte[] data, string extension, string key)
 	{
+		if (data == null)
+		{
+			return null;
+		}
 		using (MemoryStream output = new MemoryStream())
 		{
 			using (GZipStream input = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
