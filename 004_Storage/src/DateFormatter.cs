@@ -102,9 +102,13 @@ namespace Storage
             return (int)TimeSpan.Parse(time, CultureInfo.InvariantCulture).TotalMinutes;
         }
 
-        public static string Format(int minuteOfDay)
+        /// <summary>
+        /// Minutes as clock text by 003's NumberText rule, hours not wrapped at a day (1500 is
+        /// "25:00"), as a time span shows them; a missing time (below 0) is "".
+        /// </summary>
+        public static string Format(int minutes)
         {
-            return TimeSpan.FromMinutes(minuteOfDay).ToString(@"hh\:mm", CultureInfo.InvariantCulture);
+            return minutes < 0 ? "" : (minutes / 60).ToString("00", CultureInfo.InvariantCulture) + ":" + (minutes % 60).ToString("00", CultureInfo.InvariantCulture);
         }
 
         /// <summary>
