@@ -48,10 +48,47 @@ namespace Storage
                     page.Document = ToXmlDocument(reader["Images"]);
                     page.Version = reader["ClipHeight"] == DBNull.Value ? -1 : ToInt32(reader["ClipHeight"]);
                     page.Revision = reader["ClipAdjustment"] == DBNull.Value ? -1 : ToInt32(reader["ClipAdjustment"]);
+                    ReadRecordValues(page);
                 }
             }
 
             return page;
+        }
+
+        /// <summary>
+        /// The record's own values are attributes of the root of its XML, as the repository reads
+        /// and writes a record's values (GetRecordValue, SetRecordValue), each under the name of
+        /// its member; one the XML lacks is -1, Guid.Empty or the empty string.
+        /// </summary>
+        private static void ReadRecordValues(CacheItem page)
+        {
+            page.Element = page.Document == null ? null : page.Document.DocumentElement;
+            page.AccountId = ReadRecordInt(page.Element, "AccountId");
+            page.AuditId = ReadRecordInt(page.Element, "AuditId");
+            page.AuditWorkListingId = ReadRecordInt(page.Element, "AuditWorkListingId");
+            page.CategoryId = ReadRecordInt(page.Element, "CategoryId");
+            page.Code = page.Element == null ? "" : page.Element.GetAttribute("Code");
+            page.ConditionListId = ReadRecordInt(page.Element, "ConditionListId");
+            page.Description = page.Element == null ? "" : page.Element.GetAttribute("Description");
+            page.Key = ReadRecordInt(page.Element, "Key");
+            page.ListId = ReadRecordInt(page.Element, "ListId");
+            page.OwnerId = ReadRecordInt(page.Element, "OwnerId");
+            page.PageId = ReadRecordInt(page.Element, "PageId");
+            page.PageXmlId = ReadRecordInt(page.Element, "PageXmlId");
+            page.PrimaryKey = page.Element == null ? Guid.Empty : ToGuid(page.Element.GetAttribute("PrimaryKey"));
+            page.SecondaryId = ReadRecordInt(page.Element, "SecondaryId");
+            page.SecondaryKey = page.Element == null ? Guid.Empty : ToGuid(page.Element.GetAttribute("SecondaryKey"));
+            page.Sequence = ReadRecordInt(page.Element, "Sequence");
+            page.SourceId = ReadRecordInt(page.Element, "SourceId");
+            page.StatusId = ReadRecordInt(page.Element, "StatusId");
+            page.Tag = ReadRecordInt(page.Element, "Tag");
+            page.TemplateId = ReadRecordInt(page.Element, "TemplateId");
+            page.TertiaryKey = page.Element == null ? Guid.Empty : ToGuid(page.Element.GetAttribute("TertiaryKey"));
+        }
+
+        private static int ReadRecordInt(XmlElement root, string name)
+        {
+            return root == null || !root.HasAttribute(name) ? -1 : ToInt32(root.GetAttribute(name));
         }
 
         private Mono.Data.Sqlite.SqliteCommand CreatePageQueryCommand(int pageId)

@@ -95,10 +95,10 @@ namespace Storage
         public int AuditId { get; set; }
         public int AuditWorkListingId { get; set; }
         public int CategoryId { get; set; }
-        public string Code { get; set; }
+        public string Code { get; set; } = "";
         public int ConditionListId { get; set; }
-        public string Description { get; set; }
-        public System.Xml.XmlElement Element { get; set; }
+        public string Description { get; set; } = "";
+        public System.Xml.XmlElement? Element { get; set; }
         public int Key { get; set; }
         public int ListId { get; set; }
         public int OwnerId { get; set; }
