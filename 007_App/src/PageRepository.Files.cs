@@ -20,12 +20,21 @@ namespace App
         }
 
         /// <summary>
-        /// Stores a photo of the document as a new blob, with its position and the field it was
-        /// taken for; the metadata travels inside the image bytes.
+        /// Stores a photo of the document as a new blob, with its position, the field it was
+        /// taken for and the document's id. Compressed bytes first get back the EXIF tags the
+        /// metadata read from the original photo, through a file of them in the store's folder.
         /// </summary>
         public bool SavePhoto(Guid documentGuid, string imageName, byte[] imageBytes, int imageIndex, string fieldName, int documentId, ExifWriter metadata)
         {
-            return SaveBlob(Guid.NewGuid(), imageName, imageBytes, imageIndex, fieldName, documentGuid, true);
+            if (metadata != null)
+            {
+                string path = System.IO.Path.Combine(storageFolder, imageName);
+                nornedex.General.Utilities.FileHelper.WriteByteArrayToFile(path, imageBytes);
+                metadata.CopyTo(path);
+                imageBytes = nornedex.General.Utilities.FileHelper.ReadAllBytes(path);
+                nornedex.General.Utilities.FileHelper.DeleteFile(path);
+            }
+            return database.InsertRecord(Guid.NewGuid(), imageName, imageBytes, imageIndex, fieldName, documentGuid, true, false, documentId) > 0;
         }
 
         /// <summary>
