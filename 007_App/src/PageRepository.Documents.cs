@@ -161,11 +161,12 @@ namespace App
         }
 
         /// <summary>
-        /// Keeps the version data of a session under its number.
+        /// Keeps the version data of a session as the XML of its record, as a work order's XML is
+        /// saved (SaveText); CacheItem.StoredVersion reads it back from the record.
         /// </summary>
         public void SaveSession(int sessionNo, string xml)
         {
-            SetValue("Session" + sessionNo.ToString(), xml);
+            SaveText(sessionNo, xml);
         }
 
         /// <summary>
@@ -178,11 +179,12 @@ namespace App
         }
 
         /// <summary>
-        /// The repository keeps nothing between calls; every value is read from the store when
-        /// asked, so there is nothing to reload.
+        /// The repository keeps nothing between calls; the app's configuration document is read
+        /// again when next used.
         /// </summary>
         public void Reload()
         {
+            nornedex.General.Forms.ConfiguredApplication.Instance.ResetDatabase();
         }
 
         /// <summary>

@@ -65,13 +65,14 @@ namespace App
         }
 
         /// <summary>
-        /// The unit that prices are given in unless a field names another.
+        /// The unit that prices are given in unless a field names another. Nothing in the app
+        /// stores one, so there is none (0).
         /// </summary>
         public int DefaultSpacing
         {
             get
             {
-                return GetIntValue("DefaultSpacing");
+                return 0;
             }
         }
 
@@ -190,32 +191,33 @@ namespace App
             return string.IsNullOrEmpty(text) ? name : text;
         }
 
+        /// <summary>
+        /// The folder files are sent from, the licence holder and serial number, and the gallery's
+        /// display mode: nothing in the app stores them, so each is empty (0).
+        /// </summary>
         public string GetPayloadSource()
         {
-            return GetValue("PayloadSource");
+            return "";
         }
 
-        /// <summary>
-        /// The licence holder and serial number as the licence set them, for display only.
-        /// </summary>
         public string GetLicenseeName()
         {
-            return GetValue("LicenseeName");
+            return "";
         }
 
         public string GetLicenseeCompany()
         {
-            return GetValue("LicenseeCompany");
+            return "";
         }
 
         public string GetSerialNumber()
         {
-            return GetValue("SerialNumber");
+            return "";
         }
 
         public int GetDisplayMode()
         {
-            return GetIntValue("DisplayMode");
+            return 0;
         }
 
         /// <summary>

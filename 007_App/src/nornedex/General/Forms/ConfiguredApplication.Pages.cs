@@ -178,7 +178,7 @@ namespace nornedex.General.Forms
 
         /// <summary>
         /// Run when a page opens: counts it for today, as WorkOrderActivity lets a list open only
-        /// once its page has been counted (GetPageCount). The page may always open.
+        /// once its page has been counted (GetPageCount). The page may open when the store holds it.
         /// </summary>
         public bool ValidatePages(LocationActivity activity, int pageId, ScribbleElement source)
         {
@@ -186,17 +186,18 @@ namespace nornedex.General.Forms
             {
                 IncrementPageCount(pageId);
             }
-            return true;
+            return pageId > 0 && Store.HasSetting(pageId);
         }
 
         /// <summary>
-        /// Whether lists keep a record count per form, a value of the store like its other flags.
+        /// Whether lists keep a record count per form: nothing in the app stores the flag, so
+        /// they do not.
         /// </summary>
         public bool IsRecordsCountPerFormEnabled
         {
             get
             {
-                return Store.GetIntValue("RecordsCountPerFormEnabled") == 1;
+                return false;
             }
         }
     }
