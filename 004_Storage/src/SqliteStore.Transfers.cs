@@ -22,6 +22,18 @@ namespace Storage
 		}
 
 		/// <summary>
+		/// Makes the tables that the statements of this program name beside those of the database
+		/// the app ships: the settings by name, the documents' copies and states, and the records'
+		/// links (which nothing in the program writes).
+		/// </summary>
+		private void SetUpSchema()
+		{
+			RunNonQuery("CREATE TABLE IF NOT EXISTS Settings (Name TEXT PRIMARY KEY, Value TEXT)");
+			RunNonQuery("CREATE TABLE IF NOT EXISTS Documents (Id GUID PRIMARY KEY, Xml TEXT, IsNew BOOLEAN, State INT, Overwrite BOOLEAN, Version INT, KeepHistory BOOLEAN, Notify BOOLEAN)");
+			RunNonQuery("CREATE TABLE IF NOT EXISTS Records (Id GUID PRIMARY KEY, ParentId GUID, RelatedId GUID)");
+		}
+
+		/// <summary>
 		/// Reads an entity's resume key; the table is made on first use.
 		/// </summary>
 		public SqliteCommand CreateSelectCommand()

@@ -92,6 +92,7 @@ namespace Storage
 				connection = new Mono.Data.Sqlite.SqliteConnection(vDataBaseName);
 
 				connection.Open();
+				SetUpSchema();
 			}
 			catch (Exception vException)
 			{

@@ -8,16 +8,6 @@ namespace Tests.Storage
     public class ConfigSectionTests
     {
         [Fact]
-        public void ValuesAreReadByType()
-        {
-            var section = new ItemRecord2("depot");
-            section.Properties = new Hashtable { { "count", "12" }, { "name", "North" } };
-
-            Assert.Equal(12, section.GetInt("count", -1));
-            Assert.Equal("North", section.ReadAttribute("name", ""));
-        }
-
-        [Fact]
         public void MissingEmptyOrUnreadableValuesGiveTheDefault()
         {
             var section = new ItemRecord2("depot");

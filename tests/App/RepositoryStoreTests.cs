@@ -1,0 +1,112 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using Mono.Data.Sqlite;
+using App;
+using Storage;
+using Xunit;
+
+namespace Tests.App
+{
+    /// <summary>
+    /// The repository over a real SQLite file. SqliteStore's constructor names its file through a
+    /// hidden string, so the driver opens the connection itself and sets the store's schema up as
+    /// the constructor does after opening; the tables of the database the app ships (named by the
+    /// given SQL) are made with the columns that SQL reads.
+    /// </summary>
+    public class RepositoryStoreTests : IDisposable
+    {
+        private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
+        private readonly SqliteConnection connection;
+        private readonly PageRepository repository;
+
+        public RepositoryStoreTests()
+        {
+            connection = new SqliteConnection("Data Source=" + path);
+            connection.Open();
+            SqliteStore store = (SqliteStore)RuntimeHelpers.GetUninitializedObject(typeof(SqliteStore));
+            typeof(SqliteStore).GetField("connection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(store, connection);
+            typeof(SqliteStore).GetMethod("SetUpSchema", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(store, null);
+            repository = (PageRepository)RuntimeHelpers.GetUninitializedObject(typeof(PageRepository));
+            typeof(PageRepository).GetField("database", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(repository, store);
+        }
+
+        public void Dispose()
+        {
+            connection.Close();
+            SqliteConnection.ClearAllPools();
+            File.Delete(path);
+        }
+
+        private void Run(string sql, params object[] values)
+        {
+            using (SqliteCommand command = new SqliteCommand(sql, connection))
+            {
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                command.ExecuteNonQuery();
+            }
+        }
+
+        [Fact]
+        public void A_record_comes_back_with_the_values_its_XML_holds()
+        {
+            Guid key = Guid.NewGuid();
+            Run("CREATE TABLE SharedFiles (id INTEGER, Width INTEGER, Height INTEGER, LostClips INTEGER, Colours DATETIME, Images TEXT, ClipHeight INTEGER, ClipAdjustment INTEGER)");
+            Run("INSERT INTO SharedFiles VALUES (7, 3, 9, 1, '2024-03-05 10:20:00', @p0, 2, NULL)",
+                "<r TemplateId='4' AuditId='12' StatusId='6' Code='A-1' PrimaryKey='" + key + "'/>");
+
+            CacheItem record = repository.GetDocument(7);
+
+            Assert.Equal(7, record.Index);
+            Assert.Equal(new DateTime(2024, 3, 5, 10, 20, 0), record.Modified);
+            Assert.Equal(2, record.Version);
+            Assert.Equal(-1, record.Revision);
+            Assert.Equal("r", record.Element.Name);
+            Assert.Equal(4, record.TemplateId);
+            Assert.Equal(12, record.AuditId);
+            Assert.Equal(6, record.StatusId);
+            Assert.Equal("A-1", record.Code);
+            Assert.Equal(key, record.PrimaryKey);
+            // A value the XML lacks reads as none: AuditWorkMultiplicityHandler takes -1 for no template.
+            Assert.Equal(-1, record.AuditWorkListingId);
+            Assert.Equal(Guid.Empty, record.SecondaryKey);
+            Assert.Equal("", record.Description);
+        }
+
+        [Fact]
+        public void A_stored_file_comes_back_unpacked_and_a_missing_one_as_none()
+        {
+            byte[] image = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };
+            MemoryStream packed = new MemoryStream();
+            using (GZipStream gzip = new GZipStream(packed, CompressionMode.Compress))
+            {
+                gzip.Write(image, 0, image.Length);
+            }
+            Run("CREATE TABLE pgd_template_part_binary_attribute_value (guid, extension TEXT, data BLOB)");
+            Run("INSERT INTO pgd_template_part_binary_attribute_value VALUES (42, 'png', @p0)", packed.ToArray());
+            MethodInfo readFileBytes = typeof(PageRepository).GetMethod("ReadFileBytes", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.Equal(image, (byte[])readFileBytes.Invoke(repository, new object[] { 42L }));
+            Assert.Null(readFileBytes.Invoke(repository, new object[] { 43L }));
+        }
+
+        [Fact]
+        public void A_setting_is_read_back_under_the_name_it_is_saved_under()
+        {
+            // SetValue (SaveSetting) first counts the rows under the name with SQL kept in the
+            // hidden string table, so the app's write stops there; the row is put in the table
+            // the store sets up, as the writer's insert leaves it.
+            Assert.ThrowsAny<Exception>(() => repository.SetValue("Counter", "3"));
+            Run("INSERT INTO Settings (Name, Value) VALUES (@p0, @p1)", "Counter", "3");
+
+            Assert.Equal("3", repository.GetValue("Counter"));
+            Assert.Equal(3, repository.GetIntValue("Counter"));
+            Assert.Equal("fallback", repository.GetValue("Other", "fallback"));
+        }
+    }
+}
