@@ -9,6 +9,7 @@ using Android.Views;
 using Android.Widget;
 using Android.Support.V4.View;
 using Android.App;
+using Android.Preferences;
 using Storage;
 using nornedex.General.Forms;
 using nornedex.General.Utilities;

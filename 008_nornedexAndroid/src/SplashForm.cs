@@ -13,6 +13,7 @@ using System.Threading;
 using Path = System.IO.Path;
 using Bundle = Android.OS.Bundle;
 using Android.Net;
+using Android.Preferences;
 using Android.Content.PM;
 
 namespace nornedex.Android
