@@ -299,9 +299,13 @@ namespace App
 			set { Interactive = value; }
 		}
 
+		/// <summary>
+		/// A new element of the configuration's document, not yet in it, for the caller to set up
+		/// as a field, button or binding.
+		/// </summary>
 		public System.Xml.XmlElement GetConfigElement(string name)
 		{
-			return ConfigSource.SelectElement(name);
+			return ConfigSource.CreateElement(name);
 		}
 
 		public ConfiguredApplication App
