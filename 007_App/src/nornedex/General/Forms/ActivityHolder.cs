@@ -11,16 +11,16 @@ namespace nornedex.General.Forms
 	{
 		public Activity activity;
 
-		/// <summary>Shown when no database was imported.</summary>
+		/// <summary>Shown when the database was imported.</summary>
 		internal void ShowSavedPrompt()
 		{
-			Toast.MakeText(activity, "No database imported", ToastLength.Long).Show();
+			Toast.MakeText(activity, "Database imported", ToastLength.Long).Show();
 		}
 
-		/// <summary>Shown when the database was imported.</summary>
+		/// <summary>Shown when no database was imported.</summary>
 		internal void ShowRetryPrompt()
 		{
-			Toast.MakeText(activity, "Database imported", ToastLength.Long).Show();
+			Toast.MakeText(activity, "No database imported", ToastLength.Long).Show();
 		}
 	}
 }

@@ -78,18 +78,19 @@ namespace nornedex.General.Forms
 
 		/// <summary>
 		/// Copies the database named by importSource from external storage to databasePath.
-		/// Returns false when there is no such file, or when a database exists there and overwrite
-		/// is false.
+		/// Returns false once it is copied, and true when nothing was copied: there is no such
+		/// file, or a database exists there and overwrite is false. Its caller shows the saved
+		/// prompt on false and the retry prompt on true.
 		/// </summary>
 		static bool TryImportDatabase(Activity activity, string externalPath, string importSource, string databasePath, bool overwrite)
 		{
 			string sourcePath = Path.Combine(externalPath, importSource);
 			if (!File.Exists(sourcePath) || (File.Exists(databasePath) && !overwrite))
 			{
-				return false;
+				return true;
 			}
 			File.Copy(sourcePath, databasePath, overwrite);
-			return true;
+			return false;
 		}
 
 		/// <summary>
