@@ -5,18 +5,20 @@ using Android.Content;
 using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
+using Android.Widget;
 
 namespace App
 {
 	/// <summary>
-	/// The home screen after login (request 2): the page its configuration describes, with one
-	/// button opening the document list and one opening the work-order list. Both lists get the
-	/// configuration this screen was started with.
+	/// The home screen after login (request 2): the tiles of the configuration it was started
+	/// with (a GalleryView over the configuration's root), a table tile opening the list of its
+	/// records.
 	/// </summary>
 	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	public class FormSelectionActivity : LocationActivity
 	{
 		private string configName;
+		private GalleryView gallery;
 
 		[Preserve]
 		public FormSelectionActivity()
@@ -35,31 +37,21 @@ namespace App
 			Initialize(nornedex.General.Forms.ConfiguredApplication.Instance);
 			ContentHost = CreateTabBar();
 			FormSection section = Bridge.AddChild((global::Android.Views.View)ContentHost, (System.Xml.XmlElement)null);
-			section.AddChild(MenuItem2.Edit);
-			RegisterEvent("Documents", new EventHandler(OnDocumentsClicked));
-			RegisterEvent("Work orders", new EventHandler(OnWorkOrdersClicked));
+			gallery = section.AddChild(MenuItem2.Edit).AddSwitchElement(ConfigSource.Root, new EventHandler<AdapterView.ItemClickEventArgs>(OnTileClick));
 			section.Arrange();
 			section.Refresh();
 		}
 
 		/// <summary>
-		/// No template, record or condition is fixed, so the document screen takes them from its
-		/// own fields.
+		/// The list opens with the configuration this screen was started with.
 		/// </summary>
-		private void OnDocumentsClicked(object sender, EventArgs e)
+		private void OnTileClick(object sender, AdapterView.ItemClickEventArgs e)
 		{
-			Intent intent = ViewHelpers.CreateItemIntent(this, configName, null, -1, -1, -1, null, null, false, false, "Documents");
-			StartActivity(intent);
-		}
-
-		/// <summary>
-		/// With no command the work-order screen builds its own query; closed work orders are left
-		/// out.
-		/// </summary>
-		private void OnWorkOrdersClicked(object sender, EventArgs e)
-		{
-			Intent intent = ViewHelpers.CreateQueryIntent(this, configName, null, Direction.None, null, null, default(Storage.CacheMode), null, null, false, null);
-			StartActivity(intent);
+			Intent intent = gallery.CreateQueryIntent(this, configName, (System.Xml.XmlElement)gallery.Nodes[ViewHelpers.GetClickedPosition(gallery.view, e)]);
+			if (intent != null)
+			{
+				StartActivity(intent);
+			}
 		}
 	}
 }

@@ -154,45 +154,10 @@ namespace App
                   XmlNodeList settings = item.SelectNodes(StringDecoder.DecodeString(150419));
                   if (settings.Count > 0)
                   {
-                    Direction direction = Direction.None;
-                    SqliteCommand customCommand = null;
+                    Direction direction;
+                    SqliteCommand customCommand = ReadTileQuery(item, settings, out direction);
                     CacheMode parameterSet = KindParser.ParseKind(item as XmlElement);
                     bool includeArchived = XmlHelper.GetBoolAttribute(tableElement, StringDecoder.DecodeString(93499), false);
-                    if (settings.Count > 1)
-                    {
-                      if (settings[1].InnerText == StringDecoder.DecodeString(150438))
-                      {
-                        direction = Direction.Ascending;
-                        XmlNode queryNode = item.SelectSingleNode(StringDecoder.DecodeString(150459));
-                        if (queryNode != null)
-                        {
-                          string sql = XmlParser.GetSql((XmlElement)queryNode);
-                          SqliteStore dataAccess = ConfiguredApplication.Instance.Store.ConfigStore;
-                          customCommand = dataAccess.CreateCommand(sql);
-                          dataAccess.AddInt32Parameter(customCommand, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
-                          foreach (XmlNode parameterNode in queryNode.SelectNodes(StringDecoder.DecodeString(150488)))
-                          {
-                            XmlElement parameterElement = (XmlElement)parameterNode;
-                            string parameterType = parameterElement.GetAttribute(StringDecoder.DecodeString(7172));
-                            string parameterName = StringDecoder.DecodeString(75074) + parameterElement.GetAttribute(StringDecoder.DecodeString(73249));
-                            string parameterValue = parameterElement.GetAttribute(StringDecoder.DecodeString(7190));
-                            if (parameterType == StringDecoder.DecodeString(150501))
-                            {
-                              dataAccess.AddInt32Parameter(customCommand, parameterName, Convert.ToInt32(parameterValue));
-                            }
-                          }
-                          customCommand.Prepare();
-                        }
-                      }
-                      else if (settings[1].InnerText == StringDecoder.DecodeString(150508) || settings[1].InnerText == StringDecoder.DecodeString(150541))
-                      {
-                        direction = Direction.Both;
-                      }
-                      else if (settings[1].InnerText == StringDecoder.DecodeString(150590))
-                      {
-                        direction = Direction.Random;
-                      }
-                    }
 
                     SqliteCommand countCommand = null;
                     ComboChangeHandler rowFilter = null;
@@ -277,6 +242,69 @@ namespace App
         }
         ViewHelpers.NotifyItemChanged(view, title, imageIndex, subtitle, highlighted);
       }
+    }
+
+    /// <summary>
+    /// The direction a table tile's second setting names, and the command its query element
+    /// describes when that direction is Ascending; null when it describes none.
+    /// </summary>
+    private SqliteCommand ReadTileQuery(XmlNode item, XmlNodeList settings, out Direction direction)
+    {
+      direction = Direction.None;
+      SqliteCommand customCommand = null;
+      if (settings.Count > 1)
+      {
+        if (settings[1].InnerText == StringDecoder.DecodeString(150438))
+        {
+          direction = Direction.Ascending;
+          XmlNode queryNode = item.SelectSingleNode(StringDecoder.DecodeString(150459));
+          if (queryNode != null)
+          {
+            string sql = XmlParser.GetSql((XmlElement)queryNode);
+            SqliteStore dataAccess = ConfiguredApplication.Instance.Store.ConfigStore;
+            customCommand = dataAccess.CreateCommand(sql);
+            dataAccess.AddInt32Parameter(customCommand, StringDecoder.DecodeString(78365), ConfiguredApplication.Instance.UserId);
+            foreach (XmlNode parameterNode in queryNode.SelectNodes(StringDecoder.DecodeString(150488)))
+            {
+              XmlElement parameterElement = (XmlElement)parameterNode;
+              string parameterType = parameterElement.GetAttribute(StringDecoder.DecodeString(7172));
+              string parameterName = StringDecoder.DecodeString(75074) + parameterElement.GetAttribute(StringDecoder.DecodeString(73249));
+              string parameterValue = parameterElement.GetAttribute(StringDecoder.DecodeString(7190));
+              if (parameterType == StringDecoder.DecodeString(150501))
+              {
+                dataAccess.AddInt32Parameter(customCommand, parameterName, Convert.ToInt32(parameterValue));
+              }
+            }
+            customCommand.Prepare();
+          }
+        }
+        else if (settings[1].InnerText == StringDecoder.DecodeString(150508) || settings[1].InnerText == StringDecoder.DecodeString(150541))
+        {
+          direction = Direction.Both;
+        }
+        else if (settings[1].InnerText == StringDecoder.DecodeString(150590))
+        {
+          direction = Direction.Random;
+        }
+      }
+      return customCommand;
+    }
+
+    /// <summary>
+    /// The list a table tile opens: the work-order screen over the rows RenderPage counts for the
+    /// tile (its direction, query, parameter set, filter and include-archived flag, the tile as the
+    /// query's options). Null for a tile of another kind.
+    /// </summary>
+    internal Android.Content.Intent CreateQueryIntent(Android.Content.Context context, string name, XmlElement tile)
+    {
+      XmlNodeList settings = tile.SelectNodes(StringDecoder.DecodeString(150419));
+      if (tile.SelectSingleNode(StringDecoder.DecodeString(150308)).InnerText != StringDecoder.DecodeString(124895) || settings.Count == 0)
+      {
+        return null;
+      }
+      Direction direction;
+      SqliteCommand command = ReadTileQuery(tile, settings, out direction);
+      return ViewHelpers.CreateQueryIntent(context, name, command, direction, tile.SelectSingleNode(StringDecoder.DecodeString(138257)) as XmlElement, null, KindParser.ParseKind(tile), null, null, XmlHelper.GetBoolAttribute(tile, StringDecoder.DecodeString(93499), false), tile);
     }
 
     internal bool HasRootNode()
