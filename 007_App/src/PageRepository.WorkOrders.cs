@@ -8,15 +8,26 @@ namespace App
     using Storage;
 
     /// <summary>
-    /// Work orders: the records picked in a work order list (the last one picked is the current
-    /// record that remove, cancel and info act on), their values and the commands that list them.
+    /// Work orders: the records picked in a work order list, the current record that remove,
+    /// cancel and info act on, their values and the commands that list them.
     /// </summary>
     public partial class PageRepository : IDocumentStore, IDocumentCache
     {
         private List<Guid> selection = new List<Guid>();
-        private Guid currentRecord = Guid.Empty;
 
         private const string SelectionKey = "Selection";
+
+        /// <summary>
+        /// The record the work order list opened last: its OpenRecord hands the record to the
+        /// sub-document flow, whose Start keeps it as the flow's page.
+        /// </summary>
+        private Guid CurrentRecord
+        {
+            get
+            {
+                return ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.PageId;
+            }
+        }
 
         /// <summary>
         /// Adds the record to the picked records, or takes it out when it is already picked.
@@ -26,11 +37,6 @@ namespace App
             if (!selection.Remove(recordGuid))
             {
                 selection.Add(recordGuid);
-                currentRecord = recordGuid;
-            }
-            else if (currentRecord == recordGuid)
-            {
-                currentRecord = selection.Count > 0 ? selection[selection.Count - 1] : Guid.Empty;
             }
         }
 
@@ -52,25 +58,24 @@ namespace App
                 DeleteRecord(recordGuid);
             }
             selection.Clear();
-            currentRecord = Guid.Empty;
             SetValue(SelectionKey, "");
         }
 
         public void RemoveCurrent()
         {
-            if (currentRecord != Guid.Empty)
+            Guid current = CurrentRecord;
+            if (current != Guid.Empty)
             {
-                DeleteRecord(currentRecord);
-                selection.Remove(currentRecord);
-                currentRecord = Guid.Empty;
+                DeleteRecord(current);
+                selection.Remove(current);
             }
         }
 
         public void CancelCurrent()
         {
-            if (currentRecord != Guid.Empty)
+            if (CurrentRecord != Guid.Empty)
             {
-                UpdateDocumentState(currentRecord, true, DisplayMode2.Cancelled);
+                UpdateDocumentState(CurrentRecord, true, DisplayMode2.Cancelled);
             }
         }
 
@@ -79,9 +84,9 @@ namespace App
         /// </summary>
         public void ShowInfo()
         {
-            if (currentRecord != Guid.Empty)
+            if (CurrentRecord != Guid.Empty)
             {
-                ConfiguredApplication.ShowMessage(GetRecordName(currentRecord));
+                ConfiguredApplication.ShowMessage(GetRecordName(CurrentRecord));
             }
         }
 
