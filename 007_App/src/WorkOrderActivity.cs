@@ -1429,11 +1429,12 @@ namespace App {
         /// <summary>
         /// Request 12 is the selection screen started by OnCompleted, and it closes this screen.
         /// Codes 6, 7 and 9 treat the record as closed.
-        /// The work chosen on 9 goes to the audit-work handler first.
+        /// The chooser's outcome on 9 goes to the audit-work handler first, as the outcome of the
+        /// work it chose.
         /// </summary>
         private void HandleActivityResult(Int32 requestCode) {
             if (requestCode == 9) {
-                ConfiguredApplication.theApp.MultiplicityHandler.WorkOrderAuditWorkChosen(ConfiguredApplication.theApp.Callback);
+                ConfiguredApplication.theApp.MultiplicityHandler.StoreLastOutcome(ConfiguredApplication.theApp.Callback);
             }
             switch (requestCode) {
                 case 12:

@@ -316,7 +316,7 @@ namespace nornedex.General.Forms
     /// Only a Stage2 outcome carries a selected guid in Value. Setting a Cancel GuidResult makes
     /// OneAuditWorkProcessingFinished treat it as continue-editing on that guid.
     /// </summary>
-    internal void WorkOrderAuditWorkChosen(Result2 dialogOutcome)
+    private void WorkOrderAuditWorkChosen(Result2 dialogOutcome)
     {
       if (dialogOutcome.Kind == ScoringStage.Stage2)
       {
