@@ -540,6 +540,14 @@ namespace App
                 }
 
                 Log(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(140366) + _state.ToString());
+                // The record keeps how its processing ended, which the audit-work handler reads
+                // next: the return code the screen closed with, and the outcome when the screen
+                // handed back a value (none when it was left, as Proceed leaves it).
+                if (_processor != null)
+                {
+                    _processor.m_subDocProcessingOutcome = new SubDocumentOutcome { CompletionCode = (int)_outcome.Kind };
+                    _processor.DocState = _outcome.Value == null ? null : _outcome;
+                }
                 ConfiguredApplication.theApp.MultiplicityHandler.StoreLastOutcome(_outcome);
                 // The intent is released once, whichever branch ran, so a later screen starts with
                 // a fresh one.

@@ -4,14 +4,14 @@ namespace App
     {
         /// <summary>
         /// The outcome this record's processing as a sub-document ended with; null until the
-        /// sub-document flow reports one. Its completion code decides whether the work order may
-        /// take another sub-document.
+        /// sub-document flow (ActivationFlow.HandleOutcome) reports one. Its completion code decides
+        /// whether the work order may take another sub-document.
         /// </summary>
         public SubDocumentOutcome m_subDocProcessingOutcome;
 
         /// <summary>
-        /// The state that processing left the document in; null when it left none (the chain
-        /// was quit).
+        /// The outcome that processing left the document with; null when the screen handed back
+        /// no value (the chain was quit).
         /// </summary>
         public Result2 DocState;
     }

@@ -6,7 +6,8 @@ namespace App
     public class SubDocumentOutcome
     {
         /// <summary>
-        /// The completion code the sub-document was closed with; -1 for none.
+        /// The completion code the sub-document was closed with (the return code of its screen's
+        /// outcome); -1 for none.
         /// </summary>
         public int CompletionCode = -1;
     }
