@@ -38,24 +38,13 @@ namespace App
         }
 
         /// <summary>
-        /// The Guids of the work the audit's listing holds, in listing order.
+        /// The Guids of the audit's work: the records made in the audit (ConfiguredApplication's
+        /// GetNewGuid with the audit id, as CreatePage and CreatePageInSite store them), listed as
+        /// WorkOrderActivity lists the records it makes for a work order.
         /// </summary>
         public List<Guid> GetAuditWorkListingWorkGuids(int auditId)
         {
-            List<Guid> guids = new List<Guid>();
-            XmlDocument listing = LoadAuditWorkListing(auditId);
-            if (listing != null)
-            {
-                foreach (XmlElement work in listing.SelectNodes("//Work"))
-                {
-                    Guid guid = ViewHelpers.ParseGuidOrEmpty(work.GetAttribute("Guid"));
-                    if (guid != Guid.Empty)
-                    {
-                        guids.Add(guid);
-                    }
-                }
-            }
-            return guids;
+            return ListChildIds(auditId) ?? new List<Guid>();
         }
 
         /// <summary>

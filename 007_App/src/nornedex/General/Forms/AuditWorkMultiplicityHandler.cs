@@ -352,7 +352,7 @@ namespace nornedex.General.Forms
         XmlDocument xmldoc = App.Store.LoadAuditWorkListing(workOrder.AuditId);
         if (xmldoc != null)
         {
-          XmlNode xmlnode = xmldoc.SelectSingleNode("/AuditWorkListing/SODStamp");
+          XmlNode xmlnode = xmldoc.SelectSingleNode("/SODStamp/@DateTime");
           if (xmlnode != null)
           {
             // DateTime.Parse throws on text it cannot read, and int.Parse below throws if the
