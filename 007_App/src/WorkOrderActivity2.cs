@@ -1,6 +1,9 @@
+using System.Xml;
 using Android.App;
 using Android.Content.PM;
+using Android.OS;
 using Android.Runtime;
+using Android.Views;
 using nornedex.General.Forms;
 using Storage;
 
@@ -18,6 +21,21 @@ namespace App
 		[Preserve]
 		public WorkOrderActivity2()
 		{
+		}
+
+		/// <summary>
+		/// The page is built as DocumentSelectionActivity builds its own: one section loaded from
+		/// the configuration's page node, which makes its rows (the start to confirm, the templates
+		/// to submit).
+		/// </summary>
+		protected override void OnCreate(Bundle bundle)
+		{
+			base.OnCreate(bundle);
+			ContentHost = CreateTabBar();
+			FormSection section = Bridge.AddChild((View)ContentHost, (XmlElement)GetNodes("ce1d8d52254a334d78f5b980488120a56").Item(0));
+			section.Load(false);
+			section.Arrange();
+			section.Refresh();
 		}
 
 		/// <summary>
