@@ -9,6 +9,8 @@ namespace App
 	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
 	public class SettingsActivity : LocationActivity
 	{
+		private string caption;
+
 		/// <summary>
 		/// Kept for the Android runtime; the layout is built in OnCreate.
 		/// </summary>
@@ -36,9 +38,28 @@ namespace App
 		{
 		}
 
+		/// <summary>
+		/// Started by intent, the screen reads what its starters write for the constructor's title
+		/// and caption (ViewHelpers' Create*Intent, under 121782 and 116914), so they take the same
+		/// places: the title before the base screen shows it, the caption over it in OnCreate.
+		/// </summary>
+		protected override void SetupLayout(global::System.Collections.Hashtable parameters)
+		{
+			base.SetupLayout(parameters);
+			if (parameters != null)
+			{
+				BaseUrl = parameters[StringDecoder.DecodeString(121782)] as string ?? BaseUrl;
+				caption = parameters[StringDecoder.DecodeString(116914)] as string;
+			}
+		}
+
 		protected override void OnCreate(global::Android.OS.Bundle bundle)
 		{
 			base.OnCreate(bundle);
+			if (!string.IsNullOrEmpty(caption))
+			{
+				ViewHelpers.SetActivityTitle(this, caption);
+			}
 			AddDefaultSection();
 		}
 
