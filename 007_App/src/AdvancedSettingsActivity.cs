@@ -57,15 +57,15 @@ namespace App
 			nameField = AddField(control, prompt);
 			if (showAddress)
 			{
-				extraFields.Add(AddField(control, "Address"));
+				extraFields.Add(AddField(control, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(Resource.String.lblAddress)));
 			}
 			if (showContact)
 			{
-				extraFields.Add(AddField(control, "Contact"));
+				extraFields.Add(AddField(control, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(Resource.String.lblContact)));
 			}
 			if (showDescription)
 			{
-				extraFields.Add(AddField(control, "Description"));
+				extraFields.Add(AddField(control, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(Resource.String.lblDescription)));
 			}
 			XmlElement buttonElement = GetConfigElement(StringDecoder.DecodeString(0x16356));
 			buttonElement.SetAttribute(StringDecoder.DecodeString(0x10ADC), nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B0088));
