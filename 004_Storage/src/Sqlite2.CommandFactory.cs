@@ -96,9 +96,13 @@ namespace Sqlite2
 			command.Parameters.Add(name, DbType.Int64);
 		}
 
+		/// <summary>
+		/// Its one parameter, the row's content (511), is text: XmlParameterBinder reads it as a
+		/// string and loads it as XML.
+		/// </summary>
 		public static void AddRealParameter(SqliteCommand command, string name)
 		{
-			command.Parameters.Add(name, DbType.Double);
+			Store.DeclareTextParameter(command, name);
 		}
 
 		public static void AddBinaryParameter(SqliteCommand command, string name)

@@ -2,9 +2,10 @@ namespace Transfers
 {
 	/// <summary>
 	/// The status of one transfer job (UiCallbackDispatcher.Status): Start before it is queued,
-	/// Created while it waits, Loaded once TransferWorker takes it up, Updated while rows are
-	/// applied, Exited when it has ended, Deleted when it was removed or the worker stopped, or the
-	/// error it ended with.
+	/// Created while it waits, Loaded once TransferWorker takes it up (a licence job: Started, then
+	/// Connecting while it is posted and Connected once answered), Updated while rows are applied,
+	/// Exited when it has ended, Deleted when it was removed or the worker stopped, or the error it
+	/// ended with.
 	/// </summary>
 	public enum ColumnKind
 	{

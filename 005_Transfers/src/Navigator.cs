@@ -51,5 +51,20 @@ namespace Transfers
 		{
 			UiCallbackDispatcher dispatcher = controller.Enqueue (TransferKind.Kind8, activity, handler);
 		}
+		/// <summary>
+		/// The send of SendRequest, with no screen to report to.
+		/// </summary>
+		public static void SendQueued (TransferController controller)
+		{
+			controller.Enqueue (TransferKind.Kind8);
+		}
+		/// <summary>
+		/// Asks the licence server to activate the device: the kind an unlicensed device's
+		/// ConfigurableActivity asks with.
+		/// </summary>
+		public static void RequestActivation (TransferController controller, global::Android.App.Activity activity, SyncUpdateHandler handler)
+		{
+			controller.Enqueue (TransferKind.Kind0, activity, handler);
+		}
 	}
 }

@@ -269,8 +269,14 @@ namespace Transfers
 					case System.Data.DbType.String:
 						p.Value = value;
 						break;
+					case System.Data.DbType.Int64:
+						p.Value = Convert.ToInt64(value);
+						break;
+					case System.Data.DbType.Binary:
+						p.Value = Convert.FromBase64String(value);
+						break;
 					default:
-						// Any column type outside these five aborts the record.
+						// Any other column type aborts the record.
 						throw new ApplicationException(Sink.GetString(2131427375) + p.DbType.ToString());
 				}
 			}

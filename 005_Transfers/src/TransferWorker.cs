@@ -16,18 +16,23 @@ namespace Transfers
 	/// <summary>
 	/// The sync engine that TransferController runs on its own thread. It takes the queued jobs one
 	/// at a time and posts each to the primary endpoint, or to the secondary one when the primary
-	/// cannot be reached. The server answers with the entities that hold rows for the device; for
-	/// each, the matching command set asks for the rows after its resume key, applies them with
-	/// RunXmlTransfer and keeps the new key. A job's status goes Created (queued), Loaded (taken
-	/// up), Updated (rows being applied) and Exited (done), or Deleted when it is removed or the
-	/// worker stops, or the error it ended with; each change reaches the job's screens.
+	/// cannot be reached, with what the job carries: its kind, the names and ids it asks for and
+	/// its element. The server answers with the entities that hold rows for the device, and with
+	/// its reply to what was posted; for each entity, the matching command set asks for the rows
+	/// after its resume key, applies them with RunXmlTransfer and keeps the new key. A job's status
+	/// goes Created (queued), Loaded (taken up), Updated (rows being applied) and Exited (done), or
+	/// Deleted when it is removed or the worker stops, or the error it ended with; a licence job
+	/// (a kind no Navigator verb uses) goes Started, Connecting and Connected instead of Loaded.
+	/// Each change reaches the job's screens.
 	/// </summary>
 	public class TransferWorker
 	{
 		Storage.SqliteStore replyMessage;
 		ArrayList tables;
 		ISyncTarget target;
+		XmlElement settings;
 		Mutex dataMutex;
+		Mutex configMutex;
 		AutoResetEvent signal;
 		TransferEventHandler transferHandler;
 		SyncProgressHandler progressHandler;
@@ -50,8 +55,9 @@ namespace Transfers
 		/// <summary>
 		/// The reply store receives the rows and the resume keys; the request store stays with the
 		/// controller. The signal wakes the worker when a job is queued or Stop is called, and
-		/// firstMutex is held while a batch is written. tables holds the numbers of the numbered
-		/// page and record sets; limit is the most rows the server sends in one batch.
+		/// firstMutex and secondMutex are held while a batch is written. Without a target, the rows
+		/// are bound by an XmlParameterBinder made from settings. tables holds the numbers of the
+		/// numbered page and record sets; limit is the most rows the server sends in one batch.
 		/// </summary>
 		public TransferWorker(String primaryEndpoint, String secondaryEndpoint, Storage.SqliteStore requestMessage, Storage.SqliteStore replyMessage, Boolean flag, ArrayList tables, ISyncTarget target, Mutex firstMutex, Mutex secondMutex, XmlElement settings, AutoResetEvent signal, TransferEventHandler transferHandler, SyncProgressHandler progressHandler, String userName, String password, String deviceId, String version, Resources resources, String dataPath, String logPath, XmlElement firstElement, XmlElement secondElement, Int32 limit)
 		{
@@ -60,7 +66,9 @@ namespace Transfers
 			this.replyMessage = replyMessage;
 			this.tables = tables;
 			this.target = target;
+			this.settings = settings;
 			dataMutex = firstMutex;
+			configMutex = secondMutex;
 			this.signal = signal;
 			this.transferHandler = transferHandler;
 			this.progressHandler = progressHandler;
@@ -133,7 +141,7 @@ namespace Transfers
 					if (job != null)
 					{
 						queue.Remove(job);
-						job.Status = ColumnKind.Loaded;
+						job.Status = IsLicence(job.Host) ? ColumnKind.Started : ColumnKind.Loaded;
 						job.AttachSecondary(secondaryHandler, secondaryActivity);
 						current = job;
 					}
@@ -262,16 +270,22 @@ namespace Transfers
 			}
 		}
 
+		/// <summary>
+		/// The job ends with the server's reply to what it posted when there is one, else with the
+		/// statistics report.
+		/// </summary>
 		void Process(UiCallbackDispatcher job)
 		{
 			job.Kind = new TransferStatistics();
 			ColumnKind status = ColumnKind.Exited;
 			string message;
 			List<TransferCommandBase> sets = null;
+			bool licence = IsLicence(job.Host);
 			try
 			{
+				if (licence) Report(job, ColumnKind.Connecting);
 				XmlDocument reply = Exchange(BuildRequest(job, null));
-				holder.State = SyncStage.Stage4;
+				if (licence) Report(job, ColumnKind.Connected);
 				foreach (XmlElement entity in reply.DocumentElement.SelectNodes("entity"))
 				{
 					if (sets == null) sets = BuildSets();
@@ -280,13 +294,11 @@ namespace Transfers
 					if (set != null && !job.IsCancelled) Receive(job, set);
 				}
 				if (job.IsCancelled) status = ColumnKind.Deleted;
-				holder.State = job.Kind.TotalOutcomes > 0 ? SyncStage.Stage7 : SyncStage.Stage5;
-				message = job.Kind.BuildReport(resources);
+				XmlNode answer = reply.DocumentElement.SelectSingleNode("reply");
+				message = answer != null ? answer.InnerXml : job.Kind.BuildReport(resources);
 			}
 			catch (Exception e)
 			{
-				holder.State = SyncStage.Stage1;
-				holder.LastError = e;
 				status = StatusOf(e, job);
 				message = e.Message;
 			}
@@ -302,6 +314,49 @@ namespace Transfers
 			job.Dispatch(message, true);
 			if (progressHandler != null) progressHandler(this, new TransferStatusEventArgs(status == ColumnKind.Exited));
 			job.CompletionEvent?.Set();
+		}
+
+		void Report(UiCallbackDispatcher job, ColumnKind status)
+		{
+			job.Status = status;
+			job.Dispatch(String.Empty, false);
+		}
+
+		/// <summary>
+		/// The kinds that no Navigator verb uses ask the licence server: an activation (Kind0,
+		/// Navigator.RequestActivation and an unlicensed device's ConfigurableActivity), a renewal
+		/// (Kind3) and a licensed device's check (Kind4).
+		/// </summary>
+		static bool IsLicence(TransferKind kind)
+		{
+			return kind == TransferKind.Kind0 || kind == TransferKind.Kind3 || kind == TransferKind.Kind4;
+		}
+
+		/// <summary>
+		/// A job that names ids asks for those rows only, so its rows do not move the resume key.
+		/// </summary>
+		static bool AsksForItems(UiCallbackDispatcher job)
+		{
+			foreach (KeyValuePair<String, Int32> name in Names(job))
+			{
+				if (name.Value >= 0) return true;
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// The single-name form's name with the record id it keeps (RetryCount), and each of the
+		/// names with the id at its place in Ids; -1 asks for the whole entity.
+		/// </summary>
+		static List<KeyValuePair<String, Int32>> Names(UiCallbackDispatcher job)
+		{
+			List<KeyValuePair<String, Int32>> names = new List<KeyValuePair<String, Int32>>();
+			if (job.Key != null) names.Add(new KeyValuePair<String, Int32>(job.Key, job.RetryCount));
+			for (int i = 0; job.Names != null && i < job.Names.Count; i++)
+			{
+				names.Add(new KeyValuePair<String, Int32>(job.Names[i], job.Ids != null && i < job.Ids.Count ? job.Ids[i] : -1));
+			}
+			return names;
 		}
 
 		ColumnKind StatusOf(Exception e, UiCallbackDispatcher job)
@@ -324,6 +379,7 @@ namespace Transfers
 		void Receive(UiCallbackDispatcher job, TransferCommandBase set)
 		{
 			set.PublishParameters();
+			bool items = AsksForItems(job);
 			bool more = true;
 			while (more && !job.IsCancelled)
 			{
@@ -332,20 +388,22 @@ namespace Transfers
 				more = batch.GetAttribute("more") == "true";
 				if (!batch.HasChildNodes)
 				{
-					if (date.Length > 0) set.SetLastTransactionDate(date);
+					if (date.Length > 0 && !items) set.SetLastTransactionDate(date);
 					break;
 				}
 				XmlDocument rows = new XmlDocument();
 				rows.AppendChild(rows.ImportNode(batch, true));
 				job.Status = ColumnKind.Updated;
 				dataMutex.WaitOne();
+				configMutex.WaitOne();
 				try
 				{
 					string key = set.RunXmlTransfer(rows, delegate(string text) { job.Dispatch(text, false); });
-					set.SetLastTransaction(date, key, !more);
+					if (!items) set.SetLastTransaction(date, key, !more);
 				}
 				finally
 				{
+					configMutex.ReleaseMutex();
 					dataMutex.ReleaseMutex();
 				}
 			}
@@ -358,6 +416,7 @@ namespace Transfers
 		List<TransferCommandBase> BuildSets()
 		{
 			if (store == null) store = new EntityTransactionStore(replyMessage, this);
+			if (target == null) target = new XmlParameterBinder(settings);
 			Sqlite2.CommandFactory.Store = replyMessage;
 			List<TransferCommandBase> sets = new List<TransferCommandBase>();
 			sets.Add(new ExtendedStatementSet(store));
@@ -404,8 +463,10 @@ namespace Transfers
 		}
 
 		/// <summary>
-		/// The job and the device's credentials; with parameters, also the entity and its resume
-		/// key, else the server lists the entities that hold rows (only the job's names, if any).
+		/// The job, the device's credentials and the names the job asks for, each with its id if
+		/// it has one; with parameters, also the entity and its resume key, else the job's element,
+		/// for the server to take, and the server lists the entities that hold rows (only the
+		/// job's names and ids, if any).
 		/// </summary>
 		XmlDocument BuildRequest(UiCallbackDispatcher job, DataTransferParameters parameters)
 		{
@@ -417,12 +478,15 @@ namespace Transfers
 			root.SetAttribute("device", deviceId);
 			root.SetAttribute("version", version);
 			root.SetAttribute("limit", limit.ToString());
-			List<String> names = new List<String>();
-			if (job.Key != null) names.Add(job.Key);
-			if (job.Names != null) names.AddRange(job.Names);
-			foreach (String name in names)
+			foreach (KeyValuePair<String, Int32> name in Names(job))
 			{
-				root.AppendChild(request.CreateElement("name")).InnerText = name;
+				XmlElement asked = (XmlElement)root.AppendChild(request.CreateElement("name"));
+				asked.InnerText = name.Key;
+				if (name.Value >= 0) asked.SetAttribute("id", name.Value.ToString());
+			}
+			if (parameters == null && job.ConfigElement != null)
+			{
+				root.AppendChild(request.CreateElement("document")).AppendChild(request.ImportNode(job.ConfigElement, true));
 			}
 			if (parameters != null)
 			{

@@ -60,7 +60,7 @@ namespace App
             }
             else
             {
-                resultCode = TransferKind.Kind1;
+                resultCode = TransferKind.Kind0;
             }
             // Assumes the base layout already holds a FormSection as the first child of Bridge,
             // with a ControlNode as its first child; any other shape throws an

@@ -651,7 +651,7 @@ namespace App
 			string sessionUser = StringDecoder.DecodeString ( 155909 );
 			string sessionKey = StringDecoder.DecodeString ( 155922 );
 			ConfiguredApplication.Instance.BeginSession ( sessionUser, sessionKey );
-			Navigator.Synchronize ( ConfiguredApplication.Instance.AppState, this, new SyncUpdateHandler ( OnActivationResponse ) );
+			Navigator.RequestActivation ( ConfiguredApplication.Instance.AppState, this, new SyncUpdateHandler ( OnActivationResponse ) );
 		}
 
 		/// <summary>
@@ -699,7 +699,7 @@ namespace App
 			App.EnsureSession ( );
 			if ( ConfiguredApplication.Instance.Store.GetPendingCount ( ) > 0 )
 			{
-				Navigator.Synchronize ( App.AppState );
+				Navigator.SendQueued ( App.AppState );
 			}
 
 			XmlElement settings = ConfiguredApplication.Instance.ConfigDocument.Document.SelectSingleNode ( StringDecoder.DecodeString ( 6303 ) ) as XmlElement;

@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using System.Xml;
 using Android.App;
 using Transfers;
 using Xunit;
@@ -10,8 +12,11 @@ using Xunit;
 namespace Tests.Transfers
 {
     /// <summary>
-    /// The sync service as the app drives it: a TransferController whose worker exchanges each
-    /// job with the stand-in sync server on loopback, reporting to a screen.
+    /// The sync service as the app drives it: a TransferController built as
+    /// ConfiguredApplication.BeginSession builds it (no target, the two mutexes, the settings, a
+    /// signal, -1 for the limit; the store does not open here, its name being a hidden string),
+    /// whose worker exchanges each job with the stand-in sync server on loopback, reporting to a
+    /// screen.
     /// </summary>
     public class TransferControllerTests : IDisposable
     {
@@ -33,15 +38,17 @@ namespace Tests.Transfers
 
         TransferController Start(string primary, string secondary, string password = "secret")
         {
-            controller = new TransferController(primary, secondary, null, null, false, null, null, new Mutex(), new Mutex(), null, new AutoResetEvent(false),
-                null, (sender, e) => { lock (outcomes) outcomes.Add(e.Succeeded); }, "tech", password, "device-1", "1.0", null, null, null, null, null, 50);
+            XmlDocument settings = new XmlDocument();
+            settings.LoadXml("<settings />");
+            controller = new TransferController(primary, secondary, null, null, false, null, null, new Mutex(), new Mutex(), settings.DocumentElement, new AutoResetEvent(false),
+                null, (sender, e) => { lock (outcomes) outcomes.Add(e.Succeeded); }, "tech", password, null, "1.0", null, null, null, null, null, -1);
             return controller;
         }
 
         void Record(string message, UiCallbackDispatcher job)
         {
             lock (seen) seen.Add(job.Status);
-            if (job.Status != ColumnKind.Loaded) ended.Set();
+            if (job.IsCompleted) ended.Set();
         }
 
         static UiCallbackDispatcher Finish(UiCallbackDispatcher job)
@@ -78,6 +85,58 @@ namespace Tests.Transfers
 
             Assert.True(ended.WaitOne(20000), "the job did not end");
             Assert.Equal(new[] { ColumnKind.Loaded, ColumnKind.Exited }, seen);
+        }
+
+        [Fact]
+        public void QueuedDocumentIsPostedAndTheServersReplyReachesTheHandler()
+        {
+            XmlDocument document = new XmlDocument();
+            document.LoadXml("<visit site='North' />");
+            string reply = null;
+            Start(server.Endpoint, null);
+            UiCallbackDispatcher job = Finish(controller.Enqueue(TransferKind.Kind8, screen, (message, sent) => { if (sent.Status == ColumnKind.Exited) reply = message; },
+                -1, false, document.DocumentElement, (string)null, -1, -1));
+
+            Assert.Equal(ColumnKind.Exited, job.Status);
+            Assert.Equal("<stored id=\"1\"><visit site=\"North\" /></stored>", reply);
+        }
+
+        [Fact]
+        public void RequestItemsAsksOnlyForTheListedIds()
+        {
+            server.Publish("Orders", DateTime.Now, "5", "<row id='5' />");
+            Start(server.Endpoint, null);
+            Navigator.Export(controller, screen, Record, new Collection<string> { "Orders" }, new Collection<int> { 7 }, 0);
+
+            Assert.True(ended.WaitOne(20000), "the job did not end");
+            Assert.Equal(new[] { ColumnKind.Loaded, ColumnKind.Exited }, seen);
+        }
+
+        /// <summary>
+        /// The listed id is served; its rows go to the command set of the same entity name, bound
+        /// by the XmlParameterBinder made from the settings. Their section and entity names,
+        /// statements and row attributes are hidden strings of 005, so the job ends as the binder
+        /// is made (XmlParameterBinder.cs:18), before any row value is set by its declared type.
+        /// </summary>
+        [Fact]
+        public void RowsOfAListedItemEndAtTheHiddenNames()
+        {
+            server.Publish("Orders", DateTime.Now, "5", "<row id='5' />");
+            Start(server.Endpoint, null);
+            Navigator.Export(controller, screen, Record, "Orders", 5, 0);
+
+            Assert.True(ended.WaitOne(20000), "the job did not end");
+            Assert.Equal(new[] { ColumnKind.Loaded, ColumnKind.GeneralError }, seen);
+        }
+
+        [Fact]
+        public void ActivationIsRefusedByTheLicenceServer()
+        {
+            Start(server.Endpoint, null);
+            Navigator.RequestActivation(controller, screen, Record);
+
+            Assert.True(ended.WaitOne(20000), "the job did not end");
+            Assert.Equal(new[] { ColumnKind.Started, ColumnKind.Connecting, ColumnKind.AccessDeniedError }, seen);
         }
 
         [Fact]

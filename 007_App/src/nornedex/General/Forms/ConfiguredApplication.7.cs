@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Xml;
 using Android.App;
 using Android.Content;
 using App;
@@ -35,8 +36,10 @@ namespace nornedex.General.Forms
 		/// <summary>
 		/// Closes any open sync session and opens one for the given credentials. It posts to the
 		/// first configured address and falls back to the second; -1 asks the server for all rows
-		/// in one batch. The status notifier (Handlers) hears each page row the sync applies and
-		/// the end of each sync.
+		/// in one batch. The rows are bound by the settings the login reads its sync options from
+		/// (6303), and written while neither mutex is held elsewhere (ConfigMutex: a document is
+		/// open). The status notifier (Handlers) hears each page row the sync applies and the end
+		/// of each sync.
 		/// </summary>
 		public void BeginSession(string userName, string password)
 		{
@@ -44,7 +47,8 @@ namespace nornedex.General.Forms
 			ArrayList addresses = Addresses;
 			string primary = addresses.Count > 0 ? (string)addresses[0] : null;
 			string secondary = addresses.Count > 1 ? (string)addresses[1] : null;
-			authSession = new Transfers.TransferController(primary, secondary, Store.ConfigStore, Store.ConfigStore, false, null, null, InstanceMutex, ConfigMutex, null, ResponseSignal,
+			XmlElement settings = ConfigDocument.Document.SelectSingleNode(StringDecoder.DecodeString(6303)) as XmlElement;
+			authSession = new Transfers.TransferController(primary, secondary, Store.ConfigStore, Store.ConfigStore, false, null, null, InstanceMutex, ConfigMutex, settings, ResponseSignal,
 				Handlers.OnPageChanged, Handlers.OnVisibilityChanged, userName, password, null, AppVersion, AppResources, DataDirectory, null, null, null, -1);
 		}
 

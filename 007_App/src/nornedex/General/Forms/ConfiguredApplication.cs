@@ -67,7 +67,7 @@ namespace nornedex.General.Forms
 
         private Mutex secondaryMutex;
 
-        private AutoResetEvent initializedEvent;
+        private AutoResetEvent initializedEvent = new AutoResetEvent(false);
 
         private Result2 syncController;
 
