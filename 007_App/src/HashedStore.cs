@@ -1,28 +1,23 @@
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using nornedex.General.Forms;
 
 namespace App
 {
 	/// <summary>
-	/// Checks a user name and password offline against what the app kept when it last signed that
-	/// user in (ConfiguredApplication.SignIn stores the password's hash under PasswordHashKey and the
-	/// name): the account with that name, when the SHA-256 of the password given equals the stored
-	/// one. Written from LoginActivity, its caller; the setting's name and the hash are this file's
-	/// own, and SignIn is their writer.
+	/// Checks a user name and password offline against the user the app last accepted, which it
+	/// keeps in the store (ConfiguredApplication.SaveUserInfo, read back by CurrentUser): the
+	/// account with that name, when the name and password given are the ones kept. Written from
+	/// LoginActivity, its caller.
 	/// </summary>
 	public static class HashedStore
 	{
-		public const string PasswordHashKey = "PasswordHash.";
-
 		/// <summary>
 		/// The matching account's id, or -1 when no stored account has these credentials.
 		/// </summary>
 		public static int SaveHashed(ConfiguredApplication app, string userName, string password)
 		{
-			if (string.IsNullOrEmpty(userName) || password == null
-				|| !string.Equals(app.Store.GetValue(PasswordHashKey + userName), Hash(password), StringComparison.OrdinalIgnoreCase))
+			UserInfo user = app.CurrentUser;
+			if (string.IsNullOrEmpty(userName) || user == null || user.Username != userName || user.ClearTextPassword != password)
 			{
 				return -1;
 			}
@@ -35,14 +30,6 @@ namespace App
 				}
 			}
 			return -1;
-		}
-
-		/// <summary>
-		/// What SignIn stores for a password and SaveHashed compares: its SHA-256, in hex.
-		/// </summary>
-		internal static string Hash(string password)
-		{
-			return Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(password)));
 		}
 	}
 }

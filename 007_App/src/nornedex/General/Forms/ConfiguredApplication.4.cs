@@ -301,7 +301,7 @@ namespace nornedex.General.Forms
 		/// <summary>
 		/// The NeedOnlineCheck flag of the previous user carries over to the new user. An online
 		/// sign-in also deletes the setting stored under the username, and keeps the user as the
-		/// last one and the password's hash that the offline check (HashedStore) compares.
+		/// last one.
 		/// </summary>
 		public void SignIn(int userId, string username, string plainPassword)
 		{
@@ -314,7 +314,6 @@ namespace nornedex.General.Forms
 			CurrentUser.NeedOnlineCheck = needOnlineCheck;
 			Store.DeleteSetting(username);
 			Store.SetValue(StringDecoder.DecodeString(6601), username);
-			Store.SetValue(HashedStore.PasswordHashKey + username, HashedStore.Hash(plainPassword));
 		}
 
 		/// <summary>
