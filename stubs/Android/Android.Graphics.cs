@@ -433,8 +433,8 @@ namespace Android.Graphics
     }
 
     /// <summary>
-    /// Reads the size from a PNG or JPEG image's header; there is no decoder here, so the pixels are left blank. An
-    /// image it cannot read gives null, as on Android.
+    /// Reads the size from a PNG or JPEG image's header; a PNG's pixels are decoded (BigGustave), a JPEG's are left
+    /// blank. An image it cannot read gives null, as on Android.
     /// </summary>
     public static class BitmapFactory
     {
@@ -515,7 +515,20 @@ namespace Android.Graphics
                     return null;
                 }
             }
-            return Bitmap.CreateBitmap(width, height, opts?.InPreferredConfig ?? Bitmap.Config.Argb8888);
+            Bitmap bitmap = Bitmap.CreateBitmap(width, height, opts?.InPreferredConfig ?? Bitmap.Config.Argb8888);
+            if (data[1] == 'P')
+            {
+                BigGustave.Png png = BigGustave.Png.Open(data, (BigGustave.IChunkVisitor)null);
+                for (int y = 0; y < height; y++)
+                {
+                    for (int x = 0; x < width; x++)
+                    {
+                        BigGustave.Pixel pixel = png.GetPixel(x * sample, y * sample);
+                        bitmap.SetPixel(x, y, pixel.A << 24 | pixel.R << 16 | pixel.G << 8 | pixel.B);
+                    }
+                }
+            }
+            return bitmap;
         }
 
         static bool ReadSize(byte[] d, out int width, out int height)
