@@ -19,6 +19,7 @@ namespace Tests.Annotation
             activity.Resources.DisplayMetrics.HeightPixels = 800;
             activity.Resources.DisplayMetrics.Density = 2f;
             TouchableImageView view = new TouchableImageView(activity, jobMode);
+            view.Layout(0, 0, 1000, 800);
             Bitmap photo = Bitmap.CreateBitmap(2000, 1000, Bitmap.Config.Argb8888);
             view.OriginalBitmapWidth = photo.Width;
             view.OriginalBitmapHeight = photo.Height;

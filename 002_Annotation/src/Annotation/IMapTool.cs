@@ -65,11 +65,11 @@ namespace Annotation
 
         bool SelectButton(int index);
 
-        /// <summary>The photo link groups whose images the tool offers.</summary>
+        /// <summary>A photo link group of the tool's template; the tools keep none, as nothing reads them.</summary>
         void AddPhotoLinkGroup(string code);
 
-        /// <summary>Adds a stored image as an image button, in front when first; an aimed image is selected unless
-        /// the tool keeps its selection.</summary>
+        /// <summary>Adds a stored image as an image button, in front when first; an aimed image is the mark drawn
+        /// over a pin being placed.</summary>
         void AddImage(Bitmap image, Guid id, string caption, bool keepSelection, bool first, bool aim);
 
         /// <summary>Removes the image buttons that AddImage added.</summary>

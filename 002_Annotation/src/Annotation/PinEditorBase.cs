@@ -5,6 +5,7 @@ using System.Xml;
 using Android.Graphics;
 using Android.Widget;
 using nornedex.Android.UI;
+using nornedex.android.ui.NuggetHost;
 
 namespace Annotation
 {
@@ -38,7 +39,6 @@ namespace Annotation
         protected Collection<ImageItem> Buttons { get; } = new Collection<ImageItem>();
         protected Collection<ImageItem> HiddenButtons { get; } = new Collection<ImageItem>();
         protected ImageItem SelectedButton { get; private set; }
-        protected Collection<string> PhotoLinkGroups { get; } = new Collection<string>();
 
         /// <summary>The buttons that are active, in order: the ones the view shows and the index of a press counts in.</summary>
         protected Collection<ImageItem> EnabledButtons
@@ -48,8 +48,11 @@ namespace Annotation
 
         /// <summary>
         /// Attaches the tool to the view with its settings and starts it afresh: no start point, no hint shown, not
-        /// in scribble mode. The icon, when there is one, is the tool's anchor button on the view and its first
-        /// state button. The view's configuration callback then gets the tool.
+        /// in scribble mode. The icon, when there is one, is the tool's anchor button on the view. The state buttons
+        /// pass their place to HandleNudge: 0 the icon (without one, the place the view's sync indicator takes), 1
+        /// done, 2 clear, 3 undo. The image buttons, made on the first attach, pass theirs to ApplyPinAction: pins
+        /// are sized and turned, the other tools' pen takes a colour (SelectButton), those the view's own pen takes.
+        /// The view's configuration callback then gets the tool.
         /// </summary>
         protected void Initialize(TouchableImageView view, bool editable, int iconResourceId, string hint, XmlElement settings, string name)
         {
@@ -67,7 +70,29 @@ namespace Annotation
             if (icon != null)
             {
                 m_anchorBitmaps.Add(icon);
-                StateBitmaps.Add(icon);
+            }
+            StateBitmaps.Add(icon ?? view.DecodeResource(view.Resources, Resource.Drawable.aopmp_sync_rr_meter));
+            foreach (int id in new[] { Resource.Drawable.tool_done, Resource.Drawable.tool_clear, Resource.Drawable.tool_undo })
+            {
+                StateBitmaps.Add(view.DecodeResource(view.Resources, id));
+            }
+            if (!Buttons.Any(b => b.Id == Guid.Empty))
+            {
+                if (this is PinOverlayView)
+                {
+                    int[] ids = { Resource.Drawable.pin_zoom_in, Resource.Drawable.pin_zoom_out, Resource.Drawable.pin_rotate_clockwise, Resource.Drawable.pin_rotate_counter_clockwise };
+                    for (int i = 0; i < ids.Length; i++)
+                    {
+                        Buttons.Add(new ImageItem(view.DecodeResource(view.Resources, ids[i]), ImageOptions.ZoomIn + i));
+                    }
+                }
+                else
+                {
+                    foreach (Color colour in new[] { Color.Black, Color.Green, Color.Red })
+                    {
+                        Buttons.Add(new ImageItem(colour, ImageOptions.Select));
+                    }
+                }
             }
             view.ComplexExtenderConfig(this as IMapTool);
         }
@@ -226,33 +251,31 @@ namespace Annotation
             return Pattern;
         }
 
+        /// <summary>Nothing reads a tool's photo link groups, so none are kept.</summary>
         public void AddPhotoLinkGroup(string code)
         {
-            if (!PhotoLinkGroups.Contains(code))
-            {
-                PhotoLinkGroups.Add(code);
-            }
         }
 
+        /// <summary>
+        /// An aimed image is no button: it is the mark drawn over a pin being placed (PinOverlayView). The others go
+        /// in front of the image buttons when first, else after the images before them.
+        /// </summary>
         public void AddImage(Bitmap image, Guid id, string caption, bool keepSelection, bool first, bool aim)
         {
             ImageItem item = new ImageItem(image, ImageOptions.Select, id) { Label = caption };
-            if (first)
+            if (aim)
             {
-                Buttons.Insert(0, item);
+                HiddenButtons.Add(item);
             }
             else
             {
-                Buttons.Add(item);
-            }
-            if (aim && !keepSelection)
-            {
-                SelectedButton = item;
+                Buttons.Insert(first ? 0 : Buttons.Count(b => b.Id != Guid.Empty), item);
             }
         }
 
         public void ClearImages()
         {
+            HiddenButtons.Clear();
             foreach (ImageItem item in Buttons.Where(b => b.Id != Guid.Empty).ToList())
             {
                 Buttons.Remove(item);
