@@ -17,14 +17,6 @@ namespace App
     }
 
     /// <summary>
-    /// Which scanning options the scanner screen uses; Default keeps its own.
-    /// </summary>
-    public enum ChoiceKind
-    {
-        Default
-    }
-
-    /// <summary>
     /// Opens the scanner screen (002's ScannerActivity) with its options and gives back the codes
     /// it read when it closes.
     /// </summary>
@@ -44,9 +36,9 @@ namespace App
         /// <summary>
         /// The scan ends when the screen closes: when the codes asked for are read, or when the
         /// user leaves it, confirming with every code read, cancelling with the preset it started
-        /// with. The default kind takes the scanner's plain options.
+        /// with. The scanner takes its plain options.
         /// </summary>
-        public Task<ScanStore> ScanAsync(ChoiceKind kind, int numUniqueScans, ScanStore preset, bool pureCode128, string existingResult, List<string> existingResults)
+        public Task<ScanStore> ScanAsync(int numUniqueScans, ScanStore preset, bool pureCode128, string existingResult, List<string> existingResults)
         {
             TaskCompletionSource<ScanStore> done = new TaskCompletionSource<ScanStore>();
             Action<ScanStore> finished = null;

@@ -386,7 +386,7 @@ namespace App
       ViewHelpers.LogInfo(StringDecoder.DecodeString(205247));
       // The current text and the tracked column's values go with the scan request as the starting
       // value and search values.
-      Annotation.ScanStore result = await this.overlay.ScanAsync(ChoiceKind.Default, ww, presetResult, scanFlag, value, this.GetSearchValues());
+      Annotation.ScanStore result = await this.overlay.ScanAsync(ww, presetResult, scanFlag, value, this.GetSearchValues());
 
       this.ProcessResult(result);
       return result;

@@ -381,16 +381,29 @@ namespace Android.App
             Window = new Window(context);
         }
 
-        bool showing;
+        /// <summary>The dialogs on the screen: Show puts one there and Dismiss takes it away.</summary>
+        public static readonly List<Dialog> Showing = new List<Dialog>();
 
         public Context Context { get; }
         public Window Window { get; }
 
         public void SetContentView(View view) => Window.SetContentView(view);
 
-        public void Show() => showing = true;
+        public void Show()
+        {
+            lock (Showing)
+            {
+                Showing.Add(this);
+            }
+        }
 
-        public void Dismiss() => showing = false;
+        public void Dismiss()
+        {
+            lock (Showing)
+            {
+                Showing.Remove(this);
+            }
+        }
     }
 
     /// <summary>A dialog's title, message and buttons (positive -1, negative -2, neutral -3, as Android numbers them).</summary>
@@ -462,6 +475,13 @@ namespace Android.App
 
         /// <summary>Sets the positive button.</summary>
         public void SetButton(string text, EventHandler<DialogClickEventArgs> handler) => SetButton(-1, text, handler);
+
+        /// <summary>A tap on the button (positive -1, negative -2, neutral -3): its handler runs and the dialog closes.</summary>
+        public void Tap(int which)
+        {
+            handlers[-which - 1]?.Invoke(this, new DialogClickEventArgs(which));
+            Dismiss();
+        }
 
         void SetButton(int which, string text, EventHandler<DialogClickEventArgs> handler)
         {

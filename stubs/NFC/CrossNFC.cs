@@ -1,5 +1,5 @@
 // Stand-in for the NFC plug-in (Plugin.NFC) and the device's NFC reader: the stand-in device has no NFC reader, so no
-// tag is ever discovered, read or written. It keeps the state the app sets (listening, publishing) and the handlers.
+// tag is ever discovered, read or written. It keeps the handlers, which no tag ever raises.
 using System;
 using System.Text;
 
@@ -59,24 +59,28 @@ namespace Plugin.NFC
         public bool IsAvailable => false;
         public bool IsEnabled => false;
         public bool IsWritingTagSupported => false;
-        internal bool Listening { get; private set; }
-        internal bool Publishing { get; private set; }
 
         public event NdefMessageReceivedEventHandler OnMessageReceived;
         public event NdefMessagePublishedEventHandler OnMessagePublished;
         public event TagDiscoveredEventHandler OnTagDiscovered;
         public event EventHandler OnTagDisconnected;
 
-        public void StartListening() => Listening = true;
+        public void StartListening()
+        {
+        }
 
-        public void StartPublishing(bool clearMessage) => Publishing = true;
+        public void StartPublishing(bool clearMessage)
+        {
+        }
 
-        public void StopPublishing() => Publishing = false;
+        public void StopPublishing()
+        {
+        }
 
-        /// <summary>The message waits for a tag to come in range, and none ever does.</summary>
-        public void PublishMessage(ITagInfo tagInfo) => Pending = tagInfo;
-
-        internal ITagInfo Pending { get; private set; }
+        /// <summary>The message would wait for a tag to come in range, and none ever does.</summary>
+        public void PublishMessage(ITagInfo tagInfo)
+        {
+        }
     }
 
     public static class CrossNFC

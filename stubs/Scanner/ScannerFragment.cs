@@ -1,6 +1,6 @@
 // Stand-in for the camera barcode scanner (a customised ZXing scanner fragment and its options): there is no camera
-// here, so no code is ever read. It keeps what the scanner screen hands it and gives back the stores it was given.
-// It takes the part's ScanStore, so 002_Annotation compiles it into its own assembly.
+// here, so no code is ever read and no torch lights. It keeps what the scanner screen hands it and gives back the
+// stores it was given. It takes the part's ScanStore, so 002_Annotation compiles it into its own assembly.
 using System;
 using System.Collections.Generic;
 
@@ -13,11 +13,7 @@ namespace Annotation
 
     public class ScannerFragment : Android.Support.V4.App.Fragment
     {
-        private readonly Action<ScanStore> scanned;
-        private readonly ScanOptions options;
-        private readonly List<string> existingResults;
         private readonly ScanStore readyStore;
-        private bool torchOn;
 
         public ScannerFragment(Action<ScanStore> scanned, ScanOptions options, int numUniqueScans, ScanStore dailyStore, bool pureCode128, string existingResult)
             : this(scanned, options, numUniqueScans, dailyStore, pureCode128, existingResult, null)
@@ -26,9 +22,6 @@ namespace Annotation
 
         public ScannerFragment(Action<ScanStore> scanned, ScanOptions options, int numUniqueScans, ScanStore dailyStore, bool pureCode128, string existingResult, List<string> existingResults)
         {
-            this.scanned = scanned;
-            this.options = options;
-            this.existingResults = existingResults;
             NumUniqueScans = numUniqueScans;
             DailyStore = dailyStore;
             PureCode128 = pureCode128;
@@ -57,9 +50,9 @@ namespace Annotation
             get { return readyStore; }
         }
 
+        /// <summary>Switches the torch: with no camera, there is none.</summary>
         public void HandleFlipButton(bool useFlash)
         {
-            torchOn = useFlash;
         }
 
         /// <summary>Reads the camera's frame now: with no camera, nothing is read and no result is reported.</summary>

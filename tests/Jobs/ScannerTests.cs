@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Threading.Tasks;
 using Android.App;
 using Annotation;
@@ -13,15 +14,28 @@ namespace Tests.Jobs
     public class ScannerTests
     {
         [Fact]
-        public void ScanOpensTheScannerScreenAndWaitsForIt()
+        public void Leaving_the_scanner_with_yes_hands_the_days_codes_back_to_the_field()
         {
             ActivityHost host = new ActivityHost();
             Activity form = host.Launch(typeof(Activity));
-            Task<ScanStore> scan = new OverlayDialog(form).ScanAsync(ChoiceKind.Default, 2, new ScanStore("A1"), false, "", null);
+            ScanStore day = new ScanStore("A1");
+            Task<ScanStore> scan = new OverlayDialog(form).ScanAsync(2, day, false, "", null);
             host.Loop();
-
             Assert.Equal(new[] { "Activity started Annotation.ScannerActivity" }, host.Started);
             Assert.False(scan.IsCompleted);
+
+            // Leaving the screen (what its Back key does) asks first; the positive button ends the scan.
+            ScannerActivity.InvokeExitRequested();
+            AlertDialog confirm;
+            lock (Dialog.Showing)
+            {
+                confirm = (AlertDialog)Dialog.Showing.Last(d => d.Context is ScannerActivity);
+            }
+            confirm.Tap(-1);
+            host.Loop();
+
+            Assert.True(scan.IsCompleted);
+            Assert.Same(day, scan.Result);
         }
     }
 }
