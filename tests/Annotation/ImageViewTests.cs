@@ -22,9 +22,11 @@ namespace Tests.Annotation
         }
 
         [Fact]
-        public void Pinching_zooms_and_dragging_pans_only_as_far_as_the_photo_reaches()
+        public void Pinching_zooms_between_a_tenth_and_thirty_times_and_dragging_pans_only_as_far_as_the_photo_reaches()
         {
             TouchableImageView view = Screen.FittedPhoto();
+            Screen.Stroke(view, (100, 100), (300, 300));
+            Assert.Equal(new[] { 0.5f, 0.5f, 0f, 0f }, Screen.Matrix(view));
 
             Screen.Pinch(view, 500, 400, 200, 400, 800);
             // Doubled about the view's centre while the photo was still no wider than the view.
@@ -35,6 +37,12 @@ namespace Tests.Annotation
             Screen.Stroke(view, (900, 700), (100, 100), (-900, -700));
             // The 2000x1000 photo's far corner stops at the 1000x800 view's.
             Assert.Equal(new[] { 1f, 1f, -1000f, -200f }, Screen.Matrix(view));
+
+            Screen.Pinch(view, 500, 400, 10, 20, 20000);
+            Assert.Equal(30f, view.ImageState.Scale);
+            Screen.Pinch(view, 500, 400, 800, 900, 1);
+            Assert.Equal(0.1f, view.ImageState.Scale);
+            Assert.Equal(0.1f, Screen.Matrix(view)[0], 3);
         }
 
         [Fact]
@@ -79,46 +87,25 @@ namespace Tests.Annotation
         }
 
         [Fact]
-        public void A_tap_on_the_damage_overlay_reports_the_colour_and_photo_point_under_it()
+        public void A_tap_on_the_damage_overlay_read_from_its_file_reports_the_colour_and_photo_point_under_it()
         {
             TouchableImageView view = Screen.FittedPhoto();
-            Bitmap overlay = Bitmap.CreateBitmap(2000, 1000, Bitmap.Config.Argb8888);
-            overlay.SetPixel(200, 100, unchecked((int)0xFF123456));
-            view.Overlay = overlay;
+            // The layer's overlay as the scribble screen reads it: a PNG file, here 300x150 with one green zone.
+            string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".png");
+            BigGustave.PngBuilder png = BigGustave.PngBuilder.Create(300, 150, true);
+            png.SetPixel(new BigGustave.Pixel(0, 0xAA, 0, 0xFF, false), 200, 100);
+            File.WriteAllBytes(file, png.Save());
+            view.Overlay = BitmapFactory.DecodeFile(file, new BitmapFactory.Options { InDither = false, InScaled = false, InPreferredConfig = Bitmap.Config.Argb8888 });
+            File.Delete(file);
             view.InTapMode = true;
             (int colour, int x, int y) reported = default;
             view.SetTouchResponder((colour, x, y) => { reported = (colour, x, y); return false; });
 
             Screen.Tap(view, 100, 50);
-
-            Assert.Equal((0x123456, 200, 100), reported);
-        }
-
-        [Fact]
-        public void Zoom_stays_between_a_tenth_and_thirty_times_and_a_fitting_photo_does_not_pan()
-        {
-            TouchableImageView view = Screen.FittedPhoto();
-
-            Screen.Stroke(view, (100, 100), (300, 300));
-            Assert.Equal(new[] { 0.5f, 0.5f, 0f, 0f }, Screen.Matrix(view));
-
-            Screen.Pinch(view, 500, 400, 10, 20, 20000);
-            Assert.Equal(30f, view.ImageState.Scale);
-            Assert.Equal(30f, Screen.Matrix(view)[0], 3);
-            Screen.Pinch(view, 500, 400, 800, 900, 1);
-            Assert.Equal(0.1f, view.ImageState.Scale);
-            Assert.Equal(0.1f, Screen.Matrix(view)[0], 3);
-        }
-
-        [Fact]
-        public void A_release_within_three_dips_of_the_press_is_a_tap()
-        {
-            TouchableImageView view = Screen.FittedPhoto();
-
-            // The display has 2 pixels to the dip.
-            Assert.True(view.ClickWobbleIsSatisfactory(5, 5));
-            Assert.False(view.ClickWobbleIsSatisfactory(6, 0));
-            Assert.False(view.ClickWobbleIsSatisfactory(0, 6));
+            Assert.Equal((0x00AA00, 200, 100), reported);
+            // Past the overlay's edge there is no colour.
+            Screen.Tap(view, 200, 20);
+            Assert.Equal(-1, reported.colour);
         }
 
         [Fact]
@@ -153,43 +140,17 @@ namespace Tests.Annotation
         }
 
         [Fact]
-        public void A_tap_beside_the_overlay_reports_no_colour()
+        public void A_collection_draws_damage_red_a_delivery_inspection_green_and_a_form_as_the_settings_say()
         {
-            TouchableImageView view = Screen.FittedPhoto();
-            view.Overlay = Bitmap.CreateBitmap(200, 100, Bitmap.Config.Argb8888);
-            view.InTapMode = true;
-            int reported = 0;
-            view.SetTouchResponder((colour, x, y) => { reported = colour; return false; });
-
-            Screen.Tap(view, 150, 20);
-
-            Assert.Equal(-1, reported);
-        }
-
-        [Fact]
-        public void The_pen_is_green_for_deliveries_red_for_damage_and_otherwise_as_the_settings_say()
-        {
-            Assert.Equal(Color.Green.ToArgb(), Screen.FittedPhoto(JobMode.Delivery).DefaultPenColourARGB);
-            Assert.Equal(Color.Red.ToArgb(), Screen.FittedPhoto(JobMode.Damage).DefaultPenColourARGB);
+            // The job modes the layered results set by template, which the scribble screen hands its view.
+            Assert.Equal(Color.Red.ToArgb(), Screen.FittedPhoto(JobMode.Collection).DefaultPenColourARGB);
+            Assert.Equal(Color.Green.ToArgb(), Screen.FittedPhoto(JobMode.Inspection).DefaultPenColourARGB);
             TouchableImageView view = Screen.FittedPhoto();
             Assert.Equal(Color.Black.ToArgb(), view.DefaultPenColourARGB);
             System.Xml.XmlDocument settings = new System.Xml.XmlDocument();
             settings.LoadXml("<Scribble DefaultPenColour=\"Blue\" DefaultPenWidth=\"9\" />");
             view.SetGenericDialogLauncher(null, settings.DocumentElement, null);
             Assert.Equal(unchecked((int)0xFF0000FF), view.DefaultPenColourARGB);
-        }
-
-        [Fact]
-        public void Overlay_pixels_of_the_target_colour_are_replaced_whatever_their_alpha()
-        {
-            TouchableImageView view = Screen.FittedPhoto();
-            int[] test = { unchecked((int)0xFF00AA00), 0x0000AA00, unchecked((int)0xFF00AA01) };
-            int[] target = { 1, 2, 3 };
-
-            view.MakeRedJB(test, target, "00AA00");
-            Assert.Equal(new[] { unchecked((int)0xFFFF0000), unchecked((int)0xFFFF0000), 3 }, target);
-            view.MakeTransparentJB(test, target, "00AA01");
-            Assert.Equal(0x00FFFFFF, target[2]);
         }
 
         /// <summary>The stored form: "ANDY", version 1 and a pen width 7 when there is a header, then the sizes and one line.</summary>

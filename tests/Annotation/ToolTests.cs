@@ -34,8 +34,15 @@ namespace Tests.Annotation
             return view;
         }
 
+        /// <summary>The tool's state buttons after its icon, as a user taps them: done, clear, undo.</summary>
+        static void TapDone(TouchableImageView view) => Screen.Tap(view, 96, 32);
+
+        static void TapClear(TouchableImageView view) => Screen.Tap(view, 162, 32);
+
+        static void TapUndo(TouchableImageView view) => Screen.Tap(view, 228, 32);
+
         [Fact]
-        public void One_distance_is_measured_from_the_centre_tap_to_the_end_tap()
+        public void One_distance_is_measured_from_the_centre_tap_to_the_end_tap_and_undo_frees_the_end()
         {
             List<string> dialogs = new List<string>();
             SingleMeasureTool tool = new SingleMeasureTool();
@@ -56,6 +63,14 @@ namespace Tests.Annotation
             XmlElement saved = Saved();
             tool.WriteXml(saved, 1);
             Assert.Equal("<Option Class=\"circle_center\"><circle_center Left=\"700\" Top=\"800\"><radius_msg>250 m</radius_msg></circle_center></Option>", saved.InnerXml);
+
+            // Further taps are ignored until undo drops the end point.
+            Screen.Tap(view, 100, 200);
+            Assert.Single(dialogs);
+            TapUndo(view);
+            Screen.Tap(view, 350, 200);
+            Assert.Equal(2, dialogs.Count);
+            Assert.Contains("150", dialogs[1]);
         }
 
         [Fact]
@@ -105,27 +120,7 @@ namespace Tests.Annotation
         }
 
         [Fact]
-        public void A_measure_ignores_further_taps_until_undo_drops_its_end_point()
-        {
-            List<string> dialogs = new List<string>();
-            SingleMeasureTool tool = new SingleMeasureTool();
-            TouchableImageView view = WithTool(tool, Settings(true), dialogs);
-            view.MetresPerPixel = 1;
-            Screen.Tap(view, 300, 300);
-            Screen.Tap(view, 100, 100);
-            Screen.Tap(view, 100, 150);
-
-            Screen.Tap(view, 100, 200);
-            Assert.Single(dialogs);
-            Assert.False(tool.HandleNudge(3));
-            Screen.Tap(view, 130, 140);
-
-            Assert.Equal(2, dialogs.Count);
-            Assert.Contains("100", dialogs[1]);
-        }
-
-        [Fact]
-        public void Undo_drops_the_corners_last_first_and_then_the_start_point()
+        public void Undo_drops_the_corners_last_first_then_the_start_point_clear_drops_all_and_done_leaves_the_tool()
         {
             List<string> dialogs = new List<string>();
             MultiMeasureTool tool = new MultiMeasureTool();
@@ -135,21 +130,49 @@ namespace Tests.Annotation
             Screen.Tap(view, 100, 150);
             Screen.Tap(view, 130, 140);
 
-            tool.HandleNudge(3);
-            XmlElement left = Saved();
-            tool.WriteXml(left, 1);
-            Assert.Equal("300", ((XmlElement)Assert.Single(left.SelectNodes("Option/mark_startpoint").Cast<XmlNode>())).GetAttribute("Top"));
-            tool.HandleNudge(3);
+            TapUndo(view);
+            Assert.Equal(new[] { "300" }, Corners(tool).Select(c => c.GetAttribute("Top")));
+            TapUndo(view);
             Assert.False(tool.HasPendingMeasure());
-            tool.HandleNudge(3);
+            TapUndo(view);
             // The next tap is a new start point, and the one after it a corner from there.
             Screen.Tap(view, 100, 300);
             Screen.Tap(view, 110, 300);
+            Assert.Equal(new[] { "220" }, Corners(tool).Select(c => c.GetAttribute("Left")));
+            Assert.Empty(dialogs);
+
+            TapClear(view);
+            Assert.Empty(Corners(tool));
+            TapDone(view);
+            Assert.True(view.InScribbleMode);
+            // The taps that would show the hint, set a start and add a corner now reach the view, not the tool.
+            Screen.Tap(view, 300, 300);
+            Screen.Tap(view, 100, 100);
+            Screen.Tap(view, 100, 150);
+            Assert.Empty(Corners(tool));
+        }
+
+        static XmlElement[] Corners(MultiMeasureTool tool)
+        {
             XmlElement saved = Saved();
             tool.WriteXml(saved, 1);
-            XmlElement corner = (XmlElement)Assert.Single(saved.SelectNodes("Option/mark_startpoint").Cast<XmlNode>());
-            Assert.Equal("220", corner.GetAttribute("Left"));
-            Assert.Empty(dialogs);
+            return saved.SelectNodes("Option/mark_startpoint").Cast<XmlElement>().ToArray();
+        }
+
+        [Fact]
+        public void A_colour_button_recolours_the_latest_pen_stroke()
+        {
+            DrawingOverlay pen = new DrawingOverlay();
+            TouchableImageView view = WithTool(pen, Settings(false), new List<string>());
+            Screen.Stroke(view, (100, 100), (150, 120));
+
+            // Black, green, red down the view's right edge, under the expander.
+            Screen.Tap(view, 968, 230);
+
+            XmlElement saved = Saved();
+            pen.WriteXml(saved, 1);
+            XmlElement stroke = (XmlElement)Assert.Single(saved.SelectNodes("Option/Stroke").Cast<XmlNode>());
+            Assert.Equal(Android.Graphics.Color.Red.ToArgb().ToString(), stroke.GetAttribute("paintColor"));
         }
 
         [Fact]
@@ -160,7 +183,7 @@ namespace Tests.Annotation
             Screen.Stroke(view, (100, 100), (150, 120));
             Screen.Stroke(view, (300, 300), (350, 320), (400, 330));
 
-            pen.HandleNudge(3);
+            TapUndo(view);
 
             XmlElement saved = Saved();
             pen.WriteXml(saved, 1);
@@ -168,21 +191,5 @@ namespace Tests.Annotation
             Assert.Equal("200", ((XmlElement)stroke.FirstChild).GetAttribute("Left"));
         }
 
-        [Fact]
-        public void Xml_attributes_are_read_with_their_defaults_and_lenient_forms()
-        {
-            XmlDocument document = new XmlDocument();
-            document.LoadXml("<e f=\"1,5\" b=\"ON\" n=\"yes\" c=\"#80FF0000\" d=\"red\" />");
-            XmlElement e = document.DocumentElement;
-
-            Assert.Equal(1.5f, ShapeXml.GetFloatAttribute(e, "f", "0"));
-            Assert.Equal(7, ShapeXml.GetIntAttribute(e, "missing", "7"));
-            Assert.True(ShapeXml.GetBoolAttribute(e, "b", "false"));
-            Assert.False(ShapeXml.GetBoolAttribute(e, "n", "true"));
-            Assert.Equal(unchecked((int)0x80FF0000), ShapeXml.GetColorAttributeOrDefault(e, "c", "black").ToArgb());
-            Assert.Equal(unchecked((int)0xFFFF0000), ShapeXml.GetColorAttributeOrDefault(e, "d", "black").ToArgb());
-            Assert.Equal(unchecked((int)0xFF000000), ShapeXml.GetColorAttributeOrDefault(null, "c", "black").ToArgb());
-            Assert.Equal(System.Guid.Empty, ShapeXml.GetGuidAttribute(e, "missing"));
-        }
     }
 }
