@@ -244,6 +244,8 @@ namespace Android.App
     {
         readonly BlockingCollection<System.Action> posted = new BlockingCollection<System.Action>();
         readonly AsyncLocal<object> appContext;
+        // The host whose UI thread the work that runs belongs to, carried as appContext is.
+        static readonly AsyncLocal<ActivityHost> running = new AsyncLocal<ActivityHost>();
         Thread uiThread;
         int working;
 
@@ -266,6 +268,7 @@ namespace Android.App
         {
             uiThread = Thread.CurrentThread;
             appContext.Value = this;
+            running.Value = this;
             return Create(new Intent(Application.Context, activityType), null, -1);
         }
 
@@ -281,6 +284,22 @@ namespace Android.App
                 {
                     return;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Queues the action for the UI thread of the host whose work calls this, as Android's main thread takes it; runs
+        /// it at once where no host runs.
+        /// </summary>
+        internal static void Post(System.Action action)
+        {
+            if (running.Value == null)
+            {
+                action();
+            }
+            else
+            {
+                running.Value.posted.Add(action);
             }
         }
 
@@ -350,6 +369,9 @@ namespace Android.App
 
     public abstract class Service : ContextWrapper
     {
+        // What the first OnBind answered, which Android hands to every later connection.
+        internal IBinder binder;
+
         public virtual void OnCreate()
         {
         }

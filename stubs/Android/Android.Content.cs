@@ -276,8 +276,8 @@ namespace Android.Content
                 if (!services.TryGetValue(type, out Android.App.Service service))
                 {
                     service = (Android.App.Service)Activator.CreateInstance(type);
-                    services[type] = service;
                     service.OnCreate();
+                    services[type] = service;
                 }
                 return service;
             }
@@ -295,15 +295,23 @@ namespace Android.Content
             return intent.Component;
         }
 
-        /// <summary>Creates the app's service the intent names, when needed, and connects: the connection gets the binder that OnBind answers.</summary>
+        /// <summary>
+        /// As Android does, binds on the UI thread, after the work queued there: creates the app's service the intent
+        /// names when needed, then connects, handing the connection the binder of the service's first OnBind; false for
+        /// another app's.
+        /// </summary>
         public virtual bool BindService(Intent service, IServiceConnection conn, Bind flags)
         {
-            Android.App.Service running = RunningService(service);
-            if (running == null)
+            if (service.Component?.Type == null)
             {
                 return false;
             }
-            conn.OnServiceConnected(service.Component, running.OnBind(service));
+            Android.App.ActivityHost.Post(() =>
+            {
+                Android.App.Service running = RunningService(service);
+                running.binder ??= running.OnBind(service);
+                conn.OnServiceConnected(service.Component, running.binder);
+            });
             return true;
         }
 
