@@ -263,9 +263,15 @@ namespace Android.App
 
         public List<string> Started { get; } = new List<string>();
 
-        /// <summary>Creates the activity of that class on this thread, which becomes the UI thread, as the launcher starts one.</summary>
+        /// <summary>
+        /// Creates the activity of that class on this thread, which becomes the UI thread, as the launcher starts one. As
+        /// Xamarin's runtime does when the app starts, HOME names the app's own data folder, and the folder that the runtime
+        /// answers for Personal there (on the device, the app's files folder) is made, so the app's files land in it.
+        /// </summary>
         public Activity Launch(Type activityType)
         {
+            System.Environment.SetEnvironmentVariable("HOME", System.IO.Path.Combine(Android.OS.Environment.DataDirectory.Path, "data", Application.Context.PackageName));
+            System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.DoNotVerify));
             uiThread = Thread.CurrentThread;
             appContext.Value = this;
             running.Value = this;

@@ -24,6 +24,7 @@ namespace Tests.Start
             int validating = System.Array.IndexOf(toasts, "Validating configuration");
             Assert.True(validating >= 0);
             Assert.Contains(toasts.Skip(validating + 1), t => t.StartsWith("Error initialising database - System.InvalidOperationException: hidden string"));
+            Assert.True(Directory.Exists(Misc.GetCurrentDirectory()));
             string sentinel = Path.Combine(Misc.GetCurrentDirectory(), typeof(SplashForm).Assembly.GetName().Version + ".dat");
             Assert.False(File.Exists(sentinel));
             Assert.True(splash.IsFinishing);
