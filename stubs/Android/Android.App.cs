@@ -73,7 +73,6 @@ namespace Android.App
         // The result that Finish hands back to the activity that started this one; the host that runs this one, and
         // the activity that started it for a result with its request code (-1 for none).
         internal Result resultCode = Result.Canceled;
-        internal Intent resultData;
         internal ActivityHost host;
         internal Activity caller;
         internal int requestCode = -1;
@@ -84,13 +83,7 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => host?.Start(this, intent, requestCode);
 
-        public void SetResult(Result resultCode) => SetResult(resultCode, null);
-
-        public void SetResult(Result resultCode, Intent data)
-        {
-            this.resultCode = resultCode;
-            resultData = data;
-        }
+        public void SetResult(Result resultCode) => this.resultCode = resultCode;
 
         public void SetVisible(bool visible) => this.visible = visible;
 
@@ -129,11 +122,13 @@ namespace Android.App
         {
         }
 
-        /// <summary>The stand-in device grants what the manifest asks for, so the answer comes at once.</summary>
+        /// <summary>
+        /// The stand-in device grants what the manifest asks for and, as Android does, denies what it does not ask for;
+        /// the answer comes at once.
+        /// </summary>
         public void RequestPermissions(string[] permissions, int requestCode)
         {
-            Permission[] results = new Permission[permissions.Length];
-            Array.Fill(results, Permission.Granted);
+            Permission[] results = Array.ConvertAll(permissions, p => PackageManager.Grants(p) ? Permission.Granted : Permission.Denied);
             OnRequestPermissionsResult(requestCode, permissions, results);
         }
 
@@ -359,7 +354,7 @@ namespace Android.App
                 if (activity.caller != null && !activity.caller.IsFinishing)
                 {
                     Record(activity.GetType().Name + " gave " + activity.caller.GetType().Name + " result " + activity.resultCode + " for request " + activity.requestCode);
-                    activity.caller.OnActivityResult(activity.requestCode, activity.resultCode, activity.resultData);
+                    activity.caller.OnActivityResult(activity.requestCode, activity.resultCode, null);
                 }
                 activity.OnStop();
                 activity.OnDestroy();

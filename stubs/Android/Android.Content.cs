@@ -238,7 +238,7 @@ namespace Android.Content
 
         public virtual Android.Content.Res.Resources Resources => resources;
 
-        public virtual string PackageName { get; set; } = "nornedex.android";
+        public virtual string PackageName => Android.Content.PM.PackageManager.AppPackageName;
 
         public virtual Android.Content.PM.PackageManager PackageManager => packageManager;
 
@@ -603,10 +603,10 @@ namespace Android.Content.PM
         public string Name { get; set; }
     }
 
-    /// <summary>An installed package's version; the stand-in's app is at version 1.</summary>
+    /// <summary>An installed package's version.</summary>
     public class PackageInfo : Java.Lang.Object
     {
-        public int VersionCode { get; set; } = 1;
+        public int VersionCode { get; set; }
     }
 
     public class ResolveInfo : Java.Lang.Object
@@ -620,6 +620,24 @@ namespace Android.Content.PM
 
     public class PackageManager : Java.Lang.Object
     {
+        const string AndroidNamespace = "http://schemas.android.com/apk/res/android";
+
+        // The app's manifest, which its package holds at the root: here beside the app, where the app's build copies it.
+        static readonly Lazy<System.Xml.XmlElement> manifest = new Lazy<System.Xml.XmlElement>(() =>
+        {
+            System.Xml.XmlDocument document = new System.Xml.XmlDocument();
+            document.Load(Path.Combine(AppContext.BaseDirectory, "AndroidManifest.xml"));
+            return document.DocumentElement;
+        });
+
+        internal static string AppPackageName => manifest.Value.GetAttribute("package");
+
+        /// <summary>Whether the app's manifest asks for the permission: the stand-in device grants those, and denies the rest.</summary>
+        internal static bool Grants(string permission)
+        {
+            return manifest.Value.SelectNodes("uses-permission").Cast<System.Xml.XmlElement>().Any(e => e.GetAttribute("name", AndroidNamespace) == permission);
+        }
+
         readonly Android.Content.Context owner;
 
         internal PackageManager(Android.Content.Context owner)
@@ -633,14 +651,14 @@ namespace Android.Content.PM
             return new List<ResolveInfo>();
         }
 
-        /// <summary>Only the app itself is installed on the stand-in device.</summary>
+        /// <summary>Only the app itself is installed on the stand-in device, at its manifest's version.</summary>
         public virtual PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
         {
             if (packageName != owner.PackageName)
             {
                 throw new NameNotFoundException(packageName);
             }
-            return new PackageInfo();
+            return new PackageInfo { VersionCode = int.Parse(manifest.Value.GetAttribute("versionCode", AndroidNamespace)) };
         }
 
         /// <summary>The intent that launches another app: none is installed beside this one, so null, as on Android.</summary>

@@ -12,14 +12,14 @@ namespace Android.Support.V4.Content
 
     public static class ContextCompat
     {
-        /// <summary>The stand-in device grants every permission the app asks for.</summary>
+        /// <summary>The stand-in device has granted what the app's manifest asks for, and no other permission.</summary>
         public static Android.Content.PM.Permission CheckSelfPermission(Android.Content.Context context, string permission)
         {
             if (permission == null)
             {
                 throw new System.ArgumentException("permission is null");
             }
-            return Android.Content.PM.Permission.Granted;
+            return Android.Content.PM.PackageManager.Grants(permission) ? Android.Content.PM.Permission.Granted : Android.Content.PM.Permission.Denied;
         }
     }
 }
@@ -52,7 +52,10 @@ namespace Android.Support.V4.App
 {
     public static class ActivityCompat
     {
-        /// <summary>Only after the user has refused a permission does Android ask for a rationale: the stand-in device refuses none.</summary>
+        /// <summary>
+        /// Only after the user has refused a permission does Android ask for a rationale: the stand-in's user refuses none
+        /// (what the manifest does not ask for, the system refuses, with no rationale).
+        /// </summary>
         public static bool ShouldShowRequestPermissionRationale(Android.App.Activity activity, string permission) => false;
     }
 
