@@ -9,6 +9,7 @@ using Android.App;
 using Android.Content;
 using Android.OS;
 using Android.Locations;
+using Android.Nfc;
 using Android.Provider;
 using App.Configuration;
 

@@ -5,6 +5,7 @@ using Android.OS;
 using Android.Content;
 using Android.Graphics;
 using Android.Graphics.Drawables;
+using Android.Graphics.Drawables.Shapes;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
