@@ -73,7 +73,6 @@ namespace Android.App
         // The result that Finish hands back to the activity that started this one; the host that runs this one, and
         // the activity that started it for a result with its request code (-1 for none).
         internal Result resultCode = Result.Canceled;
-        internal Intent resultData;
         internal ActivityHost host;
         internal Activity caller;
         internal int requestCode = -1;
@@ -84,13 +83,7 @@ namespace Android.App
 
         public virtual void StartActivityForResult(Intent intent, int requestCode) => host?.Start(this, intent, requestCode);
 
-        public void SetResult(Result resultCode) => SetResult(resultCode, null);
-
-        public void SetResult(Result resultCode, Intent data)
-        {
-            this.resultCode = resultCode;
-            resultData = data;
-        }
+        public void SetResult(Result resultCode) => this.resultCode = resultCode;
 
         public void SetVisible(bool visible) => this.visible = visible;
 
@@ -129,11 +122,13 @@ namespace Android.App
         {
         }
 
-        /// <summary>The stand-in device grants what the manifest asks for, so the answer comes at once.</summary>
+        /// <summary>
+        /// The stand-in device grants what the manifest asks for and, as Android does, denies what it does not ask for;
+        /// the answer comes at once.
+        /// </summary>
         public void RequestPermissions(string[] permissions, int requestCode)
         {
-            Permission[] results = new Permission[permissions.Length];
-            Array.Fill(results, Permission.Granted);
+            Permission[] results = Array.ConvertAll(permissions, p => PackageManager.Grants(p) ? Permission.Granted : Permission.Denied);
             OnRequestPermissionsResult(requestCode, permissions, results);
         }
 
@@ -244,6 +239,8 @@ namespace Android.App
     {
         readonly BlockingCollection<System.Action> posted = new BlockingCollection<System.Action>();
         readonly AsyncLocal<object> appContext;
+        // The host whose UI thread the work that runs belongs to, carried as appContext is.
+        static readonly AsyncLocal<ActivityHost> running = new AsyncLocal<ActivityHost>();
         Thread uiThread;
         int working;
 
@@ -261,11 +258,18 @@ namespace Android.App
 
         public List<string> Started { get; } = new List<string>();
 
-        /// <summary>Creates the activity of that class on this thread, which becomes the UI thread, as the launcher starts one.</summary>
+        /// <summary>
+        /// Creates the activity of that class on this thread, which becomes the UI thread, as the launcher starts one. As
+        /// Xamarin's runtime does when the app starts, HOME names the app's own data folder, and the folder that the runtime
+        /// answers for Personal there (on the device, the app's files folder) is made, so the app's files land in it.
+        /// </summary>
         public Activity Launch(Type activityType)
         {
+            System.Environment.SetEnvironmentVariable("HOME", System.IO.Path.Combine(Android.OS.Environment.DataDirectory.Path, "data", Application.Context.PackageName));
+            System.IO.Directory.CreateDirectory(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal, System.Environment.SpecialFolderOption.DoNotVerify));
             uiThread = Thread.CurrentThread;
             appContext.Value = this;
+            running.Value = this;
             return Create(new Intent(Application.Context, activityType), null, -1);
         }
 
@@ -281,6 +285,22 @@ namespace Android.App
                 {
                     return;
                 }
+            }
+        }
+
+        /// <summary>
+        /// Queues the action for the UI thread of the host whose work calls this, as Android's main thread takes it; runs
+        /// it at once where no host runs.
+        /// </summary>
+        internal static void Post(System.Action action)
+        {
+            if (running.Value == null)
+            {
+                action();
+            }
+            else
+            {
+                running.Value.posted.Add(action);
             }
         }
 
@@ -334,7 +354,7 @@ namespace Android.App
                 if (activity.caller != null && !activity.caller.IsFinishing)
                 {
                     Record(activity.GetType().Name + " gave " + activity.caller.GetType().Name + " result " + activity.resultCode + " for request " + activity.requestCode);
-                    activity.caller.OnActivityResult(activity.requestCode, activity.resultCode, activity.resultData);
+                    activity.caller.OnActivityResult(activity.requestCode, activity.resultCode, null);
                 }
                 activity.OnStop();
                 activity.OnDestroy();
@@ -350,6 +370,9 @@ namespace Android.App
 
     public abstract class Service : ContextWrapper
     {
+        // What the first OnBind answered, which Android hands to every later connection.
+        internal IBinder binder;
+
         public virtual void OnCreate()
         {
         }
