@@ -244,6 +244,11 @@ namespace App
         public override void OnCreateContextMenu(Android.Views.IContextMenu menu, Android.Views.View v, Android.Views.IContextMenuContextMenuInfo menuInfo)
         {
             base.OnCreateContextMenu(menu, v, menuInfo);
+            // The menu of the field's view (ViewHolder) comes first, then the phrases.
+            ContextHolder = ViewHelpers.ResolveResult(v);
+            if (ContextHolder != null) {
+                ContextHolder.ShowIn(menu);
+            }
             // ContextTarget and IsInputFocused are stored on the instance because
             // AddContextMenuItems reads them, so they must be set before the calls below.
             ContextTarget = FindNodeForView(v);
@@ -312,6 +317,23 @@ namespace App
             }
 
             return order;
+        }
+
+        /// <summary>
+        /// A picked entry of the view's menu runs its action; a picked phrase goes into the text
+        /// box at the caret.
+        /// </summary>
+        public override bool OnContextItemSelected(Android.Views.IMenuItem item)
+        {
+            if (item.GroupId == ViewHolderBase.MenuGroup && ContextHolder != null) {
+                ContextHolder.Select(item.ItemId);
+                return true;
+            }
+            if (ActiveTextBox != null) {
+                ViewHelpers.SetViewText(ActiveTextBox, ViewHelpers.GetViewText(ActiveTextBox).Insert(ActiveTextBox.SelectionStart, item.TitleFormatted.ToString()));
+                return true;
+            }
+            return base.OnContextItemSelected(item);
         }
 
         public override bool OnTouchEvent(Android.Views.MotionEvent e)

@@ -60,6 +60,7 @@ namespace App
 		protected nornedex.Android.UI.TextBox ActiveTextBox;
 		protected bool IsInputFocused = false;
 		private Dictionary<int, Guid> CommandIds;
+		private ViewHolder ContextHolder;
 		private ViewGroup RootLayout = null;
 		private int currentPage = 0;
 		private int lastPage;

@@ -403,8 +403,16 @@ namespace App {
         /// </summary>
         private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Android.Views.View, ViewHolder> attachedHolders = new System.Runtime.CompilerServices.ConditionalWeakTable<Android.Views.View, ViewHolder>();
 
+        /// <summary>
+        /// A long press on the view opens its menu as the activity's context menu.
+        /// </summary>
         internal static void OnViewAttached(Android.Views.View view, ViewHolder holder) {
+            holder.HostedView = view;
             attachedHolders.AddOrUpdate(view, holder);
+            LocationActivity activity = GetContextActivity(view);
+            if (activity != null) {
+                activity.RegisterForContextMenu(view);
+            }
         }
     }
 }

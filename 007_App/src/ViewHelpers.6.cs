@@ -148,10 +148,10 @@ namespace App
 		/// <summary>
 		/// The menu attached to the view, or null when it has none.
 		/// </summary>
-		public static ViewHolder ResolveResult( HostView hostView )
+		public static ViewHolder ResolveResult( Android.Views.View hostView )
 		{
 			ViewHolder holder;
-			return hostView != null && attachedHolders.TryGetValue( (Android.Views.View)hostView, out holder ) ? holder : null;
+			return hostView != null && attachedHolders.TryGetValue( hostView, out holder ) ? holder : null;
 		}
 
 		/// <summary>

@@ -221,6 +221,8 @@ namespace Android.App
         {
         }
 
+        public virtual bool OnContextItemSelected(IMenuItem item) => false;
+
         public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 
         public virtual bool OnOptionsItemSelected(IMenuItem item) => false;

@@ -72,6 +72,9 @@ namespace Android.Views
     public interface IMenuItem : Android.Runtime.IJavaObject
     {
         int ItemId { get; }
+        int GroupId { get; }
+        Java.Lang.ICharSequence TitleFormatted { get; }
+        IMenuItem SetEnabled(bool enabled);
         IMenuItem SetIcon(int iconRes);
     }
 
@@ -159,8 +162,21 @@ namespace Android.Views
         {
         }
 
+        public class TouchEventArgs : EventArgs
+        {
+            public TouchEventArgs(bool handled, MotionEvent e)
+            {
+                Handled = handled;
+                Event = e;
+            }
+
+            public bool Handled { get; set; }
+            public MotionEvent Event { get; }
+        }
+
         public event EventHandler Click;
         public event EventHandler<FocusChangeEventArgs> FocusChange;
+        public event EventHandler<TouchEventArgs> Touch;
 
         public Context Context { get; }
         public Android.Content.Res.Resources Resources => Context.Resources;
