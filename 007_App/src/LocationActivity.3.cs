@@ -224,6 +224,9 @@ namespace App
                 // the setting is non-empty. With an empty setting the system locale stays.
                 newConfig.Locale = new Java.Util.Locale(nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
             }
+            if (ConfigurationChanged != null) {
+                ConfigurationChanged(this, System.EventArgs.Empty);
+            }
         }
 
         public void RefreshPages()

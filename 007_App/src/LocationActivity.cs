@@ -329,6 +329,11 @@ namespace App
 			}
 		}
 
+		/// <summary>
+		/// Raised after a configuration change (a rotation) has reached the screen.
+		/// </summary>
+		public event System.EventHandler ConfigurationChanged;
+
 		public event System.EventHandler Refreshed
 		{
 			add

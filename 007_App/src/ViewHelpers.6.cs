@@ -193,8 +193,12 @@ namespace App
 		{
 		}
 
+		/// <summary>
+		/// The handler runs on each configuration change (a rotation) that reaches the activity.
+		/// </summary>
 		internal static void AttachActivityEventHandler( Activity activity, EventHandler handler )
 		{
+			((LocationActivity)activity).ConfigurationChanged += handler;
 		}
 
 		public static void BindTextChanged( nornedex.Android.UI.TextBox textBox, EventHandler<Android.Text.TextChangedEventArgs> handler )
@@ -239,12 +243,36 @@ namespace App
 			picker.Click += handler;
 		}
 
+		/// <summary>
+		/// The handler hears the button pressed (a touch going down) at the touch's point.
+		/// </summary>
 		internal static void ConnectViews( ActionButton button, ViewEventHandler viewHandler )
 		{
+			BindTouch( button, viewHandler, true );
 		}
 
+		/// <summary>
+		/// The handler hears the button released (the touch going up or cancelled).
+		/// </summary>
 		internal static void LinkViews( ActionButton button, ViewEventHandler viewHandler )
 		{
+			BindTouch( button, viewHandler, false );
+		}
+
+		/// <summary>
+		/// The touch goes on to the view afterwards, so a tap still clicks it.
+		/// </summary>
+		private static void BindTouch( Android.Views.View view, ViewEventHandler viewHandler, bool pressed )
+		{
+			view.Touch += delegate( object sender, Android.Views.View.TouchEventArgs e )
+			{
+				Android.Views.MotionEventActions action = e.Event.ActionMasked;
+				if ( pressed ? action == Android.Views.MotionEventActions.Down : action == Android.Views.MotionEventActions.Up || action == Android.Views.MotionEventActions.Cancel )
+				{
+					viewHandler( sender, new IntPoint( (int)e.Event.GetX(), (int)e.Event.GetY() ) );
+				}
+				e.Handled = false;
+			};
 		}
 
 		internal static void BindSelectableItemClick( PageGrid grid, EventHandler<Android.Widget.AdapterView.ItemClickEventArgs> handler )
