@@ -40,6 +40,10 @@ namespace App
         /// name against its current row.
         /// </summary>
         string FormatText(string text, int repeatId);
+        /// <summary>
+        /// The document itself, as it is being edited.
+        /// </summary>
+        System.Xml.XmlDocument GetXml();
     }
     public enum ValueKind
     {

@@ -356,7 +356,7 @@ namespace App
 				if (source != null && docElement != null)
 				{
 					string sourceFigure =
-						nornedex.General.Forms.ConfiguredApplication.theApp.Store.GetRecordValue(docElement.GetDocumentId(),
+						FormXmlProcessor.GetAttributeValue(docElement.GetXml(),
 						StringDecoder.DecodeString(149254));
 					if (!string.IsNullOrEmpty(sourceFigure))
 					{

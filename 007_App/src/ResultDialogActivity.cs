@@ -278,6 +278,9 @@ namespace App
         System.String IResultDocument.FormatText(System.String key, int index) {
             return "";
         }
+        XmlDocument IResultDocument.GetXml() {
+            return resultDocument;
+        }
         private XmlDocument resultDocument;
         private XmlDocument layoutDocument;   
         private NumberSetting numberSetting;

@@ -1287,6 +1287,11 @@ namespace App
 			return DocumentHandler.FormatValue2(sValue, sFormat);
 		}
 
+		XmlDocument IResultDocument.GetXml()
+		{
+			return DocumentHandler.WorkingDocument;
+		}
+
 		/// <summary>
 		/// Determines whether the backup document holds an entry for the specified field.
 		/// </summary>
