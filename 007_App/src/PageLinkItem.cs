@@ -1,3 +1,4 @@
+extern alias calc;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
@@ -71,7 +72,7 @@ namespace App
 			}
 			// The match flags are read only for choice and list nodes and stay false for all
 			// others.
-			if (node.GetType().Name == "ListSetting") // 003's ListSetting builds both; 007's own ListSetting hides its name
+			if (node is calc::App.ListSetting) // 003's ListSetting builds both
 			{
 				matchContainer = GetBoolAttribute(StringDecoder.DecodeString(105977), false);
 				matchSection = GetBoolAttribute(StringDecoder.DecodeString(106006), false);
