@@ -1458,10 +1458,12 @@ namespace App
 
 		/// <summary>
 		/// Runs both refresh passes over the whole form, first then second, before re-arranging
-		/// sections that depend on the given section.
+		/// sections that depend on the given section. Before them, the fields built since the
+		/// last call that took no value are validated and the totals recomputed (RebuildLinks).
 		/// </summary>
 		internal void RefreshAll(FormSection section)
 		{
+			RebuildLinks();
 			Activity.Root.RefreshVisibility(null, true);
 			Activity.Root.RefreshVisibility(null, false);
 			Activity.Root.NotifyTargetChanged(section);
