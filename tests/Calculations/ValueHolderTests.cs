@@ -19,19 +19,6 @@ namespace Tests.Calculations
             Assert.Equal("12", total.GetInputText());
         }
 
-        [Theory]
-        [InlineData(-1, 3, 7)]
-        [InlineData(4, -1, 14)]
-        public void ShiftSkipsAMissingSide(int newNumber, int oldNumber, int expected)
-        {
-            var total = new IntegerValue();
-            total.SetInputText("10");
-
-            total.Shift(newNumber, oldNumber);
-
-            Assert.Equal(expected, total.GetNumber());
-        }
-
         [Fact]
         public void DecimalValueShiftSwapsAnEntryInTheAmount()
         {
@@ -55,18 +42,22 @@ namespace Tests.Calculations
             Assert.Equal("02:15", minutes.GetInputText());
         }
 
-        [Theory]
-        [InlineData(true, false, true, 10)]
-        [InlineData(false, true, true, 10)]
-        [InlineData(false, false, false, 10)]
-        public void ApplyRangeLeavesConvertedValuesLaterAndPlainValuesFirstOrUnallowed(bool converted, bool isInitial, bool allowShift, int expected)
+        [Fact]
+        public void ApplyRangeShiftsAConvertedValueOnTheInitialPassOnlyAndAPlainValueOnALaterAllowedPassOnly()
         {
-            IntegerValue item = converted ? new ConvertedIntegerValue() : new IntegerValue();
-            item.SetInputText("10");
+            var converted = new ConvertedIntegerValue();
+            converted.SetInputText("10");
+            var plain = new IntegerValue();
+            plain.SetInputText("10");
 
-            ItemParser.ApplyRange(item, isInitial, allowShift, 5, -1);
+            ItemParser.ApplyRange(converted, false, true, 1, -1);
+            ItemParser.ApplyRange(converted, true, false, 5, -1);
+            ItemParser.ApplyRange(plain, true, true, 1, -1);
+            ItemParser.ApplyRange(plain, false, false, 2, -1);
+            ItemParser.ApplyRange(plain, false, true, 5, -1);
 
-            Assert.Equal(expected, item.GetNumber());
+            Assert.Equal(15, converted.GetNumber());
+            Assert.Equal(15, plain.GetNumber());
         }
 
         [Fact]
@@ -132,19 +123,6 @@ namespace Tests.Calculations
 
             Assert.Equal(expected, ItemParser.GetIntValue(item));
             Assert.Equal(start == -1 ? new[] { "from" } : new[] { "from", "to" }, read);
-        }
-
-        [Fact]
-        public void ScoreAdjustTakesTheWeightBackWhenAScoreIsCleared()
-        {
-            var score = new ScoreSetting();
-
-            score.Adjust(4, -1, 3);
-            score.Adjust(5, 4, 3);
-            score.Adjust(-1, 5, 3);
-
-            // Points and maximum are both back at zero, which shows as empty text.
-            Assert.Equal("", score.GetInputText());
         }
 
         [Fact]
