@@ -60,6 +60,7 @@ namespace App
 		protected nornedex.Android.UI.TextBox ActiveTextBox;
 		protected bool IsInputFocused = false;
 		private Dictionary<int, Guid> CommandIds;
+		private ViewHolder ContextHolder;
 		private ViewGroup RootLayout = null;
 		private int currentPage = 0;
 		private int lastPage;
@@ -327,6 +328,11 @@ namespace App
 				return RootLayout;
 			}
 		}
+
+		/// <summary>
+		/// Raised after a configuration change (a rotation) has reached the screen.
+		/// </summary>
+		public event System.EventHandler ConfigurationChanged;
 
 		public event System.EventHandler Refreshed
 		{
