@@ -164,12 +164,6 @@ namespace Android.Views
 
         public class TouchEventArgs : EventArgs
         {
-            public TouchEventArgs(bool handled, MotionEvent e)
-            {
-                Handled = handled;
-                Event = e;
-            }
-
             public bool Handled { get; set; }
             public MotionEvent Event { get; }
         }
