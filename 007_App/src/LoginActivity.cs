@@ -63,7 +63,7 @@ namespace App
 			ControlNode header = section.AddChild ( MenuItem2.Format );
 			Drawer = header.AddTextItem ( ConfigSource.SelectElement ( StringDecoder.DecodeString ( 142760 ) ) );
 
-			XmlElement frameTemplate = ConfigSource.SelectElement ( StringDecoder.DecodeString ( 154084 ) );
+			XmlElement frameTemplate = ConfigSource.CreateElement ( StringDecoder.DecodeString ( 154084 ) );
 			frameTemplate.SetAttribute ( StringDecoder.DecodeString ( 138010 ), Drawer.ScaleHeight ( Layout.HeaderHeight ).ToString ( ) );
 			frameTemplate.SetAttribute ( StringDecoder.DecodeString ( 105560 ), ViewHelpers.GetAccentColorFromHost ( this ).ToString ( ) );
 			OffsetValueItem headerFrame = header.AddFrameElement ( frameTemplate );
