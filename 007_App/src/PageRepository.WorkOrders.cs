@@ -19,7 +19,7 @@ namespace App
 
         /// <summary>
         /// The record the work order list opened last: its OpenRecord hands the record to the
-        /// sub-document flow, whose Start keeps it as the flow's page.
+        /// sub-document flow, whose Start keeps it as the flow's page until a remove deletes it.
         /// </summary>
         private Guid CurrentRecord
         {
@@ -68,6 +68,7 @@ namespace App
             {
                 DeleteRecord(current);
                 selection.Remove(current);
+                ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.PageId = Guid.Empty;
             }
         }
 
