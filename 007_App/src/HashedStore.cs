@@ -4,10 +4,12 @@ using nornedex.General.Forms;
 namespace App
 {
 	/// <summary>
-	/// Checks a user name and password offline against the user the app last accepted, which it
-	/// keeps in the store (ConfiguredApplication.SaveUserInfo, read back by CurrentUser): the
-	/// account with that name, when the name and password given are the ones kept. Written from
-	/// LoginActivity, its caller.
+	/// Checks a user name and password offline against the user the app holds (CurrentUser, which
+	/// SignInOffline sets from the same two fields before OnFormResult checks them), then finds the
+	/// account of that name among the account names (hidden SQL 68487). The accounts' credentials
+	/// are kept only in tables named by hidden SQL, and LoginActivity.OnCreate clears the kept user
+	/// on a fresh start, so after a restart nothing stored is checked. Written from LoginActivity,
+	/// its caller.
 	/// </summary>
 	public static class HashedStore
 	{
