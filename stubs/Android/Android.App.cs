@@ -235,7 +235,7 @@ namespace Android.App
     /// Loop returns when the app has nothing more to do: nothing is posted, no work waits on the thread pool, and none
     /// of the work that the app queued from the UI thread (and that work queued in turn) runs any more; the work is
     /// known by the execution context that it carries from there. Started lists what was started and the results
-    /// handed back, in order.
+    /// handed back, in order. PressKey hands a key to the activity in front, as the device does.
     /// </summary>
     public sealed class ActivityHost
     {
@@ -243,6 +243,8 @@ namespace Android.App
         readonly AsyncLocal<object> appContext;
         // The host whose UI thread the work that runs belongs to, carried as appContext is.
         static readonly AsyncLocal<ActivityHost> running = new AsyncLocal<ActivityHost>();
+        // The activities created and not yet destroyed, the one in front last.
+        readonly List<Activity> shown = new List<Activity>();
         Thread uiThread;
         int working;
 
@@ -342,10 +344,23 @@ namespace Android.App
             activity.host = this;
             activity.caller = requestCode < 0 ? null : caller;
             activity.requestCode = requestCode;
+            shown.Add(activity);
             activity.OnCreate(null);
             activity.OnStart();
             activity.OnResume();
             return activity;
+        }
+
+        /// <summary>
+        /// The activity in front takes the key (OnKeyDown); a Back key that it does not take goes to OnBackPressed.
+        /// </summary>
+        public void PressKey(Keycode keyCode)
+        {
+            Activity front = shown[shown.Count - 1];
+            if (!front.OnKeyDown(keyCode, new KeyEvent()) && keyCode == Keycode.Back)
+            {
+                front.OnBackPressed();
+            }
         }
 
         internal void End(Activity activity)
@@ -360,6 +375,7 @@ namespace Android.App
                 }
                 activity.OnStop();
                 activity.OnDestroy();
+                shown.Remove(activity);
             });
         }
     }

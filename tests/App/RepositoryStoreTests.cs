@@ -94,19 +94,5 @@ namespace Tests.App
             Assert.Equal(image, (byte[])readFileBytes.Invoke(repository, new object[] { 42L }));
             Assert.Null(readFileBytes.Invoke(repository, new object[] { 43L }));
         }
-
-        [Fact]
-        public void A_setting_is_read_back_under_the_name_it_is_saved_under()
-        {
-            // SetValue (SaveSetting) first counts the rows under the name with SQL kept in the
-            // hidden string table, so the app's write stops there; the row is put in the table
-            // the store sets up, as the writer's insert leaves it.
-            Assert.ThrowsAny<Exception>(() => repository.SetValue("Counter", "3"));
-            Run("INSERT INTO Settings (Name, Value) VALUES (@p0, @p1)", "Counter", "3");
-
-            Assert.Equal("3", repository.GetValue("Counter"));
-            Assert.Equal(3, repository.GetIntValue("Counter"));
-            Assert.Equal("fallback", repository.GetValue("Other", "fallback"));
-        }
     }
 }

@@ -24,8 +24,8 @@ namespace Tests.Jobs
             Assert.Equal(new[] { "Activity started Annotation.ScannerActivity" }, host.Started);
             Assert.False(scan.IsCompleted);
 
-            // Leaving the screen (what its Back key does) asks first; the positive button ends the scan.
-            ScannerActivity.InvokeExitRequested();
+            // Back on the screen asks first; the positive button ends the scan.
+            host.PressKey(Android.Views.Keycode.Back);
             AlertDialog confirm;
             lock (Dialog.Showing)
             {
