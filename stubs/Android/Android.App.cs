@@ -351,17 +351,8 @@ namespace Android.App
             return activity;
         }
 
-        /// <summary>
-        /// The activity in front takes the key (OnKeyDown); a Back key that it does not take goes to OnBackPressed.
-        /// </summary>
-        public void PressKey(Keycode keyCode)
-        {
-            Activity front = shown[shown.Count - 1];
-            if (!front.OnKeyDown(keyCode, new KeyEvent()) && keyCode == Keycode.Back)
-            {
-                front.OnBackPressed();
-            }
-        }
+        /// <summary>The activity in front takes the key (OnKeyDown).</summary>
+        public void PressKey(Keycode keyCode) => shown[shown.Count - 1].OnKeyDown(keyCode, new KeyEvent());
 
         internal void End(Activity activity)
         {
