@@ -54,6 +54,7 @@ namespace Annotation
 				HasPattern = false;
 				hasPoints = false;
 				points = new Collection<FloatPoint>();
+				pageDocuments = new Collection<XmlDocument>();
 				HostView.SuperInvalidate();
 			}
 			else if (command == 3)
@@ -181,8 +182,12 @@ namespace Annotation
 					XmlElement xmlElement3 = xmlElement2.OwnerDocument.CreateElement("od_msg");
 					if (i < pageDocuments.Count)
 					{
-						xmlElement3.InnerXml = pageDocuments[i].SelectSingleNode("message").InnerXml;
-						XmlNode xmlNode = xmlElement2.AppendChild(xmlElement3);
+						XmlNode messageNode = pageDocuments[i].SelectSingleNode("message") ?? pageDocuments[i].SelectSingleNode("od_msg");
+						if (messageNode != null)
+						{
+							xmlElement3.InnerXml = messageNode.InnerXml;
+							XmlNode xmlNode = xmlElement2.AppendChild(xmlElement3);
+						}
 					}
 				}
 				i++;
