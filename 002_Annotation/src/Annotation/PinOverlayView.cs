@@ -459,10 +459,9 @@ namespace Annotation
 
 			add.Click += delegate(object sender, EventArgs e)
 			{
-				// The added row shows the text wrapped in the two surrounding strings, but
-				// tagFilters stores the raw text. A row created this way is not matched by
-				// AddFilterRow's remove-by-label.
-				AddFilterRow(dialogRoot, Strings.Get(14041)+together.Text+Strings.Get(14062), dialogRoot.IndexOfChild(linearHorizontal)+1);
+				// The added row shows the text wrapped in the two surrounding strings, and is
+				// given the raw text that tagFilters stores, for its removal.
+				AddFilterRow(dialogRoot, Strings.Get(14041)+together.Text+Strings.Get(14062), dialogRoot.IndexOfChild(linearHorizontal)+1, together.Text);
 				tagFilters.Add(together.Text);
 				together.Text = "";
 			};
@@ -576,9 +575,9 @@ namespace Annotation
 
 		/// <summary>
 		/// Inserts a removable row at childIndex. Tapping cancel removes the row, and removes the
-		/// row's text from tagFilters.
+		/// row's tag, or else its text, from tagFilters.
 		/// </summary>
-		void AddFilterRow(LinearLayout allTags, string text, int childIndex)
+		void AddFilterRow(LinearLayout allTags, string text, int childIndex, string tag = null)
 		{
 			LinearLayout row = new LinearLayout(HostView.Context);
 			ViewGroup.MarginLayoutParams lp = new ViewGroup.MarginLayoutParams(ViewGroup.LayoutParams.MatchParent,
@@ -599,7 +598,7 @@ namespace Annotation
 			cancel.Click += delegate(object sender, EventArgs e)
 			{
 				allTags.RemoveView(row);
-				tagFilters.Remove(label.Text);
+				tagFilters.Remove(tag ?? label.Text);
 			};
 
 			row.AddView(label);
@@ -796,12 +795,14 @@ namespace Annotation
 
 										// The length check keeps the string shorter than
 										// int.MaxValue's 10 digits, so a value of 9 digits or
-										// fewer always parses. When parsing fails, TryParse sets
-										// num to 0, not -1. The range check then treats that title
-										// as the number 0.
+										// fewer always parses. When parsing fails, num is reset to
+										// -1, so that title skips the range check.
 										if (tagToInt.Length < Int32.MaxValue.ToString().Length)
 										{
-											int.TryParse(tagToInt, out num);
+											if (!int.TryParse(tagToInt, out num))
+											{
+												num = -1;
+											}
 										}
 									}
 									// Bounds are exclusive. With MinValue 5 and MaxValue 10, only
@@ -827,9 +828,7 @@ namespace Annotation
 									{
 										tagFound = true;
 									}
-									// Each filter overwrites tagFound. The result reflects only
-									// the last entry in tagFilters: with filters "a" and "b", a
-									// title containing only "b" still passes.
+									// A title passes when it contains any entry in tagFilters.
 									foreach (string possibleTag in tagFilters)
 									{
 										if (pin.Title != null)
@@ -837,7 +836,7 @@ namespace Annotation
 											if (pin.Title.Contains(possibleTag))
 											{
 												tagFound = true;
-												continue;
+												break;
 											}
 										}
 										tagFound = false;
@@ -981,21 +980,21 @@ namespace Annotation
 			ItemInfo info = GetItemInfo(size);
 			FloatSize textSize = wrapped ?
 			TextMeasurer.MeasureStaticLayout(pin.DisplayTitle, info, (int)bounds.Extent.Width)
-			: TextMeasurer.MeasureOnCanvas(canvas, pin.Title, info);
+			: TextMeasurer.MeasureOnCanvas(canvas, pin.DisplayTitle, info);
 			// The size > 1 guard ends the loop. The result can still be 1 or lower, for example 50
 			// -> ... -> -4. Callers treat any size at or below 1 as "do not draw".
 			while ((textSize.Width > bounds.Extent.Width / 3 || textSize.Height > bounds.Extent.Width) && size > 1)
 			{
 				size = size - 6f;
 				info = GetItemInfo(size);
-				textSize = wrapped ? TextMeasurer.MeasureStaticLayout(pin.DisplayTitle, info, (int)bounds.Extent.Width) : TextMeasurer.MeasureOnCanvas(canvas, pin.Title, info);
+				textSize = wrapped ? TextMeasurer.MeasureStaticLayout(pin.DisplayTitle, info, (int)bounds.Extent.Width) : TextMeasurer.MeasureOnCanvas(canvas, pin.DisplayTitle, info);
 				if (size < minFontSize && pin.Title.Length > 6)
 				{
 
 					if (pin.DisplayTitle == pin.Title)
 					{
 						pin.DisplayTitle = String.Format(Strings.Get(6113), pin.Title.Substring(0, 3), pin.Title.Substring(pin.Title.Length - 3));
-						info = FitText(fontSize, area, bounds, pin, minFontSize, wrapped, canvas);
+						return FitText(fontSize, area, bounds, pin, minFontSize, wrapped, canvas);
 					}
 				}
 			}
