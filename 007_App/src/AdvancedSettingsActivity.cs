@@ -15,7 +15,7 @@ namespace App
 	/// Stage2 with { name, the extra fields as XML under the data name }, which ApplyLookupSelection
 	/// and ApplyLinkedValue read.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	public class AdvancedSettingsActivity : SettingsActivity
 	{
 		private string prompt;

@@ -21,7 +21,7 @@ namespace App
     /// The activity handles orientation and keyboard changes itself, so rotating does not recreate
     /// it and lose unsaved entries.
     /// </summary>
-    [Activity(Theme = "@style/magic5Dialog", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
+    [Activity(Theme = "@style/magic5Dialog", ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden)]
     public class AnnotationActivity : SettingsActivity, IIdRegistry
     {
         /// <summary>

@@ -1,7 +1,7 @@
 using Transfers;
 namespace App
 {
-    [Android.App.ActivityAttribute(ConfigurationChanges=(Android.Content.PM.ConfigChanges.Orientation|Android.Content.PM.ConfigChanges.Locale|Android.Content.PM.ConfigChanges.KeyboardHidden))]
+    [Android.App.ActivityAttribute(ConfigurationChanges=(Android.Content.PM.ConfigChanges.Orientation|Android.Content.PM.ConfigChanges.ScreenSize|Android.Content.PM.ConfigChanges.Locale|Android.Content.PM.ConfigChanges.KeyboardHidden))]
     public class ConfigurableActivity : SettingsActivity
     {
         XmlBackedView inputView;

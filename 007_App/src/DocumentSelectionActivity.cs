@@ -26,7 +26,7 @@ namespace App
     /// rotation, keyboard or locale change; only other recreations go through the bundle restore in
     /// OnCreate.
     /// </summary>
-    [Activity(ConfigurationChanges = (ConfigChanges)(ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale))]
+    [Activity(ConfigurationChanges = (ConfigChanges)(ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale))]
     public class DocumentSelectionActivity : LocationActivity
     {
         private Int32 templateId;

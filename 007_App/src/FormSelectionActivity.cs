@@ -14,7 +14,7 @@ namespace App
 	/// with (a GalleryView over the configuration's root), a table tile opening the list of its
 	/// records.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	public class FormSelectionActivity : LocationActivity
 	{
 		private string configName;

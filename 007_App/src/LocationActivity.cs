@@ -14,7 +14,7 @@ using Transfers;
 
 namespace App
 {
-	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
+	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
 	public partial class LocationActivity : ActivityBase, global::Android.Locations.ILocationListener
 	{
 		protected XmlSettings ConfigSource;

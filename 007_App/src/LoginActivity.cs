@@ -19,7 +19,7 @@ using Transfers;
 
 namespace App
 {
-	[Activity ( ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale )]
+	[Activity ( ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale )]
 	public class LoginActivity : LocationActivity
 	{
 		private PickerFieldBase userNameField;

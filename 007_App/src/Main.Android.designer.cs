@@ -3,7 +3,7 @@ using Annotation;
 
 namespace App
 {
-	[global::Android.App.ActivityAttribute(WindowSoftInputMode=global::Android.Views.SoftInput.StateHidden, ConfigurationChanges=global::Android.Content.PM.ConfigChanges.Orientation|global::Android.Content.PM.ConfigChanges.KeyboardHidden|global::Android.Content.PM.ConfigChanges.Locale)]
+	[global::Android.App.ActivityAttribute(WindowSoftInputMode=global::Android.Views.SoftInput.StateHidden, ConfigurationChanges=global::Android.Content.PM.ConfigChanges.Orientation|global::Android.Content.PM.ConfigChanges.ScreenSize|global::Android.Content.PM.ConfigChanges.KeyboardHidden|global::Android.Content.PM.ConfigChanges.Locale)]
 	public class LocationTabActivity : XmlDocumentActivity, global::Android.Locations.ILocationListener
 	{
 		public LocationTabActivity(FormXmlProcessor processor) : base (processor)

@@ -14,7 +14,7 @@ using static Android.Graphics.Bitmap;
 namespace App
 {
     [Activity(
-        ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+        ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
     public class PageActivity : SettingsActivity
     {
         public PageActivity(string sessionId, string applicationName, string applicationId, XmlElement applicationXml,

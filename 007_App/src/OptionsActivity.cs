@@ -12,7 +12,7 @@ namespace App{
 	/// Handling these configuration changes in place keeps typed values from being lost to
 	/// recreation.
 	/// </summary>
-	[Android.App.ActivityAttribute(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden)]
+	[Android.App.ActivityAttribute(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.Orientation | ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.KeyboardHidden)]
 	public class OptionsActivity : SettingsActivity {
         
         private RangedIntegerEditor firstEditor;

@@ -21,7 +21,7 @@ using File = System.IO.File;
 
 namespace App
 {
-    [Activity(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.KeyboardHidden | ConfigChanges.Orientation)]
+    [Activity(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.KeyboardHidden | ConfigChanges.Orientation | ConfigChanges.ScreenSize)]
     public class PageActivity2 : LocationActivity
     {
         List<Guid> formIds;

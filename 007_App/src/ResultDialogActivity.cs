@@ -30,7 +30,7 @@ namespace App
     /// Dialog activity that builds its fields from layout XML and hands the entered values back as
     /// an XML result when it closes or pauses.
     /// </summary>
-    [Activity(Theme = "@style/magic5Dialog", ConfigurationChanges=Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden)]
+    [Activity(Theme = "@style/magic5Dialog", ConfigurationChanges=Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.KeyboardHidden)]
     public class ResultDialogActivity:SettingsActivity,IValueSource,IResultDocument {
 
         /// <summary>

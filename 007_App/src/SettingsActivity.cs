@@ -6,7 +6,7 @@ namespace App
 	/// control, which the subclasses fill: Bridge.Children[0] is a FormSection whose first child is
 	/// a ControlNode.
 	/// </summary>
-	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
+	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
 	public class SettingsActivity : LocationActivity
 	{
 		private string caption;

@@ -13,7 +13,7 @@ namespace App{
 	/// Handling locale, orientation and keyboard changes in the activity itself keeps Android from
 	/// recreating it, so the search panel and its query survive a rotation.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden)]
+	[Activity(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.Orientation | ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.KeyboardHidden)]
 	public class SqlListActivity : SettingsActivity {
         
         private SearchPanel searchPanel;

@@ -10,7 +10,7 @@ using Storage;
 
 namespace App
 {
-	[Android.App.Activity(ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.KeyboardHidden | Android.Content.PM.ConfigChanges.Locale)]
+	[Android.App.Activity(ConfigurationChanges = Android.Content.PM.ConfigChanges.Orientation | Android.Content.PM.ConfigChanges.ScreenSize | Android.Content.PM.ConfigChanges.KeyboardHidden | Android.Content.PM.ConfigChanges.Locale)]
 	public class SubDocumentActivity : LocationActivity, IRefreshable
 	{
 		private System.Guid m_filterCode;

@@ -15,7 +15,7 @@ namespace App
 	/// list passed in. Done hands back what the pages collect through SetPrimaryDocuments, where the
 	/// field's result handler reads it.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	public class TabbedActivity2 : LocationActivity
 	{
 		public Collection<TabPageBase> Tabs = new Collection<TabPageBase>();

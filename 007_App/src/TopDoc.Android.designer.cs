@@ -5,7 +5,7 @@ using Annotation;
 
 namespace App
 {
-	[global::Android.App.ActivityAttribute(WindowSoftInputMode=global::Android.Views.SoftInput.StateHidden, ConfigurationChanges=global::Android.Content.PM.ConfigChanges.Orientation|global::Android.Content.PM.ConfigChanges.KeyboardHidden|global::Android.Content.PM.ConfigChanges.Locale)]
+	[global::Android.App.ActivityAttribute(WindowSoftInputMode=global::Android.Views.SoftInput.StateHidden, ConfigurationChanges=global::Android.Content.PM.ConfigChanges.Orientation|global::Android.Content.PM.ConfigChanges.ScreenSize|global::Android.Content.PM.ConfigChanges.KeyboardHidden|global::Android.Content.PM.ConfigChanges.Locale)]
 	public class TabbedActivity : XmlDocumentActivity
 	{
 		private System.Threading.Timer scrollTimer;

@@ -11,7 +11,7 @@ namespace App
 	/// <summary>
 	/// Shows a form under the caption CreateViewerIntent passes, for checking; Done closes it.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	public class VerificationActivity : SettingsActivity
 	{
 		private string caption;

@@ -23,7 +23,7 @@ using Transfers;
 using App.Files;
 
 namespace App {
-    [Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+    [Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
     public class WorkOrderActivity : LocationActivity {
         private CheckedListElement itemList;
         private Direction mode;

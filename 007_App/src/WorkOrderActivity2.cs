@@ -15,7 +15,7 @@ namespace App
 	/// processes. Confirming a start or submitting a template hands back Stage2 with the new work
 	/// to open, which the work-order screen passes to the handler.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	public class WorkOrderActivity2 : LocationActivity
 	{
 		[Preserve]

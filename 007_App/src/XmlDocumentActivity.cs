@@ -32,7 +32,7 @@ namespace App
 	/// Orientation, keyboard and locale changes do not recreate the activity, so the form and its
 	/// unsaved entries stay in memory.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	[IntentFilter(new[] { "android.nfc.action.NDEF_DISCOVERED" }, Categories = new[] { "android.intent.category.DEFAULT" }, DataMimeType = "application/com.ralrania-software.fas")]
 	public abstract class XmlDocumentActivity : LocationActivity, IRefreshable, IValueSource, IResultDocument, IConditionSource
 	{

@@ -18,7 +18,7 @@ using Android.Content.PM;
 
 namespace nornedex.Android
 {
-    [Activity(MainLauncher = true,ConfigurationChanges =ConfigChanges.Orientation|ConfigChanges.KeyboardHidden)]
+    [Activity(MainLauncher = true,ConfigurationChanges =ConfigChanges.Orientation|ConfigChanges.ScreenSize|ConfigChanges.KeyboardHidden)]
     public class SplashForm : Activity
     {
         LinearLayout m_base = null;

@@ -578,6 +578,7 @@ namespace Android.Content.PM
         KeyboardHidden = 0x20,
         Orientation = 0x80,
         ScreenLayout = 0x100,
+        ScreenSize = 0x400,
     }
 
     public enum ScreenOrientation

@@ -24,7 +24,7 @@ namespace Annotation
 	/// </summary>
 	[Preserve(AllMembers = true)]
     //runtime handling of screen rotation
-    [Android.App.Activity(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.Orientation | ConfigChanges.KeyboardHidden)]
+    [Android.App.Activity(ConfigurationChanges = ConfigChanges.Locale | ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden)]
 	public class ActivityBase : AppCompatActivity, IDisposable
 	{
 		private ActivityState state;

@@ -16,7 +16,7 @@ namespace Annotation
 	/// Listing these configuration changes keeps the activity, and its camera fragment, alive
 	/// across rotation.
 	/// </summary>
-	[Activity (Label = "Scanner", ConfigurationChanges=ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenLayout, Theme="@android:style/Theme.Holo.Light")]
+	[Activity (Label = "Scanner", ConfigurationChanges=ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenLayout | ConfigChanges.ScreenSize, Theme="@android:style/Theme.Holo.Light")]
 	public class ScannerActivity : FragmentActivity
 	{
 		/// <summary>
