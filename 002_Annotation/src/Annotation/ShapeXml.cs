@@ -24,8 +24,8 @@ namespace Annotation {
 
     public static FloatPoint ReadPoint(XmlElement element, int increment)
     {
-        // Increment is not applied on reading, so the values come back as stored, not divided.
-        return new FloatPoint(GetFloatAttribute(element, "Left", "0"), GetFloatAttribute(element, "Top", "0"));
+        // The stored values are divided by increment to restore the position.
+        return new FloatPoint(GetFloatAttribute(element, "Left", "0") / increment, GetFloatAttribute(element, "Top", "0") / increment);
     }
     
     public static void ShowDistance(FloatPoint ball, FloatPoint goal, double ms, TouchableImageView iv)
