@@ -53,6 +53,7 @@ namespace Annotation
 						AttachToView(HostView, false, SettingsElement);
 						HasPattern = false;
 						hasEndPoint = false;
+						pageDocument = null;
 						HostView.SuperInvalidate();
 						break;
 					}
@@ -144,8 +145,8 @@ namespace Annotation
 
 		/// <summary>
 		/// The end point is written under "circle_center". The message is copied from the page
-		/// document's "message" node into a new radius_msg child, and that child is appended only
-		/// when a page document exists.
+		/// document's "message" node (or its radius_msg root when reloaded) into a new radius_msg
+		/// child, and that child is appended only when a page document exists.
 		/// </summary>
 		public void WriteXml(XmlElement parent, int pageNumber)
 		{
@@ -153,7 +154,11 @@ namespace Annotation
 			XmlElement xmlElement2 = xmlElement.OwnerDocument.CreateElement("radius_msg");
 			if (pageDocument != null)
 			{
-				xmlElement2.InnerXml = pageDocument.SelectSingleNode("message").InnerXml;
+				XmlNode messageNode = pageDocument.SelectSingleNode("message") ?? pageDocument.SelectSingleNode("radius_msg");
+				if (messageNode != null)
+				{
+					xmlElement2.InnerXml = messageNode.InnerXml;
+				}
 				xmlElement.AppendChild(xmlElement2);
 			}
 		}
