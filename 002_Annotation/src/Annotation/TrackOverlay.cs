@@ -31,9 +31,10 @@ namespace Annotation {
                 AttachToView(HostView, false, SettingsElement);
                 HasPattern = false;
                 _hasPoints = false;
-                // Clearing replaces the point list but leaves _ratings as it is, so ratings added
-                // earlier stay matched by index to the legs drawn after the clear.
+                // Clearing replaces the point list and the rating list, so no earlier rating
+                // is matched to the legs drawn after the clear.
                 _coordinates = new Collection<FloatPoint>();
+                _ratings = new Collection<XmlDocument>();
                 HostView.SuperInvalidate();
             } else if (command == 3) {
                 if (_coordinates != null && _coordinates.Count > 0) {
