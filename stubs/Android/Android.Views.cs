@@ -377,6 +377,11 @@ namespace Android.Views
         protected virtual void OnDetachedFromWindow()
         {
         }
+
+        /// <summary>Called by the inflater once the view's children from the layout are added.</summary>
+        protected internal virtual void OnFinishInflate()
+        {
+        }
     }
 
     public class ViewGroup : View, IViewParent
@@ -774,6 +779,7 @@ namespace Android.Views
             {
                 ((ViewGroup)view).AddView(Create(child));
             }
+            view.OnFinishInflate();
             return view;
         }
     }

@@ -36,14 +36,25 @@ namespace nornedex.Android.UI {
     }
 
     /// <summary>
-    /// The camera lookup only finds a view if children already exist at construction; when absent,
-    /// taps are never wired.
+    /// The camera lookup only finds a view if children already exist at construction; otherwise
+    /// taps are wired once inflation finishes or when the photo handler is set.
     /// </summary>
     private void Init () {
       this.LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent); 
+      WireCamera();
+    }
+
+    private void WireCamera () {
       ImageView camera = FindViewById(Resource.Id.AnnotationDamageEntry_ImageCamera) as ImageView;
-      if (camera != null)
+      if (camera != null) {
+        camera.Click -= camera_Click;
         camera.Click += camera_Click;
+      }
+    }
+
+    protected override void OnFinishInflate () {
+      base.OnFinishInflate();
+      WireCamera();
     }
 
     /// <summary>
@@ -57,6 +68,7 @@ namespace nornedex.Android.UI {
 
     public void SetPhotoHandler (EventHandler handler) {
       m_photoHandler = handler;
+      WireCamera();
     }
   }
 }
