@@ -62,8 +62,9 @@ namespace nornedex.Android.UI
 		{
 			// NoExtractUi keeps the input method from opening a full-screen edit box, for example
 			// in landscape.
-			outAttrs.ImeOptions = global::Android.Views.InputMethods.ImeFlags.NoExtractUi;
-			return base.OnCreateInputConnection (outAttrs);
+			IInputConnection connection = base.OnCreateInputConnection (outAttrs);
+			outAttrs.ImeOptions |= global::Android.Views.InputMethods.ImeFlags.NoExtractUi;
+			return connection;
 		}
 	}
 }
