@@ -1429,6 +1429,9 @@ namespace nornedex.Android.UI {
 
 		private bool ActivatedButtonLiveDrawing(MotionEvent e) {
 			FloatPoint pressedPoint = new FloatPoint(e.GetX(), e.GetY());
+			if (m_currentOptionExtender == null) {
+				return false;
+			}
 			for (int i = 0; i < m_currentOptionExtender.GetStateBitmaps().Count; i++) {
 				if (this.GetOptionRect(i).Contains((int) pressedPoint.X, (int) pressedPoint.Y)) {
 					InfoLog("Got a hit on an extender option, index = " + i.ToString());
@@ -1462,6 +1465,9 @@ namespace nornedex.Android.UI {
 
 		private bool SupplementaryButtonInLiveDrawingMode(int x, int y) {
 			int count = 0;
+			if (m_currentOptionExtender == null) {
+				return false;
+			}
 			foreach (var supplementaryOption in m_currentOptionExtender.GetEnabledButtons()) {
 				Rect optionRect = m_moveSupplementaryToTop ? this.GetOptionRect(count + m_currentOptionExtender.GetStateBitmaps().Count) : this.GetSupplementaryOptionRect(count);
 				if (optionRect.Contains(x, y)) {
