@@ -60,13 +60,16 @@ namespace App
 						{
 							if (array[i].StartsWith(ResourceStrings.ReadString(519) + this.GetTemplateKey() + ResourceStrings.ReadString(476)))
 							{
+								if (i != 0)
+								{
+									text2 += ResourceStrings.ReadString(108);
+								}
 								text2 = text2 + ResourceStrings.ReadString(495) + index.ToString();
 							}
 							else if (i < array2.Length)
 							{
-								// Every kept segment except the last of the current formula gets
-								// the separator first.
-								if (i != array2.Length - 1)
+								// Every segment except the first gets the separator first.
+								if (i != 0)
 								{
 									text2 += ResourceStrings.ReadString(108);
 								}
