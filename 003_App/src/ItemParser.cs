@@ -142,9 +142,9 @@ public class ItemParser
 		}
 		else if (item is LocalizedDecimalValue)
 		{
-			// Unlike the branch above, this one runs even with an empty prefix, and StartsWith
-			// throws if prefix is null.
-			string inputText = (value.StartsWith(prefix) ? value.Substring(prefix.Length) : value);
+			// Unlike the branch above, this one runs even with an empty or null prefix, and then
+			// keeps the whole value.
+			string inputText = (!string.IsNullOrEmpty(prefix) && value.StartsWith(prefix) ? value.Substring(prefix.Length) : value);
 			item.SetInputText(inputText);
 		}
 		else if (item is PercentageValue && mode == 2)
