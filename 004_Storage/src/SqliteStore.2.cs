@@ -57,7 +57,7 @@ namespace Storage
 			
 			if (!string.IsNullOrEmpty (setId))
 			{
-				using (SqliteCommand command = this.CreateCommand (System.Convert.ToString ("UPDATE " + System.Convert.ToString ("edtSet") + " SET ParentSetID = " + parentId.ToString ())))
+				using (SqliteCommand command = this.CreateCommand (System.Convert.ToString ("UPDATE " + System.Convert.ToString ("edtSet") + " SET ParentSetID = " + parentId.ToString () + " WHERE SetID = @id; SELECT ParentSetID FROM " + System.Convert.ToString ("edtSet") + " WHERE SetID = @id")))
 				{
 					this.AddStringParameter (command, System.Convert.ToString ("@id"), setId);
 
@@ -83,7 +83,7 @@ namespace Storage
 		{
 			bool found = false;
 			string fieldName = this.GetCellValue (columnId, "SetGoLowStepsPerM");
-			if (fieldName != "SetID")
+			if (string.IsNullOrEmpty (fieldName) || fieldName == "SetID")
 			{
 				fieldName = "SetGoStepsPerM";
 			}
@@ -147,9 +147,10 @@ namespace Storage
 						{
 							if (multiplier > decimal.Zero)
 							{
-								// Only baseValue and hourValue are converted; lowValue stays in
-								// the source unit.
+								// baseValue, lowValue and hourValue are all converted to the
+								// target unit.
 								baseValue *= multiplier;
+								lowValue *= multiplier;
 								hourValue *= multiplier;
 							}
 						}
