@@ -232,7 +232,14 @@ namespace Storage
             this.AddInt32Parameter(command, StringTable.ReadString(0x64ff), 2);
             this.AddInt32Parameter(command, StringTable.ReadString(0x2d01), typeId);
             this.AddDateTimeParameter(command, StringTable.ReadString(0x6512), DateTime.Now);
-            this.AddInt32Parameter(command, StringTable.ReadString(0x657d), linkedId);
+            if (linkedId != -1)
+            {
+                this.AddInt32Parameter(command, StringTable.ReadString(0x657d), linkedId);
+            }
+            else
+            {
+                this.AddNullInt32Parameter(command, StringTable.ReadString(0x657d));
+            }
             this.AddDateTimeParameter(command, StringTable.ReadString(0x6596), DateTime.MinValue);
             command.Prepare();
             return command;
