@@ -157,7 +157,7 @@ namespace Storage
 
             if (ftpOnly || replacementsOnly)
             {
-                filter += string.Format("AND enable_replacements = {0}\n", compilationId);
+                filter += (filter.Length == 0 ? "WHERE" : "AND") + " enable_replacements = 1\n";
             }
 
             var sql =
@@ -208,7 +208,7 @@ FROM Compilations
         public void ApplyPageStatus(Guid pageId, bool exclude, int status)
         {
             var negation = exclude ? "NOT " : "";
-            using (var command = CreateCommand(string.Format("UPDATE SharedFiles SET Favourite={1} WHERE id {0}IN (SELECT id FROM SharedFiles WHERE id=@id {0}IN (SELECT SharedFiles_id FROM SharedFilesVirtualSets WHERE VirtualSets_id=@id) AND Favourite {0}= {1});", negation, status)))
+            using (var command = CreateCommand(string.Format("UPDATE SharedFiles SET Favourite={1} WHERE id {0}IN (SELECT id FROM SharedFiles WHERE id {0}IN (SELECT SharedFiles_id FROM SharedFilesVirtualSets WHERE VirtualSets_id=@id) AND Favourite {2} {1});", negation, status, exclude ? "!=" : "=")))
             {
                 AddGuidParameter(command, "@id", pageId);
                 command.Prepare();
@@ -294,7 +294,7 @@ FROM Compilations
         public IdentifiedValue FindFilteredEntry(bool exclude, XmlElement element, string columnName, SqliteStore.EntryCriteria criteria, SqlLogCallback log)
         {
             var negation = exclude ? "NOT " : "";
-            var condition = exclude ? string.Format(" AND SharedFiles." + columnName + " IS NULL OR {0}", criteria.Summary) : "";
+            var condition = exclude ? string.Format(" AND (SharedFiles." + columnName + " IS NULL OR {0})", criteria.Summary) : "";
             if (exclude)
             {
                 condition += " AND width != 100 AND height != 100";
