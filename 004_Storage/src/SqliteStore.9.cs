@@ -12,8 +12,14 @@ namespace Storage
     {
         public void SaveEntry(System.Guid processId, int versionId)
         {
-            // One row is inserted per call; nothing here checks whether the process id already has
-            // a row.
+            // Any row already stored for the process id is removed first, so one row is kept per
+            // process id.
+            using (var deleteCommand = new SqliteCommand("delete from [viveprjvers] where [procid] = @cd21b4c497c54e9c899054ffc829bcfd", connection))
+            {
+                AddGuidParameter(deleteCommand, "cd21b4c497c54e9c899054ffc829bcfd", processId);
+                deleteCommand.Prepare();
+                deleteCommand.ExecuteNonQuery();
+            }
             using (var command = new SqliteCommand("insert into [viveprjvers]([procid],[vertranid]) values ( @cd21b4c497c54e9c899054ffc829bcfd, @ccc8a19441234eed84678de870048b75 )", connection))
             {
                 AddGuidParameter(command, "cd21b4c497c54e9c899054ffc829bcfd", processId);
