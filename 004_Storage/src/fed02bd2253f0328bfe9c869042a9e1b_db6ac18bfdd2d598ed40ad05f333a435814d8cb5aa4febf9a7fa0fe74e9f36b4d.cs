@@ -128,7 +128,7 @@ namespace Storage
                     {
                         // int.Parse throws on a node value that is not an integer; only a missing
                         // node falls through to -1.
-                        return int.Parse(versionNode.Value);
+                        return int.Parse(versionNode.InnerText);
                     }
                 }
                 return -1;
