@@ -192,6 +192,7 @@ namespace Transfers
 					catch(Exception)
 					{
 						this.Counter.RecordRetry();
+						throw;
 					}
 				}
 			}
