@@ -325,7 +325,7 @@ namespace App
 
             ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(139528) + _pageIndex.ToString());
             // A known entry goes straight to the form screen. Without one, the login screen is
-            // shown first and the flow stays deferred.
+            // shown first when there is an activity, and the flow stays deferred.
             if (_pageIndex != -1)
             {
                 _isDeferred = false;
@@ -333,8 +333,9 @@ namespace App
                 return;
             }
 
-            _isDeferred = true;
-            ShowLogin(activity);
+            _isDeferred = activity != null;
+            if (activity != null)
+                ShowLogin(activity);
         }
 
         private void ShowLogin(LocationActivity activity)
