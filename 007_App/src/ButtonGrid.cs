@@ -20,6 +20,7 @@ namespace App
     {
         public List<ButtonEx> Buttons = new List<ButtonEx>();
         int numColumns = 2;
+        int fallbackOffset;
 
         public ButtonGrid(ControlNode node, XmlElement def)
             : base(node, def)
@@ -144,7 +145,9 @@ namespace App
         {
             get
             {
-                return Buttons[Buttons.Count - 1].Bottom;
+                if (Buttons.Count > 0)
+                    return Buttons[Buttons.Count - 1].Bottom;
+                return fallbackOffset;
             }
         }
 
@@ -152,7 +155,9 @@ namespace App
         {
             get
             {
-                return Buttons[0].Top;
+                if (Buttons.Count > 0)
+                    return Buttons[0].Top;
+                return fallbackOffset;
             }
         }
 
@@ -170,6 +175,8 @@ namespace App
 
         public override void LayoutItem(int top, int panelWidth)
         {
+            // The top is remembered so that an empty grid still gives a position.
+            fallbackOffset = top;
             int xpos = top;
             int x = 0;
             // A single button is centred horizontally. For example, a panel 400 wide and a button
