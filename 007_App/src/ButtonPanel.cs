@@ -461,11 +461,13 @@ namespace App
                                     i = ((Android.Content.Context)Activity).PackageManager.GetLaunchIntentForPackage(sAppPackage);
                                 }
 
+                                if (i == null)
+                                    break;
                                 StringBuilder sLog = new StringBuilder();
                                 // ClearTop is applied to both the view intent and the package
                                 // launch intent.
                                 i.SetFlags(ActivityFlags.ClearTop);
-                                foreach (XmlAttribute anAtt in Element.SelectNodes("ExtraParameters"))
+                                foreach (XmlAttribute anAtt in Element.SelectNodes("ExtraParameters/@*"))
                                 {
                                     sLog.AppendLine("Values to pass to the extra param for " + anAtt.Name + " - " + anAtt.Value);
                                     if (!string.IsNullOrEmpty(anAtt.Value))
