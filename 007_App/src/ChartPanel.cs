@@ -124,7 +124,7 @@ namespace App {
                 if (setting == "LaterOfTabletOrHost") {
                     return DisplayState.Shown;
                 }
-                else if (setting == "SooonerOfTabletOrHost") {
+                else if (setting == "SoonerOfTabletOrHost" || setting == "SooonerOfTabletOrHost") {
                     return DisplayState.Minimized;
                 }
                 else {
