@@ -212,10 +212,11 @@ namespace App
 			if (!string.IsNullOrEmpty(classeCmdGetValue))
 			{
 				ContextInfo? vb_campoval = null;
-				// A result without a hyphen is parsed as an integer id, and -1 stands for no
-				// selection, which clears the built controls. A result with a hyphen is parsed as
-				// a Guid. int.Parse and the Guid constructor throw on text in any other form.
-				if (classeCmdGetValue.IndexOf('-') == -1)
+				// A result without a hyphen, or with a leading minus sign, is parsed as an integer
+				// id, and -1 stands for no selection, which clears the built controls. Any other
+				// result with a hyphen is parsed as a Guid. int.Parse and the Guid constructor throw
+				// on text in any other form.
+				if (classeCmdGetValue.IndexOf('-') <= 0)
 				{
 					int vbinteg = int.Parse(classeCmdGetValue);
 					vb_campoval = vbinteg != -1 ? ConfiguredApplication.Instance.Store.GetItem(vbinteg) : null;
