@@ -510,10 +510,10 @@ namespace App
                                 evaluationSiblingIndex = siblingIndex;
                                 evaluationLevel = level;
                                 object result = calculation.Evaluate();
-                                if (result is bool)
-                                    return (bool)result;
-                                return false;
+                                isValid = result is bool && (bool)result;
+                                return isValid;
                             } catch {
+                                isValid = false;
                                 return false;
                             }
                         }
