@@ -215,7 +215,11 @@ namespace App
             // state.
             chainElementControlBinder.Arrange(Drawer);
             chainElementControlBinder.Refresh();
-            (this.FindField("ca57861bf04d717b392a0d1a04b2e80f3") as DatePickerField).ResetHighlight();
+            DatePickerField datePickerField = this.FindField("ca57861bf04d717b392a0d1a04b2e80f3") as DatePickerField;
+            if (datePickerField != null)
+            {
+                datePickerField.ResetHighlight();
+            }
             // The combo selection handler is attached only when the selection field exists,
             // because the handler revalidates that field.
             if (this.FindField("c24524d5de50cefda5ec471380c5e1062")!=null)
