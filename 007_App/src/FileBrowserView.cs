@@ -104,11 +104,11 @@ namespace App
 						if (!IsDirectory(info))
 						{
 							// The filter applies only to files, so folders always stay listed for
-							// navigation; the name is lowercased but the filter is not, so a
-							// filter with uppercase letters matches nothing.
+							// navigation; both the name and the filter are lowercased, so the
+							// match ignores case.
 							if (!string.IsNullOrEmpty(fileNameFilter))
 							{
-								if (info.Name.ToLower().IndexOf(fileNameFilter) == -1)
+								if (info.Name.ToLower().IndexOf(fileNameFilter.ToLower()) == -1)
 									continue;
 							}
 						}
