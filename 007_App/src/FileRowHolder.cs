@@ -44,6 +44,9 @@ namespace App
 			ImageView.SetImageResource(iconResourceId);
 			SizeView.Text = sizeText;
 			DateView.Text = dateText;
+			ViewHelpers.SetViewVisible(SizeView, true);
+			ViewHelpers.SetViewVisible(DateView, true);
+			ViewHelpers.SetViewVisible((View)DateView.Parent, true);
 		}
 	}
 }
