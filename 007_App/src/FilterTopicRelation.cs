@@ -99,6 +99,10 @@ namespace App
 
         public override void SetValue(string value)
         {
+            if (_cb.Choices != null)
+            {
+                _cb.Choices.Clear();
+            }
             if (!string.IsNullOrEmpty(value))
             {
                 string[] parts = value.Split(':');
