@@ -25,7 +25,7 @@ namespace App
             : base(rManipulationDia, rElement)
         {
             // With no parent, the controls go into this field's own View. A parent that is not yet
-            // attached gets this View added as a tab and is remembered, so SetEnabledState can
+            // attached is added to this View as a tab and is remembered, so SetEnabledState can
             // show or hide it too.
             if (parent == null)
                 parent = View;
@@ -227,9 +227,9 @@ namespace App
             get
             {
                 // This picks the first control present, in the order LayoutChildren stacks them:
-                // label, photo list, zone list.
+                // label, photo list, zone list, button.
                 return _md_txtTextDesignatingOT != null ? _md_txtTextDesignatingOT.Top : _md_cbTradingObjectPhoto != null ?
-                        _md_cbTradingObjectPhoto.Top : _md_cbPhotoZone.Top;
+                        _md_cbTradingObjectPhoto.Top : _md_cbPhotoZone != null ? _md_cbPhotoZone.Top : _md_btnOk.Top;
             }
         }
         public int TotalHeight
