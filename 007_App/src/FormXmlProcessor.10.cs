@@ -96,10 +96,10 @@ namespace App
                 }
                 positionInfo.Add("instanceIndex", index);
                 positionInfo.Add("coOwnerIndex", 0);
-                // totalInstances gets j, the last zero-based index rather than a count; three
-                // matches give 2, and lastInstanceIndex gets 1.
-                positionInfo.Add("totalInstances", j);
-                positionInfo.Add("lastInstanceIndex", j - 1);
+                // totalInstances gets the count, j + 1; three matches give 3, and
+                // lastInstanceIndex gets 2.
+                positionInfo.Add("totalInstances", j + 1);
+                positionInfo.Add("lastInstanceIndex", j);
                 // A featureId of -1 means none, so the key is left out rather than stored as -1.
                 if (featureId != -1)
                     positionInfo.Add("featureId", featureId);
