@@ -225,14 +225,14 @@ namespace App
 						ArrayList rowValues = new ArrayList();
 
 						// Here every ';' entry is a field name, with no stride and no type
-						// conversion. Values are inserted as they are, without HTML encoding.
+						// conversion. Values are HTML encoded before they are inserted.
 						for (int columnCounter = 0; columnCounter < columns.Length; columnCounter++)
 						{
 							string columnName = columns[columnCounter];
 
 							var xmlValue = XmlHelper.GetNodeText(dataRow, columnName);
 
-							var returnAfterColumnData = sb.Append(string.Format("<td>{0}</td>", xmlValue));
+							var returnAfterColumnData = sb.Append(string.Format("<td>{0}</td>", System.Net.WebUtility.HtmlEncode(xmlValue)));
 						}
 
 						var returnAfterDataRow1 = sb.Append("</tr>");
@@ -412,10 +412,9 @@ namespace App
 					}
 				}
 
-				// Resuming one character past the closing marker drops its first character, so the
-				// output carries on from "#TRANS:" rather than from the text after the full
+				// Resuming past the full closing marker carries on from the text after the
 				// marker.
-				startProcessingPosition = stopCode1 + 1;
+				startProcessingPosition = stopCode1 + startMarker1.Length;
 			}
 
 		}
