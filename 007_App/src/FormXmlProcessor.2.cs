@@ -28,7 +28,7 @@ namespace App
 					// With a document id the path is rooted at that document element instead of
 					// searching the whole tree.
 					if (documentId != -1)
-						xpath = String.Format("Document[@id={0}]/Element[@name='{1}']", documentId.ToString(),SchemaConstants.SettingText03) + elementName;
+						xpath = String.Format("Document[@id={0}]/Element[@name='{1}']", documentId.ToString(),SchemaConstants.SettingText03) + "/" + elementName;
 					
                     // Row 0 means no row filter; any other value selects the element with that
                     // exact rownum.
@@ -91,7 +91,7 @@ namespace App
                 if (!String.IsNullOrEmpty(elementName)) {
                     String xpath = "//" + elementName;
                     if(documentId != -1)
-                         xpath = String.Format("Document[@id={0}]/Element[@name='{1}']", documentId.ToString(),SchemaConstants.SettingText03) + elementName;
+                         xpath = String.Format("Document[@id={0}]/Element[@name='{1}']", documentId.ToString(),SchemaConstants.SettingText03) + "/" + elementName;
                     // The row index is zero-based here: row 0 matches rownum 1.
                     return (XmlElement)document.SelectSingleNode(xpath + StringDecoder.DecodeString(177401) + (rowNumber + 1).ToString() + "]");
                 }
