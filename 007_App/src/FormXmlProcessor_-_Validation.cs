@@ -175,9 +175,15 @@ namespace App
                                 string columnName = field.GetAttribute(((XmlAttribute)attributeItem).Name.Replace(StringDecoder.DecodeString(92910), StringDecoder.DecodeString(63451)));
                                 // The value is read again here and cast with as. A non-element
                                 // value would give null.
-                                foreach (XmlElement row in (ReadNodeValue(index, fieldName, i) as XmlElement).ChildNodes)
+                                XmlElement rowsElement = ReadNodeValue(index, fieldName, i) as XmlElement;
+                                if (rowsElement == null)
                                 {
-                                    if (!string.IsNullOrEmpty(row.GetAttribute(columnName)))
+                                    continue;
+                                }
+                                foreach (XmlNode rowNode in rowsElement.ChildNodes)
+                                {
+                                    XmlElement row = rowNode as XmlElement;
+                                    if (row == null || !string.IsNullOrEmpty(row.GetAttribute(columnName)))
                                     {
                                         continue;
                                     }
