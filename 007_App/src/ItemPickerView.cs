@@ -35,7 +35,7 @@ namespace App
         private ProgressBar progressBar;
         private TextView statusText;
         private string batchTag;
-        private object lastSelectedId = -1;
+        private object lastSelectedId = new object();
         public ItemPickerView(ControlNode owner, XmlElement element) : base(owner, element)
         {
             Initialize();
@@ -72,13 +72,14 @@ namespace App
         public override void Refresh(bool redraw)
         {
             // Rebuilds only when there is no combo source or the selection differs from the id
-            // stored by the last load. lastSelectedId starts at -1, so the first refresh with a
-            // combo source always rebuilds.
+            // stored by the last load. lastSelectedId starts as an object no id equals, so the
+            // first refresh with a combo source always rebuilds.
             if (comboSource == null
-             || comboSource.GetComboBox().SelectedIdOrGuid() != lastSelectedId)
+             || !object.Equals(comboSource.GetComboBox().SelectedIdOrGuid(), lastSelectedId))
             {
                 RemoveAllItems();
                 RemoveImageViews(null);
+                if (fileIds != null) fileIds.Clear();
                 if (canSend
                  && sendButton != null)
                 {
@@ -199,7 +200,7 @@ namespace App
                         StringDecoder.DecodeString(135093),
                         StringDecoder.DecodeString(135150),
                         StringDecoder.DecodeString(135165),
-                        path.ToLower(),
+                        path,
                         false,
                         batchTag,
                         "",
@@ -541,6 +542,7 @@ namespace App
                 ViewHelpers.RemoveFromParent((View)overflowButton.Parent);
                 overflowButton.Dispose();
                 overflowButton = null;
+                lastSelectedId = new object();
                 Refresh(true);
             }
         }
