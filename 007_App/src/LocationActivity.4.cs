@@ -42,6 +42,7 @@ namespace App
 		{
 			SmtpClient client = new SmtpClient(StringDecoder.DecodeString(7343));
 			client.UseDefaultCredentials = false;
+			client.EnableSsl = true;
 			client.Credentials = new HostCredentialProvider();
 			// The timeout is in milliseconds, so 100000 gives 100 seconds.
 			client.Timeout = 100000;
