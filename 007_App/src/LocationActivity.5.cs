@@ -454,9 +454,12 @@ namespace App
 			{
 				(this as XmlDocumentActivity).HandlerContext.ResetSession();
 				ConfiguredApplication.Instance.Store.PurgeExpiredRecords();
-				// Assumes the multiplicity handlers exist here, which the Tier5 check above does
-				// not guarantee.
-				ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Reset();
+				// The multiplicity handlers may be absent here, since the Tier5 check above lets
+				// that case through.
+				if (ConfiguredApplication.theApp.MultiplicityHandler != null && ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler != null)
+				{
+					ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.Reset();
+				}
 			}
 			this.Proceed();
 		}
