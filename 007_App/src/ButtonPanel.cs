@@ -670,7 +670,7 @@ namespace App
 
         public void RefreshFromSession()
         {
-            if (ConfiguredApplication.theApp.Callback.Value != null)
+            if (ConfiguredApplication.theApp.Callback?.Value != null)
             {
                 FormXmlProcessor processor = (FormXmlProcessor)ConfiguredApplication.theApp.Callback.Value;
                 // This relies on _ButtonPressed still holding the index from the click that

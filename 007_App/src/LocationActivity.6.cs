@@ -277,7 +277,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 		{
 		ViewHelpers.LogInfo(StringDecoder.DecodeString(147955) + nIndex.ToString() + StringDecoder.DecodeString(148016) + nRow.ToString());
 		// we have to do it from the form level because the form maintains the state of things...
-		FormXmlProcessor callerArgs = ConfiguredApplication.theApp.Callback.Value as FormXmlProcessor;
+		FormXmlProcessor callerArgs = ConfiguredApplication.theApp.Callback?.Value as FormXmlProcessor;
 		if (callerArgs != null)
 			{
 			string keyName = OptionGroupControl.GetColumnName(group.Element, nIndex);
