@@ -137,8 +137,8 @@ namespace App {
 					foreach (System.Xml.XmlElement element in this.ConfigSource.GetNodes (StringDecoder.DecodeString (148359))) {
 						string templatetype = XmlHelper.ReadAttribute (element, StringDecoder.DecodeString (6761), (string)null);
 						// The counter advances only for elements with a template type, keeping it
-						// aligned with the rows added; an unrecognised non-empty type still
-						// advances it without adding a row, which would shift later indexes.
+						// aligned with the rows added; an unrecognised non-empty type neither
+						// adds a row nor advances it.
 						if (string.IsNullOrEmpty (templatetype)==false) {
 							string labelText = "";
 							bool hasPending = false;
@@ -223,6 +223,8 @@ namespace App {
 								} else {
 									this.Results [i].SetLabel (labelText, (!(index==-1)));
 								}
+							} else {
+								continue;
 							}
 							i++;
 						}
