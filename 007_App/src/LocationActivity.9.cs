@@ -121,7 +121,7 @@ namespace App
 											if (!element.HasAttribute("value"))
 											{
 												decimal amount = (decimal)row.GetSelectedIndex(0) * rate;
-												element.SetAttribute("value", (amount / 100).ToString("D0"));
+												element.SetAttribute("value", (amount / 100).ToString("F0"));
 											}
 											else
 											{
@@ -154,7 +154,7 @@ namespace App
 							{
 								if (key.StartsWith("total_pennies_"))
 								{
-									string listText = key.Split('_')[1];
+									string listText = key.Substring("total_pennies_".Length);
 									int listId = -1;
 									if (int.TryParse(listText, out listId))
 									{
@@ -216,7 +216,7 @@ namespace App
 											}
 											price /= 100;
 
-											element.SetAttribute("value", price.ToString("D0"));
+											element.SetAttribute("value", price.ToString("F0"));
 
 											total += price;
 											var appendedRow = root.AppendChild(element);
