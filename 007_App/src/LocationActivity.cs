@@ -417,9 +417,12 @@ namespace App
 				{
 					element.SetAttribute(StringDecoder.DecodeString(124042), icon);
 				}
-				// AddButtonElement is called on node even when the check above left it null, so a
-				// page with no sections or a tabbed screen reaches this call with no node.
-				requestHandle = node.AddButtonElement(element, handler, tag, switchState);
+				// AddButtonElement is called only when the check above produced a node, so a
+				// page with no sections or a tabbed screen adds no button.
+				if (node != null)
+				{
+					requestHandle = node.AddButtonElement(element, handler, tag, switchState);
+				}
 			}
 		}
 
