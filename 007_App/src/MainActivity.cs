@@ -181,7 +181,7 @@ namespace App
                             // Writing into the old one would add to its length and inflate len.
                             memory = new MemoryStream();
 
-                            quality -= reductionStep;
+                            quality = Math.Max(quality - reductionStep, lowestQuality);
                             compress = bmp.Compress(CompressFormat.Jpeg, quality, memory);
 
                             len = (int)(memory.Length / 1024);
