@@ -121,7 +121,7 @@ namespace App
                 title = processor.ExpandTemplate(title, null, this.Context, null);
                 message = processor.ExpandTemplate(message, null, this.Context, null);
             }
-            else
+            else if (this.Binding != null)
             {
                 System.Collections.Hashtable values = new System.Collections.Hashtable();
                 // SourceId is parsed through its string form, so it must print as an integer or
