@@ -232,7 +232,7 @@ namespace App
 											{
 												text += ";";
 											}
-											text += valueNode.Value;
+											text += valueNode.InnerText;
 										}
 										return text;
 									}
