@@ -610,24 +610,17 @@ namespace App
             for (int i = 0; i < containerCollection.Count; i++)
             {
                 int k = containerCollection[i].Entries.Count;
-                Collection<Object> removeRecords = new Collection<object>();
 
-                // Entries are removed by value, not by position. If a removed entry equals an
-                // earlier entry that is kept, Remove deletes the first match, which is the wrong
-                // one.
+                // Entries are removed by position, from the last index down, so the indices of
+                // entries not yet visited stay valid.
                 for (int j = 0; j < k; j++)
                 {
                     int z = k - j - 1;
 
                     if (includeColumnsOld.IndexOf(z) == -1)
                     {
-                        removeRecords.Add(containerCollection[i].Entries[z]);
+                        containerCollection[i].Entries.RemoveAt(z);
                     }
-                }
-
-                foreach(Object obj in removeRecords)
-                {
-                    containerCollection[i].Entries.Remove(obj);
                 }
             }
 
