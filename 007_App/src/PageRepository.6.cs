@@ -275,7 +275,7 @@ namespace App
             // above are handed back unchanged.
             if (!replaceEscapes)
                 return result;
-            return result.Replace("\\u", escapeReplacement);
+            return (result ?? "").Replace("\\u", escapeReplacement);
         }
 
         /// <summary>
