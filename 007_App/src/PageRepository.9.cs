@@ -206,9 +206,12 @@ namespace App
         private void RestoreFile(string folder, FileEntry entry)
         {
             string text1 = folder + System.IO.Path.DirectorySeparatorChar.ToString() + entry.FileName;
-            // The whole path, folder included, is lower-cased before the existence check, so it
-            // only matches on disk when the folder and file are stored in lower case.
-            text1 = text1.ToLower();
+            // The whole path, folder included, is lower-cased only when the path as given does not
+            // exist on disk.
+            if (!System.IO.File.Exists(text1))
+            {
+                text1 = text1.ToLower();
+            }
             if (System.IO.File.Exists(text1))
             {
                 // The file name is split on '$' and needs more than five parts; index 0 is never
