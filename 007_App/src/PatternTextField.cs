@@ -18,7 +18,7 @@ namespace App
 		{
 			TextBox textBox = (TextBox)MainView;
 			ViewHelpers.BindFocusChange(textBox, new EventHandler<View.FocusChangeEventArgs>(OnFocusChanged));
-			textBox.InputType = InputTypes.TextVariationEmailAddress;
+			textBox.InputType = InputTypes.ClassText | InputTypes.TextVariationEmailAddress;
 			ViewHelpers.ApplyTextBoxHint(this, textBox);
 		}
 
