@@ -44,10 +44,11 @@ namespace App {
             items = new Collection<ItemGroup>();
             LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             SetVerticalSpacing(0);
+            columns = new Collection<ProgressLimit>();
         }
 
         public void ClearItems() {
-            items = null;
+            items = new Collection<ItemGroup>();
             Adapter = null;
         }
 
@@ -360,6 +361,7 @@ namespace App {
             // Columns are cleared first so that reloading replaces the layout instead of appending
             // to it.
             this.columns.Clear();
+            ItemHeight = baseItemHeight;
             this.LoadColumns(nodes);
         }
     }
