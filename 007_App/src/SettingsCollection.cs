@@ -43,7 +43,7 @@ namespace App
 			{
 				while (enumerator.MoveNext())
 				{
-					string setting = enumerator.Current.ReadAttribute(parameterName);
+					string setting = enumerator.Current == null ? null : enumerator.Current.ReadAttribute(parameterName);
 					if (!string.IsNullOrEmpty(setting) && "" != setting)
 					{
 						return true;
@@ -65,7 +65,7 @@ namespace App
 				{
 					while (enumerator.MoveNext())
 					{
-						string setting = enumerator.Current.ReadAttribute("workforce:IwExtra2");
+						string setting = enumerator.Current == null ? null : enumerator.Current.ReadAttribute("workforce:IwExtra2");
 						if (!string.IsNullOrEmpty(setting))
 						{
 							return setting;
