@@ -35,7 +35,9 @@ namespace App
 		/// </summary>
 		public string ReadAttribute(string parameterName)
 		{
-			XmlAttribute attribute = base.SelectSingleNode("workforce:IntelliWorker/workforce:IwParameters/workforce:" + parameterName) as XmlAttribute;
+			XmlNamespaceManager namespaces = new XmlNamespaceManager(base.NameTable);
+			namespaces.AddNamespace("workforce", base.DocumentElement.GetNamespaceOfPrefix("workforce"));
+			XmlAttribute attribute = base.SelectSingleNode("workforce:IntelliWorker/workforce:IwParameters/@" + parameterName, namespaces) as XmlAttribute;
 			if (attribute == null)
 			{
 				return null;
