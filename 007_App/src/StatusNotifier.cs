@@ -175,9 +175,9 @@ namespace App {
         if (manager!=null) {
           notification=new Notification(2131099771,message.ToString());
           Intent intent=new Intent(context,Java.Lang.Class.FromType(context.GetType()));
-          // NoCreate returns null when no matching pending intent exists, and the notification is
-          // then posted without a tap target.
-          Android.App.PendingIntent pendingIntent=Android.App.PendingIntent.GetActivity(context,0,intent,PendingIntentFlags.NoCreate|PendingIntentFlags.Immutable);
+          // UpdateCurrent creates the pending intent or reuses an existing one, so the notification
+          // always has a tap target.
+          Android.App.PendingIntent pendingIntent=Android.App.PendingIntent.GetActivity(context,0,intent,PendingIntentFlags.UpdateCurrent|PendingIntentFlags.Immutable);
           notification.Defaults|=NotificationDefaults.All;
           notification.Flags|=NotificationFlags.AutoCancel;
           notification.SetLatestEventInfo(context,StringDecoder.DecodeString(129112)+ConfiguredApplication.Instance.LocalizedTitle+StringDecoder.DecodeString(66379),message.ToString(),pendingIntent);

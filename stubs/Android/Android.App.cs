@@ -570,7 +570,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        NoCreate = 0x20000000,
+        UpdateCurrent = 0x8000000,
         Immutable = 0x4000000,
     }
 
@@ -583,10 +583,9 @@ namespace Android.App
             this.intent = intent;
         }
 
-        /// <summary>NoCreate asks only for one that exists already; the stand-in keeps none, so that gives null, as on Android.</summary>
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
         {
-            return (flags & PendingIntentFlags.NoCreate) != 0 ? null : new PendingIntent(intent);
+            return new PendingIntent(intent);
         }
     }
 }
