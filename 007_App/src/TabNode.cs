@@ -290,7 +290,7 @@ namespace App
 
 			// An oversized widget shrinks to its space unless keepWidgetWidth is set; stretching
 			// applies only to a widget that already fits.
-			if (widget.Width > availableWidth)
+			if (widget.Width > widgetSpace)
 			{
 				if (!keepWidgetWidth)
 				{
