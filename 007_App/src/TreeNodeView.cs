@@ -44,15 +44,15 @@ namespace App
 				this.expandable = true;
 				this.expanded = false;
 				// Starts expanded when the caller asks for it, or when the flag attribute is off
-				// and there are children. Otherwise the section is treated as not expandable at
-				// all, even though the expander image is still created.
+				// and there are children. Otherwise the section starts collapsed and can still
+				// be expanded.
 				if (startExpanded || !XmlHelper.GetBoolAttribute(element, StringDecoder.DecodeString(108560), false) && childCount > 0)
 				{
 					this.expanded = true;
 				}
 				else
 				{
-					this.expandable = false;
+					this.expandable = true;
 					this.expanded = false;
 				}
 				this.expanderImage = new ImageView(Activity);
@@ -385,10 +385,14 @@ namespace App
 		{
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), StringDecoder.DecodeString(107933));
 			int index = Root.Parent.Children.IndexOf(Root);
-			// At index 0 this becomes -1, and the indexer below would throw.
+			// At index 0 there is no previous sibling, so nothing is copied.
 			int previousIndex = index - 1;
 			string name = Item.Name;
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(3232), string.Format(StringDecoder.DecodeString(107962), index, previousIndex, name));
+			if (previousIndex < 0)
+			{
+				return;
+			}
 			foreach (ControlNode node in Root.Parent.Children[previousIndex].Children)
 			{
 				if (node.Name != name)
