@@ -303,7 +303,7 @@ namespace App
                 // is integer-only.
                 if (showPrompt)
                 {
-                    ((Android.Widget.TextView)sender).InputType = Android.Text.InputTypes.NumberFlagDecimal;
+                    ((Android.Widget.TextView)sender).InputType = Android.Text.InputTypes.ClassNumber | Android.Text.InputTypes.NumberFlagDecimal;
                     return;
                 }
 
@@ -597,9 +597,8 @@ namespace App
                 }
             }
 
-            // Parsing uses the current culture, not the culture argument, so the normalised text
-            // must suit the current culture to succeed.
-            if (double.TryParse(text, out value))
+            // Parsing uses the culture argument, which the normalised text was adjusted to suit.
+            if (double.TryParse(text, global::System.Globalization.NumberStyles.Float | global::System.Globalization.NumberStyles.AllowThousands, culture, out value))
             {
                 return true;
             }
