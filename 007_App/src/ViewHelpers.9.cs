@@ -50,7 +50,7 @@ namespace App
 
                 // Parsing uses the replaced string, so a failure logs the text as it looked after
                 // the separator change.
-                bool isNumber = float.TryParse(strVal, out retVal);
+                bool isNumber = float.TryParse(strVal, System.Globalization.NumberStyles.Float | System.Globalization.NumberStyles.AllowThousands, ci, out retVal);
 
                 if (isNumber)
                 {
@@ -92,7 +92,7 @@ namespace App
                     }
                 }
 
-                bool isNumber = decimal.TryParse(strVal, out retVal);
+                bool isNumber = decimal.TryParse(strVal, System.Globalization.NumberStyles.Number, ci, out retVal);
 
                 if (isNumber)
                 {
@@ -211,7 +211,7 @@ namespace App
 
                             if (innerStyleExists)
                             {
-                                var innerSubText = GetViewText(sender).Substring(start, end - start);
+                                var innerSubText = GetViewText(sender).Substring(nextSpanTransitionPosition, nextTransitionPosition - nextSpanTransitionPosition);
                                 subText = subText.Replace(innerSubText,
                                     String.Format("<{0}>{1}</{0}>", nextFormatStyle, innerSubText));
                             }
