@@ -830,7 +830,7 @@ namespace App
 										{
 											try
 											{
-												using (ParcelFileDescriptor stream = ContentResolver.OpenFileDescriptor(Android.Net.Uri.Parse(sResult), "rw"))
+												using (ParcelFileDescriptor stream = ContentResolver.OpenFileDescriptor(Android.Net.Uri.Parse(sResult), "r"))
 												{
 													Java.IO.FileDescriptor fd = stream.FileDescriptor;
 
@@ -1035,9 +1035,9 @@ namespace App
 						return false;
 					}
 				}
-				ConfiguredApplication.Instance.Store.SetValue(sKey, HandlerContext.WorkingDocument.OuterXml);
 				if (ConfiguredApplication.Instance.Store.ImportDocument(HandlerContext.ContextId, HandlerContext.WorkingDocument.OuterXml, sSource))
 				{
+					ConfiguredApplication.Instance.Store.SetValue(sKey, HandlerContext.WorkingDocument.OuterXml);
 					// For "a:b" the part after the first colon is used as the name; without a
 					// colon the whole source is used.
 					string[] asParts = sSource.Split(':');
