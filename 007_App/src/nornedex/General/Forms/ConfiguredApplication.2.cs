@@ -408,6 +408,8 @@ namespace nornedex.General.Forms {
                 for (int i = 0; i < fileNames.Length && i < 100; i++) {
                     fileName = fileNames[fileNames.Length - 1 - i];
                     string temp = SendFileEmail(server, userName, password, fileName, false, managerUniqueKey, "", "", 0, "");
+                    if (!String.IsNullOrEmpty(temp))
+                        throw new Exception(temp);
                 }
                 ShowMessage(Instance.GetResourceString(2131427455));
             }
