@@ -172,13 +172,13 @@ namespace nornedex.General.Forms
 			// and resize steps below act on the screen being returned to, not on the disposed
 			// sub-screen.
 			activeForm = previousForm;
-			activeForm.Refresh();
+			activeForm?.Refresh();
 			activity.IsActive = false;
 			activity.Dispose();
 			// Stage3 and Stage4 results return early, so OnResize is not called for them.
 			if (result != null && (result.Kind == ScoringStage.Stage3 || result.Kind == ScoringStage.Stage4))
 			{
-				activeForm.ShowStartupWarnings(null, null);
+				activeForm?.ShowStartupWarnings(null, null);
 				return result;
 			}
 			// A Stage7 result shows its value in a message box before the resize.
@@ -186,7 +186,7 @@ namespace nornedex.General.Forms
 			{
 				DialogHandle handle = ShowMessage(StringDecoder.DecodeString(4987) + result.Value.ToString());
 			}
-			activeForm.OnResize();
+			activeForm?.OnResize();
 			return result;
 		}
 
