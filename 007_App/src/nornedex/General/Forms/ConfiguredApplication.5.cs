@@ -354,11 +354,11 @@ namespace nornedex.General.Forms
             {
                 if (resourceMap[collectionName] != null)
                     resourceMap.Remove(collectionName);
-
-                // Writing an empty string marks the entry as cleared; LoadSessionTable treats
-                // empty as not stored. This only happens once the map has been created.
-                Store.SetValue("COLLECTION_" + collectionName, "");
             }
+
+            // Writing an empty string marks the entry as cleared; LoadSessionTable treats
+            // empty as not stored.
+            Store.SetValue("COLLECTION_" + collectionName, "");
         }
         /// <summary>
         /// Convenience procedure for loading objects stored using a dynamically defined XML structure.
@@ -438,6 +438,7 @@ namespace nornedex.General.Forms
                     }
                 }
 
+                this.resourceMap[collectionName] = newCollection;
                 return newCollection;
             }
             else
