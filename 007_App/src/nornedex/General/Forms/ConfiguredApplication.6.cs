@@ -135,7 +135,7 @@ namespace nornedex.General.Forms
 								// checked again. MoveTo throws if the lowercase name already
 								// exists.
 								if (fileInfo.Exists) {
-									fileInfo.MoveTo (filePath.ToLower ());
+									fileInfo.MoveTo (Path.Combine (fileInfo.DirectoryName, fileInfo.Name.ToLower ()));
 								}
 							}
 						}
