@@ -208,7 +208,7 @@ public class LayeredAnnotationCache
       {
         return null;
       }
-      String dripId = deliveryReportId.Value;
+      String dripId = deliveryReportId.InnerText;
       // The Guid constructor throws if the stored id is not in a Guid format.
       XmlDocument deliveryRes = ConfiguredApplication.Instance.Store.LoadDocument(new Guid(dripId));
       // The override is only used when the datastore returned no document for this id. A stored
@@ -355,7 +355,7 @@ public class LayeredAnnotationCache
 
       if (deliveryChecklistResult != null)
       {
-        foreach (XmlElement oldLayerItem in deliveryChecklistResult.SelectNodes("*/Layer/Item"))
+        foreach (XmlElement oldLayerItem in deliveryChecklistResult.SelectNodes("Layer/Item"))
         {
           // Items without an annotationId are never copied.
           Int32 annotationId = oldLayerItem.IntegerAttribute("annotationId", -1);
@@ -778,9 +778,9 @@ public class LayeredAnnotationCache
             // Convert this VAT ID into a rate.  If we cannot convert, zero rate is applied
             String att_vat_value = oneItem.XmlAttributeValue(XmlConstants.TAG_BACK_SLASH_VAT, XmlConstants.EMPTY);
             Int32 vatConst = -1;
-            // Only the VAT_ID_NONE value changes the id, to charges.Limit. Every other value keeps
+            // Only the VAT_ID_STANDARD value changes the id, to charges.Limit. Every other value keeps
             // -1, which VATRateFromListEntryId turns into a zero rate.
-            if (att_vat_value == XmlConstants.VAT_ID_NONE)
+            if (att_vat_value == XmlConstants.VAT_ID_STANDARD)
             {
               vatConst = charges.Limit;
             }

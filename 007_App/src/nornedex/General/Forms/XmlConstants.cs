@@ -37,7 +37,7 @@ namespace nornedex.General.Forms
     public const string TAG_AMOUNT = "amount";
     public const string TAG_BACK_SLASH_VAT = "vat";
 
-    public const string VAT_ID_NONE = "none";
+    public const string VAT_ID_STANDARD = "standard";
     public const string NULL_GUID = "00000000-0000-0000-0000-000000000000";
     public const string TRUE = "yes";
     public const string DECIMAL_ZERO = "0";
