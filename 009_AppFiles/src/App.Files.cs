@@ -85,10 +85,11 @@ namespace App.Files
                 if (extension == "apk")
                 {
                     var apkLog = Android.Util.Log.Info("AppSettings", "Handling APK");
-                    // The APK branch builds a new intent. It sets no MIME type and grants no read
-                    // permission, and it drops the ClearTop flag set above.
-                    Android.Net.Uri packageUri = Android.Net.Uri.Parse("package:" + contentUri.ToString());
-                    intent = new Intent("android.intent.action.VIEW", packageUri);
+                    // The APK branch sets the package-archive type on the content URI and grants
+                    // read permission on it, keeping the ClearTop flag set above.
+                    Android.Net.Uri packageUri = contentUri;
+                    intent.SetDataAndType(packageUri, "application/vnd.android.package-archive");
+                    intent.AddFlags(ActivityFlags.GrantReadUriPermission);
                     var packageLog = Android.Util.Log.Info("AppSettings", "Android package is" + packageUri.ToString());
                     var packageIntent = intent.SetPackage("com.android.packageinstaller");
                 }

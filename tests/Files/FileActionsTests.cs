@@ -32,7 +32,7 @@ namespace Tests.Files
         [Theory]
         [InlineData("report.csv", "text/csv", "content://nornedex.android.lighttpd.provider/report.csv", "text/csv", null, ActivityFlags.ClearTop | ActivityFlags.GrantReadUriPermission)]
         [InlineData("report.dat", null, "content://nornedex.android.lighttpd.provider/report.dat", null, null, ActivityFlags.ClearTop)]
-        [InlineData("update.apk", null, "package:content://nornedex.android.lighttpd.provider/update.apk", null, "com.android.packageinstaller", (ActivityFlags)0)]
+        [InlineData("update.apk", null, "content://nornedex.android.lighttpd.provider/update.apk", "application/vnd.android.package-archive", "com.android.packageinstaller", ActivityFlags.ClearTop | ActivityFlags.GrantReadUriPermission)]
         public void ShareFileOpensAFileThroughTheProvider(string name, string mimeType, string data, string type, string package, ActivityFlags flags)
         {
             string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, name);
