@@ -6,8 +6,7 @@ namespace App.Files
 	public partial class NativeRegistry
 	{
 		/// <summary>
-		/// Flag values for the access mask passed to RegOpenKeyEx and RegCreateKeyEx; every call in
-		/// this class passes None.
+		/// Flag values for the access mask passed to RegOpenKeyEx and RegCreateKeyEx.
 		/// </summary>
 		public enum RegistryRights : uint
 		{
@@ -84,7 +83,7 @@ namespace App.Files
 				ret_val = RegOpenKeyEx(	HKeyCurrentUser,
 																subKey,
 																0,
-																RegistryRights.None,
+																RegistryRights.SetValue,
 																ref profile
 															);
 
@@ -127,7 +126,7 @@ namespace App.Files
 				Int32 ret_val	= RegOpenKeyEx(	HKeyCurrentUser,
 																	subKey,
 																	0,
-																	RegistryRights.None,
+																	RegistryRights.SetValue,
 																	ref profile
 																);
 
@@ -167,7 +166,7 @@ namespace App.Files
 				Int32 ret_val	= RegOpenKeyEx(	rootKey,
 																	subKey,
 																	0,
-																	RegistryRights.None,
+																	RegistryRights.QueryValue,
 																	ref profile
 																);
 
@@ -244,7 +243,7 @@ namespace App.Files
 				Int32 ret_val	= RegOpenKeyEx(	HKeyCurrentUser,
 																	subKey,
 																	0,
-																	RegistryRights.None,
+																	RegistryRights.QueryValue,
 																	ref profile
 																);
 
@@ -303,7 +302,7 @@ namespace App.Files
 				Int32 ret_val	= RegOpenKeyEx(	HKeyCurrentUser,
 																	subKey,
 																	0,
-																	RegistryRights.None,
+																	RegistryRights.SetValue,
 																	ref profile
 																);
 
