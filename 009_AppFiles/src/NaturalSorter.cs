@@ -13,9 +13,9 @@ namespace App.Files
             {
                 try
                 {
-                    // A piece that parses as an integer is boxed as an int so it compares by
+                    // A piece that parses as an integer is boxed as a BigInteger so it compares by
                     // value, e.g. 9 before 10. Any other piece stays text.
-                    return (object)int.Parse(chunk);
+                    return (object)System.Numerics.BigInteger.Parse(chunk);
                 }
                 catch
                 {
