@@ -182,14 +182,13 @@ public class Misc
 					int nameInd = nextFile.IndexOf(fileNameWithoutExt);
 					// Skips the base name plus one separator character, leaving the stamp and
 					// extension.
-					String fileNameOnly = nextFile.Substring(nameInd + fileNameWithoutExt.Length + 1);
+					String fileNameOnly = nextFile.Substring(Math.Min(nextFile.Length, nameInd + fileNameWithoutExt.Length + 1));
 					int dotSepatatorInd = fileNameOnly.LastIndexOf(StringTable.GetString(1002));
-					String ext = fileNameOnly.Substring(0, dotSepatatorInd);
+					String ext = dotSepatatorInd == -1 ? "" : fileNameOnly.Substring(0, dotSepatatorInd);
 					DateTime fileDate;
 					// Reads fixed positions: four digits of year, two of month, two of day, one
-					// skipped separator, then hour and minute; a shorter stamp throws
-					// ArgumentOutOfRangeException here.
-					if (DateTime.TryParse(ext.Substring(0, 4) + StringTable.GetString(2304) + ext.Substring(4, 2) + StringTable.GetString(2304) + ext.Substring(6, 2) + StringTable.GetString(2307) + ext.Substring(9, 2) + StringTable.GetString(2310) + ext.Substring(11, 2), out fileDate))
+					// skipped separator, then hour and minute; a shorter stamp is skipped.
+					if (ext.Length >= 13 && DateTime.TryParse(ext.Substring(0, 4) + StringTable.GetString(2304) + ext.Substring(4, 2) + StringTable.GetString(2304) + ext.Substring(6, 2) + StringTable.GetString(2307) + ext.Substring(9, 2) + StringTable.GetString(2310) + ext.Substring(11, 2), out fileDate))
 					{
 						// Files whose stamp does not parse are never deleted.
 						if ((DateTime.Now - fileDate).TotalSeconds > secondsToDelete)
@@ -529,7 +528,7 @@ public class Misc
 			r += strChars[pos + sepLen] - strChars[pos];
 		}
 
-		if (l == r)
+		if (l == r && strLen - sepLen >= lStart)
 		{
 			if (str.Substring(strLen - sepLen, sepLen) == separator)
 			{
