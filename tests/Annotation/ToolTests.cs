@@ -120,6 +120,55 @@ namespace Tests.Annotation
         }
 
         [Fact]
+        public void A_reloaded_stroke_or_measure_is_saved_as_it_was_read()
+        {
+            foreach ((IMapTool tool, string xml) in new (IMapTool, string)[]
+            {
+                // A stroke kept at twice the scale, then each measure with its answer.
+                (new DrawingOverlay(), "<Option Class=\"Signatures\"><Stroke paintColor=\"-16777216\" paintWidth=\"5\" paintOriginalScale=\"2\"><Point Left=\"200\" Top=\"320\" /><Point Left=\"300\" Top=\"340\" /></Stroke></Option>"),
+                (new SingleMeasureTool(), "<Option Class=\"circle_center\"><circle_center Left=\"700\" Top=\"800\"><radius_msg>250 m</radius_msg></circle_center></Option>"),
+                (new MultiMeasureTool(), "<Option Class=\"mark_corner\"><mark_startpoint Left=\"10\" Top=\"20\"><od_msg>12 m</od_msg></mark_startpoint></Option>"),
+            })
+            {
+                WithTool(tool, Settings(true), new List<string>());
+                XmlElement stored = Saved();
+                stored.InnerXml = xml;
+                tool.ReadXml((XmlElement)stored.FirstChild);
+
+                XmlElement saved = Saved();
+                tool.WriteXml(saved, 1);
+                Assert.Equal(xml, saved.InnerXml);
+            }
+        }
+
+        [Fact]
+        public void Clear_drops_the_answers_of_the_measures_it_clears()
+        {
+            foreach (IMapTool tool in new IMapTool[] { new SingleMeasureTool(), new MultiMeasureTool() })
+            {
+                TouchableImageView view = WithTool(tool, Settings(true), new List<string>());
+                view.MetresPerPixel = 1;
+                // The hint, the start (or centre), then a corner (or end) point.
+                Screen.Tap(view, 300, 300);
+                Screen.Tap(view, 100, 100);
+                Screen.Tap(view, 100, 150);
+                XmlDocument answer = new XmlDocument();
+                answer.LoadXml("<message>50 m</message>");
+                view.SetPopupResultForOptionExtender(answer);
+
+                TapClear(view);
+                Screen.Tap(view, 300, 300);
+                Screen.Tap(view, 100, 100);
+                Screen.Tap(view, 100, 150);
+
+                Assert.False(tool.HasPendingMeasure());
+                XmlElement saved = Saved();
+                tool.WriteXml(saved, 1);
+                Assert.DoesNotContain("50 m", saved.InnerXml);
+            }
+        }
+
+        [Fact]
         public void Undo_drops_the_corners_last_first_then_the_start_point_clear_drops_all_and_done_leaves_the_tool()
         {
             List<string> dialogs = new List<string>();

@@ -48,5 +48,16 @@ namespace Tests.App
             Assert.NotNull(first.Background);
             Assert.Null(second.Background);
         }
+
+        [Fact]
+        public void A_grid_takes_columns_and_has_no_height_once_its_items_are_cleared()
+        {
+            PageGrid grid = ViewHelpers.CreateIndexedPicker(new LocationTabActivity(), 2, null);
+            grid.AddColumn("text", "20%", "");
+            ((CheckableGridView)grid).ClearItems();
+
+            Assert.Single(grid.Columns);
+            Assert.Equal(0, grid.TotalHeight);
+        }
     }
 }

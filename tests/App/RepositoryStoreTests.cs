@@ -20,13 +20,14 @@ namespace Tests.App
     {
         private readonly string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".db");
         private readonly SqliteConnection connection;
+        private readonly SqliteStore store;
         private readonly PageRepository repository;
 
         public RepositoryStoreTests()
         {
             connection = new SqliteConnection("Data Source=" + path);
             connection.Open();
-            SqliteStore store = (SqliteStore)RuntimeHelpers.GetUninitializedObject(typeof(SqliteStore));
+            store = (SqliteStore)RuntimeHelpers.GetUninitializedObject(typeof(SqliteStore));
             typeof(SqliteStore).GetField("connection", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(store, connection);
             typeof(SqliteStore).GetMethod("SetUpSchema", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(store, null);
             repository = (PageRepository)RuntimeHelpers.GetUninitializedObject(typeof(PageRepository));
@@ -76,6 +77,48 @@ namespace Tests.App
             Assert.Equal(-1, record.AuditWorkListingId);
             Assert.Equal(Guid.Empty, record.SecondaryKey);
             Assert.Equal("", record.Description);
+        }
+
+        [Fact]
+        public void A_set_alone_is_moved_under_its_new_parent()
+        {
+            Run("CREATE TABLE edtSet (SetID INTEGER, ParentSetID INTEGER)");
+            Run("INSERT INTO edtSet VALUES (1, 0), (2, 0)");
+
+            Assert.Equal(7, store.ResolveMapping(1, 7));
+            using (SqliteCommand command = new SqliteCommand("SELECT ParentSetID FROM edtSet WHERE SetID = 2", connection))
+            {
+                Assert.Equal(0L, command.ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void A_process_keeps_the_version_saved_last()
+        {
+            Run("CREATE TABLE viveprjvers (procid GUID, vertranid INT)");
+            Guid process = Guid.NewGuid();
+
+            store.SaveEntry(process, 1);
+            store.SaveEntry(process, 2);
+
+            Assert.Equal(2, store.GetValue(process));
+        }
+
+        [Fact]
+        public void The_replacement_paths_are_those_with_replacements_on()
+        {
+            Run("CREATE TABLE Compilations (compilation_id INTEGER, path TEXT, FtpSource INTEGER, enable_replacements INTEGER)");
+            Run("INSERT INTO Compilations VALUES (5, 'a', 1, 1), (5, 'b', 0, 0), (6, 'c', 0, 1)");
+
+            using (SqliteCommand command = store.BuildFilteredCommand(-8, true, false))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal("a", reader.GetString(0));
+                Assert.True(reader.Read());
+                Assert.Equal("c", reader.GetString(0));
+                Assert.False(reader.Read());
+            }
         }
 
         [Fact]

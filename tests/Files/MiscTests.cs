@@ -28,6 +28,7 @@ namespace Tests.Files
         [InlineData("a--b--c", "--", "a|b|c")]
         [InlineData("a,,b,", ",", "a||b")]
         [InlineData("ab", "abc", "ab")]
+        [InlineData("aaa", "aa", "|a")]
         public void SplitStringCutsAtEachSeparator(string text, string separator, string expected)
         {
             Assert.Equal(expected.Split('|'), Misc.SplitString(text, separator));

@@ -55,6 +55,15 @@ namespace Tests.Storage
         }
 
         [Fact]
+        public void StoredVersionIsTheVersionElementsText()
+        {
+            var record = new CacheItem(1) { Document = new XmlDocument() };
+            record.Document.LoadXml("<page><viveprjvers>5</viveprjvers></page>");
+
+            Assert.Equal(5, record.StoredVersion);
+        }
+
+        [Fact]
         public void StylePairsFillTheValues()
         {
             var values = new Dictionary<string, string> { { "fill", "red" } };
