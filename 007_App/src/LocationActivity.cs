@@ -14,7 +14,7 @@ using Transfers;
 
 namespace App
 {
-	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
+	[global::Android.App.ActivityAttribute(ConfigurationChanges = global::Android.Content.PM.ConfigChanges.Orientation | global::Android.Content.PM.ConfigChanges.ScreenSize | global::Android.Content.PM.ConfigChanges.KeyboardHidden | global::Android.Content.PM.ConfigChanges.Locale)]
 	public partial class LocationActivity : ActivityBase, global::Android.Locations.ILocationListener
 	{
 		protected XmlSettings ConfigSource;
@@ -417,9 +417,12 @@ namespace App
 				{
 					element.SetAttribute(StringDecoder.DecodeString(124042), icon);
 				}
-				// AddButtonElement is called on node even when the check above left it null, so a
-				// page with no sections or a tabbed screen reaches this call with no node.
-				requestHandle = node.AddButtonElement(element, handler, tag, switchState);
+				// AddButtonElement is called only when the check above produced a node, so a
+				// page with no sections or a tabbed screen adds no button.
+				if (node != null)
+				{
+					requestHandle = node.AddButtonElement(element, handler, tag, switchState);
+				}
 			}
 		}
 

@@ -14,7 +14,7 @@ using static Android.Graphics.Bitmap;
 namespace App
 {
     [Activity(
-        ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+        ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
     public class PageActivity : SettingsActivity
     {
         public PageActivity(string sessionId, string applicationName, string applicationId, XmlElement applicationXml,
@@ -181,7 +181,7 @@ namespace App
                             // Writing into the old one would add to its length and inflate len.
                             memory = new MemoryStream();
 
-                            quality -= reductionStep;
+                            quality = Math.Max(quality - reductionStep, lowestQuality);
                             compress = bmp.Compress(CompressFormat.Jpeg, quality, memory);
 
                             len = (int)(memory.Length / 1024);

@@ -32,7 +32,7 @@ namespace App
 	/// Orientation, keyboard and locale changes do not recreate the activity, so the form and its
 	/// unsaved entries stay in memory.
 	/// </summary>
-	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
+	[Activity(ConfigurationChanges = ConfigChanges.Orientation | ConfigChanges.ScreenSize | ConfigChanges.KeyboardHidden | ConfigChanges.Locale)]
 	[IntentFilter(new[] { "android.nfc.action.NDEF_DISCOVERED" }, Categories = new[] { "android.intent.category.DEFAULT" }, DataMimeType = "application/com.ralrania-software.fas")]
 	public abstract class XmlDocumentActivity : LocationActivity, IRefreshable, IValueSource, IResultDocument, IConditionSource
 	{
@@ -830,7 +830,7 @@ namespace App
 										{
 											try
 											{
-												using (ParcelFileDescriptor stream = ContentResolver.OpenFileDescriptor(Android.Net.Uri.Parse(sResult), "rw"))
+												using (ParcelFileDescriptor stream = ContentResolver.OpenFileDescriptor(Android.Net.Uri.Parse(sResult), "r"))
 												{
 													Java.IO.FileDescriptor fd = stream.FileDescriptor;
 
@@ -1035,9 +1035,9 @@ namespace App
 						return false;
 					}
 				}
-				ConfiguredApplication.Instance.Store.SetValue(sKey, HandlerContext.WorkingDocument.OuterXml);
 				if (ConfiguredApplication.Instance.Store.ImportDocument(HandlerContext.ContextId, HandlerContext.WorkingDocument.OuterXml, sSource))
 				{
+					ConfiguredApplication.Instance.Store.SetValue(sKey, HandlerContext.WorkingDocument.OuterXml);
 					// For "a:b" the part after the first colon is used as the name; without a
 					// colon the whole source is used.
 					string[] asParts = sSource.Split(':');
