@@ -48,7 +48,7 @@ namespace Annotation
 
         void ToggleVisible();
 
-        bool GetHasError();
+        bool GetInTapMode();
 
         bool GetIsPaused();
 

@@ -225,9 +225,9 @@ namespace Annotation
 		{
 			if (motionEvent.Action == Android.Views.MotionEventActions.Up)
 			{
-				if (!HasError)
+				if (!InTapMode)
 				{
-					ShowError(displayName);
+					ShowHint(displayName);
 				}
 				else if (!HasPattern)
 				{

@@ -11,7 +11,7 @@ namespace Annotation
 {
     /// <summary>
     /// Base of the map tools: the host view and its settings, the start point (Pattern), the pen, the toolbar
-    /// bitmaps and image buttons, and the state the view routes touches by. HasError is set once the hint has been
+    /// bitmaps and image buttons, and the state the view routes touches by. InTapMode is set once the hint has been
     /// shown, and taps then reach the tool; IsRunning is scribble mode, switched by the tool's first button, and
     /// IsPaused is set while the view's pen draws for the tool.
     /// </summary>
@@ -28,7 +28,7 @@ namespace Annotation
         protected FloatPoint Pattern { get; set; }
         protected bool IsRunning { get; private set; }
         protected bool IsPaused { get; private set; }
-        protected bool HasError { get; private set; }
+        protected bool InTapMode { get; private set; }
         protected bool HasExtender { get; private set; }
 
         /// <summary>The pen, black and 5 wide like the view's own until the settings say otherwise.</summary>
@@ -60,7 +60,7 @@ namespace Annotation
             SettingsElement = settings;
             m_editable = editable;
             HasPattern = false;
-            HasError = false;
+            InTapMode = false;
             IsRunning = false;
             IsPaused = false;
             LoadSettings(settings);
@@ -126,10 +126,10 @@ namespace Annotation
         }
 
         /// <summary>Shows the text and marks the hint as shown, so the following taps reach the tool.</summary>
-        protected void ShowError(string message)
+        protected void ShowHint(string message)
         {
             Toast.MakeText(HostView.Context, message, ToastLength.Short).Show();
-            HasError = true;
+            InTapMode = true;
         }
 
         /// <summary>
@@ -333,9 +333,9 @@ namespace Annotation
             m_isVisible = !m_isVisible;
         }
 
-        public bool GetHasError()
+        public bool GetInTapMode()
         {
-            return HasError;
+            return InTapMode;
         }
 
         public bool GetIsPaused()

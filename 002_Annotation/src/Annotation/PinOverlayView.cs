@@ -1233,18 +1233,18 @@ namespace Annotation
 
 		private void ShowHint()
 		{
-			ShowError(hintText);
+			ShowHint(hintText);
 		}
 
 		/// <summary>
-		/// On touch-up: while no error is showing, the hint is shown first. After that, a pin is
+		/// On touch-up: while not in tap mode, the hint is shown first. After that, a pin is
 		/// placed at the touch point only once an item has been selected.
 		/// </summary>
 		public bool HandleTouch(MotionEvent motionEvent, FloatPoint point)
 		{
 			if (motionEvent.Action == MotionEventActions.Up)
 			{
-				if (!HasError)
+				if (!InTapMode)
 				{
 					ShowHint();
 				}

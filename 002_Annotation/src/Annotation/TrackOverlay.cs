@@ -194,15 +194,15 @@ namespace Annotation {
             }
         }
 
-        void ShowFocusError() => ShowError(_nodeStyle);
+        void ShowFocusHint() => ShowHint(_nodeStyle);
 
         public bool HandleTouch(MotionEvent e, FloatPoint trueMouseDown) {
             if (e.Action == MotionEventActions.Up) {
 
-                // A tap only takes effect when HasError is set. Otherwise the focus error is shown
+                // A tap only takes effect when InTapMode is set. Otherwise the focus hint is shown
                 // and the tap is ignored.
-                if (!HasError) {
-                    ShowFocusError();
+                if (!InTapMode) {
+                    ShowFocusHint();
                 } else if (!HasPattern) {
                     Android.Widget.Toast.MakeText(HostView.Context, Strings.Get(5582), ToastLength.Short).Show();
                     HasPattern = true;

@@ -959,7 +959,7 @@ namespace nornedex.Android.UI {
 			if (m_currentOptionExtender == null) {
 				return m_inTapMode;
 			}
-			return m_currentOptionExtender.GetHasError();
+			return m_currentOptionExtender.GetInTapMode();
 		}
 
 		private bool NewRegimeInScribbleMode() {
