@@ -258,16 +258,15 @@ namespace App
             bool changed = false;
             foreach (ItemGroup group in listView.Items)
             {
-                bool hadMatch = group.HasMatch;
+                bool wasHidden = group.IsHidden;
                 bool matches = group.ContainsText(query);
                 if (matches)
                 {
                     matchCount++;
                 }
-                // A group counts as changed when its new match state equals its old one, because
-                // the old flag is compared against the negated result; any such group triggers a
-                // full adapter refresh and reload.
-                if (hadMatch != !matches)
+                // A group counts as changed when it was hidden and now matches, or was shown and
+                // now does not; any such group triggers a full adapter refresh and reload.
+                if (wasHidden != !matches)
                 {
                     changed = true;
                 }

@@ -178,9 +178,9 @@ namespace App
 			}
 			ItemGroup item = _GridView.Items[position];
 			LinearLayout convertedView = null;
-			// A matched item is rendered as an empty LinearLayout, which keeps its slot in the
-			// grid while hiding its content.
-			bool Hidden = item.HasMatch;
+			// An item the search hides is rendered as an empty LinearLayout, which keeps its slot
+			// in the grid while hiding its content.
+			bool Hidden = item.IsHidden;
 			if (Hidden)
 			{
 				convertedView = new LinearLayout((Activity)_GridView.Context); //keep space at edge

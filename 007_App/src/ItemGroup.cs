@@ -38,7 +38,7 @@ namespace App
 
         public Collection<View> Views;
         public Collection<TabNode> Items;
-        private bool mHasMatch = false;
+        private bool mIsHidden = false;
 
         public bool Enabled;
 
@@ -313,11 +313,11 @@ namespace App
             mAttributes.Add(lName, Misc.CombinePath(ConfiguredApplication.Instance.DataDirectory, nEntry.FileName));
         }
 
-        public bool HasMatch
+        public bool IsHidden
         {
             get
             {
-                return mHasMatch;
+                return mIsHidden;
             }
         }
 
@@ -338,9 +338,8 @@ namespace App
                 }
                 ctr++;
             }
-            // HasMatch is set to the opposite of the result, so after a successful search it reads
-            // false and after a failed one it reads true.
-            mHasMatch = !lRetVal;
+            // The group is hidden when the search finds nothing in it.
+            mIsHidden = !lRetVal;
             return lRetVal;
         }
         // HasWordInFieldValue
