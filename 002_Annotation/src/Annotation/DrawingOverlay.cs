@@ -147,9 +147,9 @@ namespace Annotation
                                 float[] pointsForDrawing1 = new float[2];
                                 // Each endpoint is mapped through the view's matrix, so stored
                                 // points stay in image coordinates and follow zoom and pan.
-                                matrix.MapPoints(pointsForDrawing1, new float[] { (float)last.X, (float)last.Y });
+                                matrix.MapPoints(pointsForDrawing1, new float[] { last.X, last.Y });
                                 float[] pointsForDrawing2 = new float[2];
-                                matrix.MapPoints(pointsForDrawing2, new float[] { (float)current.X, (float)current.Y });
+                                matrix.MapPoints(pointsForDrawing2, new float[] { current.X, current.Y });
                                 c.DrawLine(pointsForDrawing1[0], pointsForDrawing1[1], pointsForDrawing2[0], pointsForDrawing2[1], paint);
                                 // Consecutive points are joined, so n points give n-1 line
                                 // segments.

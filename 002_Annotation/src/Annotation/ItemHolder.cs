@@ -46,7 +46,7 @@ namespace Annotation
 		public static int DpToPixels(TabHost tabHost)
 		{
 			int e = TabPaddingDp;
-			float f = (float)e;
+			float f = e;
 			View v = tabHost;
 			Context ctx = v.Context;
 			Android.Content.Res.Resources rs = ctx.Resources;
@@ -72,7 +72,7 @@ namespace Annotation
 
 		public ItemHolder(Context context, ViewGroup parent)
 		{
-			this.host = ((Activity)context).LayoutInflater.Inflate((int)2131361876, parent, false) as TabHost;
+			this.host = ((Activity)context).LayoutInflater.Inflate(2131361876, parent, false) as TabHost;
 			FrameLayout frameLayout = new FrameLayout(context);
 			frameLayout.Id = 16908305;
 			// The top padding keeps the tab content below the tab strip.

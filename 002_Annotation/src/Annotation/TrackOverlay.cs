@@ -177,7 +177,7 @@ namespace Annotation {
             _coordinates = new Collection<FloatPoint>();
             _ratings = new Collection<XmlDocument>();
 
-            foreach (XmlElement xreg in ((XmlNode)el).SelectNodes(Strings.Get(4292))) {
+            foreach (XmlElement xreg in el.SelectNodes(Strings.Get(4292))) {
                 _coordinates.Add(ShapeXml.ReadPoint(xreg, 1));
                 // _hasPoints is set only when at least one point element is found. If none are
                 // found, it keeps whatever value it had before loading.

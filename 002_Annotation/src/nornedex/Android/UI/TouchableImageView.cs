@@ -631,7 +631,7 @@ namespace nornedex.Android.UI {
 					m_recordingPen = new ScribblePen(GetPenColour(m_jobModeJustSoWeCanCreatedThePenAfterWeveGotTheSettings, -1), GetPenWidth());
 				}
 				if (m_recordingPen != null) {
-					paint.SetARGB((int)m_recordingPen.Color.A, (int)m_recordingPen.Color.R, (int)m_recordingPen.Color.G, (int)m_recordingPen.Color.B);
+					paint.SetARGB(m_recordingPen.Color.A, m_recordingPen.Color.R, m_recordingPen.Color.G, m_recordingPen.Color.B);
 				}
 
 				InfoLog("Just about to do zoomable pen draw bmp = non-null?" + (m_zoomableScribblesBitmap != null).ToString());
@@ -687,7 +687,7 @@ namespace nornedex.Android.UI {
 			Paint paint = new Paint();
 			paint.Flags = unchecked((PaintFlags) (-1));
 			paint.AntiAlias = false; //issues with trying to be fancy here so I went hard aliased - given the context.
-			paint.SetARGB(transparency, (int) colourToPaint.R, (int) colourToPaint.G, (int) colourToPaint.B);
+			paint.SetARGB(transparency, colourToPaint.R, colourToPaint.G, colourToPaint.B);
 			paint.Alpha = transparency;
 			if (!string.IsNullOrEmpty(colourToTarget)) {
 				Xfermode xfermode = paint.SetXfermode(new global::Android.Graphics.AvoidXfermode(Color.ParseColor("#" + colourToTarget), 0, global::Android.Graphics.AvoidXfermode.Mode.Target));
@@ -1910,7 +1910,7 @@ namespace nornedex.Android.UI {
 
 		public int GetScribblePenWidth() {
 			if (m_recordingPen != null) {
-				return (int) m_recordingPen.Width;
+				return m_recordingPen.Width;
 			} else {
 				return PEN_WIDTH;
 			}
@@ -2051,7 +2051,7 @@ namespace nornedex.Android.UI {
 						// aspect ratio is assumed unchanged. A srcWidth of 0 with no base image
 						// would divide by zero, but that branch only runs when BaseImage is set,
 						// and then a zero width has already been replaced.
-						decimal multiplier = (decimal) BaseImage.Width / (decimal) srcWidth;
+						decimal multiplier = BaseImage.Width / (decimal) srcWidth;
 						int lineCount = binReader.ReadInt32();
 						for (int lineNo = 0; lineNo < lineCount; lineNo++) {
 							int pointsInLine = binReader.ReadInt32();
