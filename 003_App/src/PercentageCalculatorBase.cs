@@ -41,7 +41,7 @@ namespace App
 		{
 			// Adds 0.5 before truncating, so non-negative results round half up: 1 of 8 gives
 			// 12.5, which becomes 13. A total of zero throws.
-			return (int)((decimal)(value * 100) / (decimal)total + new decimal(5, 0, 0, false, 1));
+			return (int)(value * 100 / (decimal)total + new decimal(5, 0, 0, false, 1));
 		}
 	}
 }
