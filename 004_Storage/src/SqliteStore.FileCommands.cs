@@ -163,7 +163,7 @@ namespace Storage {
             var command = CreateCommand(StringTable.ReadString(31626));
             AddGuidParameter(command, StringTable.ReadString(32246), peerKey);
             AddTextParameter(command, StringTable.ReadString(26997), expectedDocument.OuterXml);
-            AddTextParameter(command, StringTable.ReadString(32283), receivedDocument == null ? (string)null : receivedDocument.OuterXml);
+            AddTextParameter(command, StringTable.ReadString(32283), receivedDocument == null ? null : receivedDocument.OuterXml);
             // The literal 2 is written together with the current local time, which comes from
             // DateTime.Now and not UTC.
             AddInt32Parameter(command, StringTable.ReadString(25855), 2);

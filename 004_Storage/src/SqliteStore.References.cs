@@ -128,7 +128,7 @@ namespace Storage
 			{
 				if (sqliteCommand != null)
 				{
-					((IDisposable)sqliteCommand).Dispose();
+					sqliteCommand.Dispose();
 				}
 			}
 			return guid;
@@ -148,7 +148,7 @@ namespace Storage
 			{
 				if (sqliteCommand != null)
 				{
-					((IDisposable)sqliteCommand).Dispose();
+					sqliteCommand.Dispose();
 				}
 			}
 		}
@@ -167,7 +167,7 @@ namespace Storage
 			{
 				if (sqliteCommand != null)
 				{
-					((IDisposable)sqliteCommand).Dispose();
+					sqliteCommand.Dispose();
 				}
 			}
 		}

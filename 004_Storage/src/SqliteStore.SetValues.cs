@@ -97,7 +97,7 @@ namespace Storage
 			if (!string.IsNullOrEmpty (baseText))
 			{
 				// Stored values are hundredths, e.g. text "1250" becomes 12.50.
-				baseValue = decimal.Parse (baseText) / (decimal)100;
+				baseValue = decimal.Parse (baseText) / 100;
 			}
 			string lowField = this.GetCellValue (columnId, "SetGoPerHourLowStepsPerM");
 			if (!string.IsNullOrEmpty (lowField))
@@ -111,7 +111,7 @@ namespace Storage
 				string lowText = this.GetPageField (setId, lowField);
 				if (!string.IsNullOrEmpty (lowText))
 				{
-					lowValue = decimal.Parse (lowText) / (decimal)100;
+					lowValue = decimal.Parse (lowText) / 100;
 					found = true;
 				}
 			}
@@ -125,7 +125,7 @@ namespace Storage
 					string hourText = this.GetPageField (setId, hourField);
 					if (!string.IsNullOrEmpty (hourText))
 					{
-						hourValue = decimal.Parse (hourText) / (decimal)100;
+						hourValue = decimal.Parse (hourText) / 100;
 						found = true;
 					}
 				}
@@ -282,7 +282,7 @@ namespace Storage
 						// Reduces the figure by the percentage and adds 0.5 before truncating, so
 						// it rounds half up; e.g. 20 with 0 percent... with 25 percent: 75 * 20 /
 						// 100 + 0.5 = 15.5, giving 15.
-						return (int)(((decimal)100 - percentage) * nonMotorised / (decimal)100 + new decimal (5, 0, 0, false, 1));
+						return (int)((100 - percentage) * nonMotorised / 100 + new decimal (5, 0, 0, false, 1));
 					}
 				}
 
