@@ -70,11 +70,11 @@ if (worker == null) return null;
 		}
 		public UiCallbackDispatcher Enqueue(TransferKind kind, Activity owner, SyncUpdateHandler handler, String tableName, Int32 recordId, Int32 count)
         {
-			return Enqueue(kind, owner, handler, -1, false, (XmlElement)null, tableName, recordId, count);
+			return Enqueue(kind, owner, handler, -1, false, null, tableName, recordId, count);
 		}
 		public UiCallbackDispatcher Enqueue(TransferKind kind, Activity owner, SyncUpdateHandler handler, Collection<String> tableNames, Collection<Int32> recordIds, Int32 count)
         {
-			return Enqueue(kind, owner, handler, -1, false, (XmlElement)null, tableNames, recordIds, count);
+			return Enqueue(kind, owner, handler, -1, false, null, tableNames, recordIds, count);
 		}
 		public UiCallbackDispatcher Enqueue(TransferKind kind, Activity owner, SyncUpdateHandler handler, Int32 index, Boolean force, XmlElement parameters, String tableName, Int32 recordId, Int32 count)
         {
