@@ -974,7 +974,7 @@ namespace App
                 // Litres are the bar's share of its maximum times the tank capacity. For example,
                 // progress 30 on a Max of 120 with a 60 litre tank gives 15 litres. When
                 // TankCapacity is -1 because no capacity is configured, the result is negative.
-                decimal litres = (decimal)fuelBar.Progress / (decimal)fuelBar.Max * (decimal)capacity;
+                decimal litres = fuelBar.Progress / (decimal)fuelBar.Max * capacity;
                 // The decimal separator is forced to a dot so the stored value does not depend on
                 // the device culture.
                 result.SetAttribute(StringDecoder.DecodeString(119725), litres.ToString(StringDecoder.DecodeString(94708)).Replace(',', '.'));

@@ -63,12 +63,12 @@ namespace App
                 {
                     // The value is baseValue times factor in hundredths: 250 and 3 give 7.50.
                     // Commas become dots so the separator stays the same under any culture.
-                    return StringDecoder.DecodeString(119984) + ((decimal)baseValue * (decimal)factor / 100m).ToString(StringDecoder.DecodeString(94708)).Replace(',', '.');
+                    return StringDecoder.DecodeString(119984) + (baseValue * (decimal)factor / 100m).ToString(StringDecoder.DecodeString(94708)).Replace(',', '.');
                 }
                 if (ExtraCodes.IsExtraCodeTwo(kindCode))
                 {
                     // baseValue alone in hundredths: 250 gives 2.50.
-                    return StringDecoder.DecodeString(119984) + ((decimal)baseValue / 100m).ToString(StringDecoder.DecodeString(94708)).Replace(',', '.');
+                    return StringDecoder.DecodeString(119984) + (baseValue / 100m).ToString(StringDecoder.DecodeString(94708)).Replace(',', '.');
                 }
                 if (ExtraCodes.IsExtraCodeThree(kindCode))
                 {

@@ -207,7 +207,7 @@ namespace App {
 									// Decimal division keeps the pence exact, e.g. 1250 gives
 									// 12.50; the comma swap keeps a dot separator whatever the
 									// device culture.
-									decimal feePounds = (decimal)feePence / new decimal(100);
+									decimal feePounds = feePence / new decimal(100);
 
 									((Android.Widget.TextView)label1111).Text = string.Format(description_format, description, feePounds.ToString(StringDecoder.DecodeString(94708)).Replace(',', '.'));
 
@@ -241,13 +241,13 @@ namespace App {
 					// FormSection.
 					PageLayout core = (PageLayout)((FormSection)Parent.Parent).Parent;
 					bool zeroCost = XmlHelper.GetBoolAttribute(e_cost_summary, StringDecoder.DecodeString(94656), false);
-					core.NotifyChanged((TabNode)this, (zeroCost ? 1 : 0));
+					core.NotifyChanged(this, (zeroCost ? 1 : 0));
 				}
 			}
 		}
 
 		private void addTotalLabel(string caption, int amountInPence, string attributeName) {
-			decimal pounds = (decimal)amountInPence / new decimal(100);
+			decimal pounds = amountInPence / new decimal(100);
 			string amountText = pounds.ToString(StringDecoder.DecodeString(94708)).Replace(',', '.');
 			// A zero total shows no label, but the amount is still written to the annotation
 			// element.

@@ -114,7 +114,7 @@ namespace App
         }
         internal void Rebind()
         {
-            this.Rebind((TabNode) this);
+            this.Rebind(this);
         }
         public override void OnBindComplete()
         {

@@ -46,7 +46,7 @@ namespace App
                             Dimensions screenSize = ViewHelpers.GetSize(parent.Context);
                             if (designWidth != screenSize.Width)
                             {
-                                float scale = (float)screenSize.Width / (float)designWidth;
+                                float scale = screenSize.Width / (float)designWidth;
                                 ViewHelpers.ApplyMinimumSize((View)imageView, (int)(imageBitmap.Width * scale), (int)(imageBitmap.Height * scale));
                             }
                             else

@@ -59,7 +59,7 @@ namespace App
                         {
                             // Saved state is matched by key, and buttons with no saved entry keep
                             // their default state.
-                            XmlElement xmlElement2 = ((XmlNode)value).SelectSingleNode(StringDecoder.DecodeString(135018) + attribute2) as XmlElement;
+                            XmlElement xmlElement2 = value.SelectSingleNode(StringDecoder.DecodeString(135018) + attribute2) as XmlElement;
                             if (xmlElement2 != null)
                             {
                                 this.StoreObject(buttonEx, xmlElement2);

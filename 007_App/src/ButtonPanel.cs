@@ -42,7 +42,7 @@ namespace App
                 // position in Items therefore equals the attribute suffix that GetActionKind and
                 // GetButtonName read.
                 ButtonEx theButton = CreateButton(ViewHelpers.ConvertLineBreaks(GetAttributeText(StringDecoder.DecodeString(130747) + i.ToString(), "")), OnItemClicked, View, true);
-                Items.Add((ControlItem)theButton);
+                Items.Add(theButton);
             }
 
             _Hide = GetBoolAttribute(StringDecoder.DecodeString(130764), false);
@@ -285,7 +285,7 @@ namespace App
                 {
                     // Either the Android view or the item wrapper may arrive as the sender, so
                     // both are compared.
-                    if ((object)Items[i].GetControl() == sender || (object)Items[i] == sender)
+                    if (Items[i].GetControl() == sender || Items[i] == sender)
                         return i;
                 }
             }

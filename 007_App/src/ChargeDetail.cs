@@ -41,7 +41,7 @@ namespace App
         /// </summary>
         public int ComputeShare()
         {
-            return (int)(amount / 100m * (decimal)percent);
+            return (int)(amount / 100m * percent);
         }
         public string Name
         {

@@ -186,19 +186,19 @@ namespace App
 				bool found = false;
 				if (itemList[index] is RadioRow)
 				{
-					if ((object)((RadioRow)itemList[index]).Button == (object)view)
+					if (((RadioRow)itemList[index]).Button == view)
 					{
 						found = true;
 					}
 				}
 				else if (itemList[index] is TabPageItem)
 				{
-					if ((object)((TabPageItem)itemList[index]).Handle == (object)view)
+					if (((TabPageItem)itemList[index]).Handle == view)
 					{
 						found = true;
 					}
 				}
-				else if ((object)(Android.Widget.RadioButton)itemList[index] == (object)view)
+				else if ((Android.Widget.RadioButton)itemList[index] == view)
 				{
 					found = true;
 				}
@@ -228,7 +228,7 @@ namespace App
 				if (sender is Android.Widget.RadioButton)
 				{
 					Android.Widget.RadioButton button = sender as Android.Widget.RadioButton;
-					if ((object)button == itemList[0])
+					if (button == itemList[0])
 					{
 						isFirstItem = true;
 					}
@@ -240,7 +240,7 @@ namespace App
 				else
 				{
 					RadioRow row = sender as RadioRow;
-					if ((object)row == itemList[0])
+					if (row == itemList[0])
 					{
 						isFirstItem = true;
 					}
@@ -253,7 +253,7 @@ namespace App
 			else if (itemList[0] is TabPageItem)
 			{
 				ActionButton clickedButton = sender as ActionButton;
-				if ((object)clickedButton == (object)((TabPageItem)itemList[0]).Handle)
+				if (clickedButton == ((TabPageItem)itemList[0]).Handle)
 				{
 					isFirstItem = true;
 				}
@@ -262,7 +262,7 @@ namespace App
 					for (int index = 0; index < itemList.Count; index++)
 					{
 						TabPageItem page = (TabPageItem)itemList[index];
-						if ((object)clickedButton == (object)page.Handle)
+						if (clickedButton == page.Handle)
 						{
 							if (page.Text.ToLower() == StringDecoder.DecodeString(4820))
 							{
@@ -275,7 +275,7 @@ namespace App
 			else if (itemList[0] is Android.Widget.RadioButton)
 			{
 				Android.Widget.RadioButton button = sender as Android.Widget.RadioButton;
-				if ((object)button == itemList[0])
+				if (button == itemList[0])
 				{
 					isFirstItem = true;
 				}
@@ -535,14 +535,14 @@ namespace App
 
 				foreach (XmlElement item in element.SelectNodes(TabbedActivity2.BuildItemXPath(sourceId, true)))
 				{
-					string title = XmlHelper.GetAttributeText(item, StringDecoder.DecodeString(93304), (string)null, ConfiguredApplication.Instance.AppSettingValue);
-					string key = XmlHelper.GetAttributeText(item, StringDecoder.DecodeString(93319), (string)null, ConfiguredApplication.Instance.AppSettingValue);
+					string title = XmlHelper.GetAttributeText(item, StringDecoder.DecodeString(93304), null, ConfiguredApplication.Instance.AppSettingValue);
+					string key = XmlHelper.GetAttributeText(item, StringDecoder.DecodeString(93319), null, ConfiguredApplication.Instance.AppSettingValue);
 
 					if (!string.IsNullOrEmpty(title) || !string.IsNullOrEmpty(key))
 					{
 						PackageManifest manifest = new PackageManifest();
 						manifest.Title = title;
-						manifest.Owner = XmlHelper.GetAttributeText(item, StringDecoder.DecodeString(93336), (string)null, ConfiguredApplication.Instance.AppSettingValue);
+						manifest.Owner = XmlHelper.GetAttributeText(item, StringDecoder.DecodeString(93336), null, ConfiguredApplication.Instance.AppSettingValue);
 
 						foreach (XmlAttribute attribute in item.Attributes)
 						{

@@ -7,7 +7,7 @@ namespace App
 	/// </summary>
 	public class ChoiceFour : OptionGroup
 	{
-		public ChoiceFour (ControlNode parentNode,  XmlElement element) : base (parentNode, element, (int)4)
+		public ChoiceFour (ControlNode parentNode,  XmlElement element) : base (parentNode, element, 4)
 		{
         }
 	}

@@ -149,11 +149,11 @@ namespace App
 			this.UpdateCollections();
 			if (this.annotations != null)
 			{
-				this.annotations.LoadFromXml(((XmlNode)element).SelectNodes(StringDecoder.DecodeString(131272)));
+				this.annotations.LoadFromXml(element.SelectNodes(StringDecoder.DecodeString(131272)));
 			}
 			if (this.partialItems != null)
 			{
-				this.partialItems.LoadFromXml(((XmlNode)element).SelectNodes(StringDecoder.DecodeString(131289)));
+				this.partialItems.LoadFromXml(element.SelectNodes(StringDecoder.DecodeString(131289)));
 			}
 			this.SetComment(element.GetAttribute(StringDecoder.DecodeString(131306)));
 			this.UpdateScore(false, false);
@@ -318,7 +318,7 @@ namespace App
 			}
 			if (rebind)
 			{
-				this.Rebind((TabNode)this);
+				this.Rebind(this);
 			}
 		}
 
@@ -481,7 +481,7 @@ namespace App
 		private void OnAddCommentClicked(object sender, EventArgs e)
 		{
 			this.SetComment("", true);
-			this.Rebind((TabNode)this);
+			this.Rebind(this);
 			// The box is focused after Rebind so that it is already attached. The menu item is
 			// disabled so a second box cannot replace this one.
 			this.commentBox.Focus();
@@ -490,7 +490,7 @@ namespace App
 
 		private void OnCollectionChanged(object sender, EventArgs e)
 		{
-			this.Rebind((TabNode)this);
+			this.Rebind(this);
 		}
 
 		private void OnItemsCheckedChanged(object sender, EventArgs e)
@@ -560,7 +560,7 @@ namespace App
 			// Leaves hue as a position inside the sector, rising on even sectors and falling on
 			// odd ones. Hue 120 gives sector 2, and 2 - 2*floor(3/2) = 0, so the middle channel
 			// equals num2 and the result is pure green.
-			hue -= 2f * (float)Math.Floor((double)(((float)(num3 + 1) % 6f) / 2f));
+			hue -= 2f * (float)Math.Floor((double)(((num3 + 1) % 6f) / 2f));
 			float num4;
 			if (num3 % 2 == 0)
 			{

@@ -7,7 +7,7 @@ namespace App
 	/// </summary>
 	public class ChoiceOne : OptionGroup
 	{
-		public ChoiceOne (ControlNode parentNode, XmlElement element) : base (parentNode, element, (int)1)
+		public ChoiceOne (ControlNode parentNode, XmlElement element) : base (parentNode, element, 1)
 		{
         }
 	}						 

@@ -7,7 +7,7 @@ namespace App
 	/// </summary>
 	public class ChoiceThree : OptionGroup
 	{
-		public ChoiceThree (ControlNode parentNode,  XmlElement element) : base (parentNode, element, (int)3)
+		public ChoiceThree (ControlNode parentNode,  XmlElement element) : base (parentNode, element, 3)
 		{
         }
 	}

@@ -7,7 +7,7 @@ namespace App
 	/// </summary>
 	public class ChoiceTwo : OptionGroup
 	{
-		public ChoiceTwo (ControlNode parentNode,  XmlElement element) : base (parentNode, element, (int)2)
+		public ChoiceTwo (ControlNode parentNode,  XmlElement element) : base (parentNode, element, 2)
 		{
         }
 	}

@@ -314,7 +314,7 @@ namespace App
 							List<View> AttributeButtons = new List<View>();
 							foreach (KeyValuePair<string, string> attribute in item.Attributes)
 							{
-								ButtonEx AttributeButton = _form.CreateButton(attribute.Key, new EventHandler(buttonMeasure_Click), ButtonLayout, (object)attribute.Value);
+								ButtonEx AttributeButton = _form.CreateButton(attribute.Key, new EventHandler(buttonMeasure_Click), ButtonLayout, attribute.Value);
 								AttributeButton.Tag = attribute.Value;
 								AttributeButtons.Add(AttributeButton);
 							}
@@ -654,7 +654,7 @@ namespace App
 											string ImageKey = AnnotationImages.SecondaryTag;
 											int DocumentId = (item.Tag is int) ? (int)item.Tag : -1;
 											Guid DocumentGuid = (item.Tag is Guid) ? (Guid)item.Tag : Guid.Empty;
-											Guid ImageId = AnnotationImages.ResolveCachedGuid((DocumentId > 0) ? ConfiguredApplication.Instance.Store.FindRecordById(DocumentId) : ConfiguredApplication.Instance.Store.FindRecordByGuid(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
+											Guid ImageId = AnnotationImages.ResolveCachedGuid((DocumentId > 0) ? ConfiguredApplication.Instance.Store.FindRecordById(DocumentId) : ConfiguredApplication.Instance.Store.FindRecordByGuid(DocumentGuid), DocumentId, DocumentGuid, DocumentId, DocumentGuid, _AnnotationMap, ImageKey, _AnnotationCache, AnnotationKey, ConfiguredApplication.Instance.Store);
 											string ImagePath = FindImagePath(_AnnotationSource, ImageId);
 											if (!string.IsNullOrEmpty(ImagePath))
 											{
@@ -1042,7 +1042,7 @@ namespace App
 				_AnnotationSource = (_form is XmlListControl) ? ((XmlListControl)_form).ItemSource : null;
 				if (_AnnotationSource != null)
 				{
-					_AnnotationIndex = AnnotationImages.BuildResolution(_AnnotationSource, AnnotationKey, (IDocumentCache)ConfiguredApplication.Instance.Store);
+					_AnnotationIndex = AnnotationImages.BuildResolution(_AnnotationSource, AnnotationKey, ConfiguredApplication.Instance.Store);
 					_AnnotationMap = _AnnotationIndex.Entries;
 					_AnnotationCache = new Dictionary<int, string>();
 				}

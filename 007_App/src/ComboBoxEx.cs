@@ -94,7 +94,7 @@ namespace App
 				ThirdValue = description
 			};
 			
-			Bind((PickerFieldBase)page, false, vb_rf);
+			Bind(page, false, vb_rf);
 			
 		}
 		

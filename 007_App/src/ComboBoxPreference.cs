@@ -42,7 +42,7 @@ namespace App
                     string pattern = query.Substring(2);
                     query = XmlHelper.GetIntAttribute(Layout.FindElement(pattern), StringDecoder.DecodeString(74677), -1).ToString();
                 }
-                ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)_part_android_UI.ComboEditor, -10, query, false, -1);
+                ConfiguredApplication.Instance.Store.FillComboBox(_part_android_UI.ComboEditor, -10, query, false, -1);
             }
             else
             {

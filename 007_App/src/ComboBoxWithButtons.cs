@@ -317,7 +317,7 @@ namespace App
         {
             // Does nothing for instances built without a command.
             if (command == null) return;
-            ((SqliteParameter)command.Parameters[DecodeString(114652)]).Value = value;
+            command.Parameters[DecodeString(114652)].Value = value;
         }
 
         public SqliteCommand CreateCommand()

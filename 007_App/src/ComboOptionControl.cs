@@ -122,7 +122,7 @@ namespace App
             {
                 // Type -12 fills the list from a fixed source and then hides the editor, so the
                 // control only holds its value through ChangeValue.
-                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, StringDecoder.DecodeString(95447), false, -1);
+                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox(Inner.ComboEditor, -12, StringDecoder.DecodeString(95447), false, -1);
                 ViewHelpers.SetViewVisible((View)Inner.ComboEditor, false);
                 return;
             }
@@ -145,7 +145,7 @@ namespace App
                     source = CreateDailyCode(source);
                 }
 
-                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -10, source, false, -1);
+                nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox(Inner.ComboEditor, -10, source, false, -1);
             }
             else
             {
@@ -261,7 +261,7 @@ namespace App
             Element.SetAttribute(StringDecoder.DecodeString(93455), value);
             // The list is refilled from the new value each time, so the list and the stored value
             // stay the same.
-            nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox((nornedex.Android.UI.ComboBox)Inner.ComboEditor, -12, value, false, -1);
+            nornedex.General.Forms.ConfiguredApplication.Instance.Store.FillComboBox(Inner.ComboEditor, -12, value, false, -1);
             Inner.SetResult(value, keepText);
         }
 

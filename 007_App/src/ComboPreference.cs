@@ -135,7 +135,7 @@ namespace App
 
 		public void Reset()
 		{
-            PopulateOptions((IComboHost)this);
+            PopulateOptions(this);
         }
 
         public override void OnBindComplete()

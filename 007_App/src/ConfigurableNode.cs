@@ -80,7 +80,7 @@ namespace App
 
         public bool GetBoolAttribute(string name, bool defaultvalue)
         {
-            return XmlHelper.GetBoolAttribute((System.Xml.XmlElement)this.xmlElement, name, defaultvalue);
+            return XmlHelper.GetBoolAttribute(xmlElement, name, defaultvalue);
         }
         #endregion
 

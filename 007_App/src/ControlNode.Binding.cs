@@ -499,12 +499,12 @@ namespace App
         public FormRowView AddButton(XmlElement pElement)
         {
             // The null handler is cast so the overload with an EventHandler is chosen.
-            return AddButton(pElement, (EventHandler)null);
+            return AddButton(pElement, null);
         }
 
         public FormRowView AddButton(XmlElement pElement, EventHandler pHandler)
         {
-            return AddButton(pElement, pHandler, (object)null);
+            return AddButton(pElement, pHandler, null);
         }
 
         public FormRowView AddButton(XmlElement pElement, EventHandler pHandler, object pTag)

@@ -182,7 +182,7 @@ namespace App
                                 Dimensions size = ViewHelpers.GetSize(Activity);
 
                                 // calculate the new size
-                                float textSize = (float) size.Width / (float) count;
+                                float textSize = size.Width / (float) count;
 
                                 // update the text size
                                 element.SetTextSize(ComplexUnitType.Px, textSize);

@@ -179,7 +179,7 @@ namespace App
                                     // In the mode whose value is 0 the image is a fixed 140 pixels
                                     // wide; otherwise it is half the screen width, for example 540
                                     // on a 1080-pixel display.
-                                    int width = (int)mode == 0 ? 140 : metrics.WidthPixels / 2;
+                                    int width = mode == 0 ? 140 : metrics.WidthPixels / 2;
                                     float cornerSize = 24f;
                                     string imagePath = nornedex.General.Utilities.Misc.CombinePath(nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory, StringDecoder.DecodeString(92795) + entry.Id.ToString() + StringDecoder.DecodeString(92786));
                                     using (Bitmap selectedBitmap = ImageViewFactory.CreatePlaceholderBitmap(entry.Name, View, new Color((int)View.Resources.GetColor(2130968633)), width, scaledSize, true, new Color((int)View.Resources.GetColor(2130968632)), textSize, cornerSize))
@@ -464,7 +464,7 @@ namespace App
                 }
                 else if (name == StringDecoder.DecodeString(162959))
                 {
-                    e = new ListSelectorField(this, xmlElement, (DrawFlags)0);
+                    e = new ListSelectorField(this, xmlElement, 0);
                 }
                 else if (name == StringDecoder.DecodeString(366))
                 {
@@ -499,9 +499,9 @@ namespace App
                     }
                     else
                     {
-                        create = (int)state == 0 || state == ViewState.Visible;
+                        create = state == 0 || state == ViewState.Visible;
                     }
-                    e = create ? new FormRowView(this, xmlElement, state, (EventHandler)null, (object)null) : null;
+                    e = create ? new FormRowView(this, xmlElement, state, null, null) : null;
                 }
                 else if (name == StringDecoder.DecodeString(163090))
                 {
@@ -811,7 +811,7 @@ namespace App
                         // Compares the two objects by reference, so the stack is only built while
                         // the field still sits directly in the node view and has not already been
                         // moved.
-                        if ((object)e.Item.View == (object)io.MainView.Parent)
+                        if (e.Item.View == io.MainView.Parent)
                         {
                             if (!e.GetBoolAttribute(StringDecoder.DecodeString(96537), false))
                             {

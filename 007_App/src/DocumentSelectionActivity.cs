@@ -227,7 +227,7 @@ namespace App
                 IComboHost cbbdn = this.FindField("c3ba70b2c27e0337f2440bb8f9d62d3ca") as IComboHost;
                 if (cbbdn!=null)
                 {
-                    ViewHelpers.BindItemSelected((ComboBox)cbbdn.GetComboBox(),
+                    ViewHelpers.BindItemSelected(cbbdn.GetComboBox(),
                     new EventHandler<AdapterView.ItemSelectedEventArgs>(OnComboItemSelected));
                 }
             }

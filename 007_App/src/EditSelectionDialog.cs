@@ -26,7 +26,7 @@ namespace App
       AttachHandler( StringDecoder.DecodeString( 130799 ), credentials );
       // The default folder path is the normalized data directory, followed by a separator and a
       // fixed subfolder name.
-      boundSource = new FileLocation( (string)null, "",
+      boundSource = new FileLocation(null, "",
                                       ConfiguredApplication.Instance.GetResourceString( 2131427526 ),
                                       string.Concat( Misc.GetStoragePath( ConfiguredApplication.Instance.DataDirectory ),
                                                      Path.DirectorySeparatorChar.ToString(),

@@ -58,7 +58,7 @@ namespace App
         /// Starts as -1.0 (unscaled 10 with one decimal place, negative), so the first UpdateTotal
         /// always sees a change, even when the real total is 0.
         /// </summary>
-        private decimal lastTotal = new decimal(10, 0, 0, true, (byte)1);
+        private decimal lastTotal = new decimal(10, 0, 0, true, 1);
 
         private Hashtable questionTargets;
 
@@ -334,7 +334,7 @@ namespace App
                             // List id -6 means the per-user list, filled for the current user
                             // rather than by list id.
                             SqliteCommand command = listId == -6 ? nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateUserCommand(nornedex.General.Forms.ConfiguredApplication.Instance.CurrentUser.UserId) : nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.CreateFilteredCommand(listId);
-                            this.cells[i] = ViewHelpers.CreateXmlView((TabNode)control, command, optionsXml, DrawFlags.Standard, listId);
+                            this.cells[i] = ViewHelpers.CreateXmlView(control, command, optionsXml, DrawFlags.Standard, listId);
                             comboBox = ((ComboBoxWithButtons)this.cells[i]).ComboBox;
 
                             // A "NONE" filter records list id -11 on the combo. The fill below
@@ -1004,7 +1004,7 @@ namespace App
                             this.nodeGuid = new Guid(node.GetAttribute(StringDecoder.DecodeString(135505)));
                         }
 
-                        nornedex.General.Forms.ConfiguredApplication.theApp.SetInvokingNuggetSource((UploadFieldBase)this.owner, this.activeButton);
+                        nornedex.General.Forms.ConfiguredApplication.theApp.SetInvokingNuggetSource(owner, this.activeButton);
                         nornedex.General.Forms.ConfiguredApplication.Instance.CreateRecord(this.owner.Activity, sequence, true, node, this.nodeGuid, Tier.Tier3, this.owner.Layout.ContextId);
                     }
                 }
@@ -1095,7 +1095,7 @@ namespace App
                     {
                         if (control is InvoiceView)
                         {
-                            amount = (decimal)value / 100m;
+                            amount = value / 100m;
                             result = amount.ToString(StringDecoder.DecodeString(94708));
                         }
                         else
@@ -1110,7 +1110,7 @@ namespace App
                     value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetAdjustedValue(itemId, control.Template.SourceId, alternatePrice, control.DefaultSpacing);
                     if (value != -1)
                     {
-                        amount = (decimal)value / 100m;
+                        amount = value / 100m;
                         result = amount.ToString(StringDecoder.DecodeString(94708));
                     }
                 }
@@ -1119,7 +1119,7 @@ namespace App
                     value = nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetItemValue(itemId);
                     if (value != -1)
                     {
-                        amount = (decimal)value / 100m;
+                        amount = value / 100m;
                         result = amount.ToString(StringDecoder.DecodeString(94708));
                     }
                 }
@@ -1726,7 +1726,7 @@ namespace App
                 if (selectValue)
                 {
                     this.suppressSelection = true;
-                    int index = ConfigEntry.FindIndex((IList)ViewHelpers.GetItems(comboBox), value);
+                    int index = ConfigEntry.FindIndex(ViewHelpers.GetItems(comboBox), value);
                     this.currentItem = null;
                     if (index != -1)
                     {

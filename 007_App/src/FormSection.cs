@@ -1260,7 +1260,7 @@ namespace App
         /// </summary>
         public void Arrange(int skipItemsNumber)
         {
-            Arrange((BannerLayout)null, skipItemsNumber);
+            Arrange(null, skipItemsNumber);
         }
         public void Arrange(BannerLayout banner)
         {

@@ -301,7 +301,7 @@ namespace App
 				return Guid.Empty;
 
 			Guid entryId = ConfiguredApplication.Instance.Store.FindPageId(contextId, formId);
-			FormXmlProcessor processor = ConfiguredApplication.theApp.Store.LoadProcessor(entryId, el, this, (string)null, false, values, maa);
+			FormXmlProcessor processor = ConfiguredApplication.theApp.Store.LoadProcessor(entryId, el, this, null, false, values, maa);
 			if (processor != null && scribble != null)
 			{
 				if (scribble.SelectedId2 > 0)

@@ -139,7 +139,7 @@ namespace App
 
 				bool canExport=CanExportFile(flowchartDescription,allowedGroupList, flowchartName,flowchartTitle ,fileSet,isNotExample);
 				// The language files are released only after CanExportFile has used the file set.
-				if((object)languageFiles!=null)
+				if(languageFiles != null)
 				{
 					languageFiles.DeleteFiles();
 				}
@@ -332,7 +332,7 @@ namespace App
 					var mergedDocument = MergeDocument(BaseDocument, element,System.Guid.Empty);
 					if(null != mergedDocument  )
 					{
-						var executionNode=(System.Xml.XmlNode)mergedDocument.SelectSingleNode("RecordableFlowchartExecution");
+						var executionNode= mergedDocument.SelectSingleNode("RecordableFlowchartExecution");
 						if(executionNode != null  )
 						{
 							// The execution node is removed before storing so the indexed settings

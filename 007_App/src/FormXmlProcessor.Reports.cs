@@ -249,7 +249,7 @@ namespace App
 		/// Negative products truncate toward zero, so -4.5 becomes -4.
 		/// </summary>
 		public static int ScaleToInt( int num, decimal ndec ){
-			return (( (int) ( ( (decimal) num) * ndec + ( new decimal( 5, 0, 0, false, (byte) 1 ) ) ) ));
+			return (( (int) (num * ndec + ( new decimal( 5, 0, 0, false, 1) ) ) ));
 		}
 
 		/// <summary>

@@ -28,7 +28,7 @@ namespace App
                     WritePageHeader("tableTag", "id", "", "contentData", tableId);
                 else
                     WritePageHeader("tableTag", "id", "editFloat", "contentData", tableId);
-                XmlNodeList dataElements = ((XmlNode)section).SelectNodes("data_element");
+                XmlNodeList dataElements = section.SelectNodes("data_element");
                 for (int i = 0; i < dataElements.Count; i++)
                 {
                     XmlElement dataElement = (XmlElement)dataElements[i];

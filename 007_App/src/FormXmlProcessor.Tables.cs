@@ -27,14 +27,14 @@ namespace App
 			// and 3 = the column list. Part 0 is ignored, and input with fewer than four parts
 			// appends nothing. A ':' inside the select clause moves the column list to a different
 			// part.
-			string[] split = textToParse.Split((char)':');
+			string[] split = textToParse.Split(':');
 			if (split.Length > 3)
 			{
 				if (xmlDocument != null)
 				{
 					string tableName = split[1];
 					string selectClause = split[2];
-					string[] columns = split[3].Split((char)';');
+					string[] columns = split[3].Split(';');
 
 					// Insert header section and repeated rows
 					string headerString = "";
@@ -44,12 +44,12 @@ namespace App
 					// "a;b;c;d;e" gives one column.
 					for (int columnCounter = 0; columnCounter < columns.Length / 4; columnCounter++)
 					{
-						string columnName = (string)columns[columnCounter * 4 + 1];
+						string columnName = columns[columnCounter * 4 + 1];
 						// The column name becomes the format specifier of the placeholder. For
 						// example "{0:N2}" formats the header value and the row value the same
 						// way. A name containing '{' or '}' makes string.Format throw.
 						headerString += "{" + columnCounter.ToString() + ":" + columnName + "}" + "\t";
-						int addReturn = headerApplyValues.Add((string)columns[columnCounter * 4]);
+						int addReturn = headerApplyValues.Add(columns[columnCounter * 4]);
 					}
 					Object[] headerArray = new Object[headerApplyValues.Count];
 					headerApplyValues.CopyTo(headerArray);
@@ -64,7 +64,7 @@ namespace App
 						ArrayList rowValues = new ArrayList();
 						for (int columnCounter = 0; columnCounter < columns.Length / 4; columnCounter++)
 						{
-							string columnName = (string)columns[columnCounter * 4 + 1];
+							string columnName = columns[columnCounter * 4 + 1];
 							dataRowString += "{" + columnCounter.ToString() + ":" + columnName + "}" + "\t";
 
 							string fieldName = columns[columnCounter * 4 + 2];
@@ -203,7 +203,7 @@ namespace App
 		public static void AppendHeaderRows(System.Text.StringBuilder sb, string textToParse, XmlDocument xmlDocument)
 		{
 
-			string[] split = textToParse.Split((char)':');
+			string[] split = textToParse.Split(':');
 
 			if (split.Length > 3)
 			{
@@ -211,7 +211,7 @@ namespace App
 				{
 					string tableName = split[1];
 					string selectClause = split[2];
-					string[] columns = split[3].Split((char)';');
+					string[] columns = split[3].Split(';');
 
 					ArrayList columnNames = new ArrayList();
 
@@ -459,7 +459,7 @@ namespace App
 		/// <returns>System.Boolean.</returns>
 		public bool EmbedElementReady()
 		{
-			return this.EmbedElementReady((string)null);
+			return this.EmbedElementReady(null);
 		}
 
 		/// <summary>

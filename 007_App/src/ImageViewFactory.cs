@@ -19,7 +19,7 @@ namespace App {
                 activity,
                 parent,
                 imageName,
-                (System.EventHandler)null,
+                null,
                 fromApplication);
         }
 

@@ -41,7 +41,7 @@ namespace App
 			ViewHelpers.ConfigureTextLayout(netLabel);
 			foreach (FieldRowPanel item in rows)
 			{
-				((FieldRowPanel)item).ValueChanged += new EventHandler(OnRowValueChanged);
+				item.ValueChanged += new EventHandler(OnRowValueChanged);
 			}
 			if (firstButton != null)
 			{
@@ -264,15 +264,15 @@ namespace App
 				{
 					// Only rows whose type cell can report a selected id add VAT. Rows with no
 					// selection (-1) add nothing.
-					if (((FieldRowPanel)item).Cells[typeColumnIndex] is IFormHost)
+					if (item.Cells[typeColumnIndex] is IFormHost)
 					{
-						int num2 = ((IFormHost)((FieldRowPanel)item).Cells[typeColumnIndex]).SelectedId();
+						int num2 = ((IFormHost)item.Cells[typeColumnIndex]).SelectedId();
 						if (num2 != -1)
 						{
 							// This check is always true inside this branch.
 							if (defaultValue)
 							{
-								num += GetBoolAttribute(StringDecoder.DecodeString(137277), defaultvalue: false) ? ExtractDetailVat(((FieldRowPanel)item).Total, num2) : ComputeDetailVat(((FieldRowPanel)item).Total, num2);
+								num += GetBoolAttribute(StringDecoder.DecodeString(137277), defaultvalue: false) ? ExtractDetailVat(item.Total, num2) : ComputeDetailVat(item.Total, num2);
 							}
 						}
 					}
@@ -299,7 +299,7 @@ namespace App
 				decimal num = 0;
 				foreach (FieldRowPanel item in rows)
 				{
-					num += ((FieldRowPanel)item).Total;
+					num += item.Total;
 				}
 				return num;
 			}
@@ -546,10 +546,10 @@ namespace App
 				{
 					row = new FieldRowPanel(this);
 					rows.Add(row);
-					((FieldRowPanel)row).ValueChanged += new EventHandler(OnRowValueChanged);
+					row.ValueChanged += new EventHandler(OnRowValueChanged);
 					WireRowChange(row);
 				}
-				row = (FieldRowPanel)rows[i];
+				row = rows[i];
 				xmlElement = (XmlElement)xmlNodeList[i];
 				for (int j = 0; j < row.Cells.Length; j++)
 				{

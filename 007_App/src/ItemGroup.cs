@@ -370,7 +370,7 @@ namespace App
                     foreach (XmlAttribute attr in ((XmlDocument)lst).SelectNodes("//@*"))
                     {
                 
-                        if (HasWordInFieldValue((string) attr.Value, nKeyword))
+                        if (HasWordInFieldValue(attr.Value, nKeyword))
                         {
                             return true;
                         }

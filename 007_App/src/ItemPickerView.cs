@@ -149,7 +149,7 @@ namespace App
                 // The optional filter keeps only pending files whose name contains it, ignoring
                 // case. Null or empty sends every pending item.
                 if (!string.IsNullOrEmpty(filter))
-                    if (((FileEntry)item).FileName.ToLower().IndexOf(
+                    if (item.FileName.ToLower().IndexOf(
                         filter.ToLower()) == -1) continue;
                 // The send runs here on the worker thread, not on the UI thread; only the status
                 // text is posted back.
@@ -188,7 +188,7 @@ namespace App
         }
         private string SendFile(FileEntry item)
         {
-            string fileName = ((FileEntry)item).FileName;
+            string fileName = item.FileName;
             string path = Misc.CombinePath(
                 ConfiguredApplication.Instance.DataDirectory,
                 fileName);
@@ -206,7 +206,7 @@ namespace App
                         "",
                         item.SourceId.ToString(),
                         item.RecordId,
-                        ((FileEntry)item).Id.ToString());
+                        item.Id.ToString());
             return "";
         }
         private void RemoveImageViews(View keep)

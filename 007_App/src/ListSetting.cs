@@ -53,7 +53,7 @@ namespace App
 
 		public override void SetValue(string value)
 		{
-			((PercentageCalculatorBase)this.selectionDialog).SetInputText(value);
+			selectionDialog.SetInputText(value);
 			// Taken after SetText so the next change reports the index that was loaded, not -1.
 			this.lastIndex = this.selectionDialog.GetMinutes();
 			this.RefreshText();
@@ -81,7 +81,7 @@ namespace App
 
 		public override string GetValue()
 		{
-			return ((PercentageCalculatorBase)this.selectionDialog).GetInputText();
+			return selectionDialog.GetInputText();
 		}
 
 		public override void LayoutItem(int top, int width)

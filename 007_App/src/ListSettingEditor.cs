@@ -85,7 +85,7 @@ namespace App
 
     internal void Rebind()
     {
-      Rebind( (TabNode)this );
+      Rebind(this);
     }
 
     public override XmlElement BuildXml( XmlDocument doc )

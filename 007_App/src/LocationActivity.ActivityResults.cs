@@ -96,7 +96,7 @@ namespace App
                                     if (tabActivity != null) {
                                         if (tabActivity.HandlerContext != null) {
                                             if (tabActivity.HandlerContext.Configuration != null) {
-                                                System.Xml.XmlNode node = ((System.Xml.XmlNode)tabActivity.HandlerContext.Configuration).SelectSingleNode(StringDecoder.DecodeString(116392));
+                                                System.Xml.XmlNode node = tabActivity.HandlerContext.Configuration.SelectSingleNode(StringDecoder.DecodeString(116392));
                                                 Proceed();
                                             }
                                         }
@@ -379,7 +379,7 @@ namespace App
                 } else {
                     FormXmlProcessor processor = nornedex.General.Forms.ConfiguredApplication.theApp.MultiplicityHandler.SubDocMultiplicityHandler.CurrentRecord;
                     if (processor != null) {
-                        ConfigSource = new XmlSettings((System.Xml.XmlDocument)processor.Configuration);
+                        ConfigSource = new XmlSettings(processor.Configuration);
                     }
                 }
 

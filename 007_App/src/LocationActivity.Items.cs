@@ -116,7 +116,7 @@ namespace App {
 		}
 
 		protected bool LoadItems (ControlNode node) {
-			return this.LoadItems (node, -1, (System.EventHandler)null, (System.EventHandler)null, (System.EventHandler)null, (System.EventHandler)null, (System.Collections.ObjectModel.Collection<ElementBinding>)null);
+			return this.LoadItems (node, -1, null, null, null, null, null);
 		}
 
 		protected bool LoadItems (ControlNode node, int index, EventHandler clickHandler, EventHandler longClickHandler, EventHandler focusHandler, EventHandler blurHandler, Collection<ElementBinding> bindings) {
@@ -135,7 +135,7 @@ namespace App {
 					}
 					int i = 0;
 					foreach (System.Xml.XmlElement element in this.ConfigSource.GetNodes (StringDecoder.DecodeString (148359))) {
-						string templatetype = XmlHelper.ReadAttribute (element, StringDecoder.DecodeString (6761), (string)null);
+						string templatetype = XmlHelper.ReadAttribute (element, StringDecoder.DecodeString (6761), null);
 						// The counter advances only for elements with a template type, keeping it
 						// aligned with the rows added; an unrecognised non-empty type neither
 						// adds a row nor advances it.
@@ -146,7 +146,7 @@ namespace App {
 								// With nothing pending the label stays empty and the row is shown
 								// as inactive.
 								if (global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetPendingCount ()>0) {
-									labelText = string.Format (global::nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString (2131427438), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountPrimaryRecords (), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountSecondaryRecords (), (object)global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountRows ());
+									labelText = string.Format (global::nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString (2131427438), global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountPrimaryRecords(), global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountSecondaryRecords(), global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.CountRows());
 									hasPending=true;
 								}
 								if (created==true) {
@@ -196,7 +196,7 @@ namespace App {
 							} else if (templatetype == StringDecoder.DecodeString (148470)) {
 								string signature = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue (global::nornedex.General.Forms.ConfiguredApplication.Instance.KeyLogin);
 								if (string.IsNullOrEmpty (signature)==false) {
-									labelText = string.Format (XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), (string)null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), (object)signature);
+									labelText = string.Format (XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), signature);
 								}
 								if (created==true) {
 									this.Results.Add (node.AddToggleElement (element, string.IsNullOrEmpty (signature)==false, labelText));
@@ -204,20 +204,20 @@ namespace App {
 									this.Results [i].SetLabel (labelText, string.IsNullOrEmpty (signature)==false);
 								}
 							} else if (templatetype == StringDecoder.DecodeString (148428)) {
-								this.AddNamedEntry (node, i, LinkKind.PrimaryDateKey, LinkKind.PrimaryChangeKey, XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), (string)null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), created, element);
+								this.AddNamedEntry (node, i, LinkKind.PrimaryDateKey, LinkKind.PrimaryChangeKey, XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), created, element);
 							} else if (templatetype == StringDecoder.DecodeString (148497)) {
-								this.AddNamedEntry (node, i, LinkKind.SecondaryDateKey, LinkKind.SecondaryChangeKey, XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), (string)null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), created, element);
+								this.AddNamedEntry (node, i, LinkKind.SecondaryDateKey, LinkKind.SecondaryChangeKey, XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), created, element);
 							} else if (templatetype == StringDecoder.DecodeString (148514)) {
 								// An index of -1 marks the row inactive; the index is still passed
 								// to the format string.
-								labelText = string.Format (XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), (string)null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), (object)index);
+								labelText = string.Format (XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), index);
 								if (created==true) {
 									this.Results.Add (node.AddToggleElement (element, (!(index==-1)), labelText, clickHandler, longClickHandler, focusHandler, blurHandler, bindings));
 								} else {
 									this.Results [i].SetLabel (labelText, (!(index==-1)));
 								}
 							} else if (templatetype == StringDecoder.DecodeString (148449)) {
-								labelText = string.Format (XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), (string)null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), (object)index);
+								labelText = string.Format (XmlHelper.GetAttributeText (element, StringDecoder.DecodeString (68316), null, global::nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue), index);
 								if (created==true) {
 									this.Results.Add (node.AddToggleElement (element, (!(index==-1)), labelText, clickHandler, longClickHandler, focusHandler, blurHandler, bindings));
 								} else {
@@ -249,12 +249,12 @@ namespace App {
 			string outsyncMessage = null;
 			if (string.IsNullOrEmpty (dateValue)==false) {
 				isValid = true;
-				date = string.Format (StringDecoder.DecodeString (148591), (object)nornedex.General.Utilities.Misc.ToShortDateCompactFromString (dateValue));
+				date = string.Format (StringDecoder.DecodeString (148591), nornedex.General.Utilities.Misc.ToShortDateCompactFromString(dateValue));
 				if ((string.IsNullOrEmpty (changeValue)==false)) {
 					DateTime geoDate = nornedex.General.Utilities.Misc.ParseDate (dateValue);
 					if (nornedex.General.Utilities.Misc.ParseDate (changeValue) > geoDate) {
 						isOutOfSync=true;
-						outsyncMessage = string.Format (StringDecoder.DecodeString (148618), (object)nornedex.General.Utilities.Misc.ToShortDateCompactFromString (changeValue));
+						outsyncMessage = string.Format (StringDecoder.DecodeString (148618), nornedex.General.Utilities.Misc.ToShortDateCompactFromString(changeValue));
 					}
 				}
 
@@ -264,7 +264,7 @@ namespace App {
 			}
 
 			// The format receives two arguments; both are null when no date is stored.
-			string value = string.Format (format, (object)date, (object)outsyncMessage);
+			string value = string.Format (format, date, outsyncMessage);
 			if (isNew == true) {
 				this.Results.Add (node.AddToggleElement (element, isValid, value));
 			} else {
@@ -287,7 +287,7 @@ namespace App {
 
 		public void RaiseChanged () {
 			if(this.changed!=null) {
-				this.changed(this, (EventArgs)null);
+				this.changed(this, null);
 			}
 		}
 

@@ -212,12 +212,12 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 					if (dataObj is int)
 						{
 						int keyValue = (int)dataObj;
-						idToFetch = ConfiguredApplication.Instance.SaveNuggetVersion(keyValue, desiredCaption, otherCaption, lsTable, (Hashtable)null);
+						idToFetch = ConfiguredApplication.Instance.SaveNuggetVersion(keyValue, desiredCaption, otherCaption, lsTable, null);
 						}
 					else if (dataObj is Guid)
 						{
 						Guid guidID = (Guid)dataObj;
-						idToFetch = ConfiguredApplication.Instance.SaveNuggetVersion(guidID, desiredCaption, otherCaption, lsTable, (Hashtable)null);
+						idToFetch = ConfiguredApplication.Instance.SaveNuggetVersion(guidID, desiredCaption, otherCaption, lsTable, null);
 						}
 					break;
 				case -103:

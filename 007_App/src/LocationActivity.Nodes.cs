@@ -129,10 +129,10 @@ namespace App
 				{
 					// WrapContent and MatchParent are negative sentinel values, so they are shown
 					// by name instead of as pixel sizes.
-					case (int)Android.Views.ViewGroup.LayoutParams.WrapContent:
+					case ViewGroup.LayoutParams.WrapContent:
 						s = s + StringDecoder.DecodeString(147465);
 						break;
-					case (int)Android.Views.ViewGroup.LayoutParams.MatchParent:
+					case ViewGroup.LayoutParams.MatchParent:
 						s = s + StringDecoder.DecodeString(147444);
 						break;
 					default:
@@ -142,10 +142,10 @@ namespace App
 				s = s + StringDecoder.DecodeString(147488);
 				switch (view.LayoutParameters.Height)
 				{
-					case (int)Android.Views.ViewGroup.LayoutParams.WrapContent:
+					case ViewGroup.LayoutParams.WrapContent:
 						s = s + StringDecoder.DecodeString(147465);
 						break;
-					case (int)Android.Views.ViewGroup.LayoutParams.MatchParent:
+					case ViewGroup.LayoutParams.MatchParent:
 						s = s + StringDecoder.DecodeString(147444);
 						break;
 					default:

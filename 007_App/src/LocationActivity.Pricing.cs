@@ -120,7 +120,7 @@ namespace App
 										{
 											if (!element.HasAttribute("value"))
 											{
-												decimal amount = (decimal)row.GetSelectedIndex(0) * rate;
+												decimal amount = row.GetSelectedIndex(0) * rate;
 												element.SetAttribute("value", (amount / 100).ToString("F0"));
 											}
 											else
@@ -206,13 +206,13 @@ namespace App
 											// is set, and from the selected variable otherwise.
 											int priceId = (displayId > 0 ? displayId : selectedId);
 
-											decimal price = (decimal)ConfiguredApplication.Instance.Store.GetItemInt(priceId, "value", 0) * rate;
+											decimal price = ConfiguredApplication.Instance.Store.GetItemInt(priceId, "value", 0) * rate;
 											// A zero "value" attribute falls back to the default
 											// price. Both are scaled by the rate and then divided
 											// by 100. For example, 1500 at a rate of 1.0 gives 15.
 											if (price == 0)
 											{
-												price = (decimal)ConfiguredApplication.Instance.Store.GetDefaultPrice(priceId) * rate;
+												price = ConfiguredApplication.Instance.Store.GetDefaultPrice(priceId) * rate;
 											}
 											price /= 100;
 
@@ -241,7 +241,7 @@ namespace App
 						}
 
 						totalField.SetValue(document.DocumentElement);
-						totalField.Root.Reposition((TabNode)totalField);
+						totalField.Root.Reposition(totalField);
 					}
 
 					// The total is returned only when something contributed. Otherwise the method
@@ -404,7 +404,7 @@ namespace App
 				// Only the "dibs.error" field is repositioned after its value changes.
 				if (dibs_error != null)
 				{
-					dibs_error.Root.Reposition((TabNode)dibs_error);
+					dibs_error.Root.Reposition(dibs_error);
 				}
 
 				// Both error fields are always updated, whichever key was asked for. Only the

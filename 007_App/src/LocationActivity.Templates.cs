@@ -122,7 +122,7 @@ namespace App
 							int propertyID = -1;
 							// The property ID comes from the third segment's entry in the linked
 							// record's map; with fewer segments it falls back to -1.
-							Int32.TryParse(((specialsPieces.Length > 2 && specialsPieces[2] != null) ? linkedCollectedData.Properties[specialsPieces[2]] : (object)(-1)).ToString(), out propertyID);
+							Int32.TryParse(((specialsPieces.Length > 2 && specialsPieces[2] != null) ? linkedCollectedData.Properties[specialsPieces[2]] : -1).ToString(), out propertyID);
 
 							// Three segments yield one property ID; four or more expand it into
 							// one form-property index per entry in that property list.

@@ -251,7 +251,7 @@ namespace App
 		{
 			if (attributeOrElementName == StringDecoder.DecodeString(149175))
 			{
-				return (decimal)alreadyLooked;
+				return alreadyLooked;
 			}
 			if (attributeOrElementName == StringDecoder.DecodeString(149210))
 			{
@@ -416,7 +416,7 @@ namespace App
 											// index 5 with multiplier 40 gives 2.
 											if (!(friendElement.HasAttribute(StringDecoder.DecodeString(136287))))
 											{
-												decimal linefriendFigure = (decimal)linefriend.GetSelectedIndex(0) * sourceControlValue;
+												decimal linefriendFigure = linefriend.GetSelectedIndex(0) * sourceControlValue;
 												friendElement.SetAttribute(StringDecoder.DecodeString(136287), (linefriendFigure / 100M).ToString(StringDecoder.DecodeString(94708)));
 											}
 											sourceDocRoot.AppendChild(friendElement);

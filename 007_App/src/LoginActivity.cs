@@ -793,7 +793,7 @@ namespace App
 
 			// A result of kind 0 carrying true is treated as a failed sign-in. The error is shown
 			// and focus returns to the password field.
-			if ( ( int ) result.Kind == 0 && result.Value is bool && ( bool ) result.Value )
+			if (result.Kind == 0 && result.Value is bool && ( bool ) result.Value )
 			{
 				ShowDialog ( ConfiguredApplication.Instance.GetResourceString ( 2131427404 ) );
 				passwordField.TakeFocus ( );

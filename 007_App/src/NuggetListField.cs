@@ -54,7 +54,7 @@ namespace App
                 TabPageItem tabItem = new TabPageItem(this.Activity, this.View, null, itemName, tabIndex, this.OnItemClicked);
                 // The tab is enabled only when a value exists and has child nodes or a non-empty
                 // value for this attribute; a null value leaves it disabled.
-                tabItem.IsEnabled = ((valueElement != null) && (((XmlNode) valueElement).HasChildNodes || (!string.IsNullOrEmpty(valueElement.GetAttribute(StringDecoder.DecodeString(3100))))));
+                tabItem.IsEnabled = ((valueElement != null) && (valueElement.HasChildNodes || (!string.IsNullOrEmpty(valueElement.GetAttribute(StringDecoder.DecodeString(3100))))));
                 tabItem.SetName(itemName);
                 this.Items.Add(tabItem);
             }
@@ -63,7 +63,7 @@ namespace App
             {
                 // Only the child element whose tag equals the item name is passed on; if there is
                 // none, the item gets null.
-                itemElement = ((XmlNode) valueElement).SelectSingleNode(itemName) as XmlElement;
+                itemElement = valueElement.SelectSingleNode(itemName) as XmlElement;
             }
             this.StoreObject(this.Items[0], itemElement);
         }

@@ -944,7 +944,7 @@ namespace App
 						{
 							// The cell value is taken in hundredths, so the result is 100 times
 							// the numeric value, before the factor is applied.
-							total += GetRowFactor(row, totalName) * (decimal)row.GetCellValueHundredths(NameColumnIndex);
+							total += GetRowFactor(row, totalName) * row.GetCellValueHundredths(NameColumnIndex);
 						}
 					}
 				}

@@ -42,10 +42,10 @@ namespace App
 				{
                 // The calculator receives the new score, the old score and the step so it can
                 // replace one contribution.
-                calculator.Adjust((int)group.SelectedIndex, previousScore, (int)group.Step);
+                calculator.Adjust(group.SelectedIndex, previousScore, group.Step);
 
 				// The panel text is rebuilt from the calculator after each accepted update.
-				ViewHelpers.SetViewText(MainView, ((PercentageCalculatorBase)calculator).GetInputText());
+				ViewHelpers.SetViewText(MainView, calculator.GetInputText());
 				
 				RealignLabel(true);
 			}
@@ -61,8 +61,8 @@ namespace App
 		}
 		public override void SetValue (string value)
 		{
-			((PercentageCalculatorBase)calculator).SetInputText(value);
-			((TextView)MainView).Text = ((PercentageCalculatorBase)calculator).GetInputText();
+			calculator.SetInputText(value);
+			((TextView)MainView).Text = calculator.GetInputText();
 		}
 
 	}

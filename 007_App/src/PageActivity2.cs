@@ -177,11 +177,11 @@ namespace App
 
                 processor.RefreshFromContext(this);
 
-                bool saved = processor.TrySave(false, formId == lastId, (LocationActivity)this);
+                bool saved = processor.TrySave(false, formId == lastId, this);
             }
 
             this.Preferences.Kind = ScoringStage.Stage0;
-            ViewHelpers.FinishActivity((LocationActivity)this);
+            ViewHelpers.FinishActivity(this);
         }
 
         protected override void OnCreate(Bundle bundle)

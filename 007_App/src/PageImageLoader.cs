@@ -12,7 +12,7 @@ namespace App {
         /// With no host and no file name, only the element's attribute can supply the image.
         /// </summary>
         public static App.PageImage Load(System.Xml.XmlElement element) {
-            return Load(element, (IFormHost)null, (string)null);
+            return Load(element, null, null);
         }
         public static App.PageImage Load(System.Xml.XmlElement element, IFormHost host, string fileName) {
             string category = StringDecoder.DecodeString(3232);

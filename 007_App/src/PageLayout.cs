@@ -1213,7 +1213,7 @@ namespace App
 										System.Xml.XmlNode childTarget = GetOrCreateChild(root, document, sectionXml, childName);
 										foreach (XmlElement item in childXml.SelectNodes(StringDecoder.DecodeString(109557)))
 										{
-											if(((System.Xml.XmlNode) item).Name == StringDecoder.DecodeString(440))
+											if(item.Name == StringDecoder.DecodeString(440))
 											{
 												string reference= item.GetAttribute(StringDecoder.DecodeString(105747));
 												string itemName= item.GetAttribute(StringDecoder.DecodeString(63451));
@@ -1227,7 +1227,7 @@ namespace App
 												if(sourceNode != null && sourceNode.SelectNodes(StringDecoder.DecodeString(63472)).Count > 0)
 												{
 													string innerXml= sourceNode.InnerXml;
-													((System.Xml.XmlNode) itemXml).InnerXml = innerXml;
+													itemXml.InnerXml = innerXml;
 												}
 												else
 												{
@@ -1276,7 +1276,7 @@ namespace App
 			{
 				if(filterValues.IndexOf(field.Name) != -1)
 				{
-					NotifyChanged((TabNode) field, index);
+					NotifyChanged(field, index);
 				}
 			}
 		}
@@ -1287,7 +1287,7 @@ namespace App
 			{
 				if(filterValues.IndexOf(field.Name) != -1)
 				{
-					NotifyChanged((TabNode) field, index);
+					NotifyChanged(field, index);
 				}
 			}
 		}
@@ -1419,7 +1419,7 @@ namespace App
 							// The overall total has no zero check on maximum, unlike the per-total
 							// branch below. Example: score 30 and maximum 40 give 75, and a
 							// deduction of 5 makes 70.
-							decimal percentage= ((decimal) score) * new decimal(100) / ((decimal) maximum) - deduction;
+							decimal percentage= score * new decimal(100) / maximum - deduction;
 							text = percentage.ToString(StringDecoder.DecodeString(94708)) + StringDecoder.DecodeString(96932);
 						}
 						else
@@ -1429,7 +1429,7 @@ namespace App
 							// suffix.
 							if(maximum != 0)
 							{
-								decimal percentage= ((decimal) score) * new decimal(100) / ((decimal) maximum);
+								decimal percentage= score * new decimal(100) / maximum;
 								text = percentage.ToString(StringDecoder.DecodeString(94708)) + StringDecoder.DecodeString(96932);
 							}
 							else

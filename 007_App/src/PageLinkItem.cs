@@ -56,7 +56,7 @@ namespace App
 				}
 				else
 				{
-					pageLayout.AddListener(new ScoreSelector(ApplyLinkState), false, node, (TabNode) this);
+					pageLayout.AddListener(new ScoreSelector(ApplyLinkState), false, node, this);
 				}
 			}
 			// With the link option on, the field takes half the normal width and shares a row with

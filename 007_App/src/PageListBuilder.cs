@@ -54,9 +54,9 @@ namespace App
 							if (!string.IsNullOrEmpty(caption) && caption.StartsWith(App.StringDecoder.DecodeString(74224)))
 							{
 								// Get image size
-								width = (int)(App.ViewHelpers.GetWidth(App.ViewHelpers.GetContextActivity(hostView)) - 20);
-								height = (int)80;
-								Bitmap bitmap = App.ImageViewFactory.CreatePlaceholderBitmap(caption.Substring(2), hostView, Android.Graphics.Color.Black, (int)width, (int)height, false);
+								width = App.ViewHelpers.GetWidth(App.ViewHelpers.GetContextActivity(hostView)) - 20;
+								height = 80;
+								Bitmap bitmap = App.ImageViewFactory.CreatePlaceholderBitmap(caption.Substring(2), hostView, Android.Graphics.Color.Black, width, height, false);
 								string imagePath = App.ViewHelpers.GetExternalFilesPath(global::nornedex.General.Forms.ConfiguredApplication.Instance.DataDirectory) + global::System.IO.Path.DirectorySeparatorChar + global::nornedex.General.Utilities.Misc.NewTempFileName();
 								// The temp path is cleared before saving so the bytes read back
 								// come from this bitmap only.

@@ -432,7 +432,7 @@ namespace App
             if (field.Activity.ChildrenByParent != null)
             {
                 Collection<TabNode> nodes = null;
-                if (!(field.Activity.ChildrenByParent.TryGetValue((TabNode)(field), out nodes)))
+                if (!(field.Activity.ChildrenByParent.TryGetValue(field, out nodes)))
                 {
                     nodes = new Collection<TabNode>();
                 }
@@ -443,7 +443,7 @@ namespace App
                 }
 
                 // Written back every time because a new collection is not yet stored in the map.
-                field.Activity.ChildrenByParent[(TabNode)(field)] = nodes;
+                field.Activity.ChildrenByParent[field] = nodes;
             }
         }
 
@@ -524,7 +524,7 @@ namespace App
         {
             var items = new Collection<object>();
 
-            foreach (var page in FindPages(listType, (string)(null), rowFilter))
+            foreach (var page in FindPages(listType, null, rowFilter))
             {
                 items.Add(page);
             }
@@ -539,7 +539,7 @@ namespace App
 
         public EntryList GetEntries(int listType)
         {
-            return FindPages(listType, (string)(null), (ComboChangeHandler)(null));
+            return FindPages(listType, null, null);
         }
     }
 }

@@ -38,9 +38,9 @@ namespace App
                 // the stored text refers to.
                 ar.XmlResolver = null;
                 ar.LoadXml(h);
-                foreach (XmlAttribute v in ((XmlNode)ar).SelectNodes(string.Format(StringDecoder.DecodeString(89187), (object)name)))
+                foreach (XmlAttribute v in ar.SelectNodes(string.Format(StringDecoder.DecodeString(89187), name)))
                 {
-                    string w = ((XmlNode)v).Value;
+                    string w = v.Value;
                     if (!string.IsNullOrEmpty(w))
                     {
                         // Holds the result of the TryParse call and is only added to the list when

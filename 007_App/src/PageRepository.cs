@@ -137,7 +137,7 @@ namespace App
             }
             // Any other field name is used directly as an XPath over the record XML. Only the
             // first match is read.
-            XmlNode node = ((XmlNode)record.Document).SelectSingleNode(field);
+            XmlNode node = record.Document.SelectSingleNode(field);
             if (node != null)
             {
                 return MenuItemList.FromText(node.Value);

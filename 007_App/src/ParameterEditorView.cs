@@ -337,7 +337,7 @@ namespace App
       // continues through the node's rationale callback.
       if (ContextCompat.CheckSelfPermission(node.Activity, StringDecoder.DecodeString(167287)) == Permission.Denied)
       {
-        nornedex.General.Forms.ConfiguredApplication.Instance.SetInvokingNuggetSource((UploadFieldBase)wfc);
+        nornedex.General.Forms.ConfiguredApplication.Instance.SetInvokingNuggetSource(wfc);
         if (Android.Support.V4.App.ActivityCompat.ShouldShowRequestPermissionRationale(this.node.Activity, StringDecoder.DecodeString(167287)))
         {
           DialogHandle accessScanner = nornedex.General.Forms.ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(204713), StringDecoder.DecodeString(115319), new EventHandler<DialogClickEventArgs>(wfc.OnPermissionRationaleClicked));
@@ -906,7 +906,7 @@ namespace App
                   {
                     ComboBoxEx comboBoxEx = (ComboBoxEx)v;
                     comboBoxEx.Items = new System.Collections.ObjectModel.Collection<object>();
-                    ((System.Collections.ObjectModel.Collection<object>)comboBoxEx.Items).Add(new ConfigEntry(position, StringDecoder.DecodeString(95656)));
+                    comboBoxEx.Items.Add(new ConfigEntry(position, StringDecoder.DecodeString(95656)));
                     comboBoxEx.SetResult(delimValue);
                   }
                   else

@@ -130,7 +130,7 @@ namespace App
                                             UploadFieldBase field = (object)Activity.FindField(fieldName, CountPreviousSiblings(), 
                                                 Root.Level) as UploadFieldBase;
                                             if (field != null) {
-                                                ConfiguredApplication.Instance.Store.RegisterDependency(field, (TabNode)this);
+                                                ConfiguredApplication.Instance.Store.RegisterDependency(field, this);
                                             }
                                         }
                                     }
@@ -600,7 +600,7 @@ namespace App
         public override void SetChildVisibility(View child) {
             // When the main view sits in its own group, that group takes the tab settings.
             // Otherwise the prefix and the main view each take them.
-            if ((object)ViewHelpers.FindParentViewGroup(MainView) != (object)Root.ContainerView) {
+            if (ViewHelpers.FindParentViewGroup(MainView) != Root.ContainerView) {
                 ViewHelpers.ConfigureTab((View)ViewHelpers.FindParentViewGroup(MainView), child);
             } else {
                 ViewHelpers.ConfigureTab((View)PrefixView, child);
@@ -621,7 +621,7 @@ namespace App
         }
 
 		public override bool ContainsView(View vw) {
-	        if ((object)MainView == (object)vw) {
+	        if (MainView == vw) {
 	            return true;
 	        } else if (MainView != null) {
 	            return ViewHelpers.ContainsView(MainView, vw);
@@ -664,7 +664,7 @@ namespace App
         }
 
         protected void Rebind() {
-            Rebind((TabNode)null);
+            Rebind(null);
         }
 
 		/// <summary>
@@ -1033,7 +1033,7 @@ namespace App
                     : ComboBoxRow.ExpandTemplate(
                         ReadAttribute(StringDecoder.DecodeString(93455), ""), null, null);
 
-                Application.Store.BindItems((nornedex.Android.UI.ComboBox) comboBox, typeOfResult, 
+                Application.Store.BindItems(comboBox, typeOfResult, 
                     new ParameterResolver(Context.FindNodeByKey), 
                     defVal, addCode, defValKey, Source);
 
@@ -1045,10 +1045,10 @@ namespace App
                                 || Application.IsDefaultUser)) {
                     object choosedOne = null;
                     if (constId != -1) {
-                        Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, constId);
+                        Application.Store.LoadItemsForParent(comboBox, constId);
                         choosedOne = constId;
                     } else if (defValKey != -1) {
-                        Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, defValKey);
+                        Application.Store.LoadItemsForParent(comboBox, defValKey);
                         choosedOne = defValKey;
                     } else {
                         UploadFieldBase myParent = (UploadFieldBase)(object)Context.FindNodeByKey(StringDecoder.DecodeString(75099));
@@ -1057,11 +1057,11 @@ namespace App
                             if (!String.IsNullOrEmpty(parentVal)) {
                                 if (parentVal.StartsWith(StringDecoder.DecodeString(69831))) {
                                     Guid guidParentVal = new Guid(parentVal);
-                                    Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, guidParentVal);
+                                    Application.Store.LoadItemsForParent(comboBox, guidParentVal);
                                     choosedOne = guidParentVal;
                                 } else {
                                     int intParentVal = int.Parse(parentVal);
-                                    Application.Store.LoadItemsForParent((nornedex.Android.UI.ComboBox) comboBox, intParentVal);
+                                    Application.Store.LoadItemsForParent(comboBox, intParentVal);
                                     choosedOne = intParentVal;
                                 }
                             }
@@ -1152,7 +1152,7 @@ namespace App
                         ReadAttribute(StringDecoder.DecodeString(93455), ""), null, null);
 				// The flat combo is filled once here, and again below with create-new options or
 				// the user list, depending on the attributes and the list id.
-				Application.Store.FillComboBox((nornedex.Android.UI.ComboBox) comboBox, typeOfResult, 
+				Application.Store.FillComboBox(comboBox, typeOfResult, 
 				    defVal, addCode, -1, mainParent, Source);
 
                 if (GetBoolAttribute(StringDecoder.DecodeString(94958), false) 

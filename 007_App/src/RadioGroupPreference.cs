@@ -146,7 +146,7 @@ namespace App
 			int oldValue = SavedValue;
 			bool changed = UpdateSavedValue();
 			PageLayout layout;
-			if ((object)Activity is XmlDocumentActivity)
+			if (Activity is XmlDocumentActivity)
 			{
 				((XmlDocumentActivity)(object)Activity).AddEntry(this);
 				if (sender is ActionButton)
@@ -160,7 +160,7 @@ namespace App
 							if (page != null)
 							{
 								// Only the tab page whose handle raised the event is reloaded.
-								if ((object)page.Handle == sender)
+								if (page.Handle == sender)
 								{
 									page.Reload();
 								}

@@ -23,9 +23,9 @@ namespace App
 			// items sharing this field's container do.
 			if (!_sameContainerOnly || nugget.Item == Item) 
 			{
-				this._state.Shift(((RadioGroupPreference)nugget).Index, selection, nugget.Points, total);
-				ViewHelpers.SetViewText(MainView, ((PercentageCalculatorBase)_state).GetInputText());
-				this.RealignLabel((bool) true);
+				this._state.Shift(nugget.Index, selection, nugget.Points, total);
+				ViewHelpers.SetViewText(MainView, _state.GetInputText());
+				this.RealignLabel(true);
 				return;
 			}
 		}
@@ -48,10 +48,10 @@ namespace App
 		
 		public override void SetValue(string value)
 		{
-			((PercentageCalculatorBase)_state).SetInputText(value);
-			ViewHelpers.SetViewText(MainView, ((PercentageCalculatorBase)_state).GetInputText());
+			_state.SetInputText(value);
+			ViewHelpers.SetViewText(MainView, _state.GetInputText());
 			// Unlike a live score change, restoring realigns the label with false.
-			this.RealignLabel((bool) false);
+			this.RealignLabel(false);
 		}
 	}
 

@@ -105,7 +105,7 @@ namespace App {
         }
         [Preserve]
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec) {
-			int height = (int)MeasureSpec.GetSize(heightMeasureSpec);
+			int height = MeasureSpec.GetSize(heightMeasureSpec);
 			this.MeasureChildren(widthMeasureSpec, heightMeasureSpec);
 			base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
 			// The measured size is replaced after the base pass: width from the raw width spec,

@@ -90,7 +90,7 @@ namespace App {
 		}
 
 		public void Reset() {
-			PopulateOptions((IComboHost) this);
+			PopulateOptions(this);
 		}
 
 		public override void OnBindComplete() {

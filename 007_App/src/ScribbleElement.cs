@@ -301,7 +301,7 @@ namespace App
 					// Reload keeps isDataModified true, so UpdateSelection tries again later.
 					if(this.Activity is TabbedActivity)
 					{
-						if(((TabbedActivity)this.Activity).CurrentTabPage != (object)this.Root)
+						if(((TabbedActivity)this.Activity).CurrentTabPage != Root)
 						{
 							this.Log("ParceCommonTOS != this");
 							this.ResetScribbleBackground(this.pageImage.Index, this.pageImage.Key);
@@ -311,7 +311,7 @@ namespace App
 					}
 					if(this.Activity is TabbedActivity2)
 					{
-						if(((TabbedActivity2)this.Activity).CurrentTab != (object)this.Root)
+						if(((TabbedActivity2)this.Activity).CurrentTab != Root)
 						{
 							this.Log("ParceCommonTOS != this (4)");
 							this.ResetScribbleBackground(this.pageImage.Index, this.pageImage.Key);
@@ -752,7 +752,7 @@ namespace App
 			
 				this.siteId = XmlHelper.GetIntAttribute(aElement, StringDecoder.DecodeString(98149), -1);
 				this.backgroundImageFileName = XmlHelper.ReadAttribute(
-						aElement, StringDecoder.DecodeString(98174), (string)null);
+						aElement, StringDecoder.DecodeString(98174), null);
 				this.defaultPenColour = XmlHelper.GetIntAttribute(
 						aElement, StringDecoder.DecodeString(100537), -1);
 			
@@ -931,7 +931,7 @@ namespace App
 		
 		OrderedSection linkContext  
 			= AnnotationImages.BuildResolution(cacheEntries,
-				linkCode, (IDocumentCache)ConfiguredApplication.Instance.Store);
+				linkCode, ConfiguredApplication.Instance.Store);
 		OrderedDictionary linkOptions = linkContext.Entries;
 		// Without a link guid no markers are built, and nothing is removed or merged beyond the
 		// early removal.
@@ -1071,7 +1071,7 @@ namespace App
 					captionAttribute,
 					callbackCodes,
 					linkCode,
-					(IDocumentCache)ConfiguredApplication.Instance.Store);
+					ConfiguredApplication.Instance.Store);
 				if(callbackGuid != Guid.Empty)
 				{
 					aItem.SetAttribute("GuidCallbackData", callbackGuid.ToString());
@@ -1160,7 +1160,7 @@ namespace App
 					captionAttribute,
 					callbackCodes,
 					linkCode,
-					(IDocumentCache)ConfiguredApplication.Instance.Store);
+					ConfiguredApplication.Instance.Store);
 				if(callbackGuid != Guid.Empty)
 				{
 					aItem.SetAttribute("GuidCallbackData", callbackGuid.ToString());

@@ -45,7 +45,7 @@ namespace App
             ViewHelpers.ConfigureTab(
             this.resultGrid,View);
             ViewHelpers.BindItemClick(this.resultGrid, OnItemClick);
-            XmlNodeList columnNodes = ((XmlNode)element).SelectNodes(StringDecoder.DecodeString(138023));
+            XmlNodeList columnNodes = element.SelectNodes(StringDecoder.DecodeString(138023));
             this.resultGrid.LoadColumns(columnNodes);
             if (this.searchButton != null)
             {
@@ -114,7 +114,7 @@ namespace App
         public void RunSearch()
          {
             ViewHelpers.DoNothingFirst();
-            XmlNodeList columnNodes = ((XmlNode)xmlElement).SelectNodes(StringDecoder.DecodeString(138023));
+            XmlNodeList columnNodes = xmlElement.SelectNodes(StringDecoder.DecodeString(138023));
             this.command.CommandText = string.Format(this.commandTemplate, this.searchBox.Text.Replace("'", "''"));
             this.command.Prepare();
             ViewHelpers.LogInfo(StringDecoder.DecodeString(138052) + this.command.CommandText);

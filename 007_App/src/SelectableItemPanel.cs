@@ -31,12 +31,12 @@ public abstract class SelectableItemPanel : PickerFieldBase, System.IDisposable,
   protected LinearLayout Container;
   protected FileBrowserView Details;
   protected Collection<ViewRow> Children = new System.Collections.ObjectModel.Collection<ViewRow>();
-  private int md_count = -(int)1;
+  private int md_count = -1;
   #endregion
 
   #region [-- Constructor --]
   public SelectableItemPanel(ControlNode curContext, XmlElement definitionNode)
-      : base(curContext, definitionNode, ViewHelpers.CreateLinearLayout((ConfigurableNode)curContext), true)
+      : base(curContext, definitionNode, ViewHelpers.CreateLinearLayout(curContext), true)
   {
     InitializeContainer();
 

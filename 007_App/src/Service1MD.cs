@@ -261,7 +261,7 @@ namespace App
         public BindingConnection(ServiceBinder serviceBinder)
         {
             Connected = delegate { };
-            if ((object)serviceBinder != null)
+            if (serviceBinder != null)
             {
                 this.ServiceBinder = serviceBinder;
             }
@@ -284,7 +284,7 @@ namespace App
             // Only in-process ServiceBinder instances are accepted; any other binder leaves the
             // connection unchanged and Connected is not raised.
             var boundBinder = service as ServiceBinder;
-            if ((object)boundBinder != null)
+            if (boundBinder != null)
             {
                 ServiceBinder = boundBinder;
                 ServiceBinder.IsBound = true;

@@ -52,7 +52,7 @@ namespace App
 			ControlNode headerNode = section.AddChild(MenuItem2.Settings);
 			string subDocID = "";
 			string idAttribute = StringDecoder.DecodeString(159290);
-			System.Xml.XmlElement control2 = ((System.Xml.XmlNode)ConfigSource.Document).SelectSingleNode("/array/control") as System.Xml.XmlElement;
+			System.Xml.XmlElement control2 = ConfigSource.Document.SelectSingleNode("/array/control") as System.Xml.XmlElement;
 			// When ContextId2 is positive, the attribute name with an "Id" suffix is tried first;
 			// an empty or absent value falls back to the plain attribute name.
 			if (m_contextInformation.ContextId2 > 0)
@@ -81,7 +81,7 @@ namespace App
 			contextBinding.SetAttribute("context", "tmp");
 			headerNode.AddInputElement(contextBinding);
 			ControlNode formatNode = section.AddChild(MenuItem2.Format);
-			XmlElement settingElement = (XmlElement)((XmlNode)m_contextInformation.Configuration).SelectSingleNode(StringDecoder.DecodeString(114855));
+			XmlElement settingElement = (XmlElement)m_contextInformation.Configuration.SelectSingleNode(StringDecoder.DecodeString(114855));
 			XmlElement titleElement = GetConfigElement(StringDecoder.DecodeString(153820));
 			titleElement.SetAttribute("dataSource", XmlHelper.GetAttributeText(settingElement, StringDecoder.DecodeString(73249), "", nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue));
 			titleElement.SetAttribute("toAttribute", "filterValue4Guid");
@@ -154,7 +154,7 @@ namespace App
 				{
 					if (m_contextInformation.WorkingDocument != null)
 					{
-						msg = msg + "\n\r" + ((System.Xml.XmlNode)m_contextInformation.WorkingDocument).OuterXml;
+						msg = msg + "\n\r" + m_contextInformation.WorkingDocument.OuterXml;
 						msg = msg + "\n\r" + m_contextInformation.Configuration.Index.ToString() + " " + m_contextInformation.Configuration.FormName;
 					}
 				}
@@ -270,7 +270,7 @@ namespace App
 
 		private void ShowButton(bool visible, string text, EventHandler handler)
 		{
-			ShowButton(visible, text, handler, (XmlNode)null);
+			ShowButton(visible, text, handler, null);
 		}
 
 		private void ShowButton(bool visible, string text, EventHandler handler, XmlNode node)
@@ -281,7 +281,7 @@ namespace App
 				// holds it, and only the Request can remove it again.
 				if (Request == null)
 				{
-					RegisterEvent(text, handler, (object)node, (string)null, SwitchState.Off);
+					RegisterEvent(text, handler, node, null, SwitchState.Off);
 				}
 				else
 				{
@@ -339,7 +339,7 @@ namespace App
 			}
 			// Only matching action nodes become buttons, and they are shown only in the isMmi
 			// state; the node is passed along so the click can find it again.
-			foreach (XmlNode actionNode in ((XmlNode)m_contextInformation.Configuration).SelectNodes(StringDecoder.DecodeString(104113)))
+			foreach (XmlNode actionNode in m_contextInformation.Configuration.SelectNodes(StringDecoder.DecodeString(104113)))
 			{
 				if (actionNode.Name == StringDecoder.DecodeString(159366))
 				{
@@ -350,7 +350,7 @@ namespace App
 			ShowButton(isError, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427508), new EventHandler(OnReloadEntries));
 			ShowButton(hasEntries, nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(2131427507), new EventHandler(OnShowEntriesClick));
 			// The settings button appears only when there is more than one setting node.
-			ShowButton((((XmlNode)m_contextInformation.Configuration).SelectNodes(SchemaConstants.SettingText01).Count > 1), StringDecoder.DecodeString(159389), new EventHandler(OnShowSettingsClick));
+			ShowButton((m_contextInformation.Configuration.SelectNodes(SchemaConstants.SettingText01).Count > 1), StringDecoder.DecodeString(159389), new EventHandler(OnShowSettingsClick));
 		}
 
 		private void OnReloadEntries(object sender, EventArgs e)
@@ -366,7 +366,7 @@ namespace App
 		private void OnShowSettingsClick(object sender, EventArgs e)
 		{
 			StringBuilder builder = new StringBuilder();
-			foreach (XmlNode settingNode in ((XmlNode)m_contextInformation.Configuration).SelectNodes(SchemaConstants.SettingText01))
+			foreach (XmlNode settingNode in m_contextInformation.Configuration.SelectNodes(SchemaConstants.SettingText01))
 			{
 				string settingText = XmlHelper.GetAttributeText((XmlElement)settingNode, StringDecoder.DecodeString(73249), "", nornedex.General.Forms.ConfiguredApplication.Instance.AppSettingValue);
 				builder.AppendLine(settingText);

@@ -456,7 +456,7 @@ namespace App
 					}
 					else if (!string.IsNullOrEmpty(textAttribute) && element.HasAttribute(textAttribute))
 					{
-						text = XmlHelper.GetAttributeText(element, textAttribute, (string)null, ConfiguredApplication.Instance.AppSettingValue);
+						text = XmlHelper.GetAttributeText(element, textAttribute, null, ConfiguredApplication.Instance.AppSettingValue);
 					}
 					else
 					{

@@ -220,8 +220,8 @@ namespace App
 				case Alignment.Center:
 					buttonText = StringDecoder.DecodeString(90041);
 					ShowChronometer(false);
-					ViewHelpers.SetViewText(DisplayBox, DateFormatter.cf3e3ca3c6d000ee36be196cb249b06d2((int)elapsedSeconds));
-					format = StringDecoder.DecodeString(90052) + DateFormatter.cf3e3ca3c6d000ee36be196cb249b06d2((int)elapsedSeconds) + StringDecoder.DecodeString(90057);
+					ViewHelpers.SetViewText(DisplayBox, DateFormatter.cf3e3ca3c6d000ee36be196cb249b06d2(elapsedSeconds));
+					format = StringDecoder.DecodeString(90052) + DateFormatter.cf3e3ca3c6d000ee36be196cb249b06d2(elapsedSeconds) + StringDecoder.DecodeString(90057);
 					break;
 
 				case Alignment.Left:

@@ -316,7 +316,7 @@ namespace App
             int iListID = ((XmlDocumentActivity)MyForm.Activity).HandlerContext.Configuration.ReadInt(StringDecoder.DecodeString(130937));
             if (iListID != -1)
             {
-                ConfiguredApplication.theApp.Store.BindItems((nornedex.Android.UI.ComboBox)ratioBar, iListID, null, null, false, -1, false, null, null);
+                ConfiguredApplication.theApp.Store.BindItems(ratioBar, iListID, null, null, false, -1, false, null, null);
             }
             ratioBar.ListIdInUse = iListID;
             ViewHelpers.LinkViews(ratioBar, cb);

@@ -58,11 +58,11 @@ namespace App {
         }
 
         internal static int GetItemCount(nornedex.Android.UI.ComboBox comboBox) {
-            return ((System.Collections.ObjectModel.Collection<object>)comboBox.Items).Count;
+            return comboBox.Items.Count;
         }
 
         internal static void AddItem(nornedex.Android.UI.ComboBox comboBox, object item) {
-            ((System.Collections.ObjectModel.Collection<object>)comboBox.Items).Add(item);
+            comboBox.Items.Add(item);
         }
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace App {
         /// </summary>
         public static string ResolveItemLabel(object item, string fieldName) {
             ConfigEntry entry = item as ConfigEntry;
-            if ((object)entry != null) {
+            if (entry != null) {
                 // The split keeps empty parts, so a field name ending in a colon yields an empty
                 // tag. That empty tag then takes the same path as the plain phrase form.
                 string[] fieldNames = fieldName.Split(':', System.StringSplitOptions.None);
@@ -121,12 +121,12 @@ namespace App {
         /// as the current value.
         /// </summary>
         internal static void ConfigureComboBox(nornedex.Android.UI.ComboBox comboBox, DrawFlags addType) {
-            string current = (string)null;
+            string current = null;
             if ((object)((Android.Views.View)comboBox).Parent is ComboBoxWithButtons) {
                 if (addType != DrawFlags.Empty) {
                     TabNode node = ((ComboBoxWithButtons)(object)((Android.Views.View)comboBox).Parent).Context;
                     if (node != null) {
-                        current = XmlHelper.ReadAttribute(node.Element, StringDecoder.DecodeString(114716), (string)null);
+                        current = XmlHelper.ReadAttribute(node.Element, StringDecoder.DecodeString(114716), null);
 
                     }
 
@@ -150,7 +150,7 @@ namespace App {
         /// exact string are found. A ConfigEntry whose label merely reads the same is not matched.
         /// </summary>
         internal static int IndexOfItem(nornedex.Android.UI.ComboBox comboBox, string text) {
-            return ((System.Collections.ObjectModel.Collection<object>)comboBox.Items).IndexOf((object)text);
+            return comboBox.Items.IndexOf(text);
         }
 
         internal static System.Collections.ObjectModel.Collection<object> GetItems(nornedex.Android.UI.ComboBox comboBox) {
@@ -162,7 +162,7 @@ namespace App {
         }
 
         internal static void InsertItem(nornedex.General.Forms.ComboBoxEx parent, int index, ChildEntry item) {
-            ((System.Collections.ObjectModel.Collection<object>)parent.Items).Insert(index, (object)item);
+            parent.Items.Insert(index, item);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace App {
         /// </summary>
         internal static ConfigEntry GetSelectedEntry(nornedex.Android.UI.ComboBox comboBox) {
             if (comboBox.SelectedIndex != -1) {
-                return ((System.Collections.ObjectModel.Collection<object>)comboBox.Items)[comboBox.SelectedIndex] as ConfigEntry;
+                return comboBox.Items[comboBox.SelectedIndex] as ConfigEntry;
 
             }
             return null;
@@ -182,7 +182,7 @@ namespace App {
         /// </summary>
         internal static object GetSelectedItem(nornedex.Android.UI.ComboBox comboBox) {
             if (comboBox.SelectedIndex != -1) {
-                return ((System.Collections.ObjectModel.Collection<object>)comboBox.Items)[comboBox.SelectedIndex];
+                return comboBox.Items[comboBox.SelectedIndex];
 
             }
             return null;
@@ -203,7 +203,7 @@ namespace App {
         }
 
         public static void ClearItems(nornedex.Android.UI.ComboBox comboBox) {
-            ((System.Collections.ObjectModel.Collection<object>)comboBox.Items).Clear();
+            comboBox.Items.Clear();
         }
 
         public static Android.Widget.RadioButton CreateRadioButton(TabNode tab) {
@@ -220,7 +220,7 @@ namespace App {
         /// </summary>
         public static TabFieldPage AddPage(TabbedActivity2 activity, ItemHolder holder, string tag, int pageIndex, int iconId, int layoutId, string title, string formName, string fieldName) {
             TabFieldPage page = new TabFieldPage(CreateTabSpec(holder, tag, null), pageIndex, iconId, layoutId, title, formName, fieldName);
-            activity.Tabs.Add((TabPageBase)page);
+            activity.Tabs.Add(page);
             return page;
         }
 
@@ -229,7 +229,7 @@ namespace App {
         /// </summary>
         public static TabSpecPage AddSeparator(TabbedActivity2 activity, ItemHolder holder, string tag, int iconId, int layoutId) {
             TabSpecPage page = new TabSpecPage(CreateTabSpec(holder, tag, null), iconId, layoutId);
-            activity.Tabs.Add((TabPageBase)page);
+            activity.Tabs.Add(page);
             return page;
         }
 
@@ -237,7 +237,7 @@ namespace App {
         /// A null view counts as not focused, so no exception is thrown.
         /// </summary>
         internal static bool HasViewFocus(Android.Views.View view) {
-            if ((object)view != null) {
+            if (view != null) {
                 return view.HasFocus;
             }
             return false;
@@ -276,7 +276,7 @@ namespace App {
         }
 
         public static void DrawRoundedBorder(Android.Graphics.Canvas canvas, NullValue style, int left, int top, int right, int bottom, float radius) {
-            canvas.DrawRoundRect(new Android.Graphics.RectF((float)left, (float)top, (float)right, (float)bottom), radius, radius, CreateFillPaint(style));
+            canvas.DrawRoundRect(new Android.Graphics.RectF(left, top, right, bottom), radius, radius, CreateFillPaint(style));
         }
 
         /// <summary>
@@ -302,7 +302,7 @@ namespace App {
         }
 
         internal static void DrawLine(Android.Graphics.Canvas canvas, LineStyle line, int x1, int y1, int x2, int y2) {
-            canvas.DrawLine((float)x1, (float)y1, (float)x2, (float)y2, CreateStrokePaint(line));
+            canvas.DrawLine(x1, y1, x2, y2, CreateStrokePaint(line));
         }
 
         /// <summary>
@@ -368,7 +368,7 @@ namespace App {
         /// with no file created.
         /// </summary>
         public static void SaveBitmap(Android.Graphics.Bitmap bitmap, string path) {
-            if ((object)bitmap != null) {
+            if (bitmap != null) {
                 System.IO.FileStream stream = null;
                 try {
                     // FileMode.CreateNew makes the open throw when the path already exists, so an
@@ -376,7 +376,7 @@ namespace App {
                     stream = new System.IO.FileStream(path, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite);
                     // The quality argument of 100 is ignored by the PNG encoder, since PNG is
                     // lossless. The result of Compress is not reported back to the caller.
-                    bool saved = bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, (System.IO.Stream)stream);
+                    bool saved = bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, stream);
                     return;
                 } catch (System.Exception) {
                     return;
@@ -384,8 +384,8 @@ namespace App {
                     // Close is guarded separately so that an error while closing cannot escape
                     // from the finally block and replace the earlier return.
                     try {
-                        if ((object)stream != null) {
-                            ((System.IO.Stream)stream).Close();
+                        if (stream != null) {
+                            stream.Close();
                         }
                     } catch (System.Exception) {
                     }

@@ -99,12 +99,12 @@ namespace App
 
         public override int Width
         {
-            get { return (int)ViewHelpers.GetViewBottom(Browser); }
+            get { return ViewHelpers.GetViewBottom(Browser); }
         }
 
         public override int Height
         {
-            get { return (int)ViewHelpers.GetViewTop(Browser); }
+            get { return ViewHelpers.GetViewTop(Browser); }
         }
 
         private void ToggleBrowser()
@@ -128,7 +128,7 @@ namespace App
 
                 string controlName = getLookupTable();
                 IComboHost comboHost = Activity.FindField(controlName, CountPreviousSiblings(), -1) as IComboHost;
-                object selectedId = comboHost == null ? (object)-1 : (object)comboHost.GetComboBox().SelectedIdOrGuid();
+                object selectedId = comboHost == null ? -1 : comboHost.GetComboBox().SelectedIdOrGuid();
                 if (!string.IsNullOrEmpty(controlName) && comboHost != null)
                 {
 #pragma warning disable 612

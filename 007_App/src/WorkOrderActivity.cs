@@ -69,7 +69,7 @@ namespace App {
         private void BuildView() {
             ContentHost = CreateTabBar();
 
-            FormSection section = Bridge.AddChild(ContentHost, (XmlElement)null);
+            FormSection section = Bridge.AddChild(ContentHost, null);
 
             controls = section.AddChild(MenuItem2.Format);
             LoadItems(controls, 99, OnToggleClick, OnReverseClick, OnForwardClick, GetDeleteHandler(), GetBindings());
@@ -380,7 +380,7 @@ namespace App {
                         applyElement.SetAttribute(StringDecoder.DecodeString(68316), bindings.Count > 0 ? XmlHelper.ReadAttribute(bindings[0].Element, StringDecoder.DecodeString(68316), "") : StringDecoder.DecodeString(4936));
                         ButtonGrid applyButtons = controls.AddButtonElement(applyElement, new EventHandler(OnApplyClick));
                         applyButtons.LayoutButtons(2);
-                        filterControls.Add((TabNode)applyButtons);
+                        filterControls.Add(applyButtons);
 
                         if (addSelectAll) {
                             XmlElement selectAllElement = GetConfigElement(StringDecoder.DecodeString(90966));
@@ -388,7 +388,7 @@ namespace App {
                             CheckBoxPreference selectAll = controls.AddDateField(selectAllElement);
 
                             CheckBox selectAllBox = selectAll.Control as CheckBox;
-                            filterControls.Add((TabNode)selectAll);
+                            filterControls.Add(selectAll);
                             controlsEnabled = true;
                             ViewHelpers.BindCheckedChange(selectAllBox, new EventHandler<CompoundButton.CheckedChangeEventArgs>(OnSelectAllChanged));
 
@@ -1471,7 +1471,7 @@ namespace App {
         public void RefreshView(object sender, EventArgs e) {
             Int32 count = itemList.LoadItems(keyColumn);
             LoadItems(controls, count, OnToggleClick, OnReverseClick, OnForwardClick, GetDeleteHandler(), GetBindings());
-            ((FormSection)Bridge.Children[0]).Reposition((TabNode)itemList);
+            ((FormSection)Bridge.Children[0]).Reposition(itemList);
         }
 
         /// <summary>

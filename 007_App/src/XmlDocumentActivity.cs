@@ -467,7 +467,7 @@ namespace App
 
 		public void ApplyState(TabNode cNode)
 		{
-			ApplyState(cNode, (List<string>)null);
+			ApplyState(cNode, null);
 		}
 
 		/// <summary>
@@ -1007,7 +1007,7 @@ namespace App
 				{
 					return new DisplayFlags(HandlerContext.ValidateAll(true), false);
 				}
-				return new DisplayFlags(HandlerContext.ValidateAll(false, (TabNode)cPanel), false);
+				return new DisplayFlags(HandlerContext.ValidateAll(false, cPanel), false);
 			}
 			return new DisplayFlags(false, false);
 		}

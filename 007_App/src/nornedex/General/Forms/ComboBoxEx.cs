@@ -636,13 +636,13 @@ namespace nornedex.General.Forms
                 if (stringListId.StartsWith(StringDecoder.DecodeString(69831)))
                 {
                     Guid dataListId = new Guid(stringListId);
-                    SelectedIndex = ChildEntry.IndexOfId((IList)ViewHelpers.GetItems(this), dataListId);
+                    SelectedIndex = ChildEntry.IndexOfId(ViewHelpers.GetItems(this), dataListId);
 
                 }
                 else
                 {
                     score = Convert.ToInt32(stringListId);
-                    SelectedIndex = ConfigEntry.FindIndex((IList)ViewHelpers.GetItems(this), stringListId);
+                    SelectedIndex = ConfigEntry.FindIndex(ViewHelpers.GetItems(this), stringListId);
                 }
 
 
@@ -676,7 +676,7 @@ namespace nornedex.General.Forms
                 {
 
                     m_score = oldScore;
-                    SelectedIndex = ConfigEntry.FindIndex((IList)ViewHelpers.GetItems(this), stringId);
+                    SelectedIndex = ConfigEntry.FindIndex(ViewHelpers.GetItems(this), stringId);
                 }
 
             }

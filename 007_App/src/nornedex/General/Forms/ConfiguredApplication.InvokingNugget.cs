@@ -320,7 +320,7 @@ namespace nornedex.General.Forms {
         /// </summary>
         /// <param name="sourceField"></param>
         internal void SetInvokingNuggetSource(UploadFieldBase sourceField) {
-            SetInvokingNuggetSource(sourceField, (ComboBoxEx)null, (ActionButton)null);
+            SetInvokingNuggetSource(sourceField, null, null);
         }
         /// <summary>
         /// Save information on the item in a comboBoxEx that initiated an invoke.  This information can then be used in a "back invoke" should that be requested.
@@ -328,7 +328,7 @@ namespace nornedex.General.Forms {
         /// <param name="sourceField"></param>
         /// <param name="sourceComboBoxEx"></param>
         internal void SetInvokingNuggetSource(UploadFieldBase sourceField, ComboBoxEx sourceComboBoxEx) {
-            SetInvokingNuggetSource(sourceField, sourceComboBoxEx, (ActionButton)null);
+            SetInvokingNuggetSource(sourceField, sourceComboBoxEx, null);
         }
         /// <summary>
         /// Save information on the button that initiated an invoke.  This information can then be used in a "back invoke" should that be requested.
@@ -336,7 +336,7 @@ namespace nornedex.General.Forms {
         /// <param name="sourceField"></param>
         /// <param name="sourceButton"></param>
         internal void SetInvokingNuggetSource(UploadFieldBase sourceField, ActionButton sourceButton) {
-            SetInvokingNuggetSource(sourceField, (ComboBoxEx)null, sourceButton);
+            SetInvokingNuggetSource(sourceField, null, sourceButton);
         }
         /// <summary>
         /// Save information on the item in the indicated combobox and/or indicated button that initiated an invoke.  This information can then be used in a "back invoke" should that be requested.
@@ -490,7 +490,7 @@ namespace nornedex.General.Forms {
         }
 
         public void StartWithLogin(string configFile, string databaseName, string databasePassword, string appName, Activity startActivity) {
-            StartWithLogin(configFile, databaseName, databasePassword, appName, (LoginOptions)null, -1, -1, startActivity);
+            StartWithLogin(configFile, databaseName, databasePassword, appName, null, -1, -1, startActivity);
         }
 
         public static void CollectGarbage() {
