@@ -281,7 +281,7 @@ namespace App.Files
         {
             // The "include" attribute must exist, or this line throws. "exclusive" gives Off, and
             // any other value gives On.
-            mode = ((XmlNode)node.Attributes["include"]).Value == "exclusive" ? SwitchState.Off : SwitchState.On;
+            mode = node.Attributes["include"].Value == "exclusive" ? SwitchState.Off : SwitchState.On;
             entries = new Hashtable();
             foreach (XmlElement mapping in node.SelectNodes("TileMapping"))
             {

@@ -101,7 +101,7 @@ namespace App.Files
 			for (int i = 0; i < text.Length; i++)
 			{
 				Char letter = text[i];
-				int code = (int)letter;
+				int code = letter;
 				if (code < 128)
 				{
 					// A carriage return gets a table string placed before it and is still written
