@@ -52,7 +52,7 @@ public class XmlSettings
         if (node == null)
             return "";
 
-        string value = ((XmlNode)node).InnerText;
+        string value = node.InnerText;
         // When the text is empty, an attribute is read instead, so the node must be an element
         // here.
         if (value == "")
@@ -65,14 +65,14 @@ public class XmlSettings
         if (_header == null)
             return "";
 
-		XmlElement element = ((XmlNode)_header).SelectSingleNode((xpath)) as XmlElement;
+		XmlElement element = _header.SelectSingleNode((xpath)) as XmlElement;
 
         if (element==null)
             return "";
 
 		string value = XmlHelper.GetAttributeText(element
 		                                                  ,StringTable.ReadString(116)
-		                                                 , ((XmlNode)element).InnerText,prefix);
+		                                                 , element.InnerText,prefix);
 
 
         // Runs only when the first lookup gives null or empty.

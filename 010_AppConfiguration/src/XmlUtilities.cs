@@ -267,7 +267,7 @@ namespace App.Configuration
 
 		public static string ReadAttribute( XmlElement element, string query )
 		{
-			return ReadAttribute( element, query, (string)null );
+			return ReadAttribute( element, query, null);
 		}
 
 		public static string ReadAttribute( XmlElement element, string query, string def )
@@ -310,7 +310,7 @@ namespace App.Configuration
 
 		public static XmlElement AppendElement( XmlDocument config, XmlElement node, string name)
 		{
-			return AppendElement( config, node, name, (string)null );
+			return AppendElement( config, node, name, null);
 		}
 
 		public static XmlElement AppendElement( XmlDocument config, XmlElement node, string name, string val)
