@@ -49,7 +49,7 @@ namespace Annotation
         /// </summary>
         public Boolean HandleNudge(int touchMode)
         {
-            int pi = Android.Util.Log.Info(Constr.LOGTAG, "touchMode= " + touchMode.ToString());
+            Android.Util.Log.Info(Constr.LOGTAG, "touchMode= " + touchMode.ToString());
             if (touchMode == 0)
             {
                 this.SetScribbleMode(!this.IsRunning);
@@ -72,14 +72,14 @@ namespace Annotation
             }
             else if (touchMode == 3)
             {
-                int pii = Android.Util.Log.Info(Constr.LOGTAG, "Remove new stroe");
+                Android.Util.Log.Info(Constr.LOGTAG, "Remove new stroe");
                 if (_Strokes == null)
                 {
-                    int pii2 = Android.Util.Log.Info(Constr.LOGTAG, "_Strokes = null");
+                    Android.Util.Log.Info(Constr.LOGTAG, "_Strokes = null");
                 }
                 else
                 {
-                    int pii1 = Android.Util.Log.Info(Constr.LOGTAG, "_Strokes = " + _Strokes.Count.ToString());
+                    Android.Util.Log.Info(Constr.LOGTAG, "_Strokes = " + _Strokes.Count.ToString());
                 }
                 if (_Strokes != null)
                 {
@@ -101,7 +101,7 @@ namespace Annotation
                         // not changed while it is being indexed.
                         foreach (MeasurePath tempStroke in removeStrokes)
                         {
-                            bool bx = _Strokes.Remove(tempStroke);
+                            _Strokes.Remove(tempStroke);
                         }
                         this.HostView.SuperInvalidate();
                     }
@@ -143,7 +143,7 @@ namespace Annotation
                                 FloatPoint current = stroke.Points[i];
                                 RectF inputRect = new RectF((float)Math.Min(last.X, current.X), (float)Math.Min(last.Y, current.Y), (float)Math.Max(last.X, current.X), (float)Math.Max(last.Y, current.Y));
                                 RectF outputRect = new RectF();
-                                bool b = matrix.MapRect(outputRect, inputRect);
+                                matrix.MapRect(outputRect, inputRect);
                                 float[] pointsForDrawing1 = new float[2];
                                 // Each endpoint is mapped through the view's matrix, so stored
                                 // points stay in image coordinates and follow zoom and pan.
@@ -249,7 +249,7 @@ namespace Annotation
             strokeXml.SetAttribute("paintOriginalScale", stroke.PageNumber.ToString());
             foreach (var ipoint in stroke.Points)
             {
-                XmlElement pointXml = ShapeXml.AppendPointElement(strokeXml, "Point", ipoint, stroke.PageNumber);
+                ShapeXml.AppendPointElement(strokeXml, "Point", ipoint, stroke.PageNumber);
             }
             parent.AppendChild(strokeXml);
             return strokeXml;
@@ -268,7 +268,7 @@ namespace Annotation
                         // drawn.
                         if (stroke.Points.Count > 1)
                         {
-                            XmlElement pointXml = this.WriteStroke(strokeList, stroke);
+                            this.WriteStroke(strokeList, stroke);
                         }
                     }
                 }
@@ -308,10 +308,10 @@ namespace Annotation
         }
         public Boolean HandleTouch(Android.Views.MotionEvent aEvent, FloatPoint p)
         {
-            int pi = Android.Util.Log.Info(Constr.LOGTAG, "Annotation action= " + aEvent.Action.ToString() + ", Moding= " + this.IsPaused.ToString());
+            Android.Util.Log.Info(Constr.LOGTAG, "Annotation action= " + aEvent.Action.ToString() + ", Moding= " + this.IsPaused.ToString());
             if (aEvent.Action == MotionEventActions.Up)
             {
-                int pii = Android.Util.Log.Info(Constr.LOGTAG, "Annotation action= " + aEvent.Action.ToString());
+                Android.Util.Log.Info(Constr.LOGTAG, "Annotation action= " + aEvent.Action.ToString());
             }
 
             return false;
@@ -328,7 +328,7 @@ namespace Annotation
 
         internal void StartStroke(int value)
         {
-            int pi = Android.Util.Log.Info(Constr.LOGTAG, "Add endLastStroke");
+            Android.Util.Log.Info(Constr.LOGTAG, "Add endLastStroke");
             // Calling GetLastStrokeList here makes sure an empty stroke is waiting at the end,
             // ready for the next points.
             MeasurePath tempStroke = this.GetLastStrokeList();
@@ -348,7 +348,7 @@ namespace Annotation
         /// </summary>
         private MeasurePath GetLastStrokeList()
         {
-            int pi = Android.Util.Log.Info(Constr.LOGTAG, "GetLastStrokeList");
+            Android.Util.Log.Info(Constr.LOGTAG, "GetLastStrokeList");
             if (this._Strokes == null)
             {
                 this._Strokes = new Collection<MeasurePath>();
@@ -370,7 +370,7 @@ namespace Annotation
             {
                 newStroke.Points = new Collection<FloatPoint>();
             }
-            int pii = Android.Util.Log.Info(Constr.LOGTAG, "_Strokes.Count: " + this._Strokes.Count.ToString());
+            Android.Util.Log.Info(Constr.LOGTAG, "_Strokes.Count: " + this._Strokes.Count.ToString());
             return newStroke;
         }
         /// <summary>

@@ -119,7 +119,7 @@ namespace Annotation
             // CreateDirectory also builds any missing parent folders.
             if (!Directory.Exists(outpath))
             {
-                DirectoryInfo dirInfo = Directory.CreateDirectory(outpath);
+                Directory.CreateDirectory(outpath);
             }
         }
 

@@ -84,7 +84,7 @@ namespace Annotation
 			}
 			catch (Java.Lang.Throwable ex)
 			{
-				int t = Android.Util.Log.Error(Strings.Get(12505), ex, Strings.Get(12526));
+				Android.Util.Log.Error(Strings.Get(12505), ex, Strings.Get(12526));
 			}
 			// The lists are created only after Setup, so AddTab must not be called before
 			// construction has finished.

@@ -42,7 +42,7 @@ namespace nornedex.Android.UI {
     }
 
     private void DebugLog (string text) {
-      int result = global::Android.Util.Log.Info("nisse", text);
+      global::Android.Util.Log.Info("nisse", text);
       this.Prompt="banan";
     }
 

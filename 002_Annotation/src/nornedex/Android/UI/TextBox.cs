@@ -55,7 +55,7 @@ namespace nornedex.Android.UI
 		{
 			// The result of RequestFocus is discarded, so callers cannot tell whether focus was
 			// taken.
-			bool b = base.RequestFocus();
+			base.RequestFocus();
 		}
 
 		public override IInputConnection OnCreateInputConnection (global::Android.Views.InputMethods.EditorInfo outAttrs)

@@ -233,7 +233,7 @@ namespace nornedex.Android.UI {
 						this.Clickable = true;
 						this.Focusable = true;
 						this.FocusableInTouchMode = true;
-						bool focused = this.RequestFocus();
+						this.RequestFocus();
 					}
 				}
 			}
@@ -690,7 +690,7 @@ namespace nornedex.Android.UI {
 			paint.SetARGB(transparency, colourToPaint.R, colourToPaint.G, colourToPaint.B);
 			paint.Alpha = transparency;
 			if (!string.IsNullOrEmpty(colourToTarget)) {
-				Xfermode xfermode = paint.SetXfermode(new global::Android.Graphics.AvoidXfermode(Color.ParseColor("#" + colourToTarget), 0, global::Android.Graphics.AvoidXfermode.Mode.Target));
+				paint.SetXfermode(new global::Android.Graphics.AvoidXfermode(Color.ParseColor("#" + colourToTarget), 0, global::Android.Graphics.AvoidXfermode.Mode.Target));
 			}
 			return paint;
 		}
@@ -1178,14 +1178,14 @@ namespace nornedex.Android.UI {
 					if (!FocusableInTouchMode) {
 						FocusableInTouchMode = true;
 					}
-					bool focused = RequestFocus();
+					RequestFocus();
 				}
 				if (e.Action == MotionEventActions.Down) {
 					ScribbleOnMouseDown(new IntPoint((int) e.GetX(), (int) e.GetY()));
 					if (!FocusableInTouchMode) {
 						FocusableInTouchMode = true;
 					}
-					bool focused = RequestFocus();
+					RequestFocus();
 				} else if (e.Action == MotionEventActions.Up) {
 					ScribbleOnMouseUp(new IntPoint((int) e.GetX(), (int) e.GetY()));
 				} else if (e.Action == MotionEventActions.Move) {
@@ -1237,11 +1237,11 @@ namespace nornedex.Android.UI {
 					if (!FocusableInTouchMode) {
 						FocusableInTouchMode = true;
 					}
-					bool focused = RequestFocus();
+					RequestFocus();
 					this.Clickable = true;
 					this.Focusable = true;
 					this.FocusableInTouchMode = true;
-					bool refocused = RequestFocus();
+					RequestFocus();
 					((DrawingOverlay) m_currentOptionExtender).Resume();
 					finished = false;
 				}
@@ -2247,8 +2247,8 @@ namespace nornedex.Android.UI {
 			if (liveDrawingExtender == null) {
 				XmlDocument dummyDocument = new XmlDocument();
 				dummyDocument.LoadXml("<LiveDrawingMode></LiveDrawingMode>");
-				string attribText3 = dummyDocument.DocumentElement.SetAttribute("name", "", "DrawLiveIconsPopupMode");
-				string attribText4 = dummyDocument.DocumentElement.SetAttribute("types", "", "Create;Append");
+				dummyDocument.DocumentElement.SetAttribute("name", "", "DrawLiveIconsPopupMode");
+				dummyDocument.DocumentElement.SetAttribute("types", "", "Create;Append");
 				liveDrawingExtender = ShapeFactory.CreateShapeFromXml(dummyDocument.DocumentElement, this, false, parentSettings, true) as PinOverlayView;
 				this.AddExtender(liveDrawingExtender, true);
 			}
