@@ -49,7 +49,7 @@ namespace Storage
             {
                 XmlElement element = doc.CreateElement(rootName);
                 element.SetAttribute(attributeName, attributeValue);
-                XmlNode xmlnode = doc.AppendChild(element);
+                doc.AppendChild(element);
             }
 
             return doc.OuterXml;
@@ -183,7 +183,7 @@ namespace Storage
             if (item is string)
             {
                 Guid result = Guid.Empty;
-                bool retval = Guid.TryParse(item.ToString(), out result);
+                Guid.TryParse(item.ToString(), out result);
                 return result;
             }
 
@@ -206,7 +206,7 @@ namespace Storage
             {
                 // TryParse sets result to 0 on failure, so a non-numeric string returns 0, not -1.
                 int result = -1;
-                bool retval = int.TryParse(item.ToString(), out result);
+                int.TryParse(item.ToString(), out result);
                 return result;
             }
 
@@ -361,7 +361,7 @@ namespace Storage
             {
                 if (command != null)
                 {
-                    int retval = command.ExecuteNonQuery();
+                    command.ExecuteNonQuery();
                 }
             }
 

@@ -119,7 +119,7 @@ namespace Storage
 		/// <param name="pMessage">Message to log</param>
 		public void LogInfo(string pMessage)
 		{
-			int x = Android.Util.Log.Info(StringTable.ReadString(297), pMessage);
+			Android.Util.Log.Info(StringTable.ReadString(297), pMessage);
 		}
 
 		/// <summary>
