@@ -17,7 +17,7 @@ namespace App
 		public override void OnReceive(global::Android.Content.Context context, global::Android.Content.Intent intent)
 		{
 			App.ViewHelpers.LogInfo(App.StringDecoder.DecodeString(109230));
-			Android.Content.ComponentName componentName = context.StartService(new global::Android.Content.Intent(context, typeof(App.ReminderService)));
+			context.StartService(new global::Android.Content.Intent(context, typeof(App.ReminderService)));
 		}
 	}
 }

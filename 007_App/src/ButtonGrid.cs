@@ -31,13 +31,13 @@ namespace App
         public ButtonGrid(ControlNode node, XmlElement def, EventHandler dispatcher)
             : base(node, def)
         {
-            ButtonEx but = AddButton(GetAttributeText("text", ""), dispatcher);
+            AddButton(GetAttributeText("text", ""), dispatcher);
         }
 
         public ButtonGrid(ControlNode node, XmlElement def, EventHandler dispatcher, object callback, SwitchState switchState)
             : base(node, def)
         {
-            ButtonEx but = AddButton(GetAttributeText("text", ""), dispatcher, callback, switchState);
+            AddButton(GetAttributeText("text", ""), dispatcher, callback, switchState);
         }
 
         public ButtonGrid(ControlNode node, XmlElement def, EventHandler[] dispatcher)

@@ -821,7 +821,7 @@ namespace App
                         if (ListOfValues.Count == Items.Count)
                             myNewElement.SetAttribute("SpecialValueRender", ListOfValues[index]);
 
-                    XmlNode theGeneratedNodeRC = aControlRender.AppendChild(myNewElement);
+                    aControlRender.AppendChild(myNewElement);
                 }
             }
 

@@ -484,7 +484,7 @@ namespace App
             int count = CountMatchingSiblings(index, template);
             TabNode createdNode = CreateControls(template, index, false, count);
             ((FormSection)Parent).Arrange();
-            bool visible = createdNode.HasVisibleDescendant();
+            createdNode.HasVisibleDescendant();
         }
 
         public BannerLayout AddTextItem(XmlElement pElement)

@@ -282,7 +282,7 @@ namespace App
             // container is sized come in caption/input order, left then right.
             ViewHelpers.SetBackgroundColorIfEmpty(Container, ViewHelpers.GetAccentColorFromHost(Context));
             ViewHelpers.ConfigureTab(Container, parent.View);
-            ViewHolder holder = ViewHolder.Create(Container);
+            ViewHolder.Create(Container);
 
             ViewHelpers.ConfigureTab(TextInput, Container);
 			ViewHelpers.ApplyMinLines(TextInput, LineCount);

@@ -58,7 +58,7 @@ namespace App
 			// carries on.
 			if (sl.Count == 0)
 			{
-				DialogHandle dialog = ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(179425));
+				ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(179425));
 				return true;
 			}
 			TextListPage saacr = new TextListPage(

@@ -264,7 +264,7 @@ namespace App
                 return "";
             }
             int result2 = -1;
-            bool intValue2 = int.TryParse(array[2], out result2);
+            int.TryParse(array[2], out result2);
             string text = null;
             string text2 = null;
             string imageData = ReadValue(StringDecoder.DecodeString(180669), 0, -1);

@@ -49,13 +49,13 @@ namespace App
 						// example "{0:N2}" formats the header value and the row value the same
 						// way. A name containing '{' or '}' makes string.Format throw.
 						headerString += "{" + columnCounter.ToString() + ":" + columnName + "}" + "\t";
-						int addReturn = headerApplyValues.Add(columns[columnCounter * 4]);
+						headerApplyValues.Add(columns[columnCounter * 4]);
 					}
 					Object[] headerArray = new Object[headerApplyValues.Count];
 					headerApplyValues.CopyTo(headerArray);
 
-					var returnAfterHeader = sb.Append(string.Format(headerString, headerArray));
-					var returnAfterHeader1 = sb.AppendLine();
+					sb.Append(string.Format(headerString, headerArray));
+					sb.AppendLine();
 
 					// Insert the data
 					foreach (XmlElement dataRow in xmlDocument.SelectNodes(StringDecoder.DecodeString(3107) + tableName + StringDecoder.DecodeString(3961) + selectClause))
@@ -92,7 +92,7 @@ namespace App
 								}
 							}
 
-							int addReturn = rowValues.Add(xmlValue);
+							rowValues.Add(xmlValue);
 						}
 
 						Object[] rowArray = new Object[rowValues.Count];
@@ -215,7 +215,7 @@ namespace App
 
 					ArrayList columnNames = new ArrayList();
 
-					var returnAfterHeader = sb.Append(StringDecoder.DecodeString(188623));
+					sb.Append(StringDecoder.DecodeString(188623));
 
 					// Insert the data
 					foreach (XmlElement dataRow in xmlDocument.SelectNodes(StringDecoder.DecodeString(3107) + tableName + StringDecoder.DecodeString(3961) + selectClause))
@@ -232,7 +232,7 @@ namespace App
 
 							var xmlValue = XmlHelper.GetNodeText(dataRow, columnName);
 
-							var returnAfterColumnData = sb.Append(string.Format("<td>{0}</td>", System.Net.WebUtility.HtmlEncode(xmlValue)));
+							sb.Append(string.Format("<td>{0}</td>", System.Net.WebUtility.HtmlEncode(xmlValue)));
 						}
 
 						var returnAfterDataRow1 = sb.Append("</tr>");
@@ -240,7 +240,7 @@ namespace App
 
 					// The closing tag is written even when no rows match, so the opening markup
 					// appended above is always paired with it.
-					var returnAfterDataRow9 = sb.Append("</table>");
+					sb.Append("</table>");
 				}
 			}
 		}
@@ -600,21 +600,21 @@ namespace App
 		{
 			var padXML = new System.Xml.XmlDocument();
 			var padIdElement = padXML.CreateElement("form");
-			var padIdNode = padXML.AppendChild(padIdElement);
+			padXML.AppendChild(padIdElement);
 
-			var formGuidNode = XmlHelper.AppendElement(padXML, padIdElement, "guid", this.ContextId2);
-			var staffIdNode = XmlHelper.AppendElement(padXML, padIdElement, "staffid", staffID);
+			XmlHelper.AppendElement(padXML, padIdElement, "guid", this.ContextId2);
+			XmlHelper.AppendElement(padXML, padIdElement, "staffid", staffID);
 
 			// A copy reason of -1 means none, and the element is left out. The copy-attachment
 			// flag is written only when it is requested.
 			if (copyReason != -1)
 			{
-				var copyIdNode = XmlHelper.AppendElement(padXML, padIdElement, "copyreason", copyReason);
+				XmlHelper.AppendElement(padXML, padIdElement, "copyreason", copyReason);
 			}
 
 			if (copyAttachment)
 			{
-				var copyAttachmentFlagNode = XmlHelper.AppendElement(padXML, padIdElement, "copyattachment", StringDecoder.DecodeString(4830));
+				XmlHelper.AppendElement(padXML, padIdElement, "copyattachment", StringDecoder.DecodeString(4830));
 			}
 
 			if (copiedPad != null && copiedPad.WorkingDocument != null)
@@ -623,10 +623,10 @@ namespace App
 				// The copied document is nested inside "data" as XML markup, not as escaped text,
 				// so it stays parseable as a subtree of the request.
 				dataElement.InnerXml = copiedPad.WorkingDocument.OuterXml;
-				XmlNode dataNode = padIdElement.AppendChild(dataElement);
+				padIdElement.AppendChild(dataElement);
 			}
 
-			var handledPadGuid = ConfiguredApplication.Instance.Store.UpdateDocument(padXML, ConfiguredApplication.Instance.UserId);
+			ConfiguredApplication.Instance.Store.UpdateDocument(padXML, ConfiguredApplication.Instance.UserId);
 		}
 
 		/// <summary>

@@ -42,7 +42,7 @@ namespace App
                 // An empty or absent program setting makes the click do nothing.
                 if (!String.IsNullOrEmpty(program))
                 {
-                    bool launched = FileActions.ShareFile(Activity, program);
+                    FileActions.ShareFile(Activity, program);
                 }
             }
         }

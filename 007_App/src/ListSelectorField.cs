@@ -106,7 +106,7 @@ namespace App
                 {
                     // A failed parse sets num to 0, which passes the num >= 0 check and sends 0 as
                     // the template id.
-                    bool ax = int.TryParse(this.Activity.ReadString(StringDecoder.DecodeString(75099)), out num);
+                    int.TryParse(this.Activity.ReadString(StringDecoder.DecodeString(75099)), out num);
                 }
             }
             Collection <int> locationIds = ConfiguredApplication.Instance.GetLocationIds(

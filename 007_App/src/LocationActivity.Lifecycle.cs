@@ -101,7 +101,7 @@ namespace App
 							if (field.LoadHandler == null)
 							{
 								ViewHelpers.LogInfo(StringDecoder.DecodeString(144619));
-								DialogHandle bl = ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(144714));
+								ConfiguredApplication.ShowMessage(StringDecoder.DecodeString(144714));
 							}
 							else
 							{
@@ -156,7 +156,7 @@ namespace App
 					}
 					else
 					{
-						bool status = EnsureAccessPermission();
+						EnsureAccessPermission();
 					}
 					break;
 

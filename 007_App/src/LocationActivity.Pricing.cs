@@ -83,7 +83,7 @@ namespace App
 					string rateText = ConfiguredApplication.theApp.Store.GetSettingValue(settingsProvider.GetInstanceCount(), ".value");
 					if (!string.IsNullOrEmpty(rateText))
 					{
-						bool parsed = ViewHelpers.TryParseDecimal(rateText, out rate, null);
+						ViewHelpers.TryParseDecimal(rateText, out rate, null);
 					}
 				}
 

@@ -270,7 +270,7 @@ namespace App
 		{
 			if ( string.IsNullOrEmpty ( GetUserName ( ) ) )
 			{
-				bool focused = userNameField.TakeFocus ( );
+				userNameField.TakeFocus ( );
 				return;
 			}
 			passwordField.TakeFocus ( );
@@ -306,7 +306,7 @@ namespace App
 				}
 				address += StringDecoder.DecodeString ( 154587 );
 				linkTemplate.SetAttribute ( StringDecoder.DecodeString ( 107273 ), address );
-				TabNode linkNode = node.ParseElement ( linkTemplate );
+				node.ParseElement ( linkTemplate );
 			}
 		}
 
@@ -838,7 +838,7 @@ namespace App
 			}
 
 			ShowDialog ( ConfiguredApplication.Instance.GetResourceString ( 2131427404 ) );
-			bool focused = passwordField.TakeFocus ( );
+			passwordField.TakeFocus ( );
 		}
 	}
 }

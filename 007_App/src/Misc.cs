@@ -76,7 +76,7 @@ namespace App
 
                 var matrix = new Matrix();
 
-                var vEx = matrix.PostRotate(degrees);
+                matrix.PostRotate(degrees);
 
 
                 // Passing the full width and height with the matrix rotates the whole image; for
@@ -88,7 +88,7 @@ namespace App
                     // -1 is the sentinel for "use the default", giving quality 90.
                     int quality = requestedQuality == -1 ? DefaultJpegQuality : requestedQuality;
 
-                    var vEx2 = rotatedBitmap.Compress(Bitmap.CompressFormat.Jpeg, quality, stream);
+                    rotatedBitmap.Compress(Bitmap.CompressFormat.Jpeg, quality, stream);
 
                     var bytes = stream.ToArray();
                     return bytes;

@@ -90,8 +90,8 @@ namespace App{
             // On a missing value the screen shows a message, moves focus to that editor and stays
             // open.
             if ((this.firstEditor.GetIntValue() == -1)) {
-                DialogHandle firstDialog = nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B0096));
-                bool firstFocused = this.firstEditor.TakeFocus();
+                nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B0096));
+                this.firstEditor.TakeFocus();
                 return;
             }
             // With no second editor the result keeps -1 as its second element, so callers always
@@ -100,8 +100,8 @@ namespace App{
             if ((this.secondEditor != null)) {
                 secondValue = this.secondEditor.GetIntValue();
                 if ((secondValue == -1)) {
-                    DialogHandle secondDialog = nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B009B));
-                    bool secondFocused = this.secondEditor.TakeFocus();
+                    nornedex.General.Forms.ConfiguredApplication.ShowMessage(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B009B));
+                    this.secondEditor.TakeFocus();
                     return;
                 }
             }

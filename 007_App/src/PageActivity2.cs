@@ -82,7 +82,7 @@ namespace App
                     // forms, so one edit applies to every form.
                     element.Attributes[StringDecoder.DecodeString(68316)].Value = settings.PrimaryValue;
 
-                    var view = this.editNode.AddInputElement(element);
+                    this.editNode.AddInputElement(element);
                 }
                 else if (settings.ContainsValue(element.GetAttribute(StringDecoder.DecodeString(63451))))
                 {

@@ -94,7 +94,7 @@ namespace App
 					}
 					// The choice is called with null and -1, so it works on its own stored field
 					// rather than on the node that changed.
-					ConfigurableNode result = choice.Callback(null, -1);
+					choice.Callback(null, -1);
 					// Labels that have fired are recorded so that choices depending on them are
 					// let through later in this loop.
 					handled.Add(choice.GetLabel());
@@ -123,7 +123,7 @@ namespace App
 									continue;
 								}
 							}
-							ConfigurableNode dependentResult = dependent.Callback(null, -1);
+							dependent.Callback(null, -1);
 							if(processed.IndexOf(dependentLabel) == -1)
 							{
 								// Only labels not fired in the first sweep are queued for the next
@@ -258,7 +258,7 @@ namespace App
 								}
 							}
 						}
-						bool hasVisible = focusNode.HasVisibleDescendant();
+						focusNode.HasVisibleDescendant();
 						Android.Views.View view = focusNode.FirstChildView;
 					}
 				}
@@ -550,7 +550,7 @@ namespace App
 				{
 					if(deferredChoices == null || deferredChoices.IndexOfCallback(choice) == -1)
 					{
-						ConfigurableNode result = choice.Callback(node, index);
+						choice.Callback(node, index);
 					}
 				}
 			}
@@ -840,7 +840,7 @@ namespace App
 
 		public void OnLoaded(object sender, System.EventArgs args)
 		{
-			bool result = CheckDuplicates(sender, args);
+			CheckDuplicates(sender, args);
 		}
 
 		/// <summary>
@@ -1009,7 +1009,7 @@ namespace App
 			}
 			// The marker attribute is always removed. Visibility flags are then re-applied by the
 			// caller on each build.
-			System.Xml.XmlNode removedAttribute = child.Attributes.RemoveNamedItem(StringDecoder.DecodeString(63373), "");
+			child.Attributes.RemoveNamedItem(StringDecoder.DecodeString(63373), "");
 			return child;
 		}
 

@@ -144,7 +144,7 @@ namespace App
 
             XmlDocument oXmlDocument = new XmlDocument();
             XmlElement oXmlElement = oXmlDocument.CreateElement("TxDocument");
-            XmlNode oXmlNode = oXmlDocument.AppendChild(oXmlElement);
+            oXmlDocument.AppendChild(oXmlElement);
 
             // When SourceId is -1 the value -1 is written as it is, so readers of this document
             // must handle -1 as a pillar_id.
@@ -155,7 +155,7 @@ namespace App
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
             // The mirror document is saved under the current application user, not under the
             // item's SourceId.
-            Guid guidTesting = ConfiguredApplication.Instance.Store.SaveDocument(oXmlDocument, ConfiguredApplication.Instance.UserId);
+            ConfiguredApplication.Instance.Store.SaveDocument(oXmlDocument, ConfiguredApplication.Instance.UserId);
         }
         internal void SaveItemXml(int pillarId, Guid partGuid, string creatorGuid, string schemaGuid)
         {
@@ -181,7 +181,7 @@ namespace App
 
             XmlDocument oXmlDocument = new XmlDocument();
             XmlElement oXmlElement = oXmlDocument.CreateElement("TxDocument");
-            XmlNode oXmlNode = oXmlDocument.AppendChild(oXmlElement);
+            oXmlDocument.AppendChild(oXmlElement);
 
             // pillarId may be -1 here, and it is stored unchanged.
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "pillar_id", pillarId);
@@ -189,7 +189,7 @@ namespace App
             // As in SavePageXml, this node holds the creator guid.
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "creation_unixtimestamp", creatorGuid);
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
-            Guid guidTesting = ConfiguredApplication.Instance.Store.SaveDocument(oXmlDocument, ConfiguredApplication.Instance.UserId);
+            ConfiguredApplication.Instance.Store.SaveDocument(oXmlDocument, ConfiguredApplication.Instance.UserId);
         }
 
         internal ContextInfo GetItem(int templateId)

@@ -947,7 +947,7 @@ namespace App
       int firstMatch = -1;
       string searchValue = s.ToLower();
       Guid search = Guid.Empty;
-      bool isGuid = System.Guid.TryParse(searchValue, out search);
+      System.Guid.TryParse(searchValue, out search);
 
       foreach (var item in comboBoxExItems)
       {

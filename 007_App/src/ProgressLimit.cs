@@ -48,7 +48,7 @@ namespace App
             }
             int lMaxChars;
             // On a failed parse lMaxChars is 0 and that 0 is converted.
-            bool lSuccess = int.TryParse(nMaxChars, out lMaxChars);
+            int.TryParse(nMaxChars, out lMaxChars);
             this.Width = ConfiguredApplication.Instance.ConvertId(lMaxChars);
         }
 

@@ -85,7 +85,7 @@ namespace App
         {
             if (ViewHelpers.GetViewText(this.searchBox).Length < 2)
             {
-                var dialog = ConfiguredApplication.ShowMessage(ConfiguredApplication.Instance.GetResourceString(2131427479));
+                ConfiguredApplication.ShowMessage(ConfiguredApplication.Instance.GetResourceString(2131427479));
                 return;
             }
             RunSearch();

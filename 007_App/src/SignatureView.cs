@@ -341,7 +341,7 @@ namespace App
                     _myPointArray[ts].X = cp.X;
                     _myPointArray[ts].Y = cp.Y;
                 }
-                int offPageSelector = this._sigSet.Add(_myPointArray);
+                this._sigSet.Add(_myPointArray);
                 this._currentLine.Clear();
                 // Notifies StrokesChanged only after the stroke is stored in _sigSet.
                 penAreaBordersExpanded();
@@ -462,7 +462,7 @@ namespace App
                         prevX = pnX;
                         prevY = pnY;
                     }
-                    int offPageSelector = this._sigSet.Add(_myPointArray);
+                    this._sigSet.Add(_myPointArray);
                 }
                 Enabled = bEnableControl;
             }
@@ -492,7 +492,7 @@ namespace App
             {
                 if ((BR.BaseStream.CanSeek == true))
                 {
-                    long seekPos = BR.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
+                    BR.BaseStream.Seek(0, System.IO.SeekOrigin.Begin);
                     return;
                 }
                 throw new Exception(StringDecoder.DecodeString(142426));

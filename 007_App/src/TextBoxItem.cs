@@ -104,7 +104,7 @@ namespace App
                         // add new Item
                         XmlElement newItemElement = document.CreateElement(itemName);
                         newItemElement.SetAttribute(StringDecoder.DecodeString(68316), value);
-                        XmlNode appendedNode = parentElement.AppendChild(newItemElement);
+                        parentElement.AppendChild(newItemElement);
                     }
                 }
             }

@@ -56,7 +56,7 @@ namespace App{
             if ((values.Length != this.lines.Count)) {
                 // The message shows the separator with part of it removed so the user can see
                 // which divider to keep.
-                DialogHandle dialog = nornedex.General.Forms.ConfiguredApplication.ShowMessage(string.Format(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B00D7), StringDecoder.DecodeString(0x1DD3C).Replace(StringDecoder.DecodeString(0xF30), "")));
+                nornedex.General.Forms.ConfiguredApplication.ShowMessage(string.Format(nornedex.General.Forms.ConfiguredApplication.Instance.GetResourceString(0x7F0B00D7), StringDecoder.DecodeString(0x1DD3C).Replace(StringDecoder.DecodeString(0xF30), "")));
                 return;
             }
             Preferences.Kind = ScoringStage.Stage2;

@@ -177,7 +177,7 @@ namespace App
         /// </summary>
         public void Activate()
         {
-            bool clicked = actionButton.PerformClick();
+            actionButton.PerformClick();
         }
 
         private sealed class SelectionHandler

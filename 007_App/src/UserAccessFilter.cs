@@ -30,7 +30,7 @@ namespace App
 				{
 					level = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.ConfigStore.GetPageInt(cacheItem.Index, App.StringDecoder.DecodeString(109279), -1);
 				}
-				string cachedValue = global::nornedex.General.Forms.ConfiguredApplication.Instance.ReadCache(keyName, level);
+				global::nornedex.General.Forms.ConfiguredApplication.Instance.ReadCache(keyName, level);
 				foreach (string part in global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetValue(App.StringDecoder.DecodeString(60289) + keyName).Split(new string[] { App.StringDecoder.DecodeString(3888) }, global::System.StringSplitOptions.RemoveEmptyEntries))
 				{
 					if (!string.IsNullOrEmpty(part))

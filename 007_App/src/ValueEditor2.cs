@@ -431,7 +431,7 @@ namespace App
                     // index then moves forward so each later view lands below the one before it.
                     index = ViewHelpers.IndexOfView(vParent, value) + 1;
                     // The checkbox and caption split the row width 10 to 90.
-                    Android.Widget.LinearLayout thisLayout = MyForm.CreateHorizontalStack(new View[] { cb, layout }, new float[] { 10, 90 }, vParent, index);
+                    MyForm.CreateHorizontalStack(new View[] { cb, layout }, new float[] { 10, 90 }, vParent, index);
                     index++;
                 }
                 if (value != null)

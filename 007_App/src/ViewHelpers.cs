@@ -20,22 +20,22 @@ namespace App
 
         private static void LogInfoWithDefaultTag(string message)
         {
-            int res = Android.Util.Log.Info(StringDecoder.DecodeString(126424), message);
+            Android.Util.Log.Info(StringDecoder.DecodeString(126424), message);
         }
 
         public static void LogInfo(string message)
         {
-            int res = Android.Util.Log.Info(StringDecoder.DecodeString(3232), message);
+            Android.Util.Log.Info(StringDecoder.DecodeString(3232), message);
         }
 
         public static void LogInfo(string tag, string message)
         {
-            int res = Android.Util.Log.Info(tag, message);
+            Android.Util.Log.Info(tag, message);
         }
 
         protected static void LogError(string message)
         {
-            int res = Android.Util.Log.Error(StringDecoder.DecodeString(3232), message);
+            Android.Util.Log.Error(StringDecoder.DecodeString(3232), message);
         }
 
         protected static void LogError(string tag, string message)
@@ -360,7 +360,7 @@ namespace App
             // The content must be registered before SetContent and AddTab so the holder can supply
             // it when the tab host asks for this tab's view.
             holder.AddTab(indicatorSpec, contentLayout);
-            var contentSpec = indicatorSpec.SetContent(holder);
+            indicatorSpec.SetContent(holder);
             holder.TabHostView.AddTab(indicatorSpec);
 
             // Every existing tab is restyled on each call, not just the new one, so all tabs keep

@@ -278,7 +278,7 @@ namespace App
 			// instead of taking the current context.
 			SetCurrentProjectElement(bundle != null);
 
-			bool bItsOk = ConfiguredApplication.theApp.ValidatePages(this, HandlerContext.Configuration.Index, null);
+			ConfiguredApplication.theApp.ValidatePages(this, HandlerContext.Configuration.Index, null);
 
 			ViewHelpers.LogInfo(StringDecoder.DecodeString(114943));
 			// NFC is set up before location access is checked, so tags can be handled even if the
@@ -584,7 +584,7 @@ namespace App
 			DocumentHandler.LoadSession();
 			if (DocumentHandler.IsHidden2)
 			{
-				bool bImported = TryImportFile(StringDecoder.DecodeString(115601));
+				TryImportFile(StringDecoder.DecodeString(115601));
 			}
 			// Every attribute value that passes the prefix test is added to the list in the
 			// document stored under ContextId2, at most once per value.
@@ -935,11 +935,11 @@ namespace App
 			string sFileName = bWithMessage ? System.IO.Path.GetFileName(sPath) : null;
 			if (bWithMessage)
 			{
-				bool bValid = cField.ValidateWithMessage(sPath, false, cCompressor, sFileName);
+				cField.ValidateWithMessage(sPath, false, cCompressor, sFileName);
 			}
 			else
 			{
-				bool bUploaded = cField.Upload(sPath, false, cCompressor);
+				cField.Upload(sPath, false, cCompressor);
 			}
 			if (!string.IsNullOrEmpty(sTempPath))
 			{
@@ -1185,7 +1185,7 @@ namespace App
 		internal void ReloadDocument()
 		{
 			// The document is closed even when the save did not go through.
-			bool bLoaded = TryLoadDocument(false);
+			TryLoadDocument(false);
 			CloseDocument();
 		}
 

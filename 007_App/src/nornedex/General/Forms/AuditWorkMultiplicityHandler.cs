@@ -123,7 +123,7 @@ namespace nornedex.General.Forms
 
     public void InfoLog(string cat, string text)
     {
-      int lev = global::Android.Util.Log.Info(cat, text);
+      global::Android.Util.Log.Info(cat, text);
     }
 
     NextActionEnum m_nextAction;
@@ -228,7 +228,7 @@ namespace nornedex.General.Forms
           // preferential when exactly one guid appeared.
           if (!App.Store.HasDocMultiplicityRestriction(templateId))
           {
-            Guid ret = App.GetNewGuid(templateId, m_workGuids);
+            App.GetNewGuid(templateId, m_workGuids);
             ReInitialiseWorkGuids();
           }
         }

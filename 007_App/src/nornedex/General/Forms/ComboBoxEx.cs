@@ -238,7 +238,7 @@ namespace nornedex.General.Forms
                     }
                     if (!string.IsNullOrEmpty(resultError))
                     {
-                        DialogHandle box = ConfiguredApplication.ShowMessage(resultError);
+                        ConfiguredApplication.ShowMessage(resultError);
                     }
                     else
                     {
@@ -405,7 +405,7 @@ namespace nornedex.General.Forms
 
             // Tier2 is used for creation and Tier6 for editing. The parent form must be an
             // XmlDocumentActivity or the cast throws.
-            FormXmlProcessor launched = ConfiguredApplication.Instance.CreateRecord(ParentConfiguredForm, templateId, Tier.Tier2, ((XmlDocumentActivity)ParentConfiguredForm).HandlerContext.ContextId);
+            ConfiguredApplication.Instance.CreateRecord(ParentConfiguredForm, templateId, Tier.Tier2, ((XmlDocumentActivity)ParentConfiguredForm).HandlerContext.ContextId);
         }
 
         public void GeneralEditWithCustomForm(int templateId, XmlElement customMapping)

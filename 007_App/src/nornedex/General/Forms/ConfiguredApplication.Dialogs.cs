@@ -121,7 +121,7 @@ namespace nornedex.General.Forms
 			{
 				builder = builder.SetNeutralButton(cancelButtonText, neutralButtonClicked);
 			}
-			AlertDialog alertDialog = builder.Show();
+			builder.Show();
 			return DialogHandle.Shown;
 		}
 
@@ -184,7 +184,7 @@ namespace nornedex.General.Forms
 			// A Stage7 result shows its value in a message box before the resize.
 			if (result != null && result.Kind == ScoringStage.Stage7)
 			{
-				DialogHandle handle = ShowMessage(StringDecoder.DecodeString(4987) + result.Value.ToString());
+				ShowMessage(StringDecoder.DecodeString(4987) + result.Value.ToString());
 			}
 			activeForm?.OnResize();
 			return result;

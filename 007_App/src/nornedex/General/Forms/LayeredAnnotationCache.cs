@@ -405,13 +405,13 @@ public class LayeredAnnotationCache
           {
             if (deliveryLayer != null)
             {
-              XmlElement copyNode = XmlHelper.ImportAndAppendElement(AnnotationElement(), deliveryLayer, true);
+              XmlHelper.ImportAndAppendElement(AnnotationElement(), deliveryLayer, true);
             }
             else
             {
               // Creating an empty layer means every defined layer has a result element after this
               // method runs.
-              XmlElement newLayer = InitLayerResultIfNecessary(zoneTypeId);
+              InitLayerResultIfNecessary(zoneTypeId);
             }
           }
         }
@@ -469,7 +469,7 @@ public class LayeredAnnotationCache
         existingNode.ParentNode.RemoveChild(existingNode);
       }
       // Always add the new result
-      XmlNode newNode = AnnotationElement().AppendChild(result);
+      AnnotationElement().AppendChild(result);
     }
 
     /// <summary>
@@ -493,10 +493,10 @@ public class LayeredAnnotationCache
       {
         // Only the first matching Damage element is removed, so at most one earlier result for
         // this zone is replaced per call.
-        XmlNode removedNode = existingZoneResult.ParentNode.RemoveChild(existingZoneResult);
+        existingZoneResult.ParentNode.RemoveChild(existingZoneResult);
       }
       // Always add the new result
-      XmlNode newNode = layerNode.AppendChild(result);
+      layerNode.AppendChild(result);
     }
 
     internal void SetLayerScribble(Int32 layerId, String scribbleBytes)
@@ -532,8 +532,8 @@ public class LayeredAnnotationCache
       {
         // After removal an empty layer carrying only zoneTypeId is re-created. GetLayerResult
         // therefore still finds a layer after it has been cleared.
-        XmlNode removedNode = layerRes.ParentNode.RemoveChild(layerRes);
-        XmlElement checkInitNode = InitLayerResultIfNecessary(layerId);
+        layerRes.ParentNode.RemoveChild(layerRes);
+        InitLayerResultIfNecessary(layerId);
       }
     }
 
@@ -650,7 +650,7 @@ public class LayeredAnnotationCache
       foreach (ChargeLine oneArea in charges)
       {
         XmlElement areaResult = ConfiguredApplication.theApp.LayeredResults.LayeredAnnotationResult.CreateElement(XmlConstants.TAG_COST_POINT);
-        XmlNode addedNode = costPoint.AppendChild(areaResult);
+        costPoint.AppendChild(areaResult);
         // Store
         areaResult.SetAttribute(XmlConstants.TAG_ZONE_TYPE_ID, oneArea.Id.ToString());
         areaResult.SetAttribute(XmlConstants.TAG_DESCRIPTION, ConfiguredApplication.theApp.Store.GetPageNameById(oneArea.Id));
@@ -730,7 +730,7 @@ public class LayeredAnnotationCache
         foreach (ChargeDetail descr in oneArea.Details)
         {
           XmlElement singleDescr = ConfiguredApplication.theApp.LayeredResults.LayeredAnnotationResult.CreateElement(XmlConstants.TAG_COST_ITEM);
-          XmlNode inserted = areaResult.AppendChild(singleDescr);
+          areaResult.AppendChild(singleDescr);
           // Store
           singleDescr.SetAttribute(XmlConstants.TAG_DESCRIPTION, descr.Name);
           Int32 total = descr.ComputeShare();
