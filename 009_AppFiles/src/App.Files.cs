@@ -67,36 +67,35 @@ namespace App.Files
         {
             var intent = new Intent("android.intent.action.VIEW");
             intent.SetFlags(ActivityFlags.ClearTop);
-            var attemptLog = Android.Util.Log.Info("AppSettings", "Attempting to open " + path);
+            Android.Util.Log.Info("AppSettings", "Attempting to open " + path);
             if (File.Exists(path))
             {
-                var existsLog = Android.Util.Log.Info("AppSettings", "FileExists " + path);
+                Android.Util.Log.Info("AppSettings", "FileExists " + path);
 
                 // The authority must match a FileProvider declared for this package, or
                 // GetUriForFile throws.
                 string provider = context.PackageName + ".lighttpd.provider";
                 Android.Net.Uri contentUri = Android.Support.V4.Content.FileProvider.GetUriForFile(context, provider, new Java.IO.File(path));
-                var uriLog = Android.Util.Log.Info("AppSettings", "Uri is" + contentUri.ToString());
+                Android.Util.Log.Info("AppSettings", "Uri is" + contentUri.ToString());
 
                 string extension = System.IO.Path.GetExtension(path).ToLower().Replace(".", "");
                 var resolvedMimeType = !string.IsNullOrEmpty(mimeType) ? mimeType : MimeTypeMap.Singleton.GetMimeTypeFromExtension(extension);
-                var extensionLog = Android.Util.Log.Info("AppSettings", "Extension is" + extension + " Mime Type is" + resolvedMimeType);
+                Android.Util.Log.Info("AppSettings", "Extension is" + extension + " Mime Type is" + resolvedMimeType);
 
                 if (extension == "apk")
                 {
-                    var apkLog = Android.Util.Log.Info("AppSettings", "Handling APK");
+                    Android.Util.Log.Info("AppSettings", "Handling APK");
                     // The APK branch sets the package-archive type on the content URI and grants
                     // read permission on it, keeping the ClearTop flag set above.
-                    Android.Net.Uri packageUri = contentUri;
-                    intent.SetDataAndType(packageUri, "application/vnd.android.package-archive");
+                    intent.SetDataAndType(contentUri, "application/vnd.android.package-archive");
                     intent.AddFlags(ActivityFlags.GrantReadUriPermission);
-                    var packageLog = Android.Util.Log.Info("AppSettings", "Android package is" + packageUri.ToString());
-                    var packageIntent = intent.SetPackage("com.android.packageinstaller");
+                    Android.Util.Log.Info("AppSettings", "Android package is" + contentUri.ToString());
+                    intent.SetPackage("com.android.packageinstaller");
                 }
                 else if (!string.IsNullOrEmpty(resolvedMimeType))
                 {
-                    var typedIntent = intent.SetDataAndType(contentUri, resolvedMimeType);
-                    var grantIntent = intent.AddFlags(ActivityFlags.GrantReadUriPermission);
+                    intent.SetDataAndType(contentUri, resolvedMimeType);
+                    intent.AddFlags(ActivityFlags.GrantReadUriPermission);
                     // Read access is granted to every activity that can handle the typed intent,
                     // so the chosen viewer can open the content URI.
                     var activities = context.PackageManager.QueryIntentActivities(intent, PackageInfoFlags.MatchDefaultOnly);
@@ -108,7 +107,7 @@ namespace App.Files
                 }
                 else
                 {
-                    var dataIntent = intent.SetData(contentUri);
+                    intent.SetData(contentUri);
                 }
             }
             else
@@ -133,7 +132,7 @@ namespace App.Files
             catch (Exception ex)
             {
                 nornedex.General.Utilities.Misc.WriteLog("UTILITIES ERROR", "DroidUtilities.OnMenuItemClicked: " + path + " Error: " + ex.ToString());
-                var errorLog = Android.Util.Log.Info("AppSettings", "Error: " + ex.ToString());
+                Android.Util.Log.Info("AppSettings", "Error: " + ex.ToString());
             }
             return false;
         }
@@ -144,11 +143,11 @@ namespace App.Files
             {
                 Android.Net.Uri contentUri = Android.Support.V4.Content.FileProvider.GetUriForFile(context, authority, file);
                 var viewIntent = new Intent(StringTable.GetString(1531));
-                var dataIntent = viewIntent.SetData(contentUri);
-                var grantIntent = viewIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
+                viewIntent.SetData(contentUri);
+                viewIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
                 // SetDataAndType replaces the data set two lines above and adds the
                 // package-archive type.
-                var typedIntent = viewIntent.SetDataAndType(contentUri, "application/vnd.android.package-archive");
+                viewIntent.SetDataAndType(contentUri, "application/vnd.android.package-archive");
                 Android.Content.PM.PackageManager packageManager = context.PackageManager;
                 // Starting only when an activity resolves avoids ActivityNotFoundException.
                 if (viewIntent.ResolveActivity(packageManager) != null)
@@ -160,9 +159,9 @@ namespace App.Files
             {
                 Android.Net.Uri fileUri = Android.Net.Uri.FromFile(file);
                 var installIntent = new Intent(Intent.ActionView);
-                var typedInstallIntent = installIntent.SetDataAndType(fileUri, "application/vnd.android.package-archive");
+                installIntent.SetDataAndType(fileUri, "application/vnd.android.package-archive");
                 // NewTask lets the intent be started from a context that is not an Activity.
-                var taskIntent = installIntent.AddFlags(ActivityFlags.NewTask);
+                installIntent.AddFlags(ActivityFlags.NewTask);
                 Android.Content.PM.PackageManager packageManager = context.PackageManager;
                 if (installIntent.ResolveActivity(packageManager) != null)
                 {

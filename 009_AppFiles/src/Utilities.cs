@@ -260,7 +260,7 @@ namespace App.Files
             if (process != new IntPtr(-1))
             {
                 // The terminate result is not checked, and the opened handle is closed either way.
-                bool x = TerminateProcess(process, 0);
+                TerminateProcess(process, 0);
                 CloseHandle(process);
             }
         }

@@ -376,7 +376,7 @@ public class Misc
 
 	public static String GetBalance(String aFileName)
 	{
-		String currentDirString = GetCurrentDirectory();
+		GetCurrentDirectory();
 		// Always throws, so this method never returns a value.
 		throw new Exception(StringTable.GetString(2386));
 	}
