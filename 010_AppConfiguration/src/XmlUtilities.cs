@@ -405,7 +405,7 @@ namespace App.Configuration
 				return newElement;
 			}
 
-			XmlNode newNode2 = parent.PrependChild( newElement );
+			parent.PrependChild( newElement );
 
 			return newElement;
 		}
