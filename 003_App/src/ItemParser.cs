@@ -389,12 +389,14 @@ public class ItemParser
 				string character = input[i].ToString();
 				// Each character matching one of the two configured separator strings that differs
 				// from the culture's decimal separator is rewritten to that separator, so input
-				// typed with a dot or with a comma parses under either culture.
-				if ((character == ResourceStrings.ReadString(361) || character == ResourceStrings.ReadString(375)) && character != culture.NumberFormat.NumberDecimalSeparator)
+				// typed with a dot or with a comma parses under either culture. When a value has
+				// both, the one that comes first is its thousands separator and is dropped.
+				if ((character == ResourceStrings.ReadString(361) || character == ResourceStrings.ReadString(375)) && text.LastIndexOf(input[i]) < text.LastIndexOfAny((ResourceStrings.ReadString(361) + ResourceStrings.ReadString(375)).ToCharArray()))
 				{
-					// Replace acts on every occurrence in text, so a value that has a thousands
-					// separator and a decimal separator ends up with two decimal separators and
-					// fails to parse.
+					text = text.Replace(character, string.Empty);
+				}
+				else if ((character == ResourceStrings.ReadString(361) || character == ResourceStrings.ReadString(375)) && character != culture.NumberFormat.NumberDecimalSeparator)
+				{
 					text = text.Replace(input[i], culture.NumberFormat.NumberDecimalSeparator[0]);
 				}
 			}

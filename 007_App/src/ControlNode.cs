@@ -390,7 +390,8 @@ namespace App
 					} else {
 						bool shown = false;
 						// The first child is never shown by this rule; later children are shown
-						// while the first child's checkbox is unchecked or it is collapsed.
+						// while the first child's checkbox is unchecked or it is collapsed, and
+						// hidden again once it is checked or expanded.
 						if (idx > 0) {
 							TreeNodeView first = Children[0] as TreeNodeView;
 							if (first != null && first.HasCheckBox && !first.IsChecked) {
@@ -402,6 +403,8 @@ namespace App
 							TreeNodeView first = Children[0] as TreeNodeView;
 							if (first != null && first.Expandable && !first.Expanded) {
 								child.SetEnabledState(true);
+							} else if (first != null && (first.HasCheckBox || first.Expandable)) {
+								child.SetEnabledState(false);
 							}
 						}
 					}

@@ -121,11 +121,12 @@ namespace App
 		}
 
         /// <summary>
-        /// GetValue ignores isEmpty and always returns the picker's current date string.
+        /// In the empty state GetValue returns the MinValue date string, the empty marker;
+        /// otherwise the picker's current date string.
         /// </summary>
         public override string GetValue()
         {
-            return Misc.FormatDate(GetDateValue());
+            return Misc.FormatDate(isEmpty ? DateTime.MinValue : GetDateValue());
         }
 
         public DateTime GetDateValue()

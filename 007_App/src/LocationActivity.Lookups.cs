@@ -17,17 +17,20 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 	/// <summary>
 	/// Runs the one-time startup check. When an XmlDocumentActivity already has GPS on, location is
 	/// activated straight away. Pending notices and the location prompt are collected into one
-	/// yes/no question, and location is deactivated when there is nothing to ask.
+	/// yes/no question, and location is deactivated when there is nothing to ask, unless GPS was
+	/// activated here.
 	/// </summary>
 	public virtual void ShowStartupWarnings(System.Object sender, System.EventArgs e)
 		{
 		string errStr = "";
+		bool requiresLocation = false;
 		if (this is XmlDocumentActivity)
 			{
 			XmlDocumentActivity mainActivity = (XmlDocumentActivity)(object)this;
 			if (mainActivity.HandlerContext != null)
 				{
-				if (mainActivity.HandlerContext.Configuration.RequiresLocation())
+				requiresLocation = mainActivity.HandlerContext.Configuration.RequiresLocation();
+				if (requiresLocation)
 					SetActiveState(true);
 				}
 			}
@@ -58,7 +61,7 @@ public partial class LocationActivity : ActivityBase, ILocationListener
 			// turn location on.
 			DialogHandle theAlert = ConfiguredApplication.ShowMessage(errStr, base.Caption, DialogTheme.YesNo, DialogKind.Question, DialogOptions.DefaultButton2, new System.EventHandler<Android.Content.DialogClickEventArgs>(OnDialogClicked));
 			}
-		else
+		else if (!requiresLocation)
 			SetActiveState(false);
 		}
 

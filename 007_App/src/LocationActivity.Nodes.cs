@@ -178,10 +178,12 @@ namespace App
 		private void InitializeActivity()
 		{
 			ConfiguredApplication.theApp.PendingForm = this;
-			// A missing configuration is only logged; the next line still dereferences it and
-			// throws.
+			// A missing configuration is logged and nothing is built from it.
 			if (ConfigSource == null)
+			{
 				ViewHelpers.LogInfo(StringDecoder.DecodeString(147661));
+				return;
+			}
 			ConfiguredApplication.Instance.ItemStates = null;
 			Bridge = new PageLayout(this, ConfigSource.Document.DocumentElement);
 			// A non-empty BaseUrl takes priority over the configured title.

@@ -49,8 +49,9 @@ namespace App
 						if (!String.IsNullOrEmpty(specialsCode))
 						{
 							// If the stored value does not parse, TryParse leaves the ID at zero,
-							// not -1, before the lookup.
-							Int32.TryParse(localLayout.Substitute(specialsCode, ""), out iReachThroughPropertyID);
+							// not -1, before the lookup; without a layout it stays -1.
+							if (localLayout != null)
+								Int32.TryParse(localLayout.Substitute(specialsCode, ""), out iReachThroughPropertyID);
 							// This branch assigns rather than appends, so any text built from
 							// earlier pieces is replaced by this value.
 							output = ConfiguredApplication.theApp.Store.T_CDPValues(iReachThroughPropertyID).ToString();

@@ -394,7 +394,9 @@ namespace App
 							if (field is OptionGroupControl)
 							{
 								OptionGroupControl group = (OptionGroupControl)field;
-								total += group.GetIntTotal(nodeAttributeNameOnContext, sourceControlValue);
+								// In counting mode (chosenIds set) the total is a count of fields.
+								if (chosenIds == null)
+									total += group.GetIntTotal(nodeAttributeNameOnContext, sourceControlValue);
 								// Rows of every other option group are copied into one document
 								// that is later written into the source group.
 								if (source != null && field != source)

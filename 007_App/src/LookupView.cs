@@ -126,7 +126,8 @@ namespace App
 					lastSelectedId = -1;
 				}
 				ItemRecord2 item = GetSelectedItem ();
-				ComboRow.BindValue (item);
+				// The prompt layout has no combo row to bind.
+				ComboRow?.BindValue (item);
 				if (redraw) {
 					Root.MoveBefore (Item);
 					Root.ContainerView.Invalidate ();

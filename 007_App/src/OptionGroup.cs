@@ -57,9 +57,9 @@ namespace App
 
         private XmlElement GetAnswerNode()
         {
-            // The answer is the "q" attribute of a/check; a cast of null gives null when that path
-            // is absent.
-            return (XmlElement) xmlElement.SelectSingleNode("a/check/@q");
+            // The answer node is the a/check element that has a "q" attribute; a cast of null
+            // gives null when that path is absent.
+            return (XmlElement) xmlElement.SelectSingleNode("a/check[@q]");
         }
 
         private void UpdateColor(int answer)
@@ -236,7 +236,7 @@ namespace App
         public bool Validate()
         {
             // When the "xreadFromQ" setting is 1, the button whose text matches is checked and
-            // that text is applied as the answer.
+            // that text is applied as the answer; with no such button nothing is applied.
             if (ConfiguredApplication.Instance.Store.GetIntValue("xreadFromQ") == 1)
             {
                 string e = "val()";
@@ -245,10 +245,10 @@ namespace App
                     if (ViewHelpers.GetViewText(v) == e)
                     {
                         v.Checked = true;
+                        ApplyAnswer(e);
                         break;
                     }
                 }
-                ApplyAnswer(e);
             }
             // Always reports failure, whatever was applied.
             return false;

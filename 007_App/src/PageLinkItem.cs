@@ -92,7 +92,7 @@ namespace App
 				ItemParser.ApplyRange(node, false, false, -1, -1);
 				updated = true;
 			}
-			else if ((!matchContainer && !matchSection) || (source.Item == Item || (matchSection && source.Root == Root)))
+			else if ((!matchContainer && !matchSection) || ((matchContainer && source.Item == Item) || (matchSection && source.Root == Root)))
 			{
 				previousText = ItemParser.GetTextValue(node, GetIntAttribute(StringDecoder.DecodeString(168953), 1), displayFormat);
 				Boolean isList = source is ListSetting;

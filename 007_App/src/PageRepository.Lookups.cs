@@ -271,7 +271,10 @@ namespace App {
 		}
 
 		public int CountByName(String controlId) {
-			return database.ReadInt("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES (" + controlId + ", -1);", -1);
+			using (SqliteCommand command = database.CreateCommand("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES (@CONTROL_ID, -1);")) {
+				database.AddTextParameter(command, "@CONTROL_ID", controlId);
+				return (int)database.ExecuteScalarLong(command, -1);
+			}
 		}
 
 		public void UpdateName(Int32 recordId, String name) {
@@ -287,10 +290,13 @@ namespace App {
 		}
 
 		public void RenamePage(string controlId, int id) {
-			string sql = string.Format("DELETE FROM TABLES_ASSIGNMENTS WHERE CONTROL_ID = {0};", controlId);
-			database.RunNonQuery(sql);
-			sql = string.Format("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES({0},{1});", controlId, id);
-			database.RunNonQuery(sql);
+			SqliteCommand command = database.CreateCommand("DELETE FROM TABLES_ASSIGNMENTS WHERE CONTROL_ID = @CONTROL_ID;");
+			database.AddTextParameter(command, "@CONTROL_ID", controlId);
+			database.RunCommand(command);
+			command = database.CreateCommand("INSERT INTO TABLES_ASSIGNMENTS (CONTROL_ID, ID) VALUES(@CONTROL_ID, @ID);");
+			database.AddTextParameter(command, "@CONTROL_ID", controlId);
+			database.AddInt32Parameter(command, "@ID", id);
+			database.RunCommand(command);
 		}
 		#endregion
 	}

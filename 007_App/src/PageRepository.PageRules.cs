@@ -414,7 +414,7 @@ namespace App
             for (int ndxStartDate = sout.IndexOf(startToken); ndxStartDate != -1; ndxStartDate = sout.IndexOf(startToken))
             {
                 string strScrap = sout.Substring(0, ndxStartDate);
-                int ndxEndDate = sout.IndexOf(endToken);
+                int ndxEndDate = sout.IndexOf(endToken, ndxStartDate + startToken.Length);
                 // If any start token has no end token, the untouched source is returned and every
                 // substitution made so far is discarded.
                 if (ndxEndDate == -1)

@@ -306,16 +306,17 @@ namespace App
         /// </summary>
         internal void LinkCachedPage(Guid datasetGuid, Guid partGuid)
         {
-            SqliteCommand effectiveMetadataCommand = database.CreateCommand("INSERT INTO pgd_creating_dataset_reference (guid, creating_dataset_guid, linked_part_guid) VALUES (:guid, :creating_dataset_gui, linked_part_guid) WHERE NOT IN (SELECT guid FROM pgd_creating_dataset_reference WHERE documented_dataset_guid = :documented_dataset_guid AND documented_part_guid =:documented_part_guid)");
+            SqliteCommand effectiveMetadataCommand = database.CreateCommand("INSERT INTO pgd_creating_dataset_reference (guid, creating_dataset_guid, linked_part_guid) SELECT :guid, :creating_dataset_guid, :linked_part_guid WHERE NOT EXISTS (SELECT guid FROM pgd_creating_dataset_reference WHERE creating_dataset_guid = :creating_dataset_guid AND linked_part_guid = :linked_part_guid)");
             database.AddGuidParameter(effectiveMetadataCommand, "guid", datasetGuid);
-            database.AddGuidParameter(effectiveMetadataCommand, "documented_part_guid", partGuid);
+            database.AddGuidParameter(effectiveMetadataCommand, "creating_dataset_guid", datasetGuid);
+            database.AddGuidParameter(effectiveMetadataCommand, "linked_part_guid", partGuid);
             database.RunCommand(effectiveMetadataCommand);
         }
 
         internal void LinkParent(Guid creatingDatasetGuid, Guid guidDocumentedPart)
         {
-            SqliteCommand effectiveMetadataCommand = database.CreateCommand("INSERT INTO pgd_creating_dataset_reference (documented_dataset_guid, documented_part_guid, creating_dataset_guid) VALUES (:documented_dataset_guid, :documented_part_guid, :creating_dataset_guid) WHERE NOT IN (SELECT guid FROM pgd_creating_dataset_reference WHERE documented_dataset_guid = :documented_dataset_guid AND documented_part_guid =:documented_part_guid)");
-            database.AddGuidParameter(effectiveMetadataCommand, "guid", guidDocumentedPart);
+            SqliteCommand effectiveMetadataCommand = database.CreateCommand("INSERT INTO pgd_creating_dataset_reference (documented_part_guid, creating_dataset_guid) SELECT :documented_part_guid, :creating_dataset_guid WHERE NOT EXISTS (SELECT guid FROM pgd_creating_dataset_reference WHERE documented_part_guid = :documented_part_guid AND creating_dataset_guid = :creating_dataset_guid)");
+            database.AddGuidParameter(effectiveMetadataCommand, "documented_part_guid", guidDocumentedPart);
             database.AddGuidParameter(effectiveMetadataCommand, "creating_dataset_guid", creatingDatasetGuid);
             database.RunCommand(effectiveMetadataCommand);
         }

@@ -102,8 +102,8 @@ namespace App
     /// <summary>
     /// Builds the child views from the node's attributes. Must run before Text, LayoutChildren or
     /// ContentHeight are used, because those read valueTextBox or secondaryLabel without null
-    /// checks. In secondary label mode valueTextBox stays null, yet the link branch below still
-    /// uses it.
+    /// checks. In secondary label mode valueTextBox stays null, and the link branch below leaves
+    /// it unstyled.
     /// </summary>
     public void SetCard(TabNode node, bool hideLinkIcon)
     {
@@ -137,7 +137,7 @@ namespace App
           hasLink = true;
           ViewHelpers.DisableViewTree2(valueTextBox);
           ViewHelpers.ClearViewLayout(valueTextBox);
-          valueTextBox.SetTypeface(Typeface.DefaultBold, TypefaceStyle.Bold);
+          valueTextBox?.SetTypeface(Typeface.DefaultBold, TypefaceStyle.Bold);
 
           // The link label only appears when the edit target id is positive; the same id is passed
           // to InvokeEdit on click.
@@ -814,8 +814,8 @@ namespace App
     /// <summary>
     /// Splits the scan text into values and processes each one. If any choices exist, the label
     /// becomes all choices joined; otherwise it is the raw scan text. The label is set on the UI
-    /// thread, then the node is updated and its configuration saved. result.Value is split even when
-    /// result is null, which throws.
+    /// thread, then the node is updated and its configuration saved. A null result, a cancelled
+    /// scan, changes nothing.
     /// </summary>
     private void ProcessResult(Annotation.ScanStore result)
     {
@@ -829,7 +829,7 @@ namespace App
       }
 
       Android.Views.View oldcontrol = null != this.valueTextBox ? this.valueTextBox : (Android.Views.View)this.secondaryLabel;
-      if (null != oldcontrol)
+      if (null != oldcontrol && null != result)
       {
         string[] values = result.Value.Split(StringDecoder.DecodeString(3888), StringSplitOptions.None);
         for (int v = 0; v < values.Length; v++)

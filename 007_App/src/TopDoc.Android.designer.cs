@@ -118,7 +118,7 @@ namespace App
 				EntryList entries = global::nornedex.General.Forms.ConfiguredApplication.Instance.Store.GetEntries (index);
 				bool first = true;
 				foreach (ConfigEntry entry in entries) {
-					retval = AddTab (elem, entry.Name, entry.Id, !first && hasLinkage, hasDecisionTree);
+					retval |= AddTab (elem, entry.Name, entry.Id, !first && hasLinkage, hasDecisionTree);
 					first = false;
 				}
 			}

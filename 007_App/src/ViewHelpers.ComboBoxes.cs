@@ -371,9 +371,8 @@ namespace App {
             if (bitmap != null) {
                 System.IO.FileStream stream = null;
                 try {
-                    // FileMode.CreateNew makes the open throw when the path already exists, so an
-                    // existing file is never overwritten and the call just returns.
-                    stream = new System.IO.FileStream(path, System.IO.FileMode.CreateNew, System.IO.FileAccess.ReadWrite);
+                    // FileMode.Create overwrites a file that already exists at the path.
+                    stream = new System.IO.FileStream(path, System.IO.FileMode.Create, System.IO.FileAccess.ReadWrite);
                     // The quality argument of 100 is ignored by the PNG encoder, since PNG is
                     // lossless. The result of Compress is not reported back to the caller.
                     bool saved = bitmap.Compress(Android.Graphics.Bitmap.CompressFormat.Png, 100, stream);

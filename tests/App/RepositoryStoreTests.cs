@@ -121,6 +121,52 @@ namespace Tests.App
             }
         }
 
+        private long Count(string sql)
+        {
+            using (SqliteCommand command = new SqliteCommand(sql, connection))
+            {
+                return (long)command.ExecuteScalar();
+            }
+        }
+
+        [Fact]
+        public void A_control_with_a_text_id_is_assigned_and_renamed_once()
+        {
+            Run("CREATE TABLE TABLES_ASSIGNMENTS (CONTROL_ID TEXT, ID INTEGER)");
+
+            Assert.Equal(-1, repository.CountByName("ctl-7"));
+            repository.RenamePage("ctl-7", 3);
+            repository.RenamePage("ctl-7", 4);
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM TABLES_ASSIGNMENTS"));
+            Assert.Equal(4, Count("SELECT ID FROM TABLES_ASSIGNMENTS WHERE CONTROL_ID = 'ctl-7'"));
+        }
+
+        [Fact]
+        public void A_dataset_link_and_a_parent_link_are_each_stored_once()
+        {
+            Run("CREATE TABLE pgd_creating_dataset_reference (guid GUID, creating_dataset_guid GUID, linked_part_guid GUID, documented_dataset_guid GUID, documented_part_guid GUID)");
+            Guid dataset = Guid.NewGuid(), part = Guid.NewGuid();
+            MethodInfo linkCachedPage = typeof(PageRepository).GetMethod("LinkCachedPage", BindingFlags.NonPublic | BindingFlags.Instance);
+            MethodInfo linkParent = typeof(PageRepository).GetMethod("LinkParent", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            linkCachedPage.Invoke(repository, new object[] { dataset, part });
+            linkCachedPage.Invoke(repository, new object[] { dataset, part });
+            linkParent.Invoke(repository, new object[] { dataset, part });
+            linkParent.Invoke(repository, new object[] { dataset, part });
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM pgd_creating_dataset_reference WHERE linked_part_guid IS NOT NULL"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM pgd_creating_dataset_reference WHERE documented_part_guid IS NOT NULL"));
+            using (SqliteCommand command = new SqliteCommand("SELECT creating_dataset_guid, linked_part_guid, documented_part_guid FROM pgd_creating_dataset_reference", connection))
+            using (SqliteDataReader reader = command.ExecuteReader())
+            {
+                Assert.True(reader.Read());
+                Assert.Equal((dataset, part), (reader.GetGuid(0), reader.GetGuid(1)));
+                Assert.True(reader.Read());
+                Assert.Equal((dataset, part), (reader.GetGuid(0), reader.GetGuid(2)));
+            }
+        }
+
         [Fact]
         public void A_stored_file_comes_back_unpacked_and_a_missing_one_as_none()
         {

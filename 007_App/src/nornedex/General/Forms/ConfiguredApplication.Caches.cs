@@ -37,6 +37,7 @@ namespace nornedex.General.Forms
                         System.Xml.XmlElement xWork = ConfigDocument.Document.CreateElement("xWork");
                         xWork.SetAttribute("workName", work);
                         xWork.SetAttribute("lineItemLevelsWorkSIU", lineItemLevelsWorkSIU.ToString());
+                        xWork.SetAttribute("siuWorkId", siuWorkSIU.ToString());
                         // The Guid attribute holds the store value found at the index given by the
                         // SIU work id.
                         xWork.SetAttribute("Guid", Instance.Store.GetValueByIndex(siuWorkSIU));
