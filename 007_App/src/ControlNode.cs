@@ -339,9 +339,9 @@ namespace App
 			/*
 			 * Processing children of this node
 			 */
-			foreach (XmlNode idx in xmlElement.ChildNodes) {
-				// Each child node is cast to XmlElement, so comments or text nodes inside the
-				// element throw.
+			foreach (XmlNode idx in xmlElement.SelectNodes("*")) {
+				// Only child elements are taken, so comments and text nodes inside the element
+				// are skipped.
 				TabNode child = ParseElement((XmlElement)idx, expand, level);
 				// Buttons are added only when expanding and the child was parsed.
 				if (child != null && expand) {

@@ -30,12 +30,12 @@ namespace App
 					if (documentId != -1)
 						xpath = String.Format("Document[@id={0}]/Element[@name='{1}']", documentId.ToString(),SchemaConstants.SettingText03) + "/" + elementName;
 					
-                    // Row 0 means no row filter; any other value selects the element with that
-                    // exact rownum.
+                    // Row 0 means no row filter; any other zero-based row selects the element with
+                    // rownum one higher, as the fallback does.
                     if (rowNumber == 0){
 						xpath += "";
                     }else{
-                    	xpath += "[@rownum="+ rowNumber.ToString() +"]";
+                    	xpath += "[@rownum="+ (rowNumber + 1).ToString() +"]";
                     }
                     
                     

@@ -66,8 +66,9 @@ namespace App
 					linkedComboHost = Activity.FindField (linkedName, CountPreviousSiblings (), Root.Level) as IComboHost;
 					if (linkedComboHost != null) {
 						// Registering the link lets the store notify this field when the linked
-						// selection changes; the item is then loaded with lastSelectedId still -1.
+						// selection changes; the item is then loaded for the current selection.
 						ConfiguredApplication.Instance.Store.RegisterDependency ((UploadFieldBase)linkedComboHost, this);
+						lastSelectedId = linkedComboHost.GetComboBox ().SelectedIdOrGuid ();
 						item = GetSelectedItem ();
 					}
 				}

@@ -106,7 +106,7 @@ namespace App {
 						while (reader.Read()) {
 							int current = -1;
 							int.TryParse(reader[0].ToString(), out current);
-							if (current > sequence) {
+							if (current >= sequence) {
 								sequence = current + 1;
 							}
 						}

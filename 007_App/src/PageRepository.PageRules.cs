@@ -125,12 +125,10 @@ namespace App
 
             if (days >= 0)
             {
-                // A missing attribute gives -1, which turns the filter off. The cutoff keeps the
-                // current time of day while the item is cut to midnight. For example, with days =
-                // 7 at 15:00, an item dated exactly seven days back falls at midnight, which is
-                // before 15:00 that day, so it counts as too old. With days = 0, any item dated
-                // before today is excluded.
-                if (itemDate.Date < System.DateTime.Now.AddDays(-1 * days))
+                // A missing attribute gives -1, which turns the filter off. Both the item and the
+                // cutoff are cut to midnight, so with days = 7 an item dated exactly seven days
+                // back is kept. With days = 0, any item dated before today is excluded.
+                if (itemDate.Date < System.DateTime.Today.AddDays(-1 * days))
                 {   //then the item is too old, so exclude it from the list
                     return true;
                 }
@@ -152,7 +150,7 @@ namespace App
             {
                 // This is the same test as IsOlderThanMaxDays, reading a different attribute. A
                 // value of -1 or a missing attribute disables it.
-                if (itemDate.Date < System.DateTime.Now.AddDays(-1 * days))
+                if (itemDate.Date < System.DateTime.Today.AddDays(-1 * days))
                 {   //then the item is too old, so exclude it from the list
                     return true;
                 }

@@ -113,8 +113,8 @@ namespace App
 
         internal void SaveFileRecord(int templateId, string creator_guid, string schema_guid)
         {
-            string sql = database.BuildInsertSql("INSERT INTO pgd_composite_document_template (schema_id, creator_guid, creation_unixtimestamp) VALUES (" + templateId.ToString(), creator_guid, schema_guid, "creation_unixtimestamp");
-            string sqlFetchId = "SELECT key_value FROM pgd_composite_document_template WHERE guid = :guid" + templateId.ToString();
+            string sql = database.BuildInsertSql("INSERT INTO pgd_composite_document_template (schema_id, guid, creator_guid, creation_unixtimestamp, schema_guid) VALUES (" + templateId.ToString(), creator_guid, schema_guid, "creation_unixtimestamp");
+            string sqlFetchId = "SELECT key_value FROM pgd_composite_document_template WHERE schema_id = " + templateId.ToString();
 
             database.ExecuteInsert(sqlFetchId, sql, Guid.Empty);
         }
@@ -333,20 +333,20 @@ namespace App
         {
             // documentId is an int and is concatenated into the subquery. The false flag is passed
             // to QueryRecord.
-            return QueryRecord("SELECT * FROM pgd_document_part_map WHERE EXISTS (SELECT * FROM pgd_document WHERE guid = pgd_document_part_map.document_guid AND key_value = " + documentId.ToString(), false);
+            return QueryRecord("SELECT * FROM pgd_document_part_map WHERE EXISTS (SELECT * FROM pgd_document WHERE guid = pgd_document_part_map.document_guid AND key_value = " + documentId.ToString() + ")", false);
         }
 
         internal ItemRecord2 FindItemNode(int pillarId)
         {
             // pillarId is an int and is concatenated into the subquery.
-            return QueryRecord("SELECT * FROM pgd_document_part_map WHERE EXISTS (SELECT * FROM pgd_document WHERE pillar_id = " + pillarId.ToString(), false);
+            return QueryRecord("SELECT * FROM pgd_document_part_map WHERE EXISTS (SELECT * FROM pgd_document WHERE guid = pgd_document_part_map.document_guid AND pillar_id = " + pillarId.ToString() + ")", false);
         }
 
         internal ItemRecord2 FindDocumentNode(int pillarId)
         {
             // This matches map rows through document_guid, which is the guid of a document with
             // this pillar_id.
-            return QueryRecord("SELECT * FROM pgd_document_part_map WHERE document_guid IN (SELECT guid FROM pgd_document WHERE pillar_id = " + pillarId.ToString(), false);
+            return QueryRecord("SELECT * FROM pgd_document_part_map WHERE document_guid IN (SELECT guid FROM pgd_document WHERE pillar_id = " + pillarId.ToString() + ")", false);
         }
     }
 }

@@ -532,7 +532,7 @@ namespace App
     {
       var searchValues = new List<string>();
 
-      if (this.trackedNode is OptionGroupControl)
+      if (this.trackedColumn > -1 && this.trackedNode is OptionGroupControl)
       {
         foreach (var n in ((OptionGroupControl)this.trackedNode).Rows)
         {

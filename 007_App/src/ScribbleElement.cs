@@ -1131,7 +1131,7 @@ namespace App
 				string caption = record.Name;
 				if(!string.IsNullOrEmpty(captionAttribute))
 				{
-					caption = this.ReadAttribute(captionAttribute, caption);
+					caption = record.ReadAttribute(captionAttribute, caption);
 				}				
 				
 				aItem.SetAttribute("Caption", caption);
@@ -1217,8 +1217,7 @@ namespace App
 									this.imageView.SetSyncIndicatorOff();
 								}
 							}
-							
-							if(this.imageView != null)
+							else if(this.imageView != null)
 							if(this.imageView.ExclusiveLiveDrawingMode)
 								this.imageView.SetSyncIndicatorOff();
 						}
@@ -1785,7 +1784,7 @@ ScribbleElement element)
 			// only the toast flag or only the dialog flag set.
 			if(!string.IsNullOrEmpty(processor.ReadValue("KeyAttributeCode", 0, -1)))
 			{
-				return new ScribbleElement.ScribbleLoadResult(false, Guid.Empty, true);
+				return new ScribbleElement.ScribbleLoadResult(true, Guid.Empty, false);
 			}
 			
 			if(!string.IsNullOrEmpty(processor.ReadValue("KeyAttributeId", 0, -1)))

@@ -96,10 +96,9 @@ namespace App
             {
                 if ((XmlHelper.GetBoolAttribute(element, "InferImageHeightFromWidth", false)))
                 {
-                    // Only MaxWidth is scaled here. This dereferences controlData, so the
-                    // one-argument constructor, which passes null, fails when MaxWidth > 0 and the
-                    // flag is set.
-                    maxWidth = (int)(maxWidth * controlData.DisplayScale);
+                    // Only MaxWidth is scaled here. Without controlData (the two-argument
+                    // constructor) it stays unscaled.
+                    maxWidth = (int)(maxWidth * (controlData?.DisplayScale ?? 1));
                 }
             }
             this.minHeight = XmlHelper.GetIntAttribute(element, "MinHeight", 0);
@@ -567,14 +566,14 @@ namespace App
             _drawingBuffer = ViewHelpers.CreateBlankBitmap(m_cachedWidth, m_cachedHeight);
             _drawingCanvas = ViewHelpers.CreateCanvas(_drawingBuffer);
             extensionArea = new Rect(0, 0, 0, 0);
-            // The pre-fill image applies on a filled rebuild, and the Link.Image fill only on a
-            // non-filled one. A missing file falls through to the blank bordered surface.
+            // The pre-fill image, or else the Link.Image fill, applies on a filled rebuild. A
+            // missing file falls through to the blank bordered surface.
             if ((this.usePreFillData && performFill && System.IO.File.Exists(this.sPenData)))
             {
                 // We have a pre filled image - select this as the output
                 do_image_load(controlData, this.sPenData);
             }
-            else if ((useFillImage && performFill == false && System.IO.File.Exists(this.sFillImagePath)))
+            else if ((useFillImage && performFill && System.IO.File.Exists(this.sFillImagePath)))
             {
                 do_image_load(controlData, this.sFillImagePath);
             }

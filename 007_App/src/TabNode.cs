@@ -466,10 +466,10 @@ namespace App
 					if (!string.IsNullOrEmpty(text))
 					{
 						// Elements of one name become plain items; all others become branches that
-						// receive the whole node list.
+						// receive their own child elements.
 						if (item.Name != StringDecoder.DecodeString(159838))
 						{
-							menu.AddXmlBranch(text, clickHandler, nodes);
+							menu.AddXmlBranch(text, clickHandler, item.SelectNodes("*"));
 						}
 						else
 						{

@@ -137,11 +137,11 @@ namespace App.Configuration
 				foreach ( XmlNode childNode in config.SelectNodes( @"*[1]/*" ) )
 				{
 					if ( !ht.ContainsKey( childNode.Name ) )
-						ht.Add( childNode.Name, childNode.Value );
+						ht.Add( childNode.Name, childNode.InnerText );
 				}
 			}
 
-			// def is used when personBaseRef is absent or its stored value is null.
+			// def is used when personBaseRef is absent.
 			if ( ht[ "personBaseRef" ] == null )
 				ht[ "personBaseRef" ] = def;
 

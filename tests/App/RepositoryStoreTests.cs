@@ -168,6 +168,20 @@ namespace Tests.App
         }
 
         [Fact]
+        public void A_composite_template_record_is_stored_once_for_its_template()
+        {
+            Run("CREATE TABLE pgd_composite_document_template (key_value INTEGER PRIMARY KEY, schema_id INTEGER, guid GUID, creator_guid TEXT, creation_unixtimestamp INTEGER, schema_guid TEXT)");
+            typeof(SqliteStore).GetField("insertValues", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(store, new System.Collections.Hashtable());
+            MethodInfo saveFileRecord = typeof(PageRepository).GetMethod("SaveFileRecord", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            saveFileRecord.Invoke(repository, new object[] { 9, "user-1", "schema-1" });
+            saveFileRecord.Invoke(repository, new object[] { 9, "user-1", "schema-1" });
+
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM pgd_composite_document_template WHERE schema_id = 9 AND creator_guid = 'user-1' AND schema_guid = 'schema-1'"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM pgd_composite_document_template"));
+        }
+
+        [Fact]
         public void A_stored_file_comes_back_unpacked_and_a_missing_one_as_none()
         {
             byte[] image = { 0x89, 0x50, 0x4E, 0x47, 1, 2, 3 };

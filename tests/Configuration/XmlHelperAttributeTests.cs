@@ -95,5 +95,17 @@ namespace Tests.Configuration
             Assert.Equal("ref0", table["personBaseRef"]);
             Assert.Equal(3, table.Count);
         }
+
+        [Fact]
+        public void ChildValueTableHoldsEachChildsText()
+        {
+            var doc = new XmlDocument();
+            doc.LoadXml("<cfg><site>North</site><personBaseRef>ref7</personBaseRef></cfg>");
+
+            var table = XmlHelper.GetChildValueTable(doc, "ref0");
+
+            Assert.Equal("North", table["site"]);
+            Assert.Equal("ref7", table["personBaseRef"]);
+        }
     }
 }
