@@ -80,6 +80,7 @@ namespace App
                 RemoveAllItems();
                 RemoveImageViews(null);
                 if (fileIds != null) fileIds.Clear();
+                if (thumbnails != null) thumbnails.Clear();
                 if (canSend
                  && sendButton != null)
                 {

@@ -128,7 +128,7 @@ namespace App
             if (xmlDocument.SourceId != -1)
             {
                 sql = database.BuildInsertSql("INSERT INTO pgd_template_part (pillar_id, guid, creator_guid, creation_unixtimestamp, schema_guid) VALUES (" + xmlDocument.SourceId.ToString(), creatorGuid, schemaGuid, "creation_unixtimestamp");
-                sqlFetchId = "SELECT key_value FROM pgd_template_part WHERE key_value =" + xmlDocument.SourceId.ToString();
+                sqlFetchId = "SELECT key_value FROM pgd_template_part WHERE pillar_id =" + xmlDocument.SourceId.ToString();
             }
             else
             {
@@ -150,8 +150,7 @@ namespace App
             // must handle -1 as a pillar_id.
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "pillar_id", xmlDocument.SourceId);
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "guid", xmlDocument.PrimaryKey.ToString());
-            // The creation_unixtimestamp node carries the creator guid.
-            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "creation_unixtimestamp", creatorGuid);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "creator_guid", creatorGuid);
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
             // The mirror document is saved under the current application user, not under the
             // item's SourceId.
@@ -186,8 +185,7 @@ namespace App
             // pillarId may be -1 here, and it is stored unchanged.
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "pillar_id", pillarId);
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "part_guid", partGuid.ToString());
-            // As in SavePageXml, this node holds the creator guid.
-            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "creation_unixtimestamp", creatorGuid);
+            XmlHelper.AppendElement(oXmlDocument, oXmlElement, "creator_guid", creatorGuid);
             XmlHelper.AppendElement(oXmlDocument, oXmlElement, "schema_guid", schemaGuid);
             ConfiguredApplication.Instance.Store.SaveDocument(oXmlDocument, ConfiguredApplication.Instance.UserId);
         }

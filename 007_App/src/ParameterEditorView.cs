@@ -413,13 +413,12 @@ namespace App
     }
 
     /// <summary>
-    /// Same body as OnComboItemChosen. SearchForMatches adds this as the CreateNewHandler and never
-    /// removes it, so each search adds another subscription. ValueChanged is called without a null
-    /// check.
+    /// Same body as OnComboItemChosen. SearchForMatches adds this as the CreateNewHandler once,
+    /// taking an earlier subscription off first. ValueChanged is called without a null check.
     /// </summary>
     public void OnComboItemSelected(object sender, EventArgs e)
     {
-      if (((ComboOptionControl)this.node).GetComboBox().SelectedIndex >= 0)
+      if (((IComboHost)this.node).GetComboBox().SelectedIndex >= 0)
       {
         ComboBoxEx comboBoxEx = sender as ComboBoxEx;
         if (null != comboBoxEx)
@@ -556,7 +555,8 @@ namespace App
     {
       ViewHelpers.LogInfo(StringDecoder.DecodeString(95174) + searchText);
 
-      ComboBoxEx comboBoxEx = ((ComboOptionControl)this.node).GetComboBox();
+      ComboBoxEx comboBoxEx = ((IComboHost)this.node).GetComboBox();
+      comboBoxEx.CreateNewHandler -= this.OnComboItemSelected;
       comboBoxEx.CreateNewHandler += this.OnComboItemSelected;
       nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointBase, searchText);
       nornedex.General.Forms.ConfiguredApplication.theApp.Store.SetValue(nornedex.General.Forms.ConfiguredApplication.theApp.EndpointVersion, "");

@@ -748,7 +748,7 @@ namespace App
 		/// </summary>
 		public override void SetValue(XmlElement aElement)
 		{
-			string className = aElement.GetAttribute("Class");
+			string scribbleValue = aElement.GetAttribute(StringDecoder.DecodeString(3100));
 			
 				this.siteId = XmlHelper.GetIntAttribute(aElement, StringDecoder.DecodeString(98149), -1);
 				this.backgroundImageFileName = XmlHelper.ReadAttribute(
@@ -780,7 +780,7 @@ namespace App
 		{
 			ViewHelpers.LogInfo("PgeScribbleObjectView", "isDataModified = false, calling LoadXml");
 			
-			this.SetValue(className);
+			this.SetValue(scribbleValue);
 			
 			if(this.imageView != null)
 			{
@@ -1399,7 +1399,7 @@ namespace App
 			if(this.Activity.ShowProgress)
 				return;
 		
-		if(data.StartsWith("Options"))
+		if(data.StartsWith("<Options"))
 		{
 			// The document and image settings are saved before the picker changes the layout or
 			// starts another activity.
@@ -1411,7 +1411,7 @@ namespace App
 			
 			this.optionsDocument = new XmlDocument();
 			this.optionsDocument.LoadXml(data);
-			int optionCount = this.optionsDocument.SelectNodes("Options").Count;
+			int optionCount = this.optionsDocument.SelectNodes("Options/Option").Count;
 			
 			// Several options open a picker list. One option is selected directly. None falls back
 			// to the construction template.
@@ -1439,7 +1439,7 @@ namespace App
 							
 							Collection<object> items = new Collection<object>();
 							
-							foreach(XmlElement optionElement in this.optionsDocument.SelectNodes("Options"))
+							foreach(XmlElement optionElement in this.optionsDocument.SelectNodes("Options/Option"))
 							{
 								int number = XmlHelper.GetIntAttribute(optionElement, 
 									"Number", -1);
@@ -1498,7 +1498,7 @@ namespace App
 			{
 				if(optionCount == 1)
 				{
-					XmlElement aElem = this.optionsDocument.SelectSingleNode("Options") as XmlElement;
+					XmlElement aElem = this.optionsDocument.SelectSingleNode("Options/Option") as XmlElement;
 					
 					this.SelectOption(aElem);
 				}
@@ -1631,7 +1631,7 @@ namespace App
 					Guid selectedGuid = Guid.Empty;
 					if(item.Tag is Guid)
 						selectedGuid = (Guid) item.Tag;
-					foreach(XmlElement optionElement in this.optionsDocument.SelectNodes("Options"))
+					foreach(XmlElement optionElement in this.optionsDocument.SelectNodes("Options/Option"))
 					{
 						int number = XmlHelper.GetIntAttribute(optionElement, "Number", -1);
 						Guid callbackGuid = XmlHelper.GetGuidAttribute(optionElement, "GuidCallbackData");
